@@ -1,0 +1,31 @@
+using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Data.ModuleCounters;
+using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.ModuleManager.Connected;
+using PRIRONOR.Calralio.AnaNewDevices.Aquarius.Workflow.FunctionalTest.DefineModules.Data;
+using PRIRONOR.Calralio.AnaNewDevices.CommonBaseClasses.Data;
+using PRIRONOR.Calralio.AnaNewDevices.CommonBaseClasses.DeviceCommunication;
+using PRIRONOR.Calralio.DSM.Arm.V1;
+using PRIRONOR.Calralio.Record;
+
+namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.Data.Burette.SetCounters
+{
+    public class SetCountersActivity : ModuleCountersBaseActivity
+    {
+        /// <summary>
+        /// Burette counters are read from the main module, not from a separate burette module.
+        /// </summary>
+        protected override ModuleType ModuleType => ModuleType.MainModule;
+        /// <summary>
+        /// Unlike the serial number activities, this one also takes the functional test module
+        /// manager and passes it on to the base.
+        /// </summary>
+        public SetCountersActivity(IBuretteCounters propertyList,
+            IConnectedModuleManager connectedModuleManager,
+            IFunctionalTestDefinedModuleManager moduleManager, ICore core,
+            IDeviceCommunication deviceCommunication, IRecordService recordService,
+            IArmService armService) : base(propertyList, connectedModuleManager,
+            moduleManager, core,
+            deviceCommunication, recordService, armService)
+        {
+        }
+    }
+}

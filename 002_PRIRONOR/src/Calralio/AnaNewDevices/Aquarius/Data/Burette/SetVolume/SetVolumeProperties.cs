@@ -1,0 +1,32 @@
+using System.Collections.Generic;
+using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Data;
+using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Data.Counters;
+using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Data.ModifyMultipleData;
+
+namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.Data.Burette.SetVolume
+{
+    public class SetVolumeProperties : ISetVolumeProperties
+    {
+        public List<IDevicePropertiesList> DeviceProperties
+        {
+            get
+            {
+                // Exactly one list is returned, which SetVolumeActivity relies on to rename it.
+                // The property starts at None, so the user has to pick a volume.
+                return new List<IDevicePropertiesList>()
+                {
+                    new DevicePropertiesList(
+                        new List<SingleStringBaseDeviceProperty>(
+                            new[]
+                            {
+                                new SingleEnumDeviceProperty(
+                                    new BuretteVolumeDeviceProperty("Aquarius:BuretteVolume",
+                                        BuretteVolume.None), "",
+                                    AquariusConstants.GetBuretteVolumePropertyAddress)
+                            })
+                    )
+                };
+            }
+        }
+    }
+}

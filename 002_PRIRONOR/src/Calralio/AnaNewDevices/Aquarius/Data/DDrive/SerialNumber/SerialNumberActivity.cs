@@ -1,0 +1,27 @@
+using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Data.ModuleSerialNumber;
+using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.ModuleManager.Connected;
+using PRIRONOR.Calralio.AnaNewDevices.CommonBaseClasses.Data;
+using PRIRONOR.Calralio.AnaNewDevices.CommonBaseClasses.DeviceCommunication;
+using PRIRONOR.Calralio.AnaNewDevices.CommonBaseClasses.Lang;
+using PRIRONOR.Calralio.DSM.Arm.V1;
+using PRIRONOR.Calralio.Record;
+
+namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.Data.DDrive.SerialNumber
+{
+    public class SerialNumberActivity : ModuleSerialNumberBaseActivity
+    {
+        /// <summary>
+        /// This override is the only change from the shared serial number activity. It targets the
+        /// drive, while all the burette activities use MainModule.
+        /// </summary>
+        protected override ModuleType ModuleType => ModuleType.DDrive;
+
+        public SerialNumberActivity(IDDriveSerialNumber propertyList, IConnectedModuleManager moduleManager,
+            ICore core, IDeviceCommunication deviceCommunication, IRecordService recordService,
+            IArmService armService) : base(propertyList, moduleManager, core,
+            deviceCommunication,
+            recordService, armService)
+        {
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.Data.DDrive.SerialNumber
+{
+    /// <summary>
+    /// Interaction logic for SerialNumberActivityView.xaml
+    /// </summary>
+    public partial class SerialNumberActivityView : UserControl
+    {
+        public SerialNumberActivityView()
+        {
+            // Loads the controls declared in SerialNumberActivityView.xaml into this control.
+            InitializeComponent();
+        }
+    }
+}

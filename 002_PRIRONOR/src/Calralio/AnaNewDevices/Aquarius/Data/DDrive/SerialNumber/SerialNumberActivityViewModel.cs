@@ -1,0 +1,23 @@
+using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Data.ModuleSerialNumber;
+using PRIRONOR.Calralio.AnaNewDevices.Aquarius.Properties;
+using PRIRONOR.Calralio.AnaNewDevices.CommonBaseClasses.Lang;
+using PRIRONOR.Calralio.AnaNewDevices.CommonBaseClasses.Workflow;
+
+namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.Data.DDrive.SerialNumber
+{
+    public class SerialNumberActivityViewModel : ModuleSerialNumberBaseActivityViewModel
+    {
+        /// <summary>
+        /// The drive and burette serial number views share this instruction text. Only the three
+        /// texts below name the drive.
+        /// </summary>
+        protected override string InstructionText => AquariusText.SerialNumberInstruction;
+        protected override string NotInDsmInstruction => AquariusText.ConnectedDDriveDoesNotExistInDsm;
+        protected override string HasDifferentCustomerIdInstruction => AquariusText.ConnectedDDriveHasDifferentCustomerId;
+        protected override string NoModuleInstruction => AquariusText.NoDDriveDetectedDataActivity;
+        public SerialNumberActivityViewModel(SerialNumberActivity activity, IMediaManager mediaManager,
+            IEventNotifier eventNotifier) : base(activity,mediaManager,eventNotifier)
+        {
+        }
+    }
+}

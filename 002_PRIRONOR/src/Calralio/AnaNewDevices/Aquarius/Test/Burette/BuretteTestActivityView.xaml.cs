@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.Test.Burette
+{
+    public partial class BuretteTestActivityView : UserControl
+    {
+        /// <summary>
+        /// Empty view that only loads its XAML.
+        /// </summary>
+        public BuretteTestActivityView()
+        {
+            InitializeComponent();
+        }
+    }
+}

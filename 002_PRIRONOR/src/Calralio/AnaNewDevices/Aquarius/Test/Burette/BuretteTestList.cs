@@ -1,0 +1,35 @@
+using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.ChecklistTest;
+using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Data;
+using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Test.Burette;
+using PRIRONOR.Calralio.AnaNewDevices.Aquarius.Data.TestResultDatabase;
+using PRIRONOR.Calralio.AnaNewDevices.Aquarius.Properties;
+using PRIRONOR.Calralio.AnaNewDevices.CommonBaseClasses;
+
+namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.Test.Burette
+{
+    /// <summary>
+    /// Burette checklist with two steps: the RFID check and then rinsing. The numbers and letters
+    /// are labels and must match the order.
+    /// </summary>
+    public class BuretteTestList : ChecklistBaseTestList, IBuretteTestList
+    {
+        public string Title => AquariusText.PerformTest;
+
+        public BuretteTestList()
+        {
+            TestList = new[]
+            {
+                new ChecklistTestItem(
+                    "1",
+                    AquariusTest.BuretteRfid,
+                    "A)",
+                    CreateOptions()),
+                new ChecklistTestItem(
+                    "2",
+                    AquariusTest.RinseBurette,
+                    "B)",
+                    CreateOptions())
+            };
+        }
+    }
+}

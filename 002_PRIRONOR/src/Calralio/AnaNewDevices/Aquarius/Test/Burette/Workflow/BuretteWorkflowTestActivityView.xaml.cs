@@ -1,0 +1,13 @@
+namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.Test.Burette.Workflow
+{
+    public partial class BuretteWorkflowTestActivityView
+    {
+        /// <summary>
+        /// Empty view that only loads its XAML.
+        /// </summary>
+        public BuretteWorkflowTestActivityView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.Test.TerminalV2.SingleModule
+{
+    public partial class TerminalV2TestActivityView : UserControl
+    {
+        public TerminalV2TestActivityView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,24 @@
+using System.Collections.Generic;
+using PRIRONOR.Calralio.Workflow;
+
+namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.Workflow.Maintenance.MaintenanceReport
+{
+    /// <summary>
+    /// 维护结果
+    /// </summary>
+    public class MaintenanceResult
+    {
+        /// <summary>
+        /// 日志列表
+        /// </summary>
+        public Dictionary<object, ExecutorResult> List { get; set; }
+        /// <summary>
+        /// summary列表
+        /// </summary>
+        public Dictionary<string, ExecutorResult> SummaryList { get; set; }
+        /// <summary>
+        /// 下一步定义计数
+        /// </summary>
+        public int DefineNextStepCount { get; set; }
+    }
+}

@@ -1,0 +1,15 @@
+namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Calibration
+{
+    /// <summary>
+    /// States in the order the calibration activity is expected to move through.
+    /// </summary>
+    public enum CalibrationActivityState
+    {
+        Initializing,
+        SelectingCalibrationTools,
+        SavingSelectedTools,
+        Calibrating,
+        Error,
+        Finished
+    }
+}

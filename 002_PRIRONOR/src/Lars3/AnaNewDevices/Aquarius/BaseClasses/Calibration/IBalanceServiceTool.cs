@@ -1,0 +1,16 @@
+using System.ComponentModel;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Calibration.Balance;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Data.ServiceTools.CalibrationTools;
+
+namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Calibration
+{
+    public interface IBalanceServiceTool : INotifyPropertyChanged, IUniqueExtension
+    {
+        /// <summary>
+        /// The balance readings this tool exposes, and InitializeData fills them.
+        /// </summary>
+        BalanceData BalanceData { get; }
+
+        void InitializeData();
+    }
+}

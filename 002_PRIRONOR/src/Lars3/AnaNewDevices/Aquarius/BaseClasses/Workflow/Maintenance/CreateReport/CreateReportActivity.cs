@@ -1,0 +1,48 @@
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Properties;
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Certification.CertificateReport.CreateCertificate;
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Workflow;
+using PRIRONOR.Lars3.CustomerReportFunctions;
+using PRIRONOR.Lars3.CustomerReportFunctions.Activity;
+using PRIRONOR.Lars3.CustomerReportFunctions.Data;
+using PRIRONOR.Lars3.WorkflowBase.Report.CreateCertificate;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Coulometric.CreateReport;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow.CreateReport;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.CustomerReportXmlGenerators;
+using PRIRONOR.Lars3.Style.Utils;
+
+namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow.Maintenance.CreateReport
+{
+    /// <summary>
+    /// Before the customer report entry is written, reads the next service date from the current
+    /// maintenance report and copies it into the settings.
+    /// </summary>
+    public abstract class CreateReportActivity : CreateReportBaseActivity
+    {
+        private readonly ICustomerReportFileHandler _customerReportFileHandler;
+
+        public CreateReportActivity(ICustomerReportFileHandler customerReportFileHandler,
+            CertificateSettings certificateSettings) : base(customerReportFileHandler, certificateSettings)
+        {
+            _customerReportFileHandler = customerReportFileHandler;
+        }
+
+        protected override void PerformAdditionalTaskBeforeCreatingCustomerReportEntry()
+        {
+            UpdateNextServiceDate();
+        }
+
+        private void UpdateNextServiceDate()
+        {
+            var maintenanceReport = new AquariusMaintenanceReport(_customerReportFileHandler.GetActCustomerReport(),
+                StandardsCacheUtil.Standards);
+
+            var nextServiceDate = maintenanceReport.GetNextServiceDateSection();
+            // When the section has no children, the date stays as it was in the settings and is
+            // not cleared. Only the first child's value is used.
+            if (nextServiceDate.getNoOfChildren() > 0)
+            {
+                Settings.NextServiceDate = nextServiceDate.getChild(0).getValue();
+            }
+        }
+    }
+}

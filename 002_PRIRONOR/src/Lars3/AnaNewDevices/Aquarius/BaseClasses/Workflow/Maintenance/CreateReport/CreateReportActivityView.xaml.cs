@@ -1,0 +1,18 @@
+using System.Windows.Controls;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Properties;
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Workflow;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Coulometric.CreateReport;
+
+namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow.Maintenance.CreateReport
+{
+    public partial class CreateReportActivityView : UserControl
+    {
+        /// <summary>
+        /// The XAML declares no content, so this view shows nothing of its own.
+        /// </summary>
+        public CreateReportActivityView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ModuleChecklist;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Properties;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.SingleModule.Maintenance.Report.MaintenanceReport.Data.Modules;
+
+namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Checklist.Cleaning.DPump
+{
+    /// <summary>
+    /// Adds nothing to CleaningBaseList; its own interface lets the pump cleaning activity receive
+    /// this list by type.
+    /// </summary>
+    public class DPumpCleaningList : CleaningBaseList, IDPumpCleaningList
+    {
+        
+    }
+}

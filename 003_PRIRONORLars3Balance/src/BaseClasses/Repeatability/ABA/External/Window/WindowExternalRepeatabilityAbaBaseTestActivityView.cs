@@ -1,0 +1,12 @@
+using System.Windows;
+using PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA.Appl;
+
+namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA.External.Window
+{
+    /// <summary>
+    /// The view adds no behaviour of its own.
+    /// </summary>
+    public class WindowExternalRepeatabilityAbaBaseTestActivityView : ExternalRepeatabilityAbaBaseTestActivityView
+    {
+    }
+}

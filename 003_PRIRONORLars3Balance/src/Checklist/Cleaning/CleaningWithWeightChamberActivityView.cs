@@ -1,0 +1,9 @@
+namespace PRIRONOR.Lars3.Balance.Checklist.Cleaning
+{
+    /// <summary>
+    /// Class CleaningWithWeightChamberActivityView.
+    /// </summary>
+    public class CleaningWithWeightChamberActivityView : CleaningActivityView
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace PRIRONOR.Lars3.Balance.FileDownload
+{
+    public partial class FileDownloadActivityView
+    {
+        public FileDownloadActivityView()
+        {
+            InitializeComponent();
+        }
+    }
+}

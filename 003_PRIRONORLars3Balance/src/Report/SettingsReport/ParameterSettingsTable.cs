@@ -1,0 +1,92 @@
+using System.Collections.ObjectModel;
+using System.Xml.Serialization;
+
+namespace PRIRONOR.Lars3.Balance.Report.SettingsReport
+{
+    /// <summary>
+    /// Serialized as LabeledTwoColumnsWithSpaceTable; Column1 holds the as-found value and Column2
+    /// the as-left value of each row.
+    /// </summary>
+    [XmlRoot("LabeledTwoColumnsWithSpaceTable")]
+    public class ParameterSettingsTable
+    {
+        [XmlAttribute("Label")]
+        public string Label { get; set; }
+
+        [XmlAttribute("Key")]
+        public string Key { get; set; }
+
+        [XmlAttribute("Column1Label")]
+        public string Column1Label { get; set; }
+
+        [XmlAttribute("Column2Label")]
+        public string Column2Label { get; set; }
+
+        [XmlElement("LabeledTwoColumnsWithSpaceRow")]
+        public ObservableCollection<ParameterSettingsTableRow> Items { get; set; }
+
+        #region Deep Copy
+        /// <summary>
+        /// Shallow copy: the copy shares the same Items collection and row objects as the original.
+        /// </summary>
+        internal ParameterSettingsTable Copy()
+        {
+            ParameterSettingsTable copy = (ParameterSettingsTable)MemberwiseClone();
+            return copy;
+        }
+        #endregion Deep Copy
+
+        #region Compare
+        internal bool Equals(ParameterSettingsTable other)
+        {
+            if (Label != other.Label)
+            {
+                return false;
+            }
+
+            if (Key != other.Key)
+            {
+                return false;
+            }
+
+            if (Column1Label != other.Column1Label)
+            {
+                return false;
+            }
+
+            if (Column2Label != other.Column2Label)
+            {
+                return false;
+            }
+
+            // Compares the collections by reference, not row by row, so two tables with separate
+            // but equal rows are not equal.
+            return Items.Equals(other.Items);
+        }
+        #endregion Compare
+
+
+        /// <summary>
+        /// Throws if Items is null, as it is for a table created without rows.
+        /// </summary>
+        public void CopyAsFoundToAsLeft()
+        {
+            foreach (ParameterSettingsTableRow row in Items)
+            {
+                row.CopyAsFoundToAsLeft();
+            }
+        }
+
+        public void CopyAsLeftToAsFound()
+        {
+            foreach (ParameterSettingsTableRow row in Items)
+            {
+                row.CopyAsLeftToAsFound();
+            }
+        }
+        
+        public ParameterSettingsTable()
+        {
+        }
+    }
+}

@@ -1,0 +1,18 @@
+namespace PRIRONOR.Lars3.Balance.Weighing
+{
+  /// <summary>
+  /// Represents a weight reading sample which contains a <see cref="Weight"/> and a <see cref="IsStable"/> state.
+  /// </summary>
+  public interface IWeightSample
+  {
+    /// <summary>
+    /// Gets the <see cref="Weight"/>.
+    /// </summary>
+    Weight Reading { get; }
+
+    /// <summary>
+    /// Gets the boolean information if the scale is stable in that moment.
+    /// </summary>
+    bool IsStable { get; }
+  }
+}

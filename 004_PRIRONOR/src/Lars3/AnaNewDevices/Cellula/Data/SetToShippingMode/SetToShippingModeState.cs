@@ -1,0 +1,11 @@
+namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.Data.SetToShippingMode
+{
+    public enum SetToShippingModeState
+    {
+        Start,
+        AwaitingActivation,
+        ActivationStarted,
+        ActivationFailed,
+        AwaitingExitByUser,
+    }
+}

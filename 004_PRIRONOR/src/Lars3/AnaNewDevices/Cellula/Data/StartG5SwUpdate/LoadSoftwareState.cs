@@ -1,0 +1,16 @@
+namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.Data.StartG5SwUpdate
+{
+    public enum LoadSoftwareState
+    {
+        AwaitingFileName,
+        FileIsOpen,
+        AwaitingWrongFileTypeConfirmation,
+        AwaitingLoadFileConfirmation,
+        AwaitingFinishLoadFile,
+        ReadyToFinish,
+        FileLoadedToDevice,        
+        LoadedWithWarnings,
+        None,
+        Finished,
+    }
+}

@@ -1,0 +1,18 @@
+using System.CodeDom.Compiler;
+using System.Windows.Controls;
+using System.Windows.Markup;
+using PRIRONOR.Lars3.Style.Controls;
+
+namespace PRIRONOR.Lars3.Balance.DropLet.Test.Repeatability.External
+{
+  public partial class ExternalRepeatabilityDropletTestActivityView : ActivityView, IComponentConnector
+  {
+    /// <summary>
+    /// InitializeComponent wires the XAML elements and their bindings.
+    /// </summary>
+    public ExternalRepeatabilityDropletTestActivityView()
+    {
+      this.InitializeComponent();
+    }
+  }
+}

@@ -1,0 +1,13 @@
+using PRIRONOR.Lars3.History;
+
+namespace PRIRONOR.Lars3.Balance.TigrisBalances.Histories.ChangeHistory
+{
+	/// <summary>
+	/// Adds the acting user's name and id to the base history entry.
+	/// </summary>
+	public interface IChangeHistoryItem : Balance.History.IChangeHistoryItem, IHistoryItem
+	{
+		string UserName { get; }
+		string UserId { get; }
+	}
+}

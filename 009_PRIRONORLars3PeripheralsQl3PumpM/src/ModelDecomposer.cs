@@ -1,0 +1,17 @@
+using Balance = PRIRONOR.Lars3.Balance;
+using System.Runtime.CompilerServices;
+using PRIRONOR.Lars3.License;
+
+namespace PRIRONOR.Lars3.Peripherals.Ql3PumpModule
+{
+    /// <summary>
+    /// Reports every model as not approved, whatever string is passed in.
+    /// </summary>
+    public class ModelDecomposer : Balance.IBalanceModelDecomposer, ISharedExtension
+    {
+        public bool IsApprovedModel(string systemModel)
+        {
+            return false;
+        }
+    }
+}

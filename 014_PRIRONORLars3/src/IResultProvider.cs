@@ -1,0 +1,10 @@
+namespace PRIRONOR.Lars3
+{
+  /// <summary>
+  /// Anything that reports an ExecutorResult.
+  /// </summary>
+  public interface IResultProvider
+  {
+    ExecutorResult Result { get; }
+  }
+}

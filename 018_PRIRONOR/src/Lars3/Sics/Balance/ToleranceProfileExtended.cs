@@ -1,0 +1,60 @@
+using PRIRONOR.Lars3.Balance.ToleranceProfile;
+
+namespace PRIRONOR.Lars3.Sics.Balance
+{
+	/// <summary>
+	/// Profile with extra fields. Every change here marks the profile as modified.
+	/// </summary>
+	public class ToleranceProfileExtended : ToleranceProfile, IToleranceProfileExtended
+	{
+		private bool _hasMinWeigh;
+		private string _calibrationCertivicateId = "";
+		private string _newToleranceProfileName = "";
+
+		public ToleranceProfileExtended(ulong id) : base(id)
+		{
+		}
+
+		public bool HasMinWeigh
+		{
+			get { return _hasMinWeigh; }
+			set
+			{
+				if (value != _hasMinWeigh)
+				{
+					_hasMinWeigh = value;
+					RaisePropertyChanged("HasMinWeigh");
+					IsModified = true;
+				}
+			}
+		}
+
+		public string CalibrationCertivicateId
+		{
+			get { return _calibrationCertivicateId; }
+			set
+			{
+				// Unlike HasMinWeigh, this setter and the one for NewToleranceProfileName raise no
+				// property change, only IsModified.
+				if (value != _calibrationCertivicateId)
+				{
+					_calibrationCertivicateId = value;
+					IsModified = true;
+				}
+			}
+		}
+
+		public string NewToleranceProfileName
+		{
+			get { return _newToleranceProfileName; }
+			set
+			{
+				if (value != _newToleranceProfileName)
+				{
+					_newToleranceProfileName = value;
+					IsModified = true;
+				}
+			}
+		}
+	}
+}

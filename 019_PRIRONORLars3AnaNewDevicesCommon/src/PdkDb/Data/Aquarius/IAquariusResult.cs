@@ -1,0 +1,15 @@
+using System;
+using System.Xml.Serialization;
+
+namespace PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.PdkDb.Data.Aquarius
+{
+    /// <summary>
+    /// The result record combines the generic record contract with custom XML read and write.
+    /// </summary>
+    public interface IAquariusResult : IGenericRecord, IXmlSerializable
+    {
+        string method_id { get; set; }
+        EAquariusStatus overall_status { get; set; }
+        DateTime finished_date_time { get; set; }
+    }
+}

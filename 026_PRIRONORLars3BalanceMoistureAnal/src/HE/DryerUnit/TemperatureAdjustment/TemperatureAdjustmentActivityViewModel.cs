@@ -1,0 +1,32 @@
+using PRIRONOR.Lars3.Activity.Checklist;
+using PRIRONOR.Lars3.Balance.MoistureAnalyzer.Properties;
+using PRIRONOR.Lars3.Style.Controls;
+
+namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.HE.DryerUnit.TemperatureAdjustment
+{
+    public class TemperatureAdjustmentActivityViewModel : Balance.MoistureAnalyzer.DryerUnit.TemperatureAdjustment.TemperatureAdjustmentActivityViewModel
+    {
+        public TemperatureAdjustmentActivityViewModel(Balance.MoistureAnalyzer.DryerUnit.TemperatureAdjustment.TemperatureAdjustmentActivity activity, IMediaManager mediaManager)
+            : base(activity, mediaManager)
+        {
+
+        }
+
+        /// <summary>
+        /// Overrides the base text only after a failed adjustment, with a separate end text; every
+        /// other case falls through to the base instruction.
+        /// </summary>
+        public override Instruction Instruction
+        {
+            get
+            {
+                if (_activity.FailedOptionSelected)
+                {
+                    return new Instruction(MoistureAnalyzerText.TemperatureAdjustmentFailedEnd, InstructionCharacter.Red);
+                }
+
+                return base.Instruction;
+            }
+        }
+    }
+}

@@ -1,0 +1,57 @@
+using System;
+using PRIRONOR.Lars3.Activity.Checklist;
+using PRIRONOR.Lars3.Activity.Checklist.Updated;
+using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmPhRedoxIon;
+using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.BalanceChecklist;
+using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Properties;
+using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Views;
+using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.NineFocus;
+using PRIRONOR.Lars3.Customer;
+using PRIRONOR.Lars3.PlugIns.VisionX96;
+using PRIRONOR.Lars3.Prism.UIServices;
+using PRIRONOR.Lars3.Properties;
+using PRIRONOR.Lars3.Style.Controls;
+using PRIRONOR.Lars3.Workflow;
+using PRIRONOR.Singularity.Data;
+using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.Maintenance.AmmPhRedoxIon;
+using PRIRONOR.Singularity.Data.Services;
+
+namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.FunctionalTest.AmmPhRedoxIon
+{
+    /// <summary>
+    /// Function test view model: proceeding is not gated on mandatory tests and marks the activity
+    /// as visited.
+    /// </summary>
+    public class AmmPhRedoxIonFtWorkflowActivityViewModel : AmmPhRedoxIonMaintenanceActivityViewModel
+    {
+        private readonly AmmPhRedoxIonFtWorkflowActivity _activity;
+
+        public AmmPhRedoxIonFtWorkflowActivityViewModel(AmmPhRedoxIonFtWorkflowActivity activity, IMediaManager mediaManager)
+            : base(activity, mediaManager)
+        {
+            if (activity == null) throw new ArgumentNullException("activity");
+
+            _activity = activity;
+        }
+
+
+        public override bool CanProceed()
+        {
+            // Only a running test or validation errors block proceeding; item completion is not
+            // required.
+            return !TestIsRunning && !HasErrors;
+        }
+
+        public override void Proceed()
+        {
+            // State is set before base.Proceed so the base logic sees the activity as visited.
+            _activity.State = ChecklistActivityState.Visited;
+            base.Proceed();
+        }
+
+        public override bool ShowMandatoryTest
+        {
+            get { return false; }
+        }
+    }
+}

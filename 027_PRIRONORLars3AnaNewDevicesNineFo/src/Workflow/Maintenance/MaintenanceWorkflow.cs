@@ -1,0 +1,116 @@
+using PRIRONOR.Lars3.Activity;
+using PRIRONOR.Lars3.Activity.Checklist;
+using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Data.ServiceDate;
+using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.ModuleSelection;
+using PRIRONOR.Lars3.AnaNewDevices.NineFocus.ModuleManager;
+using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Properties;
+using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.Chapters;
+using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers;
+using PRIRONOR.Lars3.Properties;
+using PRIRONOR.Lars3.Style.Controls;
+using PRIRONOR.Lars3.Workflow;
+using PRIRONOR.Lars3.WorkflowBase.WorkflowPro;
+using PRIRONOR.Lars3.WorkflowBase.WorkflowPro.Report;
+using PRIRONOR.Lars3.WorkflowBase.WorkflowPro.StdChapter;
+using System.Collections.Generic;
+
+namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.Maintenance
+{
+  /// <summary>
+  /// Starts with only the module selection chapter; the remaining chapters are appended once that
+  /// selection completes.
+  /// </summary>
+  public class MaintenanceWorkflow : WorkflowBasePro
+  {
+    public MaintenanceWorkflow(string Name, IActivityFactory activityFactory, IMediaManager mediaManager)
+      : base(Name, activityFactory, mediaManager)
+    {
+      this._workflowInstruction = new Instruction(Text.PerformTasksStepByStep);
+      this.AddMediaInstruction(NineFocusText.MaintenanceWorkflowInstructionDocName, "MaintenanceWorkflowInstructionDocNumber");
+      this.AddChapter((ChapterBasePro) new SingleActivityChapter(NineFocusText.DefineModules, activityFactory, (IWorkflowBaseProHandle) this, typeof (ModuleSelectionActivity), NineFocusText.DefineModules));
+      // All request ids must be present up front, because GetWorkflowConfigurationObject returns
+      // null for unknown keys and the indexer writes in UpdateWorkflowConfiguration rely on them
+      // existing.
+      this._WorkflowConfigurationObjects.Add(this.WF_REQ_ID_STD_BEFORE_CHAPTER_ACTIVATED(), (object) null);
+      this._WorkflowConfigurationObjects.Add(1, (object) null);
+      this._WorkflowConfigurationObjects.Add(2, (object) null);
+      this._WorkflowConfigurationObjects.Add(3, (object) null);
+      this._WorkflowConfigurationObjects.Add(this.WF_REQ_ID_LAST_ADDED_WF_CONFIG(), (object) null);
+    }
+
+    private void AddPreconfiguredChapters(List<INineFocusModuleDefinition> selectedModules)
+    {
+      this.AddChapter(NineFocusWorkflowHelper.GetPreparationChapter((IWorkflowBaseProHandle) this, this._activityFactory, selectedModules));
+      this.AddChapter((ChapterBasePro) new VisualInspectionChapter(NineFocusText.VisualInspectionAndCleaningChapterTitle, this._activityFactory, (IWorkflowBaseProHandle) this, NineFocusText.BaseChecks, selectedModules));
+      this.AddChapter((ChapterBasePro) new FunctionalTestsChapter(NineFocusText.FunctionalTestsAsLeft, this._activityFactory, (IWorkflowBaseProHandle) this, selectedModules));
+      this.AddChapter((ChapterBasePro) new SingleActivityChapter(NineFocusText.ServiceData, this._activityFactory, (IWorkflowBaseProHandle) this, typeof (ServiceDateActivity), NineFocusText.ServiceData, false));
+      this.AddChapter((ChapterBasePro) new StdCreateReportChapter(NineFocusText.ReportCreation, this._activityFactory, (IWorkflowBaseProHandle) this, NineFocusText.ReportCreation));
+      this.AddChapter((ChapterBasePro) new ClosingStepsChapter(NineFocusText.ClosingTasks, this._activityFactory, (IWorkflowBaseProHandle) this, NineFocusText.ClosingSteps));
+    }
+
+    public override void UpdateWorkflowConfiguration(object workflowConfiguration)
+    {
+      // The latest configuration is stored whatever its type, before it is classified.
+      this._WorkflowConfigurationObjects[this.WF_REQ_ID_LAST_ADDED_WF_CONFIG()] = workflowConfiguration;
+      if (workflowConfiguration is BinSection)
+      {
+        BinSection binSection = (BinSection) workflowConfiguration;
+        // Only a completed module selection adds the preconfigured chapters. Each completed
+        // selection calls AddPreconfiguredChapters again and appends another set.
+        if (binSection.getItemId().Contains("ModuleSelection"))
+        {
+          if (ExecutorResult.Completed.ToString().Equals(binSection.GetValueAsString("ActivityResult", "")))
+          {
+            // Slot 1 keeps the raw selection section and slot 2 the parsed module list; neither is
+            // handed out by GetWorkflowConfigurationObject.
+            this._WorkflowConfigurationObjects[1] = workflowConfiguration;
+            List<INineFocusModuleDefinition> selectedModuleList = NineFocusWorkflowHelper.GetSelectedNineFocusModules(binSection);
+            this._WorkflowConfigurationObjects[2] = (object) selectedModuleList;
+            this.AddPreconfiguredChapters(selectedModuleList);
+          }
+          else
+            this._workflowInstruction = new Instruction(NineFocusText.FinishWorkflowAndAddMissingFiles);
+        }
+        else
+          this._workflowInstruction = new Instruction("Ups! Unknown Configuration received");
+      }
+      else
+      {
+        // Any other configuration type is ignored.
+        if (!(workflowConfiguration is NineFocusActivityConfiguration))
+          return;
+        NineFocusActivityConfiguration activityConfiguration1 = (NineFocusActivityConfiguration) workflowConfiguration;
+        // Slot 3 holds the shared activity configuration. An existing one absorbs the new values,
+        // and open chapters are only re-triggered when Merge reports a change.
+        NineFocusActivityConfiguration activityConfiguration2 = (NineFocusActivityConfiguration) this._WorkflowConfigurationObjects[3];
+        if (activityConfiguration2 != null)
+        {
+          if (activityConfiguration2.Merge(activityConfiguration1))
+          {
+            this._WorkflowConfigurationObjects[3] = (object) activityConfiguration2;
+            this.TriggerAllNotFinishedChapters(3);
+          }
+        }
+        else
+        {
+          // The first activity configuration is stored as is and pushed to all open chapters.
+          this._WorkflowConfigurationObjects[3] = workflowConfiguration;
+          this.TriggerAllNotFinishedChapters(3);
+        }
+      }
+    }
+
+    /// <summary>
+    /// Only chapters of this workflow get an answer, and only request id 3 returns a value; every
+    /// other id gives null.
+    /// </summary>
+    public override object GetWorkflowConfigurationObject(ChapterBasePro ChapterWhichReqestObject, int requestID)
+    {
+      if (!this.Chapters.Contains((Chapter) ChapterWhichReqestObject) || !this._WorkflowConfigurationObjects.ContainsKey(requestID))
+        return (object) null;
+      if (3 == requestID)
+        return this._WorkflowConfigurationObjects[requestID];
+      return (object) null;
+    }
+  }
+}

@@ -1,0 +1,23 @@
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data;
+using PRIRONOR.Lars3.AnaNewDevices.Osmanthus.Properties;
+
+namespace PRIRONOR.Lars3.AnaNewDevices.Osmanthus.Data
+{
+    /// <summary>
+    /// View model for the VIS lamp usage step; the reset button is hidden.
+    /// </summary>
+    public class SetVisLampUsageActivityViewModel : ModifyDataActivityViewModel
+    {
+        protected override string InstructionText => OsmanthusText.SetNewLampUsageValue;
+
+        public override bool ShowResetButton
+        {
+            get { return false; }
+        }
+
+        public SetVisLampUsageActivityViewModel(SetVisLampUsageActivity activity)
+            : base(activity)
+        {
+        }
+    }
+}
