@@ -3,6 +3,13 @@ using System.Threading.Tasks;
 namespace PRIRONOR.Lars3
 {
   /// <summary>
+  /// Marks a model that a view model is made for (activities and tools).
+  /// </summary>
+  public interface IModel
+  {
+  }
+
+  /// <summary>
   /// Creates activities by type and resolves their display names.
   /// </summary>
   public interface IActivityFactory

@@ -40,7 +40,20 @@ namespace PRIRONOR.Lars3.CustomerReportFunctions
       DateYyyyMmDd,
       KeyValueKey,
       KeyValueValue,
-      TextKey
+      TextKey,
+
+      // Names the report writers use for the same value types
+      String = Text,
+      STRING = Text,
+      kString = Text,
+      Int = IntNumber,
+      INT32 = IntNumber,
+      INTEGER = IntNumber,
+      Double = DezNumber,
+      Date = DateYyyyMmDd,
+      LOCALIZED_STRING = TextKey,
+      CULTURE_DEPENDEND_STRING = TextKey,
+      Tlv10 = TextKey
     }
 
     /// <summary>

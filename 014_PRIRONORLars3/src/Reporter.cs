@@ -22,7 +22,26 @@ namespace PRIRONOR.Lars3
     CytoDirectMaintenance,
     CytoDirectPerformanceVerification,
     CytoDirectFunctionalTest,
-    pHLabFunctionalTest
+    pHLabFunctionalTest,
+    // Report types of the device workflows
+    Maintenance,
+    MaintenanceReport,
+    MainteinanceReport,
+    MainteinanceReportLite,
+    PreventiveMaintenance,
+    ModuleMaintenance,
+    FunctionalTest,
+    FunctionalTests,
+    FunctionalTestsReport,
+    FunctionalAndVerification,
+    PerformanceVerification,
+    Verification,
+    CertificateReport,
+    McEccentricity,
+    MassComparatorTest,
+    DashboardNoSpRefit,
+    AsShipped,
+    Skip
   }
 
   /// <summary>

@@ -83,7 +83,7 @@ namespace PRIRONOR.Lars3.Core
 
         public void Initialize(Container container, IDsmService dsmService, DeploymentInfo deploymentInfo, IEnumerable<Type> auxiliaryTypes, IExecutor executor)
         {
-            if (CoreState != CoreState.NotInitialized)
+            if (CoreState != CoreState.Uninitialized)
                 throw new InvalidOperationException("The core was already initialized.");
             if (container == null)
                 throw new ArgumentNullException(nameof(container));
@@ -95,7 +95,7 @@ namespace PRIRONOR.Lars3.Core
                 throw new ArgumentNullException(nameof(executor));
 
             // Device infos and connectors are built before any field is set, so a failure here
-            // leaves the core NotInitialized and Initialize can be called again.
+            // leaves the core Uninitialized and Initialize can be called again.
             var deviceInfos = new DeviceInfoReader().Read(deploymentInfo.DeviceClassPath).DeviceInfos.ToArray();
 
             IConnector[] connectors;
@@ -165,7 +165,7 @@ namespace PRIRONOR.Lars3.Core
 
             _coreContainer.Inject(_dsmSession);
 
-            CoreState = CoreState.SessionCreated;
+            CoreState = CoreState.Ready;
         }
 
         public void UpdateCoreState()
@@ -362,14 +362,14 @@ namespace PRIRONOR.Lars3.Core
         }
 
         /// <summary>
-        /// Accepted only in DeviceConnectionFailed, after the user confirms which service record
+        /// Accepted only in IdentifyingDevice, after the user confirms which service record
         /// matches the instrument. A load failure unloads everything and rethrows.
         /// </summary>
         public async Task ConfirmDeviceIdentification(IDsmDevice device)
         {
             if (device == null)
                 throw new ArgumentNullException(nameof(device));
-            if (CoreState != CoreState.DeviceConnectionFailed)
+            if (CoreState != CoreState.IdentifyingDevice)
                 throw new InvalidOperationException();
             
             try
@@ -388,13 +388,13 @@ namespace PRIRONOR.Lars3.Core
             // only connectable.
             if (_context.Connector == null)
             {
-                CoreState = CoreState.DeviceConnectable;
+                CoreState = CoreState.Disconnected;
             }
             else
             {
                 // The menu is hidden while the default activity starts and shown again afterwards.
                 SetMenuVisibility(false);
-                CoreState = CoreState.DeviceConnected;
+                CoreState = CoreState.Connected;
             }
             
             if (_context.DefaultActivityInfo != null)
@@ -407,7 +407,7 @@ namespace PRIRONOR.Lars3.Core
 
         public Task ReconnectAsync(CancellationToken cancellationToken)
         {
-            if (CoreState != CoreState.DeviceConnectable)
+            if (CoreState != CoreState.Disconnected)
                 throw new InvalidOperationException();
 
             return ConnectInternal(cancellationToken, _context.Connector);
@@ -415,22 +415,22 @@ namespace PRIRONOR.Lars3.Core
 
         public Task ConnectAsync(CancellationToken cancellationToken)
         {
-            if (CoreState != CoreState.SessionCreated && CoreState != CoreState.DeviceConnectable)
+            if (CoreState != CoreState.Ready && CoreState != CoreState.Disconnected)
                 throw new InvalidOperationException();
 
             return ConnectInternal(cancellationToken, null);
         }
 
         /// <summary>
-        /// In DeviceConnectable with a known connector, only ReconnectAsync may be used; this
+        /// In Disconnected with a known connector, only ReconnectAsync may be used; this
         /// overload then throws.
         /// </summary>
         public Task ConnectAsync(CancellationToken cancellationToken, IConnector connector)
         {
-            if (CoreState != CoreState.SessionCreated && CoreState != CoreState.DeviceConnectable)
+            if (CoreState != CoreState.Ready && CoreState != CoreState.Disconnected)
                 throw new InvalidOperationException();
 
-            if (CoreState == CoreState.DeviceConnectable && _context.Connector != null)
+            if (CoreState == CoreState.Disconnected && _context.Connector != null)
                 throw new InvalidOperationException();
 
             return ConnectInternal(cancellationToken, connector);
@@ -469,7 +469,7 @@ namespace PRIRONOR.Lars3.Core
 
             if (_context == null)
             {
-                CoreState = CoreState.DeviceDetector;
+                CoreState = CoreState.ScanningForDevice;
                 connectors = connector != null
                     ? new[] { connector }
                     : _connectors.Where(c => !c.RequiresConfiguration).ToArray();
@@ -490,7 +490,7 @@ namespace PRIRONOR.Lars3.Core
                         throw new ConnectorConfigurationException(CoreText.ConnectionRequiresConfiguration, connectors);
                     }
                 }
-                CoreState = CoreState.DeviceConnecting;
+                CoreState = CoreState.Connecting;
             }
 
             try
@@ -513,7 +513,7 @@ namespace PRIRONOR.Lars3.Core
                     // place for that.
                     if (string.IsNullOrEmpty(Connection.DeviceIdentification.SerialNumber))
                     {
-                        CoreState = CoreState.DeviceConnectionFailed;
+                        CoreState = CoreState.IdentifyingDevice;
                     }
                     else
                     {
@@ -526,7 +526,7 @@ namespace PRIRONOR.Lars3.Core
                         if (foundDevice.Length < 1)
                         {
                             //Loading of a new device is confirmed by the user later.
-                            CoreState = CoreState.DeviceConnectionFailed;
+                            CoreState = CoreState.IdentifyingDevice;
                             // With no record at all, loading stops here and waits for
                             // ConfirmDeviceIdentification.
                             return;
@@ -534,12 +534,12 @@ namespace PRIRONOR.Lars3.Core
                         if (foundDevice.Length != 1 && foundDevice.Count(d => d.ModelName == Connection.DeviceIdentification.ModelName) != 1)
                         {
                             //Loading of a new device is confirmed by the user later.
-                            CoreState = CoreState.DeviceConnectionFailed;
+                            CoreState = CoreState.IdentifyingDevice;
                         }
                         else if (foundDevice.Length == 1 && foundDevice.First().ModelName != Connection.DeviceIdentification.ModelName)
                         {
                             //Loading of a new device is confirmed by the user later.
-                            CoreState = CoreState.DeviceConnectionFailed;
+                            CoreState = CoreState.IdentifyingDevice;
                         }
                         else
                         {
@@ -558,13 +558,13 @@ namespace PRIRONOR.Lars3.Core
                             }
 
                             // The default activity starts only on a first connect from
-                            // SessionCreated, not on a connect from DeviceConnectable.
-                            if (entryState == CoreState.SessionCreated && _context.DefaultActivityInfo != null)
+                            // Ready, not on a connect from Disconnected.
+                            if (entryState == CoreState.Ready && _context.DefaultActivityInfo != null)
                             {
                                 await _executor.ActivateActivityAsync(_context.DefaultActivityInfo, ActivationFlags.StartSticky);
                             }
 
-                            CoreState = CoreState.DeviceConnected;
+                            CoreState = CoreState.Connected;
                         }
                     }
                 }
@@ -573,7 +573,7 @@ namespace PRIRONOR.Lars3.Core
                     // Reconnect of a loaded device: only the connector is swapped; nothing is
                     // reloaded.
                     _context.Connector = found.Item1;
-                    CoreState = CoreState.DeviceConnected;
+                    CoreState = CoreState.Connected;
                 }
               
             }
@@ -631,8 +631,8 @@ namespace PRIRONOR.Lars3.Core
         {
             try
             {
-                if (CoreState == CoreState.DeviceConnected ||
-                   CoreState == CoreState.DeviceConnecting)
+                if (CoreState == CoreState.Connected ||
+                   CoreState == CoreState.Connecting)
                 {
                     try
                     {
@@ -646,7 +646,7 @@ namespace PRIRONOR.Lars3.Core
                     {
                         // Runs even when disconnecting fails, so the core never stays in a
                         // connected state without a connection.
-                        CoreState = CoreState.DeviceConnectable;
+                        CoreState = CoreState.Disconnected;
                     }
                 }
                 else
@@ -662,21 +662,21 @@ namespace PRIRONOR.Lars3.Core
 
 
         /// <summary>
-        /// Allowed only in DeviceConnected. The state ends as DeviceConnectable even when closing
+        /// Allowed only in Connected. The state ends as Disconnected even when closing
         /// throws.
         /// </summary>
         public async Task DisconnectAsync(CancellationToken cancellationToken)
         {
-            if (CoreState != CoreState.DeviceConnected)
+            if (CoreState != CoreState.Connected)
                 throw new InvalidOperationException();
-            CoreState = CoreState.DeviceDisconnecting;
+            CoreState = CoreState.Disconnecting;
             try
             {
                 await DisconnectInternal(cancellationToken);
             }
             finally
             {
-                CoreState = CoreState.DeviceConnectable;
+                CoreState = CoreState.Disconnected;
             }
         }
 
@@ -708,11 +708,11 @@ namespace PRIRONOR.Lars3.Core
         /// </summary>
         public void LoadDeviceOffline()
         {
-            if (CoreState != CoreState.SessionCreated)
+            if (CoreState != CoreState.Ready)
                 throw new InvalidOperationException();
             
             _context = new Context();
-            CoreState = CoreState.DeviceConnectionFailed;
+            CoreState = CoreState.IdentifyingDevice;
         }
 
         /// <summary>
@@ -744,7 +744,7 @@ namespace PRIRONOR.Lars3.Core
             if(!deviceInfo.Groups.Any())
                 throw new Exception(CoreText.NoAccessRights);
 
-            CoreState = CoreState.DeviceLoading;
+            CoreState = CoreState.LoadingDevice;
             // The device container is built on a worker thread because registry setup can take
             // time. It is a child of the core container, so core registrations stay visible.
             await Task.Run(() =>
@@ -775,12 +775,12 @@ namespace PRIRONOR.Lars3.Core
         /// <summary>
         /// Sticky activities and running tools declared by the device are stopped, the context is
         /// closed, and the connection is dropped. Whatever fails, the finally block disposes the
-        /// device container and returns to SessionCreated, passing through UnloadingDevice so
+        /// device container and returns to Ready, passing through UnloadingDevice so
         /// listeners see the teardown.
         /// </summary>
         public async Task UnloadDeviceAsync(CancellationToken cancellationToken)
         {
-            if(CoreState != CoreState.DeviceConnected && CoreState != CoreState.DeviceConnectable && CoreState != CoreState.DeviceConnectionFailed && CoreState != CoreState.SessionCreated && CoreState != CoreState.DeviceLoading )
+            if(CoreState != CoreState.Connected && CoreState != CoreState.Disconnected && CoreState != CoreState.IdentifyingDevice && CoreState != CoreState.Ready && CoreState != CoreState.LoadingDevice )
                 throw new InvalidOperationException();
 
             try
@@ -813,7 +813,7 @@ namespace PRIRONOR.Lars3.Core
                 CoreState = CoreState.UnloadingDevice;
                 _context?.Container?.Dispose();
                 _context = null;
-                CoreState = CoreState.SessionCreated;
+                CoreState = CoreState.Ready;
                 GC.Collect();
             }            
         }
@@ -846,7 +846,7 @@ namespace PRIRONOR.Lars3.Core
 
             await PerformContextExitActions();
 
-            if (CoreState == CoreState.DeviceConnected)
+            if (CoreState == CoreState.Connected)
             {
                 try
                 {
@@ -859,7 +859,7 @@ namespace PRIRONOR.Lars3.Core
             }
             
             _coreContainer.Dispose();
-            CoreState = CoreState.Shutdown;
+            CoreState = CoreState.Shutdowned;
 
             Logger.Info("Core shutted down.");
         }
@@ -942,14 +942,14 @@ namespace PRIRONOR.Lars3.Core
         }
 
         /// <summary>
-        /// A tool that reports Inactive removes itself from RunningTools and is unsubscribed.
+        /// A tool that reports Stopped removes itself from RunningTools and is unsubscribed.
         /// </summary>
         private void Tool_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             if (e.PropertyName == "ToolState")
             {
                 var finishedTool = (ITool)sender;
-                if (finishedTool.ToolState == ToolState.Inactive)
+                if (finishedTool.ToolState == ToolState.Stopped)
                 {
                     finishedTool.PropertyChanged -= Tool_PropertyChanged;
                     RunningTools.Remove(finishedTool);

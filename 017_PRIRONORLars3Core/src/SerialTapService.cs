@@ -23,9 +23,9 @@ namespace PRIRONOR.Lars3.Core
 
         private void _core_CoreStateChanged(object sender, EventArgs e)
         {
-            // Taps are dropped whenever the core becomes active or initialized, so taps created
+            // Taps are dropped whenever the core becomes ready or initialized, so taps created
             // before such a change no longer show in the list even if still in use.
-            if (_core.CoreState == CoreState.Active || _core.CoreState == CoreState.Initialized)
+            if (_core.CoreState == CoreState.Ready || _core.CoreState == CoreState.Initialized)
             {
                 Taps.Clear();
             }

@@ -220,7 +220,7 @@ namespace PRIRONOR.Lars3.Shell
                     // unloading.
                     try
                     {
-                        await ConfirmAndExecuteInteraction(InteractionTrigger.LogOff);
+                        await ConfirmAndExecuteInteraction(InteractionTrigger.Disconnecting);
                     }
                     catch (Exception exception)
                     {
@@ -672,12 +672,12 @@ namespace PRIRONOR.Lars3.Shell
 
         /// <summary>
         /// The first close request is always canceled, and the method continues asynchronously.
-        /// Once the core reaches Closing, a later close event is allowed through at once, so
+        /// Once the core reaches Shutdowned, a later close event is allowed through at once, so
         /// shutdown does not loop back into this handler.
         /// </summary>
         public async void OnWindowClosing(object sender, CancelEventArgs e)
         {
-            if (_core.CoreState == CoreState.Closing)
+            if (_core.CoreState == CoreState.Shutdowned)
                 return;
 
             Logger.Debug("Closing requested");
@@ -707,7 +707,7 @@ namespace PRIRONOR.Lars3.Shell
 
             try
             {
-                await ConfirmAndExecuteInteraction(InteractionTrigger.LogOff);
+                await ConfirmAndExecuteInteraction(InteractionTrigger.Disconnecting);
 
                 // CurrentActivityViewModel must be cleared before Shutdown, because unloading the
                 // device fails while the view model is still held.
@@ -752,7 +752,7 @@ namespace PRIRONOR.Lars3.Shell
 
             switch (_core.CoreState)
             {
-                case CoreState.PreScanning:
+                case CoreState.Initialized:
                 {
                     try
                     {
@@ -901,7 +901,7 @@ namespace PRIRONOR.Lars3.Shell
                     {
                         UpdateGroups(true);
                     }
-                    await ConfirmAndExecuteInteraction(InteractionTrigger.LogOn);
+                    await ConfirmAndExecuteInteraction(InteractionTrigger.Connected);
                     break;
                 }
                 case CoreState.Connecting:

@@ -54,6 +54,15 @@ namespace PRIRONOR.Lars3.Core.Record
         // When opening an openable, the activity's name is given here.
         public string ActivityName { get; internal set; }
 
+        // Task named when the record was finished; null when none was given.
+        public string TaskName { get; internal set; }
+
+        // Items appended by the activity, in order of appearance.
+        public FormattedResult FormattedResult { get; } = new FormattedResult();
+
+        // Key conversions added while the record was open.
+        public IDictionary<string, string> ConversionDictionary { get; } = new Dictionary<string, string>();
+
         /// <summary>
         /// Internal so that only this assembly creates records and sets their internal properties;
         /// the identifier is passed to the base node and is separate from Id.

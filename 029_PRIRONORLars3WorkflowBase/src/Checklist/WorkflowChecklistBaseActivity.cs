@@ -5,6 +5,7 @@ using PRIRONOR.Lars3.CustomerReportFunctions.ReportHelper;
 using PRIRONOR.Lars3.CustomerReportGenerators.StdSerializer;
 using PRIRONOR.Lars3.WorkflowBase.CustomerReportXmlGenerators.CertificateReport;
 using PRIRONOR.Lars3.Properties;
+using Text = PRIRONOR.Lars3.Properties.Text;
 using PRIRONOR.Lars3.Activity;
 using PRIRONOR.Lars3.Activity.Checklist;
 using PRIRONOR.Lars3.Record;
@@ -12,7 +13,6 @@ using PRIRONOR.Lars3.Style.Controls;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DSM;
 
 namespace PRIRONOR.Lars3.WorkflowBase.Checklist
 {
@@ -42,11 +42,11 @@ namespace PRIRONOR.Lars3.WorkflowBase.Checklist
         throw new ArgumentNullException(nameof (recordService));
       }
 
-      // Only a fresh or initialized state is accepted; any other initial state throws.
+      // Only AwaitingStart or Started is accepted as initial state; any other initial state throws.
       switch (initialState)
       {
-        case ChecklistActivityState.New:
-        case ChecklistActivityState.Initialized:
+        case ChecklistActivityState.AwaitingStart:
+        case ChecklistActivityState.Started:
 
           _listTitle1 = listTitle1;
           _listTitle2 = listTitle2;

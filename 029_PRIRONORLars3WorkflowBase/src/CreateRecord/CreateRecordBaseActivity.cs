@@ -70,7 +70,7 @@ namespace PRIRONOR.Lars3.WorkflowBase.CreateRecord
             State = CreateRecordState.Creating;
             await CreateReportAsync();
             State = CreateRecordState.Created;
-            Result = ExecutorResult.Success;
+            Result = ExecutorResult.Passed;
           }
           catch (Exception)
           {

@@ -3,6 +3,7 @@ namespace PRIRONOR.Lars3.WorkflowBase.CreateRecord
   using System;
   using PRIRONOR.Lars3.Style.Controls;
   using PRIRONOR.Lars3.WorkflowBase.Properties;
+  using Text = PRIRONOR.Lars3.Properties.Text;
   using Prism.Commands;
 
   public class CreateRecordBaseActivityViewModel : ValidatableObservableObject, IViewModel

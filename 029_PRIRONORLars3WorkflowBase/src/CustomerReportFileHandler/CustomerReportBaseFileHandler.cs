@@ -16,7 +16,7 @@ namespace PRIRONOR.Lars3.WorkflowBase.CustomerReportFileHandler
   /// </summary>
   public abstract class CustomerReportBaseFileHandler : ICustomerReportFileHandler, ISharedExtension
   {
-    private static TypeOfReport actTypeOfReport = TypeOfReport.UnknownReport;
+    private static TypeOfReport actTypeOfReport = TypeOfReport.None;
     private static readonly ILogger Logger = new Logger();
 
     private static IDsmDevice _actualDsmDevice;
@@ -31,9 +31,9 @@ namespace PRIRONOR.Lars3.WorkflowBase.CustomerReportFileHandler
       _core = core;
       _armService = armService;
     }
-    private string GetTempFilePath(TypeOfReport typeOfReport = TypeOfReport.UnknownReport) 
+    private string GetTempFilePath(TypeOfReport typeOfReport = TypeOfReport.None) 
     {
-      if (typeOfReport != TypeOfReport.UnknownReport)
+      if (typeOfReport != TypeOfReport.None)
       {
         // Interim file per device and report type, named as device id, underscore, report type,
         // with a .bin extension.

@@ -117,10 +117,10 @@ namespace PRIRONOR.Lars3.WorkflowBase.Report
                 var hasUnsavedData = false;
                 foreach (var chapter in Chapters)
                 {
-                    // An item counts as unsaved data once it has an Ok or Ng result, even if
+                    // An item counts as unsaved data once it has a Passed or Failed result, even if
                     // nothing was written yet.
                     hasUnsavedData |= chapter.Items.Any(item =>
-                        item.Result == ExecutorResult.Ok || item.Result == ExecutorResult.Ng);
+                        item.Result == ExecutorResult.Passed || item.Result == ExecutorResult.Failed);
                 }
                 hasUnsavedData |= _activeSubWorkflows.Any(workflow => workflow.HasUnsavedData);
                 return hasUnsavedData;

@@ -1,10 +1,7 @@
 using System;
 
-using PRIRONOR.Lars3.DataServices;
-using PRIRONOR.Lars3.DataServices.LarsDN;
 using PRIRONOR.Lars3.Workflow;
 
-using PRIRONOR.Lars3.WorkflowBase.Workflow.Executor;
 using PRIRONOR.Lars3.WorkflowBase.WorkflowPro;
 using System.Windows.Controls;
 using PRIRONOR.Lars3.Properties;

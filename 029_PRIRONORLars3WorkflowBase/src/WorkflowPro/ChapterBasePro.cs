@@ -1,9 +1,7 @@
-using PRIRONOR.Lars3.DataServices.XML;
 using PRIRONOR.Lars3.Properties;
 using PRIRONOR.Lars3.Workflow;
 using PRIRONOR.Lars3.WorkflowBase.WorkflowPro;
 using PRIRONOR.Lars3.WorkflowBase.WorkflowPro.Report;
-using PRIRONOR.Tgs.Lars.Client.ViewModel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -448,10 +446,10 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro
         /// </summary>
         protected virtual bool isActItemCompleted(int actItemIsNextIndex)
         {
-            if ((Items[actItemIsNextIndex].Result == ExecutorResult.Ok) ||
+            if ((Items[actItemIsNextIndex].Result == ExecutorResult.Passed) ||
                 (Items[actItemIsNextIndex].Result == ExecutorResult.Failed) ||
                 (Items[actItemIsNextIndex].Result == ExecutorResult.Attention) ||
-                (Items[actItemIsNextIndex].Result == ExecutorResult.NoNeed)
+                (Items[actItemIsNextIndex].Result == ExecutorResult.NotAvailable)
                 )
             {
                 return true;

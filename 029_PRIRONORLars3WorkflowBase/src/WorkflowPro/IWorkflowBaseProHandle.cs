@@ -1,5 +1,4 @@
 using PRIRONOR.Lars3.Core;
-using PRIRONOR.Lars3.Resources;
 using PRIRONOR.Lars3.Style.Controls;
 using PRIRONOR.Lars3.Workflow;
 

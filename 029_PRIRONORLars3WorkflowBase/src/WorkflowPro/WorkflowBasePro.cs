@@ -1,7 +1,6 @@
 using PRIRONOR.Lars3.Record;
 using PRIRONOR.Lars3.Workflow;
 using PRIRONOR.Lars3.Style.Controls;
-using PRIRONOR.Lars3.Style.ViewModels;
 using PRIRONOR.Lars3.Properties;
 using PRIRONOR.Lars3.WorkflowBase.WorkflowPro.Report;
 using System.Collections.Generic;

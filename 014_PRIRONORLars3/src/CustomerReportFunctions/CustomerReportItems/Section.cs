@@ -19,7 +19,7 @@ namespace PRIRONOR.Lars3.CustomerReportFunctions.CustomerReportItems
         /// Label and Key are stored when non-null, even if empty; NotStandard is stored only when
         /// it is neither null nor empty.
         /// </summary>
-        public Section(string InItemId, string inTitle, string inLabel, string inKey, string inNotStandard)
+        public Section(string InItemId, string inTitle, string inLabel, string inKey, string inNotStandard = null)
             : base(InItemId, inTitle)
         {
             if (inLabel != null)

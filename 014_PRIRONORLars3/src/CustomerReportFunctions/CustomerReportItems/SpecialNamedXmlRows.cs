@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.ConstrainedExecution;
 using PRIRONOR.Lars3.CustomerReportFunctions.CustomerReportExtendedItems;
-using PRIRONOR.Lars3.CustomerReportFunctions.OrderFileParser.Interfaces;
 using Prism.Events;
 using System.Drawing.Printing;
 

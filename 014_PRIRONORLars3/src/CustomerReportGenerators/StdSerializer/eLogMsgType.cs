@@ -8,6 +8,13 @@ namespace PRIRONOR.Lars3.CustomerReportGenerators.StdSerializer
     Info,
     ExcludeInfo,
     Warning,
-    Error
+    Error,
+
+    // Names the serializers use for the same categories
+    INFO = Info,
+    WARNING = Warning,
+    ERROR = Error,
+    warning = Warning,
+    error = Error
   }
 }

@@ -1,7 +1,6 @@
 using System.ComponentModel.DataAnnotations;
 using PRIRONOR.Lars3.Activity;
 using PRIRONOR.Lars3.Core;
-using PRIRONOR.Lars3.LarsEntity;
 using PRIRONOR.Lars3.WorkflowBase.Properties;
 
 namespace PRIRONOR.Lars3.WorkflowBase.Report.CreateCertificate

@@ -8,7 +8,6 @@ using PRIRONOR.Lars3.CustomerReportFunctions;
 using PRIRONOR.Lars3.CustomerReportFunctions.CustomerReportItems;
 using PRIRONOR.Lars3.CustomerReportFunctions.Interfaces;
 using PRIRONOR.Lars3.Record;
-using PRIRONOR.Lars3.User;
 using System.ComponentModel;
 using PRIRONOR.Lars3.WorkflowBase.Properties;
 
@@ -86,7 +85,7 @@ namespace PRIRONOR.Lars3.WorkflowBase.Report.DefineNextSteps
         #endregion
 
         public DefineNextStepsBaseActivity(IRecordService recordService, IDefineNextStepsList defineNextStepsList, ICustomerReportFileHandler customerReportFileHandler) :
-            base(ChecklistActivityState.Item, recordService)
+            base(ChecklistActivityState.Started, recordService)
         {            
             _stepsList = defineNextStepsList;
             _customerReportFileHandler = customerReportFileHandler;
@@ -120,13 +119,13 @@ namespace PRIRONOR.Lars3.WorkflowBase.Report.DefineNextSteps
 
         public override Task Finish()
         {
-            // Finish is only allowed once UpdateState has reached End, that is, once a complete
+            // Finish is only allowed once UpdateState has reached ReadyToFinish, that is, once a complete
             // choice exists.
-            if (State != ChecklistActivityState.End)
+            if (State != ChecklistActivityState.ReadyToFinish)
             {
                 throw new InvalidOperationException();
             }
-            Result = ExecutorResult.Ok;   
+            Result = ExecutorResult.Passed;   
             // Order matters: the measure-time section is written first, then State becomes
             // Finished, then the workflow section is added, and Completed is raised last.
             PerformAdditionalTaskBeforeCreatingCustomerReportEntry();
@@ -145,8 +144,8 @@ namespace PRIRONOR.Lars3.WorkflowBase.Report.DefineNextSteps
             switch (EnumResult)
             {
                 case NextStepResult.Suspend:
-                    newSection = new Section(TypeOfControl.workflow.ToString(),
-                        TypeOfWorkflowControl.suspendWorkflow.ToString());
+                    newSection = new Section(TypeOfControl.WorkflowControl.ToString(),
+                        TypeOfWorkflowControl.Suspend.ToString());
                     ICustomerReportItem controlTimeStampChild = new Text("TimeStamp",
                             XmlConvert.ToString(DateTime.Now, "yyyy-MM-ddTHH:mm:ss.ffff"));
                     newSection.addChild(ref controlTimeStampChild);
@@ -154,8 +153,8 @@ namespace PRIRONOR.Lars3.WorkflowBase.Report.DefineNextSteps
 
                 case NextStepResult.Finish:
                 case NextStepResult.FinishWithoutMaintenance:
-                    newSection = new Section(TypeOfControl.workflow.ToString(),
-                        TypeOfWorkflowControl.finishWorkflow.ToString());
+                    newSection = new Section(TypeOfControl.WorkflowControl.ToString(),
+                        TypeOfWorkflowControl.Stop.ToString());
                     // Written for both finish variants, although only Finish lets the user pick an
                     // option.
                     ICustomerReportItem controlFinishOptionChild = new Text("FinishOption", FinishOption.ToString());
@@ -163,13 +162,13 @@ namespace PRIRONOR.Lars3.WorkflowBase.Report.DefineNextSteps
                     break;
 
                 case NextStepResult.Continue:
-                    newSection = new Section(TypeOfControl.workflow.ToString(),
-                        TypeOfWorkflowControl.closeAdditionalWorkflow.ToString());
+                    newSection = new Section(TypeOfControl.WorkflowControl.ToString(),
+                        TypeOfWorkflowControl.Continue.ToString());
                     break;
 
                 case NextStepResult.RepeatAdjustment:
-                    newSection = new Section(TypeOfControl.workflow.ToString(),
-                        TypeOfWorkflowControl.repeatAdjustment.ToString());
+                    newSection = new Section(TypeOfControl.WorkflowControl.ToString(),
+                        TypeOfWorkflowControl.Repeat.ToString());
                     break;
 
                 default:
@@ -180,24 +179,24 @@ namespace PRIRONOR.Lars3.WorkflowBase.Report.DefineNextSteps
 
         private void UpdateState()
         {
-            // Choosing Finish with ExitApplication stays in Item, so the activity cannot be
-            // finished with that option.
+            // Choosing Finish without a finish option stays in Started, so the activity cannot be
+            // finished before an option is selected.
             switch (EnumResult)
             {
                 case NextStepResult.Suspend:
                 case NextStepResult.Continue:
                 case NextStepResult.RepeatAdjustment:
-                    State = ChecklistActivityState.End;
+                    State = ChecklistActivityState.ReadyToFinish;
                     break;
 
                 case NextStepResult.Finish:          
-                    State = (FinishOption == FinishTestOption.ExitApplication) ? ChecklistActivityState.Item : ChecklistActivityState.End;
+                    State = (FinishOption == FinishTestOption.None) ? ChecklistActivityState.Started : ChecklistActivityState.ReadyToFinish;
                     break;
                 case NextStepResult.FinishWithoutMaintenance:
-                    State = ChecklistActivityState.End;
+                    State = ChecklistActivityState.ReadyToFinish;
                     break;
                 default:
-                    State = ChecklistActivityState.Item;
+                    State = ChecklistActivityState.Started;
                     break;
             }
         }
@@ -208,8 +207,8 @@ namespace PRIRONOR.Lars3.WorkflowBase.Report.DefineNextSteps
         /// </summary>
         protected virtual void PerformAdditionalTaskBeforeCreatingCustomerReportEntry()
         {
-            var newActualTimeSection = new Section(TypeOfControl.data.ToString(),
-                TypeOfDataControl.endTestMeasureTimes.ToString());
+            var newActualTimeSection = new Section(TypeOfControl.DataControl.ToString(),
+                TypeOfDataControl.AsLeftFinished.ToString());
             _customerReportFileHandler.AddDataToFile(newActualTimeSection);
         }
     }

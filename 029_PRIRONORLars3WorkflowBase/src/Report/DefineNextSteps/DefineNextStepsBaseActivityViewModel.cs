@@ -95,7 +95,7 @@ namespace PRIRONOR.Lars3.WorkflowBase.Report.DefineNextSteps
             {
                 // Any state other than Start shows the Finish label, including Item where
                 // proceeding is disabled.
-                return _activity.State == ChecklistActivityState.Start ? PRIRONOR.Lars3.Properties.Text.Start : PRIRONOR.Lars3.Properties.Text.Finish;
+                return _activity.State == ChecklistActivityState.AwaitingStart ? PRIRONOR.Lars3.Properties.Text.Start : PRIRONOR.Lars3.Properties.Text.Finish;
             }
         }
 
@@ -110,10 +110,10 @@ namespace PRIRONOR.Lars3.WorkflowBase.Report.DefineNextSteps
                 // States other than Start and End do nothing, matching CanProceed.
                 switch (_activity.State)
                 {
-                    case ChecklistActivityState.Start:
+                    case ChecklistActivityState.AwaitingStart:
                         await _activity.StartAsync();
                         break;
-                    case ChecklistActivityState.End:
+                    case ChecklistActivityState.ReadyToFinish:
                         await _activity.Finish();
                         break;
                 }                    
@@ -134,11 +134,11 @@ namespace PRIRONOR.Lars3.WorkflowBase.Report.DefineNextSteps
             {
                 switch (_activity.State)
                 {
-                    case ChecklistActivityState.Start:
-                    case ChecklistActivityState.Option:
-                    case ChecklistActivityState.Item:
+                    case ChecklistActivityState.AwaitingStart:
+                    case ChecklistActivityState.Starting:
+                    case ChecklistActivityState.Started:
                         return new Instruction(WorkflowBaseText.DefineNextStepsInstruction);
-                    case ChecklistActivityState.End:
+                    case ChecklistActivityState.ReadyToFinish:
                     case ChecklistActivityState.Finished:
                         return new Instruction(WorkflowBaseText.FinishInstruction);
                     default:
@@ -155,13 +155,13 @@ namespace PRIRONOR.Lars3.WorkflowBase.Report.DefineNextSteps
 
         public virtual bool CanEdit
         {
-            get { return _activity.State == ChecklistActivityState.Item || _activity.State == ChecklistActivityState.End; }
+            get { return _activity.State == ChecklistActivityState.Started || _activity.State == ChecklistActivityState.ReadyToFinish; }
         }
 
         public virtual bool CanProceed()
         {
             // Finishing also needs every validation error cleared, including ones on FinishOption.
-            return _activity.State == ChecklistActivityState.Start || (_activity.State == ChecklistActivityState.End && !HasErrors);
+            return _activity.State == ChecklistActivityState.AwaitingStart || (_activity.State == ChecklistActivityState.ReadyToFinish && !HasErrors);
         }        
 
         public void CheckAll(IChecklistItemOption option)

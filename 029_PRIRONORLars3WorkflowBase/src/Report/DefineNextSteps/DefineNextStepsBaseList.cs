@@ -11,11 +11,11 @@ namespace PRIRONOR.Lars3.WorkflowBase.Report.DefineNextSteps
 
         public IChecklistItemOption[] CreateOptions()
         {
-             // A new single Select option on every call, mapped to Ok; callers do not share
+             // A new single Select option on every call, mapped to Passed; callers do not share
              // instances.
              return new IChecklistItemOption[]
             {
-                new ChecklistItemOption() { Name = WorkflowBaseText.Select, RelatedResult = ExecutorResult.Ok }
+                new ChecklistItemOption() { Name = WorkflowBaseText.Select, RelatedResult = ExecutorResult.Passed }
             };
         }
     }

@@ -1,9 +1,7 @@
 using PRIRONOR.Lars3.Activity.Checklist;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
-using PRIRONOR.Lars3.Activity.Checklist.Strategies;
 using PRIRONOR.Lars3.Core;
-using PRIRONOR.Lars3.LarsEntity;
 using PRIRONOR.Lars3.Properties;
 using PRIRONOR.Lars3.WorkflowBase.Properties;
 

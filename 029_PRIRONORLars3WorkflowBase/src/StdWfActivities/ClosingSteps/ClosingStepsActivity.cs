@@ -2,7 +2,6 @@ using System.Threading;
 using System.Collections.Generic;
 using PRIRONOR.Lars3.Activity.Checklist;
 using PRIRONOR.Lars3.Record;
-using PRIRONOR.Lars3.Diagnostics;
 
 namespace PRIRONOR.Lars3.WorkflowBase.StdWfActivities.ClosingSteps
 {
@@ -24,7 +23,7 @@ namespace PRIRONOR.Lars3.WorkflowBase.StdWfActivities.ClosingSteps
         /// Starts from a default configuration so the step is usable before SetConfiguration is
         /// called.
         /// </summary>
-        public ClosingStepsActivity(ICore core,IRecordService recordService) : base(ChecklistActivityState.Finished,recordService)
+        public ClosingStepsActivity(ICore core,IRecordService recordService) : base(ChecklistActivityState.Started,recordService)
         {          
             _configuration = new ClosingStepsConfiguration();
             _core = core;

@@ -33,8 +33,8 @@ namespace PRIRONOR.Lars3.WorkflowBase.StdWfActivities.ClosingSteps
                 // state is treated as out of range.
                 switch (_activity.State)
                 {
-                    case ChecklistActivityState.Item:
-                    case ChecklistActivityState.End:
+                    case ChecklistActivityState.Started:
+                    case ChecklistActivityState.ReadyToFinish:
                     case ChecklistActivityState.Finished:
                         return new Instruction(WorkflowBaseText.ClosingStepsInstruction, WorkflowBaseText.ClickFinishInstruction);
                     default:

@@ -1,8 +1,7 @@
 using System.Collections.Generic;
 using PRIRONOR.Lars3.Activity.Checklist;
-using PRIRONOR.Lars3.DALConfig;
 using PRIRONOR.Lars3.Record;
-using PRIRONOR.Lars3.User;
+using PRIRONOR.Lars3.Style.Controls;
 using System;
 
 namespace PRIRONOR.Lars3.WorkflowBase.StdWfActivities.ClosingStepsRemark
@@ -51,11 +50,11 @@ namespace PRIRONOR.Lars3.WorkflowBase.StdWfActivities.ClosingStepsRemark
         #endregion
 
         /// <summary>
-        /// The activity starts in the Item state, so the checklist is shown at once without a start
+        /// The activity starts in the Started state, so the checklist is shown at once without a start
         /// step.
         /// </summary>
         public ClosingStepsRemarkActivity(ICore core, IRecordService recordService)
-            : base(ChecklistActivityState.Item, recordService)
+            : base(ChecklistActivityState.Started, recordService)
         {
             _configuration = new ClosingStepsRemarkConfiguration();
             _core = core;
@@ -95,11 +94,11 @@ namespace PRIRONOR.Lars3.WorkflowBase.StdWfActivities.ClosingStepsRemark
 
         public virtual Instruction Instruction()
         {
-            // Any state outside Item, End and Finished throws instead of returning an instruction.
+            // Any state outside Started, ReadyToFinish and Finished throws instead of returning an instruction.
             switch (State)
             {
-                case ChecklistActivityState.Item:
-                case ChecklistActivityState.End:
+                case ChecklistActivityState.Started:
+                case ChecklistActivityState.ReadyToFinish:
                 case ChecklistActivityState.Finished:
                     return _configuration.ClosingStepsInstruction;
 

@@ -216,12 +216,12 @@ namespace PRIRONOR.Lars3.WorkflowBase.StdWfActivities.CreateReport
                         CreateBinEntry();
                         await CreateReportAsync();
                         State = CreateReportState.Created;
-                        Result = ExecutorResult.Positive;
+                        Result = ExecutorResult.Passed;
                     }
                     catch (Exception)
                     {
                         State = CreateReportState.CreatingFailed;
-                        Result = ExecutorResult.Negative;
+                        Result = ExecutorResult.Failed;
                     }
                     break;
                 // Finishing needs another call after Created or CreatingFailed. A failed creation
@@ -235,7 +235,7 @@ namespace PRIRONOR.Lars3.WorkflowBase.StdWfActivities.CreateReport
                 // created. The result is negative, and State is not set to Finished.
                 case CreateReportState.UserHasNoRights:
                     CreateBinEntry();
-                    Result = ExecutorResult.Negative;
+                    Result = ExecutorResult.Failed;
                     Finish();
                     break;
             }

@@ -1,6 +1,5 @@
 using PRIRONOR.Lars3.Activity;
 using PRIRONOR.Lars3.Activity.Checklist;
-using PRIRONOR.Lars3.Activity.DataContainer;
 using PRIRONOR.Lars3.Record;
 using PRIRONOR.Lars3.Style.Controls;
 using System;
@@ -28,10 +27,10 @@ namespace PRIRONOR.Lars3.WorkflowBase.StdWfActivities.Preparation {
         public override IEnumerable<IChecklistItemOption> ChecklistOptions => _configuration.ChecklistOptions;
 
         /// <summary>
-        /// The step starts Idle with a fresh default configuration until SetConfiguration replaces
+        /// The step starts Started with a fresh default configuration until SetConfiguration replaces
         /// it.
         /// </summary>
-        public PreparationActivity(IRecordService recordService) : base(ChecklistActivityState.Idle, recordService) {
+        public PreparationActivity(IRecordService recordService) : base(ChecklistActivityState.Started, recordService) {
             _configuration = new PreparationConfiguration();
         }
 
@@ -63,14 +62,14 @@ namespace PRIRONOR.Lars3.WorkflowBase.StdWfActivities.Preparation {
         }
 
         /// <summary>
-        /// Only the Idle, Interrupted and Completed states are handled, and all three return the
+        /// Only the Started, ReadyToFinish and Finished states are handled, and all three return the
         /// same configured instruction. Any other state throws ArgumentOutOfRangeException.
         /// </summary>
         public virtual Instruction Instruction() {
             switch (State) {
-                case ChecklistActivityState.Idle:
-                case ChecklistActivityState.Interrupted:
-                case ChecklistActivityState.Completed:
+                case ChecklistActivityState.Started:
+                case ChecklistActivityState.ReadyToFinish:
+                case ChecklistActivityState.Finished:
                     return _configuration.PreparationInstruction;
                 default:
                     throw new ArgumentOutOfRangeException();

@@ -3,7 +3,6 @@ using System.Xml.Linq;
 using PRIRONOR.Lars3.Activity;
 using PRIRONOR.Lars3.CustomerReportFunctions.CustomerReportItems;
 using PRIRONOR.Lars3.CustomerReportFunctions.Interfaces;
-using PRIRONOR.Lars3.Exceptions;
 using PRIRONOR.Lars3.Localization;
 using PRIRONOR.Lars3.Record;
 using PRIRONOR.Lars3.Workflow;
@@ -191,7 +190,7 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro.Report
         }
 
         /// <summary>
-        /// A WorkflowBasePro section always records INCOMPLETE. The executable and chapter sections
+        /// A WorkflowBasePro section always records NoInfo. The executable and chapter sections
         /// copy the current Result.
         /// </summary>
         public BinSection(WorkflowBasePro workflowBasePro, BinSectionState state) : base(
@@ -201,7 +200,7 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro.Report
             BinSectionCreatorType = workflowBasePro.GetType();
             CreationTime = DateTime.Now;
             State = state;
-            Result = ExecutorResult.INCOMPLETE;
+            Result = ExecutorResult.NoInfo;
         }
 
         public BinSection(ChapterBasePro chapterBasePro, BinSectionState state) : base(

@@ -22,7 +22,7 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro.Report
         {
             if (null == binSection)
                 return null;
-            if (NamedTableType.NoType == tableType)
+            if (NamedTableType.None == tableType)
                 return null;
             string value;
             EValueType type;
@@ -49,7 +49,7 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro.Report
         {
             if (null == binSection)
                 return null;
-            if (NamedRowType.NoRowType == RowType)
+            if (NamedRowType.None == RowType)
                 return null;
 
             // Row values are stored under key plus "_" plus row number. For example, row 2 uses
@@ -99,7 +99,7 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro.Report
                 return namedTable;
             // When the table type has no row type, the header is returned without rows.
             NamedRowType rowType = NamedTableCreator.GetNamedRowType(tableType);
-            if (rowType != NamedRowType.NoRowType)
+            if (rowType != NamedRowType.None)
             {
                 for (int i = 1; i <= noOfRows; i++)
                 {

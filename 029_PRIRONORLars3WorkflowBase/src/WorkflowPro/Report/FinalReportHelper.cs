@@ -31,17 +31,17 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro.Report
             if(lastServiceDateYYYYMMdd != null || nextServiceDateYYYYMMdd != null)
             {
                 // testing Dates Table
-                CRIntf.ICustomerReportItem testingDatesTable = CRIt.NamedTableCreator.NamedTable(CRIt.NamedTableType.TwoColumnsTable, "", "TestingDates");
+                CRIntf.ICustomerReportItem testingDatesTable = CRIt.NamedTableCreator.NamedTable(CRIt.NamedTableType.TwoColumnTable, "", "TestingDates");
                 if (lastServiceDateYYYYMMdd != null)
                 {
                     // last testing Date Table
-                    CRIntf.ICustomerReportItem lastTestingDateRow = CRIt.NamedRowCreator.NamedRow(CRIt.NamedRowType.TwoColumnsRow, "", "TestingDate", WorkflowBaseText.TestingDate, lastServiceDateYYYYMMdd);
+                    CRIntf.ICustomerReportItem lastTestingDateRow = CRIt.NamedRowCreator.NamedRow(CRIt.NamedRowType.TwoColumnRow, "", "TestingDate", WorkflowBaseText.TestingDate, lastServiceDateYYYYMMdd);
                     testingDatesTable.addChild(ref lastTestingDateRow);
                 }
                 if (nextServiceDateYYYYMMdd != null)
                 {
                     // next testing Date Table
-                    CRIntf.ICustomerReportItem nextTestingDateRow = CRIt.NamedRowCreator.NamedRow(CRIt.NamedRowType.TwoColumnsRow, "", "NextTestingDate", WorkflowBaseText.NextTestingDate, nextServiceDateYYYYMMdd);
+                    CRIntf.ICustomerReportItem nextTestingDateRow = CRIt.NamedRowCreator.NamedRow(CRIt.NamedRowType.TwoColumnRow, "", "NextTestingDate", WorkflowBaseText.NextTestingDate, nextServiceDateYYYYMMdd);
                     testingDatesTable.addChild(ref nextTestingDateRow);
                 }
                 procedureSection.addChild(ref testingDatesTable);
@@ -245,8 +245,8 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro.Report
             return addSectionWithTwoTablesToMainContent(ref BinParent,
                 ref finalReport,
                 WorkflowBaseText.VisualChecksAndCleaning, "", null,
-                NamedTableType.TwoColumnsTable, visualCheckBinSection,
-                NamedTableType.TwoColumnsTable, cleaningBinSection);
+                NamedTableType.TwoColumnTable, visualCheckBinSection,
+                NamedTableType.TwoColumnTable, cleaningBinSection);
 
         }
         public static void addPageBreakAtEndOfLastSectionInMainContent(ref CRIntf.ICustomerReport finalReport)
@@ -446,12 +446,12 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro.Report
                 foreach (var remarkText in remarkLabel_Value.Value)
                 {
                     // Create OneColumn Table
-                    CRIntf.ICustomerReportItem RowTable = CRIt.NamedTableCreator.NamedTable(CRIt.NamedTableType.NamedTableWithName);
+                    CRIntf.ICustomerReportItem RowTable = CRIt.NamedTableCreator.NamedTable(CRIt.NamedTableType.OneColumnNoGridTable);
 
 
                     // Create ONE NamedRowType = Label with text = remarkLabel
-                    CRIntf.ICustomerReportItem remarkLabelRow = CRIt.NamedRowCreator.NamedRow(CRIt.NamedRowType.NamedRowWithName, "", "", Text.Activity + ' ' + Label + ":");
-                    CRIntf.ICustomerReportItem remarkText_item = CRIt.NamedRowCreator.NamedRow(CRIt.NamedRowType.NamedRowWithName, "", "", remarkText);
+                    CRIntf.ICustomerReportItem remarkLabelRow = CRIt.NamedRowCreator.NamedRow(CRIt.NamedRowType.OneColumnNoGridRow, "", "", Text.Activity + ' ' + Label + ":");
+                    CRIntf.ICustomerReportItem remarkText_item = CRIt.NamedRowCreator.NamedRow(CRIt.NamedRowType.OneColumnNoGridRow, "", "", remarkText);
 
                     RowTable.addChild(ref remarkLabelRow);
                     RowTable.addChild(ref remarkText_item);

@@ -5,12 +5,9 @@ using System.Xml;
 using PRIRONOR.Lars3.Activity;
 using PRIRONOR.Lars3.DSM.Arm.V1;
 using PRIRONOR.Lars3.Logging;
-using PRIRONOR.Lars3.Persistence;
 using PRIRONOR.Lars3.Record;
 using PRIRONOR.Lars3.Style.Controls;
 using PRIRONOR.Lars3.Workflow;
-using PRIRONOR.Lars3.WorkflowBase.StdWfActivities.StdMessageDialogs;
-using PRIRONOR.Lars3.WorkflowBase.UserRightsManagement;
 
 
 namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro.Report
@@ -126,7 +123,7 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro.Report
         /// </summary>
         protected virtual void InitializeCustomerReportFileHandler()
         {
-            if (_CustomerReportFileHandler == null || _CustomerReportFileHandler.GetActTypeOfCustomerReport() == TypeOfReport.NOT_SET)
+            if (_CustomerReportFileHandler == null || _CustomerReportFileHandler.GetActTypeOfCustomerReport() == TypeOfReport.None)
             {
                 throw new Exception(
                     "Error: WorkflowBaseProReportExecutable requires an CustomerReportFileHandler before Initialisation");

@@ -70,9 +70,9 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro.Report
             // ArgumentException if a key from an earlier run is still in the map.
             this.Reset();
 
-            // The given type is taken only when the field reads Invalid after Reset. Otherwise an
+            // The given type is taken only when the field reads None after Reset. Otherwise an
             // exception is thrown and no serializers are set up.
-            if (TypeOfReport.Invalid == _ReportType)
+            if (TypeOfReport.None == _ReportType)
             {
                 _ReportType = reportType;
 

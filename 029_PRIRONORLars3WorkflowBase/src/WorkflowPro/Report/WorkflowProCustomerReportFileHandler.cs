@@ -2,10 +2,8 @@ using System;
 using System.IO;
 using System.Runtime.InteropServices.ComTypes;
 using System.Threading.Tasks;
-using IProcedureContext = PRIRONOR.Lars3.WorkflowBase.IContexts.IProcedureContext;
 using PRIRONOR.Lars3.WorkflowBase.CustomerReportFileHandler;
 using PRIRONOR.Lars3.DSM;
-using PRIRONOR.Lars3.DSM.V4.Base;
 using PRIRONOR.Lars3.CustomerReportGenerators.StdSerializer;
 using CReports = PRIRONOR.Lars3.CustomerReportFunctions;
 using CRIntf = PRIRONOR.Lars3.CustomerReportFunctions.Interfaces;
@@ -49,12 +47,12 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro.Report
         }
         
         /// <summary>
-        /// UndefinedType means use the current report type. For example, device "A1" with type X
+        /// None means use the current report type. For example, device "A1" with type X
         /// gives "A1_X.bin" under the export folder.
         /// </summary>
-        private string GetTempFilePath(TypeOfReport typeOfReport = TypeOfReport.UndefinedType)
+        private string GetTempFilePath(TypeOfReport typeOfReport = TypeOfReport.None)
         {
-            if (typeOfReport != TypeOfReport.UndefinedType)
+            if (typeOfReport != TypeOfReport.None)
             {
                 return Path.Combine(
                     OutputPath,

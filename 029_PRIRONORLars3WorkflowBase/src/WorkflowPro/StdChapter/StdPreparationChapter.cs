@@ -1,14 +1,10 @@
 using System;
 using System.Linq;
-using PRIRONOR.Lars3.Base.Configurations;
-using PRIRONOR.Lars3.Base.WorkflowBase;
-using PRIRONOR.Lars3.Workflow.Framework;
 using PRIRONOR.Lars3.Workflow;
 using System.Windows;
 using System.Xml.XPath;
 using System.Xml.Serialization;
 using System.ComponentModel.DataAnnotations;
-using PRIRONOR.Lars3.WorkflowBase.WorkflowPro.StdChapter.StdWorkFlowItems;
 using PRIRONOR.Lars3.WorkflowBase.StdWfActivities.Preparation;
 
 namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro.StdChapter

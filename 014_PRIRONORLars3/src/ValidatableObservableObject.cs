@@ -1,0 +1,136 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.ComponentModel.DataAnnotations;
+using System.Linq;
+using System.Linq.Expressions;
+using System.Runtime.CompilerServices;
+
+namespace PRIRONOR.Lars3
+{
+  /// <summary>
+  /// A view model whose properties live in a bag and are checked against their validation attributes on each set.
+  /// A registered property is linked to the same-named property of a model: its value is written through to the
+  /// model, whose setter checks it (an exception it throws becomes the property's error). GetErrors gives null for a
+  /// property without errors.
+  /// </summary>
+  public abstract class ValidatableObservableObject : ObservableObject, INotifyDataErrorInfo
+  {
+    private readonly Dictionary<string, object> _values = new Dictionary<string, object>();
+    private readonly Dictionary<string, List<string>> _errors = new Dictionary<string, List<string>>();
+    private readonly Dictionary<string, Func<object>> _fromModel = new Dictionary<string, Func<object>>();
+    private readonly Dictionary<string, Action<object>> _toModel = new Dictionary<string, Action<object>>();
+
+    public event EventHandler<DataErrorsChangedEventArgs> ErrorsChanged;
+
+    public bool HasErrors => _errors.Count > 0;
+
+    public IEnumerable GetErrors(string propertyName)
+    {
+      return propertyName != null && _errors.TryGetValue(propertyName, out var errors) ? errors : null;
+    }
+
+    protected T GetProperty<T>([CallerMemberName] string propertyName = null)
+    {
+      return _values.TryGetValue(propertyName, out var value) && value is T typed ? typed : default(T);
+    }
+
+    protected T GetProperty<T>(Expression<Func<T>> property)
+    {
+      return GetProperty<T>(PropertyName(property));
+    }
+
+    protected void SetProperty<T>(T value, [CallerMemberName] string propertyName = null)
+    {
+      SetProperty(propertyName, (object)value);
+    }
+
+    protected void SetProperty<T>(Expression<Func<T>> property, T value)
+    {
+      SetProperty(PropertyName(property), (object)value);
+    }
+
+    [OverloadResolutionPriority(1)]
+    protected void SetProperty(string propertyName, object value)
+    {
+      if (_values.TryGetValue(propertyName, out var old) && Equals(old, value))
+        return;
+      _values[propertyName] = value;
+      ValidateProperty(propertyName, value);
+      RaisePropertyChanged(propertyName);
+    }
+
+    protected void RegisterProperty<T>(object model, string propertyName)
+    {
+      RegisterProperty<T, T>(model, propertyName, value => value, value => value);
+    }
+
+    /// <summary>
+    /// Links the view model's property to the model's property of the same name; the two functions convert the
+    /// view's value to the model's and back.
+    /// </summary>
+    protected void RegisterProperty<TModel, TView>(object model, string propertyName, Func<TView, TModel> toModel, Func<TModel, TView> toView)
+    {
+      var property = model.GetType().GetProperty(propertyName);
+      _fromModel[propertyName] = () => toView((TModel)property.GetValue(model));
+      _toModel[propertyName] = value => property.SetValue(model, toModel((TView)value));
+      _values[propertyName] = _fromModel[propertyName]();
+    }
+
+    /// <summary>
+    /// Reloads the registered properties from their models and drops their errors.
+    /// </summary>
+    protected void ResetToModelValues()
+    {
+      foreach (var link in _fromModel)
+      {
+        _values[link.Key] = link.Value();
+        if (_errors.Remove(link.Key))
+          ErrorsChanged?.Invoke(this, new DataErrorsChangedEventArgs(link.Key));
+        RaisePropertyChanged(link.Key);
+      }
+      RaisePropertyChanged(nameof(HasErrors));
+    }
+
+    /// <summary>
+    /// Checks every property that carries validation attributes; returns whether all are valid.
+    /// </summary>
+    protected bool Validate()
+    {
+      foreach (var property in GetType().GetProperties().Where(p => p.GetCustomAttributes(typeof(ValidationAttribute), true).Any() && p.GetIndexParameters().Length == 0))
+        ValidateProperty(property.Name, property.GetValue(this));
+      return !HasErrors;
+    }
+
+    private void ValidateProperty(string propertyName, object value)
+    {
+      var property = GetType().GetProperty(propertyName);
+      if (property == null)
+        return;
+      var results = new List<ValidationResult>();
+      Validator.TryValidateProperty(value, new ValidationContext(this) { MemberName = propertyName }, results);
+      if (results.Count == 0 && _toModel.TryGetValue(propertyName, out var toModel))
+      {
+        try
+        {
+          toModel(value);
+        }
+        catch (Exception exception)
+        {
+          results.Add(new ValidationResult((exception.InnerException ?? exception).Message));
+        }
+      }
+      var had = _errors.ContainsKey(propertyName);
+      if (results.Count > 0)
+        _errors[propertyName] = results.Select(r => r.ErrorMessage).ToList();
+      else
+        _errors.Remove(propertyName);
+      if (had || results.Count > 0)
+      {
+        ErrorsChanged?.Invoke(this, new DataErrorsChangedEventArgs(propertyName));
+        RaisePropertyChanged(nameof(HasErrors));
+      }
+    }
+  }
+}
