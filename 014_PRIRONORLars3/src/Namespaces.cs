@@ -8,3 +8,7 @@ namespace PRIRONOR.Lars3.Utility
 namespace PRIRONOR.Lars3.Configuration
 {
 }
+
+namespace PRIRONOR.Lars3.Base
+{
+}

@@ -66,6 +66,11 @@ namespace PRIRONOR.Lars3
       RegisterProperty<T, T>(model, propertyName, value => value, value => value);
     }
 
+    protected void RegisterProperty<TModel, TProperty>(TModel model, Expression<Func<TModel, TProperty>> property)
+    {
+      RegisterProperty<TProperty>(model, ((MemberExpression)property.Body).Member.Name);
+    }
+
     /// <summary>
     /// Links the view model's property to the model's property of the same name; the two functions convert the
     /// view's value to the model's and back.

@@ -15,7 +15,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Connectors.ConnectorBaseClasses
         #region private members
 
         private readonly ICore _core;
-        private readonly IDevice _device;
+        private readonly global::ServiceInterface.IDevice _device;
         private readonly ServiceDiscovery.ServiceDiscovery _serviceDiscovery;
         private IMethod _method;
         /// <summary>
@@ -29,7 +29,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Connectors.ConnectorBaseClasses
 
         #endregion
 
-        public ServiceInterfaceConnection(DeviceIdentification deviceIdentification, IDevice device, ICore core, ServiceDiscovery.ServiceDiscovery serviceDiscovery = null)
+        public ServiceInterfaceConnection(DeviceIdentification deviceIdentification, global::ServiceInterface.IDevice device, ICore core, ServiceDiscovery.ServiceDiscovery serviceDiscovery = null)
         {
             if (deviceIdentification == null)
             {
@@ -83,7 +83,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Connectors.ConnectorBaseClasses
 
                     // A session is closed only if the instrument holds a non-empty token. If
                     // SessionToken is null, the comparison is false and the close is skipped.
-                    if (_device?.SessionToken.Length > 0)
+                    if (_device?.SessionToken?.Length > 0)
                     {
                         await Task.Run(() => { _device?.CloseSession(); }, cancellationToken);
                     }

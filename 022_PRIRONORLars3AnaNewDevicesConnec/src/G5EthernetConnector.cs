@@ -32,7 +32,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Connectors.G5EthernetConnector
 
         public IConfiguration Configuration { get; }
 
-        private readonly IDevice _device = new Device();
+        private readonly global::ServiceInterface.IDevice _device = new Device();
         /// <summary>
         /// Long calls may wait 20 s and short calls 4 s before a read times out.
         /// </summary>

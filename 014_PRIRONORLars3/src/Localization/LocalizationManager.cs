@@ -16,7 +16,7 @@ namespace PRIRONOR.Lars3.Localization
   {
     private static readonly ConcurrentDictionary<string, ResourceManager> Managers = new ConcurrentDictionary<string, ResourceManager>();
 
-    public static string Translate(string key)
+    public static string Translate(this string key)
     {
       if (string.IsNullOrEmpty(key))
         return key;
