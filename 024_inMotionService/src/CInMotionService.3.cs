@@ -71,10 +71,10 @@ namespace inMotionService
 
             try
             {
-                // The fault details are only fetched in the Error or FatalError states. In any
+                // The fault details are only fetched in the Error or UnrecoverableError states. In any
                 // other state the returned error is empty, which means no fault.
-                if (device.getState() == (int)EModernTimes_State.StateError ||
-                    device.getState() == (int)EModernTimes_State.FatalError)
+                if (device.getState() == (int)EModernTimes_State.Error ||
+                    device.getState() == (int)EModernTimes_State.UnrecoverableError)
                 {
                     ModernTimesFatalError taskError = device.getLastError();
 

@@ -495,7 +495,7 @@ namespace inMotionService
             EModernTimes_Direction homingDir = EModernTimes_Direction.eModernTimes_Backward;
             // Racks with fewer than five usable positions, or of unknown type, cannot run the
             // sequence, so they are rejected before anything moves.
-            if (testPos < 5 || rackType.type == EInMotionRackTubeType.unknownRackType)
+            if (testPos < 5 || rackType.type == EModernTimes_RackType.eModernTimes_RackType_None)
             {
                 stResult.success = false;
                 stResult.fullTurn = false;

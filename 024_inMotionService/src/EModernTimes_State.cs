@@ -550,6 +550,17 @@ public enum EModernTimes_State
         #endregion
 
         #endregion
+
+        #region Names of the PX counters and sensors used by the PX functions
+        // Placed last with explicit values, so no id above moves.
+        ReadActValveState = GetPumpNrOfStarts,
+        ReadActSwitchFreq = GetPumpOperatingTime,
+        SetActValveState = ResetPumpNrOfStarts,
+        SetActSwitchFreq = ResetPumpOperatingTime,
+        SetValveCounter = ResetValveNrOfStarts,
+        PX_ValveBitmask = GetValveState,
+        ADCDET_SCOVER = CoverSensor,
+        #endregion
     };
 
     #endregion

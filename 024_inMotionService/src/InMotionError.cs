@@ -151,7 +151,7 @@ namespace inMotionService
         /// '.', whatever the current culture. For example, 1.234f with limits 0 and 2, unit "bar"
         /// and precision 2 appends " (1.23 bar [Limits: 0.00 .. 2.00 bar])".
         /// </summary>
-        internal void addErrorDetailMeasValue(float measValue, float lowerLimit, float upperLimit, string unit, int digitsOfPrecision)
+        internal void addErrorDetailMeasValue(float measValue, float lowerLimit, float upperLimit, string unit = "mbar", int digitsOfPrecision = 0)
         {
             var format = new NumberFormatInfo();
             format.NumberDecimalSeparator = ".";
@@ -402,6 +402,9 @@ namespace inMotionService
                 case EInMotionErrorCode.eInMotionErrorCode_PXPressureLeakage:
                     errMsg = "Pressure leakage detected.";
                     break;
+                case EInMotionErrorCode.eInMotionErrorCode_EmptyBeakerPosition:
+                    errMsg = "No beaker/vial at this rack position.";
+                    break;
                 case EInMotionErrorCode.eInMotionErrorCode_UserCancel:
                     errMsg = "User Abort.";
                     break;
@@ -607,6 +610,10 @@ namespace inMotionService
                     return "Invalid valve combination ID";
                 case EInMotionErrorDetail.eInMotionErrorDetail_ValveCurrentOutOfRange:
                     return "Valve current out of range";
+                case EInMotionErrorDetail.eInMotionErrorDetail_PXValve_NotOpen:
+                    return "Valve did not open";
+                case EInMotionErrorDetail.eInMotionErrorDetail_PXValve_NotClosed:
+                    return "Valve did not close";
                 case EInMotionErrorDetail.eInMotionErrorDetail_PXHeatingTimeout:
                     return "Timeout occurred before target temperature was reached. Check heating elements and temperature sensors.";
                 case EInMotionErrorDetail.eInMotionErrorDetail_NoPXHeatingNotifReceived:

@@ -141,6 +141,8 @@ namespace inMotionService
         eInMotionErrorDetail_InvalidValve = 313,
         eInMotionErrorDetail_InvalidValveCombination = 314,
         eInMotionErrorDetail_ValveCurrentOutOfRange = 315,
+        eInMotionErrorDetail_PXValve_NotOpen = 316,
+        eInMotionErrorDetail_PXValve_NotClosed = 317,
 
         /// <summary>
         /// The heating detail codes 320 to 325 cover the PX heating test: timeout, missing
@@ -223,6 +225,7 @@ namespace inMotionService
         eInMotionErrorCode_PXHeating = 526,
         eInMotionErrorCode_PXPressureSensor = 527,
         eInMotionErrorCode_PXPressureLeakage = 528,
+        eInMotionErrorCode_EmptyBeakerPosition = 529,
 
         /// <summary>
         /// The 600 band covers stops that are not device faults: a user cancel or an exception

@@ -42,6 +42,12 @@ namespace PRIRONOR.Lars3.DeviceInfo
     /// a later namespace overrides an earlier one.
     /// </summary>
     IEnumerable<string> ExtensionNamespaces { get; }
+
+    /// <summary>
+    /// Sets value to the device info's parameter of that name and returns true; leaves it as it is
+    /// and returns false when the device info has no such parameter.
+    /// </summary>
+    bool TryReadParameter(string name, ref string value);
   }
 
   /// <summary>

@@ -50,6 +50,19 @@ namespace PRIRONOR.Lars3.Core.DeviceInfo
         public IEnumerable<string> ExtensionNamespaces => Extensions;
 
         /// <summary>
+        /// Parameters of the device family itself, e.g. a folder its activities export to.
+        /// </summary>
+        public IDictionary<string, string> Parameters { get; } = new Dictionary<string, string>();
+
+        public bool TryReadParameter(string name, ref string value)
+        {
+            if (!Parameters.TryGetValue(name, out var parameter))
+                return false;
+            value = parameter;
+            return true;
+        }
+
+        /// <summary>
         /// Keeps the groups and items that name no skill or at least one of the given skills; a
         /// group left without items is dropped. Applying again starts from all groups as read.
         /// </summary>

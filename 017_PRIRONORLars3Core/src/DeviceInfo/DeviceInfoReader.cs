@@ -13,6 +13,7 @@ namespace PRIRONOR.Lars3.Core.DeviceInfo
     /// <code>
     /// &lt;DeviceInfo Name="..."&gt;
     ///   &lt;Connector Type="Full.Connector.Type"&gt;&lt;Parameter Name="VID" Value="0403" /&gt;&lt;/Connector&gt;
+    ///   &lt;Parameter Name="..." Value="..." /&gt;  (a parameter of the device family, see TryReadParameter)
     ///   &lt;Model Name="..." /&gt;
     ///   &lt;Extension Namespace="Full.Namespace" /&gt;  (or "Full.Namespace.*" with the namespaces below)
     ///   &lt;DefaultItem Class="Activity" Type="Full.Activity.Type" DisplayName="Key" /&gt;
@@ -60,6 +61,11 @@ namespace PRIRONOR.Lars3.Core.DeviceInfo
                     connectorInfo.Parameters[(string)parameter.Attribute("Name")] = (string)parameter.Attribute("Value");
                 }
                 deviceInfo.Connectors.Add(connectorInfo);
+            }
+
+            foreach (var parameter in element.Elements("Parameter"))
+            {
+                deviceInfo.Parameters[(string)parameter.Attribute("Name")] = (string)parameter.Attribute("Value");
             }
 
             foreach (var model in element.Elements("Model"))
