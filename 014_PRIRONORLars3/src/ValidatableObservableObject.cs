@@ -108,6 +108,35 @@ namespace PRIRONOR.Lars3
       return !HasErrors;
     }
 
+    /// <summary>
+    /// Checks one property's current value again, e.g. after a property it depends on changed; raiseChanged also
+    /// tells the view that the property changed.
+    /// </summary>
+    protected void Validate<T>(Expression<Func<T>> property, bool raiseChanged)
+    {
+      var propertyName = PropertyName(property);
+      ValidateProperty(propertyName, property.Compile()());
+      if (raiseChanged)
+        RaisePropertyChanged(propertyName);
+    }
+
+    protected void ClearError<T>(Expression<Func<T>> property)
+    {
+      ClearError(PropertyName(property));
+    }
+
+    /// <summary>
+    /// Drops the errors of the property, e.g. when the check no longer applies.
+    /// </summary>
+    protected void ClearError(string propertyName)
+    {
+      if (_errors.Remove(propertyName))
+      {
+        ErrorsChanged?.Invoke(this, new DataErrorsChangedEventArgs(propertyName));
+        RaisePropertyChanged(nameof(HasErrors));
+      }
+    }
+
     private void ValidateProperty(string propertyName, object value)
     {
       var property = GetType().GetProperty(propertyName);

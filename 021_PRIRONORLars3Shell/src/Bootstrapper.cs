@@ -82,6 +82,8 @@ namespace PRIRONOR.Lars3.Shell
                 x.For<IRecordService>().Use<RecordService>().Singleton();
                 x.For<IDriverManager>().Use<DriverManager>();
                 x.For<IDeviceHistoryProvider>().Use<DeviceHistoryProvider>();
+                x.For<DeploymentInfo>().Use(DeploymentInfo);
+                x.For<IMediaManager>().Use<MediaManager>();
                 x.For<ISerialInterfaceTapService>().Use<SerialTapService>().Singleton();
 
                 // The shell starts the ConnectActivity by name before any device is loaded.
@@ -96,6 +98,10 @@ namespace PRIRONOR.Lars3.Shell
             });
 
             Core.Initialize(Container, DsmService, DeploymentInfo, auxiliaryTypes ?? new Type[0], Executor);
+
+            // The shell offers the "Default" device info's items while no device is loaded; they are
+            // then retrieved from the core container.
+            Container.Configure(x => x.AddRegistry(new DeviceTypeRegistry(DeploymentInfo, Core.DefaultDeviceInfo, auxiliaryTypes ?? new Type[0])));
         }
 
         /// <summary>
