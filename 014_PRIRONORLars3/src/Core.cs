@@ -28,7 +28,8 @@ namespace PRIRONOR.Lars3
     Connecting,
     Disconnected,
     Shutdowned,
-    ReadyToShow
+    ReadyToShow,
+    Error
   }
 
   /// <summary>

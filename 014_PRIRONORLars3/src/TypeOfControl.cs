@@ -7,7 +7,9 @@ namespace PRIRONOR.Lars3
   {
     None,
     WorkflowControl,
-    DataControl
+    DataControl,
+    // Starts the as-left part of a certificate report (written when the as-left tests open)
+    ControlStart
   }
   /// <summary>
   /// Points in the as-found and as-left data recording.
@@ -18,6 +20,8 @@ namespace PRIRONOR.Lars3
     AsFoundFinished,
     AsLeftStarted,
     AsLeftFinished,
+    // Marks content of a dynamic part of a test; the part after it starts a new block
+    DynamicContent,
   }
   /// <summary>
   /// Commands that steer the workflow.
@@ -29,6 +33,8 @@ namespace PRIRONOR.Lars3
     Suspend,
     Repeat,
     Stop,
-    Error
+    Error,
+    // The certificate is built right away (e.g. after a checksum error of the device)
+    BuildCertificate
   }
 }

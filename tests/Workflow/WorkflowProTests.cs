@@ -6,8 +6,9 @@ using PRIRONOR.Lars3.CustomerReportFunctions;
 using PRIRONOR.Lars3.CustomerReportFunctions.CustomerReportItems;
 using PRIRONOR.Lars3.CustomerReportFunctions.Interfaces;
 using PRIRONOR.Lars3.CustomerReportGenerators.StdSerializer;
-using PRIRONOR.Lars3.DSM.Arm.V1;
 using PRIRONOR.Lars3.Record;
+using PRIRONOR.Lars3.Tests.Framework;
+using PRIRONOR.Lars3.Tests.Harness;
 using PRIRONOR.Lars3.WorkflowBase.StdWfActivities.CreateReport;
 using PRIRONOR.Lars3.WorkflowBase.StdWfActivities.Preparation;
 using PRIRONOR.Lars3.WorkflowBase.WorkflowPro;
@@ -19,57 +20,59 @@ using Xunit;
 namespace PRIRONOR.Lars3.Tests.Workflow
 {
     /// <summary>
-    /// A workflow pro of a preparation and a report chapter runs from its dashboard to the end, and
-    /// a report with a bin section survives the interim report file.
+    /// A workflow pro of a preparation and a report chapter, started by name through the executor,
+    /// runs from its dashboard to the end, and a report with a bin section survives the interim
+    /// report file.
     /// </summary>
     public class WorkflowProTests
     {
         [Fact]
         public async Task ChaptersRunInOrderUntilTheDashboardCompletesTheWorkflow()
         {
-            var records = new CountingRecordService();
-            var factory = new ActivityFactory(records);
-            var executable = new PreparationAndReportExecutable(records, factory);
-            var completed = false;
-            executable.Completed += (sender, args) => completed = true;
+            var family = @"<DeviceInfo Name=""Workflow family""><Model Name=""Workflow Model"" /><Group DisplayName=""Workflow"">
+  <Item Class=""Executable"" Type=""" + typeof(PreparationAndReportExecutable).FullName + @""" />
+  <Item Class=""Activity"" Type=""" + typeof(PreparationActivity).FullName + @""" />
+  <Item Class=""Activity"" Type=""" + typeof(CreateReportActivity).FullName + @""" /></Group></DeviceInfo>";
+            using var harness = new ProgramHarness(new[] { typeof(TestFamily), typeof(PreparationAndReportExecutable) }, family);
+            await harness.StartAsync();
+            await harness.LoadOfflineAsync("Workflow Model");
+            var executable = (WorkflowBaseProExecutable)await harness.RunExecutableAsync(typeof(PreparationAndReportExecutable).FullName);
 
-            await executable.InitializeAsync();
-            var dashboard = Assert.IsType<StdWorkflowDashboardActivity>(executable.CurrentActivity);
+            var dashboard = Assert.IsType<StdWorkflowDashboardActivity>(harness.Executor.CurrentActivity);
             var preparationItem = executable.Chapters[0].Items[0];
             var reportItem = executable.Chapters[1].Items[0];
             Assert.True(dashboard.CanStartItem(preparationItem));
             Assert.False(dashboard.CanStartItem(reportItem));
 
             dashboard.StartItem(preparationItem);
-            var preparation = Assert.IsType<PreparationActivity>(executable.CurrentActivity);
-            await preparation.InitializeAsync();
-            await preparation.ActivateAsync();
-            await preparation.Finish();
+            await harness.WaitIdleAsync();
+            await Assert.IsType<PreparationActivity>(harness.Executor.CurrentActivity).Finish();
+            await harness.WaitIdleAsync();
 
             Assert.Equal(ExecutorResult.Passed, preparationItem.Result);
-            Assert.Same(dashboard, executable.CurrentActivity);
+            Assert.Same(dashboard, harness.Executor.CurrentActivity);
             Assert.True(dashboard.CanStartItem(reportItem));
 
             dashboard.StartItem(reportItem);
-            var report = Assert.IsType<CreateReportActivity>(executable.CurrentActivity);
-            await report.InitializeAsync();
-            await report.ActivateAsync();
+            await harness.WaitIdleAsync();
+            var report = Assert.IsType<CreateReportActivity>(harness.Executor.CurrentActivity);
             await report.ProceedAsync();
             await report.ProceedAsync();
+            await harness.WaitIdleAsync();
 
             Assert.True(dashboard.CanFinish);
             dashboard.Finish();
-            Assert.True(completed);
+            await harness.WaitIdleAsync();
             Assert.Equal(ExecutorResult.Passed, executable.Result);
-            Assert.Equal(2, records.Finished);
+            Assert.Null(harness.Executor.CurrentExecutable);
         }
 
         [Fact]
-        public void BinSectionIsReadBackFromTheInterimReportFile()
+        public async Task BinSectionIsReadBackFromTheInterimReportFile()
         {
-            var records = new CountingRecordService();
+            using var harness = await TestFamily.LoadedAsync();
             var report = new CustomerReport();
-            var section = new BinSection(new PreparationActivity(records));
+            var section = new BinSection(await harness.RunActivityAsync(typeof(PreparationActivity).FullName));
             section.AddKeyValue("Remark", "checked", EValueType.String);
             report.addItemToMainContent(section);
 
@@ -91,7 +94,7 @@ namespace PRIRONOR.Lars3.Tests.Workflow
             }
         }
 
-        private class PreparationAndReportWorkflow : WorkflowBasePro
+        public class PreparationAndReportWorkflow : WorkflowBasePro
         {
             public PreparationAndReportWorkflow(IActivityFactory factory) : base("Test workflow", factory, null)
             {
@@ -100,63 +103,12 @@ namespace PRIRONOR.Lars3.Tests.Workflow
             }
         }
 
-        private class PreparationAndReportExecutable : WorkflowBaseProExecutable
+        public class PreparationAndReportExecutable : WorkflowBaseProExecutable
         {
             public PreparationAndReportExecutable(IRecordService records, IActivityFactory factory) : base("Test", records, factory)
             {
                 Workflow = new PreparationAndReportWorkflow(factory);
                 DashBoard = new StdWorkflowDashboardActivity(this);
-            }
-        }
-
-        private class ActivityFactory : IActivityFactory
-        {
-            private readonly IRecordService _records;
-
-            public ActivityFactory(IRecordService records)
-            {
-                _records = records;
-            }
-
-            public IActivity CreateActivity(Type type)
-            {
-                return (IActivity)Activator.CreateInstance(type, _records);
-            }
-
-            public string GetActivityDisplayName(Type type)
-            {
-                return type.Name;
-            }
-        }
-
-        private class CountingRecordService : IRecordService
-        {
-            public int Finished { get; private set; }
-
-            public void StartRecord(string type)
-            {
-            }
-
-            public void AppendPart(FormattedResult formattedResult)
-            {
-            }
-
-            public void AppendPart(NamedRecordPart part)
-            {
-            }
-
-            public void AddConversionDictionary(System.Collections.Generic.IDictionary<string, string> conversionDictionary)
-            {
-            }
-
-            public void FinishRecord(string taskName = null)
-            {
-                Finished++;
-            }
-
-            public void FinishRecord<TDevice>(TDevice device, string taskName = null) where TDevice : Device
-            {
-                Finished++;
             }
         }
     }

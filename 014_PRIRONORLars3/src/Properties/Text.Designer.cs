@@ -33,6 +33,10 @@ namespace PRIRONOR.Lars3.Properties {
             get { return ResourceManager.GetString("Activity", resourceCulture); }
         }
 
+        public static string Air {
+            get { return ResourceManager.GetString("Air", resourceCulture); }
+        }
+
         public static string AmbientTemperatureAdjustmentInstruction {
             get { return ResourceManager.GetString("AmbientTemperatureAdjustmentInstruction", resourceCulture); }
         }
@@ -61,8 +65,24 @@ namespace PRIRONOR.Lars3.Properties {
             get { return ResourceManager.GetString("AsLeft", resourceCulture); }
         }
 
+        public static string Attention {
+            get { return ResourceManager.GetString("Attention", resourceCulture); }
+        }
+
         public static string AwaitingModeSwitchInstruction {
             get { return ResourceManager.GetString("AwaitingModeSwitchInstruction", resourceCulture); }
+        }
+
+        public static string Base {
+            get { return ResourceManager.GetString("Base", resourceCulture); }
+        }
+
+        public static string BaseUnitTitle {
+            get { return ResourceManager.GetString("BaseUnitTitle", resourceCulture); }
+        }
+
+        public static string CH {
+            get { return ResourceManager.GetString("CH", resourceCulture); }
         }
 
         public static string CalibrationCertificatePerformed {
@@ -79,6 +99,38 @@ namespace PRIRONOR.Lars3.Properties {
 
         public static string CancelConfirmationTitle {
             get { return ResourceManager.GetString("CancelConfirmationTitle", resourceCulture); }
+        }
+
+        public static string Canceled {
+            get { return ResourceManager.GetString("Canceled", resourceCulture); }
+        }
+
+        public static string CertificateFrontPageTitle {
+            get { return ResourceManager.GetString("CertificateFrontPageTitle", resourceCulture); }
+        }
+
+        public static string CertificateReportProcedure {
+            get { return ResourceManager.GetString("CertificateReportProcedure", resourceCulture); }
+        }
+
+        public static string CertificationNumber {
+            get { return ResourceManager.GetString("CertificationNumber", resourceCulture); }
+        }
+
+        public static string CertificationTools {
+            get { return ResourceManager.GetString("CertificationTools", resourceCulture); }
+        }
+
+        public static string CertifiedDigitalVoltmeter {
+            get { return ResourceManager.GetString("CertifiedDigitalVoltmeter", resourceCulture); }
+        }
+
+        public static string CertifiedValue {
+            get { return ResourceManager.GetString("CertifiedValue", resourceCulture); }
+        }
+
+        public static string Channel {
+            get { return ResourceManager.GetString("Channel", resourceCulture); }
         }
 
         public static string Check {
@@ -105,12 +157,24 @@ namespace PRIRONOR.Lars3.Properties {
             get { return ResourceManager.GetString("ClickFinishToCloseTheActivity", resourceCulture); }
         }
 
+        public static string ClickFinishToSaveTheResults {
+            get { return ResourceManager.GetString("ClickFinishToSaveTheResults", resourceCulture); }
+        }
+
         public static string ClickNextInstruction {
             get { return ResourceManager.GetString("ClickNextInstruction", resourceCulture); }
         }
 
+        public static string ClickNextToCreateTheReport {
+            get { return ResourceManager.GetString("ClickNextToCreateTheReport", resourceCulture); }
+        }
+
         public static string ClickNextToSetTheLiftAndDosingModule {
             get { return ResourceManager.GetString("ClickNextToSetTheLiftAndDosingModule", resourceCulture); }
+        }
+
+        public static string ClickStartToRunTheMethod {
+            get { return ResourceManager.GetString("ClickStartToRunTheMethod", resourceCulture); }
         }
 
         public static string Close {
@@ -165,6 +229,14 @@ namespace PRIRONOR.Lars3.Properties {
             get { return ResourceManager.GetString("CountDown", resourceCulture); }
         }
 
+        public static string DateOfCertification {
+            get { return ResourceManager.GetString("DateOfCertification", resourceCulture); }
+        }
+
+        public static string Designation {
+            get { return ResourceManager.GetString("Designation", resourceCulture); }
+        }
+
         public static string DeviceInErrorState {
             get { return ResourceManager.GetString("DeviceInErrorState", resourceCulture); }
         }
@@ -181,6 +253,14 @@ namespace PRIRONOR.Lars3.Properties {
             get { return ResourceManager.GetString("DisconnectConfirmationTitle", resourceCulture); }
         }
 
+        public static string DmmOptionalTitle {
+            get { return ResourceManager.GetString("DmmOptionalTitle", resourceCulture); }
+        }
+
+        public static string DoCapVerificationTitle {
+            get { return ResourceManager.GetString("DoCapVerificationTitle", resourceCulture); }
+        }
+
         public static string DosingModuleIsReadyForTransportation {
             get { return ResourceManager.GetString("DosingModuleIsReadyForTransportation", resourceCulture); }
         }
@@ -193,8 +273,16 @@ namespace PRIRONOR.Lars3.Properties {
             get { return ResourceManager.GetString("EndOfDocument", resourceCulture); }
         }
 
+        public static string ExpectedValue {
+            get { return ResourceManager.GetString("ExpectedValue", resourceCulture); }
+        }
+
         public static string Export {
             get { return ResourceManager.GetString("Export", resourceCulture); }
+        }
+
+        public static string Failed {
+            get { return ResourceManager.GetString("Failed", resourceCulture); }
         }
 
         public static string Finish {
@@ -203,6 +291,14 @@ namespace PRIRONOR.Lars3.Properties {
 
         public static string FirmwareUpdateTitle {
             get { return ResourceManager.GetString("FirmwareUpdateTitle", resourceCulture); }
+        }
+
+        public static string FunctionalTestReportProcedure {
+            get { return ResourceManager.GetString("FunctionalTestReportProcedure", resourceCulture); }
+        }
+
+        public static string FunctionalTestReportTitle {
+            get { return ResourceManager.GetString("FunctionalTestReportTitle", resourceCulture); }
         }
 
         public static string GenerateReport {
@@ -217,8 +313,64 @@ namespace PRIRONOR.Lars3.Properties {
             get { return ResourceManager.GetString("InstrumentBusyInstruction", resourceCulture); }
         }
 
+        public static string InstrumentInformation {
+            get { return ResourceManager.GetString("InstrumentInformation", resourceCulture); }
+        }
+
+        public static string InstrumentSoftware {
+            get { return ResourceManager.GetString("InstrumentSoftware", resourceCulture); }
+        }
+
+        public static string InterfaceTest {
+            get { return ResourceManager.GetString("InterfaceTest", resourceCulture); }
+        }
+
+        public static string MaintenanceReportProcedure {
+            get { return ResourceManager.GetString("MaintenanceReportProcedure", resourceCulture); }
+        }
+
+        public static string MaintenanceReportTitle {
+            get { return ResourceManager.GetString("MaintenanceReportTitle", resourceCulture); }
+        }
+
+        public static string Manufacturer {
+            get { return ResourceManager.GetString("Manufacturer", resourceCulture); }
+        }
+
+        public static string MaxTolerance {
+            get { return ResourceManager.GetString("MaxTolerance", resourceCulture); }
+        }
+
+        public static string MeasuredValue {
+            get { return ResourceManager.GetString("MeasuredValue", resourceCulture); }
+        }
+
         public static string MessageFromDevice {
             get { return ResourceManager.GetString("MessageFromDevice", resourceCulture); }
+        }
+
+        public static string MeterCalibrationKit {
+            get { return ResourceManager.GetString("MeterCalibrationKit", resourceCulture); }
+        }
+
+        public static string MethodCancelled {
+            get { return ResourceManager.GetString("MethodCancelled", resourceCulture); }
+        }
+
+        public static string MethodFinished {
+            get { return ResourceManager.GetString("MethodFinished", resourceCulture); }
+        }
+
+        public static string Module {
+            get { return ResourceManager.GetString("Module", resourceCulture); }
+        }
+
+        public static string Modules {
+            get { return ResourceManager.GetString("Modules", resourceCulture); }
+        }
+
+        public static string NA {
+            get { return ResourceManager.GetString("NA", resourceCulture); }
         }
 
         public static string Na {
@@ -233,6 +385,14 @@ namespace PRIRONOR.Lars3.Properties {
             get { return ResourceManager.GetString("NextTestingDate", resourceCulture); }
         }
 
+        public static string NoCleaningRepairOrAdjustment {
+            get { return ResourceManager.GetString("NoCleaningRepairOrAdjustment", resourceCulture); }
+        }
+
+        public static string NoInfo {
+            get { return ResourceManager.GetString("NoInfo", resourceCulture); }
+        }
+
         public static string NoReferenceResistorError {
             get { return ResourceManager.GetString("NoReferenceResistorError", resourceCulture); }
         }
@@ -241,8 +401,16 @@ namespace PRIRONOR.Lars3.Properties {
             get { return ResourceManager.GetString("NoTemperatureKitError", resourceCulture); }
         }
 
+        public static string NominalValue {
+            get { return ResourceManager.GetString("NominalValue", resourceCulture); }
+        }
+
         public static string NotAllowedCharacters {
             get { return ResourceManager.GetString("NotAllowedCharacters", resourceCulture); }
+        }
+
+        public static string NotAvailable {
+            get { return ResourceManager.GetString("NotAvailable", resourceCulture); }
         }
 
         public static string Ok {
@@ -253,8 +421,20 @@ namespace PRIRONOR.Lars3.Properties {
             get { return ResourceManager.GetString("OverPressureDetected", resourceCulture); }
         }
 
+        public static string Passed {
+            get { return ResourceManager.GetString("Passed", resourceCulture); }
+        }
+
         public static string PerformTasksStepByStep {
             get { return ResourceManager.GetString("PerformTasksStepByStep", resourceCulture); }
+        }
+
+        public static string PhotometricAccuracy {
+            get { return ResourceManager.GetString("PhotometricAccuracy", resourceCulture); }
+        }
+
+        public static string PhotometricNoise {
+            get { return ResourceManager.GetString("PhotometricNoise", resourceCulture); }
         }
 
         public static string PleaseWait {
@@ -263,6 +443,14 @@ namespace PRIRONOR.Lars3.Properties {
 
         public static string PressureRelease {
             get { return ResourceManager.GetString("PressureRelease", resourceCulture); }
+        }
+
+        public static string PressureSensor {
+            get { return ResourceManager.GetString("PressureSensor", resourceCulture); }
+        }
+
+        public static string PressureValue {
+            get { return ResourceManager.GetString("PressureValue", resourceCulture); }
         }
 
         public static string Procedure {
@@ -313,16 +501,36 @@ namespace PRIRONOR.Lars3.Properties {
             get { return ResourceManager.GetString("RemoveTubeAndAdapter", resourceCulture); }
         }
 
+        public static string Replace {
+            get { return ResourceManager.GetString("Replace", resourceCulture); }
+        }
+
         public static string ReportCreationFailed {
             get { return ResourceManager.GetString("ReportCreationFailed", resourceCulture); }
+        }
+
+        public static string ReportIsSuccessfullySendToDsmMyWork {
+            get { return ResourceManager.GetString("ReportIsSuccessfullySendToDsmMyWork", resourceCulture); }
+        }
+
+        public static string Requirement {
+            get { return ResourceManager.GetString("Requirement", resourceCulture); }
         }
 
         public static string Result {
             get { return ResourceManager.GetString("Result", resourceCulture); }
         }
 
+        public static string SN {
+            get { return ResourceManager.GetString("SN", resourceCulture); }
+        }
+
         public static string Save {
             get { return ResourceManager.GetString("Save", resourceCulture); }
+        }
+
+        public static string SensorInputs {
+            get { return ResourceManager.GetString("SensorInputs", resourceCulture); }
         }
 
         public static string SerialNumber {
@@ -331,6 +539,10 @@ namespace PRIRONOR.Lars3.Properties {
 
         public static string SetNewPressureValue {
             get { return ResourceManager.GetString("SetNewPressureValue", resourceCulture); }
+        }
+
+        public static string SevenConductivityIsfetKit {
+            get { return ResourceManager.GetString("SevenConductivityIsfetKit", resourceCulture); }
         }
 
         public static string SoftwareVersion {
@@ -349,6 +561,14 @@ namespace PRIRONOR.Lars3.Properties {
             get { return ResourceManager.GetString("Status", resourceCulture); }
         }
 
+        public static string StirrerTest {
+            get { return ResourceManager.GetString("StirrerTest", resourceCulture); }
+        }
+
+        public static string StirrerTestIsSuccessful {
+            get { return ResourceManager.GetString("StirrerTestIsSuccessful", resourceCulture); }
+        }
+
         public static string Summary {
             get { return ResourceManager.GetString("Summary", resourceCulture); }
         }
@@ -363,6 +583,10 @@ namespace PRIRONOR.Lars3.Properties {
 
         public static string SystemLeakage {
             get { return ResourceManager.GetString("SystemLeakage", resourceCulture); }
+        }
+
+        public static string Task {
+            get { return ResourceManager.GetString("Task", resourceCulture); }
         }
 
         public static string TemperatureKitNotAmbientTemperatureError {
@@ -381,6 +605,10 @@ namespace PRIRONOR.Lars3.Properties {
             get { return ResourceManager.GetString("TemperatureResistorAdjustmentSuccess", resourceCulture); }
         }
 
+        public static string TestReferenceMaterial {
+            get { return ResourceManager.GetString("TestReferenceMaterial", resourceCulture); }
+        }
+
         public static string TestingDate {
             get { return ResourceManager.GetString("TestingDate", resourceCulture); }
         }
@@ -389,12 +617,36 @@ namespace PRIRONOR.Lars3.Properties {
             get { return ResourceManager.GetString("TextValue", resourceCulture); }
         }
 
+        public static string TheExpiryDateMustBeInTheFuture {
+            get { return ResourceManager.GetString("TheExpiryDateMustBeInTheFuture", resourceCulture); }
+        }
+
+        public static string Timeout {
+            get { return ResourceManager.GetString("Timeout", resourceCulture); }
+        }
+
+        public static string Type {
+            get { return ResourceManager.GetString("Type", resourceCulture); }
+        }
+
         public static string TypeDataTitle {
             get { return ResourceManager.GetString("TypeDataTitle", resourceCulture); }
         }
 
+        public static string VerificationAndFunctionalChecks {
+            get { return ResourceManager.GetString("VerificationAndFunctionalChecks", resourceCulture); }
+        }
+
         public static string VisualChecksAndCleaning {
             get { return ResourceManager.GetString("VisualChecksAndCleaning", resourceCulture); }
+        }
+
+        public static string VisualInspectionAndCleaningChapterTitle {
+            get { return ResourceManager.GetString("VisualInspectionAndCleaningChapterTitle", resourceCulture); }
+        }
+
+        public static string oDoSensorCapExpiryDate {
+            get { return ResourceManager.GetString("oDoSensorCapExpiryDate", resourceCulture); }
         }
     }
 }

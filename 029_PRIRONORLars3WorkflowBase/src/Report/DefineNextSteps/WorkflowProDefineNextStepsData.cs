@@ -28,7 +28,12 @@ namespace PRIRONOR.Lars3.WorkflowBase.Report.DefineNextSteps
         /// As left test option
         /// </summary>
         [Display(ResourceType = typeof(Text), Name = nameof(Text.AsLeft))]
-        AsLeftTest
+        AsLeftTest,
+
+        /// <summary>
+        /// Finish without cleaning, repair or adjustment
+        /// </summary>
+        NoCleaningRepairOrAdjustment
     }
 
     /// <summary>

@@ -151,8 +151,9 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro.Report
         }
 
         /// <summary>
-        /// columnIndex is 1-based. The cell key is the column mapping prefix plus "_" plus
-        /// columnIndex, or ANONYM_COLUMN_ plus the index when there is no mapping.
+        /// columnIndex is 1-based. The cell key is the column mapping prefix plus "_" plus the row
+        /// number, as ConverterBinSectionToNamedRow reads it, or ANONYM_COLUMN_ plus the index when
+        /// there is no mapping.
         /// </summary>
         public static void NamedTableCreator_AddCellToLastTableRowOfBinSection(ref BinSection binSelection, int columnIndex, string cellData, bool replaceIfExist = false)
         {
@@ -169,12 +170,10 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro.Report
                 throw new System.Exception(@"The Table must be added first");
 
             string cellKey = binSelection.GetValueAsString(BinReportReader.TableColumnMappingKey + @"_" + columnIndex.ToString(), "");
-            // This key uses the column index, while ConverterBinSectionToNamedRow reads the
-            // mapping prefix plus the row number.
             if (string.IsNullOrEmpty(cellKey))
                 cellKey = @"ANONYM_COLUMN_" + columnIndex.ToString();
             else
-                cellKey = cellKey + "_" + columnIndex.ToString();
+                cellKey = cellKey + "_" + noOfRows.ToString();
 
             string colData = binSelection.GetValueAsString(cellKey, "");
             if (null == colData)
