@@ -1,7 +1,6 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using System.Windows.Threading;
 using PRIRONOR.Lars3.Checkweigher.Communication;
 using PRIRONOR.Lars3.Checkweigher.DeviceData;
 using PRIRONOR.Lars3.Connector;
@@ -12,7 +11,7 @@ namespace PRIRONOR.Lars3.Checkweigher
     public class CheckweigherConnection : IConnection
     {
         private readonly ILogger             _logger = new Logger();
-        private readonly DispatcherTimer     _timer  = new DispatcherTimer();
+        private readonly System.Timers.Timer _timer  = new System.Timers.Timer { AutoReset = false };
         private          Engine              _engine;
         private          string              _sessionToken;
 
@@ -51,7 +50,7 @@ namespace PRIRONOR.Lars3.Checkweigher
         /// <inheritdoc />
         public async Task CloseAsync(CancellationToken cancellationToken)
         {
-            _timer.Tick -= _timer_Tick;
+            _timer.Elapsed -= _timer_Tick;
             _timer.Stop();
             try
             {
@@ -81,8 +80,8 @@ namespace PRIRONOR.Lars3.Checkweigher
         internal void Connect(CancellationToken cancellationToken)
         {
             _engine = new Engine(Configuration.Host, Port);
-            _timer.Tick += _timer_Tick;
-            _timer.Interval = new TimeSpan(0, 0, 0, 0, EventScanInterval);
+            _timer.Elapsed += _timer_Tick;
+            _timer.Interval = EventScanInterval;
             _timer.Start();
         }
 

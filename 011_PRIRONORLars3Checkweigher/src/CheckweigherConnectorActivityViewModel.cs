@@ -21,7 +21,7 @@ namespace PRIRONOR.Lars3.Checkweigher
             ConnectCommand = new DelegateCommand(Connect, CanConnect).ObservesProperty(() => Host).ObservesProperty(() => LocalFilePath);
             _activity.PropertyChanged += _activity_PropertyChanged;
             RegisterProperty<string>(LanConfiguration, nameof(LanConfiguration.Host));
-            RegisterProperty<string>(LanConfiguration, nameof(LanConfiguration.UseLocalDemo));
+            RegisterProperty<bool>(LanConfiguration, nameof(LanConfiguration.UseLocalDemo));
             RegisterProperty<string>(LanConfiguration, nameof(LanConfiguration.LocalFilePath));
         }
 
@@ -48,13 +48,13 @@ namespace PRIRONOR.Lars3.Checkweigher
 
                 switch (_activity.CoreState) 
                 {
-                    case CoreState.Prepared:
-                    case CoreState.Failed:
+                    case CoreState.Ready:
+                    case CoreState.Disconnected:
                         return new Instruction(Properties.CheckweigherConnectorText.ConnectReadyInstruction);
-                    case CoreState.Starting:
+                    case CoreState.LoadingDevice:
                         return new Instruction(PRIRONOR.Lars3.Properties.Text.CoreStateLoadingDevice);
                     case CoreState.Connecting:
-                    case CoreState.Reconnecting:
+                    case CoreState.ScanningForDevice:
                         return new Instruction(PRIRONOR.Lars3.Properties.Text.CoreStateConnecting);
                 }
                 // Unknown state
@@ -136,8 +136,8 @@ namespace PRIRONOR.Lars3.Checkweigher
         {
             get
             {
-                return _activity.CoreState == CoreState.Prepared ||
-                       _activity.CoreState == CoreState.Failed;
+                return _activity.CoreState == CoreState.Ready ||
+                       _activity.CoreState == CoreState.Disconnected;
             }
         }
 
@@ -174,8 +174,8 @@ namespace PRIRONOR.Lars3.Checkweigher
         private bool CanConnect()
         {
             return !HasErrors &&
-                    (_activity.CoreState == CoreState.Prepared ||
-                    _activity.CoreState == CoreState.Failed);
+                    (_activity.CoreState == CoreState.Ready ||
+                    _activity.CoreState == CoreState.Disconnected);
         }
     }
 }

@@ -137,6 +137,16 @@ namespace PRIRONOR.Lars3
       }
     }
 
+    /// <summary>
+    /// Sets one error of the property from a check the view model makes itself.
+    /// </summary>
+    protected void SetError(string propertyName, string error)
+    {
+      _errors[propertyName] = new List<string> { error };
+      ErrorsChanged?.Invoke(this, new DataErrorsChangedEventArgs(propertyName));
+      RaisePropertyChanged(nameof(HasErrors));
+    }
+
     private void ValidateProperty(string propertyName, object value)
     {
       var property = GetType().GetProperty(propertyName);

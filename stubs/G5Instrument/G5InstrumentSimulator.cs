@@ -50,6 +50,12 @@ namespace G5Instrument
         /// </summary>
         public Func<string, string, IDictionary<string, byte[]>> MethodRunner { get; set; }
 
+        /// <summary>
+        /// Whether a method reports Preparing before Running; a family whose program knows only Running and the end
+        /// states turns it off.
+        /// </summary>
+        public bool ReportsPreparing { get; set; } = true;
+
         /// <summary>How long a method runs before it computes its results; it can be cancelled meanwhile.</summary>
         public TimeSpan MethodDuration { get; set; } = TimeSpan.FromMilliseconds(100);
 
@@ -396,7 +402,8 @@ namespace G5Instrument
 
         private async Task RunMethod(SimulatedMethod method)
         {
-            SetState(method, MethodState.Preparing);
+            if (ReportsPreparing)
+                SetState(method, MethodState.Preparing);
             SetState(method, MethodState.Running);
             try
             {

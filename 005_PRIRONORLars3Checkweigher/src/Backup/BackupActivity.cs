@@ -89,7 +89,7 @@ namespace PRIRONOR.Lars3.Checkweigher.Backup
 		protected override Task OnInitializeAsync(CancellationToken cancellationToken)
 		{
 			// Mode is fixed at initialization: device listing only when the core is running.
-			Mode = (_core.CoreState == CoreState.Running ? BackupActivityMode.Device : BackupActivityMode.Import);
+			Mode = (_core.CoreState == CoreState.Connected ? BackupActivityMode.Device : BackupActivityMode.Import);
 			return Task.FromResult(0);
 		}
 

@@ -84,7 +84,7 @@ namespace PRIRONOR.Lars3.Checkweigher.Backup
                     case BackupActivityState.SelectingBackups:
                         // In manual mode the user browses for a folder to import rather than
                         // selecting files, so the selecting state shows a different text.
-                        return _activity.Mode == BackupActivityMode.Manual ? new Instruction(CheckweigherText.BrowseToRepositoryInstruction) : new Instruction(CheckweigherText.SelectFilesToBackupInstruction);
+                        return _activity.Mode == BackupActivityMode.Import ? new Instruction(CheckweigherText.BrowseToRepositoryInstruction) : new Instruction(CheckweigherText.SelectFilesToBackupInstruction);
                     case BackupActivityState.StoringBackups:
                         return new Instruction(CheckweigherText.SavingFilesInstruction);
                     case BackupActivityState.ScanningFailed:
@@ -169,7 +169,7 @@ namespace PRIRONOR.Lars3.Checkweigher.Backup
         /// <summary>
         /// Gets a value indicating if the import directory textbox and button are selectable.
         /// </summary>
-        public bool CanSelectImportDirectory => _activity.Mode == BackupActivityMode.Manual;
+        public bool CanSelectImportDirectory => _activity.Mode == BackupActivityMode.Import;
 
         /// <summary>
         /// Gets a value indicating if there are any backups available for selecting.

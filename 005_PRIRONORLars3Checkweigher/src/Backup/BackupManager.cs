@@ -324,8 +324,9 @@ namespace PRIRONOR.Lars3.Checkweigher.Backup
 
                     var restoreItem = new RestoreItem { Created = ev.TimeStamp, DsmFile = ev.File };
                     // The local file name must match the archive name that CreateBackup produced,
-                    // or the backup is reported as not downloaded.
-                    string file = Path.Combine(LocalDirectory, Path.GetFileName(ev.File));
+                    // or the backup is reported as not downloaded. The DSM path uses backslashes on
+                    // every system.
+                    string file = Path.Combine(LocalDirectory, Path.GetFileName(ev.File.Replace('\\', Path.DirectorySeparatorChar)));
                     restoreItem.LocalFile = file;
                     restoreItem.IsDownloaded = File.Exists(file);
                     restoreItem.Remarks = await GetRemarks(file);

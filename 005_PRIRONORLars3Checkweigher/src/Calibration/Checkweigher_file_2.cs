@@ -246,9 +246,9 @@ namespace PRIRONOR.Lars3.Checkweigher.Calibration
                 {
                     _calibrationManager.Initialize();
                 }, cancellationToken);
-                // Automatic transfer is used only while the core is in Maintenance. Otherwise
+                // Automatic transfer is used only while the core is connected to the checkweigher. Otherwise
                 // orders and results go through exported and imported files.
-                Mode = _core.CoreState == CoreState.Maintenance ? CalibrationActivityMode.AutoSendReceive : CalibrationActivityMode.Manual;
+                Mode = _core.CoreState == CoreState.Connected ? CalibrationActivityMode.AutoSendReceive : CalibrationActivityMode.Manual;
 
                 LoadCalibration();
             }

@@ -1,6 +1,5 @@
 using PRIRONOR.Lars3.Balance;
 using PRIRONOR.Lars3.Balance.DirectConnect;
-using PRIRONOR.Lars3.Balance.StateMachines;
 using PRIRONOR.Lars3.Balance.Weighing;
 using PRIRONOR.Lars3.DirectConnect.v2;
 using PRIRONOR.Lars3.DSM.Arm.V1;

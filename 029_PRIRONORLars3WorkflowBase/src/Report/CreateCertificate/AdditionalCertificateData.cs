@@ -44,6 +44,51 @@ namespace PRIRONOR.Lars3.WorkflowBase.Report.CreateCertificate
         /// Contains remarks
         /// </summary>
         [Display(ResourceType = typeof(WorkflowBaseText), Name = nameof(WorkflowBaseText.RemarksTitle))]
-        Remarks
+        Remarks,
+
+        /// <summary>
+        /// Contains the software version read from the instrument
+        /// </summary>
+        SoftwareVersion,
+
+        /// <summary>
+        /// Contains the hardware version read from the instrument
+        /// </summary>
+        HardwareVersion,
+
+        /// <summary>
+        /// Contains the rack type read from the instrument
+        /// </summary>
+        RackType,
+
+        /// <summary>
+        /// Contains the operating hours read from the instrument
+        /// </summary>
+        OperatingHours,
+
+        /// <summary>
+        /// Contains the last service date read from the instrument
+        /// </summary>
+        LastServiceDate,
+
+        /// <summary>
+        /// Contains whether all required parts were detected, else the missing ones
+        /// </summary>
+        RequiredPartsDetected,
+
+        /// <summary>
+        /// Contains the type the technician entered
+        /// </summary>
+        Type,
+
+        /// <summary>
+        /// Contains the serial number the technician entered
+        /// </summary>
+        SerialNumber,
+
+        /// <summary>
+        /// Contains the instrument software version the technician entered
+        /// </summary>
+        InstrumentSoftwareVersion
     }
 }
