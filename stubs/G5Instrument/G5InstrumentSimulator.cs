@@ -59,6 +59,15 @@ namespace G5Instrument
         /// <summary>How long a method runs before it computes its results; it can be cancelled meanwhile.</summary>
         public TimeSpan MethodDuration { get; set; } = TimeSpan.FromMilliseconds(100);
 
+        /// <summary>How long a method prepares before it runs; it can be cancelled meanwhile.</summary>
+        public TimeSpan PreparationDuration { get; set; } = TimeSpan.Zero;
+
+        /// <summary>
+        /// The state a method reports once its results are written: Finished, or the state an instrument family
+        /// reports instead (a Cellula goes back to Preparing, readying itself for the next run).
+        /// </summary>
+        public MethodState ResultState { get; set; } = MethodState.Finished;
+
         /// <summary>How long the instrument is away after a software update before it dials in again.</summary>
         public TimeSpan RestartDelay { get; set; } = TimeSpan.FromMilliseconds(200);
 
@@ -389,7 +398,7 @@ namespace G5Instrument
             lock (_sync)
             {
                 RequireSession();
-                if (_methods.Values.Any(m => m.State == MethodState.Preparing || m.State == MethodState.Running))
+                if (_methods.Values.Any(m => !m.Ended))
                     throw new InvalidOperationException("A method is already running.");
                 if (string.IsNullOrWhiteSpace(text))
                     throw new InvalidOperationException("The method is empty.");
@@ -404,9 +413,10 @@ namespace G5Instrument
         {
             if (ReportsPreparing)
                 SetState(method, MethodState.Preparing);
-            SetState(method, MethodState.Running);
             try
             {
+                await Task.Delay(PreparationDuration, method.Cancel.Token);
+                SetState(method, MethodState.Running);
                 await Task.Delay(MethodDuration, method.Cancel.Token);
                 var runner = MethodRunner ?? DescribeMethod;
                 var results = runner(method.Text, method.Comment ?? string.Empty);
@@ -419,19 +429,26 @@ namespace G5Instrument
                         method.Results.Add(result.Key);
                     }
                     method.Error = MethodError.None;
+                    method.Ended = true;
                 }
-                SetState(method, MethodState.Finished);
+                SetState(method, ResultState);
             }
             catch (OperationCanceledException)
             {
                 lock (_sync)
+                {
                     method.Error = MethodError.Cancelled;
+                    method.Ended = true;
+                }
                 SetState(method, MethodState.CANCELLED);
             }
             catch (Exception)
             {
                 lock (_sync)
+                {
                     method.Error = MethodError.Failed;
+                    method.Ended = true;
+                }
                 SetState(method, MethodState.FAILED);
             }
         }
@@ -537,6 +554,9 @@ namespace G5Instrument
             public MethodState State { get; set; } = MethodState.Idle;
 
             public MethodError Error { get; set; } = MethodError.None;
+
+            /// <summary>True once the method finished, failed or was cancelled.</summary>
+            public bool Ended { get; set; }
 
             public List<string> Results { get; } = new List<string>();
 

@@ -9,8 +9,8 @@ namespace PRIRONOR.Lars3.Localization
 {
   /// <summary>
   /// Turns a text key into the text of the current culture. A key is "Prefix:Name": Prefix is the full name of a
-  /// resource class, or the short name of one (the "Aquarius" of AquariusText); a key that names no resource
-  /// comes back as it is.
+  /// resource class, or the short name of one (the "Aquarius" of AquariusText, the "Balance" of
+  /// Balance.Properties.Text; "Base" is the framework's own Text); a key that names no resource comes back as it is.
   /// </summary>
   public static class LocalizationManager
   {
@@ -32,7 +32,8 @@ namespace PRIRONOR.Lars3.Localization
       var assembly = typeof(LocalizationManager).Assembly;
       var name = assembly.GetManifestResourceNames()
         .Select(n => n.Substring(0, n.Length - ".resources".Length))
-        .FirstOrDefault(n => n == prefix || n.EndsWith("." + prefix + "Text"));
+        .FirstOrDefault(n => n == prefix || n.EndsWith("." + prefix + "Text") || n.EndsWith("." + prefix + ".Properties.Text")
+          || (prefix == "Base" && n == "PRIRONOR.Lars3.Properties.Text"));
       return name == null ? null : new ResourceManager(name, assembly);
     }
   }

@@ -49,6 +49,10 @@ namespace PRIRONOR.Lars3.Properties {
             get { return ResourceManager.GetString("ArgumentExceptionCannotBeEmpty", resourceCulture); }
         }
 
+        public static string ArgumentExceptionInputNotValid {
+            get { return ResourceManager.GetString("ArgumentExceptionInputNotValid", resourceCulture); }
+        }
+
         public static string ArgumentExceptionMaxCharacters {
             get { return ResourceManager.GetString("ArgumentExceptionMaxCharacters", resourceCulture); }
         }
@@ -193,6 +197,10 @@ namespace PRIRONOR.Lars3.Properties {
             get { return ResourceManager.GetString("ConfirmResultAndClickFinishToEndTheTask", resourceCulture); }
         }
 
+        public static string Connect {
+            get { return ResourceManager.GetString("Connect", resourceCulture); }
+        }
+
         public static string ConnectionAttemptError {
             get { return ResourceManager.GetString("ConnectionAttemptError", resourceCulture); }
         }
@@ -243,6 +251,10 @@ namespace PRIRONOR.Lars3.Properties {
 
         public static string DeviceNotinDSMReportNotPossible {
             get { return ResourceManager.GetString("DeviceNotinDSMReportNotPossible", resourceCulture); }
+        }
+
+        public static string Disconnect {
+            get { return ResourceManager.GetString("Disconnect", resourceCulture); }
         }
 
         public static string DisconnectConfirmationMessage {
@@ -301,8 +313,16 @@ namespace PRIRONOR.Lars3.Properties {
             get { return ResourceManager.GetString("FunctionalTestReportTitle", resourceCulture); }
         }
 
+        public static string FunctionalTestsTitle {
+            get { return ResourceManager.GetString("FunctionalTestsTitle", resourceCulture); }
+        }
+
         public static string GenerateReport {
             get { return ResourceManager.GetString("GenerateReport", resourceCulture); }
+        }
+
+        public static string HardwareVersion {
+            get { return ResourceManager.GetString("HardwareVersion", resourceCulture); }
         }
 
         public static string InstrumentBusyError {

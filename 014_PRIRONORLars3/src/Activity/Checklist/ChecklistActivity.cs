@@ -39,7 +39,7 @@ namespace PRIRONOR.Lars3.Activity.Checklist
     public ChecklistActivityState State
     {
       get { return _state; }
-      protected set
+      set
       {
         if (value != _state)
         {

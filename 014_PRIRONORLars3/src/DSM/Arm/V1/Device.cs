@@ -10,6 +10,8 @@ namespace PRIRONOR.Lars3.DSM.Arm.V1
 
     public string CustomerId { get; set; }
 
+    public string SoftwareVersion { get; set; }
+
     public string SerialNumber { get; set; }
 
     public string ModelName { get; set; }
