@@ -16,7 +16,19 @@ namespace PRIRONOR.Lars3
   {
     TestSettings,
     Measurements,
-    OverAllResults
+    OverAllResults,
+    OverallResult,
+    TestSettingsId,
+    SettingsTable,
+    MeasurementTable,
+    ResultTable,
+    ResultsId,
+    OverallResultsId,
+    SeriesResultsTable,
+    ResultsSeriesTable,
+    TableWeightValues,
+    TableMeasurements,
+    TableResultValues
   }
 
   #endregion // report item ids

@@ -21,6 +21,8 @@ namespace PRIRONOR.Lars3
     private readonly Dictionary<string, List<string>> _errors = new Dictionary<string, List<string>>();
     private readonly Dictionary<string, Func<object>> _fromModel = new Dictionary<string, Func<object>>();
     private readonly Dictionary<string, Action<object>> _toModel = new Dictionary<string, Action<object>>();
+    private readonly Dictionary<string, Tuple<string, Type>> _dependencies = new Dictionary<string, Tuple<string, Type>>();
+    private bool _checkingDependency;
 
     public event EventHandler<DataErrorsChangedEventArgs> ErrorsChanged;
 
@@ -81,6 +83,16 @@ namespace PRIRONOR.Lars3
       _fromModel[propertyName] = () => toView((TModel)property.GetValue(model));
       _toModel[propertyName] = value => property.SetValue(model, toModel((TView)value));
       _values[propertyName] = _fromModel[propertyName]();
+    }
+
+    /// <summary>
+    /// Ties two registered properties together: an exception of the given type from the model's setter of one is
+    /// reported against both, and a valid value of one checks the other again.
+    /// </summary>
+    protected void RegisterPropertyDependency(string first, string second, Type exceptionType)
+    {
+      _dependencies[first] = Tuple.Create(second, exceptionType);
+      _dependencies[second] = Tuple.Create(first, exceptionType);
     }
 
     /// <summary>
@@ -153,6 +165,7 @@ namespace PRIRONOR.Lars3
       if (property == null)
         return;
       var results = new List<ValidationResult>();
+      Exception modelError = null;
       Validator.TryValidateProperty(value, new ValidationContext(this) { MemberName = propertyName }, results);
       if (results.Count == 0 && _toModel.TryGetValue(propertyName, out var toModel))
       {
@@ -162,15 +175,38 @@ namespace PRIRONOR.Lars3
         }
         catch (Exception exception)
         {
-          results.Add(new ValidationResult((exception.InnerException ?? exception).Message));
+          modelError = exception.InnerException ?? exception;
+          results.Add(new ValidationResult(modelError.Message));
         }
       }
+      SetErrors(propertyName, results.Select(r => r.ErrorMessage).ToList());
+
+      // A dependent property shares an error of the registered kind, and is checked again once this one is valid.
+      if (!_checkingDependency && _dependencies.TryGetValue(propertyName, out var dependency))
+      {
+        _checkingDependency = true;
+        try
+        {
+          if (modelError != null && dependency.Item2.IsInstanceOfType(modelError))
+            SetErrors(dependency.Item1, new List<string> { modelError.Message });
+          else if (modelError == null && _values.TryGetValue(dependency.Item1, out var other))
+            ValidateProperty(dependency.Item1, other);
+        }
+        finally
+        {
+          _checkingDependency = false;
+        }
+      }
+    }
+
+    private void SetErrors(string propertyName, List<string> errors)
+    {
       var had = _errors.ContainsKey(propertyName);
-      if (results.Count > 0)
-        _errors[propertyName] = results.Select(r => r.ErrorMessage).ToList();
+      if (errors.Count > 0)
+        _errors[propertyName] = errors;
       else
         _errors.Remove(propertyName);
-      if (had || results.Count > 0)
+      if (had || errors.Count > 0)
       {
         ErrorsChanged?.Invoke(this, new DataErrorsChangedEventArgs(propertyName));
         RaisePropertyChanged(nameof(HasErrors));

@@ -23,7 +23,7 @@ namespace PRIRONOR.Lars3.WorkflowBase.CustomerReportFileHandler
     private readonly ICore _core;
     private readonly IArmService _armService;
 
-    private readonly string OutputPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), @"Synerex Alnolor\LARS III\Export");
+    private readonly string OutputPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "PelnoTro", "LARS III", "Export");
 
     public CustomerReportBaseFileHandler(ICore core, IArmService armService)
     {
