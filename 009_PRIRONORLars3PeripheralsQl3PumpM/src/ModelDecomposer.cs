@@ -1,6 +1,5 @@
 using Balance = PRIRONOR.Lars3.Balance;
 using System.Runtime.CompilerServices;
-using PRIRONOR.Lars3.License;
 
 namespace PRIRONOR.Lars3.Peripherals.Ql3PumpModule
 {

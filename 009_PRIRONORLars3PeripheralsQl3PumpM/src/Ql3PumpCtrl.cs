@@ -3,8 +3,6 @@ using System.Globalization;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using PRIRONOR.Lars3.Framework;
-using ViewModel = PRIRONOR.Lars3.Framework.ViewModel;
 using Sics = PRIRONOR.Lars3.Sics;
 using PRIRONOR.Lars3.Sics;
 

@@ -11,7 +11,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Testing.TestingBalanceUserInterface;
+using PRIRONOR.Lars3.Testing.TestingBalanceUserInterface;
 using static System.Runtime.CompilerServices.RuntimeHelpers;
 
 namespace PRIRONOR.Lars3.Peripherals.Ql3PumpModule
@@ -58,7 +58,7 @@ namespace PRIRONOR.Lars3.Peripherals.Ql3PumpModule
         /// <param name="sicsClient"></param>
         /// <param name="core"></param>
         public Ql3PumpModuleTestActivity(IRecordService recordService, ISicsClient sicsClient, ICore core)
-            : base(ChecklistActivityState.Verification, recordService)
+            : base(ChecklistActivityState.Started, recordService)
         {
             // The controller shares the activity's cancellation source, so cancelling the activity
             // also cancels pending pump commands.
@@ -175,9 +175,9 @@ namespace PRIRONOR.Lars3.Peripherals.Ql3PumpModule
         {
             return new IChecklistItemOption[]
             {
-                new ChecklistItemOption { Name = Text.ChecklistResultPass, RelatedResult = ExecutorResult.Pass },
-                new ChecklistItemOption { Name = Text.ChecklistResultFail, RelatedResult = ExecutorResult.Fail },
-                new ChecklistItemOption { Name = Text.NA, RelatedResult = ExecutorResult.Undefined },
+                new ChecklistItemOption { Name = Text.ChecklistResultPass, RelatedResult = ExecutorResult.Passed },
+                new ChecklistItemOption { Name = Text.ChecklistResultFail, RelatedResult = ExecutorResult.Failed },
+                new ChecklistItemOption { Name = Text.NA, RelatedResult = ExecutorResult.NotAvailable },
             };
         }
         protected override void OnReset()
@@ -383,13 +383,13 @@ namespace PRIRONOR.Lars3.Peripherals.Ql3PumpModule
                     // here besides the step results.
                     if (!HasProblems() && TestWasSuccsessful())
                     {
-                        SetResult(ExecutorResult.Pass);
+                        SetResult(ExecutorResult.Passed);
                         Ql3PumpModuleTestState = Ql3PumpModuleTestState.TestPassedState;
                     }
                     else
                     {
                         Ql3PumpModuleTestState = Ql3PumpModuleTestState.TestFailedState;
-                        SetResult(ExecutorResult.Fail);
+                        SetResult(ExecutorResult.Failed);
                     }
                 }
             }
@@ -531,13 +531,13 @@ namespace PRIRONOR.Lars3.Peripherals.Ql3PumpModule
                     DeviceMessage = _ql3PumpCtrl.DeviceMessage;
                     // Error and leakage record a fail right away, independent of the running
                     // sequence.
-                    SetResult(ExecutorResult.Fail);
+                    SetResult(ExecutorResult.Failed);
                     break;
 
                 case Ql3PumpCtrlState.LeakageErrorState:
                     Ql3PumpModuleTestState = Ql3PumpModuleTestState.LeakageErrorState;
                     DeviceMessage = _ql3PumpCtrl.DeviceMessage;
-                    SetResult(ExecutorResult.Fail);
+                    SetResult(ExecutorResult.Failed);
                     break;
 
                 case Ql3PumpCtrlState.OverPressureState:
@@ -570,13 +570,13 @@ namespace PRIRONOR.Lars3.Peripherals.Ql3PumpModule
             Ql3PumpModuleTestState = Ql3PumpModuleTestState.FinishState;
             // Finishing always reports Pass to the base class; the pass or fail outcome lives in
             // the checklist options.
-            Result = ExecutorResult.Pass;
+            Result = ExecutorResult.Passed;
             await base.Finish();
         }
         protected override async Task OnActivateAsync(CancellationToken cancellationToken)
         {
             // The test needs the core in the weighing state; otherwise activation is refused.
-            if (_core.CoreState != CoreState.Weighing)
+            if (_core.CoreState != CoreState.Connected)
             {
                 throw new ConnectionRequiredException();
             }

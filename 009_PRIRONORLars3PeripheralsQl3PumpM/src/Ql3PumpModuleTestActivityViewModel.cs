@@ -5,13 +5,9 @@ using System.ComponentModel;
 using System.Globalization;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Activity.Checklist;
-using PRIRONOR.Lars3.Activity.Common.Checklist;
 using PRIRONOR.Lars3.Connector;
-using PRIRONOR.Lars3.Media;
 using PRIRONOR.Lars3.Peripherals.Properties;
-using PRIRONOR.Lars3.Session;
 using PRIRONOR.Lars3.Style.Controls;
-using PRIRONOR.Lars3.Utilities;
 using Prism.Commands;
 using Text = PRIRONOR.Lars3.Properties.Text;
 
@@ -123,7 +119,7 @@ namespace PRIRONOR.Lars3.Peripherals.Ql3PumpModule {
         /// releasing.
         /// </summary>
         private bool CanDo() {
-            var r = (Ql3PumpModuleTestState == Ql3PumpModuleTestState.StartState)
+            var r = (Ql3PumpModuleTestState == Ql3PumpModuleTestState.ReadyState)
                 || Ql3PumpModuleTestState == Ql3PumpModuleTestState.ErrorState
                 || Ql3PumpModuleTestState == Ql3PumpModuleTestState.LeakageErrorState
                 || Ql3PumpModuleTestState == Ql3PumpModuleTestState.OverPressureState

@@ -78,6 +78,7 @@ namespace PRIRONOR.Lars3.Shell
                 x.For<IEventNotifier>().Use(EventNotifier);
                 x.For<IDsmService>().Use(DsmService);
                 x.For<IArmService>().Use(ArmService);
+                x.For<DSM.PsdFile.V1.IPsdFileService>().Use(new PsdFileServiceStandIn((ArmServiceStandIn)ArmService));
                 x.For<IFileStore>().Use<FileStore>();
                 x.For<IRecordService>().Use<RecordService>().Singleton();
                 x.For<IDriverManager>().Use<DriverManager>();

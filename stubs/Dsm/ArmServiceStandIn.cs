@@ -29,6 +29,11 @@ namespace Stubs.Dsm
     }
 
     /// <summary>
+    /// The database the service works on (the file service stand-in shares it).
+    /// </summary>
+    internal DsmDatabase Database => _database;
+
+    /// <summary>
     /// Local folder the database client copies a tool's downloads to; tools without an entry use
     /// DefaultDownloadFolder.
     /// </summary>

@@ -11,11 +11,9 @@ using PRIRONOR.Lars3.Activity;
 using PRIRONOR.Lars3.Balance.BaseClasses.TypeData;
 using PRIRONOR.Lars3.Balance.ToleranceProfile;
 using PRIRONOR.Lars3.Balance.Weighing;
-using PRIRONOR.Lars3.Configuration.ScaleManager.SystemResource;
 using PRIRONOR.Lars3.Balance.MinWeigh;
 using PRIRONOR.Lars3.Balance.Properties;
 using PRIRONOR.Lars3.Connector;
-using PRIRONOR.Lars3.ContextManager;
 using PRIRONOR.Lars3.Localization;
 using PRIRONOR.Lars3.Logging;
 using PRIRONOR.Lars3.Record;
@@ -268,7 +266,7 @@ namespace PRIRONOR.Lars3.Balance.Calibration
         }
         protected override async Task OnInitializeAsync(CancellationToken cancellationToken)
         {
-            if (_core.CoreState != CoreState.Operation) throw new ConnectionRequiredException();
+            if (_core.CoreState != CoreState.Connected) throw new ConnectionRequiredException();
 
             BalanceMode balanceMode;
 

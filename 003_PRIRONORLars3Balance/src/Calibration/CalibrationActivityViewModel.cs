@@ -845,7 +845,7 @@ namespace PRIRONOR.Lars3.Balance.Calibration
         {
             // Every proceed step needs a connected balance. Offline, the user is asked to connect
             // and the state does not change.
-            if (_core.CoreState != CoreState.Online)
+            if (_core.CoreState != CoreState.Connected)
             {
                 _eventNotifier.Publish(new ConnectionRequiredEvent());
                 return;

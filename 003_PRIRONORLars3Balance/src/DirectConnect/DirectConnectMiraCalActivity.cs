@@ -9,7 +9,6 @@ using PRIRONOR.Lars3.DSM.Arm.V1;
 using PRIRONOR.Lars3.Logging;
 using PRIRONOR.Lars3.Record;
 using PRIRONOR.Lars3.Style.Converter;
-using PRIRONOR.Lars3.Style.Values;
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
@@ -375,7 +374,7 @@ namespace PRIRONOR.Lars3.Balance.DirectConnect
         /// </summary>
         protected override async Task OnInitializeAsync(CancellationToken cancellationToken)
         {
-            if (_core.CoreState != CoreState.ControllerConnected)
+            if (_core.CoreState != CoreState.Connected)
             {
                 throw new ConnectionRequiredException();
             }
@@ -551,7 +550,7 @@ namespace PRIRONOR.Lars3.Balance.DirectConnect
             State = (SerialNumberStatus == VerifyStatus.Fail ||
                 InstrumentTypeStatus == VerifyStatus.Fail ||
                 MeasurementUnitStatus == VerifyStatus.Fail ||
-                WeightStatus != LoadRange.InRange)
+                WeightStatus != LoadRange.Normal)
 
                 ?
 
@@ -722,7 +721,7 @@ namespace PRIRONOR.Lars3.Balance.DirectConnect
                         AsyncReq = AsyncRequest.None;
                         _eventNotifier.Publish(new ConnectionRequiredEvent());
 
-                        if (_core.CoreState == CoreState.ControllerConnected)
+                        if (_core.CoreState == CoreState.Connected)
                         {
                             ConnectionStatus = VerifyStatus.Pass;
                             if (State == DirectConnectMiraCalState.ServiceIssueFoundServiceActive)
@@ -755,7 +754,7 @@ namespace PRIRONOR.Lars3.Balance.DirectConnect
 
         protected virtual async Task RunStateMachine(CancellationToken cancellationToken)
         {
-            if (_core.CoreState == CoreState.ControllerConnected)
+            if (_core.CoreState == CoreState.Connected)
             {
                 if (State == DirectConnectMiraCalState.Verifying || State==DirectConnectMiraCalState.VerificationFailed || State == DirectConnectMiraCalState.AwaitingServiceStart)
                 {

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Activity;
-using PRIRONOR.Lars3.Common;
 using PRIRONOR.Lars3.Logging;
 using Prism.Events;
 using PRIRONOR.Lars3.Balance.Properties;

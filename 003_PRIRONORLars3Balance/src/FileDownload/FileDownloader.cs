@@ -1,5 +1,4 @@
 using PRIRONOR.Lars3.DSM.Arm.V1;
-using PRIRONOR.Lars3.DSM.Client;
 using PRIRONOR.Lars3.DSM.PsdFile.V1;
 using System;
 using System.IO;

@@ -7,7 +7,7 @@ namespace PRIRONOR.Lars3.Balance.Inspection
     using System.Threading.Tasks;
     using Activity;
     using Localization;
-    using Record;
+    using PRIRONOR.Lars3.Record;
 
     /// <summary>
     /// Reads the instrument's usage counters, lets the user mark which to reset, resets the marked

@@ -5,7 +5,7 @@ namespace PRIRONOR.Lars3.Balance.Inspection
     using System.Threading.Tasks;
     using Activity;
     using Connector;
-    using Record;
+    using PRIRONOR.Lars3.Record;
     using Text = Properties.Text;
 
     /// <summary>
@@ -203,7 +203,7 @@ namespace PRIRONOR.Lars3.Balance.Inspection
                 throw;
             }
 
-            this.Result = ExecutorResult.Successful;
+            this.Result = ExecutorResult.Passed;
             this.State = NextBatteryChangeState.Finished;
             this.RaiseCompleted();
         }

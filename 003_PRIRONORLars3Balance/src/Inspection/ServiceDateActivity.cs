@@ -128,7 +128,7 @@ namespace PRIRONOR.Lars3.Balance.Inspection
         /// </summary>
         protected override Task OnActivateAsync(CancellationToken cancellationToken)
         {
-            if (_core.CoreState != CoreState.Running)
+            if (_core.CoreState != CoreState.Connected)
             {
                 throw new ConnectionRequiredException();
             }
@@ -163,7 +163,7 @@ namespace PRIRONOR.Lars3.Balance.Inspection
             _recordService.AppendPart(result);
             _recordService.FinishRecord();
 
-            Result = ExecutorResult.Success;
+            Result = ExecutorResult.Passed;
             RaiseCompleted();
         }
 

@@ -178,7 +178,7 @@ namespace PRIRONOR.Lars3.Balance.Inspection
                 throw;
             }
 
-            Result = ExecutorResult.Success;
+            Result = ExecutorResult.Passed;
             RaiseCompleted();
         }
 

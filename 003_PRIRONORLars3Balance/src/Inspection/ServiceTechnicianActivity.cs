@@ -114,7 +114,7 @@ namespace PRIRONOR.Lars3.Balance.Inspection
             _recordService.AppendPart(result);
             _recordService.FinishRecord();
 
-            Result = ExecutorResult.Success;
+            Result = ExecutorResult.Passed;
             RaiseCompleted();
         }
 

@@ -13,7 +13,6 @@ using PRIRONOR.Lars3.Connector;
 using PRIRONOR.Lars3.DSM.Arm.V1;
 using PRIRONOR.Lars3.Logging;
 using PRIRONOR.Lars3.Record;
-using PRIRONOR.Lars3.TEA;
 using Text = PRIRONOR.Lars3.Balance.Properties.Text;
 
 
@@ -310,7 +309,7 @@ namespace PRIRONOR.Lars3.Balance.LoadData
                         // The restart runs only after every command has been sent.
                         await RestartBalance().ConfigureAwait(false);
 
-                        Result = ExecutorResult.Ok;
+                        Result = ExecutorResult.Passed;
                         State = LoadCellDataState.FileLoadedToDevice;
                     }
                     catch (Exception exception)
@@ -319,12 +318,12 @@ namespace PRIRONOR.Lars3.Balance.LoadData
 
                         if (isFileLoaded)
                         {
-                            Result = ExecutorResult.Ok;
+                            Result = ExecutorResult.Passed;
                             State = LoadCellDataState.FileLoadedToDevice;
                         }
                         else
                         {
-                            Result = ExecutorResult.Error;
+                            Result = ExecutorResult.Failed;
                             State = LoadCellDataState.NotPossibleToContinue;
                         }
                     }

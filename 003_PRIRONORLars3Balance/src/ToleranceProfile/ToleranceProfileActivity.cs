@@ -14,7 +14,6 @@ using PRIRONOR.Lars3.Balance.Weighing;
 using PRIRONOR.Lars3.Record;
 using PRIRONOR.Lars3.Balance.Properties;
 using System.Globalization;
-using PRIRONOR.Lars3.Balance.MasterData;
 using PRIRONOR.Lars3.Balance.BaseClasses.TypeData;
 using PRIRONOR.Lars3.Logging;
 using PRIRONOR.Lars3.Connector;
@@ -274,7 +273,7 @@ namespace PRIRONOR.Lars3.Balance.ToleranceProfile
         /// </summary>
         protected override async Task OnInitializeAsync(CancellationToken cancellationToken)
         {
-            if (_core.CoreState != CoreState.Ready)
+            if (_core.CoreState != CoreState.Connected)
             {
                 throw new ConnectionRequiredException();
             }
@@ -283,7 +282,7 @@ namespace PRIRONOR.Lars3.Balance.ToleranceProfile
 
         protected override async Task OnActivatedAsync(CancellationToken cancellationToken)
         {
-            if (_core.CoreState != CoreState.Ready)
+            if (_core.CoreState != CoreState.Connected)
             {
                 throw new ConnectionRequiredException();
             }

@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using PRIRONOR.Lars3.Localization;
 
 namespace PRIRONOR.Lars3.Balance.Weighing
 {
@@ -383,6 +386,16 @@ namespace PRIRONOR.Lars3.Balance.Weighing
         default:
           return Unit.Unsupported;
       }
+    }
+
+    /// <summary>
+    /// The translation keys of the given units.
+    /// </summary>
+    /// <param name="units">The units.</param>
+    /// <returns>One key per unit, in the same order.</returns>
+    public static string[] GetKeys(this IEnumerable<Unit> units)
+    {
+      return units.Select(unit => EnumToTranslatableKey.GetKey(unit)).ToArray();
     }
 
     /// <summary>

@@ -14,5 +14,15 @@ namespace PRIRONOR.Lars3.Balance.Weighing
     /// Gets the boolean information if the scale is stable in that moment.
     /// </summary>
     bool IsStable { get; }
+
+    /// <summary>
+    /// Gets the scale's current displayed <see cref="Unit"/>.
+    /// </summary>
+    Unit DisplayUnit { get; }
+
+    /// <summary>
+    /// Gets the load range.
+    /// </summary>
+    LoadRange LoadRange { get; }
   }
 }

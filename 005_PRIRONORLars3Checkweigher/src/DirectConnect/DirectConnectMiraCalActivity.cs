@@ -175,25 +175,25 @@ namespace PRIRONOR.Lars3.Checkweigher.DirectConnect
                 switch (mprSettings.MassUnitOfMeasure)
                 {
                     case MassUnitOfMeasure.Grams:
-                        UnitDsm = Unit.Grams;
+                        UnitDsm = Unit.Gram;
                         break;
                     case MassUnitOfMeasure.Kilograms:
-                        UnitDsm = Unit.Kilograms;
+                        UnitDsm = Unit.Kilogram;
                         break;
                     case MassUnitOfMeasure.Pounds:
-                        UnitDsm = Unit.Pounds;
+                        UnitDsm = Unit.Pound;
                         break;
                     case MassUnitOfMeasure.Ounces:
-                        UnitDsm = Unit.Ounces;
+                        UnitDsm = Unit.Ounce;
                         break;
                     case MassUnitOfMeasure.Grains:
-                        UnitDsm = Unit.Grains;
+                        UnitDsm = Unit.Grain;
                         break;
                     case MassUnitOfMeasure.UsTons:
-                        UnitDsm = Unit.UsTons;
+                        UnitDsm = Unit.Unsupported;
                         break;
                     case MassUnitOfMeasure.LongTons:
-                        UnitDsm = Unit.LongTons;
+                        UnitDsm = Unit.Unsupported;
                         break;
                     default:
                         // Any unlisted mass unit maps to Unit.None, which will then not match a

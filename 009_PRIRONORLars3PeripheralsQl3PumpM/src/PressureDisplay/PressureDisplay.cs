@@ -93,7 +93,7 @@ namespace PRIRONOR.Lars3.Peripherals.Ql3PumpModule.PressureDisplay {
         /// the tool has started.
         /// </summary>
         public Task Start(CancellationToken cancellationToken) {
-            ToolState = ToolState.Running;
+            ToolState = ToolState.Started;
             _cancellationTokenSource = new CancellationTokenSource();
             PollPressure();
 
@@ -108,11 +108,11 @@ namespace PRIRONOR.Lars3.Peripherals.Ql3PumpModule.PressureDisplay {
         }
 
         private async Task PollPressure() {
-            while (ToolState == ToolState.Running) {
+            while (ToolState == ToolState.Started) {
                 try {
-                    // Only Online and Offline lead to a read; after the first success the state is
-                    // DisplayingPressure, so later loops clear the values instead of reading.
-                    if (State == PressureDisplayState.Online || State == PressureDisplayState.Offline) {
+                    // Both states lead to a read: the first success turns Offline into
+                    // DisplayingPressure, and a failure turns it back to Offline.
+                    if (State == PressureDisplayState.DisplayingPressure || State == PressureDisplayState.Offline) {
                         // start timer -> triggers when polling takes more than OfflineTimeout ms -> display as offline
                         _timer.Change(OfflineTimeout, Timeout.Infinite);
                         CurrentPressure = await GetActPressure();

@@ -149,7 +149,7 @@ namespace PRIRONOR.Lars3.Peripherals.Ql3PumpModule.SerialNumber {
                 _recordService.AppendPart(result);
                 _recordService.FinishRecord();
 
-                Result = ExecutorResult.Success;
+                Result = ExecutorResult.Passed;
                 State = SerialNumberState.Finished;
                 RaiseCompleted();
             }

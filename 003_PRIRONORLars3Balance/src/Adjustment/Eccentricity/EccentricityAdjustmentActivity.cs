@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using PRIRONOR.Lars3.Balance.AdditionalCalibration;
 using PRIRONOR.Lars3.Balance.BaseClasses;
 using PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity;
 using PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity.Adjustment;
@@ -22,6 +21,8 @@ namespace PRIRONOR.Lars3.Balance.Adjustment.Eccentricity
         private readonly ICore _core;
         private readonly IBalance _balance;
         private readonly IMediaManager _mediaManager;
+
+        public override string Name => Ude.EccentricityAdjustmentTitle;
 
         private readonly EccentricityAdjustmentBaseSettings _settings = new EccentricityAdjustmentBaseSettings();
 
@@ -199,7 +200,7 @@ namespace PRIRONOR.Lars3.Balance.Adjustment.Eccentricity
                         await CreateRecord(cancellationToken);
                         PendingIssueProvider.ClearIssues();
                         _testResult.Reset(_settings.Tolerance, _settings.NumberOfTestsRequested);
-                        Result = ExecutorResult.None;
+                        Result = ExecutorResult.NotAvailable;
                         ErrorState = ErrorState.NoError;
                     }
                     State = EccentricityState.AwaitingSettingsConfirmation;
@@ -210,7 +211,7 @@ namespace PRIRONOR.Lars3.Balance.Adjustment.Eccentricity
                 // On any failure, including cancellation, the results and settings are reset
                 // before the exception is rethrown. InstrumentBusy is shown only for failures that
                 // are not cancellations.
-                Result = ExecutorResult.Aborted;
+                Result = ExecutorResult.Canceled;
                 ResetInternal();
                 State = EccentricityState.AwaitingSettingsConfirmation;
                 if (!(e is OperationCanceledException))
@@ -360,7 +361,7 @@ namespace PRIRONOR.Lars3.Balance.Adjustment.Eccentricity
                         _settings.SetMeasurementUnit(weight.DisplayUnit);
                     }
                 }
-                else if ((weight.Reading != null && weight.LoadRange == LoadRange.OnPan)
+                else if ((weight.Reading != null && weight.LoadRange == LoadRange.Normal)
                          || State == EccentricityState.SwitchingMode
                          || State == EccentricityState.AwaitingApprovedModeSwitch
                          || State == EccentricityState.AwaitingWeightTakeoverRequestCenterReference)
@@ -417,13 +418,13 @@ namespace PRIRONOR.Lars3.Balance.Adjustment.Eccentricity
                         }
                         catch (ConnectorException)
                         {
-                            Result = ExecutorResult.Aborted;
+                            Result = ExecutorResult.Canceled;
                             State = EccentricityState.ReadyToFinish;
                             break;
                         }
                         catch (OperationCanceledException)
                         {
-                            Result = ExecutorResult.Aborted;
+                            Result = ExecutorResult.Canceled;
                             State = EccentricityState.Finished;
                             RaiseCompleted();
                             break;
@@ -461,13 +462,13 @@ namespace PRIRONOR.Lars3.Balance.Adjustment.Eccentricity
                         }
                         catch (ConnectorException)
                         {
-                            Result = ExecutorResult.Aborted;
+                            Result = ExecutorResult.Canceled;
                             State = EccentricityState.ReadyToFinish;
                             break;
                         }
                         catch (OperationCanceledException)
                         {
-                            Result = ExecutorResult.Aborted;
+                            Result = ExecutorResult.Canceled;
                             State = EccentricityState.ReadyToFinish;
                             break;
                         }
@@ -550,7 +551,7 @@ namespace PRIRONOR.Lars3.Balance.Adjustment.Eccentricity
                             }
                             else
                             {
-                                Result = (_testResult.TestResult == TestResult.Passed) ? ExecutorResult.Success : ExecutorResult.Failure;
+                                Result = (_testResult.TestResult == TestResult.Passed) ? ExecutorResult.Passed : ExecutorResult.Failed;
                                 State = EccentricityState.ReadyToFinish;
                             }
                         }
@@ -593,7 +594,7 @@ namespace PRIRONOR.Lars3.Balance.Adjustment.Eccentricity
                         }
                         else
                         {
-                            Result = (_testResult.TestResult == TestResult.Passed) ? ExecutorResult.Success : ExecutorResult.Failure;
+                            Result = (_testResult.TestResult == TestResult.Passed) ? ExecutorResult.Passed : ExecutorResult.Failed;
                             State = EccentricityState.ReadyToFinish;
                         }
                     }
@@ -665,7 +666,7 @@ namespace PRIRONOR.Lars3.Balance.Adjustment.Eccentricity
 
             _testResult.Reset(_settings.Tolerance, _settings.NumberOfTestsRequested);
 
-            Result = ExecutorResult.None;
+            Result = ExecutorResult.NotAvailable;
 
             ErrorState = ErrorState.NoError;
         }

@@ -127,7 +127,7 @@ namespace PRIRONOR.Lars3.Balance.Adjustment.FactoryZero
 
         protected override async Task OnInitializeAsync(CancellationToken cancellationToken)
         {
-            if (_core.CoreState != CoreState.Running)
+            if (_core.CoreState != CoreState.Connected)
             {
                 throw new ConnectionRequiredException();
             }
@@ -157,7 +157,7 @@ namespace PRIRONOR.Lars3.Balance.Adjustment.FactoryZero
             }
 
             _asyncRequest = AsyncRequest.None;
-            Result = ExecutorResult.None;
+            Result = ExecutorResult.NotAvailable;
             ErrorState = ErrorState.NoError;
             // Starts at zero so the WaitAsync below blocks until Finish, Repeat, Reset or
             // OnDeactivate releases it.
@@ -181,7 +181,7 @@ namespace PRIRONOR.Lars3.Balance.Adjustment.FactoryZero
 
                     // These results take ReadyToFinish through NewStateHandler; other recoverable
                     // results set it directly. Both paths reach the same state.
-                    if (Result == ExecutorResult.Successful || Result == ExecutorResult.Skipped || Result == ExecutorResult.UnsuccessfulUnrecoverable || (Result == ExecutorResult.UnsuccessfulRecoverable && _adjustment.ErrorType() == EErrorType.Failed))
+                    if (Result == ExecutorResult.Passed || Result == ExecutorResult.NotAvailable || Result == ExecutorResult.Failed || (Result == ExecutorResult.Failed && _adjustment.ErrorType() == EErrorType.Failed))
                     {
                         NewStateHandler(FactoryZeroAdjustmentState.ReadyToFinish);
                     }
@@ -200,12 +200,12 @@ namespace PRIRONOR.Lars3.Balance.Adjustment.FactoryZero
                 if (cancellationToken.IsCancellationRequested)
                 {
                     //the whole workflow has been canceld
-                    Result = ExecutorResult.UnsuccessfulUnrecoverable;
+                    Result = ExecutorResult.Failed;
                     State = FactoryZeroAdjustmentState.Finished;
                 }
                 else
                 {
-                    Result = ExecutorResult.UnsuccessfulRecoverable;
+                    Result = ExecutorResult.Failed;
                 }
                
             }
@@ -213,12 +213,12 @@ namespace PRIRONOR.Lars3.Balance.Adjustment.FactoryZero
             {
                 if (cancellationToken.IsCancellationRequested)
                 {
-                    Result = ExecutorResult.UnsuccessfulUnrecoverable;
+                    Result = ExecutorResult.Failed;
                     State = FactoryZeroAdjustmentState.Finished;
                 }
                 else
                 {
-                    Result = ExecutorResult.None;
+                    Result = ExecutorResult.NotAvailable;
                     State = FactoryZeroAdjustmentState.Activated;
                     ErrorState = ErrorState.InstrumentBusy;
                     
@@ -328,7 +328,7 @@ namespace PRIRONOR.Lars3.Balance.Adjustment.FactoryZero
             _recordService.AppendPart(await RecordHelper.GetAdjustmentStatusAtEndAsync(_balance, cancellationToken));
             var result = new FormattedResult();
             result.AppendTitle(new Title{Key = "Balance:OverallResultsTitle"});
-            result.AppendParameter(new TranslatableParameter{Key = "Balance:Successful",Value = Result == ExecutorResult.Successful ? "Balance:Yes" : "Balance:No"});
+            result.AppendParameter(new TranslatableParameter{Key = "Balance:Successful",Value = Result == ExecutorResult.Passed ? "Balance:Yes" : "Balance:No"});
             _recordService.AppendPart(result);
 
             _recordService.FinishRecord();

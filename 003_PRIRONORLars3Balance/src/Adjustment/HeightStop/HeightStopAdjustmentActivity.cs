@@ -124,7 +124,7 @@ namespace PRIRONOR.Lars3.Balance.Adjustment.HeightStop
         /// </summary>
         protected override async Task OnInitializeAsync(CancellationToken cancellationToken)
         {
-            if (_core.CoreState != CoreState.Running)
+            if (_core.CoreState != CoreState.Connected)
             {
                 throw new ConnectionRequiredException();
             }
@@ -236,7 +236,7 @@ namespace PRIRONOR.Lars3.Balance.Adjustment.HeightStop
             {
                 throw new InvalidOperationException();
             }
-            Result = PositionStatus == PositionStatus.WithinTolerance ? ExecutorResult.Successful : ExecutorResult.UnsuccessfulRecoverable;
+            Result = PositionStatus == PositionStatus.WithinTolerance ? ExecutorResult.Passed : ExecutorResult.Failed;
             State = HeightStopState.Finished;
 
             var result = new FormattedResult();

@@ -162,7 +162,7 @@ namespace PRIRONOR.Lars3.Balance.Adjustment.LevelSensitivity
 
         protected override async Task OnInitializeAsync(CancellationToken cancellationToken)
         {
-            if (_core.CoreState != CoreState.BalanceConnected)
+            if (_core.CoreState != CoreState.Connected)
                 throw new ConnectionRequiredException();
             // The test load is half the sensitivity specification's reference weight. For example,
             // a 200 g specification gives 100 g on the pan.
@@ -225,12 +225,12 @@ namespace PRIRONOR.Lars3.Balance.Adjustment.LevelSensitivity
                 // way it is swallowed, so RaiseCompleted below still runs when State is Finished.
                 if (cancellationToken.IsCancellationRequested)
                 {
-                    Result = ExecutorResult.Cancelled;
+                    Result = ExecutorResult.Canceled;
                     State = LevelSensitivityAdjustmentState.Finished;
                 }
                 else
                 {
-                    Result = ExecutorResult.Error;
+                    Result = ExecutorResult.Failed;
                 }
             }
             catch (Exception)
@@ -239,7 +239,7 @@ namespace PRIRONOR.Lars3.Balance.Adjustment.LevelSensitivity
                 // after the try block is skipped.
                 if (cancellationToken.IsCancellationRequested)
                 {
-                    Result = ExecutorResult.Cancelled;
+                    Result = ExecutorResult.Canceled;
                     State = LevelSensitivityAdjustmentState.Finished;
                 }
                 else

@@ -2,7 +2,7 @@ namespace PRIRONOR.Lars3.Balance.Adjustment.LevelSensor
 {
     using BaseClasses.LevelSensor;
     using Properties;
-    using Record;
+    using PRIRONOR.Lars3.Record;
 
     /// <summary>
     /// Level sensor adjustment without draft-shield handling; it only supplies the screen title and

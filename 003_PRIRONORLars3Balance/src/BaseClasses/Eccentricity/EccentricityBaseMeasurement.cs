@@ -1,8 +1,6 @@
 namespace PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity
 {
     using PRIRONOR.Lars3.Balance.Weighing;
-    using PRIRONOR.Lars3.Localization.Resource;
-    using PRIRONOR.Lars3.Localization.Resource.Src;
     using PRIRONOR.Lars3.Properties;
     using System;
     using System.Diagnostics.CodeAnalysis;

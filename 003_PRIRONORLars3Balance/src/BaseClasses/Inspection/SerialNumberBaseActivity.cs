@@ -176,7 +176,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Inspection
                 case SerialNumberState.Error:
                     // Proceeding from the error state ends the activity as a failure without
                     // retrying the write.
-                    Result = ExecutorResult.Failure;
+                    Result = ExecutorResult.Failed;
                     State = SerialNumberState.Finished;
                     RaiseCompleted();
                     break;
@@ -221,7 +221,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Inspection
 
                 CreateRecord();
 
-                Result = ExecutorResult.Success;
+                Result = ExecutorResult.Passed;
                 State = SerialNumberState.Finished;
                 RaiseCompleted();
             }

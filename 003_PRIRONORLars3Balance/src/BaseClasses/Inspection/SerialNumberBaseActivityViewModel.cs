@@ -148,7 +148,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Inspection
             catch (ConnectorException)
             {
                 _eventNotifier.Publish(new ConnectionRequiredEvent());
-                if (_activity.Core.CoreState == CoreState.DeviceDisconnected)
+                if (_activity.Core.CoreState == CoreState.Disconnected)
                 {
                     // If the device is really disconnected, the state goes back to Editing so the
                     // technician can try again after reconnecting.

@@ -158,7 +158,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.InternalWeightTest
                                                  ICore core,
                                                  IBalanceModeManager balanceModeManager,
                                                  IInternalStandardAdjustment internalStandardAdjustment)
-            : base(ChecklistActivityState.WaitForUser, recordService)
+            : base(ChecklistActivityState.Started, recordService)
         {
             if (builtInWeights == null) throw new ArgumentNullException("builtInWeights");
             if (recordService == null) throw new ArgumentNullException("recordService");
@@ -176,7 +176,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.InternalWeightTest
 
         protected override async Task OnInitializeAsync(CancellationToken cancellationToken)
         {
-            if (_core.CoreState != CoreState.ConnectionEstablished)
+            if (_core.CoreState != CoreState.Connected)
                 throw new ConnectionRequiredException();
 
             try
@@ -232,10 +232,10 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.InternalWeightTest
                         {
                             await _balanceModeManager.EnsureModeAsync(
                                 BalanceMode.Service, 
-                                state => State = ChecklistActivityState.AwaitingModeSwitch, 
+                                state => State = ChecklistActivityState.SwitchingMode, 
                                 cancellationToken);
 
-                            State = ChecklistActivityState.WaitForUser;
+                            State = ChecklistActivityState.Started;
                         }
 
                         NumberOfWeights = await _builtInWeights.GetNumberOfWeights(cancellationToken);
@@ -255,8 +255,8 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.InternalWeightTest
                     }
                     catch (OperationCanceledException)
                     {
-                        Result = ExecutorResult.NotPerformed;
-                        State = ChecklistActivityState.EndOfActivity;
+                        Result = ExecutorResult.NotAvailable;
+                        State = ChecklistActivityState.Finished;
                     }
                 }
             }
@@ -391,7 +391,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.InternalWeightTest
                 // it from the checked option.
                 Result = _internalStandardAdjustment.Result;
                 InternalWeightTestState = InternalWeightTestState.AdjustmentDone;
-                State = ChecklistActivityState.UserInput;
+                State = ChecklistActivityState.Started;
             }
         }
 
@@ -466,7 +466,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.InternalWeightTest
             // raised.
             _recordService.FinishRecord();
 
-            State = ChecklistActivityState.EndOfActivity;
+            State = ChecklistActivityState.Finished;
 
             RaiseCompleted();
             await Task.FromResult(0);

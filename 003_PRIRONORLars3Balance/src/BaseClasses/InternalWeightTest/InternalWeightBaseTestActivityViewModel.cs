@@ -42,7 +42,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.InternalWeightTest
                         case InternalWeightTestState.AdjustmentRunning:
                             return new Instruction(Text.InternalAdjustmentRunning);
                         case InternalWeightTestState.AdjustmentDone:
-                            return _activity.Result == ExecutorResult.Success ?
+                            return _activity.Result == ExecutorResult.Passed ?
                                 new Instruction(Text.AdjustmentResultPassed, InstructionCharacter.ArrowHeadLeft) :
                                 new Instruction(Text.AdjustmentResultFailed, InstructionCharacter.Alert);
                         default:
@@ -54,19 +54,16 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.InternalWeightTest
 
                 switch (_activity.State)
                 {
-                    case ChecklistActivityState.Paused:
+                    case ChecklistActivityState.AwaitingStart:
                         // A null instruction is returned while paused, unlike the empty
                         // instruction for uploading and finished.
                         return null;
-                    case ChecklistActivityState.Idle:
-                    case ChecklistActivityState.WaitingForUser:
-                    case ChecklistActivityState.WeightStable:
-                    case ChecklistActivityState.Resuming:
+                    case ChecklistActivityState.Started:
                         return new Instruction(Text.InternalWeightTestInstruction);
-                    case ChecklistActivityState.UploadingResults:
+                    case ChecklistActivityState.Finishing:
                     case ChecklistActivityState.Finished:
                         return new Instruction("");
-                    case ChecklistActivityState.AwaitingModeSwitch:
+                    case ChecklistActivityState.SwitchingMode:
                         return new Instruction(Text.AwaitingModeSwitchInstruction);
                     default:
                         throw new ArgumentOutOfRangeException();
@@ -101,8 +98,8 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.InternalWeightTest
         /// and while paused.
         /// </summary>
         public bool ActionBarVisible => Mode == Mode.StandardWeightTest
-                                        && _activity.State != ChecklistActivityState.AwaitingModeSwitch
-                                        && _activity.State != ChecklistActivityState.Paused;
+                                        && _activity.State != ChecklistActivityState.SwitchingMode
+                                        && _activity.State != ChecklistActivityState.AwaitingStart;
 
         public InternalWeightBaseTestActivityViewModel(InternalWeightBaseTestActivity activity,
             IEventNotifier eventNotifier)
@@ -143,7 +140,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.InternalWeightTest
             if (Mode == Mode.InternalAdjustmentFallback)
             {
                 return InternalWeightTestState == InternalWeightTestState.AdjustmentDone &&
-                       _activity.State != ChecklistActivityState.UploadingResults;
+                       _activity.State != ChecklistActivityState.Finishing;
             }
 
             return base.CanProceed();

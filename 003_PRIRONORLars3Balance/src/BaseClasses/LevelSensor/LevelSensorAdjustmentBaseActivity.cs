@@ -121,9 +121,9 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.LevelSensor
         {
             return new IChecklistItemOption[]
                    {
-                       new ChecklistItemOption { Name = "Balance:ChecklistResultPass", RelatedResult = ExecutorResult.OK},
-                       new ChecklistItemOption { Name = "Balance:ChecklistResultFail", RelatedResult = ExecutorResult.Error},
-                       new ChecklistItemOption { Name = "Balance:NA", RelatedResult = ExecutorResult.Na}
+                       new ChecklistItemOption { Name = "Balance:ChecklistResultPass", RelatedResult = ExecutorResult.Passed},
+                       new ChecklistItemOption { Name = "Balance:ChecklistResultFail", RelatedResult = ExecutorResult.Failed},
+                       new ChecklistItemOption { Name = "Balance:NA", RelatedResult = ExecutorResult.NotAvailable}
                    };
         }
 
@@ -193,7 +193,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.LevelSensor
                 EventNotifier.Publish(new ConnectionRequiredEvent());
                 // After a connection loss while calibrating, the activity completes at once;
                 // otherwise it goes on to AwaitingStart.
-                if (_core.CoreState == CoreState.Calibrating)
+                if (_core.CoreState == CoreState.Disconnected)
                 {
                     RaiseCompleted();
                     return;
@@ -391,7 +391,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.LevelSensor
                         EventNotifier.Publish(new ConnectionRequiredEvent());
                         // While calibrating, it waits 3 s after a connection loss before retrying;
                         // otherwise it retries straight away.
-                        if (_core.CoreState == CoreState.Calibrating)
+                        if (_core.CoreState == CoreState.Disconnected)
                         {
                             await Task.Delay(3000, cancellationToken);
                         }
@@ -575,7 +575,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.LevelSensor
             _recordService.StartRecord(GetType().FullName);
 
             var formattedResult = new FormattedResult();
-            formattedResult.AppendTitle(new Record.Title { Key = "Base:Results" });
+            formattedResult.AppendTitle(new PRIRONOR.Lars3.Record.Title { Key = "Base:Results" });
 
             AppendChecklistTable(formattedResult);
             AppendRemarks(formattedResult);

@@ -159,7 +159,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Standard
             _semaphore = new SemaphoreSlim(0);
             _asyncRequest = AsyncRequest.None;
 
-            Result = ExecutorResult.Ok;
+            Result = ExecutorResult.Passed;
             ErrorState = ErrorState.NoError;
 
             StepLogs.Clear();
@@ -192,15 +192,14 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Standard
 
                     switch (Result)
                     {
-                        case ExecutorResult.BalanceOutOfTolerance:
                         case ExecutorResult.Failed:
-                        case ExecutorResult.Aborted:
+                        case ExecutorResult.Canceled:
                             // Failure results pass through NewStateHandler so the last step log
                             // entry gets closed with its error state. The Ok path only sets State
                             // and leaves the log untouched.
                             NewStateHandler(StandardAdjustmentState.ReadyToFinish);
                             break;
-                        case ExecutorResult.Ok:
+                        case ExecutorResult.Passed:
                             State = StandardAdjustmentState.ReadyToFinish;
                             break;
                     }
@@ -220,8 +219,8 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Standard
                     // Only a cancel of the caller's token counts as an abort. A cancel raised by
                     // Reset through the sub-task source leaves ResourceUnavailable and the state
                     // Reset already set.
-                    Result = cancellationToken.IsCancellationRequested ? ExecutorResult.Aborted : ExecutorResult.ResourceUnavailable;
-                    if (Result == ExecutorResult.Aborted)
+                    Result = cancellationToken.IsCancellationRequested ? ExecutorResult.Canceled : ExecutorResult.Failed;
+                    if (Result == ExecutorResult.Canceled)
                     {
                         // Finish adjustment if aborted by user
                         State = StandardAdjustmentState.Finished;
@@ -231,7 +230,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Standard
                 {
                     if (cancellationToken.IsCancellationRequested)
                     {
-                        Result = ExecutorResult.Aborted;
+                        Result = ExecutorResult.Canceled;
                         State = StandardAdjustmentState.Finished;
                     }
                     else
@@ -239,7 +238,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Standard
                         // Any other failure puts the activity back to awaiting settings with
                         // InstrumentBusy and rethrows. Result is set to Ok, so the failed run is
                         // not recorded as a failed adjustment.
-                        Result = ExecutorResult.Ok;
+                        Result = ExecutorResult.Passed;
                         State = StandardAdjustmentState.AwaitingSettingsConfirmation;
                         ErrorState = ErrorState.InstrumentBusy;
 

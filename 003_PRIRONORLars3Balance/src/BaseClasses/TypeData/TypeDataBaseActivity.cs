@@ -554,7 +554,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.TypeData
                 await _typeDataLoader.Load(SelectedTypeDataSet, CancellationToken.None);
                 // The result is set before CreateRecord, which writes it into the record as the
                 // success flag.
-                Result = ExecutorResult.Success;
+                Result = ExecutorResult.Passed;
                 State = TypeDataActivityState.ReadyToFinish;
                 CreateRecord();
             }
@@ -568,7 +568,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.TypeData
                 // success, but no record is written on this path.
                 if (_typeDataLoader.ProgressPercent == 100)
                 {
-                    Result = ExecutorResult.Success;
+                    Result = ExecutorResult.Passed;
                     State = TypeDataActivityState.ReadyToFinish;
                 }
                 else
@@ -623,7 +623,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.TypeData
             result.AppendParameter(new Parameter { Key = "", Value = "" });
 
             result.AppendParameter(
-                new Parameter { Key = "Balance:Successful", Value = Result == ExecutorResult.Success ? PRIRONOR.Lars3.Balance.Properties.Text.Yes : PRIRONOR.Lars3.Balance.Properties.Text.No });
+                new Parameter { Key = "Balance:Successful", Value = Result == ExecutorResult.Passed ? PRIRONOR.Lars3.Balance.Properties.Text.Yes : PRIRONOR.Lars3.Balance.Properties.Text.No });
 
             _recordService.AppendPart(result);
             _recordService.FinishRecord();

@@ -155,7 +155,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.TypeData
             {
                 try
                 {
-                    await new TextCommand(_sicsClient, command).ExecuteAsync();
+                    await new TextCommand(_sicsClient, command).ExecuteAsync(CancellationToken.None);
                     ElementsProcessed++;
                 }
                 catch (SyntaxErrorException exception)

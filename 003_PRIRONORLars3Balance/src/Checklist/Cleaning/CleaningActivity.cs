@@ -54,7 +54,7 @@ namespace PRIRONOR.Lars3.Balance.Checklist.Cleaning
             return new IChecklistItemOption[]
             {
                 new ChecklistItemOption { Name = "Balance:ChecklistResultDone" },
-                new ChecklistItemOption { Name = "Balance:NA", RelatedResult = ExecutorResult.Skipped }
+                new ChecklistItemOption { Name = "Balance:NA", RelatedResult = ExecutorResult.NotAvailable }
             };
         }
 
@@ -62,7 +62,7 @@ namespace PRIRONOR.Lars3.Balance.Checklist.Cleaning
         /// Initializes a new instance of the <see cref="CleaningActivity" /> class.
         /// </summary>
         /// <param name="recordService">The record service.</param>
-        public CleaningActivity(IRecordService recordService) : base(ChecklistActivityState.Checklist, recordService)
+        public CleaningActivity(IRecordService recordService) : base(ChecklistActivityState.Started, recordService)
         {
         }
 

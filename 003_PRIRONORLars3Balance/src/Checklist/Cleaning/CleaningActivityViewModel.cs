@@ -70,12 +70,10 @@ namespace PRIRONOR.Lars3.Balance.Checklist.Cleaning
                 switch (this._activity.State)
                 {
                     case ChecklistActivityState.Started:
-                    case ChecklistActivityState.ModeSwitching:
+                    case ChecklistActivityState.SwitchingMode:
                         return new Instruction(Text.CleaningStartInstruction);
-                    case ChecklistActivityState.Checklist:
                         return new Instruction(Text.CleaningInstruction);
-                    case ChecklistActivityState.Finish:
-                    case ChecklistActivityState.FinishWithPreviousErrors:
+                    case ChecklistActivityState.ReadyToFinish:
                         return new Instruction(Text.FinishInstruction);
                     default:
                         throw new ArgumentOutOfRangeException();

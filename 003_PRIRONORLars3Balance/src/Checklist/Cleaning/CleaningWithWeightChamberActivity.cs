@@ -55,7 +55,7 @@ namespace PRIRONOR.Lars3.Balance.Checklist.Cleaning
             return new IChecklistItemOption[]
             {
                 new ChecklistItemOption { Name = Text.ChecklistResultDone, RelatedResult = ExecutorResult.Passed },
-                new ChecklistItemOption { Name = Text.NA, RelatedResult = ExecutorResult.Skipped }
+                new ChecklistItemOption { Name = Text.NA, RelatedResult = ExecutorResult.NotAvailable }
             };
         }
 
@@ -63,7 +63,7 @@ namespace PRIRONOR.Lars3.Balance.Checklist.Cleaning
         /// Initializes a new instance of the <see cref="CleaningWithWeightChamberActivity"/> class.
         /// </summary>
         /// <param name="recordService">The record service.</param>
-        public CleaningWithWeightChamberActivity(IRecordService recordService) : base(ChecklistActivityState.Checklist, recordService)
+        public CleaningWithWeightChamberActivity(IRecordService recordService) : base(ChecklistActivityState.Started, recordService)
         {
         }
 

@@ -3,12 +3,8 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Activity.Checklist;
-using PRIRONOR.Lars3.Balance.app.Core_BO_Mocks;
 using PRIRONOR.Lars3.Balance.Properties;
 using PRIRONOR.Lars3.Record;
-using PRIRONOR.Lars3.Serializer.Attributes;
-using PRIRONOR.Lars3.Serializer.Attributes.Extensions;
-using PRIRONOR.Lars3.Serializer.SerializerUtils;
 
 namespace PRIRONOR.Lars3.Balance.Checklist.DoorTest
 {
@@ -27,7 +23,7 @@ namespace PRIRONOR.Lars3.Balance.Checklist.DoorTest
 		
 		public override string Name => Text.DoorTestTitle;
 		
-		public DoorTestActivity(IDraftShieldDoors doors, IRecordService recordService, ICore core, IModularBalance modularBalance) :  base(ChecklistActivityState.Running, recordService)
+		public DoorTestActivity(IDraftShieldDoors doors, IRecordService recordService, ICore core, IModularBalance modularBalance) :  base(ChecklistActivityState.Started, recordService)
 		{
 			if (doors == null)
 				throw new ArgumentNullException(nameof(doors));
@@ -129,17 +125,17 @@ namespace PRIRONOR.Lars3.Balance.Checklist.DoorTest
 				new ChecklistItemOption
 				{
 					Name = Text.ChecklistResultPass,
-					RelatedResult = ExecutorResult.Pass
+					RelatedResult = ExecutorResult.Passed
 				},
 				new ChecklistItemOption
 				{
 					Name = Text.ChecklistResultFail,
-					RelatedResult = ExecutorResult.Fail
+					RelatedResult = ExecutorResult.Failed
 				},
 				new ChecklistItemOption
 				{
 					Name = Text.NA,
-					RelatedResult = ExecutorResult.UntaggedPass
+					RelatedResult = ExecutorResult.NotAvailable
 				}
 			};
 		}

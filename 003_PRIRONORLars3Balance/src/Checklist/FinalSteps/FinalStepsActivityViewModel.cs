@@ -88,11 +88,9 @@ namespace PRIRONOR.Lars3.Balance.Checklist.FinalSteps
                 {
                     case ChecklistActivityState.Started:
                         return new Instruction(Text.FinalStepsStartInstruction);
-                    case ChecklistActivityState.ModeSwitching:
+                    case ChecklistActivityState.SwitchingMode:
                         return new Instruction(Text.FinalStepsModeSwitchingInstruction);
-                    case ChecklistActivityState.Checklist:
-                    case ChecklistActivityState.Finish:
-                    case ChecklistActivityState.FinishWithPreviousErrors:
+                    case ChecklistActivityState.ReadyToFinish:
                         return new Instruction(Text.FinalStepsInstruction);
                     default:
                         throw new ArgumentOutOfRangeException();

@@ -24,24 +24,24 @@ namespace PRIRONOR.Lars3.Balance.Checklist.FunctionCheck
 				new ChecklistItemOption
 				{
 					Name = Text.ChecklistResultPass,
-					RelatedResult = ExecutorResult.Pass
+					RelatedResult = ExecutorResult.Passed
 				},
 				new ChecklistItemOption
 				{
 					Name = Text.ChecklistResultFail,
-					RelatedResult = ExecutorResult.Fail
+					RelatedResult = ExecutorResult.Failed
 				},
 				new ChecklistItemOption
 				{
 					Name = Text.NA,
-					RelatedResult = ExecutorResult.UntaggedPass
+					RelatedResult = ExecutorResult.NotAvailable
 				}
 			};
 		}
 
 		private ChecklistItem[] _items;
 
-		public FunctionCheckActivity(IRecordService recordService) : base(ChecklistActivityState.Running, recordService)
+		public FunctionCheckActivity(IRecordService recordService) : base(ChecklistActivityState.Started, recordService)
 		{
 		}
 

@@ -27,10 +27,9 @@ namespace PRIRONOR.Lars3.Balance.Checklist.FunctionCheck
 				// instruction.
 				switch (_activity.State)
 				{
-					case ChecklistActivityState.Running:
+					case ChecklistActivityState.Started:
 						return new Instruction(Text.FunctionalCheckInstruction);
-					case ChecklistActivityState.Completed:
-					case ChecklistActivityState.Canceled:
+					case ChecklistActivityState.Finished:
 						return new Instruction(Text.FinishInstruction);
 					default:
 						throw new ArgumentOutOfRangeException();

@@ -79,10 +79,9 @@ namespace PRIRONOR.Lars3.Balance.Checklist.Inspection
                 // Started or ModeSwitching makes this getter throw.
                 switch (this._activity.State)
                 {
-                    case ChecklistActivityState.Checklist:
+                    case ChecklistActivityState.Started:
                         return new Instruction(Properties.Text.InspectionInstruction);
-                    case ChecklistActivityState.Finish:
-                    case ChecklistActivityState.FinishWithPreviousErrors:
+                    case ChecklistActivityState.ReadyToFinish:
                         return new Instruction(Properties.Text.FinishInstruction);
                     default:
                         throw new ArgumentOutOfRangeException();

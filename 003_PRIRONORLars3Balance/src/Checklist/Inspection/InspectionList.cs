@@ -37,17 +37,17 @@ namespace PRIRONOR.Lars3.Balance.Checklist.Inspection
 				new ChecklistItemOption
 				{
 					Name = "Balance:ChecklistResultPass",
-					RelatedResult = ExecutorResult.Pass
+					RelatedResult = ExecutorResult.Passed
 				},
 				new ChecklistItemOption
 				{
 					Name = "Balance:ChecklistResultFail",
-					RelatedResult = ExecutorResult.Fail
+					RelatedResult = ExecutorResult.Failed
 				},
 				new ChecklistItemOption
 				{
 					Name = "Balance:NA",
-					RelatedResult = ExecutorResult.UntaggedPass
+					RelatedResult = ExecutorResult.NotAvailable
 				}
 			};
 		}
@@ -62,7 +62,7 @@ namespace PRIRONOR.Lars3.Balance.Checklist.Inspection
 	    private readonly IInspectionList _stepsList;
 
 	    public InspectionActivity(IRecordService recordService, IInspectionList stepsList)
-            :base(ChecklistActivityState.Running, recordService)
+            :base(ChecklistActivityState.Started, recordService)
 	    {
 		    _stepsList = stepsList;
 	    }

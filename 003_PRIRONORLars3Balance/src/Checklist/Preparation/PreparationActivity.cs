@@ -12,7 +12,7 @@ namespace PRIRONOR.Lars3.Balance.Checklist.Preparation
 	public class PreparationActivity : ChecklistActivity
 	{
 		public PreparationActivity(IRecordService recordService)
-			: base(ChecklistActivityState.Running, recordService)
+			: base(ChecklistActivityState.Started, recordService)
 		{
 		}
 

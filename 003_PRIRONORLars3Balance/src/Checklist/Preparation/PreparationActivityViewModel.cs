@@ -27,11 +27,10 @@ namespace PRIRONOR.Lars3.Balance.Checklist.Preparation
 			{
 				switch (_activity.State)
 				{
-					case ChecklistActivityState.Running:
+					case ChecklistActivityState.Started:
 						return new Instruction(Text.PreparationInstruction);
-					case ChecklistActivityState.Completed:
+					case ChecklistActivityState.Finished:
 						return new Instruction(Text.PreparationInstruction);
-					case ChecklistActivityState.Canceled:
 						return new Instruction(Text.PreparationInstruction);
 					default:
 						throw new ArgumentOutOfRangeException();

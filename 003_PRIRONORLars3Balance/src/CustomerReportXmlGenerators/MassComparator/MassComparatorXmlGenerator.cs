@@ -1,11 +1,6 @@
 using System;
-using PRIRONOR.Lars3.BalanceInterface.UiBar;
 using PRIRONOR.Lars3.CustomerReportFunctions.Interfaces;
-using PRIRONOR.Lars3.Serializer;
-using PRIRONOR.Lars3.Serializer.RecordReceiptVersions.Interfaces;
-using PRIRONOR.Lars3.WorkflowBase.CustomerReportFunctions;
 using PRIRONOR.Lars3.WorkflowBase.CustomerReportXmlGenerators.CertificateReport;
-using PRIRONOR.Lars3.WorkflowBase.Errors;
 
 namespace PRIRONOR.Lars3.Balance.CustomerReportXmlGenerators.MassComparator
 {

@@ -156,7 +156,7 @@ namespace PRIRONOR.Lars3.Balance.Report.SettingsReport
         protected override async Task OnActivateAsync(CancellationToken cancellationToken)
         {
             // Error R0102 - Activity started with no device connected
-            if (Core.CoreState != CoreState.DeviceConnected)
+            if (Core.CoreState != CoreState.Connected)
             {
                 throw new ConnectionRequiredException();
             }
@@ -211,7 +211,7 @@ namespace PRIRONOR.Lars3.Balance.Report.SettingsReport
                 // A connector failure is tolerated only if the device has dropped and it is a
                 // DaVinci balance; otherwise activation stops. Any other failure while switching
                 // on is ignored.
-                if (Core.CoreState == CoreState.DeviceConnected || !IsBalanceDaVinci)
+                if (Core.CoreState == CoreState.Connected || !IsBalanceDaVinci)
                 {
                     throw new ConnectionRequiredException();
                 }

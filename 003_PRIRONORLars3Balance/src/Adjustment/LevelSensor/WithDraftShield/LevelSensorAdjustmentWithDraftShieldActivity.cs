@@ -7,7 +7,7 @@ namespace PRIRONOR.Lars3.Balance.Adjustment.LevelSensor.WithDraftShield
     using Connector;
     using Logging;
     using Properties;
-    using Record;
+    using PRIRONOR.Lars3.Record;
 
     /// <summary>
     /// Level sensor adjustment that opens all draft-shield doors on activation and closes them
@@ -46,7 +46,7 @@ namespace PRIRONOR.Lars3.Balance.Adjustment.LevelSensor.WithDraftShield
             catch ( ConnectorException )
             {
                 EventNotifier.Publish( new ConnectionRequiredEvent() );
-                if ( _core.CoreState == CoreState.ConnectingFailed ) 
+                if ( _core.CoreState == CoreState.Disconnected ) 
                 {
                     // The activity finishes at once only when connecting has failed; other
                     // connector faults keep it open after the connection request.

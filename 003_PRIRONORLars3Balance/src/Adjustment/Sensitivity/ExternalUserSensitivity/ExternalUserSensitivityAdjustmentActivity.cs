@@ -113,7 +113,7 @@ namespace PRIRONOR.Lars3.Balance.Adjustment.Sensitivity.ExternalUserSensitivity
             {
                 RaiseCompleted();
                 State = SensitivityAdjustmentState.ReadyToFinish;
-                Result = ExecutorResult.Abort;
+                Result = ExecutorResult.Canceled;
             }
             base.Finish();
         }

@@ -3,7 +3,6 @@ using PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Adjustment;
 using PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Adjustment.ExternalSensitivity;
 using PRIRONOR.Lars3.Balance.Properties;
 using PRIRONOR.Lars3.Balance.Weighing;
-using PRIRONOR.Lars3.Client.Core.Cancellation.Exceptions;
 using PRIRONOR.Lars3.Style.Controls;
 using Instruction = PRIRONOR.Lars3.Style.Controls.Instruction;
 

@@ -2,7 +2,6 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Adjustment;
-using PRIRONOR.Lars3.Service.WeightService;
 using PRIRONOR.Lars3.Sics;
 
 namespace PRIRONOR.Lars3.Balance.Adjustment.Sensitivity.InternalUserSensitivity
@@ -28,16 +27,16 @@ namespace PRIRONOR.Lars3.Balance.Adjustment.Sensitivity.InternalUserSensitivity
         {
             try
             {
-                Result = ExecutorResult.None;
+                Result = ExecutorResult.NotAvailable;
                 State = SensitivityAdjustmentState.AdjustmentProceeding;
                 // The timeout of 600000 ms is 10 minutes, to allow for a long internal adjustment.
-                var cmd = new StatusCommand(_sicsClient, "C3", null)
+                var cmd = new StatusCommand(_sicsClient, "C3")
                 {
                     TimeoutMs = 600000
                 };
                 // Result is set to InFocus only if the command completes without throwing.
                 await cmd.ExecuteAsync(cancellationToken, true, false);
-                Result = ExecutorResult.InFocus;
+                Result = ExecutorResult.Passed;
             }
             catch (CommandFailedException ex)
             {

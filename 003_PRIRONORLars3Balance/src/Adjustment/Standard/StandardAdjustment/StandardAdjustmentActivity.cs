@@ -10,7 +10,6 @@ using PRIRONOR.Lars3.Balance.Specification;
 using PRIRONOR.Lars3.Balance.Weighing;
 using PRIRONOR.Lars3.Localization;
 using PRIRONOR.Lars3.Record;
-using PRIRONOR.Lars3.Service.WeightService;
 using Timer = System.Timers.Timer;
 
 namespace PRIRONOR.Lars3.Balance.Adjustment.Standard.StandardAdjustment
@@ -181,7 +180,7 @@ namespace PRIRONOR.Lars3.Balance.Adjustment.Standard.StandardAdjustment
             // releases it.
             _semaphore = new SemaphoreSlim(0);
             _asyncRequest = AsyncRequest.None;
-            Result = ExecutorResult.None;
+            Result = ExecutorResult.NotAvailable;
             ErrorState = ErrorState.NoError;
             // Each run starts with an empty step log, so a repeat does not append to the previous
             // run.
@@ -207,12 +206,12 @@ namespace PRIRONOR.Lars3.Balance.Adjustment.Standard.StandardAdjustment
                     // as the adjustment set it.
                     switch (Result)
                     {
-                        case ExecutorResult.InFocus:
-                        case ExecutorResult.NotInFocus:
-                        case ExecutorResult.Abort:
+                        case ExecutorResult.Passed:
+                        case ExecutorResult.Failed:
+                        case ExecutorResult.Canceled:
                             NewStateHandler(StandardAdjustmentState.ReadyToFinish);
                             break;
-                        case ExecutorResult.None:
+                        case ExecutorResult.NotAvailable:
                             State = StandardAdjustmentState.ReadyToFinish;
                             break;
                     }
@@ -225,7 +224,7 @@ namespace PRIRONOR.Lars3.Balance.Adjustment.Standard.StandardAdjustment
                 {
                     // A timeout counts as a finished run that is not in focus, so a record is
                     // still written below.
-                    Result = ExecutorResult.NotInFocus;
+                    Result = ExecutorResult.Failed;
                     State = StandardAdjustmentState.Finished;
                 }
                 catch (OperationCanceledException)
@@ -233,8 +232,8 @@ namespace PRIRONOR.Lars3.Balance.Adjustment.Standard.StandardAdjustment
                     // Outer cancellation means Abort and finishes the run. Cancellation of the sub
                     // token alone comes from Reset, which has already set the state, so it is left
                     // alone.
-                    Result = cancellationToken.IsCancellationRequested ? ExecutorResult.Abort : ExecutorResult.Failed;
-                    if (Result == ExecutorResult.Abort)
+                    Result = cancellationToken.IsCancellationRequested ? ExecutorResult.Canceled : ExecutorResult.Failed;
+                    if (Result == ExecutorResult.Canceled)
                         State = StandardAdjustmentState.Finished;
                 }
                 catch (Exception)
@@ -244,12 +243,12 @@ namespace PRIRONOR.Lars3.Balance.Adjustment.Standard.StandardAdjustment
                     // and rethrows.
                     if (cancellationToken.IsCancellationRequested)
                     {
-                        Result = ExecutorResult.Abort;
+                        Result = ExecutorResult.Canceled;
                         State = StandardAdjustmentState.Finished;   
                     }
                     else
                     {
-                        Result = ExecutorResult.None;
+                        Result = ExecutorResult.NotAvailable;
                         State = StandardAdjustmentState.AwaitingSettingsConfirmation;
                         ErrorState = ErrorState.InstrumentBusy;
                         throw;

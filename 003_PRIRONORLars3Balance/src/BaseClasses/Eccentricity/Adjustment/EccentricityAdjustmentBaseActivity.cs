@@ -23,6 +23,8 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity.Adjustment
         private readonly ICore _core;
         private IEventNotifier _eventNotifier;
 
+        public override string Name => Text.EccentricityAdjustmentTitle;
+
         public override IEccentricityBaseResult EccentricityResult {
             get { return _testResult; }
         }
@@ -90,7 +92,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity.Adjustment
         {
             // Initialisation reads the specification and the display unit from the instrument, so
             // it fails fast when the core is not available.
-            if (_core.CoreState != CoreState.Available)
+            if (_core.CoreState != CoreState.Connected)
             {
                 throw new ConnectionRequiredException();
             }
@@ -225,14 +227,14 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity.Adjustment
 
                     PendingIssueProvider.ClearIssues();
                     _testResult.Reset(_settings.Tolerance, _settings.NumberOfTestsRequested);
-                    Result = ExecutorResult.None;
+                    Result = ExecutorResult.NotAvailable;
                     ErrorState = ErrorState.NoError;
                 }
                 State = EccentricityState.AwaitingSettingsConfirmation;
             }
             catch (Exception e)
             {
-                Result = ExecutorResult.Cancelled;
+                Result = ExecutorResult.Canceled;
                 ResetInternal();
                 State = EccentricityState.AwaitingSettingsConfirmation;
                 if (!(e is OperationCanceledException))
@@ -388,7 +390,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity.Adjustment
                     }
 
                 }
-                else if ((weightSample.Reading != null && weightSample.LoadRange == LoadRange.Range1)
+                else if ((weightSample.Reading != null && weightSample.LoadRange == LoadRange.Normal)
                           || State == EccentricityState.SwitchingMode
                           || State == EccentricityState.AwaitingApprovedModeSwitch
                           || State == EccentricityState.AwaitingWeightTakeoverRequestCenterReference)
@@ -434,13 +436,13 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity.Adjustment
                         }
                         catch (ConnectorException)
                         {
-                            Result = ExecutorResult.Cancelled;
+                            Result = ExecutorResult.Canceled;
                             State = EccentricityState.ReadyToFinish;
                             break;
                         }
                         catch (OperationCanceledException)
                         {
-                            Result = ExecutorResult.Cancelled;
+                            Result = ExecutorResult.Canceled;
                             State = EccentricityState.Finished;
                             RaiseCompleted();
                             break;
@@ -472,19 +474,19 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity.Adjustment
                         }
                         catch (ConnectorException)
                         {
-                            Result = ExecutorResult.Cancelled;
+                            Result = ExecutorResult.Canceled;
                             State = EccentricityState.ReadyToFinish;
                             break;
                         }
                         catch (OperationCanceledException)
                         {
-                            Result = ExecutorResult.Cancelled;
+                            Result = ExecutorResult.Canceled;
                             State = EccentricityState.ReadyToFinish;
                             break;
                         }
                         catch (TimeoutException)
                         {
-                            Result = ExecutorResult.TimeoutExpired;
+                            Result = ExecutorResult.Timeout;
                             State = EccentricityState.ReadyToFinish;
                             break;
                         }
@@ -548,7 +550,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity.Adjustment
                             else
                             {
                                 Result = _testResult.TestResult == TestResult.Passed
-                                    ? ExecutorResult.Ok
+                                    ? ExecutorResult.Passed
                                     : ExecutorResult.Failed;
                                 State = EccentricityState.ReadyToFinish;
                             }
@@ -586,7 +588,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity.Adjustment
                         else
                         {
                             Result = _testResult.TestResult == TestResult.Passed
-                                    ? ExecutorResult.Ok
+                                    ? ExecutorResult.Passed
                                     : ExecutorResult.Failed;
                             State = EccentricityState.ReadyToFinish;
                         }
@@ -638,7 +640,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity.Adjustment
             PendingIssueProvider.ClearIssues();
             _settings.ResetToDefaults();
             _testResult.Reset(_settings.Tolerance, _settings.NumberOfTestsRequested);
-            Result = ExecutorResult.None;
+            Result = ExecutorResult.NotAvailable;
             ErrorState = ErrorState.NoError;
         }
 

@@ -6,7 +6,6 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity.Test
     using PRIRONOR.Lars3.Balance.Weighing;
     using PRIRONOR.Lars3.Connector;
     using PRIRONOR.Lars3.Localization;
-    using PRIRONOR.Lars3.Localization.Resource;
     using PRIRONOR.Lars3.Record;
     using System;
     using System.Linq;
@@ -92,7 +91,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity.Test
         {
             // The test refuses to start unless the core is activated, before any state or issue is
             // touched.
-            if (_core.CoreState != CoreState.Activated)
+            if (_core.CoreState != CoreState.Connected)
             {
                 throw new ConnectionRequiredException();
             }
@@ -550,7 +549,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity.Test
                             }
                             else
                             {
-                                Result = EccentricityTestResult.TestResult == TestResult.Passed ? ExecutorResult.Success : ExecutorResult.Failure;
+                                Result = EccentricityTestResult.TestResult == TestResult.Passed ? ExecutorResult.Passed : ExecutorResult.Failed;
                                 State = EccentricityState.ReadyToFinish;
                             }
                         }
@@ -590,7 +589,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity.Test
                         }
                         else
                         {
-                            Result = EccentricityTestResult.TestResult == TestResult.Passed ? ExecutorResult.Success : ExecutorResult.Failure;
+                            Result = EccentricityTestResult.TestResult == TestResult.Passed ? ExecutorResult.Passed : ExecutorResult.Failed;
                             State = EccentricityState.ReadyToFinish;
                         }
                     }
@@ -690,7 +689,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity.Test
         {
             PendingIssueProvider.ClearIssues();
             EccentricityTestResult.Reset(Settings.Tolerance, Settings.NumberOfTestsRequested);
-            Result = ExecutorResult.None;
+            Result = ExecutorResult.NotAvailable;
             ErrorState = ErrorState.NoError;
         }
 

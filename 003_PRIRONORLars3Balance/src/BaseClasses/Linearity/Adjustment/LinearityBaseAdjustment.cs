@@ -92,7 +92,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Adjustment
       // Both values are reset before anything can throw, so a failed run never reports the test
       // weight or result of the previous run.
       TestWeight = Weight.Zero;
-      ExecutorResult = ExecutorResult.None;
+      ExecutorResult = ExecutorResult.NotAvailable;
       int adjMode;
 
       // Only these three methods have a command argument; any other value throws before the
@@ -152,7 +152,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Adjustment
             TimeoutMs = 200000
           }.AddArgument(adjMode)
           .ExecuteAsync(cancellationToken, true);
-        ExecutorResult = ExecutorResult.Success;
+        ExecutorResult = ExecutorResult.Passed;
       }
       catch (CommandFailedException commandFailedException)
       {
@@ -170,7 +170,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Adjustment
         }
         else
         {
-          ExecutorResult = ExecutorResult.Other;
+          ExecutorResult = ExecutorResult.Failed;
           throw;
         }
       }

@@ -386,7 +386,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Adjustment
 			while (_asyncRequest != AsyncRequest.Reset && _asyncRequest != AsyncRequest.Finish && _asyncRequest != AsyncRequest.Repeat)
 			{
 				_asyncRequest = AsyncRequest.None;
-				Result = ExecutorResult.None;
+				Result = ExecutorResult.NotAvailable;
 				// Steps from a previous pass are dropped so that the record and view show only the
 				// current run.
 				Steps.Clear();
@@ -449,7 +449,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Adjustment
 						{
 							// For Other and connection failures, all progress is discarded and the
 							// exception reaches the caller.
-							Result = ExecutorResult.None;
+							Result = ExecutorResult.NotAvailable;
 							Steps.Clear();
 							State = LinearityState.AwaitingStart;
 
@@ -482,7 +482,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Adjustment
 
 			Steps.Clear();
 			State = LinearityState.AwaitingStart;
-			Result = ExecutorResult.None;
+			Result = ExecutorResult.NotAvailable;
 		}
 
 		protected void _adjustment_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)

@@ -69,7 +69,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Test
         {
             // Initialization fails fast when the port is not open, before any request or issue
             // state is touched.
-            if (Core.CoreState != CoreState.PortOpen) { throw new ConnectionRequiredException(); }
+            if (Core.CoreState != CoreState.Connected) { throw new ConnectionRequiredException(); }
 
             // Clears a request left from a previous run so the state machine does not act on it at
             // start.
@@ -237,7 +237,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Test
                     // so the record holds the measured values; unlike Reset, the settings are kept
                     // for the next run.
                     await CreateRecord(cancellationToken);
-                    this.Result = ExecutorResult.None;
+                    this.Result = ExecutorResult.NotAvailable;
                     ErrorState = ErrorState.NoError;
                     PendingIssueProvider.ClearIssues();
                     LTestResult.Reset(Settings.MaxCapacity, Settings.TestWeight, Settings.Tolerance, Settings.MeasurementUnit);
@@ -250,7 +250,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Test
             }
             catch (Exception ex)
             {
-                this.Result = ExecutorResult.Failure;
+                this.Result = ExecutorResult.Failed;
                 ResetInternal();
                 State = LinearityTestState.AwaitingSettingsConfirmation;
 
@@ -349,7 +349,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Test
         {
             // Order matters: results are reset using the current settings before the settings
             // themselves return to defaults.
-            this.Result = ExecutorResult.None;
+            this.Result = ExecutorResult.NotAvailable;
             ErrorState = ErrorState.NoError;
             PendingIssueProvider.ClearIssues();
 

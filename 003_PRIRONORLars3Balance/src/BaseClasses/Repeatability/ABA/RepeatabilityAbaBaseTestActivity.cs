@@ -46,7 +46,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA
 
         protected override async Task OnInitializeAsync(CancellationToken cancellationToken)
         {
-            if (Core.CoreState != CoreState.ConnectedOk)
+            if (Core.CoreState != CoreState.Connected)
             {
                 throw new ConnectionRequiredException();
             }
@@ -103,7 +103,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA
                 StabilizationTimer.PropertyChanged += _stabilizationTimer_PropertyChanged;
                 //Reset data
                 PendingIssueProvider.ClearIssues();
-                Result = ExecutorResult.None;
+                Result = ExecutorResult.NotAvailable;
                 ErrorState = ErrorState.NoError;
                 State = RepeatabilityState.AwaitingSettingsConfirmation; //init to first state!
             }
@@ -112,7 +112,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA
 
             // This condition holds only when the approved-model query failed with a connector
             // error.
-            if (State == RepeatabilityState.Finished && Result == ExecutorResult.None && ErrorState == ErrorState.InstrumentBusy)
+            if (State == RepeatabilityState.Finished && Result == ExecutorResult.NotAvailable && ErrorState == ErrorState.InstrumentBusy)
             {
                 RaiseCompleted();
             }
@@ -133,7 +133,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA
                 catch (OperationCanceledException)
                 {
                     // Cancelling the mode switch finishes the activity, and it does not rethrow.
-                    Result = ExecutorResult.CanceledByUser;
+                    Result = ExecutorResult.Canceled;
                     State = RepeatabilityState.Finished;
                 }
             }
@@ -254,7 +254,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA
             {
                 // Any failure resets everything and is rethrown. Cancellation and connector errors
                 // keep their own ErrorState, while all other errors are shown as instrument busy.
-                Result = ExecutorResult.CanceledByUser;
+                Result = ExecutorResult.Canceled;
                 ResetInternal();
                 State = RepeatabilityState.AwaitingSettingsConfirmation;
                 // Cleanup is used here rather than End.
@@ -308,7 +308,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA
                 {
                     ErrorState = ErrorState.WrongBalanceUnit;
                 }
-                else if (currentWeightSample.Reading == null || currentWeightSample.LoadRange != LoadRange.PreLoad)
+                else if (currentWeightSample.Reading == null || currentWeightSample.LoadRange != LoadRange.Normal)
                 {
                     ErrorState = ErrorState.NoValidWeight;
                 }
@@ -362,7 +362,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA
                         }
                         catch (ConnectorException)
                         {
-                            Result = ExecutorResult.Error;
+                            Result = ExecutorResult.Failed;
                             State = RepeatabilityState.ReadyToFinish;
                             // A connector error ends the run: it is rethrown to RunAsync, which
                             // resets. A timeout or cancel only goes to ReadyToFinish.
@@ -370,12 +370,12 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA
                         }
                         catch (TimeoutException)
                         {
-                            Result = ExecutorResult.Error;
+                            Result = ExecutorResult.Failed;
                             State = RepeatabilityState.ReadyToFinish;
                         }
                         catch (OperationCanceledException)
                         {
-                            Result = ExecutorResult.CanceledByUser;
+                            Result = ExecutorResult.Canceled;
                             State = RepeatabilityState.ReadyToFinish;
                         }
                     }
@@ -451,13 +451,13 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA
                                 Result = ExecutorResult.Passed;
                                 break;
                             case TestResult.Failed:
-                                Result = ExecutorResult.BelowSpecification;
+                                Result = ExecutorResult.Failed;
                                 break;
                             case TestResult.InTolerance:
                                 Result = ExecutorResult.Passed;
                                 break;
                             case TestResult.OutOfTolerance:
-                                Result = ExecutorResult.BelowSpecification;
+                                Result = ExecutorResult.Failed;
                                 break;
                         }
                     }
@@ -495,7 +495,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA
                 State = RepAbaTestResult.NumberOfIndividualMeasurementsFinished == 0
                     ? RepeatabilityState.AwaitingEmptyStability
                     : RepeatabilityState.AwaitingTestWeightUnload;
-                Result = ExecutorResult.None;
+                Result = ExecutorResult.NotAvailable;
             }
         }
 

@@ -7,6 +7,7 @@ using PRIRONOR.Lars3.Style.Controls;
 using PRIRONOR.Lars3.Connector;
 using PRIRONOR.Lars3.Balance.Properties;
 using PRIRONOR.Lars3.Activity;
+using Prism.Interactivity.InteractionRequest;
 
 namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA
 {
@@ -44,7 +45,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA
                 (Activity.State == RepeatabilityState.ReadyToFinish)
             )
                 return !HasErrors && !Activity.HasErrors &&
-                    ((ErrorState == ErrorState.Normal) || (ErrorState == ErrorState.InstrumentBusy));
+                    ((ErrorState == ErrorState.NoError) || (ErrorState == ErrorState.InstrumentBusy));
 
             return false;
         }
@@ -84,7 +85,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA
                 return (Activity.State != RepeatabilityState.Initialized) &&
                        (Activity.State != RepeatabilityState.AwaitingApprovedModeSwitch &&
                         Activity.State != RepeatabilityState.AwaitingSettingsConfirmation) ||
-                       ErrorState != ErrorState.Normal;
+                       ErrorState != ErrorState.NoError;
             }
         }
 
@@ -104,7 +105,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA
                     case RepeatabilityState.ReadyToFinish:
                         // An error result at ReadyToFinish is reported as a zeroing failure, ahead
                         // of any pass or fail verdict.
-                        if (((BaseActivity)Activity).Result == ExecutorResult.Error)
+                        if (((BaseActivity)Activity).Result == ExecutorResult.Failed)
                         {
                             return new Instruction(Text.ZeroingFailed, Text.RemoveCauseAndRestartTest, InstructionCharacter.Error);
                         }
@@ -121,7 +122,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA
                             // Undetermined is shown as cancelled only when the activity was
                             // cancelled; otherwise only the finish prompt appears.
                             case TestResult.Undetermined:
-                                if (((BaseActivity)Activity).Result == ExecutorResult.Cancelled)
+                                if (((BaseActivity)Activity).Result == ExecutorResult.Canceled)
                                 {
                                     return new Instruction(Text.TestCanceledInstruction,
                                         Text.FinishTestInstruction,
@@ -292,7 +293,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA
                     // publishes a connection request; an ErrorState change alone does not.
                     if (e.PropertyName == "State"
                         && (Activity.State == RepeatabilityState.Finished)
-                        && (((BaseActivity)Activity).Result == ExecutorResult.Success)
+                        && (((BaseActivity)Activity).Result == ExecutorResult.Passed)
                         && (Activity.ErrorState == ErrorState.InstrumentBusy))
                     {
                         EventNotifier.Publish(new ConnectionRequiredEvent());

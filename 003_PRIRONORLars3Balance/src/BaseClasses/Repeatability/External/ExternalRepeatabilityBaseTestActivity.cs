@@ -1,7 +1,6 @@
 #region Using Directives
 
 using PRIRONOR.Lars3.Activity;
-using PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.External.Iteration;
 using PRIRONOR.Lars3.Balance.Properties;
 using System;
 using System.Collections.Generic;
@@ -9,10 +8,8 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Balance.BaseClasses.Repeatability;
-using PRIRONOR.Lars3.Balance.Handlers;
 using PRIRONOR.Lars3.Balance.Specification;
 using PRIRONOR.Lars3.Balance.Weighing;
-using PRIRONOR.Lars3.Balance.Weighing.States;
 using PRIRONOR.Lars3.Localization;
 using PRIRONOR.Lars3.Logging;
 using PRIRONOR.Lars3.Record;
@@ -21,7 +18,9 @@ using PRIRONOR.Lars3.CustomerReportFunctions.CustomerReportItems;
 using PRIRONOR.Lars3.CustomerReportFunctions.Interfaces;
 using PRIRONOR.Lars3.CustomerReportFunctions.ReportHelper;
 
-using ICustomerReportFileHandler = PRIRONOR.Lars3.Balance.Handlers.ICustomerReportFileHandler;
+using ICustomerReportFileHandler = PRIRONOR.Lars3.ICustomerReportFileHandler;
+using Text = PRIRONOR.Lars3.Balance.Properties.Text;
+using Title = PRIRONOR.Lars3.Record.Title;
 
 
 #endregion
@@ -37,7 +36,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.External
 
         private static readonly ILogger Logger = new Logger();
 
-        private static readonly Issue ReadabilityIssue = new Issue(IssueCategory.Balance, Text.ReadabilityWarning);
+        private static readonly Issue ReadabilityIssue = new Issue(IssueCategory.Warning, Text.ReadabilityWarning);
 
         private readonly ICustomerReportFileHandler _customerReportFileHandler;
         private readonly IBalanceModeManager _balanceModeManager;
@@ -77,7 +76,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.External
         /// <summary>
         /// Without a report handler, no customer report entry is ever written.
         /// </summary>
-        public ExternalRepeatabilityBaseTestActivity(Record.IRecordService recordService, IBalance balance,
+        public ExternalRepeatabilityBaseTestActivity(PRIRONOR.Lars3.Record.IRecordService recordService, IBalance balance,
             IBalanceModeManager balanceModeManager, IWeightProvider weightProvider,
             ITestSpecificationProvider testSpecificationProvider, ICore core) : base(recordService, balance, balanceModeManager,
             weightProvider, testSpecificationProvider)
@@ -89,7 +88,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.External
             _core = core;
         }
 
-        public ExternalRepeatabilityBaseTestActivity(Record.IRecordService recordService, IBalance balance,
+        public ExternalRepeatabilityBaseTestActivity(PRIRONOR.Lars3.Record.IRecordService recordService, IBalance balance,
             IBalanceModeManager balanceModeManager, IWeightProvider weightProvider,
             ITestSpecificationProvider testSpecificationProvider, ICore core, ICustomerReportFileHandler customerReportFileHandler ) : base(recordService, balance, balanceModeManager,
             weightProvider, testSpecificationProvider)
@@ -109,7 +108,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.External
         protected override async Task OnInitializeAsync(CancellationToken cancellationToken)
         {
             // Initialization requires a connected balance.
-            if (_core.CoreState != CoreState.ConnectedBalance)
+            if (_core.CoreState != CoreState.Connected)
             {
                 throw new ConnectionRequiredException();
             }
@@ -194,7 +193,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.External
             }
             catch (Exception e)
             {
-                Result = ExecutorResult.Aborted;
+                Result = ExecutorResult.Canceled;
                 ResetInternal();
 
                 State = RepeatabilityState.AwaitingStart;
@@ -254,7 +253,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.External
 					// The next state is then worked out from that pending measurement.
 					_pendingMeasurement = ExternalRepeatTestResult.UndoAddWeightSample( );
 
-					Result = ExecutorResult.Unknown;
+					Result = ExecutorResult.NotAvailable;
 					// GetPreviousState may itself post ClearTareWeight. Because AsyncReq was
 					// cleared above, that request is picked up on the next cycle.
 					State = GetPreviousState( );
@@ -320,7 +319,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.External
                     currentWeightSample = null;
                     ErrorState = ErrorState.WrongBalanceUnit;
                 }
-                else if ((currentWeightSample.Reading == null || currentWeightSample.LoadRange != LoadRange.Low) &&
+                else if ((currentWeightSample.Reading == null || currentWeightSample.LoadRange != LoadRange.Normal) &&
                          State != RepeatabilityState.SwitchingMode)
                 {
                     currentWeightSample = null;
@@ -360,7 +359,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.External
             switch (State)
             {
                 case RepeatabilityState.SettingsConfirmed:
-                    Result = ExecutorResult.Unknown;
+                    Result = ExecutorResult.NotAvailable;
                     // Results are reset before the first pending measurement is added, so that
                     // measurement is the first entry in the list.
                     ExternalRepeatTestResult.Reset(ExternalRepeatTestSettings.Tolerance, ExternalRepeatTestSettings.NumberOfTestsRequested);
@@ -400,7 +399,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.External
                         }
                         catch (OperationCanceledException)
                         {
-                            Result = ExecutorResult.Aborted;
+                            Result = ExecutorResult.Canceled;
                             State = RepeatabilityState.ReadyToFinish;
                             break;
                         }

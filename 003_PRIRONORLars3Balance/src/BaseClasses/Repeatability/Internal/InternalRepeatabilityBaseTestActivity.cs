@@ -93,7 +93,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.Internal
         {
             // The activity needs a ready connection; without it initialization stops before
             // touching the specification.
-            if (_core.CoreState != CoreState.Ready)
+            if (_core.CoreState != CoreState.Connected)
             {
                 throw new ConnectionRequiredException();
             }
@@ -177,7 +177,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.Internal
                 StabilizationTimer.PropertyChanged += _stabilizationTimer_PropertyChanged;
 
                 PendingIssueProvider.ClearIssues();
-                Result = ExecutorResult.None;
+                Result = ExecutorResult.NotAvailable;
                 ErrorState = ErrorState.NoError;
 
                 // The pan is emptied of internal weights before the settings are shown, so each
@@ -189,7 +189,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.Internal
             await base.OnActivatedAsync(cancellationToken);
 
             // Only the busy path completes here; other finishes complete from RunAsync.
-            if (State == RepeatabilityState.Finished && Result == ExecutorResult.None && ErrorState == ErrorState.InstrumentBusy)
+            if (State == RepeatabilityState.Finished && Result == ExecutorResult.NotAvailable && ErrorState == ErrorState.InstrumentBusy)
             {
                 RaiseCompleted();
             }
@@ -206,7 +206,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.Internal
             }
             catch (OperationCanceledException)
             {
-                Result = ExecutorResult.Cancelled;
+                Result = ExecutorResult.Canceled;
                 State = RepeatabilityState.Finished;
             }
         }
@@ -331,7 +331,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.Internal
 
             catch (Exception e)
             {
-                Result = ExecutorResult.Cancelled;
+                Result = ExecutorResult.Canceled;
                 ResetInternal();
                 State = RepeatabilityState.AwaitingSettingsConfirmation;
                 StabilizationTimer.Cleanup();
@@ -349,7 +349,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.Internal
                 // The internal weights are always lifted when the run leaves, with no token, so a
                 // cancelled run does not leave a weight on the pan; failures are ignored because
                 // nothing further can be done here.
-                if (_core.CoreState == CoreState.Ready)
+                if (_core.CoreState == CoreState.Connected)
                 {
                     try
                     {
@@ -439,18 +439,18 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.Internal
                         }
                         catch (ConnectorException)
                         {
-                            Result = ExecutorResult.Error;
+                            Result = ExecutorResult.Failed;
                             State = RepeatabilityState.ReadyToFinish;
                             throw;
                         }
                         catch (TimeoutException)
                         {
-                            Result = ExecutorResult.Error;
+                            Result = ExecutorResult.Failed;
                             State = RepeatabilityState.ReadyToFinish;
                         }
                         catch (OperationCanceledException)
                         {
-                            Result = ExecutorResult.Cancelled;
+                            Result = ExecutorResult.Canceled;
                             State = RepeatabilityState.ReadyToFinish;
                         }
                     }
@@ -785,14 +785,14 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.Internal
             }
             catch (ConnectorException)
             {
-                Result = ExecutorResult.Error;
+                Result = ExecutorResult.Failed;
                 State = RepeatabilityState.ReadyToFinish;
                 throw;
             }
             catch (OperationCanceledException)
             {
                 ErrorState = ErrorState.ZeroFailed;
-                Result = ExecutorResult.Cancelled;
+                Result = ExecutorResult.Canceled;
                 State = RepeatabilityState.ReadyToFinish;
                 throw;
             }

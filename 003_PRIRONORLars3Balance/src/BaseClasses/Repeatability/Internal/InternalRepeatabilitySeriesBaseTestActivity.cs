@@ -94,7 +94,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.Internal
 		protected override void PreResetInternal()
 		{
 			PendingIssueProvider.ClearIssues();
-			Result = ExecutorResult.None;
+			Result = ExecutorResult.NotAvailable;
 			ErrorState = ErrorState.NoError;
 			StabilizationTimer.End();
 		}
@@ -191,7 +191,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.Internal
 						}
 						catch (ConnectorException)
 						{
-							Result = ExecutorResult.InternalError;
+							Result = ExecutorResult.Failed;
 							State = RepeatabilityState.ReadyToFinish;
 							// Connector errors are rethrown after setting the final state;
 							// timeouts and cancellation end the test without rethrowing.
@@ -200,12 +200,12 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.Internal
 						catch (TimeoutException)
 						{
 							InternalRepeatabilitySeriesBaseTestResult.TestResult = TestResult.Timeout;
-							Result = ExecutorResult.InternalError;
+							Result = ExecutorResult.Failed;
 							State = RepeatabilityState.ReadyToFinish;
 						}
 						catch (OperationCanceledException)
 						{
-							Result = ExecutorResult.Cancelled;
+							Result = ExecutorResult.Canceled;
 							State = RepeatabilityState.ReadyToFinish;
 						}
 					}
@@ -294,7 +294,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.Internal
 					// weight is unloaded for the next empty-pan reading.
 					if (InternalRepeatabilitySeriesBaseTestResult.IsMeasurementFinished() && SeriesResultsList.Count == InternalRepeatabilitySeriesBaseTestSettings.NumberOfSeries)
 					{
-						Result = SeriesResultsList.All(x => x.TestResult == TestResult.Passed) ? ExecutorResult.Success : ExecutorResult.Failed;
+						Result = SeriesResultsList.All(x => x.TestResult == TestResult.Passed) ? ExecutorResult.Passed : ExecutorResult.Failed;
 						State = RepeatabilityState.ReadyToFinish;
 					}
 					else
@@ -431,7 +431,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.Internal
 					{
 						if (SeriesResultsList.Count == InternalRepeatabilitySeriesBaseTestSettings.NumberOfSeries)
 						{
-							Result = SeriesResultsList.All(x => x.TestResult == TestResult.Passed) ? ExecutorResult.Success : ExecutorResult.Failed;
+							Result = SeriesResultsList.All(x => x.TestResult == TestResult.Passed) ? ExecutorResult.Passed : ExecutorResult.Failed;
 							State = RepeatabilityState.ReadyToFinish;
 						}
 						else
@@ -452,7 +452,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.Internal
 				case RepeatabilityState.CheckIfFinished:
 					if (SeriesResultsList.Count == InternalRepeatabilitySeriesBaseTestSettings.NumberOfSeries)
 					{
-						Result = SeriesResultsList.All(x => x.TestResult == TestResult.Passed) ? ExecutorResult.Success : ExecutorResult.Failed;
+						Result = SeriesResultsList.All(x => x.TestResult == TestResult.Passed) ? ExecutorResult.Passed : ExecutorResult.Failed;
 						State = RepeatabilityState.ReadyToFinish;
 					}
 					else

@@ -10,7 +10,6 @@ using PRIRONOR.Lars3.Balance.Record;
 using static PRIRONOR.Lars3.Balance.Record.RecordHelper;
 using PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Adjustment;
 using PRIRONOR.Lars3.Localization;
-using PRIRONOR.Lars3.Record.Extensions;
 
 namespace PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Adjustment
 {
@@ -158,7 +157,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Adjustment
         {
             //Prepare all settings
             _asyncRequest = AsyncRequest.None;
-            Result = ExecutorResult.NotStarted;
+            Result = ExecutorResult.NotAvailable;
             ResultString = string.Empty;
             ErrorState = ErrorState.NoError;
 
@@ -196,7 +195,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Adjustment
                     // These outcomes go through NewStateHandler so the last step log entry is
                     // closed with its final state; any other result only sets the state and leaves
                     // the log as it is.
-                    if (Result == ExecutorResult.Succeeded || Result == ExecutorResult.Timeout || Result == ExecutorResult.Canceled || (Result == ExecutorResult.NotSucceeded && _adjustment.ErrorType()==EErrorType.Failed))
+                    if (Result == ExecutorResult.Passed || Result == ExecutorResult.Timeout || Result == ExecutorResult.Canceled || (Result == ExecutorResult.Failed && _adjustment.ErrorType()==EErrorType.Failed))
                     {
                         NewStateHandler(SensitivityAdjustmentState.ReadyToFinish);
                     }
@@ -221,7 +220,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Adjustment
                 }
                 else
                 {
-                    Result = ExecutorResult.NotSucceeded;
+                    Result = ExecutorResult.Failed;
                 }
             }
             catch (Exception)
@@ -235,7 +234,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Adjustment
                 }
                 else
                 {
-                    Result = ExecutorResult.NotStarted;
+                    Result = ExecutorResult.NotAvailable;
                     State = SensitivityAdjustmentState.AwaitingSettingsConfirmation;
                     ErrorState = ErrorState.InstrumentBusy;
                 }

@@ -5,7 +5,7 @@ using PRIRONOR.Lars3.Activity;
 using PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Adjustment;
 using PRIRONOR.Lars3.Connector;
 using PRIRONOR.Lars3.Logging;
-using PRIRONOR.Lars3.Properties;
+using PRIRONOR.Lars3.Balance.Properties;
 using PRIRONOR.Lars3.Style.Controls;
 using Prism.Commands;
 using Prism.Interactivity.InteractionRequest;
@@ -40,7 +40,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Adjustment
             || _activity.State == SensitivityAdjustmentState.UnloadExternalWeight)
             && _activity.ShowMeasurements; 
 
-        public virtual bool ResultsVisible => _activity.State == SensitivityAdjustmentState.ReadyToFinish && _activity.Result == ExecutorResult.Succeeded && HasCorrectionValue;
+        public virtual bool ResultsVisible => _activity.State == SensitivityAdjustmentState.ReadyToFinish && _activity.Result == ExecutorResult.Passed && HasCorrectionValue;
 
         public bool HasCorrectionValue => !string.IsNullOrEmpty(_activity.ResultString);
 
@@ -141,11 +141,11 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Adjustment
                             case SensitivityAdjustmentState.ReadyToFinish:
                                 switch (Result)
                                 {
-                                    case ExecutorResult.Succeeded:
+                                    case ExecutorResult.Passed:
                                         return new Instruction(Balance.Properties.Text.AdjustmentResultPassed, Balance.Properties.Text.FinishAdjustmentInstruction, InstructionCharacter.Check);
                                     case ExecutorResult.Canceled:
                                         return new Instruction(Balance.Properties.Text.AdjustmentResultCancel, Balance.Properties.Text.ClickFinishToCloseTheAdjustment, InstructionCharacter.Information);
-                                    case ExecutorResult.NotSucceeded:
+                                    case ExecutorResult.Failed:
                                         return new Instruction(Balance.Properties.Text.AdjustmentResultFailed, Balance.Properties.Text.FinishAdjustmentInstruction, InstructionCharacter.Information);
                                     case ExecutorResult.Timeout:
                                         return new Instruction(Balance.Properties.Text.AdjustmentResultTimeout, Balance.Properties.Text.FinishAdjustmentInstruction, InstructionCharacter.Information);

@@ -1,5 +1,4 @@
 using PRIRONOR.Lars3.Activity;
-using PRIRONOR.Lars3.Balance.Globals;
 using PRIRONOR.Lars3.Balance.Properties;
 using PRIRONOR.Lars3.Balance.Specification;
 using PRIRONOR.Lars3.Balance.Weighing;
@@ -16,9 +15,10 @@ using PRIRONOR.Lars3.Balance.Record;
 using PRIRONOR.Lars3.CustomerReportFunctions.CustomerReportItems;
 using PRIRONOR.Lars3.CustomerReportFunctions.Interfaces;
 using PRIRONOR.Lars3.CustomerReportFunctions.ReportHelper;
-using PRIRONOR.SICS;
 using Section = PRIRONOR.Lars3.CustomerReportFunctions.CustomerReportItems.Section;
 using Table = PRIRONOR.Lars3.CustomerReportFunctions.CustomerReportItems.Table;
+using Text = PRIRONOR.Lars3.Balance.Properties.Text;
+using Title = PRIRONOR.Lars3.Record.Title;
 
 namespace PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Test
 {
@@ -268,7 +268,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Test
                     // A repeat writes the current result to the record first, then clears the
                     // result for a new run with the same settings.
                     await CreateRecord(cancellationToken);
-                    Result = ExecutorResult.Unknown;
+                    Result = ExecutorResult.NotAvailable;
                     ErrorState = ErrorState.NoError;
                     PendingIssueProvider.ClearIssues();
                     _testResult.Reset(Settings.Tolerance);
@@ -277,7 +277,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Test
             }
             catch (Exception ex)
             {
-                Result = ExecutorResult.Error;
+                Result = ExecutorResult.Failed;
                 ResetInternal();
                 State = SensitivityState.AwaitingSettingsConfirmation;
                 // Cancellation is passed on without marking the instrument as busy; any other
@@ -330,7 +330,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Test
                 {
                     // During a mode switch a missing or out-of-range reading is not reported as an
                     // error, since the balance may briefly give no valid weight while switching.
-                    if ((currentWeight.Reading == null || currentWeight.LoadRange != LoadRange.Weighing)
+                    if ((currentWeight.Reading == null || currentWeight.LoadRange != LoadRange.Normal)
                         && State !=SensitivityState.SwitchingMode)
                         ErrorState = ErrorState.NoValidWeight;
 
@@ -467,8 +467,8 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Test
                         // Any result other than Passed, including an undetermined one, is reported
                         // as a failure.
                         Result = _testResult.TestResult == TestResult.Passed
-                                     ? ExecutorResult.Success
-                                     : ExecutorResult.Failure;
+                                     ? ExecutorResult.Passed
+                                     : ExecutorResult.Failed;
                     }
                     break;
             case SensitivityState.AwaitingWeightTakeoverRequestTimed:
@@ -508,7 +508,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Test
             PendingIssueProvider.ClearIssues();
             Settings.ResetToDefaults();
             SensitivityTestResult.Reset(Settings.Tolerance);
-            Result = ExecutorResult.Unknown;
+            Result = ExecutorResult.NotAvailable;
             ErrorState = ErrorState.NoError;
         }
 

@@ -33,7 +33,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Workflow.Maintenance
             // this check. All other executables skip it anyway.
             if (this._executable.GetType().Name == "MaintenanceDropletExecutable")
             {
-                if (_core.CoreState != CoreState.DeviceSettingsRead)
+                if (_core.CoreState != CoreState.Connected)
                 {
                     throw new ConnectionRequiredException();
                 }

@@ -88,6 +88,27 @@ namespace PRIRONOR.Lars3.Peripherals
             return cmd.ExecuteAsync(cancellationToken, requiresLogon: true);
         }
 
+        /// <summary>
+        /// A peripheral asks the user nothing when it connects or disconnects.
+        /// </summary>
+        public Task<UserInteraction> GetInteractionAsync(InteractionTrigger trigger, CancellationToken cancellationToken)
+        {
+            return Task.FromResult<UserInteraction>(null);
+        }
+
+        /// <summary>
+        /// A peripheral has no service mode to leave.
+        /// </summary>
+        public Task<UserInteraction> GetExitServiceModeInteractionAsync(InteractionTrigger trigger, CancellationToken cancellationToken)
+        {
+            return Task.FromResult<UserInteraction>(null);
+        }
+
+        public Task ExecuteInteractionAsync(InteractionTrigger trigger, UserInteraction interaction, CancellationToken cancellationToken)
+        {
+            return Task.FromResult(0);
+        }
+
         public async Task RestartAsync(CancellationToken cancellationToken)
         {
             // A ConnectorException is swallowed here, so a lost connection during restart counts

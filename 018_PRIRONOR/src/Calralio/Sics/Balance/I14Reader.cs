@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
-using PRIRONOR.Calralio.Balance;
+using PRIRONOR.Lars3.Balance;
 
-namespace PRIRONOR.Calralio.Sics.Balance
+namespace PRIRONOR.Lars3.Sics.Balance
 {
     /// <summary>
     /// Encapsulate the handling of the balance command I14.

@@ -1,14 +1,15 @@
-using PRIRONOR.Calralio.Balance.Adjustment;
+using PRIRONOR.Lars3.Balance;
+using PRIRONOR.Lars3.Balance.Adjustment;
 using System;
 using System.Threading;
 using System.Threading.Tasks;
 
-namespace PRIRONOR.Calralio.Sics.Balance
+namespace PRIRONOR.Lars3.Sics.Balance
 {
     /// <summary>
     /// Implements the <see cref="IInternalStandardAdjustment"/> interface.
     /// </summary>
-    public class InternalStandardAdjustment : PRIRONOR.Calralio.Balance.Adjustment.IInternalStandardAdjustment, IUniqueExtension
+    public class InternalStandardAdjustment : IInternalStandardAdjustment, IUniqueExtension
     {
         #region Data members
         private readonly ISicsClient _sicsClient;
@@ -36,7 +37,7 @@ namespace PRIRONOR.Calralio.Sics.Balance
                 // 1000 ms) instead of the client default.
                 statusCommand.TimeoutMs = 300 * 1000; // 5 minutes
                 await statusCommand.ExecuteAsync(cancellationToken);
-                Result = ExecutorResult.SuccessfullyDone;
+                Result = ExecutorResult.Passed;
             }
             catch (Exception)
             {

@@ -4,11 +4,11 @@ using System.Collections.ObjectModel;
 using System.Globalization;
 using System.Threading;
 using System.Threading.Tasks;
-using PRIRONOR.Calralio.Balance;
-using PRIRONOR.Calralio.Balance.MinWeigh;
-using PRIRONOR.Calralio.Balance.Specification;
+using PRIRONOR.Lars3.Balance;
+using PRIRONOR.Lars3.Balance.MinWeigh;
+using PRIRONOR.Lars3.Balance.Specification;
 
-namespace PRIRONOR.Calralio.Sics.Balance
+namespace PRIRONOR.Lars3.Sics.Balance
 {
     /// <summary>
     /// Implemented the IMinWeighSettingsManager interface.
@@ -16,7 +16,7 @@ namespace PRIRONOR.Calralio.Sics.Balance
     public class MinWeighSettingsManager : IMinWeighSettingsManager, ISharedExtension
     {
 
-        private PRIRONOR.Calralio.Logging.Logger Logger = new PRIRONOR.Calralio.Logging.Logger();
+        private PRIRONOR.Lars3.Logging.Logger Logger = new PRIRONOR.Lars3.Logging.Logger();
         private readonly ISicsClient _sicsClient;
 
         /// <summary>
@@ -78,8 +78,8 @@ namespace PRIRONOR.Calralio.Sics.Balance
                     // Both limits use the reported readability as their decimal places. If any
                     // field fails to parse, the method returns null instead of throwing.
                     return new TotalRangeDefinition(readability,
-                        new PRIRONOR.Calralio.Balance.Weighing.Weight(upperMinWeighLimit, readability),
-                        new PRIRONOR.Calralio.Balance.Weighing.Weight(lowerMinWeighLimit, readability),
+                        new PRIRONOR.Lars3.Balance.Weighing.Weight(upperMinWeighLimit, readability),
+                        new PRIRONOR.Lars3.Balance.Weighing.Weight(lowerMinWeighLimit, readability),
                         minWeighAccuracy, minWeighClass);
                 }
                 return null;

@@ -9,9 +9,10 @@ using PRIRONOR.Lars3.Balance;
 using PRIRONOR.Lars3.Connector;
 using PRIRONOR.Lars3.Sics.Balance;
 using PRIRONOR.Lars3.Balance.Weighing;
-using PRIRONOR.Lars3.Dsm;
+using PRIRONOR.Lars3.DSM;
 using PRIRONOR.Lars3.Localization;
 using System.Collections.ObjectModel;
+using Weighing = PRIRONOR.Lars3.Balance.Weighing;
 
 namespace PRIRONOR.Lars3.Sics.Balance
 {
@@ -65,9 +66,9 @@ namespace PRIRONOR.Lars3.Sics.Balance
 
         public async Task<UserInteraction> GetInteractionAsync(InteractionTrigger trigger, CancellationToken cancellationToken)
         {
-            // A confirmation is offered only at power-up while the balance is in service mode.
+            // A confirmation is offered only on connecting while the balance is in service mode.
             // Otherwise null means there is nothing to ask.
-            if ((trigger == InteractionTrigger.Powerup) &&
+            if ((trigger == InteractionTrigger.Connected) &&
                     (await GetBalanceModeAsync(cancellationToken) == BalanceMode.ServiceMode))
             {
                 var interaction = new UserConfirmation();

@@ -16,6 +16,8 @@ using PRIRONOR.Lars3.CustomerReportFunctions.CustomerReportItems;
 using PRIRONOR.Lars3.CustomerReportFunctions.Interfaces;
 using PRIRONOR.Lars3.CustomerReportFunctions.ReportHelper;
 using PRIRONOR.Lars3.Balance.CustomerReportXmlGenerators.MassComparator;
+using Text = PRIRONOR.Lars3.Balance.Properties.Text;
+using Title = PRIRONOR.Lars3.Record.Title;
 
 namespace PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity.Test.MC
 {
@@ -42,7 +44,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity.Test.MC
 
         private EccentricityState _currentStateDuringOverload;
 
-        public McEccentricityBaseTestActivity(Record.IRecordService recordService, IBalance balance, IBalanceInfo balanceInfo, ICore core, IBalanceModeManager balanceModeManager, Balance.Weighing.IWeightProvider weightProvider, 
+        public McEccentricityBaseTestActivity(IRecordService recordService, IBalance balance, IBalanceInfo balanceInfo, ICore core, IBalanceModeManager balanceModeManager, Balance.Weighing.IWeightProvider weightProvider, 
             Balance.Specification.ITestSpecificationProvider testSpecificationProvider,
             ICustomerReportFileHandler customerReportFileHandler = null)
             : base(recordService, balance, balanceModeManager, weightProvider, testSpecificationProvider)
@@ -75,7 +77,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity.Test.MC
 
         protected override async Task OnInitializeAsync(CancellationToken cancellationToken)
         {
-            if (_core.CoreState != CoreState.Idle)
+            if (_core.CoreState != CoreState.Connected)
             {
                 throw new ConnectionRequiredException();
             }
@@ -125,7 +127,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity.Test.MC
                 McEccTestResult.PropertyChanged += _testResult_PropertyChanged;
                 _stabilizationTimer.PropertyChanged += _stabilizationTimer_PropertyChanged;
                 PendingIssueProvider.ClearIssues();
-                Result = ExecutorResult.None;
+                Result = ExecutorResult.NotAvailable;
                 ErrorState = ErrorState.NoError;
                 State = EccentricityState.AwaitingSettingsConfirmation;
             }
@@ -134,7 +136,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity.Test.MC
 
             // Completion is raised here only when activation failed with InstrumentBusy and left
             // no result. Every other path completes through RunAsync.
-            if (State != EccentricityState.Finished || Result != ExecutorResult.None || ErrorState != ErrorState.InstrumentBusy)
+            if (State != EccentricityState.Finished || Result != ExecutorResult.NotAvailable || ErrorState != ErrorState.InstrumentBusy)
             {
                 return;
             }
@@ -209,7 +211,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity.Test.MC
             }
             catch (Exception ex)
             {
-                Result = ExecutorResult.Abort;
+                Result = ExecutorResult.Canceled;
                 ResetInternal();
                 State = EccentricityState.AwaitingSettingsConfirmation;
                 if (!(ex is OperationCanceledException) && !(ex is ConnectorException))
@@ -379,7 +381,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity.Test.MC
                 {
                     ErrorState = ErrorState.WrongBalanceUnit;
                 }
-                else if ((currentWeightSample.Reading == null || currentWeightSample.LoadRange != LoadRange.Weighing) && State != EccentricityState.SwitchingMode)
+                else if ((currentWeightSample.Reading == null || currentWeightSample.LoadRange != LoadRange.Normal) && State != EccentricityState.SwitchingMode)
                 {
                     ErrorState = ErrorState.NoValidWeight;
                 }
@@ -443,20 +445,20 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity.Test.MC
                         catch (PRIRONOR.Lars3.Connector.ConnectorException)
                         {
                             McEccTestResult.EccTestResult = EccTestResult.ZeroFailed;
-                            Result = ExecutorResult.Error;
+                            Result = ExecutorResult.Failed;
                             State = EccentricityState.ReadyToFinish;
                             throw;
                         }
                         catch (TimeoutException)
                         {
                             McEccTestResult.EccTestResult = EccTestResult.ZeroFailed;
-                            Result = ExecutorResult.Error;
+                            Result = ExecutorResult.Failed;
                             State = EccentricityState.ReadyToFinish;
                         }
                         catch (OperationCanceledException)
                         {
                             McEccTestResult.EccTestResult = EccTestResult.ZeroFailed;
-                            Result = ExecutorResult.Abort;
+                            Result = ExecutorResult.Canceled;
                             State = EccentricityState.ReadyToFinish;
                         }
                     }
@@ -561,7 +563,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity.Test.MC
                     }
                     else
                     {
-                        Result = BaseResult.TestResult == TestResult.Passed ? ExecutorResult.Success : ExecutorResult.Failure;
+                        Result = BaseResult.TestResult == TestResult.Passed ? ExecutorResult.Passed : ExecutorResult.Failed;
                         State = EccentricityState.ReadyToFinish;
                     }
                     break;
@@ -603,7 +605,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity.Test.MC
                 case EccentricityState.ReadyToFinish:
                     // The record is written only when the operator asks to finish. Finished is set
                     // after the record exists.
-                    if( asyncRequest == Eccentricity.AsyncRequest.Finish )
+                    if( asyncRequest == AsyncRequest.Finish )
                     {
                         await CreateRecord( cancellationToken );
                         State = EccentricityState.Finished;
@@ -634,7 +636,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity.Test.MC
         {
             PendingIssueProvider.ClearIssues();
             BaseResult.Reset(_settings.Tolerance, _settings.NumberOfTestsRequested);
-            Result = ExecutorResult.None;
+            Result = ExecutorResult.NotAvailable;
             ErrorState = ErrorState.NoError;
         }
 
@@ -694,7 +696,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity.Test.MC
             result.AppendParameter(new Parameter() { Key = "Balance:Deviation", Value = FormatWeight(McEccTestResult.EccentricityDeviationAbs) });
             // An executor error is reported as a timeout instead of the measured pass or fail
             // result.
-            result.AppendParameter(new TranslatableParameter() { Key = "Balance:TestResult", Value = EnumToTranslatableKey.GetKey(Result == ExecutorResult.Error ? TestResult.Timeout : BaseResult.TestResult) });
+            result.AppendParameter(new TranslatableParameter() { Key = "Balance:TestResult", Value = EnumToTranslatableKey.GetKey(Result == ExecutorResult.Failed ? TestResult.Timeout : BaseResult.TestResult) });
             RecordService.AppendPart(result);
             RecordService.FinishRecord(null);
 
@@ -735,7 +737,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity.Test.MC
 
             result.addChild(ref subHeader2);
 
-            ICustomerReportItem subHeader3 = TableBuilder.createTable(ReportItemId.OverAllResult.ToString(),
+            ICustomerReportItem subHeader3 = TableBuilder.createTable(ReportItemId.OverAllResults.ToString(),
                 Text.OverallResultsTitle,
                 Text.Values);
             TableBuilder.addDataRowToTable((Table)subHeader3, "", Text.EccentricityDeviation, FormatWeight(McEccTestResult.EccentricityDeviationAbs));

@@ -7,23 +7,16 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Activity.Checklist;
-using PRIRONOR.Lars3.Balance.BaseClasses.Adjustment;
-using PRIRONOR.Lars3.Balance.BaseClasses.Threeweighings;
-using PRIRONOR.Lars3.Balance.BaseClasses.Threeweighings.SubItem;
 using PRIRONOR.Lars3.Balance.BaseClasses.Repeatability;
 using PRIRONOR.Lars3.Balance.Record;
 using PRIRONOR.Lars3.Record;
 using PRIRONOR.Lars3;
-using PRIRONOR.Lars3.Domain;
 using PRIRONOR.Lars3.Logging;
-using PRIRONOR.Lars3.Serialization.Xml;
-using PRIRONOR.Lars3.Service;
 using PRIRONOR.Lars3.Style.Controls;
 using PRIRONOR.Lars3.Utility;
 using PRIRONOR.Lars3.Balance.Specification;
 using PRIRONOR.Lars3.Balance.Weighing;
 using PRIRONOR.Lars3.Balance.Properties;
-using PRIRONOR.Lars3.Balance.ToleranceCheck;
 
 namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Adjustment.LeastSquare
 {
@@ -86,12 +79,12 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Adjustment.LeastSquare
                 new ChecklistItemOption
                 {
                     Name = Text.ChecklistResultPass,
-                    RelatedResult = ExecutorResult.Pass
+                    RelatedResult = ExecutorResult.Passed
                 },
                 new ChecklistItemOption
                 {
                     Name = Text.ChecklistResultFail,
-                    RelatedResult = ExecutorResult.Fail
+                    RelatedResult = ExecutorResult.Failed
                 }
             };
         }
@@ -165,7 +158,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Adjustment.LeastSquare
         {
             switch (State)
             {
-                case ChecklistActivityState.PerformTheLeastSquareLinTest:
+                case ChecklistActivityState.Started:
                     switch (ActLeastSquareLinState)
                     {
                         case LeastSquareLinState.LsLinError:
@@ -212,14 +205,14 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Adjustment.LeastSquare
                             }
                             _logger.Debug("schreiben beendet");
                             ActLeastSquareLinState = LeastSquareLinState.ReadyToFinish;
-                            State = ChecklistActivityState.Summary;
+                            State = ChecklistActivityState.ReadyToFinish;
                             break;
                         case LeastSquareLinState.Error:
                             RaiseCompleted();
                             break;
                     }
                     break;
-                case ChecklistActivityState.Summary:
+                case ChecklistActivityState.ReadyToFinish:
                     await Finish();
                     break;
             }
@@ -270,7 +263,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Adjustment.LeastSquare
 
         public LeastSquareActivity(IBalanceModeManager balanceModeManager, IRecordService recordService, ICore core,
             ITestSpecificationProvider testSpecificationProvider, IModularBalance modularBalance)
-            : base(ChecklistActivityState.PerformTheLeastSquareLinTest, recordService)
+            : base(ChecklistActivityState.Started, recordService)
         {
             _core = core;
             _modularBalance = modularBalance;
@@ -287,7 +280,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Adjustment.LeastSquare
 
         protected override async Task OnCancelAsync()
         {
-            Result = ExecutorResult.Error;
+            Result = ExecutorResult.Failed;
             ActLeastSquareLinState = LeastSquareLinState.Error;
             await base.OnCancelAsync();
         }
@@ -350,7 +343,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Adjustment.LeastSquare
                 return;
             }
 
-            State = ChecklistActivityState.PerformTheLeastSquareLinTest;
+            State = ChecklistActivityState.Started;
             ActLeastSquareLinState = LeastSquareLinState.Ready;
         }
 

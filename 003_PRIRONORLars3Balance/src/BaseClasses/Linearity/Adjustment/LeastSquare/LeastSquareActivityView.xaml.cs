@@ -3,12 +3,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using PRIRONOR.Lars3.Activity.Checklist;
-using PRIRONOR.Lars3.Balance.BaseClasses.Adjustment;
-using PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.Images;
 using PRIRONOR.Lars3.Balance.Properties;
-using PRIRONOR.Lars3.Domain;
 using PRIRONOR.Lars3.Style.Controls;
-using PRIRONOR.Lars3.Style.Resources;
 
 namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Adjustment.LeastSquare
 {

@@ -110,7 +110,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Adjustment.LeastSquare
             {
                 // Outside InstructionsReady, WrongUnitState shows Next and Error shows Finish; the
                 // Error case lets the user leave a failed write.
-                if (_activity.State != ChecklistActivityState.InstructionsReady)
+                if (_activity.State != ChecklistActivityState.ReadyToFinish)
                 {
                     if (_activity.ActLeastSquareLinState == LeastSquareLinState.WrongUnitState)
                         return Lars3.Properties.Text.Next;
@@ -123,7 +123,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Adjustment.LeastSquare
                 // time the label is read.
                 RaisePropertyChanged(nameof(ActRepeatabilityState));
 
-                return _activity.State == ChecklistActivityState.InstructionsReady
+                return _activity.State == ChecklistActivityState.ReadyToFinish
                     ? base.ProceedLabel
                     : Lars3.Properties.Text.Next;
             }
@@ -135,8 +135,8 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Adjustment.LeastSquare
             {
                 switch (_activity.State)
                 {
-                    case ChecklistActivityState.PreStartInstructions:
-                    case ChecklistActivityState.InstructionsRunning:
+                    case ChecklistActivityState.AwaitingStart:
+                    case ChecklistActivityState.Started:
                         // While a least-squares run is in progress, only a wait message is shown.
                         if (_activity.ActLeastSquareLinState == LeastSquareLinState.LsLinRunning)
                             return new Instruction(Text.PleaseWait);
@@ -269,7 +269,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Adjustment.LeastSquare
                         // Any state with no text of its own gets an empty instruction.
                         return new Instruction("");
 
-                    case ChecklistActivityState.InstructionsReady:
+                    case ChecklistActivityState.ReadyToFinish:
                         return new Instruction(Text.ReadyToFinishTheTask, Text.ClickFinishInstruction);
 
                     default:

@@ -1,7 +1,6 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using PRIRONOR.Lars3.Balance.BaseClasses.Common;
 using PRIRONOR.Lars3.Balance.Properties;
 using PRIRONOR.Lars3.Balance.Specification;
 using PRIRONOR.Lars3.Balance.Weighing;
@@ -43,7 +42,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Test.Absolute
             if (asyncRequest == AsyncRequest.Undo)
             {
                 LTestResult.Undo();
-                Result = ExecutorResult.NotExecuted;
+                Result = ExecutorResult.NotAvailable;
                 // After an undo, the state falls back to pan-empty confirmation when no step has
                 // been finished, and otherwise to waiting for the next load.
                 State = LTestResult.CountMeasurementFinished() == 0 ? LinearityTestState.AwaitingPanEmptyConfirmation : LinearityTestState.AwaitingTestWeightLoad;
@@ -122,7 +121,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Test.Absolute
                         }
                         catch (ConnectorException)
                         {
-                            Result = ExecutorResult.Aborted;
+                            Result = ExecutorResult.Canceled;
                             State = LinearityTestState.ReadyToFinish;
                             // A connector failure is passed up after the test is marked aborted. A
                             // timeout or cancellation only ends the test.
@@ -130,12 +129,12 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Test.Absolute
                         }
                         catch (TimeoutException)
                         {
-                            Result = ExecutorResult.Aborted;
+                            Result = ExecutorResult.Canceled;
                             State = LinearityTestState.ReadyToFinish;
                         }
                         catch (OperationCanceledException)
                         {
-                            Result = ExecutorResult.Error;
+                            Result = ExecutorResult.Failed;
                             State = LinearityTestState.ReadyToFinish;
                         }
                     }

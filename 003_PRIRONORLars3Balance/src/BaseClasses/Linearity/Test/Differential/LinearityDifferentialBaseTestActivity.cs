@@ -2,7 +2,6 @@ using PRIRONOR.Lars3.Balance.Weighing;
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using PRIRONOR.Lars3.Balance.Eventing;
 using PRIRONOR.Lars3.Balance.Properties;
 using PRIRONOR.Lars3.Connector;
 using PRIRONOR.Lars3.Logging;
@@ -40,7 +39,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Test.Differential
 
         private IBalance _balance;
 
-        public LinearityDifferentialBaseTestActivity(Record.IRecordService recordService, IBalance balance, IBalanceModeManager balanceModeManager, ICore core, IWeightProvider weightProvider, ITestSpecificationProvider testSpecificationProvider)
+        public LinearityDifferentialBaseTestActivity(PRIRONOR.Lars3.Record.IRecordService recordService, IBalance balance, IBalanceModeManager balanceModeManager, ICore core, IWeightProvider weightProvider, ITestSpecificationProvider testSpecificationProvider)
             : base(recordService, balance, balanceModeManager, core, weightProvider, testSpecificationProvider)
         {
             _balance = balance;
@@ -112,7 +111,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Test.Differential
                 {
                     ErrorState = ErrorState.WrongBalanceUnit;
                 }
-                else if ((currentWeightSample.Reading == null || currentWeightSample.LoadRange != LoadRange.InRange) && State != LinearityTestState.SwitchingMode)
+                else if ((currentWeightSample.Reading == null || currentWeightSample.LoadRange != LoadRange.Normal) && State != LinearityTestState.SwitchingMode)
                 {
                     ErrorState = ErrorState.NoValidWeight;
                 }
@@ -179,7 +178,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Test.Differential
                         }
                         catch (ConnectorException)
                         {
-                            Result = ExecutorResult.Interrupted;
+                            Result = ExecutorResult.Canceled;
                             State = LinearityTestState.ReadyToFinish;
                             // A connection fault is rethrown after the state is set, so the caller
                             // can report the lost connection.
@@ -187,7 +186,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Test.Differential
                         }
                         catch (TimeoutException)
                         {
-                            Result = ExecutorResult.Interrupted;
+                            Result = ExecutorResult.Canceled;
                             State = LinearityTestState.ReadyToFinish;
                         }
                         catch (OperationCanceledException)
@@ -309,7 +308,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Test.Differential
                         }
                         catch (ConnectorException)
                         {
-                            Result = ExecutorResult.Interrupted;
+                            Result = ExecutorResult.Canceled;
                             State = LinearityTestState.ReadyToFinish;
                             throw;
                         }
@@ -383,7 +382,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Test.Differential
         /// </summary>
         protected ExecutorResult GetExecutorResult(TestResult testResult)
         {
-            ExecutorResult executorResult = ExecutorResult.None;
+            ExecutorResult executorResult = ExecutorResult.NotAvailable;
 
             switch (testResult)
             {
@@ -421,9 +420,9 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Test.Differential
             return ((LinearityDifferentialTestResult)LinTestResult).PreloadWeightCount > 0;
         }
 
-        protected override void AppendMeasurementTable(Record.FormattedResult result)
+        protected override void AppendMeasurementTable(PRIRONOR.Lars3.Record.FormattedResult result)
         {
-            result.AppendTableHeader(new Record.TableHeaderLinDiff
+            result.AppendTableHeader(new PRIRONOR.Lars3.Record.TableHeaderLinDiff
             {
                 Keys = new[]
                 {
@@ -443,7 +442,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Test.Differential
                 // timestamp shows NA.
                 var timestampValue = meas.Timestamp?.ToString("G") ?? Text.NA;
 
-                result.AppendTableRow(new Record.TableRowLinDiff
+                result.AppendTableRow(new PRIRONOR.Lars3.Record.TableRowLinDiff
                 {
                     Values = new[]
                     {
@@ -466,7 +465,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Test.Differential
         protected virtual async Task UndoTask(CancellationToken cancellationToken)
         {
             LTestResult.Undo();
-            Result = ExecutorResult.None;
+            Result = ExecutorResult.NotAvailable;
 
             State = ((LinearityDifferentialTestMeasurement)LTestResult.CurrentMeasurement).PreLoadWeight == null
                 ? LTestResult.CountMeasurementFinished() == 0 ? LinearityTestState.Zeroing : LinearityTestState.AwaitingPreload
@@ -481,7 +480,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Test.Differential
             }
             catch (ConnectorException)
             {
-                Result = ExecutorResult.Interrupted;
+                Result = ExecutorResult.Canceled;
                 State = LinearityTestState.ReadyToFinish;
                 throw;
             }

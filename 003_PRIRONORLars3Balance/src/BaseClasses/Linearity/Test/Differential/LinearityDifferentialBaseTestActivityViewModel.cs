@@ -6,9 +6,7 @@ using PRIRONOR.Lars3.Balance.Properties;
 using Prism.Commands;
 using PRIRONOR.Lars3.Logging;
 using PRIRONOR.Lars3.Connector;
-using PRIRONOR.Lars3.Balance.Eventing.WorkflowEvents;
 using PRIRONOR.Lars3.Style.Controls;
-using PRIRONOR.Lars3.Balance.Eventing;
 
 
 namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Test.Differential

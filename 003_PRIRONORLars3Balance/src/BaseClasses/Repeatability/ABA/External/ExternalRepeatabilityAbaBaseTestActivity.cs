@@ -1,4 +1,3 @@
-using PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA.Std;
 using PRIRONOR.Lars3.Balance.CustomerReportXmlGenerators.MassComparator;
 using PRIRONOR.Lars3.Balance.Record;
 using PRIRONOR.Lars3.Balance.Specification;
@@ -14,6 +13,8 @@ using PRIRONOR.Lars3.Record;
 using System;
 using System.Threading;
 using System.Threading.Tasks;
+using Title = PRIRONOR.Lars3.Record.Title;
+using ReportHelper = PRIRONOR.Lars3.CustomerReportFunctions.ReportHelper;
 
 namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA.External
 {
@@ -125,7 +126,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA.External
                 {
                     ErrorState = ErrorState.WrongBalanceUnit;
                 }
-                else if (currentWeightSample.Reading == null || currentWeightSample.LoadRange != LoadRange.Range1)
+                else if (currentWeightSample.Reading == null || currentWeightSample.LoadRange != LoadRange.Normal)
                 {
                     ErrorState = ErrorState.NoValidWeight;
                 }
@@ -184,18 +185,18 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA.External
                         }
                         catch (ConnectorException)
                         {
-                            Result = ExecutorResult.Cancel;
+                            Result = ExecutorResult.Canceled;
                             State = RepeatabilityState.ReadyToFinish;
                             throw;
                         }
                         catch (TimeoutException)
                         {
-                            Result = ExecutorResult.Cancel;
+                            Result = ExecutorResult.Canceled;
                             State = RepeatabilityState.ReadyToFinish;
                         }
                         catch (OperationCanceledException)
                         {
-                            Result = ExecutorResult.Undo;
+                            Result = ExecutorResult.Canceled;
                             State = RepeatabilityState.ReadyToFinish;
                         }
                     }
@@ -287,16 +288,16 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA.External
                         switch (RepeatTestResult.TestResult)
                         {
                             case TestResult.Passed:
-                                Result = ExecutorResult.Success;
+                                Result = ExecutorResult.Passed;
                                 break;
                             case TestResult.Failed:
-                                Result = ExecutorResult.Failure;
+                                Result = ExecutorResult.Failed;
                                 break;
                             case TestResult.InTolerance:
-                                Result = ExecutorResult.Success;
+                                Result = ExecutorResult.Passed;
                                 break;
                             case TestResult.OutOfTolerance:
-                                Result = ExecutorResult.Failure;
+                                Result = ExecutorResult.Failed;
                                 break;
                         }
                     }
@@ -415,7 +416,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA.External
                 formattedResult.AppendParameter(new Parameter { Key = "Balance:StandardDeviation", Value = FormatWeight(RepeatTestResult.StandardDeviation) });
                 formattedResult.AppendParameter(new Parameter { Key = "Balance:Tolerance", Value = FormatWeight(RepAbaTestResult.ToleranceAba) });
                 // A cancelled run is recorded as Timeout regardless of the computed test result.
-                formattedResult.AppendParameter(new TranslatableParameter { Key = "Balance:TestResult", Value = EnumToTranslatableKey.GetKey(Result == ExecutorResult.Cancel ? TestResult.Timeout : RepeatTestResult.TestResult) });
+                formattedResult.AppendParameter(new TranslatableParameter { Key = "Balance:TestResult", Value = EnumToTranslatableKey.GetKey(Result == ExecutorResult.Canceled ? TestResult.Timeout : RepeatTestResult.TestResult) });
 
                 RecordService.AppendPart(formattedResult);
             }

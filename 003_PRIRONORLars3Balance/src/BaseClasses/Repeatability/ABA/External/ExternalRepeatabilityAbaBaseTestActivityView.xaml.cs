@@ -1,5 +1,3 @@
-using System.ComponentModel.Composition;
-using PRIRONOR.Lars3.Style.Events;
 using Prism.Commands;
 using Prism.Events;
 

@@ -1,4 +1,3 @@
-using PRIRONOR.Lars3.Style.Media;
 
 namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA.External
 {

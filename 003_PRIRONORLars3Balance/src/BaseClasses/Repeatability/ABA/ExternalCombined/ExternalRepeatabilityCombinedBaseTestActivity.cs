@@ -2,22 +2,19 @@ using System;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using PRIRONOR.Lars3.Balance.BaseClasses.BaseTest;
-using PRIRONOR.Lars3.Balance.Configuration;
 using PRIRONOR.Lars3.Balance.CustomerReportXmlGenerators.MassComparator;
-using PRIRONOR.Lars3.Balance.Localization;
 using PRIRONOR.Lars3.Balance.Properties;
 using PRIRONOR.Lars3.Balance.Record;
-using PRIRONOR.Lars3.Balance.Repeatability;
 using PRIRONOR.Lars3.Balance.Specification;
 using PRIRONOR.Lars3.Balance.Weighing;
 using PRIRONOR.Lars3.CustomerReportFunctions.CustomerReportItems;
 using PRIRONOR.Lars3.CustomerReportFunctions.Interfaces;
 using PRIRONOR.Lars3.CustomerReportFunctions.ReportHelper;
-using PRIRONOR.Lars3.Encryption.Internal.ToeLpp;
 using PRIRONOR.Lars3.Localization;
 using PRIRONOR.Lars3.Logging;
 using PRIRONOR.Lars3.Record;
+using Text = PRIRONOR.Lars3.Balance.Properties.Text;
+using Title = PRIRONOR.Lars3.Record.Title;
 
 namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA.ExternalCombined
 {
@@ -153,7 +150,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA.ExternalCombined
         #endregion
 
         public ExternalRepeatabilityCombinedBaseTestActivity(
-            Record.IRecordService recordService,
+            PRIRONOR.Lars3.Record.IRecordService recordService,
             IBalance balance,
             IBalanceModeManager balanceModeManager,
             IBalanceInfo balanceInfo,
@@ -262,7 +259,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA.ExternalCombined
                 {
                     this.ErrorState = ErrorState.WrongBalanceUnit;
                 }
-                else if (currentWeightSample.Reading == null || currentWeightSample.LoadRange != ELoadRange.Normal)
+                else if (currentWeightSample.Reading == null || currentWeightSample.LoadRange != LoadRange.Normal)
                 {
                     this.ErrorState = ErrorState.NoValidWeight;
                 }
@@ -332,7 +329,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA.ExternalCombined
                         }
                         catch (Connector.ConnectorException)
                         {
-                            this.Result = ExecutorResult.Error;
+                            this.Result = ExecutorResult.Failed;
                             this.State = RepeatabilityState.ReadyToFinish;
                             // A connector failure marks the activity as finished with an error,
                             // but is rethrown so the caller still sees the connection loss.
@@ -342,13 +339,13 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA.ExternalCombined
                         catch (TimeoutException)
                         {
                             this.TestResultAbs = this.TestResultAba = TestResult.Timeout;
-                            this.Result = ExecutorResult.Error;
+                            this.Result = ExecutorResult.Failed;
                             this.State = RepeatabilityState.ReadyToFinish;
                         }
                         catch (OperationCanceledException)
                         {
                             this.TestResultAbs = this.TestResultAba = TestResult.Cancelled;
-                            this.Result = ExecutorResult.Cancelled;
+                            this.Result = ExecutorResult.Canceled;
                             this.State = RepeatabilityState.ReadyToFinish;
                         }
                     }
@@ -482,7 +479,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA.ExternalCombined
                         // as failed.
                         this.Result = this.RepCombTestResult.TestResultAbsolute == TestResult.Passed
                                       && this.RepeatTestResult.TestResult == TestResult.Passed ?
-                                          ExecutorResult.Success :
+                                          ExecutorResult.Passed :
                                           ExecutorResult.Failed;
 
                         this.State = RepeatabilityState.ReadyToFinish;
@@ -816,7 +813,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA.ExternalCombined
                         {
                             Key = "Balance:TestResult",
                             Value = EnumToTranslatableKey.GetKey(
-                                (this.Result == ExecutorResult.Error) ? TestResult.Timeout : this.RepCombTestResult.TestResultAbsolute)
+                                (this.Result == ExecutorResult.Failed) ? TestResult.Timeout : this.RepCombTestResult.TestResultAbsolute)
                         });
 
                 formattedResult.AppendParameter(new Parameter { Key = "", Value = "" });
@@ -858,7 +855,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA.ExternalCombined
                         {
                             Key = "Balance:TestResult",
                             Value = EnumToTranslatableKey.GetKey(
-                                (this.Result == ExecutorResult.Error) ? TestResult.Timeout : this.RepeatTestResult.TestResult)
+                                (this.Result == ExecutorResult.Failed) ? TestResult.Timeout : this.RepeatTestResult.TestResult)
                         });
 
                 this.RecordService.AppendPart(formattedResult);

@@ -13,11 +13,12 @@ using PRIRONOR.Lars3.CustomerReportFunctions.Interfaces;
 using PRIRONOR.Lars3.CustomerReportFunctions.ReportHelper;
 using PRIRONOR.Lars3.Localization;
 using PRIRONOR.Lars3.Logging;
-using PRIRONOR.Lars3.Object;
 using PRIRONOR.Lars3.Record;
 using PRIRONOR.Lars3.Style.Converter;
 using ILogger = PRIRONOR.Lars3.Logging.ILogger;
 using PRIRONOR.Lars3.Balance.CustomerReportXmlGenerators.MassComparator;
+using Title = PRIRONOR.Lars3.Record.Title;
+using ReportHelper = PRIRONOR.Lars3.CustomerReportFunctions.ReportHelper;
 
 namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA.Internal
 {
@@ -300,7 +301,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA.Internal
                 // Whatever the outcome, the built-in weights are lifted while the core is still
                 // online. CancellationToken.None makes sure this is not skipped by a canceled run,
                 // and a failure here is ignored so it cannot hide the original exception.
-                if (Core.CoreState == CoreState.Online)
+                if (Core.CoreState == CoreState.Connected)
                 {
                     try
                     {
@@ -351,7 +352,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA.Internal
                 {
                     ErrorState = ErrorState.WrongBalanceUnit;
                 }
-                else if ((currentWeightSample.Reading == null) || (currentWeightSample.LoadRange != LoadRange.InRange))
+                else if ((currentWeightSample.Reading == null) || (currentWeightSample.LoadRange != LoadRange.Normal))
                 {
                     ErrorState = ErrorState.NoValidWeight;
                 }
@@ -553,9 +554,9 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA.Internal
                     // continues, in the same series or a new one.
                     if (RepAbaTestResult.IsMeasurementFinished() && (SeriesResultsList.Count == IntAbaTestSettings.NumberOfSeries))
                     {
-                        if (SeriesResultsList.All(x => x.ExecutorResult == ExecutorResult.Success))
+                        if (SeriesResultsList.All(x => x.ExecutorResult == ExecutorResult.Passed))
                         {
-                            Result = ExecutorResult.Success;
+                            Result = ExecutorResult.Passed;
                         }
                         else
                         {
@@ -594,7 +595,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA.Internal
                         FirstSampleWeighingOverloadHandler();
                     }
 
-                    else if (loadRange == LoadRange.InRange)
+                    else if (loadRange == LoadRange.Normal)
                     {
                         ContinueToAwaitingInternalWeightLoaded();
                     }
@@ -611,7 +612,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA.Internal
                     // finished.
                     if (ErrorState == ErrorState.NoError)
                     {
-                        if (loadRange == LoadRange.InRange)
+                        if (loadRange == LoadRange.Normal)
                         {
                             if (!StabilizationTimer.IsFinished) 
                             {
@@ -653,7 +654,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA.Internal
                         // overload. Otherwise the next cycle waits until the reading falls below
                         // the unload range, then starts loading again in the next measurement
                         // slot.
-                        if (loadRange != LoadRange.InRange)
+                        if (loadRange != LoadRange.Normal)
                         {
                             State = RepeatabilityState.InternalWeightUnloadOverload;
                         }
@@ -995,7 +996,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA.Internal
                 {
                     finalTestResult = TestResult.Timeout;
                 }
-                else if (SeriesResultsList.All(x => x.ExecutorResult == ExecutorResult.Success))
+                else if (SeriesResultsList.All(x => x.ExecutorResult == ExecutorResult.Passed))
                 {
                     finalTestResult = TestResult.Passed;
                 }
@@ -1097,7 +1098,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA.Internal
 
                 ReportHelper.TableBuilder.addDataRowToTable((Table) resultsSeriesTable,
                     "", Properties.Text.SpecificationMet,
-                    testResultSeriesItems.ExecutorResult == ExecutorResult.Success ? Properties.Text.Yes : Properties.Text.No);
+                    testResultSeriesItems.ExecutorResult == ExecutorResult.Passed ? Properties.Text.Yes : Properties.Text.No);
 
                 section.addChild(ref resultsSeriesTable);
             }
@@ -1107,7 +1108,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA.Internal
 
             ReportHelper.TableBuilder.addDataRowToTable((Table) overallResultsTable,
                 "", Properties.Text.SpecificationMet,
-                Result == ExecutorResult.Success ? Properties.Text.Yes : Properties.Text.No);
+                Result == ExecutorResult.Passed ? Properties.Text.Yes : Properties.Text.No);
 
             section.addChild(ref overallResultsTable);
 

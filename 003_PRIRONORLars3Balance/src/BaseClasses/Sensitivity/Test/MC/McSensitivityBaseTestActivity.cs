@@ -13,6 +13,8 @@ using PRIRONOR.Lars3.CustomerReportFunctions.Interfaces;
 using PRIRONOR.Lars3.Localization;
 using PRIRONOR.Lars3.Record;
 using Text = PRIRONOR.Lars3.Balance.Properties.Text;
+using Title = PRIRONOR.Lars3.Record.Title;
+using ReportHelper = PRIRONOR.Lars3.CustomerReportFunctions.ReportHelper;
 
 namespace PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Test.MC
 {
@@ -131,7 +133,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Test.MC
         protected override async Task OnInitializeAsync(CancellationToken cancellationToken)
         {
             // Initialization needs a normal connection to the core and throws otherwise.
-            if (Core.CoreState != CoreState.Normal)
+            if (Core.CoreState != CoreState.Connected)
             {
                 throw new ConnectionRequiredException();
             }
@@ -254,7 +256,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Test.MC
             await base.OnActivatedAsync(cancellationToken);
 
             // This only completes when it ends on the busy path above, with no result set.
-            if (State == SensitivityState.Finished && Result == ExecutorResult.NotSet && ErrorState == ErrorState.InstrumentBusy)
+            if (State == SensitivityState.Finished && Result == ExecutorResult.NotAvailable && ErrorState == ErrorState.InstrumentBusy)
             {
                 RaiseCompleted();
             }
@@ -391,7 +393,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Test.MC
                         }
                         catch (ConnectorException)
                         {
-                            Result = ExecutorResult.Error;
+                            Result = ExecutorResult.Failed;
                             State = SensitivityState.ReadyToFinish;
                             // Unlike a timeout or a cancellation, a connector failure is rethrown
                             // after the state is set, so the caller also sees the error.
@@ -399,13 +401,13 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Test.MC
                         }
                         catch (TimeoutException)
                         {
-                            Result = ExecutorResult.Error;
+                            Result = ExecutorResult.Failed;
                             State = SensitivityState.ReadyToFinish;
 
                         }
                         catch (OperationCanceledException)
                         {
-                            Result = ExecutorResult.Cancelled;
+                            Result = ExecutorResult.Canceled;
                             State = SensitivityState.ReadyToFinish;
                         }
                     }
@@ -624,7 +626,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Test.MC
             testReport.AppendParameter(new Parameter { Key = "Balance:SensitivityOffset", Value = FormatWeight(_testResult.Deviation) });
             testReport.AppendParameter(new Parameter { Key = "Balance:Tolerance", Value = FormatWeight(_settings.Tolerance) });
             // An Error result is reported as a timeout, whatever the measured result says.
-            testReport.AppendParameter(new TranslatableParameter { Key = "Balance:TestResult", Value = EnumToTranslatableKey.GetKey(Result == ExecutorResult.Error ? TestResult.Timeout : _testResult.TestResult) });
+            testReport.AppendParameter(new TranslatableParameter { Key = "Balance:TestResult", Value = EnumToTranslatableKey.GetKey(Result == ExecutorResult.Failed ? TestResult.Timeout : _testResult.TestResult) });
             RecordService.AppendPart(testReport);
 
             RecordService.FinishRecord(null);

@@ -1,12 +1,12 @@
-using PRIRONOR.Calralio.Activity;
-using PRIRONOR.Calralio.Balance.Properties;
-using PRIRONOR.Calralio.Logging;
-using PRIRONOR.Calralio.Style.Controls;
+using PRIRONOR.Lars3.Activity;
+using PRIRONOR.Lars3.Balance.Properties;
+using PRIRONOR.Lars3.Logging;
+using PRIRONOR.Lars3.Style.Controls;
 using System;
 using System.Threading;
 using System.Threading.Tasks;
 
-namespace PRIRONOR.Calralio.Balance.Home
+namespace PRIRONOR.Lars3.Balance.Home
 {
     /// <summary>
     /// Tracks the connection to the balance, refreshes its state on reconnect, and records connect

@@ -2,11 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Threading;
-using PRIRONOR.Calralio.Balance.Properties;
-using PRIRONOR.Calralio.Record;
-using PRIRONOR.Calralio.Activity;
+using PRIRONOR.Lars3.Balance.Properties;
+using PRIRONOR.Lars3.Record;
+using PRIRONOR.Lars3.Activity;
 
-namespace PRIRONOR.Calralio.Balance.Inspection
+namespace PRIRONOR.Lars3.Balance.Inspection
 {
     /// <summary>
     /// Lets the user choose the balance's factory language from those it supports and writes it
@@ -110,7 +110,7 @@ namespace PRIRONOR.Calralio.Balance.Inspection
                 }
             }
 
-            Result = ExecutorResult.Finished;
+            Result = ExecutorResult.Passed;
             State = FactoryLanguageState.Finished;
             RaiseCompleted();
         }

@@ -1,12 +1,12 @@
 using System;
 using System.ComponentModel;
-using PRIRONOR.Calralio.Balance.Properties;
-using PRIRONOR.Calralio.Connector;
-using PRIRONOR.Calralio.Logging;
-using PRIRONOR.Calralio.Style.Controls;
+using PRIRONOR.Lars3.Balance.Properties;
+using PRIRONOR.Lars3.Connector;
+using PRIRONOR.Lars3.Logging;
+using PRIRONOR.Lars3.Style.Controls;
 using Prism.Commands;
 
-namespace PRIRONOR.Calralio.Balance.Inspection
+namespace PRIRONOR.Lars3.Balance.Inspection
 {
     /// <summary>
     /// Exposes the service-date activity to the view; proceeding is allowed only while the activity

@@ -1,15 +1,15 @@
-using PRIRONOR.Calralio.DSM;
-using PRIRONOR.Calralio.Record;
+using PRIRONOR.Lars3.DSM;
+using PRIRONOR.Lars3.Record;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Threading;
-using PRIRONOR.Calralio.Connector;
-using PRIRONOR.Calralio.Balance.Properties;
-using PRIRONOR.Calralio.Activity;
+using PRIRONOR.Lars3.Connector;
+using PRIRONOR.Lars3.Balance.Properties;
+using PRIRONOR.Lars3.Activity;
 
-namespace PRIRONOR.Calralio.Balance.Inspection
+namespace PRIRONOR.Lars3.Balance.Inspection
 {
     /// <summary>
     /// Edits the eight service-provider address lines and the technician name, then writes them to
@@ -201,7 +201,7 @@ namespace PRIRONOR.Calralio.Balance.Inspection
             _recordService.AppendPart(result);
             _recordService.FinishRecord();
 
-            Result = ExecutorResult.Finished;
+            Result = ExecutorResult.Passed;
             RaiseCompleted();
         }
 

@@ -1,4 +1,4 @@
-namespace PRIRONOR.Calralio.Balance.Inspection
+namespace PRIRONOR.Lars3.Balance.Inspection
 {
     /// <summary>
     /// Interaction logic for ServiceProviderActivityView.xaml

@@ -1,11 +1,11 @@
-using PRIRONOR.Calralio.Connector;
-using PRIRONOR.Calralio.Logging;
-using PRIRONOR.Calralio.Style.Controls;
+using PRIRONOR.Lars3.Connector;
+using PRIRONOR.Lars3.Logging;
+using PRIRONOR.Lars3.Style.Controls;
 using System;
 using Prism.Commands;
-using PRIRONOR.Calralio.Balance.Properties;
+using PRIRONOR.Lars3.Balance.Properties;
 
-namespace PRIRONOR.Calralio.Balance.Inspection
+namespace PRIRONOR.Lars3.Balance.Inspection
 {
     /// <summary>
     /// Binds the address lines to the activity; setter exceptions from the activity become

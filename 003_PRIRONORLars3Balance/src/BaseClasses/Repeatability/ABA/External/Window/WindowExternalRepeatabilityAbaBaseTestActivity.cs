@@ -1,14 +1,11 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using PRIRONOR.Lars3.Addin.DynamicBalanceInfo;
-using PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA.Appl;
 using PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA.External.Window;
 using PRIRONOR.Lars3.Balance.CustomerReportXmlGenerators.MassComparator;
 using PRIRONOR.Lars3.Balance.Properties;
 using PRIRONOR.Lars3.Balance.Specification;
 using PRIRONOR.Lars3.Balance.Weighing;
-using PRIRONOR.Lars3.Balance.Weighing.SearchingValue.External.TestWeight;
 using PRIRONOR.Lars3.Connector;
 using PRIRONOR.Lars3.Record;
 
@@ -69,7 +66,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA.External.Window
         /// </summary>
         protected override bool IsWeightInLoadRange(IWeightSample currentWeightSample)
         {
-            return currentWeightSample != null && currentWeightSample.LoadRange == LoadRange.WeighingRange;
+            return currentWeightSample != null && currentWeightSample.LoadRange == LoadRange.Normal;
         }
 
         /// <summary>
@@ -115,7 +112,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA.External.Window
                     this.ErrorState = ErrorState.WrongBalanceUnit;
                 }
                 else if (currentWeightSample.Reading == null
-                    || currentWeightSample.LoadRange != LoadRange.WeighingRange)
+                    || currentWeightSample.LoadRange != LoadRange.Normal)
                 {
                     this.ErrorState = ErrorState.NoValidWeight;
                 }
@@ -168,7 +165,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA.External.Window
                         }
                         catch (ConnectorException)
                         {
-                            Result = ExecutorResult.Error;
+                            Result = ExecutorResult.Failed;
                             State = RepeatabilityState.ReadyToFinish;
                             // Connector failures end the test and are rethrown, unlike timeouts
                             // and cancellation, which only end it.
@@ -176,7 +173,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA.External.Window
                         }
                         catch (TimeoutException)
                         {
-                            Result = ExecutorResult.Error;
+                            Result = ExecutorResult.Failed;
                             State = RepeatabilityState.ReadyToFinish;
                         }
                         catch (OperationCanceledException)
@@ -271,13 +268,13 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA.External.Window
                         switch (RepeatTestResult.TestResult)
                         {
                             case TestResult.Passed:
-                                Result = ExecutorResult.Ok;
+                                Result = ExecutorResult.Passed;
                                 break;
                             case TestResult.Failed:
                                 Result = ExecutorResult.Failed;
                                 break;
                             case TestResult.InTolerance:
-                            Result = ExecutorResult.Ok;
+                            Result = ExecutorResult.Passed;
                             break;
                         case TestResult.OutOfTolerance:
                             Result = ExecutorResult.Failed;

@@ -1,5 +1,4 @@
 using System.Windows;
-using PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA.Appl;
 
 namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA.External.Window
 {

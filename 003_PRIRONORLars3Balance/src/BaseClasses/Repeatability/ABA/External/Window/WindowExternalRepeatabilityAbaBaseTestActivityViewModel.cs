@@ -1,9 +1,7 @@
 using System.Windows;
-using PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA.Appl;
 using PRIRONOR.Lars3.Balance.Properties;
 using PRIRONOR.Lars3.Balance.Weighing;
 using PRIRONOR.Lars3.Style.Controls;
-using PRIRONOR.Lars3.Style.Media;
 
 namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA.External.Window
 {

@@ -1,5 +1,4 @@
 using System;
-using PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA.Appl;
 using PRIRONOR.Lars3.Balance.Properties;
 using PRIRONOR.Lars3.Balance.Weighing;
 

@@ -1,7 +1,7 @@
 using System;
 using System.Xml.Serialization;
 
-namespace PRIRONOR.Calralio.Balance.Report.SettingsReport
+namespace PRIRONOR.Lars3.Balance.Report.SettingsReport
 {
     /// <summary>
     /// Holds only a label and key; it has no row data.

@@ -1,7 +1,7 @@
 using System;
 using System.Xml.Serialization;
 
-namespace PRIRONOR.Calralio.Balance.Report.SettingsReport
+namespace PRIRONOR.Lars3.Balance.Report.SettingsReport
 {
     [XmlRootAttribute("TwoColumnRow")]
     public class TwoColumnRow : Column2RGB

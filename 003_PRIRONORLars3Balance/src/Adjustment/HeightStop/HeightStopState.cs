@@ -1,0 +1,16 @@
+namespace PRIRONOR.Lars3.Balance.Adjustment.HeightStop
+{
+    /// <summary>
+    /// The step the height stop adjustment is at.
+    /// </summary>
+    public enum HeightStopState
+    {
+        AwaitingModeSwitch,
+        Finished,
+        ReadyToFinish,
+        ReadyToTest,
+        StartingTest,
+        SwitchingMode,
+        Testing
+    }
+}

@@ -1,0 +1,20 @@
+namespace PRIRONOR.Lars3.Balance.BaseClasses.Inspection
+{
+    /// <summary>
+    /// The step the serial number activity is at.
+    /// </summary>
+    public enum SerialNumberState
+    {
+        AwaitingApprovedModeSwitch,
+        AwaitingModeSwitch,
+        Completed,
+        Downloading,
+        Editing,
+        Error,
+        Finished,
+        Initliaize,
+        Loading,
+        SetSerialValue,
+        SwitchingMode
+    }
+}

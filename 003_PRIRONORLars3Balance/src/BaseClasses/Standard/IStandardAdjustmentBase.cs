@@ -1,0 +1,25 @@
+using System.ComponentModel;
+using System.Threading;
+using System.Threading.Tasks;
+using PRIRONOR.Lars3.Balance.Adjustment.Standard;
+using PRIRONOR.Lars3.Balance.Weighing;
+
+namespace PRIRONOR.Lars3.Balance.BaseClasses.Standard
+{
+    /// <summary>
+    /// A standard adjustment with the given reference weight; State follows its steps while
+    /// Execute runs.
+    /// </summary>
+    public interface IStandardAdjustmentBase : INotifyPropertyChanged
+    {
+        Weight ReferenceWeight { get; set; }
+
+        StandardAdjustmentState State { get; }
+
+        ExecutorResult Result { get; }
+
+        EErrorType ErrorType();
+
+        Task Execute(CancellationToken cancellationToken);
+    }
+}

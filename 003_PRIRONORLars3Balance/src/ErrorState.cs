@@ -1,0 +1,49 @@
+namespace PRIRONOR.Lars3.Balance
+{
+    /// <summary>
+    /// The error an adjustment or test shows to the user; NoError when there is none.
+    /// </summary>
+    public enum ErrorState
+    {
+        None,
+        NoError,
+        BalanceError,
+        ConnectorException,
+        DryerUnitNotAmbientTemperature,
+        Error,
+        FailedToSwitchBalanceMode,
+        GotoPhysicalCalibrationModeError,
+        HeaterUnitNotClosed,
+        InstrumentBusy,
+        MismatchSerialNumber,
+        NoConnection,
+        NoErrorWithInstruction,
+        NoErrorWithNotice,
+        NoReferenceResistor,
+        NoSerialPorts,
+        NoTemperatureKit,
+        NoValidWeight,
+        ReferenceResistorCalibrationFailed,
+        ReferenceResistorMounted,
+        TemperatureKitNotAmbientTemperature,
+        TemperatureResistorAdjustmentFailed,
+        UnhandledException,
+        UnitNotSetToKilogram,
+        WrongBalanceUnit,
+        WrongDsmUnit,
+        BalanceCouldNotBePutInMode,
+        ErrorInvalidUnitSetting,
+        InitializationFailure,
+        InstrumentModeSwitchingError,
+        InterfaceDisconnected,
+        InternalWeightOverload,
+        NoUnitEccentricity,
+        Normal,
+        Ok,
+        Overload,
+        SystemError,
+        Undefined,
+        Warning,
+        ZeroFailed
+    }
+}

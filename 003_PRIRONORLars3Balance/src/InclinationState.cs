@@ -1,0 +1,30 @@
+namespace PRIRONOR.Lars3.Balance
+{
+    /// <summary>
+    /// How the balance reports its levelling.
+    /// </summary>
+    public enum InclinationState
+    {
+        Unknown,
+        Bad,
+        EnvironmentMode,
+        Level,
+        Levelled,
+        No,
+        Normal,
+        NotAvailable,
+        NotSupported,
+        NotWithinTolerance,
+        OK,
+        Off,
+        Offline,
+        Ok,
+        OutOfRange,
+        Tolerance,
+        Unavailable,
+        Unlevel,
+        WithinLimits,
+        XP7NotSupported,
+        Yes
+    }
+}

@@ -1,0 +1,13 @@
+namespace PRIRONOR.Lars3.Balance.Inspection
+{
+    /// <summary>
+    /// The step the clear counter activity is at.
+    /// </summary>
+    public enum ClearCounterState
+    {
+        Downloading,
+        Error,
+        Ready,
+        ReadyToFinish
+    }
+}

@@ -1,0 +1,13 @@
+namespace PRIRONOR.Lars3.Balance.Inspection
+{
+    /// <summary>
+    /// The step the factory language activity is at.
+    /// </summary>
+    public enum FactoryLanguageState
+    {
+        Downloading,
+        Editing,
+        Error,
+        Finished
+    }
+}
