@@ -7,6 +7,8 @@ namespace PRIRONOR.Lars3.Balance
     {
         None,
         NoError,
+        Rejected,
+        ConnectionProblem,
         BalanceError,
         ConnectorException,
         DryerUnitNotAmbientTemperature,

@@ -77,7 +77,7 @@ namespace PRIRONOR.Lars3.Ana.Test
 
         public bool IsConnected
         {
-            get { return _core.CoreState == CoreState.Operational; }
+            get { return _core.CoreState == CoreState.Connected; }
         }
 
         public ServiceActivityData Data
@@ -137,7 +137,7 @@ namespace PRIRONOR.Lars3.Ana.Test
         protected override async Task OnInitializeAsync(CancellationToken cancellationToken)
         {
 
-            if (_core.CoreState != CoreState.Operational)
+            if (_core.CoreState != CoreState.Connected)
             {
                 throw new ConnectionRequiredException();
             }
@@ -232,7 +232,7 @@ namespace PRIRONOR.Lars3.Ana.Test
                 catch (TimeoutException e)
                 {
                     logger.Error(e.Message);
-                    while (_core.CoreState == CoreState.Operational)
+                    while (_core.CoreState == CoreState.Connected)
                     {
                         await Task.Delay(300,cancellationToken);
                     }
@@ -251,7 +251,7 @@ namespace PRIRONOR.Lars3.Ana.Test
                 }
                 await Task.Delay(1000, cancellationToken);
 
-            } while (ServiceState != ServiceState.Finished);
+            } while (ServiceState != ServiceState.Finished && ServiceState != ServiceState.Inactive);
 
         }
         protected async Task RunStateMachine(CancellationToken cancellationToken)

@@ -10,7 +10,7 @@ namespace PRIRONOR.Lars3.Ana.pHMeter
     /// Reuses the shared SICS balance behaviour unchanged, so this class only gives it a name
     /// inside the pHMeter namespace.
     /// </summary>
-    public class Balance : Sics.Balance.Balance
+    public class Balance : Sics.Balance.Balance, ISharedExtension
     {
         public Balance(ISicsClient sicsClient, ModelDecomposer modelDecomposer, IEventNotifier eventNotifier,
             BuiltInWeights builtInWeights, ICore core) : base(sicsClient, modelDecomposer, eventNotifier, builtInWeights,

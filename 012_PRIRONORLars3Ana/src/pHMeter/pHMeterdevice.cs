@@ -235,7 +235,7 @@ namespace PRIRONOR.Lars3.Ana.pHMeter
             {
                 await new Xp0400Command(SicsClient).ExecuteAsync(cancellationToken);
             }
-            catch (Connector.ConnectorException)
+            catch (PRIRONOR.Lars3.Connector.ConnectorException)
             {
                 if (throwException)
                 {

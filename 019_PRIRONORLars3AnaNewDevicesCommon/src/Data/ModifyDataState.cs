@@ -10,6 +10,18 @@ namespace PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data
     ReadyToReset,
     Loading,
     Error,
-    Finished
+    Finished,
+    /// <summary>
+    /// The value was read and waits to be changed by the user.
+    /// </summary>
+    AwaitingUserModification,
+    /// <summary>
+    /// The main content (the value) is being edited.
+    /// </summary>
+    EditingMainContentRunning,
+    /// <summary>
+    /// Reading the value from the device failed.
+    /// </summary>
+    Failed
   }
 }

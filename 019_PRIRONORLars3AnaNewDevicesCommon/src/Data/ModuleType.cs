@@ -13,19 +13,19 @@ namespace PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data
     [Display(ResourceType = typeof(CommonBaseClassesText), Name = nameof(CommonBaseClassesText.EvaTitle))]
     Eva,
     [Display(ResourceType = typeof(CommonBaseClassesText), Name = nameof(CommonBaseClassesText.DDriveTitle))]
-    dDrive,
+    DDrive,
     [Display(ResourceType = typeof(CommonBaseClassesText), Name = nameof(CommonBaseClassesText.BuretteTitle))]
     Burette,
     [Display(ResourceType = typeof(CommonBaseClassesText), Name = nameof(CommonBaseClassesText.ReferenceBurette))]
     ReferenceBurette,
     [Display(ResourceType = typeof(CommonBaseClassesText), Name = nameof(CommonBaseClassesText.DSensTitle))]
-    dSens,
+    DSens,
     /// <summary>
     /// Has no display label, unlike the module types around it.
     /// </summary>
     SensorCable,
     [Display(ResourceType = typeof(CommonBaseClassesText), Name = nameof(CommonBaseClassesText.DPumpTitle))]
-    dPump,
+    DPump,
     [Display(ResourceType = typeof(CommonBaseClassesText), Name = nameof(CommonBaseClassesText.SolventManagerTitle))]
     SolventManager,
     [Display(ResourceType = typeof(CommonBaseClassesText), Name = nameof(CommonBaseClassesText.TerminalTitle))]

@@ -3,8 +3,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.AnaNewDevices.Connectors.ConnectorBaseClasses;
-using PRIRONOR.Lars3.AnaNewDevices.ServiceInterface;
-using PRIRONOR.Lars3.Base;
 using ServiceInterface;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.DeviceCommunication

@@ -9,10 +9,10 @@ using PRIRONOR.Lars3.CustomerReportFunctions.Interfaces;
 using PRIRONOR.Lars3.CustomerReportFunctions.ReportHelper;
 using PRIRONOR.Lars3.CustomerReportGenerators;
 using PRIRONOR.Lars3.Properties;
-using PRIRONOR.Lars3.SessionBase.Interface.Measures;
 using PRIRONOR.Lars3.WorkflowBase.CustomerReportXmlGenerators.CertificateReport;
 using PRIRONOR.Lars3.WorkflowBase.Report.DefineNextSteps;
 using Table = PRIRONOR.Lars3.CustomerReportFunctions.CustomerReportItems.Table;
+using Text = PRIRONOR.Lars3.Properties.Text;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.Osmanthus.CustomerReportXmlGenerators
 {
@@ -26,9 +26,10 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Osmanthus.CustomerReportXmlGenerators
 			{
 				var procedureText = OsmanthusText.CertificateReportProcedure;
 
-				// The Finish control's first child, when it is the FinishOption with
-				// NoCleaningRepairOrAdjustment, appends that note to the procedure text.
-				var index = GetControlIndex(TypeOfControl.Finish);
+				// The last workflow control (the one the next-step choice writes on finishing): its
+				// first child, when it is the FinishOption with NoCleaningRepairOrAdjustment, appends
+				// that note to the procedure text.
+				var index = GetControlIndex(TypeOfControl.WorkflowControl);
 
 				var item = ContentItem.getChild(index);
 
@@ -293,20 +294,21 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Osmanthus.CustomerReportXmlGenerators
 			var itemCount = ContentItem.getNoOfChildren();
 
 			// The result is the index after the last TransmittanceRaw result that is directly
-			// followed by a tested Finish control; if none is found, currentIndex is returned
-			// unchanged.
+			// followed by a workflow control not marked NotTested; if none is found, currentIndex
+			// is returned unchanged. The framework's control enums have no TestResults,
+			// TransmittanceRaw or NotTested, so those item ids are compared as written.
 			for (var index = currentIndex; index < itemCount; index++)
 			{
 				var child = ContentItem.getChild(index);
 
 				var id = child.getItemId();
 
-				if (id != TypeOfControl.TestResults.ToString())
+				if (id != "TestResults")
 				{
 					continue;
 				}
 
-				if (child.getTitle() != TypeOfDataControl.TransmittanceRaw.ToString())
+				if (child.getTitle() != "TransmittanceRaw")
 				{
 					continue;
 				}
@@ -318,12 +320,12 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Osmanthus.CustomerReportXmlGenerators
 
 				var nextChild = ContentItem.getChild(index + 1);
 
-				if (nextChild.getItemId() != TypeOfControl.Finish.ToString())
+				if (nextChild.getItemId() != TypeOfControl.WorkflowControl.ToString())
 				{
 					continue;
 				}
 
-				if (nextChild.getTitle() == TypeOfWorkflowControl.NotTested.ToString())
+				if (nextChild.getTitle() == "NotTested")
 				{
 					continue;
 				}

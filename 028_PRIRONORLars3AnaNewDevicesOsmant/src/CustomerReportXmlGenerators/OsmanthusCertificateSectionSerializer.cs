@@ -1,4 +1,3 @@
-using PRIRONOR.Lars3.CustomerReportFunctions.Collections;
 using PRIRONOR.Lars3.CustomerReportFunctions.Interfaces;
 using PRIRONOR.Lars3.WorkflowBase.CustomerReportXmlGenerators.CertificateReport;
 

@@ -123,7 +123,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Osmanthus.Data
 		/// </summary>
 		private void CreateCustomerReportEntry()
 		{
-			Section resetLampUsageSection = new Section(CustomerReportXmlGenerators.OsmanthusTest.ResetLampUsage.ToString(), "", Result.ToString());
+			Section resetLampUsageSection = new Section(BaseClasses.CustomerReportXmlGenerators.OsmanthusTest.ResetLampUsage.ToString(), "", Result.ToString());
 			ICustomerReportItem setLampUsageDataTable = TableBuilder.createTable("ResetLampUsage", OsmanthusText.SetOrResetLampUsage, " ", OsmanthusText.BeforeSetLampUsage, OsmanthusText.AfterSetLampUsage);
 			TableBuilder.addDataRowToTable((Table)setLampUsageDataTable, "", "", OsmanthusText.LampUsage, SingleStringProperty.CurrentValue + " " + OsmanthusText.Hours, "0 " + OsmanthusText.Hours);
 			resetLampUsageSection.addChild(ref setLampUsageDataTable);

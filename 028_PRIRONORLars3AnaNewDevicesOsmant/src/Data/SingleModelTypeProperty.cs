@@ -34,7 +34,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Osmanthus.Data
 		{
 			// Registers the property so that NewSelectedValue reads and writes go to the wrapped
 			// property.
-			RegisterProperty<string>(Property, "NewSelectedValue");
+			RegisterProperty<System.Enum>(Property, "NewSelectedValue");
 		}
 	}
 }

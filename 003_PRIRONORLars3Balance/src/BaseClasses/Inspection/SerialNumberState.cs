@@ -5,6 +5,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Inspection
     /// </summary>
     public enum SerialNumberState
     {
+        Initial,
         AwaitingApprovedModeSwitch,
         AwaitingModeSwitch,
         Completed,
@@ -15,6 +16,9 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Inspection
         Initliaize,
         Loading,
         SetSerialValue,
-        SwitchingMode
+        SwitchingMode,
+        Changed,
+        ChangingSerialNumber,
+        SerialNumberChanged
     }
 }

@@ -10,7 +10,6 @@ using PRIRONOR.Lars3.Balance.Properties;
 using PRIRONOR.Lars3.Activity;
 using PRIRONOR.Lars3.Sics;
 using PRIRONOR.Lars3.DSM;
-using PRIRONOR.Lars3.DSM.Users;
 using Native = PRIRONOR.Lars3.Balance.Properties.Text;
 
 namespace PRIRONOR.Lars3.Ana.pHMeter.Home
@@ -118,7 +117,7 @@ namespace PRIRONOR.Lars3.Ana.pHMeter.Home
         /// </summary>
         public bool IsConnected
         {
-            get { return _core.CoreState == CoreState.ConnectedToInstrumentApp; }
+            get { return _core.CoreState == CoreState.Connected; }
         }
 
         /// <summary>
@@ -199,7 +198,7 @@ namespace PRIRONOR.Lars3.Ana.pHMeter.Home
         {
             // Without a connection neither the record nor the device refresh could be written, so
             // closing does nothing then.
-            if (_core.CoreState == CoreState.ConnectedToInstrumentApp)
+            if (_core.CoreState == CoreState.Connected)
             {
                 CreateRecord(cancellationToken, "Base:Disconnect");
                 // at time point of closing, another activity migth have been displaying/updating the device
@@ -230,12 +229,12 @@ namespace PRIRONOR.Lars3.Ana.pHMeter.Home
         protected virtual async Task CheckCoreState()
         {
             // when the connection was lost the content needs to be updated once reconnected
-            if (_core.CoreState == CoreState.NotConnectedToAnInstrument)
+            if (_core.CoreState == CoreState.Disconnected)
             {
                     // Only flags the update; it runs once the app is connected again.
                     _requiresUpdateWhenReconnected = true;
             }
-            else if (_core.CoreState == CoreState.ConnectedToInstrumentApp && _requiresUpdateWhenReconnected)
+            else if (_core.CoreState == CoreState.Connected && _requiresUpdateWhenReconnected)
             {
                 try
                 {
@@ -263,9 +262,9 @@ namespace PRIRONOR.Lars3.Ana.pHMeter.Home
             {
                 // but we also want to have this already handled
                 await CheckCoreState();
-                // The mode switch and update also run when the core is connected but not to the
-                // instrument app; failures then end up in the catch below.
-                if (_core.CoreState != CoreState.NotConnectedToAnInstrument)
+                // The mode switch and update also run in core states other than Connected (e.g. while
+                // connecting); failures then end up in the catch below.
+                if (_core.CoreState != CoreState.Disconnected)
                 {
                     await SwitchBalanceMode(CancellationTokenSource.Token);
                     await UpdateContent(cancellationToken);

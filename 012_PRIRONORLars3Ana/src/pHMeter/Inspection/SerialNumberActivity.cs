@@ -34,7 +34,7 @@ namespace PRIRONOR.Lars3.Ana.pHMeter.Inspection
             }
         }
 
-        public SerialNumberActivity(Core.ICore core, IBalance balance, IBalanceModeManager modeManager, IpHMeterDevice device, IRecordService recordService)
+        public SerialNumberActivity(ICore core, IBalance balance, IBalanceModeManager modeManager, IpHMeterDevice device, IRecordService recordService)
             : base(core, balance, modeManager, recordService)
         {
             if (device == null)
@@ -56,7 +56,7 @@ namespace PRIRONOR.Lars3.Ana.pHMeter.Inspection
 
                 MainSerialNumber = _core.Context.DsmDevice.SerialNumber;
             }
-            catch (Connector.ConnectorException)
+            catch (PRIRONOR.Lars3.Connector.ConnectorException)
             {
                 // Connection loss is turned into a ConnectionRequiredException. An
                 // ArgumentException is ignored, and the activity stays as it was.
@@ -98,7 +98,7 @@ namespace PRIRONOR.Lars3.Ana.pHMeter.Inspection
                 // The record is created only after the instrument has accepted the new number.
                 CreateRecord();
 
-                Result = ExecutorResult.Ok;
+                Result = ExecutorResult.Passed;
                 State = SerialNumberState.SerialNumberChanged;
 
                 RaiseCompleted();
@@ -111,7 +111,7 @@ namespace PRIRONOR.Lars3.Ana.pHMeter.Inspection
                 ErrorState = ErrorState.Rejected;
                 State = SerialNumberState.Changed;
             }
-            catch (Connector.ConnectorException e)
+            catch (PRIRONOR.Lars3.Connector.ConnectorException e)
             {
                 logger.Error(e.Message);
                 ErrorState = ErrorState.ConnectionProblem;

@@ -1,3 +1,4 @@
+using PRIRONOR.Lars3.Balance;
 using PRIRONOR.Lars3.Balance.BaseClasses.Inspection;
 using PRIRONOR.Lars3.Balance.Properties;
 // ReSharper disable once RedundantNameQualifier

@@ -215,7 +215,7 @@ namespace PRIRONOR.Lars3.Ana.pHMeter.Inspection
         /// the 'NextService' command returns.</remarks>
         protected override async Task OnActivateAsync(CancellationToken cancellationToken)
         {
-            if (_core.CoreState != CoreState.ConnectedToInstrumentApp)
+            if (_core.CoreState != CoreState.Connected)
             {
                 throw new ConnectionRequiredException();
             }
@@ -293,7 +293,7 @@ namespace PRIRONOR.Lars3.Ana.pHMeter.Inspection
             _recordService.AppendPart(formattedResult);
             _recordService.FinishRecord(null);
 
-            Result = ExecutorResult.Finish;
+            Result = ExecutorResult.Passed;
             RaiseCompleted();
         }
 

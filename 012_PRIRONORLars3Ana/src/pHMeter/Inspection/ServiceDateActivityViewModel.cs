@@ -5,7 +5,6 @@ using System.ComponentModel;
 using PRIRONOR.Lars3.Balance.Inspection;
 using PRIRONOR.Lars3.Ana.Properties;
 using PRIRONOR.Lars3.Style.Controls;
-using PRIRONOR.Lars3.Style.Controls.Validation.Patterns;
 using PRIRONOR.Lars3.Logging;
 using PRIRONOR.Lars3.Activity;
 using PRIRONOR.Lars3.Connector;

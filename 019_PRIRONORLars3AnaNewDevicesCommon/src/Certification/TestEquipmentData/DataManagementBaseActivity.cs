@@ -98,7 +98,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Certification.TestEquip
             catch (Exception e)
             {
                 Logger.Error(e);
-                Result = ExecutorResult.Error;
+                Result = ExecutorResult.Failed;
                 State = TestEquipmentDataManagementActivityState.Error;
             }
         }
@@ -136,7 +136,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Certification.TestEquip
                                 {
                                     System.IO.File.Copy(DialogFileName, System.IO.Path.Combine(DialogFolderName, fileName), true);
                                 }
-                                Result = ExecutorResult.Finished;
+                                Result = ExecutorResult.Passed;
                                 State = TestEquipmentDataManagementActivityState.Finished;
                                 break;
                             
@@ -149,13 +149,13 @@ namespace PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Certification.TestEquip
                                     // destination and throws, which lands in the Error state.
                                     System.IO.File.Copy(DialogFileName, System.IO.Path.Combine(OutputPath, fName), true);
                                 }
-                                Result = ExecutorResult.Finished;
+                                Result = ExecutorResult.Passed;
                                 State = TestEquipmentDataManagementActivityState.Finished;
                                 break;
 
                             case TestEquipmentManagmentDataFunction.Delete:
                                 System.IO.File.Delete(DialogFileName);
-                                Result = ExecutorResult.Finished;
+                                Result = ExecutorResult.Passed;
                                 State = TestEquipmentDataManagementActivityState.Finished;
                                 break;
                         }
@@ -163,7 +163,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Certification.TestEquip
                     catch (Exception e)
                     {
                         Logger.Error(e);
-                        Result = ExecutorResult.Error;
+                        Result = ExecutorResult.Failed;
                         State = TestEquipmentDataManagementActivityState.Error;
                     }
                     break;
@@ -175,14 +175,14 @@ namespace PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Certification.TestEquip
                         // Reset while the file is written.
                         State = TestEquipmentDataManagementActivityState.Loading;
                         GenerateXml();
-                        Result = ExecutorResult.Finished;
+                        Result = ExecutorResult.Passed;
                         State = TestEquipmentDataManagementActivityState.Finished;
                         RaiseCompleted();
                     }
                     catch (Exception e)
                     {
                         Logger.Error(e);
-                        Result = ExecutorResult.Error;
+                        Result = ExecutorResult.Failed;
                         State = TestEquipmentDataManagementActivityState.Error;
                     }
                     break;

@@ -8,6 +8,14 @@ namespace PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data.ServiceDate
     LoadDateState,
     ReadyState,
     IdleState,
-    ErrorState
+    ErrorState,
+    /// <summary>
+    /// Reading the dates from the device failed.
+    /// </summary>
+    Error,
+    /// <summary>
+    /// The dates were written to the device.
+    /// </summary>
+    Finished
   }
 }

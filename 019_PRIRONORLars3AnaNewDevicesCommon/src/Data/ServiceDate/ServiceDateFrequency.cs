@@ -22,6 +22,16 @@ namespace PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data.ServiceDate
     /// Label comes from a different resource class than the frequency entries above.
     /// </summary>
     [Display(ResourceType = typeof(CommonBaseClassesText), Name = nameof(CommonBaseClassesText.DoNotLoadNextServiceDate))]
-    DoNotLoad
+    DoNotLoad,
+    /// <summary>
+    /// Same as <see cref="SelectFrequency"/>: no frequency chosen.
+    /// </summary>
+    [Display(ResourceType = typeof(Text), Name = nameof(Text.SelectFrequency))]
+    None = SelectFrequency,
+    /// <summary>
+    /// Same as <see cref="DoNotLoad"/>: no next service date is loaded.
+    /// </summary>
+    [Display(ResourceType = typeof(CommonBaseClassesText), Name = nameof(CommonBaseClassesText.DoNotLoadNextServiceDate))]
+    Never = DoNotLoad
   }
 }

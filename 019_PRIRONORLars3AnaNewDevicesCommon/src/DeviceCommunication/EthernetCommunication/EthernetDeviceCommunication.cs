@@ -13,7 +13,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.DeviceCommunication.Eth
         /// Initializes a new instance of the <see cref="EthernetDeviceCommunication"/> class.
         /// </summary>
         /// <param name="core">Instance of Core.</param>
-        public EthernetDeviceCommunication(Core.Interfaces.ICore core) : base(core)
+        public EthernetDeviceCommunication(ICore core) : base(core)
         {
             // Base constructor already rejects null core.
             if(core == null)

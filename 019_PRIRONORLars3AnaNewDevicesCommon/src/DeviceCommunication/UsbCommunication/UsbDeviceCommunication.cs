@@ -23,7 +23,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.DeviceCommunication.Usb
         /// </summary>
         /// <param name="core">Instance of Core.</param>
         /// <exception cref="ArgumentNullException">When core is null.</exception>
-        public UsbDeviceCommunication(Core.Interfaces.ICore core) : base(core)
+        public UsbDeviceCommunication(ICore core) : base(core)
         {
             // Base constructor already rejects null core, so this check is never reached with
             // null.

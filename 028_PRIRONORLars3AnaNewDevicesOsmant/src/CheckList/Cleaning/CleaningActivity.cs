@@ -31,7 +31,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Osmanthus.CheckList.Cleaning
 
 	    #region Constructor
 	    public CleaningActivity(IRecordService recordService)
-            : base(ChecklistActivityState.Active, recordService)
+            : base(ChecklistActivityState.Started, recordService)
         {
         }
         #endregion
@@ -47,8 +47,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Osmanthus.CheckList.Cleaning
         {
             return new IChecklistItemOption[]
             {
-                new ChecklistItemOption {Name = "Balance:ChecklistResultDone", RelatedResult = ExecutorResult.Pass},
-                new ChecklistItemOption {Name = "Balance:NA", RelatedResult = ExecutorResult.NotApplicable}
+                new ChecklistItemOption {Name = "Balance:ChecklistResultDone", RelatedResult = ExecutorResult.Passed},
+                new ChecklistItemOption {Name = "Balance:NA", RelatedResult = ExecutorResult.NotAvailable}
             };
         }
 
@@ -89,15 +89,15 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Osmanthus.CheckList.Cleaning
 
         protected override async Task OnCancelAsync()
         {
-            Result = ExecutorResult.Cancelled;
+            Result = ExecutorResult.Canceled;
             await base.OnCancelAsync();
         }
 
         public override async Task Finish()
         {
-            // Puts the state back to Running before the base finish so the UI shows the
+            // Puts the state to Finishing before the base finish so the UI shows the
             // in-progress instruction.
-            State = ChecklistActivityState.Running;
+            State = ChecklistActivityState.Finishing;
             await base.Finish();
         }
 

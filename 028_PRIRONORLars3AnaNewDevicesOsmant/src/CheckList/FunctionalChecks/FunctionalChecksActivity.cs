@@ -29,7 +29,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Osmanthus.CheckList.FunctionalChecks
 	    protected override string ListId => OsmanthusTest.FunctionalChecks.ToString();
 
 	    public FunctionalChecksActivity(IRecordService recordService, ICore core, IDeviceCommunication deviceCommunication)
-            : base(ChecklistActivityState.Active, recordService)
+            : base(ChecklistActivityState.Started, recordService)
         {
             // Both dependencies are checked here because OnInitializeAsync uses them without
             // further null checks.
@@ -51,11 +51,11 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Osmanthus.CheckList.FunctionalChecks
         {
             return new IChecklistItemOption[]
             {
-                new ChecklistItemOption {Name = "Balance:ChecklistResultPass", RelatedResult = ExecutorResult.Pass},
-                new ChecklistItemOption {Name = "Balance:ChecklistResultFail", RelatedResult = ExecutorResult.Fail},
-                new ChecklistItemOption {Name = "Balance:Replaced", RelatedResult = ExecutorResult.Pass},
-                new ChecklistItemOption {Name = "Balance:ChecklistResultNeedAttention", RelatedResult = ExecutorResult.AdjustmentNeeded},
-                new ChecklistItemOption {Name = "Balance:NA", RelatedResult = ExecutorResult.NotApplicable}
+                new ChecklistItemOption {Name = "Balance:ChecklistResultPass", RelatedResult = ExecutorResult.Passed},
+                new ChecklistItemOption {Name = "Balance:ChecklistResultFail", RelatedResult = ExecutorResult.Failed},
+                new ChecklistItemOption {Name = "Balance:Replaced", RelatedResult = ExecutorResult.Passed},
+                new ChecklistItemOption {Name = "Balance:ChecklistResultNeedAttention", RelatedResult = ExecutorResult.Attention},
+                new ChecklistItemOption {Name = "Balance:NA", RelatedResult = ExecutorResult.NotAvailable}
             };
         }
 
@@ -84,7 +84,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Osmanthus.CheckList.FunctionalChecks
 	    {
 	        try
 	        {
-	            if (_core.CoreState == CoreState.Communicating)
+	            if (_core.CoreState == CoreState.Connected)
 	            {
 	                await _deviceCommunication.DisconnectAsync(cancellationToken);
 	            }
@@ -104,15 +104,15 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Osmanthus.CheckList.FunctionalChecks
 		}
         protected override async Task OnCancelAsync()
         {
-            Result = ExecutorResult.Cancelled;
+            Result = ExecutorResult.Canceled;
             await base.OnCancelAsync();
         }
 
         public override async Task Finish()
         {
-            // Resets the state to Running before finishing so the instruction and Proceed state
+            // Sets the state to Finishing before finishing so the instruction and Proceed state
             // update through the view model.
-            State = ChecklistActivityState.Running;
+            State = ChecklistActivityState.Finishing;
             await base.Finish();
         }
 

@@ -21,9 +21,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Osmanthus.CheckList.FunctionalChecks
 			{
 				switch (_activity.State)
 				{
-					case ChecklistActivityState.Active:
-					case ChecklistActivityState.Running:
-					case ChecklistActivityState.Stopping:
+					case ChecklistActivityState.Started:
+					case ChecklistActivityState.ReadyToFinish:
+					case ChecklistActivityState.Finishing:
 						return new Instruction($"{ CommonBaseClassesText.PerformTheStepsBelow}", $"{CommonBaseClassesText.AfterCompletionPressFinish}");
 
 					case ChecklistActivityState.Finished:

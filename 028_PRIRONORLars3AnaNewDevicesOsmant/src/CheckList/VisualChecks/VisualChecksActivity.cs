@@ -24,7 +24,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Osmanthus.CheckList.VisualChecks
 	    protected override string ListId => OsmanthusTest.VisualChecks.ToString();
 
 	    public VisualChecksActivity(IRecordService recordService)
-			: base(ChecklistActivityState.Active, recordService)
+			: base(ChecklistActivityState.Started, recordService)
 	    {
 	    }
 
@@ -38,11 +38,11 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Osmanthus.CheckList.VisualChecks
 	    {
 	        return new IChecklistItemOption[]
 	        {
-	            new ChecklistItemOption {Name = "Balance:ChecklistResultPass", RelatedResult = ExecutorResult.Pass},
-	            new ChecklistItemOption {Name = "Balance:ChecklistResultFail", RelatedResult = ExecutorResult.Fail},
-                new ChecklistItemOption {Name = "Balance:Replaced", RelatedResult = ExecutorResult.Pass},
-                new ChecklistItemOption {Name = "Balance:ChecklistResultNeedAttention", RelatedResult = ExecutorResult.AdjustmentNeeded},
-                new ChecklistItemOption {Name = "Balance:NA", RelatedResult = ExecutorResult.NotApplicable}
+	            new ChecklistItemOption {Name = "Balance:ChecklistResultPass", RelatedResult = ExecutorResult.Passed},
+	            new ChecklistItemOption {Name = "Balance:ChecklistResultFail", RelatedResult = ExecutorResult.Failed},
+                new ChecklistItemOption {Name = "Balance:Replaced", RelatedResult = ExecutorResult.Passed},
+                new ChecklistItemOption {Name = "Balance:ChecklistResultNeedAttention", RelatedResult = ExecutorResult.Attention},
+                new ChecklistItemOption {Name = "Balance:NA", RelatedResult = ExecutorResult.NotAvailable}
 	        };
 	    }
 
@@ -75,15 +75,15 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Osmanthus.CheckList.VisualChecks
 
         protected override async Task OnCancelAsync()
         {
-            Result = ExecutorResult.Cancelled;
+            Result = ExecutorResult.Canceled;
             await base.OnCancelAsync();
         }
 
         public override async Task Finish()
         {
-            // Switches back to Running before the base finish runs, so the view model shows the
+            // Switches to Finishing before the base finish runs, so the view model shows the
             // in-progress instruction while finishing.
-            State = ChecklistActivityState.Running;
+            State = ChecklistActivityState.Finishing;
             await base.Finish();
         }
 

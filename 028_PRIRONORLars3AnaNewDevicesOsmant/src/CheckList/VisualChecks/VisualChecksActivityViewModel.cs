@@ -21,16 +21,16 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Osmanthus.CheckList.VisualChecks
 			{
 				switch (_activity.State)
 				{
-					case ChecklistActivityState.Active:
-					case ChecklistActivityState.Running:
-					case ChecklistActivityState.Stopping:
+					case ChecklistActivityState.Started:
+					case ChecklistActivityState.ReadyToFinish:
+					case ChecklistActivityState.Finishing:
 						return new Instruction($"{CommonBaseClassesText.UnplugTheInstrument  }\n{ CommonBaseClassesText.PerformTheStepsBelow}", $"{CommonBaseClassesText.AfterCompletionPressFinish}");
 
 					case ChecklistActivityState.Finished:
 						return new Instruction("", $"{ Text.PleaseWait}");
 
 					default:
-						// Any state other than Active, Running, Stopping or Finished throws when
+						// Any state other than Started, ReadyToFinish, Finishing or Finished throws when
 						// the instruction is read.
 						throw new ArgumentOutOfRangeException();
 				}

@@ -7,8 +7,7 @@ using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.DeviceCommunication;
 using PRIRONOR.Lars3.AnaNewDevices.Osmanthus.BaseClasses.CustomerReportXmlGenerators;
 using PRIRONOR.Lars3.AnaNewDevices.Osmanthus.BaseClasses.Executor;
 using PRIRONOR.Lars3.AnaNewDevices.Osmanthus.CustomerReportXmlGenerators;
-using PRIRONOR.Lars3.AnaNewDevices.Osmanthus.Prompts;
-using PRIRONOR.Lars3.CustomerReportFunctions.Attributes;
+using PRIRONOR.Lars3.WorkflowBase.CustomerReportXmlGenerators.CertificateReport;
 using PRIRONOR.Lars3.CustomerReportFunctions.CustomerReportItems;
 using PRIRONOR.Lars3.CustomerReportFunctions.Interfaces;
 using PRIRONOR.Lars3.DSM.Arm.V1;
@@ -28,7 +27,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Osmanthus.Data.HistoryExport
 
 		/// <summary>
 		/// Set once GetFile is called; it disables further fetching and decides whether Finish
-		/// reports Passed or Aborted.
+		/// reports Passed or Canceled.
 		/// </summary>
 		private bool _historyExportPerformed;
 
@@ -113,7 +112,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Osmanthus.Data.HistoryExport
 
 					Result = _historyExportPerformed
 						? ExecutorResult.Passed
-						: ExecutorResult.Aborted;
+						: ExecutorResult.Canceled;
 
 					// Cancel and clean-up failures are only logged so RaiseCompleted is still
 					// reached.

@@ -38,12 +38,16 @@ namespace PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Certification.Certifica
 
 
     /// <summary>
-    /// The preparation item is built before base initialization, and its Completed handler is
-    /// attached only after base initialization finishes.
+    /// The preparation chapter is listed before base initialization, so the base leaves the
+    /// as-found tests to its completion; its Completed handler is attached only after base
+    /// initialization finishes.
     /// </summary>
     public override async Task InitializeAsync()
     {
-      _preparationActivity = new ActivityWorkflowItem(_activityFactory, CertificatePreparationActivityType);
+      var preparationChapter = new Chapter { Name = _activityFactory.GetActivityDisplayName(CertificatePreparationActivityType) };
+      _preparationActivity = new ActivityWorkflowItem(_activityFactory, CertificatePreparationActivityType, preparationChapter) { IsMandatory = true };
+      preparationChapter.AddItem(_preparationActivity);
+      Chapters.Add(preparationChapter);
       await base.InitializeAsync();
       _preparationActivity.Completed += _preparationActivity_Completed;
     }
@@ -55,7 +59,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Certification.Certifica
     /// </summary>
     void _preparationActivity_Completed(object sender, EventArgs e)
     {
-      if (_preparationActivity.Result == ExecutorResult.Finished)
+      if (_preparationActivity.Result == ExecutorResult.Passed)
       {
         // Closes the preparation chapter, assumed to be the last one, before the as-found chapters
         // are appended after it.
@@ -77,7 +81,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Certification.Certifica
     {
       // Skipped once the as-left chapters are already present, so a checksum error found here
       // never tears down a later stage.
-      if (!Chapters.Contains(AsLeftTestWorkflow.Chapters.First()) && DefineNextStepsWorkflow.Result == ExecutorResult.Completed)
+      if (!Chapters.Contains(AsLeftTestWorkflow.Chapters.First()) && DefineNextStepsWorkflow.Result == ExecutorResult.Passed)
       {
         var typeOfWorkflowControl = GetWorkflowControl(this.CustomerReportFileHandler.GetActCustomerReport());
         if (typeOfWorkflowControl == TypeOfWorkflowControl.BuildCertificate)
@@ -109,7 +113,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Certification.Certifica
     /// </summary>
     protected override void _createCertificateWorkflow_Completed(object sender, EventArgs e)
     {
-      if (CreateCertificateWorkflow.Chapter.Result == ExecutorResult.Completed)
+      if (CreateCertificateWorkflow.Chapter.Result == ExecutorResult.Passed)
       {
         TypeOfWorkflowControl workflowControl = GetLastWorkflowControl(CustomerReportFileHandler.GetActCustomerReport());
         if (workflowControl == TypeOfWorkflowControl.BuildCertificate)

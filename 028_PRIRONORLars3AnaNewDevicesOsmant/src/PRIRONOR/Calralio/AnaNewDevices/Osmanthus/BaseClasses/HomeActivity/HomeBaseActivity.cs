@@ -2,21 +2,17 @@ using System;
 using System.Globalization;
 using System.Threading;
 using System.Threading.Tasks;
-using Balance.SimpleDialog;
-using PRIRONOR.Calralio.Activity;
-using PRIRONOR.Calralio.AnaNewDevices.CommonBaseClasses;
-using PRIRONOR.Calralio.AnaNewDevices.CommonBaseClasses.DeviceCommunication;
-using PRIRONOR.Calralio.AnaNewDevices.CommonBaseClasses.PdkDb.Data;
-using PRIRONOR.Calralio.AnaNewDevices.Osmanthus.Configuration;
-using PRIRONOR.Calralio.AnaNewDevices.Osmanthus.OsmanthusBase;
-using PRIRONOR.Calralio.DSM;
-using PRIRONOR.Calralio.Localization;
-using PRIRONOR.Calralio.Localization.Extensions;
-using PRIRONOR.Calralio.Logging;
-using PRIRONOR.Calralio.Record;
+using PRIRONOR.Lars3.Activity;
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses;
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.DeviceCommunication;
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.PdkDb.Data;
+using PRIRONOR.Lars3.DSM;
+using PRIRONOR.Lars3.Localization;
+using PRIRONOR.Lars3.Logging;
+using PRIRONOR.Lars3.Record;
 using ServiceInterface;
 
-namespace PRIRONOR.Calralio.AnaNewDevices.Osmanthus.BaseClasses.HomeActivity
+namespace PRIRONOR.Lars3.AnaNewDevices.Osmanthus.BaseClasses.HomeActivity
 {
     /// <summary>
     /// Host for the HomeBaseActivityView.xaml window.

@@ -2,11 +2,11 @@ using System;
 using System.Globalization;
 using System.Windows;
 using System.Windows.Data;
-using PRIRONOR.Calralio.AnaNewDevices.Osmanthus.BaseClasses.HomeActivity;
-using PRIRONOR.Calralio.AnaNewDevices.Osmanthus.Properties;
-using PRIRONOR.Calralio.Style.Controls;
+using PRIRONOR.Lars3.AnaNewDevices.Osmanthus.BaseClasses.HomeActivity;
+using PRIRONOR.Lars3.AnaNewDevices.Osmanthus.Properties;
+using PRIRONOR.Lars3.Style.Controls;
 
-namespace PRIRONOR.Calralio.AnaNewDevices.Osmanthus.BaseClasses.HomeActivity
+namespace PRIRONOR.Lars3.AnaNewDevices.Osmanthus.BaseClasses.HomeActivity
 {
     /// <summary>
     /// Interaction logic for HomeBaseActivityView.xaml

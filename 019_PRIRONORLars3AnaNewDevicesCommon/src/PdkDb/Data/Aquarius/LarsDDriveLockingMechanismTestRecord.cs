@@ -1,0 +1,64 @@
+namespace PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.PdkDb.Data.Aquarius
+{
+	/// <summary>
+	/// Result of the burette locking mechanism test of a dDrive.
+	/// </summary>
+	public class LarsDDriveLockingMechanismTestRecord : GenericRecord, IAquariusResult
+	{
+		private string method_idField;
+
+		private EAquariusStatus overall_statusField;
+
+		private System.DateTime finished_date_timeField;
+
+		private LarsDDrive ddriveField;
+
+		public string method_id
+		{
+			get
+			{
+				return method_idField;
+			}
+			set
+			{
+				method_idField = value;
+			}
+		}
+
+		public EAquariusStatus overall_status
+		{
+			get
+			{
+				return overall_statusField;
+			}
+			set
+			{
+				overall_statusField = value;
+			}
+		}
+
+		public System.DateTime finished_date_time
+		{
+			get
+			{
+				return finished_date_timeField;
+			}
+			set
+			{
+				finished_date_timeField = value;
+			}
+		}
+
+		public LarsDDrive ddrive
+		{
+			get
+			{
+				return ddriveField;
+			}
+			set
+			{
+				ddriveField = value;
+			}
+		}
+	}
+}

@@ -1,0 +1,78 @@
+namespace PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.PdkDb.Data.Aquarius
+{
+	/// <summary>
+	/// Result of the move piston test of a dDrive.
+	/// </summary>
+	public class LarsDDrivePusherPositionMovementRecord : GenericRecord, IAquariusResult
+	{
+		private string method_idField;
+
+		private EAquariusStatus overall_statusField;
+
+		private System.DateTime finished_date_timeField;
+
+		private LarsDDrive ddriveField;
+
+		private int cyclesField;
+
+		public string method_id
+		{
+			get
+			{
+				return method_idField;
+			}
+			set
+			{
+				method_idField = value;
+			}
+		}
+
+		public EAquariusStatus overall_status
+		{
+			get
+			{
+				return overall_statusField;
+			}
+			set
+			{
+				overall_statusField = value;
+			}
+		}
+
+		public System.DateTime finished_date_time
+		{
+			get
+			{
+				return finished_date_timeField;
+			}
+			set
+			{
+				finished_date_timeField = value;
+			}
+		}
+
+		public LarsDDrive ddrive
+		{
+			get
+			{
+				return ddriveField;
+			}
+			set
+			{
+				ddriveField = value;
+			}
+		}
+
+		public int cycles
+		{
+			get
+			{
+				return cyclesField;
+			}
+			set
+			{
+				cyclesField = value;
+			}
+		}
+	}
+}

@@ -1,0 +1,94 @@
+using System;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using PRIRONOR.Lars3.Ana.pHMeter.Home;
+using PRIRONOR.Lars3.Ana.pHMeter.Inspection;
+using PRIRONOR.Lars3.Sics;
+using PRIRONOR.Lars3.Tests.Harness;
+using SicsBalance;
+using Xunit;
+
+namespace PRIRONOR.Lars3.Tests.Ana
+{
+    /// <summary>
+    /// The pH meter jobs run through the program: the core connects over LAN to a simulated SICS instrument,
+    /// the home activity starts on connect, the inspection activities are started by name and their prompts
+    /// answered.
+    /// </summary>
+    public class pHMeterTests : IAsyncLifetime
+    {
+        private const string Serial = "PH00000042";
+        private readonly ProgramHarness _program = new ProgramHarness();
+        private SicsBalanceServer _instrument;
+
+        private SimulatedBalance Meter => _instrument.Balance;
+
+        public async Task InitializeAsync()
+        {
+            var settings = new SimulatedBalanceSettings { Model = "pHMeter", SerialNumber = Serial, SettlingReadings = 0 };
+            settings.FactorySettings["XM1001"] = new[] { "3", "2", "2025" };
+            _instrument = new SicsBalanceServer(new SimulatedBalance(settings));
+            _instrument.Start();
+            _program.AddDevice("pHMeter", Serial, "pH");
+            await _program.StartAsync();
+            var lan = _program.Core.Connectors.OfType<LanSicsConnector>().Single();
+            var configuration = (LanSicsConfiguration)lan.Configuration;
+            configuration.Host = _instrument.Host;
+            configuration.Port = _instrument.Port;
+            await _program.Core.ConnectAsync(CancellationToken.None, lan);
+            await _program.WaitIdleAsync();
+        }
+
+        public async Task DisposeAsync()
+        {
+            await _program.Core.Shutdown();
+            _program.Dispose();
+            _instrument.Dispose();
+        }
+
+        [Fact]
+        public void HomeSwitchesToUserModeAndRecordsTheInstrument()
+        {
+            var home = Assert.IsType<HomeActivity>(_program.Executor.CurrentActivity);
+
+            Assert.True(home.IsUpdated);
+            Assert.Equal(1, Meter.Mode);
+            Assert.Equal(Serial, home.Device.SerialNumber);
+            Assert.Equal("FC-7", home.Device.ClusterID);
+            Assert.Equal(new DateTime(2025, 2, 3), home.Device.LastServiceDate);
+            Assert.Contains("Value=\"" + Serial + "\"", _program.LastRecord);
+            Assert.Contains("Base:Connect", _program.LastRecord);
+        }
+
+        [Fact]
+        public async Task SerialNumberIsWrittenToTheInstrument()
+        {
+            var step = (SerialNumberActivity)await _program.RunActivityAsync(typeof(SerialNumberActivity).FullName);
+            Assert.Equal(Serial, step.CurrentMainSerialNumber);
+            step.MainSerialNumber = "PH00000043";
+
+            await step.Finish();
+
+            Assert.Equal(ExecutorResult.Passed, step.Result);
+            Assert.Equal("PH00000043", Meter.Settings.SerialNumber);
+            Assert.Contains("PH00000043", _program.LastRecord);
+        }
+
+        [Fact]
+        public async Task ServiceDatesAreWrittenToTheInstrumentAndRecorded()
+        {
+            var step = (ServiceDateActivity)await _program.RunActivityAsync(typeof(ServiceDateActivity).FullName);
+            Assert.Equal(DateTime.Today, step.LastServiceDate);
+            step.NextServiceDate = DateTime.Today.AddMonths(6);
+
+            await step.Finish();
+
+            Assert.Equal(ExecutorResult.Passed, step.Result);
+            var today = DateTime.Today;
+            Assert.Equal(new[] { today.Day.ToString(), today.Month.ToString(), today.Year.ToString() }, Meter.GetSetting("XM1001"));
+            Assert.Equal(DateTime.Today.AddMonths(6).Year.ToString(), Meter.GetSetting("XM1002")[2]);
+            Assert.Contains("Balance:NextServiceDate", _program.LastRecord);
+        }
+    }
+}
