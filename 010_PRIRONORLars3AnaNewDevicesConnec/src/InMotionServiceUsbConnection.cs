@@ -572,13 +572,13 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Connectors.InMotionServiceUsbConnector
             try
             {
                 if (_inMotionService.getOptionBoardSlot0() ==
-                    EModernTimes_BoardInSlot.EModernTimesBoardInSlotFunctionBoard)
+                    EModernTimes_BoardInSlot.eModernTimes_FunctionOptionBoard)
                 {
                     boardCounter++;
                 }
 
                 if (_inMotionService.getOptionBoardSlot1() ==
-                    EModernTimes_BoardInSlot.EModernTimesBoardInSlotFunctionBoard)
+                    EModernTimes_BoardInSlot.eModernTimes_FunctionOptionBoard)
                 {
                     boardCounter++;
                 }
@@ -597,7 +597,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Connectors.InMotionServiceUsbConnector
             try
             {
                 return _inMotionService.getOptionBoardSlot0() ==
-                       EModernTimes_BoardInSlot.EModernTimesBoardInSlotFunctionBoard;
+                       EModernTimes_BoardInSlot.eModernTimes_FunctionOptionBoard;
             }
             finally
             {
@@ -611,7 +611,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Connectors.InMotionServiceUsbConnector
             try
             {
                 return _inMotionService.getOptionBoardSlot1() ==
-                       EModernTimes_BoardInSlot.EModernTimesBoardInSlotFunctionBoard;
+                       EModernTimes_BoardInSlot.eModernTimes_FunctionOptionBoard;
             }
             finally
             {
@@ -668,13 +668,13 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Connectors.InMotionServiceUsbConnector
             try
             {
                 if (_inMotionService.getOptionBoardSlot0() ==
-                    EModernTimes_BoardInSlot.EModernTimesBoardInSlotParallelOption)
+                    EModernTimes_BoardInSlot.eModernTimes_ReflowDataOptionBoard)
                 {
                     boardCounter++;
                 }
 
                 if (_inMotionService.getOptionBoardSlot1() ==
-                    EModernTimes_BoardInSlot.EModernTimesBoardInSlotParallelOption)
+                    EModernTimes_BoardInSlot.eModernTimes_ReflowDataOptionBoard)
                 {
                     boardCounter++;
                 }
@@ -843,7 +843,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Connectors.InMotionServiceUsbConnector
             {
                 // Only tower 1 beeps. The method returns true whatever the device does, unless an
                 // exception is thrown.
-                _inMotionService.beep(EInMotionTower.EInMotionTower1);
+                _inMotionService.beep(EInMotionTower.eInMotionTower_TowerA);
                 return true;
             }
             finally

@@ -81,7 +81,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Connectors.InMotionServiceUsbConnector
                     List<Usb.DeviceProperties> deviceProperties = new List<Usb.DeviceProperties>();
                     // VID and PID are parsed as hex without a prefix, e.g. "0403" gives 1027; a
                     // malformed value throws outside the try below and ends the whole search.
-                    Usb.GetUsbDevice(uint.Parse(vidStr, NumberStyles.AllowHexSpecifier), uint.Parse(pidStr, NumberStyles.AllowHexSpecifier), ref deviceProperties, true, mi);
+                    Usb.Usb.GetUsbDevice(uint.Parse(vidStr, NumberStyles.AllowHexSpecifier), uint.Parse(pidStr, NumberStyles.AllowHexSpecifier), ref deviceProperties, true, mi);
 
                     IConnection connection = null;
 
@@ -106,12 +106,12 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Connectors.InMotionServiceUsbConnector
                                 }
 
                                 var instrumentInfo = _InMotionService.getInstrumentInfo();
-                                if (_InMotionService.getRackType() == EModernTimes_RackType.IM7_Rack)
+                                if (_InMotionService.getRackType() == EModernTimes_RackType.eModernTimes_KF_Rack_Compact_10mL_6pos)
                                 {
                                     // On this rack type the two listed device types get no model
                                     // name and keep the default from DeviceIdentification.
-                                    if (instrumentInfo.deviceType != EModernTimes_DeviceType.IM7_7866_DCP_MetaboQC_Mass_Flow_Transmitter &&
-                                        instrumentInfo.deviceType != EModernTimes_DeviceType.IM7_7863_DCP_Mass_Flow_Controller)
+                                    if (instrumentInfo.deviceType != EModernTimes_DeviceType.Untypified &&
+                                        instrumentInfo.deviceType != EModernTimes_DeviceType.Test)
                                         deviceIdentification.ModelName = instrumentInfo.devicePlatform.ToString() +
                                         " KF Six";
                                 }

@@ -1,9 +1,6 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using Lars3.AnaNewDevices.CommonBaseClasses.Connector;
-using Lars3.AnaNewDevices.ICommunication;
-using Lars3.AnaNewDevices.Shared.Extension;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses;
 using PRIRONOR.Lars3.AnaNewDevices.InMotion.BaseClasses.Executor;
 using inMotionService;

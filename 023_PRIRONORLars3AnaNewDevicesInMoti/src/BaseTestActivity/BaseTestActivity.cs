@@ -1,17 +1,11 @@
 using PRIRONOR.Lars3.Activity;
 using PRIRONOR.Lars3.Activity.Checklist;
-using PRIRONOR.Lars3.AnaNewDevices.InMotion.Balance;
 using PRIRONOR.Lars3.AnaNewDevices.InMotion.BaseClasses.Executor;
 using PRIRONOR.Lars3.AnaNewDevices.InMotion.Checklist;
 using PRIRONOR.Lars3.AnaNewDevices.InMotion.Executor.SynchronousExecutor;
-using PRIRONOR.Lars3.AnaNewDevices.InMotion.Errors;
-using PRIRONOR.Lars3.AnaNewDevices.InMotion.Localization;
 using PRIRONOR.Lars3.AnaNewDevices.InMotion.Properties;
-using PRIRONOR.Lars3.AnaNewDevices.InMotion.ReportEntries;
-using PRIRONOR.Lars3.AnaNewDevices.InMotion.SingletonInMotion;
 using PRIRONOR.Lars3.Balance.Properties;
 using PRIRONOR.Lars3.Record;
-using PRIRONOR.Lars3.Record.Reports;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -47,7 +41,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.BaseTestActivity
             // run reports not available.
             return new[]
             {
-                new ChecklistItemOption {Name = Text.ChecklistResultPass, RelatedResult = ExecutorResult.Success},
+                new ChecklistItemOption {Name = Text.ChecklistResultPass, RelatedResult = ExecutorResult.Passed},
                 new ChecklistItemOption {Name = Text.ChecklistResultFail, RelatedResult = ExecutorResult.Failed},
                 new ChecklistItemOption {Name = Text.NA, RelatedResult = ExecutorResult.NotAvailable, IsChecked = true},
             };
@@ -121,7 +115,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.BaseTestActivity
 	            return;
             }
 
-            State = ChecklistActivityState.Completed;
+            State = ChecklistActivityState.ReadyToFinish;
             await Finish();
         }
 
@@ -159,7 +153,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.BaseTestActivity
         /// The base starts in EvaluatingResults, so the checklist is shown for evaluation straight
         /// away.
         /// </summary>
-        public BaseTestActivity(IRecordService recordService, ICore core, IInMotionCommunication inMotionCommunication) :base(ChecklistActivityState.EvaluatingResults, recordService)
+        public BaseTestActivity(IRecordService recordService, ICore core, IInMotionCommunication inMotionCommunication) :base(ChecklistActivityState.Started, recordService)
         {
             _recordService = recordService;
             _core = core;
@@ -251,7 +245,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.BaseTestActivity
             AddToErrorList(InMotionText.PowerSupplyTest, result.error);
             // Pass or fail depends only on the error code, not on the voltage or current success
             // flags. Those flags go only into the raw data table.
-            SetResult(result.error.errorCode == 0 ? ExecutorResult.Success : ExecutorResult.Failed,
+            SetResult(result.error.errorCode == 0 ? ExecutorResult.Passed : ExecutorResult.Failed,
                     "PowerSupplyTest"); 
 
 	        ActBaseTestState = BaseTestState.ReadyState;
@@ -266,7 +260,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.BaseTestActivity
 
             var result = (inMotionService.InMotionUsbResults) res;
             AddToErrorList(InMotionText.UsbTest,result.error);
-            SetResult(result.error.errorCode == 0 ? ExecutorResult.Success : ExecutorResult.Failed,
+            SetResult(result.error.errorCode == 0 ? ExecutorResult.Passed : ExecutorResult.Failed,
                     "UsbTest"); 
             await ExecuteMethod(InMotionMethods.Beep);
 
@@ -292,7 +286,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.BaseTestActivity
             var result = (inMotionService.InMotionDataOptionResults) res;
 
             AddToErrorList(InMotionText.BarcodeTest, result.error);
-             SetResult(result.error.errorCode == 0 ? ExecutorResult.Success : ExecutorResult.Failed,
+             SetResult(result.error.errorCode == 0 ? ExecutorResult.Passed : ExecutorResult.Failed,
                     "BarcodeTest");
             // Same pass or fail split as the USB test, based only on the error code.
             if (result.error.errorCode == 0)

@@ -1,4 +1,3 @@
-using PRIRONOR.Lars3.AnaNewDevices.InMotion.Result;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.BaseTestActivity
 {

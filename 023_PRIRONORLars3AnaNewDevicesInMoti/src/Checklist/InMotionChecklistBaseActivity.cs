@@ -1,3 +1,4 @@
+using PRIRONOR.Lars3.CustomerReportFunctions.Interfaces;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -5,12 +6,13 @@ using System.Linq;
 using PRIRONOR.Lars3.Activity.Checklist;
 using PRIRONOR.Lars3.Balance.Properties;
 using PRIRONOR.Lars3.CustomerReportFunctions.CustomerReportItems;
-using PRIRONOR.Lars3.CustomerReportFunctions.Interfaces;
 using PRIRONOR.Lars3.CustomerReportFunctions.ReportHelper;
 using PRIRONOR.Lars3.Record;
 using PRIRONOR.Lars3.AnaNewDevices.InMotion.CustomerReportXmlGenerators;
 using PRIRONOR.Lars3.Style.Converter;
 using PRIRONOR.Lars3.WorkflowBase.Checklist;
+using Text = PRIRONOR.Lars3.Balance.Properties.Text;
+using Title = PRIRONOR.Lars3.Record.Title;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Checklist
 {
@@ -62,7 +64,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Checklist
 
             // Only finished runs (pass, fail or aborted) reach the customer report; any other
             // result leaves it untouched.
-            if (Result != ExecutorResult.Pass && Result != ExecutorResult.Fail && Result != ExecutorResult.Aborted)
+            if (Result != ExecutorResult.Passed && Result != ExecutorResult.Failed && Result != ExecutorResult.Canceled)
             {
                 return;
             }

@@ -5,7 +5,6 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.CustomerReportFileHandler
     using PRIRONOR.Lars3.AnaNewDevices.InMotion.CustomerReportXmlGenerators;
     using PRIRONOR.Lars3.DSM.Arm.V1;
     using PRIRONOR.Lars3.WorkflowBase.CustomerReportFileHandler;
-    using PRIRONOR.Lars3.WorkflowBase.MtGlobal;
 
     /// <summary>
     /// The customer report file handler.

@@ -75,17 +75,17 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Diagnostics
                 new ChecklistItemOption
                 {
                     Name = Text.ChecklistResultPass,
-                    RelatedResult = ExecutorResult.Successful
+                    RelatedResult = ExecutorResult.Passed
                 },
                 new ChecklistItemOption
                 {
                     Name = Text.ChecklistResultFail,
-                    RelatedResult = ExecutorResult.Aborted
+                    RelatedResult = ExecutorResult.Failed
                 },
                 new ChecklistItemOption
                 {
                     Name = Text.NA,
-                    RelatedResult = ExecutorResult.Unknown,
+                    RelatedResult = ExecutorResult.NotAvailable,
                     IsChecked = true
                 }
             };
@@ -160,7 +160,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Diagnostics
         /// <param name="recordService"></param>
         /// <param name="core"></param>
         /// <param name="inMotionCommunication"></param>
-        public DiagnosticsActivity(IRecordService recordService, ICore core, IInMotionCommunication inMotionCommunication) : base(ChecklistActivityState.Ready, recordService)
+        public DiagnosticsActivity(IRecordService recordService, ICore core, IInMotionCommunication inMotionCommunication) : base(ChecklistActivityState.Started, recordService)
         {
             _core = core;
             _inMotionCommunication = inMotionCommunication;
@@ -217,7 +217,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Diagnostics
         {
             // Activation needs established communication. Otherwise it throws
             // ConnectionRequiredException, and the base activation does not run.
-            if (_core.CoreState != CoreState.CommunicationEstablished)
+            if (_core.CoreState != CoreState.Connected)
             {
                 throw new ConnectionRequiredException();
             }
@@ -250,7 +250,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Diagnostics
                     // Errors are not rethrown. The activity is marked failed and aborted, and any
                     // rows added before the failure stay in the lists.
                     ActDiagnosticsState = DiagnosticsState.FailedState;
-                    Result = ExecutorResult.Aborted;
+                    Result = ExecutorResult.Failed;
                 }
             }, cancellationToken);
             // The base initialization runs after the device queries, whether they succeeded or
@@ -269,7 +269,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Diagnostics
         private async Task GetDevices()
         {
             // Every probe in this method uses the activity's CancellationTokenSource token.
-            EInMotionInstrumentInfo instrumentInfo = await _inMotionCommunication.HwDetectionCheck(CancellationTokenSource.Token);
+            InMotionHWDetectionResults instrumentInfo = await _inMotionCommunication.HwDetectionCheck(CancellationTokenSource.Token);
             foreach (KeyValuePair<EInMotionErrorSource, EInMotionComponentStatus> entry in instrumentInfo.componentList)
             {
                 // The key is the component's description and the value is the text from
@@ -284,7 +284,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Diagnostics
             }
             // The label number follows the position in this list. For example, if only Two and
             // Five are present, the rows read "Stirrer 2" and "Stirrer 5".
-            List<EInMotionStirrer> stirrers = new List<EInMotionStirrer> { EInMotionStirrer.One, EInMotionStirrer.Two, EInMotionStirrer.Three, EInMotionStirrer.Four, EInMotionStirrer.Five, EInMotionStirrer.Six };
+            List<EInMotionStirrer> stirrers = new List<EInMotionStirrer> { EInMotionStirrer.EInMotionStirrer1, EInMotionStirrer.EInMotionStirrer2, EInMotionStirrer.EInMotionStirrer3, EInMotionStirrer.EInMotionStirrer4, EInMotionStirrer.EInMotionStirrer5, EInMotionStirrer.EInMotionStirrer6 };
             //GetOptionalStirrer
             int loopCounter = 1;
             foreach (EInMotionStirrer stirrer in stirrers)
@@ -298,7 +298,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Diagnostics
                     {
                         DeviceStatusStrings = new KeyValuePair<string, string>("Stirrer " + loopCounter.ToString(),
                             InMotionText.Optional + ", " + InMotionText.Detected),
-                        StatusValue = EInMotionComponentStatus.Detected
+                        StatusValue = EInMotionComponentStatus.optionalDetected
                     };
                     OptionalDeviceStatusList.Add(statusValue);
                 }
@@ -308,12 +308,12 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Diagnostics
             }
             List<EInMotionPump> normalPump = new List<EInMotionPump>
             {
-                EInMotionPump.One,
-                EInMotionPump.Two,
-                EInMotionPump.Three,
-                EInMotionPump.Four,
-                EInMotionPump.Five,
-                EInMotionPump.Six
+                EInMotionPump.EInMotionPump1,
+                EInMotionPump.EInMotionPump2,
+                EInMotionPump.EInMotionPump3,
+                EInMotionPump.EInMotionPump4,
+                EInMotionPump.EInMotionPump5,
+                EInMotionPump.EInMotionPump6
             };
             //GetOptionalPump
             loopCounter = 1;
@@ -328,7 +328,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Diagnostics
                         DeviceStatusStrings =
                             new KeyValuePair<string, string>("Pump " + loopCounter.ToString(),
                                 InMotionText.Optional + ", " + InMotionText.Detected),
-                        StatusValue = EInMotionComponentStatus.Detected
+                        StatusValue = EInMotionComponentStatus.optionalDetected
                     };
                     OptionalDeviceStatusList.Add(statusValue);
                 }
@@ -344,7 +344,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Diagnostics
                 {
                     DeviceStatusStrings = new KeyValuePair<string, string>("Stop valve ",
                             InMotionText.Optional + ", " + InMotionText.Detected),
-                    StatusValue = EInMotionComponentStatus.Detected
+                    StatusValue = EInMotionComponentStatus.optionalDetected
                 };
                 OptionalDeviceStatusList.Add(statusValue);
             }
@@ -355,7 +355,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Diagnostics
                 {
                     DeviceStatusStrings = new KeyValuePair<string, string>("Heating tube ",
                             InMotionText.Optional + ", " + InMotionText.Detected),
-                    StatusValue = EInMotionComponentStatus.Detected
+                    StatusValue = EInMotionComponentStatus.optionalDetected
                 };
                 OptionalDeviceStatusList.Add(statusValue);
             }
@@ -366,7 +366,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Diagnostics
                 {
                     DeviceStatusStrings = new KeyValuePair<string, string>("Air pump ",
                             InMotionText.Optional + ", " + InMotionText.Detected),
-                    StatusValue = EInMotionComponentStatus.Detected
+                    StatusValue = EInMotionComponentStatus.optionalDetected
                 };
                 OptionalDeviceStatusList.Add(statusValue);
             }
@@ -476,22 +476,22 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Diagnostics
         /// <returns></returns>
         private string GetDescription(EInMotionComponentStatus status)
         {
-            // Detected and NotDetected describe optional parts, and Passed and Failed describe
-            // required ones. For example, Failed gives Required + ", " + Missing. Any other status
-            // returns an empty string.
+            // optionalDetected and optionalMissing describe optional parts, requiredDetected and
+            // requiredMissing required ones. For example, requiredMissing gives Required + ", " +
+            // Missing.
             string value = "";
             switch (status)
             {
-                case EInMotionComponentStatus.Detected:
+                case EInMotionComponentStatus.optionalDetected:
                     value = InMotionText.Optional + ", " + InMotionText.Detected;
                     break;
-                case EInMotionComponentStatus.NotDetected:
+                case EInMotionComponentStatus.optionalMissing:
                     value = InMotionText.Optional + ", " + InMotionText.Missing;
                     break;
-                case EInMotionComponentStatus.Passed:
+                case EInMotionComponentStatus.requiredDetected:
                     value = InMotionText.Required + ", " + InMotionText.Detected;
                     break;
-                case EInMotionComponentStatus.Failed:
+                case EInMotionComponentStatus.requiredMissing:
                     value = InMotionText.Required + ", " + InMotionText.Missing;
                     break;
             }

@@ -62,9 +62,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Diagnostics
                 // reading Instruction throws ArgumentOutOfRangeException.
                 switch (_activity.State)
                 {
-                    case ChecklistActivityState.Ready:
+                    case ChecklistActivityState.Started:
                     case ChecklistActivityState.Finished:
-                    case ChecklistActivityState.Cancelling:
+                    case ChecklistActivityState.ReadyToFinish:
                         return new Instruction(InMotionText.SeeTheStatusBelow, InMotionText.ClickFinishToEndTheTask);
 
                     default:

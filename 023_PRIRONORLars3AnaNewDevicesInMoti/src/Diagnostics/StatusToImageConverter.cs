@@ -22,19 +22,19 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Diagnostics
                 // throws InvalidCastException.
                 EInMotionComponentStatus status = (EInMotionComponentStatus)value;
                 // Required + "Detected"
-                if (status == EInMotionComponentStatus.Passed || status == EInMotionComponentStatus.Detected)
+                if (status == EInMotionComponentStatus.requiredDetected || status == EInMotionComponentStatus.optionalDetected)
                 {
                     result = (ImageSource)Application.Current.FindResource("IcnStatusPassed");
                 }
 
                 // Required + Missing
-                if (status == EInMotionComponentStatus.Failed)
+                if (status == EInMotionComponentStatus.requiredMissing)
                 {
                     result = (ImageSource)Application.Current.FindResource("IcnStatusFailed");
                 }
 
                 // Optional + Missing
-                if (status == EInMotionComponentStatus.NotDetected)
+                if (status == EInMotionComponentStatus.optionalMissing)
                 {
                     result = (ImageSource)Application.Current.FindResource("IcnStatusOpen");
                 }

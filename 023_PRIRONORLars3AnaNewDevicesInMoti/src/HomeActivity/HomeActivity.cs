@@ -9,9 +9,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.HomeActivity
     using System.Linq;
     using Activity;
     using System.Collections.ObjectModel;
-    using Common;
     using CommonBaseClasses;
-    using InMotionServiceUsbConnector;
+    using Connectors.InMotionServiceUsbConnector;
     using inMotionService;
     using Logging;
     using Properties;
@@ -344,12 +343,12 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.HomeActivity
 
             var listStirrerAreas = new List<EInMotionStirrer>()
             {
-                EInMotionStirrer.StirrerArea1,
-                EInMotionStirrer.StirrerArea2,
-                EInMotionStirrer.StirrerArea3,
-                EInMotionStirrer.StirrerArea4,
-                EInMotionStirrer.StirrerArea5,
-                EInMotionStirrer.StirrerArea6,
+                EInMotionStirrer.EInMotionStirrer1,
+                EInMotionStirrer.EInMotionStirrer2,
+                EInMotionStirrer.EInMotionStirrer3,
+                EInMotionStirrer.EInMotionStirrer4,
+                EInMotionStirrer.EInMotionStirrer5,
+                EInMotionStirrer.EInMotionStirrer6,
             };
 
             // The number in the label is the position in the list, not a count of found items. If
@@ -365,7 +364,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.HomeActivity
                             new KeyValuePair<string, string>("Stirrer " + loopCounter.ToString(),
                                 InMotionText.Optional + ", " +
                                 InMotionText.Detected),
-                        StatusValue = EInMotionComponentStatus.present
+                        StatusValue = EInMotionComponentStatus.optionalDetected
                     };
 
                     this.OptionalDeviceStatusList.Add(item);
@@ -375,12 +374,12 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.HomeActivity
 
             var listPumps = new List<EInMotionPump>()
             {
-                EInMotionPump.Pump1,
-                EInMotionPump.Pump2,
-                EInMotionPump.Pump3,
-                EInMotionPump.Pump4,
-                EInMotionPump.Pump5,
-                EInMotionPump.Pump6,
+                EInMotionPump.EInMotionPump1,
+                EInMotionPump.EInMotionPump2,
+                EInMotionPump.EInMotionPump3,
+                EInMotionPump.EInMotionPump4,
+                EInMotionPump.EInMotionPump5,
+                EInMotionPump.EInMotionPump6,
             };
 
             loopCounter = 1;
@@ -394,7 +393,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.HomeActivity
                             new KeyValuePair<string, string>("Pump " + loopCounter.ToString(),
                                 InMotionText.Optional + ", " +
                                 InMotionText.Detected),
-                        StatusValue = EInMotionComponentStatus.present
+                        StatusValue = EInMotionComponentStatus.optionalDetected
                     };
                     this.OptionalDeviceStatusList.Add(item);
                 }
@@ -409,7 +408,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.HomeActivity
                             new KeyValuePair<string, string>("Stop valve ",
                                 InMotionText.Optional + ", " +
                                 InMotionText.Detected),
-                    StatusValue = EInMotionComponentStatus.present
+                    StatusValue = EInMotionComponentStatus.optionalDetected
                 };
                 OptionalDeviceStatusList.Add(value);
             }
@@ -422,7 +421,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.HomeActivity
                         new KeyValuePair<string, string>("Heating tube ",
                             InMotionText.Optional + ", " +
                             InMotionText.Detected),
-                    StatusValue = EInMotionComponentStatus.present
+                    StatusValue = EInMotionComponentStatus.optionalDetected
                 };
                 OptionalDeviceStatusList.Add(value);
             }
@@ -435,17 +434,17 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.HomeActivity
                         new KeyValuePair<string, string>("Air pump ",
                             InMotionText.Optional + ", " +
                             InMotionText.Detected),
-                    StatusValue = EInMotionComponentStatus.present
+                    StatusValue = EInMotionComponentStatus.optionalDetected
                 };
                 OptionalDeviceStatusList.Add(value);
             }
 
             var listCoverUps = new List<EInMotionCoverUp>()
             {
-                EInMotionCoverUp.Coverup_Pos1,
-                EInMotionCoverUp.Coverup_Pos2,
-                EInMotionCoverUp.Coverup_Pos3, 
-                EInMotionCoverUp.Coverup_Pos4,
+                EInMotionCoverUp.eInMotionCoverUp_coverUp1,
+                EInMotionCoverUp.eInMotionCoverUp_coverUp2,
+                EInMotionCoverUp.eInMotionCoverUp_coverUp3, 
+                EInMotionCoverUp.eInMotionCoverUp_coverUp4,
             };
 
             // Cover-ups are counted, not listed. Three present positions give a single row "Cover
@@ -467,14 +466,14 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.HomeActivity
                         new KeyValuePair<string, string>("Cover up (" + loopCounter.ToString() + ")",
                             InMotionText.Optional + ", " +
                             InMotionText.Detected),
-                    StatusValue = EInMotionComponentStatus.present
+                    StatusValue = EInMotionComponentStatus.optionalDetected
                 };
                 this.OptionalDeviceStatusList.Add(item);
             }
 
 
             if (await _inMotionCommunication.IsDataReaderPresent(CancellationTokenSource.Token,
-                EInMotionDataOptionReader.OptionSmartSampleOuterReader))
+                EInMotionDataOptionReader.eInMotionDataOptionReader_Rfid1))
             {
                 var item = new DeviceStatusValue()
                 {
@@ -482,13 +481,13 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.HomeActivity
                         new KeyValuePair<string, string>("SmartSample (Outer) ",
                             InMotionText.Optional + ", " +
                             InMotionText.Detected),
-                    StatusValue = EInMotionComponentStatus.present
+                    StatusValue = EInMotionComponentStatus.optionalDetected
                 };
                 this.OptionalDeviceStatusList.Add(item);
             }
 
             if (await _inMotionCommunication.IsDataReaderPresent(CancellationTokenSource.Token,
-                EInMotionDataOptionReader.OptionSmartSampleInnerReader))
+                EInMotionDataOptionReader.eInMotionDataOptionReader_Rfid2))
             {
                 var item = new DeviceStatusValue()
                 {
@@ -496,13 +495,13 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.HomeActivity
                         new KeyValuePair<string, string>("SmartSample (Inner) ",
                             InMotionText.Optional + ", " +
                             InMotionText.Detected),
-                    StatusValue = EInMotionComponentStatus.present
+                    StatusValue = EInMotionComponentStatus.optionalDetected
                 };
                 this.OptionalDeviceStatusList.Add(item);
             }
 
             if (await _inMotionCommunication.IsDataReaderPresent(CancellationTokenSource.Token,
-                EInMotionDataOptionReader.OptionBarcodeOuterReader))
+                EInMotionDataOptionReader.eInMotionDataOptionReader_Barcode1))
             {
                 var item = new DeviceStatusValue()
                 {
@@ -510,13 +509,13 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.HomeActivity
                         new KeyValuePair<string, string>("Barcode reader (Outer) ",
                             InMotionText.Optional + ", " +
                             InMotionText.Detected),                   
-                    StatusValue = EInMotionComponentStatus.present
+                    StatusValue = EInMotionComponentStatus.optionalDetected
                 };
                 this.OptionalDeviceStatusList.Add(item);
             }
 
             if (await _inMotionCommunication.IsDataReaderPresent(CancellationTokenSource.Token,
-                EInMotionDataOptionReader.OptionBarcodeInnerReader))
+                EInMotionDataOptionReader.eInMotionDataOptionReader_Barcode2))
             {
                 var item = new DeviceStatusValue()
                 {
@@ -524,7 +523,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.HomeActivity
                         new KeyValuePair<string, string>("Barcode reader (Inner) ",
                             InMotionText.Optional + ", " +
                             InMotionText.Detected),
-                    StatusValue = EInMotionComponentStatus.present
+                    StatusValue = EInMotionComponentStatus.optionalDetected
                 };
                 this.OptionalDeviceStatusList.Add(item);
             }
@@ -538,16 +537,16 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.HomeActivity
             var description = "";
             switch (status)
             {
-                case EInMotionComponentStatus.present:
+                case EInMotionComponentStatus.optionalDetected:
                     description = InMotionText.Optional + ", " + InMotionText.Detected;
                     break;
-                case EInMotionComponentStatus.absent:
+                case EInMotionComponentStatus.optionalMissing:
                     description = InMotionText.Optional + ", " + InMotionText.Missing;
                     break;
-                case EInMotionComponentStatus.required_detected:
+                case EInMotionComponentStatus.requiredDetected:
                     description = InMotionText.Required + ", " + InMotionText.Detected;
                     break;
-                case EInMotionComponentStatus.required_missed:
+                case EInMotionComponentStatus.requiredMissing:
                     description = InMotionText.Required + ", " + InMotionText.Missing;
                     break;
             }
@@ -560,8 +559,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.HomeActivity
             await base.OnActivatedAsync(cancellationToken);
 
             // ItemText2 holds the error code as text. Both "0" and empty mean no error, and the
-            // dialog is shown only for a real code while the core is not disposed.
-            if (LastError.ItemText2 != "0" && LastError.ItemText2 != "" && _core.CoreState != CoreState.Disposed)
+            // dialog is shown only for a real code while the core is not disconnected.
+            if (LastError.ItemText2 != "0" && LastError.ItemText2 != "" && _core.CoreState != CoreState.Disconnected)
             {
                 // There is a short wait of 500 ms before the dialog is raised. Cancelling the
                 // token during this wait throws and leaves ShowErrorDialog unchanged.
@@ -579,7 +578,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.HomeActivity
 
         protected override async Task OnActivateAsync(CancellationToken cancellationToken)
         {
-            if (_core.CoreState == CoreState.Disposed)
+            if (_core.CoreState == CoreState.Disconnected)
             {
                 RemoveMenu();
             }
@@ -591,7 +590,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.HomeActivity
                 try
                 {
                     await CheckCoreState();
-                    if (_core.CoreState != CoreState.Disposed)
+                    if (_core.CoreState != CoreState.Disconnected)
                     {
                         try
                         {
@@ -629,8 +628,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.HomeActivity
                             }
 
                             // The state is checked again because the awaits above may have let the
-                            // core become disposed.
-                            if (_core.CoreState != CoreState.Disposed)
+                            // core become disconnected.
+                            if (_core.CoreState != CoreState.Disconnected)
                             {                              
                                 await UpdateContent(cancellationToken); 
                             }                            
@@ -640,12 +639,12 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.HomeActivity
                                 // Any failure while reading errors, resetting or updating marks
                                 // this activity's result as failed, instead of being logged by the
                                 // outer catch.
-                                Result = ExecutorResult.Failure; 
+                                Result = ExecutorResult.Failed; 
                         }
                     }
                     else
                     {
-                        // This is reached when the core became disposed during CheckCoreState. The
+                        // This is reached when the core became disconnected during CheckCoreState. The
                         // board flags are then taken from the device model name, e.g. a name
                         // containing "KF" sets HasKfBoard, and no instrument call is made.
                         if (_core.Context.DsmDevice.ModelName.Contains("KF"))
@@ -878,12 +877,12 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.HomeActivity
 
                     var towerAvailable =
                         await _inMotionCommunication.IsArmAvailable(CancellationTokenSource.Token,
-                            EInMotionTower.TowerA);
+                            EInMotionTower.eInMotionTower_TowerA);
 
                     if (!towerAvailable)
                     {
                         towerAvailable = await _inMotionCommunication.IsArmAvailable(CancellationTokenSource.Token,
-                            EInMotionTower.TowerB);
+                            EInMotionTower.eInMotionTower_TowerB);
                     }
 
                     // The lift row is added if either tower reports an arm; tower B is queried
@@ -900,12 +899,12 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.HomeActivity
 
                     var armAvailable =
                         await _inMotionCommunication.IsTowerAvailable(CancellationTokenSource.Token,
-                            EInMotionTower.TowerA);
+                            EInMotionTower.eInMotionTower_TowerA);
 
                     if (!armAvailable)
                     {
                         armAvailable = await _inMotionCommunication.IsTowerAvailable(CancellationTokenSource.Token,
-                            EInMotionTower.TowerB);
+                            EInMotionTower.eInMotionTower_TowerB);
                     }
 
                     // The arm row is added if either tower is available; tower B is queried only

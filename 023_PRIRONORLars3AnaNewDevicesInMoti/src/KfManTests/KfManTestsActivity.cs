@@ -9,7 +9,6 @@ using PRIRONOR.Lars3.AnaNewDevices.InMotion.BaseClasses.Executor;
 using PRIRONOR.Lars3.AnaNewDevices.InMotion.Checklist;
 using PRIRONOR.Lars3.AnaNewDevices.InMotion.Executor.SynchronousExecutor;
 using PRIRONOR.Lars3.AnaNewDevices.InMotion.Properties;
-using PRIRONOR.Lars3.Balance.Logger;
 using PRIRONOR.Lars3.Balance.Properties;
 using PRIRONOR.Lars3.Record;
 
@@ -37,7 +36,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.KfManTests
 
         #endregion
 
-        public KfManTestsActivity(IRecordService recordService, ICore core, IInMotionCommunication inMotionCommunication) : base(ChecklistActivityState.Running, recordService)
+        public KfManTestsActivity(IRecordService recordService, ICore core, IInMotionCommunication inMotionCommunication) : base(ChecklistActivityState.Started, recordService)
         {
             _core = core;
             _inMotionCommunication = inMotionCommunication;
@@ -46,7 +45,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.KfManTests
 
         #region [ChecklistActivity]
 
-        public override IEnumerable<IChecklistItemOption> ChecklistOptions => CreateOptions(ExecutorResult.NotApplicable);
+        public override IEnumerable<IChecklistItemOption> ChecklistOptions => CreateOptions(ExecutorResult.NotAvailable);
 
         public override string Name => InMotionText.KfSpecificTestsManualTitle;
         public override IEnumerable<IChecklistItem> Checklist => _items;
@@ -58,13 +57,13 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.KfManTests
             var na = false;
             switch (actResult)
             {
-                case ExecutorResult.Pass:
+                case ExecutorResult.Passed:
                     pass = true;
                     break;
                 case ExecutorResult.Failed:
                     fail = true;
                     break;
-                case ExecutorResult.NotApplicable:
+                case ExecutorResult.NotAvailable:
                     na = true;
                     break;
             }
@@ -73,7 +72,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.KfManTests
                 new ChecklistItemOption
                 {
                     Name = Text.ChecklistResultPass,
-                    RelatedResult = ExecutorResult.Pass,
+                    RelatedResult = ExecutorResult.Passed,
                     IsChecked = pass
                 },
                 new ChecklistItemOption
@@ -85,7 +84,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.KfManTests
                 new ChecklistItemOption
                 {
                     Name = Text.NA,
-                    RelatedResult = ExecutorResult.NotApplicable,
+                    RelatedResult = ExecutorResult.NotAvailable,
                     IsChecked = na
                 }
 
@@ -357,7 +356,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.KfManTests
             else
             {
                 await ResetMechanicsAsync();
-                State = ChecklistActivityState.Deactivated;
+                State = ChecklistActivityState.ReadyToFinish;
                 await Finish();
             }
         }
@@ -365,14 +364,14 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.KfManTests
         protected override void OnReset()
         {
             var itemList = new List<ChecklistItem>();
-            itemList.Add(new ChecklistItem("", "OvenFanTest", InMotionText.CheckWhetherIsFanIsActivated, CreateOptions(ExecutorResult.NotApplicable), true));
-            if (HasStopValve == true) itemList.Add(new ChecklistItem("", "StopValveTest", InMotionText.CheckIfYouCanNotifyTheValveActivationSound, CreateOptions(ExecutorResult.NotApplicable), true));
-            if (HasHeatingTube == true) itemList.Add(new ChecklistItem("", "HeatingTubeTest", InMotionText.CheckIfYouCanNotifyTheTubeHeatingUpShort, CreateOptions(ExecutorResult.NotApplicable), true));
-            if (HasAirPump == true) itemList.Add(new ChecklistItem("", "AirPumpTest", InMotionText.CheckIfYouCanNotifyThePumpActivity, CreateOptions(ExecutorResult.NotApplicable), true));
-            itemList.Add(new ChecklistItem("", "OvenHeatingTest", InMotionText.IsTheActualOvenTemperatureInTolerance, CreateOptions(ExecutorResult.NotApplicable), true));
+            itemList.Add(new ChecklistItem("", "OvenFanTest", InMotionText.CheckWhetherIsFanIsActivated, CreateOptions(ExecutorResult.NotAvailable), true));
+            if (HasStopValve == true) itemList.Add(new ChecklistItem("", "StopValveTest", InMotionText.CheckIfYouCanNotifyTheValveActivationSound, CreateOptions(ExecutorResult.NotAvailable), true));
+            if (HasHeatingTube == true) itemList.Add(new ChecklistItem("", "HeatingTubeTest", InMotionText.CheckIfYouCanNotifyTheTubeHeatingUpShort, CreateOptions(ExecutorResult.NotAvailable), true));
+            if (HasAirPump == true) itemList.Add(new ChecklistItem("", "AirPumpTest", InMotionText.CheckIfYouCanNotifyThePumpActivity, CreateOptions(ExecutorResult.NotAvailable), true));
+            itemList.Add(new ChecklistItem("", "OvenHeatingTest", InMotionText.IsTheActualOvenTemperatureInTolerance, CreateOptions(ExecutorResult.NotAvailable), true));
             if (HasAirPump == true || HasStopValve == true)
             {
-                itemList.Add(new ChecklistItem("", "GasFlowTestTest", InMotionText.IsTheActualGasFlowInTolerance, CreateOptions(ExecutorResult.NotApplicable), true));
+                itemList.Add(new ChecklistItem("", "GasFlowTestTest", InMotionText.IsTheActualGasFlowInTolerance, CreateOptions(ExecutorResult.NotAvailable), true));
                 HasGasFlowTest = true;
             }
             _items = itemList.ToArray();
@@ -568,7 +567,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.KfManTests
                     }
                 }
             }
-            return ExecutorResult.NotApplicable;
+            return ExecutorResult.NotAvailable;
         }
 
         /// <summary>Delete result checkList [#7063]

@@ -176,9 +176,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.KfManTests
                     default:
                         switch (ActActivityState)
                         {
-                            case ChecklistActivityState.ReadyState:
-                            case ChecklistActivityState.DoneState:
-                            case ChecklistActivityState.StartedState:
+                            case ChecklistActivityState.Started:
+                            case ChecklistActivityState.ReadyToFinish:
+                            case ChecklistActivityState.Finished:
                                 return new Instruction(InMotionText.ClickTheStartButton,
                                     InMotionText.ClickFinishToEndTheTask);
 

@@ -39,7 +39,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.MechanicsTestActivity
 
     public override IEnumerable<IChecklistItem> Checklist => _items;
 
-    public MechanicsTestActivity(IRecordService recordService, ICore core, IInMotionCommunication inMotionCommunication) : base(ChecklistActivityState.Checking, recordService)
+    public MechanicsTestActivity(IRecordService recordService, ICore core, IInMotionCommunication inMotionCommunication) : base(ChecklistActivityState.Started, recordService)
     {
       _core = core;
       _inMotionCommunication = inMotionCommunication;
@@ -77,10 +77,10 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.MechanicsTestActivity
 
     protected override async Task OnInitializeAsync(CancellationToken cancellationToken)
     {
-      HasArmA = await _inMotionCommunication.IsArmAvailable(base.CancellationTokenSource.Token, EInMotionTower.EInMotionTower_0);
-      HasArmB = await _inMotionCommunication.IsArmAvailable(base.CancellationTokenSource.Token, EInMotionTower.EInMotionTower_1);
-      HasTowerA = await _inMotionCommunication.IsTowerAvailable(base.CancellationTokenSource.Token, EInMotionTower.EInMotionTower_0);
-      HasTowerB = await _inMotionCommunication.IsTowerAvailable(base.CancellationTokenSource.Token, EInMotionTower.EInMotionTower_1);
+      HasArmA = await _inMotionCommunication.IsArmAvailable(base.CancellationTokenSource.Token, EInMotionTower.eInMotionTower_TowerA);
+      HasArmB = await _inMotionCommunication.IsArmAvailable(base.CancellationTokenSource.Token, EInMotionTower.eInMotionTower_TowerB);
+      HasTowerA = await _inMotionCommunication.IsTowerAvailable(base.CancellationTokenSource.Token, EInMotionTower.eInMotionTower_TowerA);
+      HasTowerB = await _inMotionCommunication.IsTowerAvailable(base.CancellationTokenSource.Token, EInMotionTower.eInMotionTower_TowerB);
       HasKfFunctionBoard = await _inMotionCommunication.HasKfFunctionBoardAsync(base.CancellationTokenSource.Token);
       HasPxFunctionBoard = await _inMotionCommunication.HasPxFunctionBoardAsync(base.CancellationTokenSource.Token);
       HasRack = await _inMotionCommunication.IsRackDriveAvailable(base.CancellationTokenSource.Token);
@@ -114,7 +114,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.MechanicsTestActivity
         new ChecklistItemOption
         {
           Name = Text.NA,
-          RelatedResult = ExecutorResult.None,
+          RelatedResult = ExecutorResult.NotAvailable,
           IsChecked = true
         }
       };
@@ -275,7 +275,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.MechanicsTestActivity
         // rack.
         var rackType = (EModernTimes_RackType)await ExecuteMethod(InMotionMethods.GetRackType);
 
-        if (rackType != EModernTimes_RackType.UnknownRack && HasKfFunctionBoard == false && HasPxFunctionBoard == false)
+        if (rackType != EModernTimes_RackType.eModernTimes_RackType_None && HasKfFunctionBoard == false && HasPxFunctionBoard == false)
         {  
           ActMechanicsTestState = MechanicsTestState.RemoveRackState;
           return;

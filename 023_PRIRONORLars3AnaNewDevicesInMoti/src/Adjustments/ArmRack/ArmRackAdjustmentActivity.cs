@@ -42,7 +42,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.ArmRack
         #region Constructor
 
         public ArmRackAdjustmentActivity(IRecordService recordService, ICore core, IInMotionCommunication inMotionCommunication)
-            : base(ChecklistActivityState.Stopped, recordService)
+            : base(ChecklistActivityState.Started, recordService)
         {
             _core = core;
             _inMotionCommunication = inMotionCommunication;
@@ -76,9 +76,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.ArmRack
         {
             return new[]
             {
-                new ChecklistItemOption{Name=Text.ChecklistResultPass,RelatedResult=ExecutorResult.Pass},
+                new ChecklistItemOption{Name=Text.ChecklistResultPass,RelatedResult=ExecutorResult.Passed},
                 new ChecklistItemOption{Name=Text.ChecklistResultFail,RelatedResult=ExecutorResult.Failed},
-                new ChecklistItemOption{Name=Text.NA,RelatedResult=ExecutorResult.NotTested, IsChecked =true}
+                new ChecklistItemOption{Name=Text.NA,RelatedResult=ExecutorResult.NotAvailable, IsChecked =true}
             };
         }
 
@@ -217,8 +217,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.ArmRack
             {
                 // Tower_1 stands for arm A and Tower_2 for arm B. These flags only drive which
                 // step buttons are shown.
-                HasArmA = await _inMotionCommunication.IsArmAvailable(CancellationTokenSource.Token, EInMotionTower.Tower_1);
-                HasArmB = await _inMotionCommunication.IsArmAvailable(CancellationTokenSource.Token, EInMotionTower.Tower_2);
+                HasArmA = await _inMotionCommunication.IsArmAvailable(CancellationTokenSource.Token, EInMotionTower.eInMotionTower_TowerA);
+                HasArmB = await _inMotionCommunication.IsArmAvailable(CancellationTokenSource.Token, EInMotionTower.eInMotionTower_TowerB);
                 IsKfDevice = await _inMotionCommunication.HasKfFunctionBoardAsync(cancellationToken);
                 _instrumentInfo = await _inMotionCommunication.GetInstrumentInfoAsync(cancellationToken);
 
@@ -261,7 +261,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.ArmRack
                 try
                 {
                     var rackType = await ExecuteMethod(InMotionMethods.GetRackType);
-                    if ((EModernTimes_RackType)rackType == EModernTimes_RackType.Type_AdjTopRack)
+                    if ((EModernTimes_RackType)rackType == EModernTimes_RackType.eModernTimes_RackType_None)
                     {
                         ActArmRackAdjustmentState = ArmRackAdjustmentState.MountRackState;
                         return;

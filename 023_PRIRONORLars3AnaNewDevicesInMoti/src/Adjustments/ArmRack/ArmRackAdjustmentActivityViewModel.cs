@@ -136,7 +136,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.ArmRack
                         // its own case above.
                         switch (_activity.State)
                         {
-                            case ChecklistActivityState.ComponentTest:
+                            case ChecklistActivityState.Started:
                             case ChecklistActivityState.Finishing:
                             case ChecklistActivityState.Finished:
                             return new Instruction(InMotionText.ClickTheTestButton, InMotionText.ClickFinishToEndTheTask);

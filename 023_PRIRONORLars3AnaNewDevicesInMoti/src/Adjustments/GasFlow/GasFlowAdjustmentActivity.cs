@@ -55,7 +55,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.GasFlow
       (IChecklistItemOption) new ChecklistItemOption()
       {
         Name = Text.NA,
-        RelatedResult = ExecutorResult.NA,
+        RelatedResult = ExecutorResult.NotAvailable,
         IsChecked = true
       }
     };
@@ -142,7 +142,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.GasFlow
       else
       {
         this.ActGasFlowAdjustmentState = GasFlowAdjustmentState.FinishedState;
-        this.State = ChecklistActivityState.Completed;
+        this.State = ChecklistActivityState.Finished;
         await this.Finish();
       }
     }
@@ -151,7 +151,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.GasFlow
       IRecordService recordService,
       ICore core,
       IInMotionCommunication inMotionCommunication)
-      : base(ChecklistActivityState.Finish, recordService)
+      : base(ChecklistActivityState.Started, recordService)
     {
       this._core = core;
       this._recordService = recordService;
@@ -183,7 +183,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.GasFlow
     protected override async Task OnActivateAsync(CancellationToken cancellationToken)
     {
       // The activity can only run while the core is captured.
-      if (this._core.CoreState != CoreState.Captured)
+      if (this._core.CoreState != CoreState.Connected)
         throw new ConnectionRequiredException();
       await base.OnActivateAsync(cancellationToken);
     }
@@ -300,7 +300,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.GasFlow
         obj = await Task.Run<object>((Func<Task<object>>) (async () => await new SynchronousExecutor(this._inMotionCommunication, inMotionMethod, this.CancellationTokenSource)
         {
           FloatValue = this.TargetFlowRate,
-          IntValue = new int?(1)
+          IntValue = 1
         }.Execute(new uint?(0U))), this.CancellationTokenSource.Token);
       }
       else
@@ -310,7 +310,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.GasFlow
         obj = await Task.Run<object>((Func<Task<object>>) (async () => await new SynchronousExecutor(this._inMotionCommunication, inMotionMethod, this.CancellationTokenSource)
         {
           FloatValue = this.TargetFlowRate,
-          IntValue = new int?(2)
+          IntValue = 2
         }.Execute(new uint?(0U))), this.CancellationTokenSource.Token);
       }
       return obj;
@@ -318,7 +318,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.GasFlow
 
     public override Task Finish()
     {
-      this.State = ChecklistActivityState.Completed;
+      this.State = ChecklistActivityState.Finished;
       this.RaiseCompleted();
       // The record is written after completion has been raised.
       this.CreateRecord();
@@ -381,7 +381,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.GasFlow
           {
           }
         }
-        this._recordService.AppendPart((object) formattedResult);
+        this._recordService.AppendPart(formattedResult);
       }
       catch
       {
@@ -396,7 +396,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.GasFlow
       SynchronizationContext uiContext = SynchronizationContext.Current;
       Task.Run((Func<Task>) (async () =>
       {
-        while (!token.IsCancellationRequested && this.State != ChecklistActivityState.Completed)
+        while (!token.IsCancellationRequested && this.State != ChecklistActivityState.Finished)
         {
           try
           {

@@ -10,7 +10,6 @@ using PRIRONOR.Lars3.AnaNewDevices.InMotion.BaseClasses.Executor;
 using PRIRONOR.Lars3.AnaNewDevices.InMotion.Executor.SynchronousExecutor;
 using PRIRONOR.Lars3.AnaNewDevices.InMotion.Properties;
 using PRIRONOR.Lars3.Activity.Checklist;
-using PRIRONOR.Lars3.Providers.Balance;
 using inMotionService;
 using ChecklistActivityState = PRIRONOR.Lars3.Activity.Checklist.ChecklistActivityState;
 using checklist = PRIRONOR.Lars3.Activity.Checklist;
@@ -69,15 +68,15 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.RinsingStation
             {
                 new ChecklistItemOption()
                 {
-                    Name = Balance.Properties.Text.ChecklistResultPass, RelatedResult = ExecutorResult.Ok
+                    Name = Balance.Properties.Text.ChecklistResultPass, RelatedResult = ExecutorResult.Passed
                 },
                 new ChecklistItemOption()
                 {
-                    Name = Balance.Properties.Text.ChecklistResultFail, RelatedResult = ExecutorResult.Error
+                    Name = Balance.Properties.Text.ChecklistResultFail, RelatedResult = ExecutorResult.Failed
                 },
                 new ChecklistItemOption()
                 {
-                    Name = Balance.Properties.Text.NA, RelatedResult = ExecutorResult.NotActive, IsChecked = true
+                    Name = Balance.Properties.Text.NA, RelatedResult = ExecutorResult.NotAvailable, IsChecked = true
                 }
             };
         }
@@ -146,7 +145,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.RinsingStation
                     await ResetMechanicsAsync();
                 }
 
-                State = ChecklistActivityState.Completed;
+                State = ChecklistActivityState.ReadyToFinish;
                 await Finish();
             }
         }
@@ -176,7 +175,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.RinsingStation
 
         public RinsingStationAdjustmentActivity(IRecordService recordService, ICore core,
             IInMotionCommunication inMotionCommunication) :
-            base(ChecklistActivityState.WaitingForEndProcedureAction, recordService)
+            base(ChecklistActivityState.Started, recordService)
         {
             _core = core;
             _inMotionCommunication = inMotionCommunication;
@@ -220,7 +219,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.RinsingStation
         {
             // Activation requires the core to be in Port2; otherwise a ConnectionRequiredException
             // stops the activity.
-            if (_core.CoreState != CoreState.Port2)
+            if (_core.CoreState != CoreState.Connected)
             {
                 throw new ConnectionRequiredException();
             }
@@ -309,7 +308,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.RinsingStation
                 // finishes the activity here.
                 if (ActRinsingStationAdjustmentState == RinsingStationAdjustmentState.ReadyToFinishState)
                 {
-                    State = ChecklistActivityState.Completed;
+                    State = ChecklistActivityState.ReadyToFinish;
                     await Finish();
                 }
             }

@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using PRIRONOR.Lars3.Activity.Checklist;
 using PRIRONOR.Lars3.AnaNewDevices.InMotion.Properties;
 using PRIRONOR.Lars3.Style.Controls;
-using PRIRONOR.Lars3.Providers.Balance;
 using Prism.Commands;
 using Prism.Interactivity.InteractionRequest;
 using ChecklistActivityState = PRIRONOR.Lars3.Activity.Checklist.ChecklistActivityState;
@@ -98,9 +97,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.RinsingStation
                         // it can be shown.
                         switch (_activity.State)
                         {
-                            case ChecklistActivityState.WaitingForEndProcedureAction:
-                            case ChecklistActivityState.Completed:
-                            case ChecklistActivityState.WaitingForTest:
+                            case ChecklistActivityState.Started:
+                            case ChecklistActivityState.ReadyToFinish:
+                            case ChecklistActivityState.Finished:
                                 return new Instruction(InMotionText.ClickTheTestButton,
                                     InMotionText.ClickFinishToEndTheTask);
                             default:

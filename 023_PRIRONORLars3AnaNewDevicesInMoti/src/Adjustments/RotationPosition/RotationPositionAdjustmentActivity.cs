@@ -58,17 +58,17 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.RotationPosition
         new ChecklistItemOption()
         {
           Name = Text.ChecklistResultPass,
-          RelatedResult = ExecutorResult.Pass
+          RelatedResult = ExecutorResult.Passed
         },
         new ChecklistItemOption()
         {
           Name = Text.ChecklistResultFail,
-          RelatedResult = ExecutorResult.Fail
+          RelatedResult = ExecutorResult.Failed
         },
         new ChecklistItemOption()
         {
           Name = Text.NA,
-          RelatedResult = ExecutorResult.NA,
+          RelatedResult = ExecutorResult.NotAvailable,
           IsChecked = true
         }
       };
@@ -134,11 +134,11 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.RotationPosition
       // Finishing does not depend on the reset: ResetMechanicsAsync swallows its own exceptions,
       // so Done is set even if the mechanics reset failed.
       await ResetMechanicsAsync();
-      State = ChecklistActivityState.Done;
+      State = ChecklistActivityState.ReadyToFinish;
       await Finish();
     }
 
-    public RotationPositionAdjustmentActivity(IRecordService recordService, ICore core, IInMotionCommunication inMotionCommunication) : base(ChecklistActivityState.Start, recordService)
+    public RotationPositionAdjustmentActivity(IRecordService recordService, ICore core, IInMotionCommunication inMotionCommunication) : base(ChecklistActivityState.Started, recordService)
     {
       _core = core;
       _inMotionCommunication = inMotionCommunication;
@@ -315,7 +315,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.RotationPosition
 
       AddToErrorList(errorText, resError);
       // Result follows the last device command only: 0 is Pass, any other code is Fail.
-      Result = resError.errorCode == 0 ? ExecutorResult.Pass : ExecutorResult.Fail;
+      Result = resError.errorCode == 0 ? ExecutorResult.Passed : ExecutorResult.Failed;
 
       if (resError.errorCode == 0)
       {

@@ -10,7 +10,6 @@ using PRIRONOR.Lars3.AnaNewDevices.InMotion.Checklist;
 using PRIRONOR.Lars3.AnaNewDevices.InMotion.Executor.SynchronousExecutor;
 using PRIRONOR.Lars3.AnaNewDevices.InMotion.Properties;
 using PRIRONOR.Lars3.Balance.Checklist;
-using PRIRONOR.Lars3.Balance.Executor;
 using PRIRONOR.Lars3.Balance.Properties;
 using PRIRONOR.Lars3.Record;
 using inMotionService;
@@ -59,7 +58,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.Tower
         {
             new ChecklistItemOption { Name = Text.ChecklistResultPass, RelatedResult = ExecutorResult.Passed },
             new ChecklistItemOption { Name = Text.ChecklistResultFail, RelatedResult = ExecutorResult.Failed },
-            new ChecklistItemOption { Name = Text.NA, RelatedResult = ExecutorResult.LabelNa, IsChecked = true }
+            new ChecklistItemOption { Name = Text.NA, RelatedResult = ExecutorResult.NotAvailable, IsChecked = true }
         };
 
         public string DeviceMessage
@@ -115,7 +114,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.Tower
 
     
 
-        public TowerAdjustmentActivity(IRecordService recordService, ICore core, IInMotionCommunication inMotionCommunication) : base(ChecklistActivityState.Reset, recordService)
+        public TowerAdjustmentActivity(IRecordService recordService, ICore core, IInMotionCommunication inMotionCommunication) : base(ChecklistActivityState.Started, recordService)
         {
             _core = core;
             _inMotionCommunication = inMotionCommunication;
@@ -160,7 +159,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.Tower
         {
             // The instrument must be connected before the mechanics reset, which is the first call
             // that reaches the device.
-            if (_core.CoreState != Balance.CoreState.IsaConnected)
+            if (_core.CoreState != CoreState.Connected)
                 throw new ConnectionRequiredException();
 
             await ResetMechanicsAsync();
@@ -245,7 +244,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.Tower
 
                     // ExecuteMethod returns null once ReadyToFinishState is reached, and this
                     // unboxing would then throw; the catch below handles that.
-                    if ((EModernTimes_RackType)result == EModernTimes_RackType.EModernTimes_RackTypeUnknown)
+                    if ((EModernTimes_RackType)result == EModernTimes_RackType.eModernTimes_RackType_None)
                     {
                         ActTowerAdjustmentState = TowerAdjustmentState.MountRackState;
                         return;

@@ -96,9 +96,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.Tower
                     default:
                         switch (_activity.State)
                         {
-                            case ChecklistActivityState.Reset:
+                            case ChecklistActivityState.Started:
                             case ChecklistActivityState.Finished:
-                            case ChecklistActivityState.Failed:
+                            case ChecklistActivityState.ReadyToFinish:
                                 return new Instruction(
                                     InMotionText.ClickTheTestButton,
                                     InMotionText.ClickFinishToEndTheTask);

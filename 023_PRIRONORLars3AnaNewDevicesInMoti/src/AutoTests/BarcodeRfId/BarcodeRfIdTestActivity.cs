@@ -1,12 +1,10 @@
 using PRIRONOR.Lars3.Activity.Checklist;
-using PRIRONOR.Lars3.Activity.WorkflowBase;
 using PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Mechanics;
 using PRIRONOR.Lars3.AnaNewDevices.InMotion.BaseClasses.Executor;
 using PRIRONOR.Lars3.AnaNewDevices.InMotion.Checklist;
 using PRIRONOR.Lars3.AnaNewDevices.InMotion.Executor.SynchronousExecutor;
 using PRIRONOR.Lars3.AnaNewDevices.InMotion.Properties;
 using PRIRONOR.Lars3.Balance.Properties;
-using PRIRONOR.Lars3.Core.Common.Extern;
 using PRIRONOR.Lars3.Record;
 using System;
 using System.Collections.Generic;
@@ -54,7 +52,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.BarcodeRfId
                 new ChecklistItemOption
                 {
                     Name = Text.ChecklistResultPass,
-                    RelatedResult = ExecutorResult.Succeeded
+                    RelatedResult = ExecutorResult.Passed
                 },
                 new ChecklistItemOption
                 {
@@ -64,7 +62,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.BarcodeRfId
                 new ChecklistItemOption
                 {
                     Name = Text.NA,
-                    RelatedResult = ExecutorResult.Skipped,
+                    RelatedResult = ExecutorResult.NotAvailable,
                     IsChecked = true
                 }
             };
@@ -87,7 +85,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.BarcodeRfId
         private inMotionService.InMotionInstrumentInfo _instrumentInfo;
 
         // Activity
-        public BarcodeRfIdTestActivity(IRecordService recordService, ICore core, IInMotionCommunication inMotionCommunication) : base(ChecklistActivityState.FinalStep, recordService)
+        public BarcodeRfIdTestActivity(IRecordService recordService, ICore core, IInMotionCommunication inMotionCommunication) : base(ChecklistActivityState.Started, recordService)
         {
             _core = core;
             _recordService = recordService;
@@ -122,7 +120,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.BarcodeRfId
         /// </summary>
         protected override async Task OnActivateAsync(CancellationToken cancellationToken)
         {
-            if (_core.CoreState != CoreState.Operation)
+            if (_core.CoreState != CoreState.Connected)
             {
                 throw new ConnectionRequiredException();
             }
@@ -158,7 +156,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.BarcodeRfId
             else
             {
                 await ResetMechanicsAsync();
-                State = ChecklistActivityState.FinalAndPass;
+                State = ChecklistActivityState.ReadyToFinish;
                 await base.Finish();
             }
 
@@ -230,7 +228,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.BarcodeRfId
             var error = ((InMotionDataOptionResults)await ExecuteMethod(method)).error;
             // Only a non-zero code adds an entry, so the error list holds failures only.
             AddToErrorList(errorText, error);
-            SetResult(error.errorCode == 0 ? ExecutorResult.Succeeded : ExecutorResult.Failed, test);
+            SetResult(error.errorCode == 0 ? ExecutorResult.Passed : ExecutorResult.Failed, test);
             if (error.errorCode == 0)
                 ActBarcodeRfIdTestState = BarcodeRfIdTestState.ReadyState;
             else
@@ -366,7 +364,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.BarcodeRfId
         }
 
         /// <summary>
-        /// N/A is found by its display name Text.NA, not by ExecutorResult.Skipped.
+        /// N/A is found by its display name Text.NA, not by ExecutorResult.NotAvailable.
         /// </summary>
         private void DeleteResult(string testIdentifier)
         {

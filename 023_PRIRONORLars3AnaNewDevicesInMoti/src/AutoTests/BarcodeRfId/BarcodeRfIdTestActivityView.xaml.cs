@@ -5,12 +5,10 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
 using PRIRONOR.Lars3.Activity.Checklist;
-using PRIRONOR.Lars3.AnaNewDevices.InMotion.Style;
 using PRIRONOR.Lars3.AnaNewDevices.InMotion.Properties;
 using PRIRONOR.Lars3.Balance.Properties;
 using System.Windows.Controls.Primitives;
 using PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Mechanics;
-using PRIRONOR.Lars3.Step.Steps;
 using PRIRONOR.Lars3.Style.Controls;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.BarcodeRfId

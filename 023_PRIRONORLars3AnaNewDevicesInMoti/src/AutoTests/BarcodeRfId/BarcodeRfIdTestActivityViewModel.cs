@@ -76,9 +76,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.BarcodeRfId
                     default:
                         switch (_activity.State)
                         {
-                            case ChecklistActivityState.StartState:
-                            case ChecklistActivityState.ReStartState:
-                            case ChecklistActivityState.LastStepCompletedState:
+                            case ChecklistActivityState.Started:
+                            case ChecklistActivityState.ReadyToFinish:
+                            case ChecklistActivityState.Finished:
                                 return new Instruction(InMotionText.ClickTheTestButton,
                                     InMotionText.ClickFinishToEndTheTask);
                         }

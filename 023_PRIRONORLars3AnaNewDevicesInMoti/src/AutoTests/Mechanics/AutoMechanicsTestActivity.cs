@@ -11,11 +11,9 @@ using PRIRONOR.Lars3.Balance.Properties;
 using PRIRONOR.Lars3.AnaNewDevices.InMotion.BaseClasses.Executor;
 using PRIRONOR.Lars3.Record;
 using PRIRONOR.Lars3.AnaNewDevices.InMotion.Properties;
-using PRIRONOR.Lars3.AnaNewDevices.InMotion.Executor.Factory;
 using PRIRONOR.Lars3.AnaNewDevices.InMotion.Executor.SynchronousExecutor;
 using PRIRONOR.Lars3.AnaNewDevices.InMotion.Checklist;
 using EInMotionTower = inMotionService.EInMotionTower;
-using PRIRONOR.Lars3.BaseClasses.Core.Error;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Mechanics
 {
@@ -69,17 +67,17 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Mechanics
                 new ChecklistItemOption
                 {
                     Name = Text.ChecklistResultPass,
-                    RelatedResult = ExecutorResult.Pass
+                    RelatedResult = ExecutorResult.Passed
                 },
                 new ChecklistItemOption
                 {
                     Name = Text.ChecklistResultFail,
-                    RelatedResult = ExecutorResult.Fail
+                    RelatedResult = ExecutorResult.Failed
                 },
                 new ChecklistItemOption
                 {
                     Name = Text.NA,
-                    RelatedResult = ExecutorResult.Error,
+                    RelatedResult = ExecutorResult.NotAvailable,
                     IsChecked = true
                 }
             };
@@ -164,7 +162,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Mechanics
             }
 
             await ResetMechanicsAsync();
-            State = ChecklistActivityState.Remarks;
+            State = ChecklistActivityState.ReadyToFinish;
             await Finish();
         }
 
@@ -201,7 +199,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Mechanics
             base.OnReset();
         }
 
-        public AutoMechanicsTestActivity(IRecordService recordService, ICore core, IInMotionCommunication inMotionCommunication) : base(ChecklistActivityState.Questions, recordService)
+        public AutoMechanicsTestActivity(IRecordService recordService, ICore core, IInMotionCommunication inMotionCommunication) : base(ChecklistActivityState.Started, recordService)
         {
             _core = core;
             _inMotionCommunication = inMotionCommunication;
@@ -227,10 +225,10 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Mechanics
         {
             // The hardware queries use the activity's own token source, not the passed token; only
             // GetInstrumentInfoAsync uses cancellationToken.
-            HasArmA = await _inMotionCommunication.IsArmAvailable(CancellationTokenSource.Token, EInMotionTower.InMotionTowerA);
-            HasArmB = await _inMotionCommunication.IsArmAvailable(CancellationTokenSource.Token, EInMotionTower.InMotionTowerB);
-            HasTowerA = await _inMotionCommunication.IsTowerAvailable(CancellationTokenSource.Token, EInMotionTower.InMotionTowerA);
-            HasTowerB = await _inMotionCommunication.IsTowerAvailable(CancellationTokenSource.Token, EInMotionTower.InMotionTowerB);
+            HasArmA = await _inMotionCommunication.IsArmAvailable(CancellationTokenSource.Token, EInMotionTower.eInMotionTower_TowerA);
+            HasArmB = await _inMotionCommunication.IsArmAvailable(CancellationTokenSource.Token, EInMotionTower.eInMotionTower_TowerB);
+            HasTowerA = await _inMotionCommunication.IsTowerAvailable(CancellationTokenSource.Token, EInMotionTower.eInMotionTower_TowerA);
+            HasTowerB = await _inMotionCommunication.IsTowerAvailable(CancellationTokenSource.Token, EInMotionTower.eInMotionTower_TowerB);
             HasKfFunctionBoard = await _inMotionCommunication.HasKfFunctionBoardAsync(CancellationTokenSource.Token);
             HasPxFunctionBoard = await _inMotionCommunication.HasPxFunctionBoardAsync(CancellationTokenSource.Token);
             HasRack = await _inMotionCommunication.IsRackDriveAvailable(CancellationTokenSource.Token);
@@ -242,7 +240,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Mechanics
         {
             // A device connection is required before anything is moved; the mechanics are reset
             // first so every test starts from a known position.
-            if(_core.CoreState != CoreState.CoreWaiting)
+            if(_core.CoreState != CoreState.Connected)
                 throw new ConnectionRequiredException();
             await ResetMechanicsAsync();
             await base.OnActivateAsync(cancellationToken);
@@ -268,7 +266,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Mechanics
                 try
                 {
                     var rack = (EModernTimes_RackType) await ExecuteMethod(InMotionMethods.GetRackType);
-                    if (rack != EModernTimes_RackType.EModernTimes_NoRack && !HasKfFunctionBoard && !HasPxFunctionBoard)
+                    if (rack != EModernTimes_RackType.eModernTimes_RackType_None && !HasKfFunctionBoard && !HasPxFunctionBoard)
                     {
                         ActAutoMechanicsTestState = AutoMechanicsTestState.RemoveRackState;
                         return;
@@ -305,7 +303,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Mechanics
 
             // A nonzero error code marks Fail, and its message and detail are shown to the
             // operator in the test's own failed state.
-            SetResult((result.errorCode == 0) ? ExecutorResult.Pass : ExecutorResult.Fail,test);
+            SetResult((result.errorCode == 0) ? ExecutorResult.Passed : ExecutorResult.Failed,test);
 
             if (result.errorCode == 0)
                 ActAutoMechanicsTestState = AutoMechanicsTestState.ReadyState;

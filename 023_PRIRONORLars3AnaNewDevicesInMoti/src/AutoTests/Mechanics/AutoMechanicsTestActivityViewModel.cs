@@ -1,7 +1,6 @@
 using System;
 using PRIRONOR.Lars3.Activity.Checklist;
 using PRIRONOR.Lars3.AnaNewDevices.InMotion.Properties;
-using PRIRONOR.Lars3.Step.Steps;
 using Prism.Commands;
 using PRIRONOR.Lars3.Style.Controls;
 using System.ComponentModel;
@@ -95,9 +94,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Mechanics
                 // depends on the checklist state.
                 switch (_activity.State)
                 {
-                    case ChecklistActivityState.FinalStep:
-                    case ChecklistActivityState.FinalAndPass:
-                    case ChecklistActivityState.Review:
+                    case ChecklistActivityState.Started:
+                    case ChecklistActivityState.ReadyToFinish:
+                    case ChecklistActivityState.Finished:
                         return new Instruction(InMotionText.ClickTheTestButton, InMotionText.ClickFinishToEndTheTask);
                 }
                 throw new ArgumentOutOfRangeException();

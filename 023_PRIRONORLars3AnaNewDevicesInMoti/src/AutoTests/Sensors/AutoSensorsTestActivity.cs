@@ -99,7 +99,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Sensors
         /// <param name="core">The core.</param>
         /// <param name="inMotionCommunication">The in motion communication.</param>
         public AutoSensorsTestActivity(IRecordService recordService, ICore core, IInMotionCommunication inMotionCommunication)
-            : base(ChecklistActivityState.Idle, recordService)
+            : base(ChecklistActivityState.Started, recordService)
         {
             _stabilizationTimer = new StabilizationTimer();
             _inMotionCommunication = inMotionCommunication;
@@ -117,11 +117,11 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Sensors
         {
             // The instrument asks for a manual vial step. This handler only moves the state so the
             // view can prompt the operator. Proceed then releases the instrument.
-            if (e == EInMotionUserInstruction.eExchangeTestVilalForCal)
+            if (e == EInMotionUserInstruction.insertVialWithoutCap)
             {
                 ActAutoSensorsTestState = AutoSensorsTestState.PxBeakerDetectionChangeVialState;
             }
-            if (e == EInMotionUserInstruction.eRemoveTestVialFromCal)
+            if (e == EInMotionUserInstruction.removeVial)
             {
                 ActAutoSensorsTestState = AutoSensorsTestState.PxBeakerDetectionRemoveVialState;
             }
@@ -185,21 +185,21 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Sensors
             {
                 HasArmA = await _inMotionCommunication.IsArmAvailable(
                     base.CancellationTokenSource.Token,
-                    EInMotionTower.eInMotion_Tower_A);
+                    EInMotionTower.eInMotionTower_TowerA);
                 HasArmB = await _inMotionCommunication.IsArmAvailable(
                     base.CancellationTokenSource.Token,
-                        EInMotionTower.eInMotion_Tower_B);
+                        EInMotionTower.eInMotionTower_TowerB);
             }
             // Tower A is counted only when neither function board is present, so a KF or PX device
             // never lists the tower A beaker item. Tower B has no such condition.
             HasTowerA = await _inMotionCommunication
                 .IsTowerAvailable(
                     base.CancellationTokenSource.Token,
-                    EInMotionTower.eInMotion_Tower_A)
+                    EInMotionTower.eInMotionTower_TowerA)
                 && !HasPxFunctionBoard && !HasKfFunctionBoard;
             HasTowerB = await _inMotionCommunication.IsTowerAvailable(
                 base.CancellationTokenSource.Token,
-                EInMotionTower.eInMotion_Tower_B);
+                EInMotionTower.eInMotionTower_TowerB);
             HasRackDrive = await _inMotionCommunication.IsRackDriveAvailable(
                 base.CancellationTokenSource.Token);
 
@@ -260,7 +260,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Sensors
                 {
                     EModernTimes_RackType rackType =
                      ((global::EModernTimes_RackType)(await ExecuteMethod(InMotionMethods.GetRackType)));
-                    if (rackType == EModernTimes_RackType.eRackType_NoRack)
+                    if (rackType == EModernTimes_RackType.eModernTimes_RackType_None)
                     {
                         ActAutoSensorsTestState = AutoSensorsTestState.MountRackState;
                         return;
@@ -325,7 +325,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Sensors
             AddToErrorList(errorText, inMotionError);
             // An error code of 0 means pass; any other value means fail. Only the matching option
             // is checked here.
-            SetResult(inMotionError.errorCode == 0 ? ExecutorResult.Success : ExecutorResult.Fail, test);
+            SetResult(inMotionError.errorCode == 0 ? ExecutorResult.Passed : ExecutorResult.Failed, test);
             if (inMotionError.errorCode == 0)
             {
                 ActAutoSensorsTestState = AutoSensorsTestState.ReadyState;
@@ -440,12 +440,12 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Sensors
                 new ChecklistItemOption
                 {
                     Name = PRIRONOR.Lars3.Balance.Properties.Text.ChecklistResultPass,
-                    RelatedResult = ExecutorResult.Success
+                    RelatedResult = ExecutorResult.Passed
                 },
                 new ChecklistItemOption
                 {
                     Name = PRIRONOR.Lars3.Balance.Properties.Text.ChecklistResultFail,
-                    RelatedResult = ExecutorResult.Fail
+                    RelatedResult = ExecutorResult.Failed
                 },
                 new ChecklistItemOption
                 {
@@ -625,9 +625,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Sensors
                 return;
             }
             // Any state that has no pending test ends the whole activity. Mechanics are reset
-            // first, then the activity is marked cancelled and finished.
+            // first, then the activity finishes.
             await ResetMechanicsAsync();
-            State = ChecklistActivityState.Cancelled;
+            State = ChecklistActivityState.ReadyToFinish;
             await Finish();
         }
 

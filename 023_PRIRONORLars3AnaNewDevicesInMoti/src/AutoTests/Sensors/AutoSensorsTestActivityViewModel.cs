@@ -136,8 +136,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Sensors
                         switch (_activity.State)
                         {
                             case ChecklistActivityState.Finished:
-                            case ChecklistActivityState.Failed:
-                            case ChecklistActivityState.Canceled:
+                            case ChecklistActivityState.Started:
+                            case ChecklistActivityState.ReadyToFinish:
                                 return new Instruction(InMotionText.ClickTheTestButton, InMotionText.ClickFinishToEndTheTask);
                     }
                         throw new ArgumentOutOfRangeException();

@@ -1,3 +1,4 @@
+using PRIRONOR.Lars3.CustomerReportFunctions.Interfaces;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,7 +12,6 @@ using PRIRONOR.Lars3.Connector;
 using PRIRONOR.Lars3.Record;
 using PRIRONOR.Lars3.CustomerReportFunctions.CustomerReportItems;
 using PRIRONOR.Lars3.CustomerReportFunctions.ReportHelper;
-using PRIRONOR.Lars3.CustomerReportFunctions.Interfaces;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Checklist.Cleaning
 {
@@ -63,7 +63,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Checklist.Cleaning
         #region Constructors
 
         public CleaningActivity(IRecordService recordService, ICore core, IInMotionCommunication inMotionCommunication)
-            : base(ChecklistActivityState.Active, recordService)
+            : base(ChecklistActivityState.Started, recordService)
         {
             var deviceInfoExclusionList  = core.Context.DeviceInfoExclusionList.GetDeviceInfoExclusionList();
             // A board counts as fitted unless its manual-test title appears in the device-info
@@ -103,7 +103,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Checklist.Cleaning
 
             // Once the core is no longer in use, the flag makes the next successful call refresh
             // the connection.
-            if (_core.CoreState != CoreState.InUse)
+            if (_core.CoreState != CoreState.Connected)
             {
                 _needsConnectionUpdate = true;
                 throw new ConnectorException();
@@ -210,7 +210,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Checklist.Cleaning
             return new IChecklistItemOption[]
             {
                 new ChecklistItemOption {Name = "Balance:ChecklistResultDone"},
-                new ChecklistItemOption {Name = "Balance:NA", RelatedResult = ExecutorResult.NotApplicable}
+                new ChecklistItemOption {Name = "Balance:NA", RelatedResult = ExecutorResult.NotAvailable}
             };
         }
 

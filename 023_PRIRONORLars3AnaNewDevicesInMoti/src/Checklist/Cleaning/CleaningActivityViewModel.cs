@@ -63,9 +63,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Checklist.Cleaning
             {
                 switch (_activity.State)
                 {
-                    case ChecklistActivityState.Active:
-                    case ChecklistActivityState.Running:
-                    case ChecklistActivityState.Preparation:
+                    case ChecklistActivityState.Started:
+                    case ChecklistActivityState.SwitchingMode:
+                    case ChecklistActivityState.ReadyToFinish:
                         return new Instruction(InMotionText.InMotionCleaningInstruction);
                     default:
                         throw new ArgumentOutOfRangeException();
@@ -84,10 +84,10 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Checklist.Cleaning
                 // Ready starts the activity and Preparation finishes it; other states do nothing.
                 switch (_activity.State)
                 {
-                    case ChecklistActivityState.Ready:
+                    case ChecklistActivityState.AwaitingStart:
                         await _activity.StartAsync();
                         break;
-                    case ChecklistActivityState.Preparation:
+                    case ChecklistActivityState.ReadyToFinish:
                         await _activity.Finish();
                         break;
                 }

@@ -70,7 +70,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Checklist.Preparation
         }
 
         public PreparationActivity(ICore core, IArmService armService, IRecordService recordService)
-            : base(ChecklistActivityState.StepsNotFullyCompleted, recordService)
+            : base(ChecklistActivityState.Started, recordService)
         {
             _core = core;
             _armService = armService;
@@ -107,7 +107,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Checklist.Preparation
             // completion.
             if (HasNoUserRights)
             {
-                State = ChecklistActivityState.Aborted;
+                State = ChecklistActivityState.Finished;
                 RaiseCompleted();
                 // Already-finished task, since no work is awaited on this path.
                 return Task.FromResult(0);

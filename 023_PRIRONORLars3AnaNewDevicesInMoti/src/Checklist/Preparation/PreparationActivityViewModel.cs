@@ -2,7 +2,6 @@ using System;
 using PRIRONOR.Lars3.Activity.Checklist;
 using PRIRONOR.Lars3.Balance.Properties;
 using PRIRONOR.Lars3.Style.Controls;
-using PRIRONOR.Lars3.Style.Extensions;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Checklist.Preparation
 {
@@ -33,9 +32,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Checklist.Preparation
 			{
 				switch(_activity.State)
 				{
-					case ChecklistActivityState.StepsNotFullyCompleted:
-					case ChecklistActivityState.StepsFullyCompleted:
-					case ChecklistActivityState.Aborted:
+					case ChecklistActivityState.Started:
+					case ChecklistActivityState.ReadyToFinish:
+					case ChecklistActivityState.Finished:
 						// Checks the rights flag first, since that activity is then aborted and
 						// the plain instruction would mislead.
 						if(!_activity.HasNoUserRights)

@@ -51,11 +51,11 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Checklist.VisualInspection
         {
             // Replaced counts as a pass and N/A as not tested.
             return new IChecklistItemOption[] {
-                new ChecklistItemOption() {Name = Text.ChecklistResultPass, RelatedResult = ExecutorResult.Pass},
-                new ChecklistItemOption() {Name = Text.ChecklistResultFail, RelatedResult = ExecutorResult.Fail},
-                new ChecklistItemOption() {Name = Text.Replaced, RelatedResult = ExecutorResult.Pass},
-                new ChecklistItemOption() {Name = Text.ChecklistResultNeedAttention, RelatedResult = ExecutorResult.Warning},
-                new ChecklistItemOption() {Name = Text.NA, RelatedResult = ExecutorResult.NotTested},
+                new ChecklistItemOption() {Name = Text.ChecklistResultPass, RelatedResult = ExecutorResult.Passed},
+                new ChecklistItemOption() {Name = Text.ChecklistResultFail, RelatedResult = ExecutorResult.Failed},
+                new ChecklistItemOption() {Name = Text.Replaced, RelatedResult = ExecutorResult.Passed},
+                new ChecklistItemOption() {Name = Text.ChecklistResultNeedAttention, RelatedResult = ExecutorResult.Attention},
+                new ChecklistItemOption() {Name = Text.NA, RelatedResult = ExecutorResult.NotAvailable},
             };
         }
     }

@@ -1,3 +1,4 @@
+using PRIRONOR.Lars3.CustomerReportFunctions.Interfaces;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -6,10 +7,10 @@ using PRIRONOR.Lars3.Activity.Checklist;
 using PRIRONOR.Lars3.Balance.Checklist.Inspection;
 using PRIRONOR.Lars3.Balance.Properties;
 using PRIRONOR.Lars3.CustomerReportFunctions.CustomerReportItems;
-using PRIRONOR.Lars3.CustomerReportFunctions.Interfaces;
 using PRIRONOR.Lars3.CustomerReportFunctions.ReportHelper;
 using PRIRONOR.Lars3.Record;
 using PRIRONOR.Lars3.AnaNewDevices.InMotion.Properties;
+using Text = PRIRONOR.Lars3.Balance.Properties.Text;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Checklist.VisualInspection
 {
@@ -70,7 +71,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Checklist.VisualInspection
             }
         }
         public VisualInspectionActivity(IRecordService recordService, IInspectionList stepsList, ICore core)
-            : base(ChecklistActivityState.StepsNotFullyCompleted, recordService)
+            : base(ChecklistActivityState.Started, recordService)
         {
             _modelName = core.Connection.DeviceIdentification.ModelName;
             _stepsList = stepsList;

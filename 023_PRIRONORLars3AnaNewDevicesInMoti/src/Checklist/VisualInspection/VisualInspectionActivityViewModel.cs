@@ -5,7 +5,6 @@ using PRIRONOR.Lars3.AnaNewDevices.InMotion.Properties;
 using PRIRONOR.Lars3.Logging;
 using PRIRONOR.Lars3.Style.Converter;
 using PRIRONOR.Lars3.Style.Controls;
-using PRIRONOR.Lars3.Style.Extensions;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Checklist.VisualInspection
 {
@@ -42,9 +41,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Checklist.VisualInspection
 			{
 				switch (_activity.State)
 				{
-					case ChecklistActivityState.StepsNotFullyCompleted:
-					case ChecklistActivityState.StepsFullyCompleted:
-					case ChecklistActivityState.Aborted:
+					case ChecklistActivityState.Started:
+					case ChecklistActivityState.ReadyToFinish:
+					case ChecklistActivityState.Finished:
 						return new Instruction(InMotionText.VisualInspectionInstruction);
 				}
 
@@ -63,10 +62,10 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Checklist.VisualInspection
 			{
 				switch (_activity.State)
 				{
-					case ChecklistActivityState.Ready:
+					case ChecklistActivityState.AwaitingStart:
 						await _activity.StartAsync();
 						break;
-					case ChecklistActivityState.StepsFullyCompleted:
+					case ChecklistActivityState.ReadyToFinish:
 						await _activity.Finish();
 						break;
 				}

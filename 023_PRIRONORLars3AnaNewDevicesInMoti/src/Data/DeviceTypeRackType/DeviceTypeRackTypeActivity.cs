@@ -155,7 +155,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Data.DeviceTypeRackType
             }
             catch (Exception)
             {
-                Result = ExecutorResult.Failure;
+                Result = ExecutorResult.Failed;
                 State = ModifyDataState.Error;
             }
 
@@ -177,14 +177,14 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Data.DeviceTypeRackType
 
             if (_hasKfBoard)
             {
-                if (SelectedDeviceType == DeviceType.InMotionKB)
+                if (SelectedDeviceType == DeviceType.KF_250)
                 {
-                    DeviceTypes.Add(DeviceType.InMotionKB);
+                    DeviceTypes.Add(DeviceType.KF_250);
                     StoredDeviceType = SelectedDeviceType;
                 }
-                else if (SelectedDeviceType == DeviceType.InMotionPlusKB)
+                else if (SelectedDeviceType == DeviceType.KF_250_Pro)
                 {
-                    DeviceTypes.Add(DeviceType.InMotionPlusKB);
+                    DeviceTypes.Add(DeviceType.KF_250_Pro);
                     StoredDeviceType = SelectedDeviceType;
                 }
             }
@@ -197,28 +197,28 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Data.DeviceTypeRackType
                 {
                     InMotionHWDetectionResults result = await _inMotionCommunication.HwDetectionCheck(CancellationTokenSource.Token);
 
-                    // Component checks run in order and the first match wins. With no app
-                    // component the result is PersonalLab. Otherwise XPlorer wins over the balance
-                    // rack sensor, and with neither the result is Pl.
-                    if (!result.componentList.ContainsKey(EInMotionErrorSource.EModernTimesApp))
+                    // Component checks run in order and the first match wins. With no rack drive
+                    // the result is PX_Single. Otherwise the RFID rack manager wins over the
+                    // heating unit, and with neither the result is PX_250.
+                    if (!result.componentList.ContainsKey(EInMotionErrorSource.eInMotionErrorSource_Rack))
                     {
-                        DeviceTypes.Add(DeviceType.InMotionPersonalLab);
-                        SelectedDeviceType = DeviceType.InMotionPersonalLab;
+                        DeviceTypes.Add(DeviceType.PX_Single);
+                        SelectedDeviceType = DeviceType.PX_Single;
                     }
-                    else if (result.componentList.ContainsKey(EInMotionErrorSource.XPlorer))
+                    else if (result.componentList.ContainsKey(EInMotionErrorSource.eInMotionErrorSource_RFID_Rack_Manager))
                     {
-                        DeviceTypes.Add(DeviceType.InMotionGearTestRack);
-                        SelectedDeviceType = DeviceType.InMotionGearTestRack;
+                        DeviceTypes.Add(DeviceType.PX_420);
+                        SelectedDeviceType = DeviceType.PX_420;
                     }
-                    else if (result.componentList.ContainsKey(EInMotionErrorSource.BalanceRackSensor))
+                    else if (result.componentList.ContainsKey(EInMotionErrorSource.eInMotionErrorSource_PXHeatingUnit))
                     {
-                        DeviceTypes.Add(DeviceType.InMotionGearRack);
-                        SelectedDeviceType = DeviceType.InMotionGearRack;
+                        DeviceTypes.Add(DeviceType.PX_250H);
+                        SelectedDeviceType = DeviceType.PX_250H;
                     }
                     else
                     {
-                        DeviceTypes.Add(DeviceType.InMotionPl);
-                        SelectedDeviceType = DeviceType.InMotionPl;
+                        DeviceTypes.Add(DeviceType.PX_250);
+                        SelectedDeviceType = DeviceType.PX_250;
                     }
                 }
                 else
@@ -231,9 +231,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Data.DeviceTypeRackType
 
             if (_hasGtBoard)
             {
-                if (SelectedDeviceType == DeviceType.InMotionPlus)
+                if (SelectedDeviceType == DeviceType.Flex)
                 {
-                    DeviceTypes.Add(DeviceType.InMotionPlus);
+                    DeviceTypes.Add(DeviceType.Flex);
                     StoredDeviceType = SelectedDeviceType;
                 }
                 else
@@ -243,16 +243,16 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Data.DeviceTypeRackType
                     // stays, even though only Pro and Max are listed.
                     if (_core.Connection.DeviceIdentification.ModelName.Contains("Pro"))
                     {
-                        SelectedDeviceType = DeviceType.InMotionPro;
+                        SelectedDeviceType = DeviceType.Pro;
                         StoredDeviceType = SelectedDeviceType;
                     }
                     if (_core.Connection.DeviceIdentification.ModelName.Contains("Max"))
                     {
-                        SelectedDeviceType = DeviceType.InMotionMax;
+                        SelectedDeviceType = DeviceType.Max;
                         StoredDeviceType = SelectedDeviceType;
                     }
-                    DeviceTypes.Add(DeviceType.InMotionPro);
-                    DeviceTypes.Add(DeviceType.InMotionMax);
+                    DeviceTypes.Add(DeviceType.Pro);
+                    DeviceTypes.Add(DeviceType.Max);
                 }
             }
 
@@ -270,53 +270,53 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Data.DeviceTypeRackType
 
             switch (selectedDeviceType)
             {
-                case DeviceType.InMotionPlus:
-                    RackTypes.Add(RackType.StaticDroidForceTorqueSensorPlus);
-                    RackTypes.Add(RackType.MotionDroid);
-                    RackTypes.Add(RackType.DynamicDroid);
-                    RackTypes.Add(RackType.ForceTorqueSensorPlus);
-                    RackTypes.Add(RackType.AxisSensor);
-                    RackTypes.Add(RackType.AxisSensorKB);
+                case DeviceType.Flex:
+                    RackTypes.Add(RackType.eModernTimes_Rack_1_18_100mL);
+                    RackTypes.Add(RackType.eModernTimes_Rack_1_11_250mL);
+                    RackTypes.Add(RackType.eModernTimes_Rack_1_15_180mL);
+                    RackTypes.Add(RackType.eModernTimes_Rack_1_27_80mL);
+                    RackTypes.Add(RackType.eModernTimes_Rack_1_50_25mL);
+                    RackTypes.Add(RackType.eModernTimes_Water_Rack_1_18_100mL);
                     break;
-                case DeviceType.InMotionPro:
-                    RackTypes.Add(RackType.DroidProMax);
-                    RackTypes.Add(RackType.BaseDroid);
-                    RackTypes.Add(RackType.Bucket);
-                    RackTypes.Add(RackType.InMotionPro);
-                    RackTypes.Add(RackType.InMotionProR);
-                    RackTypes.Add(RackType.InMotionProL);
+                case DeviceType.Pro:
+                    RackTypes.Add(RackType.eModernTimes_Rack_3_34_100mL);
+                    RackTypes.Add(RackType.eModernTimes_Rack_2_23_180mL);
+                    RackTypes.Add(RackType.eModernTimes_Rack_4_69_80mL);
+                    RackTypes.Add(RackType.eModernTimes_Rack_5_182_25mL);
+                    RackTypes.Add(RackType.eModernTimes_Water_Rack_2_29_100mL);
+                    RackTypes.Add(RackType.eModernTimes_Water_Rack_3_61_80mL);
                     break;
-                case DeviceType.InMotionMax:
-                    RackTypes.Add(RackType.UniversalDroid);
-                    RackTypes.Add(RackType.UniversalDroidMaster);
-                    RackTypes.Add(RackType.ForceTorqueSensor);
-                    RackTypes.Add(RackType.SideAdapter);
-                    RackTypes.Add(RackType.SideAdapterLeft);
+                case DeviceType.Max:
+                    RackTypes.Add(RackType.eModernTimes_RackMax_3_55_100mL);
+                    RackTypes.Add(RackType.eModernTimes_RackMax_2_24_250mL);
+                    RackTypes.Add(RackType.eModernTimes_RackMax_2_43_180mL);
+                    RackTypes.Add(RackType.eModernTimes_RackMax_4_113_80mL);
+                    RackTypes.Add(RackType.eModernTimes_RackMax_6_303_25mL);
                     break;
-                case DeviceType.InMotionKB:
-                    RackTypes.Add(RackType.KB);
-                    RackTypes.Add(RackType.KBSeat);
+                case DeviceType.KF_250:
+                    RackTypes.Add(RackType.eModernTimes_KF_Rack_Compact_10mL);
+                    RackTypes.Add(RackType.eModernTimes_KF_Rack_Compact_10mL_6pos);
                     break;
-                case DeviceType.InMotionPlusKB:
-                    RackTypes.Add(RackType.Singlewbeam);
-                    RackTypes.Add(RackType.KB);
-                    RackTypes.Add(RackType.Pedal);
+                case DeviceType.KF_250_Pro:
+                    RackTypes.Add(RackType.eModernTimes_KF_Rack_Compact_5mL);
+                    RackTypes.Add(RackType.eModernTimes_KF_Rack_Compact_10mL);
+                    RackTypes.Add(RackType.eModernTimes_KF_Rack_Compact_20mL);
                     break;
-                case DeviceType.InMotionPersonalLab:
-                    RackTypes.Add(RackType.RackPlaceholder);
+                case DeviceType.PX_Single:
+                    RackTypes.Add(RackType.eModernTimes_PX_Rack_Single);
                     break;
-                case DeviceType.InMotionPl:
-                    RackTypes.Add(RackType.InMotionPlRack);
-                    RackTypes.Add(RackType.PlBucket);
+                case DeviceType.PX_250:
+                    RackTypes.Add(RackType.eModernTimes_PX_Rack_250_46);
+                    RackTypes.Add(RackType.eModernTimes_PX_Rack_250_36);
                     break;
-                case DeviceType.InMotionGearRack:
-                    RackTypes.Add(RackType.AxisBeam30);
+                case DeviceType.PX_250H:
+                    RackTypes.Add(RackType.eModernTimes_PX_Rack_250_22);
                     break;
-                case DeviceType.InMotionGearTestRack:
-                    RackTypes.Add(RackType.GearToothSeat);
-                    RackTypes.Add(RackType.GearToothSeat2);
-                    RackTypes.Add(RackType.Track);
-                    RackTypes.Add(RackType.CrankArm);
+                case DeviceType.PX_420:
+                    RackTypes.Add(RackType.eModernTimes_PX_Rack_420_72);
+                    RackTypes.Add(RackType.eModernTimes_PX_Rack_420_92);
+                    RackTypes.Add(RackType.eModernTimes_PX_Rack_420_60);
+                    RackTypes.Add(RackType.eModernTimes_PX_Rack_420_32);
                     break;
             }
             // The selection is kept only if it is valid for the new device. A device type missing
@@ -330,7 +330,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Data.DeviceTypeRackType
             // A failed initialization unloads the device before the write is attempted.
             if (State == ModifyDataState.Error)
             {
-                await _core.UnloadDeviceAsync();
+                await _core.UnloadDeviceAsync(CancellationTokenSource.Token);
             }
 
             try
@@ -359,11 +359,11 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Data.DeviceTypeRackType
 
                 if (State == ModifyDataState.Error)
                 {
-                    Result = ExecutorResult.Failure;
+                    Result = ExecutorResult.Failed;
                 }
                 else
                 {
-                    Result = ExecutorResult.Success;
+                    Result = ExecutorResult.Passed;
                 }
 
                 // The record is created on failure too, so the audit record holds the attempted

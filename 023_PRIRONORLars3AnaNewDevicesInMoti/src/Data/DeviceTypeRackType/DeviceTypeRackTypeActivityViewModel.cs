@@ -1,6 +1,7 @@
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Properties;
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data;
 using PRIRONOR.Lars3.AnaNewDevices.InMotion.BaseClasses.ModifyData;
 using PRIRONOR.Lars3.AnaNewDevices.InMotion.Properties;
 using PRIRONOR.Lars3.Balance.Properties;

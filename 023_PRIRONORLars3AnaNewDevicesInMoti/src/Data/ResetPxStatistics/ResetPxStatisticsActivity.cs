@@ -11,6 +11,7 @@ using PRIRONOR.Lars3.AnaNewDevices.InMotion.Properties;
 using PRIRONOR.Lars3.Balance.Record;
 using PRIRONOR.Lars3.CustomerReportFunctions.CustomerReportItems;
 using PRIRONOR.Lars3.Record;
+using Title = PRIRONOR.Lars3.Record.Title;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Data.ResetPxStatistics
 {
@@ -174,7 +175,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Data.ResetPxStatistics
             }
             // An error in ErrorList wins (Aborted); otherwise a completed reset gives Finished and
             // anything else Unchanged.
-            Result = ErrorList.Any() ? ExecutorResult.Aborted : ActResetPxStatisticsState == ResetPxStatisticsState.ResetDoneState ? ExecutorResult.Finished : ExecutorResult.Unchanged;
+            Result = ErrorList.Any() ? ExecutorResult.Failed : ActResetPxStatisticsState == ResetPxStatisticsState.ResetDoneState ? ExecutorResult.Passed : ExecutorResult.NoInfo;
 
             try
             {
@@ -230,7 +231,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Data.ResetPxStatistics
             PxDeviceStatistics.Clear();
             // Lift and arm rows appear only when present on the LAT tower, and the rack row only
             // when a rack drive exists.
-            if (await _inMotionCommunication.IsTowerAvailable(CancellationTokenSource.Token, EInMotionTower.LAT))
+            if (await _inMotionCommunication.IsTowerAvailable(CancellationTokenSource.Token, EInMotionTower.eInMotionTower_TowerA))
             {
                 PxDeviceStatistics.Add(new InMotionPxDeviceStatistic
                 {
@@ -238,11 +239,11 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Data.ResetPxStatistics
                     OperatingCycles = NrOfLiftCycles.ToString(),
                     OperatingHours = "-",
                     Clear = false,
-                    DeviceId = EInMotionErrorSource.e230
+                    DeviceId = EInMotionErrorSource.eInMotionErrorSource_TowerA
                 });
             }
 
-            if (await _inMotionCommunication.IsArmAvailable(CancellationTokenSource.Token, EInMotionTower.LAT))
+            if (await _inMotionCommunication.IsArmAvailable(CancellationTokenSource.Token, EInMotionTower.eInMotionTower_TowerA))
             {
                 PxDeviceStatistics.Add(new InMotionPxDeviceStatistic
                 {
@@ -250,7 +251,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Data.ResetPxStatistics
                     OperatingCycles = NrOfArmCycles.ToString(),
                     OperatingHours = "-",
                     Clear = false,
-                    DeviceId = EInMotionErrorSource.e290
+                    DeviceId = EInMotionErrorSource.eInMotionErrorSource_ArmA
                 });
             }
 
@@ -261,7 +262,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Data.ResetPxStatistics
                     DeviceName = InMotionText.Rack,
                     OperatingCycles = NrOfRackMovements.ToString(),
                     OperatingHours = "-",
-                    DeviceId = EInMotionErrorSource.e250
+                    DeviceId = EInMotionErrorSource.eInMotionErrorSource_Rack
                 });
             }
 

@@ -36,7 +36,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Data.ServiceDate
         {
             // Fails before any device call, because both dates are read over the device
             // connection.
-            if (_core.CoreState != CoreState.Online)
+            if (_core.CoreState != CoreState.Connected)
                 throw new ConnectionRequiredException();
             try
             {

@@ -4,6 +4,7 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using inMotionService;
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Properties;
 using PRIRONOR.Lars3.AnaNewDevices.InMotion.Properties;
 using PRIRONOR.Lars3.Record;
@@ -82,7 +83,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Data.SetSerialNumber
                 // becomes Error.
                 serialNumber = "";
                 CurrentSerialNumber = "";
-                Result = ExecutorResult.Aborted;
+                Result = ExecutorResult.Failed;
                 State = ModifyDataState.Error;
             }
         }

@@ -1,5 +1,3 @@
-using Base.Contracts.Executor;
-using InMotion.Executor.InMotionExecutor;
 using inMotionService;
 using System;
 using System.Threading;
@@ -95,43 +93,43 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Executor.SynchronousExecutor
                     case BaseClasses.Executor.InMotionMethods.StopRackDrive:
                         return await _InMotionCommunication.StopRackDriveAsync(_cancellationTokenSource.Token);
                     case BaseClasses.Executor.InMotionMethods.RunTowerTestA:
-                        return await _InMotionCommunication.RunTowerTestAsync(_cancellationTokenSource.Token, EInMotionTower.A);
+                        return await _InMotionCommunication.RunTowerTestAsync(_cancellationTokenSource.Token, EInMotionTower.eInMotionTower_TowerA);
                     case BaseClasses.Executor.InMotionMethods.RunTowerTestB:
-                        return await _InMotionCommunication.RunTowerTestAsync(_cancellationTokenSource.Token, EInMotionTower.B);
+                        return await _InMotionCommunication.RunTowerTestAsync(_cancellationTokenSource.Token, EInMotionTower.eInMotionTower_TowerB);
                     case BaseClasses.Executor.InMotionMethods.RunArmTestA:
-                        return await _InMotionCommunication.RunArmTestAsync(_cancellationTokenSource.Token, EInMotionTower.A);
+                        return await _InMotionCommunication.RunArmTestAsync(_cancellationTokenSource.Token, EInMotionTower.eInMotionTower_TowerA);
                     case BaseClasses.Executor.InMotionMethods.RunArmTestB:
-                        return await _InMotionCommunication.RunArmTestAsync(_cancellationTokenSource.Token, EInMotionTower.B);
+                        return await _InMotionCommunication.RunArmTestAsync(_cancellationTokenSource.Token, EInMotionTower.eInMotionTower_TowerB);
                     case BaseClasses.Executor.InMotionMethods.RunRackTest:
                         return await _InMotionCommunication.RunRackTestAsync(_cancellationTokenSource.Token);
                     case BaseClasses.Executor.InMotionMethods.ManOpTowerA:
-                        return await _InMotionCommunication.ManOpTowerAsync(_cancellationTokenSource.Token, EInMotionTower.A);
+                        return await _InMotionCommunication.ManOpTowerAsync(_cancellationTokenSource.Token, EInMotionTower.eInMotionTower_TowerA);
                     case BaseClasses.Executor.InMotionMethods.ManOpTowerB:
-                        return await _InMotionCommunication.ManOpTowerAsync(_cancellationTokenSource.Token, EInMotionTower.B);
+                        return await _InMotionCommunication.ManOpTowerAsync(_cancellationTokenSource.Token, EInMotionTower.eInMotionTower_TowerB);
                     case BaseClasses.Executor.InMotionMethods.ManOpArmA:
-                        return await _InMotionCommunication.ManOpArmAsync(_cancellationTokenSource.Token, EInMotionTower.A);
+                        return await _InMotionCommunication.ManOpArmAsync(_cancellationTokenSource.Token, EInMotionTower.eInMotionTower_TowerA);
                     case BaseClasses.Executor.InMotionMethods.ManOpArmB:
-                        return await _InMotionCommunication.ManOpArmAsync(_cancellationTokenSource.Token, EInMotionTower.B);
+                        return await _InMotionCommunication.ManOpArmAsync(_cancellationTokenSource.Token, EInMotionTower.eInMotionTower_TowerB);
                     // Only the TowerUp end position is mapped here. No case in this switch moves a
                     // tower to any other end position.
                     case BaseClasses.Executor.InMotionMethods.MoveTowerAUp:
-                        return await _InMotionCommunication.MoveTowerAsync(_cancellationTokenSource.Token, EInMotionTower.A, BaseClasses.Executor.InMotionTowerEndPos.TowerUp);
+                        return await _InMotionCommunication.MoveTowerAsync(_cancellationTokenSource.Token, EInMotionTower.eInMotionTower_TowerA, BaseClasses.Executor.InMotionTowerEndPos.TowerUp);
                     case BaseClasses.Executor.InMotionMethods.MoveTowerBUp:
-                        return await _InMotionCommunication.MoveTowerAsync(_cancellationTokenSource.Token, EInMotionTower.B, BaseClasses.Executor.InMotionTowerEndPos.TowerUp);
+                        return await _InMotionCommunication.MoveTowerAsync(_cancellationTokenSource.Token, EInMotionTower.eInMotionTower_TowerB, BaseClasses.Executor.InMotionTowerEndPos.TowerUp);
                     case BaseClasses.Executor.InMotionMethods.GetRackType:
                         return await _InMotionCommunication.GetRackType(_cancellationTokenSource.Token);
                     case BaseClasses.Executor.InMotionMethods.RunRackDetectionTest:
                         return await _InMotionCommunication.RunRackDetectionTestAsync(_cancellationTokenSource.Token);
                     case BaseClasses.Executor.InMotionMethods.RunBeakerDetectionTestA:
-                        return await _InMotionCommunication.RunBeakerDetectionTestAsync(_cancellationTokenSource.Token, EInMotionTower.A);
+                        return await _InMotionCommunication.RunBeakerDetectionTestAsync(_cancellationTokenSource.Token, EInMotionTower.eInMotionTower_TowerA);
                     case BaseClasses.Executor.InMotionMethods.RunBeakerDetectionTestB:
-                        return await _InMotionCommunication.RunBeakerDetectionTestAsync(_cancellationTokenSource.Token, EInMotionTower.B);
+                        return await _InMotionCommunication.RunBeakerDetectionTestAsync(_cancellationTokenSource.Token, EInMotionTower.eInMotionTower_TowerB);
                     case BaseClasses.Executor.InMotionMethods.RunPxVialDetectionTest:
                         return await _InMotionCommunication.RunPxVialDetectionTestAsync(_cancellationTokenSource.Token);
                     case BaseClasses.Executor.InMotionMethods.RunSmartSensorDetectionTestA:
-                        return await _InMotionCommunication.RunSmartSensorDetectionTestAsync(_cancellationTokenSource.Token, EInMotionTower.A);
+                        return await _InMotionCommunication.RunSmartSensorDetectionTestAsync(_cancellationTokenSource.Token, EInMotionTower.eInMotionTower_TowerA);
                     case BaseClasses.Executor.InMotionMethods.RunSmartSensorDetectionTestB:
-                        return await _InMotionCommunication.RunSmartSensorDetectionTestAsync(_cancellationTokenSource.Token, EInMotionTower.B);
+                        return await _InMotionCommunication.RunSmartSensorDetectionTestAsync(_cancellationTokenSource.Token, EInMotionTower.eInMotionTower_TowerB);
                     // The pump, stirrer and cover tests take a plain number instead of an enum.
                     // Pumps and stirrers use 1 to 6 and covers use 1 to 4, matching the cases
                     // listed.
@@ -197,13 +195,13 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Executor.SynchronousExecutor
                         return await _InMotionCommunication.ResetRotationAdjustment(_cancellationTokenSource.Token);
                     // true means a step in and false a step out, for both arms.
                     case BaseClasses.Executor.InMotionMethods.ArmAAdjustmentStepIn:
-                        return await _InMotionCommunication.ArmAdjustmentStep(_cancellationTokenSource.Token, EInMotionTower.A, true);
+                        return await _InMotionCommunication.ArmAdjustmentStep(_cancellationTokenSource.Token, EInMotionTower.eInMotionTower_TowerA, true);
                     case BaseClasses.Executor.InMotionMethods.ArmBAdjustmentStepIn:
-                        return await _InMotionCommunication.ArmAdjustmentStep(_cancellationTokenSource.Token, EInMotionTower.B, true);
+                        return await _InMotionCommunication.ArmAdjustmentStep(_cancellationTokenSource.Token, EInMotionTower.eInMotionTower_TowerB, true);
                     case BaseClasses.Executor.InMotionMethods.ArmAAdjustmentStepOut:
-                        return await _InMotionCommunication.ArmAdjustmentStep(_cancellationTokenSource.Token, EInMotionTower.A, false);
+                        return await _InMotionCommunication.ArmAdjustmentStep(_cancellationTokenSource.Token, EInMotionTower.eInMotionTower_TowerA, false);
                     case BaseClasses.Executor.InMotionMethods.ArmBAdjustmentStepOut:
-                        return await _InMotionCommunication.ArmAdjustmentStep(_cancellationTokenSource.Token, EInMotionTower.B, false);
+                        return await _InMotionCommunication.ArmAdjustmentStep(_cancellationTokenSource.Token, EInMotionTower.eInMotionTower_TowerB, false);
                     case BaseClasses.Executor.InMotionMethods.RotateRackCw:
                         return await _InMotionCommunication.RackAdjustmentStep(_cancellationTokenSource.Token, false);
                     case BaseClasses.Executor.InMotionMethods.RotateRackCcw:
@@ -248,82 +246,82 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Executor.SynchronousExecutor
                     // counterclockwise cases pass 0x01. speed is passed through unchanged, so the
                     // default of 0 reaches the device when the caller gives no speed.
                     case BaseClasses.Executor.InMotionMethods.RunPump1Cw:
-                        return await _InMotionCommunication.StartPumpWithDirection(_cancellationTokenSource.Token, EInMotionPump.PUMP1, speed, 0);
+                        return await _InMotionCommunication.StartPumpWithDirection(_cancellationTokenSource.Token, EInMotionPump.EInMotionPump1, speed, 0);
                     case BaseClasses.Executor.InMotionMethods.RunPump2Cw:
-                        return await _InMotionCommunication.StartPumpWithDirection(_cancellationTokenSource.Token, EInMotionPump.PUMP2, speed, 0);
+                        return await _InMotionCommunication.StartPumpWithDirection(_cancellationTokenSource.Token, EInMotionPump.EInMotionPump2, speed, 0);
                     case BaseClasses.Executor.InMotionMethods.RunPump3Cw:
-                        return await _InMotionCommunication.StartPumpWithDirection(_cancellationTokenSource.Token, EInMotionPump.PUMP3, speed, 0);
+                        return await _InMotionCommunication.StartPumpWithDirection(_cancellationTokenSource.Token, EInMotionPump.EInMotionPump3, speed, 0);
                     case BaseClasses.Executor.InMotionMethods.RunPump4Cw:
-                        return await _InMotionCommunication.StartPumpWithDirection(_cancellationTokenSource.Token, EInMotionPump.PUMP4, speed, 0);
+                        return await _InMotionCommunication.StartPumpWithDirection(_cancellationTokenSource.Token, EInMotionPump.EInMotionPump4, speed, 0);
                     case BaseClasses.Executor.InMotionMethods.RunPump5Cw:
-                        return await _InMotionCommunication.StartPumpWithDirection(_cancellationTokenSource.Token, EInMotionPump.PUMP5, speed, 0);
+                        return await _InMotionCommunication.StartPumpWithDirection(_cancellationTokenSource.Token, EInMotionPump.EInMotionPump5, speed, 0);
                     case BaseClasses.Executor.InMotionMethods.RunPump6Cw:
-                        return await _InMotionCommunication.StartPumpWithDirection(_cancellationTokenSource.Token, EInMotionPump.PUMP6, speed, 0);
+                        return await _InMotionCommunication.StartPumpWithDirection(_cancellationTokenSource.Token, EInMotionPump.EInMotionPump6, speed, 0);
                     // These are the same pumps as the clockwise block above, with direction code
                     // 0x01. Only the direction differs from the matching Cw case.
                     case BaseClasses.Executor.InMotionMethods.RunPump1Ccw:
-                        return await _InMotionCommunication.StartPumpWithDirection(_cancellationTokenSource.Token, EInMotionPump.PUMP1, speed, 0x01);
+                        return await _InMotionCommunication.StartPumpWithDirection(_cancellationTokenSource.Token, EInMotionPump.EInMotionPump1, speed, 0x01);
                     case BaseClasses.Executor.InMotionMethods.RunPump2Ccw:
-                        return await _InMotionCommunication.StartPumpWithDirection(_cancellationTokenSource.Token, EInMotionPump.PUMP2, speed, 0x01);
+                        return await _InMotionCommunication.StartPumpWithDirection(_cancellationTokenSource.Token, EInMotionPump.EInMotionPump2, speed, 0x01);
                     case BaseClasses.Executor.InMotionMethods.RunPump3Ccw:
-                        return await _InMotionCommunication.StartPumpWithDirection(_cancellationTokenSource.Token, EInMotionPump.PUMP3, speed, 0x01);
+                        return await _InMotionCommunication.StartPumpWithDirection(_cancellationTokenSource.Token, EInMotionPump.EInMotionPump3, speed, 0x01);
                     case BaseClasses.Executor.InMotionMethods.RunPump4Ccw:
-                        return await _InMotionCommunication.StartPumpWithDirection(_cancellationTokenSource.Token, EInMotionPump.PUMP4, speed, 0x01);
+                        return await _InMotionCommunication.StartPumpWithDirection(_cancellationTokenSource.Token, EInMotionPump.EInMotionPump4, speed, 0x01);
                     case BaseClasses.Executor.InMotionMethods.RunPump5Ccw:
-                        return await _InMotionCommunication.StartPumpWithDirection(_cancellationTokenSource.Token, EInMotionPump.PUMP5, speed, 0x01);
+                        return await _InMotionCommunication.StartPumpWithDirection(_cancellationTokenSource.Token, EInMotionPump.EInMotionPump5, speed, 0x01);
                     case BaseClasses.Executor.InMotionMethods.RunPump6Ccw:
-                        return await _InMotionCommunication.StartPumpWithDirection(_cancellationTokenSource.Token, EInMotionPump.PUMP6, speed, 0x01);
+                        return await _InMotionCommunication.StartPumpWithDirection(_cancellationTokenSource.Token, EInMotionPump.EInMotionPump6, speed, 0x01);
                     case BaseClasses.Executor.InMotionMethods.StopPump1:
-                        return await _InMotionCommunication.StopPump(_cancellationTokenSource.Token, EInMotionPump.PUMP1);
+                        return await _InMotionCommunication.StopPump(_cancellationTokenSource.Token, EInMotionPump.EInMotionPump1);
                     case BaseClasses.Executor.InMotionMethods.StopPump2:
-                        return await _InMotionCommunication.StopPump(_cancellationTokenSource.Token, EInMotionPump.PUMP2);
+                        return await _InMotionCommunication.StopPump(_cancellationTokenSource.Token, EInMotionPump.EInMotionPump2);
                     case BaseClasses.Executor.InMotionMethods.StopPump3:
-                        return await _InMotionCommunication.StopPump(_cancellationTokenSource.Token, EInMotionPump.PUMP3);
+                        return await _InMotionCommunication.StopPump(_cancellationTokenSource.Token, EInMotionPump.EInMotionPump3);
                     case BaseClasses.Executor.InMotionMethods.StopPump4:
-                        return await _InMotionCommunication.StopPump(_cancellationTokenSource.Token, EInMotionPump.PUMP4);
+                        return await _InMotionCommunication.StopPump(_cancellationTokenSource.Token, EInMotionPump.EInMotionPump4);
                     case BaseClasses.Executor.InMotionMethods.StopPump5:
-                        return await _InMotionCommunication.StopPump(_cancellationTokenSource.Token, EInMotionPump.PUMP5);
+                        return await _InMotionCommunication.StopPump(_cancellationTokenSource.Token, EInMotionPump.EInMotionPump5);
                     case BaseClasses.Executor.InMotionMethods.StopPump6:
-                        return await _InMotionCommunication.StopPump(_cancellationTokenSource.Token, EInMotionPump.PUMP6);
+                        return await _InMotionCommunication.StopPump(_cancellationTokenSource.Token, EInMotionPump.EInMotionPump6);
                     // Stirrers take the same speed argument as the pumps, but no direction.
                     case BaseClasses.Executor.InMotionMethods.RunStirrer1:
-                        return await _InMotionCommunication.StartStirrerAsync(_cancellationTokenSource.Token, EInMotionStirrer.STIRRER1, speed);
+                        return await _InMotionCommunication.StartStirrerAsync(_cancellationTokenSource.Token, EInMotionStirrer.EInMotionStirrer1, speed);
                     case BaseClasses.Executor.InMotionMethods.RunStirrer2:
-                        return await _InMotionCommunication.StartStirrerAsync(_cancellationTokenSource.Token, EInMotionStirrer.STIRRER2, speed);
+                        return await _InMotionCommunication.StartStirrerAsync(_cancellationTokenSource.Token, EInMotionStirrer.EInMotionStirrer2, speed);
                     case BaseClasses.Executor.InMotionMethods.RunStirrer3:
-                        return await _InMotionCommunication.StartStirrerAsync(_cancellationTokenSource.Token, EInMotionStirrer.STIRRER3, speed);
+                        return await _InMotionCommunication.StartStirrerAsync(_cancellationTokenSource.Token, EInMotionStirrer.EInMotionStirrer3, speed);
                     case BaseClasses.Executor.InMotionMethods.RunStirrer4:
-                        return await _InMotionCommunication.StartStirrerAsync(_cancellationTokenSource.Token, EInMotionStirrer.STIRRER4, speed);
+                        return await _InMotionCommunication.StartStirrerAsync(_cancellationTokenSource.Token, EInMotionStirrer.EInMotionStirrer4, speed);
                     case BaseClasses.Executor.InMotionMethods.RunStirrer5:
-                        return await _InMotionCommunication.StartStirrerAsync(_cancellationTokenSource.Token, EInMotionStirrer.STIRRER5, speed);
+                        return await _InMotionCommunication.StartStirrerAsync(_cancellationTokenSource.Token, EInMotionStirrer.EInMotionStirrer5, speed);
                     case BaseClasses.Executor.InMotionMethods.RunStirrer6:
-                        return await _InMotionCommunication.StartStirrerAsync(_cancellationTokenSource.Token, EInMotionStirrer.STIRRER6, speed);
+                        return await _InMotionCommunication.StartStirrerAsync(_cancellationTokenSource.Token, EInMotionStirrer.EInMotionStirrer6, speed);
                     case BaseClasses.Executor.InMotionMethods.StopStirrer1:
-                        return await _InMotionCommunication.StopStirrerAsync(_cancellationTokenSource.Token, EInMotionStirrer.STIRRER1);
+                        return await _InMotionCommunication.StopStirrerAsync(_cancellationTokenSource.Token, EInMotionStirrer.EInMotionStirrer1);
                     case BaseClasses.Executor.InMotionMethods.StopStirrer2:
-                        return await _InMotionCommunication.StopStirrerAsync(_cancellationTokenSource.Token, EInMotionStirrer.STIRRER2);
+                        return await _InMotionCommunication.StopStirrerAsync(_cancellationTokenSource.Token, EInMotionStirrer.EInMotionStirrer2);
                     case BaseClasses.Executor.InMotionMethods.StopStirrer3:
-                        return await _InMotionCommunication.StopStirrerAsync(_cancellationTokenSource.Token, EInMotionStirrer.STIRRER3);
+                        return await _InMotionCommunication.StopStirrerAsync(_cancellationTokenSource.Token, EInMotionStirrer.EInMotionStirrer3);
                     case BaseClasses.Executor.InMotionMethods.StopStirrer4:
-                        return await _InMotionCommunication.StopStirrerAsync(_cancellationTokenSource.Token, EInMotionStirrer.STIRRER4);
+                        return await _InMotionCommunication.StopStirrerAsync(_cancellationTokenSource.Token, EInMotionStirrer.EInMotionStirrer4);
                     case BaseClasses.Executor.InMotionMethods.StopStirrer5:
-                        return await _InMotionCommunication.StopStirrerAsync(_cancellationTokenSource.Token, EInMotionStirrer.STIRRER5);
+                        return await _InMotionCommunication.StopStirrerAsync(_cancellationTokenSource.Token, EInMotionStirrer.EInMotionStirrer5);
                     case BaseClasses.Executor.InMotionMethods.StopStirrer6:
-                        return await _InMotionCommunication.StopStirrerAsync(_cancellationTokenSource.Token, EInMotionStirrer.STIRRER6);
+                        return await _InMotionCommunication.StopStirrerAsync(_cancellationTokenSource.Token, EInMotionStirrer.EInMotionStirrer6);
                     // The outer test uses the UP reader and the inner test uses the DOWN reader.
                     // The Px test passes the combined UP_DOWN option.
                     case BaseClasses.Executor.InMotionMethods.RunBarcodeOuterTest:
-                        return await _InMotionCommunication.RunBarcodeReaderTestAsync(_cancellationTokenSource.Token, EInMotionDataOptionReader.OPT_READER_BARCODE_UP);
+                        return await _InMotionCommunication.RunBarcodeReaderTestAsync(_cancellationTokenSource.Token, EInMotionDataOptionReader.eInMotionDataOptionReader_Barcode1);
                     case BaseClasses.Executor.InMotionMethods.RunBarcodeInnerTest:
-                        return await _InMotionCommunication.RunBarcodeReaderTestAsync(_cancellationTokenSource.Token, EInMotionDataOptionReader.OPT_READER_BARCODE_DOWN);
+                        return await _InMotionCommunication.RunBarcodeReaderTestAsync(_cancellationTokenSource.Token, EInMotionDataOptionReader.eInMotionDataOptionReader_Barcode2);
                     case BaseClasses.Executor.InMotionMethods.RunBarcodePxTest:
-                        return await _InMotionCommunication.RunBarcodeReaderTestAsync(_cancellationTokenSource.Token, EInMotionDataOptionReader.OPT_READER_BARCODE_UP_DOWN);
+                        return await _InMotionCommunication.RunBarcodeReaderTestAsync(_cancellationTokenSource.Token, EInMotionDataOptionReader.eInMotionDataOptionReader_BarcodePX);
                     // The smart sample reader tests map outer to RFID UP and inner to RFID DOWN,
                     // the same way the barcode cases map outer and inner.
                     case BaseClasses.Executor.InMotionMethods.RunSmartSampleOuterTest:
-                        return await _InMotionCommunication.RunRfIdReaderTestAsync(_cancellationTokenSource.Token, EInMotionDataOptionReader.OPT_READER_RFID_UP);
+                        return await _InMotionCommunication.RunRfIdReaderTestAsync(_cancellationTokenSource.Token, EInMotionDataOptionReader.eInMotionDataOptionReader_Rfid1);
                     case BaseClasses.Executor.InMotionMethods.RunSmartSampleInnerTest:
-                        return await _InMotionCommunication.RunRfIdReaderTestAsync(_cancellationTokenSource.Token, EInMotionDataOptionReader.OPT_READER_RFID_DOWN);
+                        return await _InMotionCommunication.RunRfIdReaderTestAsync(_cancellationTokenSource.Token, EInMotionDataOptionReader.eInMotionDataOptionReader_Rfid2);
                     case BaseClasses.Executor.InMotionMethods.ZAdjustmentMoveToBeaker:
                         return await _InMotionCommunication.ZAdjustmentMoveToBeaker(_cancellationTokenSource.Token, UintValue);
                     // The target value is taken from FloatValue. It is passed on unchanged,
@@ -352,17 +350,17 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Executor.SynchronousExecutor
                     case BaseClasses.Executor.InMotionMethods.StartFillPump:
                         // The Px pump calls take the token last, unlike the other calls here.
                         // UintValue is passed as the pump argument for all three Px pumps.
-                        return await _InMotionCommunication.StartPxPump(EInMotionPXPump.FILL_PUMP, UintValue, _cancellationTokenSource.Token);
+                        return await _InMotionCommunication.StartPxPump(EInMotionPXPump.eInMotionPXFillPump, UintValue, _cancellationTokenSource.Token);
                     case BaseClasses.Executor.InMotionMethods.StartRinsePump:
-                        return await _InMotionCommunication.StartPxPump(EInMotionPXPump.RINSE_PUMP, UintValue, _cancellationTokenSource.Token);
+                        return await _InMotionCommunication.StartPxPump(EInMotionPXPump.eInMotionPXRinsePump, UintValue, _cancellationTokenSource.Token);
                     case BaseClasses.Executor.InMotionMethods.StartDryPump:
-                        return await _InMotionCommunication.StartPxPump(EInMotionPXPump.DRY_PUMP, UintValue, _cancellationTokenSource.Token);
+                        return await _InMotionCommunication.StartPxPump(EInMotionPXPump.eInMotionPXDryPump, UintValue, _cancellationTokenSource.Token);
                     case BaseClasses.Executor.InMotionMethods.StopFillPump:
-                        return await _InMotionCommunication.StopPxPump(EInMotionPXPump.FILL_PUMP, _cancellationTokenSource.Token);
+                        return await _InMotionCommunication.StopPxPump(EInMotionPXPump.eInMotionPXFillPump, _cancellationTokenSource.Token);
                     case BaseClasses.Executor.InMotionMethods.StopRinsePump:
-                        return await _InMotionCommunication.StopPxPump(EInMotionPXPump.RINSE_PUMP, _cancellationTokenSource.Token);
+                        return await _InMotionCommunication.StopPxPump(EInMotionPXPump.eInMotionPXRinsePump, _cancellationTokenSource.Token);
                     case BaseClasses.Executor.InMotionMethods.StopDryPump:
-                        return await _InMotionCommunication.StopPxPump(EInMotionPXPump.DRY_PUMP, _cancellationTokenSource.Token);
+                        return await _InMotionCommunication.StopPxPump(EInMotionPXPump.eInMotionPXDryPump, _cancellationTokenSource.Token);
                     case BaseClasses.Executor.InMotionMethods.StartStandardPxTest:
                         return await _InMotionCommunication.StartPxStandardTest(_cancellationTokenSource.Token);
                     case BaseClasses.Executor.InMotionMethods.StartExtendedPxTest:

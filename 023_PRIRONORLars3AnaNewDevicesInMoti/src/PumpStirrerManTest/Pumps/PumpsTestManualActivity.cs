@@ -12,7 +12,6 @@ using InMotionText = PRIRONOR.Lars3.AnaNewDevices.InMotion.Properties.InMotionTe
 using inMotionService;
 using PRIRONOR.Lars3.AnaNewDevices.InMotion.Executor.SynchronousExecutor;
 using PRIRONOR.Lars3.Localization;
-using PRIRONOR.Lars3.CommonBaseClasses.Styling;
 using EInMotionPump = inMotionService.EInMotionPump;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.PumpStirrerManTest.Pumps
@@ -82,17 +81,17 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.PumpStirrerManTest.Pumps
 				new ChecklistItemOption
 				{
 					Name = Text.ChecklistResultPass,
-					RelatedResult = ExecutorResult.Pass
+					RelatedResult = ExecutorResult.Passed
 				},
 				new ChecklistItemOption
 				{
 					Name = Text.ChecklistResultFail,
-					RelatedResult = ExecutorResult.Fail
+					RelatedResult = ExecutorResult.Failed
 				},
 				new ChecklistItemOption
 				{
 					Name = Text.NA,
-					RelatedResult = ExecutorResult.NA,
+					RelatedResult = ExecutorResult.NotAvailable,
 					IsChecked = true
 				}
 			};
@@ -302,7 +301,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.PumpStirrerManTest.Pumps
 		{
 			// The mechanics are reset before finishing, so the pumps are stopped before the record
 			// is written.
-			State = ChecklistActivityState.ExtraRunning;
+			State = ChecklistActivityState.ReadyToFinish;
 			await ResetMechanicsAsync();
 			await Finish();
 		}
@@ -509,7 +508,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.PumpStirrerManTest.Pumps
 			base.OnReset();
 		}
 
-		public PumpsTestManualActivity(IRecordService recordService, ICore core, IInMotionCommunication inMotionCommunication) : base(ChecklistActivityState.NotAllTestSetsTested, recordService)
+		public PumpsTestManualActivity(IRecordService recordService, ICore core, IInMotionCommunication inMotionCommunication) : base(ChecklistActivityState.Started, recordService)
         {
             _core = core;
             _inMotionCommunication = inMotionCommunication;
@@ -530,12 +529,12 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.PumpStirrerManTest.Pumps
             // initialisation before anything is detected.
             await Task.Delay(1000, cancellationToken);
 
-            HasPump1 = await _inMotionCommunication.IsNormalPumpPresentAsync(CancellationTokenSource.Token, EInMotionPump.ePump1);
-            HasPump2 = await _inMotionCommunication.IsNormalPumpPresentAsync(CancellationTokenSource.Token, EInMotionPump.ePump2);
-            HasPump3 = await _inMotionCommunication.IsNormalPumpPresentAsync(CancellationTokenSource.Token, EInMotionPump.ePump3);
-            HasPump4 = await _inMotionCommunication.IsNormalPumpPresentAsync(CancellationTokenSource.Token, EInMotionPump.ePump4);
-            HasPump5 = await _inMotionCommunication.IsNormalPumpPresentAsync(CancellationTokenSource.Token, EInMotionPump.ePump5);
-            HasPump6 = await _inMotionCommunication.IsNormalPumpPresentAsync(CancellationTokenSource.Token, EInMotionPump.ePump6);
+            HasPump1 = await _inMotionCommunication.IsNormalPumpPresentAsync(CancellationTokenSource.Token, EInMotionPump.EInMotionPump1);
+            HasPump2 = await _inMotionCommunication.IsNormalPumpPresentAsync(CancellationTokenSource.Token, EInMotionPump.EInMotionPump2);
+            HasPump3 = await _inMotionCommunication.IsNormalPumpPresentAsync(CancellationTokenSource.Token, EInMotionPump.EInMotionPump3);
+            HasPump4 = await _inMotionCommunication.IsNormalPumpPresentAsync(CancellationTokenSource.Token, EInMotionPump.EInMotionPump4);
+            HasPump5 = await _inMotionCommunication.IsNormalPumpPresentAsync(CancellationTokenSource.Token, EInMotionPump.EInMotionPump5);
+            HasPump6 = await _inMotionCommunication.IsNormalPumpPresentAsync(CancellationTokenSource.Token, EInMotionPump.EInMotionPump6);
 
             _instrumentInfo = await _inMotionCommunication.GetInstrumentInfoAsync(cancellationToken);
             

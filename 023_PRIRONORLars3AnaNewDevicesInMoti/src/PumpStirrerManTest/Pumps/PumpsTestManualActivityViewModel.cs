@@ -94,11 +94,11 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.PumpStirrerManTest.Pumps
                     default:
                         switch (_activity.State)
                         {
-                            case ChecklistActivityState.PerformingState:
+                            case ChecklistActivityState.Started:
                                 return  new Instruction(InMotionText.ManualPumpTestInstruction, InMotionText.ClickFinishToEndTheTask);
 
-                            case ChecklistActivityState.FinishedState:
-                            case ChecklistActivityState.FinishedSucceededState:
+                            case ChecklistActivityState.ReadyToFinish:
+                            case ChecklistActivityState.Finished:
                                 return new Instruction(InMotionText.ManualPumpTestInstruction, InMotionText.ClickFinishToEndTheTask);
                         
                             default: 

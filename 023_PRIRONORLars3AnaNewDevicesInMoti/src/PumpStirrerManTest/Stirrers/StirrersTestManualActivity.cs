@@ -75,15 +75,15 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.PumpStirrerManTest.Stirrers
                     // Not applicable starts checked, so every item has exactly one checked option
                     // before the technician answers; AppendChecklistTable relies on
                     // First(IsChecked) finding one.
-                    Name = Text.ChecklistResultPass, RelatedResult = ExecutorResult.Positive 
+                    Name = Text.ChecklistResultPass, RelatedResult = ExecutorResult.Passed 
                 },
                 new ChecklistItemOption 
                 { 
-                    Name = Text.ChecklistResultFail, RelatedResult = ExecutorResult.Negative 
+                    Name = Text.ChecklistResultFail, RelatedResult = ExecutorResult.Failed 
                 },
                 new ChecklistItemOption 
                 { 
-                    Name = Text.NA, RelatedResult = ExecutorResult.NotApplicable, IsChecked = true 
+                    Name = Text.NA, RelatedResult = ExecutorResult.NotAvailable, IsChecked = true 
                 }
             };
         }
@@ -412,7 +412,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.PumpStirrerManTest.Stirrers
         }
         #region CTOR
 
-        public StirrersTestManualActivity(IRecordService recordService, ICore core, IInMotionCommunication inMotionCommunication) : base(ChecklistActivityState.Custom5, recordService)
+        public StirrersTestManualActivity(IRecordService recordService, ICore core, IInMotionCommunication inMotionCommunication) : base(ChecklistActivityState.Started, recordService)
         {
             _core = core;
             _inMotionCommunication = inMotionCommunication;
@@ -471,7 +471,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.PumpStirrerManTest.Stirrers
         {
             // Activation is refused unless the core reports a connected device with the pump
             // cleared; the exception leaves it to the caller to ask for a connection.
-            if (_core.CoreState != CoreState.DevicePresentPumpCleared)
+            if (_core.CoreState != CoreState.Connected)
             {
                 throw new ConnectionRequiredException();
             }

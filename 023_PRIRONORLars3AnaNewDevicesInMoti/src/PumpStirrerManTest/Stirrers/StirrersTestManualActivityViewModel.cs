@@ -185,9 +185,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.PumpStirrerManTest.Stirrers
                             // three listed.
                             switch (_activity.State)
                             {
-                                case ChecklistActivityState.ProcessEntered:
-                                case ChecklistActivityState.Process:
-                                case ChecklistActivityState.TestSkipped:
+                                case ChecklistActivityState.Started:
+                                case ChecklistActivityState.ReadyToFinish:
+                                case ChecklistActivityState.Finished:
                                     return new Instruction(
                                         InMotionText.ManualStirrerTestInstruction,
                                         InMotionText.ClickFinishToEndTheTask);

@@ -16,7 +16,6 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.PxManTests.PxManPumpTest
    using PRIRONOR.Lars3.AnaNewDevices.InMotion.Executor.SynchronousExecutor;
    using PRIRONOR.Lars3.AnaNewDevices.InMotion.Properties;
    using PRIRONOR.Lars3.Activity.Checklist;
-   using PRIRONOR.Lars3.Base.Logging;
    using PRIRONOR.Lars3.Balance.Properties;
    using PRIRONOR.Lars3.Record;
 
@@ -54,15 +53,15 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.PxManTests.PxManPumpTest
                   {
                      new ChecklistItemOption
                         {
-                           Name = Text.ChecklistResultPass, RelatedResult = ExecutorResult.Pass
+                           Name = Text.ChecklistResultPass, RelatedResult = ExecutorResult.Passed
                         },
                      new ChecklistItemOption
                         {
-                           Name = Text.ChecklistResultFail, RelatedResult = ExecutorResult.Fail
+                           Name = Text.ChecklistResultFail, RelatedResult = ExecutorResult.Failed
                         },
                      new ChecklistItemOption
                         {
-                           Name = Text.NA, RelatedResult = ExecutorResult.NA, IsChecked = true
+                           Name = Text.NA, RelatedResult = ExecutorResult.NotAvailable, IsChecked = true
                         }
                   };
       }
@@ -115,7 +114,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.PxManTests.PxManPumpTest
       /// </summary>
       public async Task Proceed()
       {
-         State = ChecklistActivityState.AllResultsSelected;
+         State = ChecklistActivityState.ReadyToFinish;
 
          await ResetMechanicsAsync();
 
@@ -200,7 +199,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.PxManTests.PxManPumpTest
       }
 
       public PumpsTestManualActivity(IRecordService recordService, ICore core, IInMotionCommunication inMotionCommunication) 
-         : base(ChecklistActivityState.Pending, recordService)
+         : base(ChecklistActivityState.Started, recordService)
       {
          _core = core;
          _recordService = recordService;
@@ -232,7 +231,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.PxManTests.PxManPumpTest
          // Stored here because CreateRecord reads the software version from it.
          _instrumentInfo = await _inMotionCommunication.GetInstrumentInfoAsync(cancellationToken);
 
-         await _inMotionCommunication.MoveTowerToPosition(EInMotionTowerPositionLARS.lsPositionLastLDR, EInMotionTower.imLDR, cancellationToken);
+         await _inMotionCommunication.MoveTowerToPosition(EInMotionTowerPositionLARS.towerPos_Home, EInMotionTower.eInMotionTower_TowerA, cancellationToken);
 
          await base.OnInitializeAsync(cancellationToken);
       }
@@ -245,8 +244,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.PxManTests.PxManPumpTest
 
       protected override async Task OnActivateAsync(CancellationToken cancellationToken)
       {
-         // Activation is refused unless the core reports READY.
-         if (_core.CoreState != CoreState.READY)
+         // Activation is refused unless the core reports Connected.
+         if (_core.CoreState != CoreState.Connected)
             throw new ConnectionRequiredException(); 
 
          await base.OnActivateAsync(cancellationToken);

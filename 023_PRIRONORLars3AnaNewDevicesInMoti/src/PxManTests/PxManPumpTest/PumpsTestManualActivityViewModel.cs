@@ -119,8 +119,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.PxManTests.PxManPumpTest
 						// throws.
 						switch (_activity.State)
 						{
-							case ChecklistActivityState.Ready:
-							case ChecklistActivityState.InProgress:
+							case ChecklistActivityState.Started:
+							case ChecklistActivityState.ReadyToFinish:
 							case ChecklistActivityState.Finished:
 								return new Instruction($"{InMotionText.ManualPumpTestInstruction}", $"{InMotionText.ClickFinishToEndTheTask}");
 							default:
@@ -160,11 +160,11 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.PxManTests.PxManPumpTest
 			// Each speed is registered against the activity's property of the same name; text the
 			// parser turns into null becomes a validation error, and a value coming from the
 			// activity is shown as text through ToString.
-			RegisterProperty(_activity, nameof(FillPumpSpeed), IntFromString, i => i.ToString());
+			RegisterProperty<uint?, string>(_activity, nameof(FillPumpSpeed), IntFromString, i => i.ToString());
 
-			RegisterProperty(_activity, nameof(RinsePumpSpeed), IntFromString, i => i.ToString());
+			RegisterProperty<uint?, string>(_activity, nameof(RinsePumpSpeed), IntFromString, i => i.ToString());
 
-			RegisterProperty(_activity, nameof(DryPumpSpeed), IntFromString, i => i.ToString());
+			RegisterProperty<uint?, string>(_activity, nameof(DryPumpSpeed), IntFromString, i => i.ToString());
 		}
 
 		/// <summary>

@@ -54,7 +54,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.PxManTests.PxManValveTest
         /// <param name="core"></param>
         /// <param name="inMotionCommunication"></param>
         public PxManValveTestActivity(IRecordService recordService, ICore core, IInMotionCommunication inMotionCommunication)
-            : base(ChecklistActivityState.Ready, recordService)
+            : base(ChecklistActivityState.Started, recordService)
         {
             _core = core;
             _inMotionCommunication = inMotionCommunication;
@@ -101,7 +101,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.PxManTests.PxManValveTest
             {
                 new ChecklistItemOption {Name = Balance.Properties.Text.ChecklistResultPass, RelatedResult = ExecutorResult.Passed},
                 new ChecklistItemOption {Name = Balance.Properties.Text.ChecklistResultFail, RelatedResult = ExecutorResult.Failed},
-                new ChecklistItemOption {Name = Balance.Properties.Text.NA, RelatedResult = ExecutorResult.NA, IsChecked = true},
+                new ChecklistItemOption {Name = Balance.Properties.Text.NA, RelatedResult = ExecutorResult.NotAvailable, IsChecked = true},
             };
         }
 
@@ -226,7 +226,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.PxManTests.PxManValveTest
         /// </summary>
         public async Task Proceed()
         {
-            State = ChecklistActivityState.Working;
+            State = ChecklistActivityState.ReadyToFinish;
             await ResetMechanicsAsync();
             await Finish();
         }
@@ -283,7 +283,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.PxManTests.PxManValveTest
         protected override async Task OnActivateAsync(CancellationToken cancellationToken)
         {
             // Activation fails fast without a connected core, before any device call is made.
-            if (_core.CoreState != CoreState.ConnectedState)
+            if (_core.CoreState != CoreState.Connected)
             {
                 throw new ConnectionRequiredException();
             }
@@ -296,97 +296,97 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.PxManTests.PxManValveTest
         {
             // Each open or close is followed by a full status read, so the displayed states come
             // from the device, not from the command sent.
-            await _inMotionCommunication.OpenPXValve(EInMotionPXValve.PXSAMPLEEXT1, CancellationTokenSource.Token);
+            await _inMotionCommunication.OpenPXValve(EInMotionPXValve.eInMotionPXValve_Sample1, CancellationTokenSource.Token);
             await CheckValveStatus();
         }
 
         public async Task OpenSampleValve2Async()
         {
-            await _inMotionCommunication.OpenPXValve(EInMotionPXValve.PXSAMPLEEXT2, CancellationTokenSource.Token);
+            await _inMotionCommunication.OpenPXValve(EInMotionPXValve.eInMotionPXValve_Sample2, CancellationTokenSource.Token);
             await CheckValveStatus();
         }
 
         public async Task OpenWasteValveAsync()
         {
-            await _inMotionCommunication.OpenPXValve(EInMotionPXValve.PXWASTE, CancellationTokenSource.Token);
+            await _inMotionCommunication.OpenPXValve(EInMotionPXValve.eInMotionPXValve_Waste, CancellationTokenSource.Token);
             await CheckValveStatus();
         }
 
         public async Task OpenRinseValve1Async()
         {
-            await _inMotionCommunication.OpenPXValve(EInMotionPXValve.PXRINSE1, CancellationTokenSource.Token);
+            await _inMotionCommunication.OpenPXValve(EInMotionPXValve.eInMotionPXValve_Rinse1, CancellationTokenSource.Token);
             await CheckValveStatus();
         }
 
         public async Task OpenRinseValve2Async()
         {
-            await _inMotionCommunication.OpenPXValve(EInMotionPXValve.PXRINSE2, CancellationTokenSource.Token);
+            await _inMotionCommunication.OpenPXValve(EInMotionPXValve.eInMotionPXValve_Rinse2, CancellationTokenSource.Token);
             await CheckValveStatus();
         }
 
         public async Task OpenRinseValve3Async()
         {
-            await _inMotionCommunication.OpenPXValve(EInMotionPXValve.PXRINSE3, CancellationTokenSource.Token);
+            await _inMotionCommunication.OpenPXValve(EInMotionPXValve.eInMotionPXValve_Rinse3, CancellationTokenSource.Token);
             await CheckValveStatus();
         }
 
         public async Task OpenDryValveAsync()
         {
-            await _inMotionCommunication.OpenPXValve(EInMotionPXValve.PXDRY, CancellationTokenSource.Token);
+            await _inMotionCommunication.OpenPXValve(EInMotionPXValve.eInMotionPXValve_Dry, CancellationTokenSource.Token);
             await CheckValveStatus();
         }
 
         public async Task OpenRinseDryValveAsync()
         {
-            await _inMotionCommunication.OpenPXValve(EInMotionPXValve.PXRINSEDRY, CancellationTokenSource.Token);
+            await _inMotionCommunication.OpenPXValve(EInMotionPXValve.eInMotionPXValve_RinseDry, CancellationTokenSource.Token);
             await CheckValveStatus();
         }
 
         public async Task CloseSampleValve1Async()
         {
-            await _inMotionCommunication.ClosePXValve(EInMotionPXValve.PXSAMPLEEXT1, CancellationTokenSource.Token);
+            await _inMotionCommunication.ClosePXValve(EInMotionPXValve.eInMotionPXValve_Sample1, CancellationTokenSource.Token);
             await CheckValveStatus();
         }
 
         public async Task CloseSampleValve2Async()
         {
-            await _inMotionCommunication.ClosePXValve(EInMotionPXValve.PXSAMPLEEXT2, CancellationTokenSource.Token);
+            await _inMotionCommunication.ClosePXValve(EInMotionPXValve.eInMotionPXValve_Sample2, CancellationTokenSource.Token);
             await CheckValveStatus();
         }
 
         public async Task CloseWasteValveAsync()
         {
-            await _inMotionCommunication.ClosePXValve(EInMotionPXValve.PXWASTE, CancellationTokenSource.Token);
+            await _inMotionCommunication.ClosePXValve(EInMotionPXValve.eInMotionPXValve_Waste, CancellationTokenSource.Token);
             await CheckValveStatus();
         }
 
         public async Task CloseRinseValve1Async()
         {
-            await _inMotionCommunication.ClosePXValve(EInMotionPXValve.PXRINSE1, CancellationTokenSource.Token);
+            await _inMotionCommunication.ClosePXValve(EInMotionPXValve.eInMotionPXValve_Rinse1, CancellationTokenSource.Token);
             await CheckValveStatus();
         }
 
         public async Task CloseRinseValve2Async()
         {
-            await _inMotionCommunication.ClosePXValve(EInMotionPXValve.PXRINSE2, CancellationTokenSource.Token);
+            await _inMotionCommunication.ClosePXValve(EInMotionPXValve.eInMotionPXValve_Rinse2, CancellationTokenSource.Token);
             await CheckValveStatus();
         }
 
         public async Task CloseRinseValve3Async()
         {
-            await _inMotionCommunication.ClosePXValve(EInMotionPXValve.PXRINSE3, CancellationTokenSource.Token);
+            await _inMotionCommunication.ClosePXValve(EInMotionPXValve.eInMotionPXValve_Rinse3, CancellationTokenSource.Token);
             await CheckValveStatus();
         }
 
         public async Task CloseDryValveAsync()
         {
-            await _inMotionCommunication.ClosePXValve(EInMotionPXValve.PXDRY, CancellationTokenSource.Token);
+            await _inMotionCommunication.ClosePXValve(EInMotionPXValve.eInMotionPXValve_Dry, CancellationTokenSource.Token);
             await CheckValveStatus();
         }
 
         public async Task CloseRinseDryValveAsync()
         {
-            await _inMotionCommunication.ClosePXValve(EInMotionPXValve.PXRINSEDRY, CancellationTokenSource.Token);
+            await _inMotionCommunication.ClosePXValve(EInMotionPXValve.eInMotionPXValve_RinseDry, CancellationTokenSource.Token);
             await CheckValveStatus();
         }
 

@@ -4,15 +4,9 @@ using System.Globalization;
 using System.Windows;
 using System.Windows.Data;
 using System.Windows.Media;
-using InterfacesBase;
-using InterfacesBase.Error;
-using PRIRONOR.Lars3.Activity.Base;
 using PRIRONOR.Lars3.Activity.Checklist;
-using PRIRONOR.Lars3.AnaNewDevices.InMotion.Activities.PxManActivities;
 using PRIRONOR.Lars3.AnaNewDevices.InMotion.Properties;
-using PRIRONOR.Lars3.AnaNewDevices.InMotion.PxMan.Activities.PxManServiceActivities;
 using PRIRONOR.Lars3.Style.Controls;
-using PRIRONOR.Lars3.Superposition.Interfaces;
 using Prism.Commands;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.PxManTests.PxManValveTest
@@ -118,9 +112,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.PxManTests.PxManValveTest
                     default:
                         switch (_activity.State)
                         {
-                            case ChecklistActivityState.Ready:
-                            case ChecklistActivityState.Question:
-                            case ChecklistActivityState.Action:
+                            case ChecklistActivityState.Started:
+                            case ChecklistActivityState.ReadyToFinish:
+                            case ChecklistActivityState.Finishing:
                             case ChecklistActivityState.Finished:
                                 return new Instruction(InMotionText.ManualValveTestInstruction,
                                     InMotionText.ClickFinishToEndTheTask);

@@ -58,9 +58,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.PxManTests.PxPressureLeakageTest
         private static IChecklistItemOption[] CreateOptions()
         {
             return new IChecklistItemOption[] {
-                new ChecklistItemOption {Name = Text.ChecklistResultPass, RelatedResult = ExecutorResult.Pass },
-                new ChecklistItemOption {Name = Text.ChecklistResultFail, RelatedResult = ExecutorResult.Fail},
-                new ChecklistItemOption {Name = Text.NA, RelatedResult = ExecutorResult.NA, IsChecked = true },
+                new ChecklistItemOption {Name = Text.ChecklistResultPass, RelatedResult = ExecutorResult.Passed },
+                new ChecklistItemOption {Name = Text.ChecklistResultFail, RelatedResult = ExecutorResult.Failed},
+                new ChecklistItemOption {Name = Text.NA, RelatedResult = ExecutorResult.NotAvailable, IsChecked = true },
             };
         }
 
@@ -112,7 +112,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.PxManTests.PxPressureLeakageTest
         #region Constructor
 
         public PressureLeakageTestsActivity(IRecordService recordService, ICore core, IInMotionCommunication inMotionCommunication)
-            : base(ChecklistActivityState.WaitingForChecklistEvaluationState, recordService)
+            : base(ChecklistActivityState.Started, recordService)
         {
             _core = core;
             _inMotionCommunication = inMotionCommunication;
@@ -146,7 +146,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.PxManTests.PxPressureLeakageTest
         {
             // Fails before any device command is sent, since the reset below needs an online
             // device.
-            if (_core.CoreState != CoreState.DeviceConnected_Online)
+            if (_core.CoreState != CoreState.Connected)
             {
                 throw new ConnectionRequiredException();
             }
@@ -284,7 +284,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.PxManTests.PxPressureLeakageTest
             if (error.errorCode != 0)
             {
                 DeviceMessage = error.errorMessage + " " + error.errorDetail;
-                SetResult(ExecutorResult.Fail, test);
+                SetResult(ExecutorResult.Failed, test);
                 ActPxManTestsState = errorState;
             }
             else
@@ -296,7 +296,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.PxManTests.PxPressureLeakageTest
                 if (ActPxManTestsState != PressureLeakageTestsState.ExtendedTestStoppedState &&
                    ActPxManTestsState != PressureLeakageTestsState.StandardTestStoppedState)
                 {
-                    SetResult(ExecutorResult.Pass, test);
+                    SetResult(ExecutorResult.Passed, test);
                 }
                 ActPxManTestsState = endState;
             }
@@ -461,7 +461,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.PxManTests.PxPressureLeakageTest
                                 if (ActPxManTestsState == PressureLeakageTestsState.StandardTestRunningState)
                                 {
                                     uiContext.Send(x => AddToErrorList(FilPumpText, actErrorState), null);
-                                    SetResult(ExecutorResult.Fail, FilPumpText);
+                                    SetResult(ExecutorResult.Failed, FilPumpText);
                                     DeviceMessage = actErrorState.errorMessage + " " + actErrorState.errorDetail;
                                     ActPxManTestsState = PressureLeakageTestsState.StandardTestFailedState;
                                 }
@@ -471,7 +471,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.PxManTests.PxPressureLeakageTest
                                 if (ActPxManTestsState == PressureLeakageTestsState.ExtendedTestRunningState)
                                 {
                                     uiContext.Send(x => AddToErrorList(PressureLeakageText, actErrorState), null);
-                                    SetResult(ExecutorResult.Fail, PressureLeakageText);
+                                    SetResult(ExecutorResult.Failed, PressureLeakageText);
                                     DeviceMessage = actErrorState.errorMessage + " " + actErrorState.errorDetail;
                                     ActPxManTestsState = PressureLeakageTestsState.ExtendedTestFailedState;
                                 }

@@ -33,8 +33,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.PxManTests.PxPressureLeakageTest
 
             // The two pressure values are stored as strings for display but registered with a
             // float parser; text that does not parse becomes null rather than throwing.
-            RegisterProperty(_activity, nameof(ActSystemPressure1), s => FloatFromString(s), i => i.ToString());
-            RegisterProperty(_activity, nameof(ActSystemPressure2), s => FloatFromString(s), i => i.ToString());
+            RegisterProperty<float?, string>(_activity, nameof(ActSystemPressure1), s => FloatFromString(s), i => i.ToString());
+            RegisterProperty<float?, string>(_activity, nameof(ActSystemPressure2), s => FloatFromString(s), i => i.ToString());
             
             // Every property change on the activity, whatever its name, refreshes the instruction,
             // state, results and all command enablement below.
@@ -133,9 +133,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.PxManTests.PxPressureLeakageTest
                 // Fallback when the test state gives no instruction.
                 switch (ActActivityState)
                 {
-                    case ChecklistActivityState.Ready:
-                    case ChecklistActivityState.Working:
-                    case ChecklistActivityState.Failed:
+                    case ChecklistActivityState.Started:
+                    case ChecklistActivityState.ReadyToFinish:
+                    case ChecklistActivityState.Finished:
                         return new Instruction(InMotionText.ClickTheTestStartButton, InMotionText.ClickFinishToEndTheTask);
                 }
 

@@ -1,3 +1,4 @@
+using PRIRONOR.Lars3.CustomerReportFunctions.Interfaces;
 using System;
 using System.Globalization;
 using System.Linq;
@@ -7,8 +8,8 @@ using System.Xml;
 using inMotionService;
 using PRIRONOR.Lars3.WorkflowBase.Properties;
 using PRIRONOR.Lars3.CustomerReportFunctions.CustomerReportItems;
-using PRIRONOR.Lars3.CustomerReportFunctions.Interfaces;
 using PRIRONOR.Lars3.WorkflowBase.CreateRecord;
+using PRIRONOR.Lars3.WorkflowBase.Report.CreateCertificate;
 using Text = PRIRONOR.Lars3.CustomerReportFunctions.CustomerReportItems.Text;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Report.CreateReport {
@@ -41,10 +42,10 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Report.CreateReport {
       var rack = (await _inMotionCommunication.GetRackTypeAndInfo(CancellationTokenSource.Token)).type.GetDescription();
       var result = await _inMotionCommunication.HwDetectionCheck(CancellationTokenSource.Token);
 
-      // Only components reported as notsupported count as missing parts. Each one becomes
+      // Only components reported as requiredMissing count as missing parts. Each one becomes
       // "<description> <Missing text>".
       var requiredPartsMissing = result.componentList
-                                       .Where(component => component.Value == EInMotionComponentStatus.notsupported)
+                                       .Where(component => component.Value == EInMotionComponentStatus.requiredMissing)
                                        .Select(
                                         component => component.Key.GetDescription() + " " + Properties.InMotionText.Missing).ToList();
 
@@ -86,16 +87,16 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Report.CreateReport {
 
     public override async Task ProceedAsync() {
       switch(State) {
-        case CreateRecordState.WaitForUserInput: {
+        case CreateRecordState.WaitForCreating: {
           // Report data is written when the user leaves input, before the base class advances the
           // state.
           CreateCustomerReportEntry();
           break;
         }
-        case CreateRecordState.WaitForSaveCompleted: {
+        case CreateRecordState.CreatingFailed: {
           var record = new Section(
-            TypeOfControl.CreateRecordData.ToString(),
-            TypeOfWorkflowControl.CreateRecordSave.ToString()
+            TypeOfControl.WorkflowControl.ToString(),
+            TypeOfWorkflowControl.Suspend.ToString()
           );
           // The timestamp uses local time with four fractional digits, for example
           // "2024-03-05T14:07:09.1234".

@@ -49,18 +49,18 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Report.CreateReport {
     }
 
     public override Instruction Instruction { get {
-      // While the activity waits for the save to complete, the instruction shown is the
+      // After the report could not be created, the instruction shown is the
       // report-creation-failure message.
-      if(_activity.State == CreateRecordState.WaitForSaveCompleted) return new Instruction(
+      if(_activity.State == CreateRecordState.CreatingFailed) return new Instruction(
         Properties.InMotionText.ReportCreationFailed, InstructionCharacter.HeavyExclamationMark);
       return base.Instruction;
     } }
     public override string ProceedLabel {
       get {
         switch(_activity.State) {
-          case CreateRecordState.WaitForSaveStarted:
+          case CreateRecordState.Created:
             return Text.Finish;
-          case CreateRecordState.WaitForSaveCompleted:
+          case CreateRecordState.CreatingFailed:
             return Text.Suspend;
           default:
             return Text.Next;

@@ -1,12 +1,6 @@
+using PRIRONOR.Lars3.CustomerReportFunctions.Interfaces;
 using PRIRONOR.Lars3.AnaNewDevices.InMotion.Checklist.Preparation;
 using PRIRONOR.Lars3.AnaNewDevices.InMotion.Report.CreateReport;
-using PRIRONOR.Lars3.AnaNewDevices.InMotion.Report.DefineNextSteps;
-using PRIRONOR.Lars3.AnaNewDevices.InMotion.Workflow.Adjustments;
-using PRIRONOR.Lars3.AnaNewDevices.InMotion.Workflow.ClosingSteps;
-using PRIRONOR.Lars3.AnaNewDevices.InMotion.Workflow.FunctionalTests;
-using PRIRONOR.Lars3.AnaNewDevices.InMotion.Workflow.InspectionCleaningAndParts;
-using PRIRONOR.Lars3.AnaNewDevices.InMotion.Workflow.TestsAfterAdjustment;
-using PRIRONOR.Lars3.CustomerReportFunctions.Interfaces;
 using PRIRONOR.Lars3.DSM;
 using PRIRONOR.Lars3.DSM.Arm.V1;
 using PRIRONOR.Lars3.Record;
@@ -501,7 +495,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Workflow.Maintenance
         /// </summary>
         private void _createReportActivity_Completed(object sender, EventArgs e)
         {
-            if ((_createReportItem.Result == ExecutorResult.Ready || _createReportItem.Result == ExecutorResult.Success))
+            if ((_createReportItem.Result == ExecutorResult.Ready || _createReportItem.Result == ExecutorResult.Passed))
             {
                 CloseChaptersForWorkflow(_closingStepsWorkflow);
                 ActiveSubWorkflows.Remove(_closingStepsWorkflow);
@@ -510,7 +504,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Workflow.Maintenance
 
                 _createReportItem.Completed -= _createReportActivity_Completed;
 
-                if (_createReportItem.Result == ExecutorResult.Success)
+                if (_createReportItem.Result == ExecutorResult.Passed)
                     IsSuspended = false;
 
                 CanFinish = true;

@@ -4,15 +4,11 @@ using System.Collections.ObjectModel;
 using System.Threading;
 using System.Threading.Tasks;
 using inMotionService;
-using PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Peripherals.PIG;
-using PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Peripherals.Pipetting;
 using PRIRONOR.Lars3.AnaNewDevices.InMotion.BaseClasses.Executor;
-using PRIRONOR.Lars3.AnaNewDevices.InMotion.BaseClasses.TestComparison;
 using PRIRONOR.Lars3.AnaNewDevices.InMotion.Checklist;
 using PRIRONOR.Lars3.AnaNewDevices.InMotion.Executor.SynchronousExecutor;
 using PRIRONOR.Lars3.AnaNewDevices.InMotion.Properties;
 using PRIRONOR.Lars3.Activity.Checklist;
-using PRIRONOR.Lars3.Balance.Analyzers.BalanceOut;
 using PRIRONOR.Lars3.Balance.Properties;
 using PRIRONOR.Lars3.Record;
 using PRIRONOR.Lars3.Workflow;
@@ -53,8 +49,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Peripherals.CoverUps
         {
             return new[]
             {
-                new ChecklistItemOption {Name = Text.ChecklistResultPass, RelatedResult = ExecutorResult.Pass},
-                new ChecklistItemOption {Name = Text.ChecklistResultFail, RelatedResult = ExecutorResult.Fail},
+                new ChecklistItemOption {Name = Text.ChecklistResultPass, RelatedResult = ExecutorResult.Passed},
+                new ChecklistItemOption {Name = Text.ChecklistResultFail, RelatedResult = ExecutorResult.Failed},
                 new ChecklistItemOption {Name = Text.NA, RelatedResult = ExecutorResult.NotAvailable, IsChecked = true}
             };
         }
@@ -96,7 +92,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Peripherals.CoverUps
                 await RunCoverUpTestAsync();
                 return;
             }
-            State = ChecklistActivityState.Passed;
+            State = ChecklistActivityState.ReadyToFinish;
             await Finish();
         }
 
@@ -120,7 +116,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Peripherals.CoverUps
         }
 
         public CoverUpsTestActivity(IRecordService recordService, ICore core, SubDeviceDetection subDeviceDetection,
-            IInMotionCommunication inMotionCommunication) : base(ChecklistActivityState.Initialized, recordService)
+            IInMotionCommunication inMotionCommunication) : base(ChecklistActivityState.Started, recordService)
         {
             _subDeviceDetection = subDeviceDetection;
             _core = core;
@@ -165,7 +161,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Peripherals.CoverUps
             AddToErrorList(errorText, result.error);
             // Any nonzero instrument error code marks the item Fail, whatever the individual
             // voltage checks reported.
-            SetResult(result.error.errorCode == 0 ? ExecutorResult.Pass : ExecutorResult.Fail, test);
+            SetResult(result.error.errorCode == 0 ? ExecutorResult.Passed : ExecutorResult.Failed, test);
 
             await ExecuteMethod(InMotionMethods.Beep);
             

@@ -149,9 +149,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Peripherals.CoverUps
                         // phase; any phase other than Questions, Remarks or Results throws.
                         switch (_activity.State)
                         {
-                            case ChecklistActivityState.Questions:
-                            case ChecklistActivityState.Remarks:
-                            case ChecklistActivityState.Results:
+                            case ChecklistActivityState.Started:
+                            case ChecklistActivityState.ReadyToFinish:
+                            case ChecklistActivityState.Finished:
                             {
                                     return new Style.Controls.Instruction(InMotionText.ClickTheTestButton, InMotionText.ClickFinishToEndTheTask);
                             }

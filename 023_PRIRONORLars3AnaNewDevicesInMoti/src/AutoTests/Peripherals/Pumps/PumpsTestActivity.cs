@@ -59,17 +59,17 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Peripherals.Pumps
                 new ChecklistItemOption()
                 {
                     Name = Text.ChecklistResultPass,
-                    RelatedResult = ExecutorResult.Pass
+                    RelatedResult = ExecutorResult.Passed
                 },
                 new ChecklistItemOption()
                 {
                     Name = Text.ChecklistResultFail,
-                    RelatedResult = ExecutorResult.Fail
+                    RelatedResult = ExecutorResult.Failed
                 },
                 new ChecklistItemOption()
                 {
                     Name = Text.NA,
-                    RelatedResult = ExecutorResult.NotDefined,
+                    RelatedResult = ExecutorResult.NotAvailable,
                     IsChecked = true
                 }
             };
@@ -176,7 +176,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Peripherals.Pumps
             _items = itemList.ToArray();
             base.OnReset();
         }
-        public PumpsTestActivity(IRecordService recordService, ICore core, IInMotionCommunication inMotionCommunication) : base(ChecklistActivityState.UndefinedResult, recordService)
+        public PumpsTestActivity(IRecordService recordService, ICore core, IInMotionCommunication inMotionCommunication) : base(ChecklistActivityState.Started, recordService)
         {
             _core = core;
             _inMotionCommunication = inMotionCommunication;
@@ -210,7 +210,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Peripherals.Pumps
         {
             // A test needs a connected instrument. Activation fails with
             // ConnectionRequiredException otherwise.
-            if (_core.CoreState != CoreState.ConnectedState)
+            if (_core.CoreState != CoreState.Connected)
             {
                 throw new ConnectionRequiredException();
             }
@@ -237,7 +237,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Peripherals.Pumps
             AddToErrorList(errorText, result.error);
             // The error code alone decides pass or fail for the checklist item. The per-channel
             // success flags below only feed the displayed rows.
-            SetResult(result.error.errorCode == 0 ? ExecutorResult.Pass : ExecutorResult.Fail, test);
+            SetResult(result.error.errorCode == 0 ? ExecutorResult.Passed : ExecutorResult.Failed, test);
 
             var tolerances = await _inMotionCommunication.GetTolerances(CancellationTokenSource.Token);
             var pumpTestResult = new PumpTestResult();

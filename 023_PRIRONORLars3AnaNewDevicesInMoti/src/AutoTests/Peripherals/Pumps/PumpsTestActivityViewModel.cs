@@ -149,9 +149,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Peripherals.Pumps
                         // binding reading Instruction sees that exception.
                         switch (_activity.State)
                         {
-                            case ChecklistActivityState.CheckingReadyToPerformTest:
-                            case ChecklistActivityState.ReadyToPerformTest:
-                            case ChecklistActivityState.CheckingReadyToConfirm:
+                            case ChecklistActivityState.Started:
+                            case ChecklistActivityState.ReadyToFinish:
+                            case ChecklistActivityState.Finished:
                                 return new Instruction(InMotionText.ClickTheTestButton, InMotionText.ClickFinishToEndTheTask);
                             default:
                                 throw new ArgumentOutOfRangeException();

@@ -82,7 +82,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Peripherals.Stirrers
         /// <param name="core">Core object reference.</param>
         /// <param name="inMotionCommunication">The communication layer object.</param>
         public StirrersTestActivity(IRecordService recordService, ICore core, IInMotionCommunication inMotionCommunication)
-            : base(ChecklistActivityState.Aborting, recordService)
+            : base(ChecklistActivityState.Started, recordService)
         {
             this._core = core;
             this._inMotionCommunication = inMotionCommunication;
@@ -144,17 +144,17 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Peripherals.Stirrers
                 new ChecklistItemOption
                 {
                     Name = Text.ChecklistResultPass,
-                    RelatedResult = ExecutorResult.CheckPassed,
+                    RelatedResult = ExecutorResult.Passed,
                 },
                 new ChecklistItemOption
                 {
                     Name = Text.ChecklistResultFail,
-                    RelatedResult = ExecutorResult.CheckFailure,
+                    RelatedResult = ExecutorResult.Failed,
                 },
                 new ChecklistItemOption
                 {
                     Name = Text.NA,
-                    RelatedResult = ExecutorResult.NotTested,
+                    RelatedResult = ExecutorResult.NotAvailable,
                     IsChecked = true,
                 }
             };
@@ -266,7 +266,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Peripherals.Stirrers
         {
             // Only these states start a measurement. Every state not listed here finishes the
             // activity.
-            if (this.ActStirrersTestState == StirrersTestState.ReadyState ||
+            if (this.ActStirrersTestState == StirrersTestState.Stirrer1TestStartedState ||
                 this.ActStirrersTestState == StirrersTestState.Stirrer2TestStartedState ||
                 this.ActStirrersTestState == StirrersTestState.Stirrer3TestStartedState ||
                 this.ActStirrersTestState == StirrersTestState.Stirrer4TestStartedState ||
@@ -353,7 +353,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Peripherals.Stirrers
         {
             // Activation fails with ConnectionRequiredException, before base activation, when the
             // core is not connected.
-            if (this._core.CoreState != CoreState.ConnectedState)
+            if (this._core.CoreState != CoreState.Connected)
             {
                 throw new ConnectionRequiredException();
             }
@@ -387,7 +387,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Peripherals.Stirrers
 
             // An errorCode of 0 is the only pass. The per-voltage success flags below feed the raw
             // data table but do not change the checklist result.
-            this.SetResult(result.error.errorCode == 0 ? ExecutorResult.CheckPassed : ExecutorResult.CheckFailure, test);
+            this.SetResult(result.error.errorCode == 0 ? ExecutorResult.Passed : ExecutorResult.Failed, test);
 
             // The beep is sent for pass and fail alike.
             await this.ExecuteMethod(InMotionMethods.Beep);

@@ -89,9 +89,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Peripherals.Stirrers
                         // instruction; any other combination throws.
                         switch (_activity.State)
                         {
-                            case ChecklistActivityState.Failed:
-                            case ChecklistActivityState.Passed:
-                            case ChecklistActivityState.Done:
+                            case ChecklistActivityState.Started:
+                            case ChecklistActivityState.ReadyToFinish:
+                            case ChecklistActivityState.Finished:
                                 return new Instruction(InMotionText.ClickTheTestButton, InMotionText.ClickFinishToEndTheTask);
                         }
 

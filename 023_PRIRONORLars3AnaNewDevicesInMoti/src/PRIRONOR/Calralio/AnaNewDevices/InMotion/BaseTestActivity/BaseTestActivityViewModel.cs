@@ -2,13 +2,13 @@ using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Threading.Tasks;
-using PRIRONOR.Calralio.Activity.Checklist;
-using PRIRONOR.Calralio.AnaNewDevices.InMotion.Properties;
-using PRIRONOR.Calralio.Logging;
-using PRIRONOR.Calralio.Style.Controls;
+using PRIRONOR.Lars3.Activity.Checklist;
+using PRIRONOR.Lars3.AnaNewDevices.InMotion.Properties;
+using PRIRONOR.Lars3.Logging;
+using PRIRONOR.Lars3.Style.Controls;
 using Prism.Commands;
  
-namespace PRIRONOR.Calralio.AnaNewDevices.InMotion.BaseTestActivity
+namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.BaseTestActivity
 {
     /// <summary>
     /// View model for the base test step: it mirrors the activity's state and results and gates
@@ -160,8 +160,8 @@ namespace PRIRONOR.Calralio.AnaNewDevices.InMotion.BaseTestActivity
                     // while the checklist is still running needs its own case.
                     default:
                         var state = _activity.State;
-                        if (state == ChecklistActivityState.Passed
-                            || state == ChecklistActivityState.Failed
+                        if (state == ChecklistActivityState.Started
+                            || state == ChecklistActivityState.ReadyToFinish
                             || state == ChecklistActivityState.Finished)
                         {
                             return new Instruction(
@@ -208,7 +208,7 @@ namespace PRIRONOR.Calralio.AnaNewDevices.InMotion.BaseTestActivity
                     || ActBaseTestState == BaseTestState.LedBuzzerTestStartedState
                     || ActBaseTestState == BaseTestState.BarcodeTestStartedState)
                 {
-                    return Calralio.Properties.Text.Next;
+                    return Lars3.Properties.Text.Next;
                 }
                 else return base.ProceedLabel;
             }

@@ -1,11 +1,11 @@
 using System;
 using System.Collections.ObjectModel;
-using PRIRONOR.Calralio.Activity.Checklist;
-using PRIRONOR.Calralio.AnaNewDevices.InMotion.Properties;
-using PRIRONOR.Calralio.Style.Controls;
+using PRIRONOR.Lars3.Activity.Checklist;
+using PRIRONOR.Lars3.AnaNewDevices.InMotion.Properties;
+using PRIRONOR.Lars3.Style.Controls;
 using Prism.Commands;
 
-namespace PRIRONOR.Calralio.AnaNewDevices.InMotion.MechanicsTestActivity
+namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.MechanicsTestActivity
 {
     public class MechanicsTestActivityViewModel : ChecklistActivityViewModel
     {
@@ -78,9 +78,9 @@ namespace PRIRONOR.Calralio.AnaNewDevices.InMotion.MechanicsTestActivity
                     default:
                         switch (_activity.State)
                         {
-                            case ChecklistActivityState.WaitForExecuteTestStepResultActivityState:
-                            case ChecklistActivityState.WaitForReadTestStepResultActivityState:
-                            case ChecklistActivityState.AddActivityState:
+                            case ChecklistActivityState.Started:
+                            case ChecklistActivityState.ReadyToFinish:
+                            case ChecklistActivityState.Finished:
                                 return new Instruction(InMotionText.ClickTheTestButton,
                                     InMotionText.ClickFinishToEndTheTask);
                             default:

@@ -2,7 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 
-namespace PRIRONOR.Calralio.AnaNewDevices.InMotion.Adjustments.RotationPosition
+namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.RotationPosition
 {
     /// <summary>
     /// Interaction logic for RotationPositionAdjustmentActivityView.xaml

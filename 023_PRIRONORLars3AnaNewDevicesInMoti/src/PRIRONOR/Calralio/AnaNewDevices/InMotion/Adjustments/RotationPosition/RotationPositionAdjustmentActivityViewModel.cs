@@ -1,6 +1,6 @@
-using PRIRONOR.Calralio.Activity.Checklist;
-using PRIRONOR.Calralio.AnaNewDevices.InMotion.Properties;
-using PRIRONOR.Calralio.Style.Controls;
+using PRIRONOR.Lars3.Activity.Checklist;
+using PRIRONOR.Lars3.AnaNewDevices.InMotion.Properties;
+using PRIRONOR.Lars3.Style.Controls;
 using Prism.Commands;
 using Prism.Interactivity.InteractionRequest;
 using System;
@@ -8,7 +8,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Threading.Tasks;
 
-namespace PRIRONOR.Calralio.AnaNewDevices.InMotion.Adjustments.RotationPosition
+namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.RotationPosition
 {
     /// <summary>
     /// Instruction text, command enablement and the proceed label are all derived from the
@@ -85,9 +85,9 @@ namespace PRIRONOR.Calralio.AnaNewDevices.InMotion.Adjustments.RotationPosition
                     // checklist is Passed, Failed or Skipped.
                     default:
                         var checklistState = _activity.State;
-                        if( checklistState == ChecklistActivityState.Passed ||
-                            checklistState == ChecklistActivityState.Failed ||
-                            checklistState == ChecklistActivityState.Skipped )
+                        if( checklistState == ChecklistActivityState.Started ||
+                            checklistState == ChecklistActivityState.ReadyToFinish ||
+                            checklistState == ChecklistActivityState.Finished )
                         {
                             return new Instruction( InMotionText.ClickTheTestButton, InMotionText.ClickFinishToEndTheTask );
                         }
@@ -269,7 +269,7 @@ namespace PRIRONOR.Calralio.AnaNewDevices.InMotion.Adjustments.RotationPosition
                     ActRotationPositionAdjustmentState == RotationPositionAdjustmentState.RotationPositionAdjustmentRunningState ||
                     ActRotationPositionAdjustmentState == RotationPositionAdjustmentState.TowerMovingState )
                 {
-                    return global::PRIRONOR.Calralio.Properties.Text.Next;
+                    return global::PRIRONOR.Lars3.Properties.Text.Next;
                 }
 
                 return base.ProceedLabel;

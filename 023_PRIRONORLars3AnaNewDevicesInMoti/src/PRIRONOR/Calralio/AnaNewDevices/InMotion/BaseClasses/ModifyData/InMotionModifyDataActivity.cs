@@ -1,13 +1,12 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using PRIRONOR.Calralio.AnaNewDevices.CommonBaseClasses.Data;
-using PRIRONOR.Calralio.Logging;
-using PRIRONOR.Calralio.Record;
-using PRIRONOR.Calralio.ResourceManager;
-using PRIRONOR.Calralio.Activity;
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data;
+using PRIRONOR.Lars3.Logging;
+using PRIRONOR.Lars3.Record;
+using PRIRONOR.Lars3.Activity;
 
-namespace PRIRONOR.Calralio.AnaNewDevices.InMotion.BaseClasses.ModifyData
+namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.BaseClasses.ModifyData
 {
     /// <summary>
     /// Base for steps that write a single string value to the device and then record the change.
@@ -76,7 +75,7 @@ namespace PRIRONOR.Calralio.AnaNewDevices.InMotion.BaseClasses.ModifyData
         /// </summary>
         protected override Task OnInitializeAsync(CancellationToken cancellationToken)
         {
-            if (_core.CoreState != CoreState.Run)
+            if (_core.CoreState != CoreState.Connected)
                 throw new ConnectionRequiredException();
 
             return base.OnInitializeAsync(cancellationToken);
@@ -101,7 +100,7 @@ namespace PRIRONOR.Calralio.AnaNewDevices.InMotion.BaseClasses.ModifyData
                 // The write runs on a worker thread and can be cancelled through the activity's
                 // token source.
                 await Task.Run(() => SetValue(CancellationTokenSource.Token));
-                Result = ExecutorResult.Completed;
+                Result = ExecutorResult.Passed;
                 // The record is created only after the device accepted the value, so a failed
                 // write leaves no record.
                 CreateRecord();

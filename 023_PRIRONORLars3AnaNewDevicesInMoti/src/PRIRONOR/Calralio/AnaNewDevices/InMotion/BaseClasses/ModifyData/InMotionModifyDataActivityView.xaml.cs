@@ -1,6 +1,6 @@
-using PRIRONOR.Calralio.Style.Controls;
+using PRIRONOR.Lars3.Style.Controls;
 
-namespace PRIRONOR.Calralio.AnaNewDevices.InMotion.BaseClasses.ModifyData
+namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.BaseClasses.ModifyData
 {
     public partial class InMotionModifyDataActivityView : ActivityView
     {

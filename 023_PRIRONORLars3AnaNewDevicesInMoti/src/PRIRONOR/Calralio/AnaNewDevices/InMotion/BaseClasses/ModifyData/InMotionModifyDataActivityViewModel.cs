@@ -1,16 +1,14 @@
 using System;
 using System.Threading.Tasks;
-using PRIRONOR.Calralio.AnaNewDevices.CommonBaseClasses.Data;
-using PRIRONOR.Calralio.AnaNewDevices.CommonBaseClasses.Properties;
-using PRIRONOR.Calralio.Balance.Properties;
-using PRIRONOR.Calralio.Style.Controls;
-using PRIRONOR.Calralio.Logging;
-using PRIRONOR.Calralio.Configuration.Service.Json;
-using PRIRONOR.Calralio.AnaNewDevices.InMotion.BaseClasses.ServerCommunication;
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data;
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Properties;
+using PRIRONOR.Lars3.Balance.Properties;
+using PRIRONOR.Lars3.Style.Controls;
+using PRIRONOR.Lars3.Logging;
 using Prism.Commands;
 using Prism.Interactivity.InteractionRequest;
  
-namespace PRIRONOR.Calralio.AnaNewDevices.InMotion.BaseClasses.ModifyData
+namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.BaseClasses.ModifyData
 {
     /// <summary>
     /// Base view model for modify-data steps; it exposes the edited property and drives Proceed and
@@ -151,8 +149,8 @@ namespace PRIRONOR.Calralio.AnaNewDevices.InMotion.BaseClasses.ModifyData
                 {
                     CancelConfirmationRequest.Raise(new Confirmation(Confirmation.ConfirmationMode.YesNo)
                     {
-                        Title = Calralio.Properties.Text.CancelConfirmationTitle,
-                        Content = Calralio.Properties.Text.CancelConfirmationMessage
+                        Title = Lars3.Properties.Text.CancelConfirmationTitle,
+                        Content = Lars3.Properties.Text.CancelConfirmationMessage
                     },
                         r =>
                         {

@@ -1,0 +1,496 @@
+using System.Linq;
+using System.Threading.Tasks;
+using System.Threading;
+using System;
+using CInMotionServiceDLL;
+using inMotionService;
+using PRIRONOR.Lars3.Activity.Checklist;
+using PRIRONOR.Lars3.AnaNewDevices.Connectors.InMotionServiceUsbConnector;
+using PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.ArmRack;
+using PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.GasFlow;
+using PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.RinsingStation;
+using PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.RotationPosition;
+using PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.Tower;
+using PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.BarcodeRfId;
+using PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Mechanics;
+using PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Peripherals.CoverUps;
+using PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Peripherals.Pumps;
+using PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Peripherals.Stirrers;
+using PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Sensors;
+using PRIRONOR.Lars3.AnaNewDevices.InMotion.Checklist.Cleaning;
+using PRIRONOR.Lars3.AnaNewDevices.InMotion.Checklist.Preparation;
+using PRIRONOR.Lars3.AnaNewDevices.InMotion.Checklist.VisualInspection;
+using PRIRONOR.Lars3.AnaNewDevices.InMotion.Data.DeviceTypeRackType;
+using PRIRONOR.Lars3.AnaNewDevices.InMotion.Data.ResetPxStatistics;
+using PRIRONOR.Lars3.AnaNewDevices.InMotion.Data.ServiceDate;
+using PRIRONOR.Lars3.AnaNewDevices.InMotion.Data.SetSerialNumber;
+using PRIRONOR.Lars3.AnaNewDevices.InMotion.Diagnostics;
+using PRIRONOR.Lars3.AnaNewDevices.InMotion.KfManTests;
+using PRIRONOR.Lars3.AnaNewDevices.InMotion.PxManTests.PxManValveTest;
+using PRIRONOR.Lars3.AnaNewDevices.InMotion.PxManTests.PxPressureLeakageTests;
+using PRIRONOR.Lars3.AnaNewDevices.InMotion.Report.CreateReport;
+using PRIRONOR.Lars3.DSM.Arm.V1;
+using PRIRONOR.Lars3.Localization;
+using PRIRONOR.Lars3.Tests.Harness;
+using PRIRONOR.Lars3.WorkflowBase.CreateRecord;
+using Usb;
+using Xunit;
+using BaseTest = PRIRONOR.Lars3.AnaNewDevices.InMotion.BaseTestActivity.BaseTestActivity;
+using Home = PRIRONOR.Lars3.AnaNewDevices.InMotion.HomeActivity.HomeActivity;
+using ManualMechanics = PRIRONOR.Lars3.AnaNewDevices.InMotion.MechanicsTestActivity.MechanicsTestActivity;
+using ManualPumps = PRIRONOR.Lars3.AnaNewDevices.InMotion.PumpStirrerManTest.Pumps.PumpsTestManualActivity;
+using ManualStirrers = PRIRONOR.Lars3.AnaNewDevices.InMotion.PumpStirrerManTest.Stirrers.StirrersTestManualActivity;
+using PxPumps = PRIRONOR.Lars3.AnaNewDevices.InMotion.PxManTests.PxManPumpTest.PumpsTestManualActivity;
+
+namespace PRIRONOR.Lars3.Tests.InMotion
+{
+    /// <summary>
+    /// The InMotion jobs run through the program: the core connects over the USB connector to a
+    /// simulated autosampler plugged in on the VID/PID of the InMotion device info, each activity is
+    /// started by name through the executor and driven as its view would.
+    /// </summary>
+    [Collection("InMotion instrument")]
+    public class InMotionTests : IAsyncLifetime
+    {
+        private const string Port = "SIM-IM";
+        private const string Ns = "PRIRONOR.Lars3.AnaNewDevices.InMotion.";
+        private readonly ProgramHarness _program = new ProgramHarness();
+        private readonly DeviceProperties _usb = new DeviceProperties { Vid = 0x1209, Pid = 0x0023, ComPort = Port };
+        private InMotionInstrument _sim;
+
+        public Task InitializeAsync() => Task.CompletedTask;
+
+        private async Task ConnectAsync(InMotionModel model, string modelName)
+        {
+            _sim = InMotionInstrument.Plug(Port, model);
+            global::Usb.Usb.Attach(_usb);
+            _program.AddDevice(modelName, _sim.SerialNumber);
+            await _program.StartAsync();
+            await _program.Core.ConnectAsync(CancellationToken.None, _program.Core.Connectors.OfType<InMotionServiceUsbConnector>().Single());
+            await _program.WaitIdleAsync();
+            Assert.Equal(CoreState.Connected, _program.Core.CoreState);
+        }
+
+        public async Task DisposeAsync()
+        {
+            await _program.Core.Shutdown();
+            _program.Dispose();
+            global::Usb.Usb.Detach(_usb);
+            InMotionInstrument.Unplug(Port);
+        }
+
+        private async Task<T> RunAsync<T>(string name)
+        {
+            return (T)await _program.RunActivityAsync(Ns + name);
+        }
+
+        /// <summary>The result of the checklist item: the related result of its checked option.</summary>
+        private static ExecutorResult ResultOf(ChecklistActivity activity, string identifier)
+        {
+            return activity.Checklist.Single(i => i.Identifier == identifier).Options.Single(o => o.IsChecked).RelatedResult;
+        }
+
+        [Fact]
+        public async Task BasicTestsMeasureThePowerSupplyAndRunTheUsbTest()
+        {
+            await ConnectAsync(InMotionModel.Pro, "InMotion Pro");
+            _sim.SupplyVoltage = 23456;
+            var test = await RunAsync<BaseTest>("BaseTestActivity.BaseTestActivity");
+            await test.RunPowerTestAsync();
+            Assert.Equal(ExecutorResult.Passed, ResultOf(test, "PowerSupplyTest"));
+            Assert.StartsWith((23.456).ToString("0.0"), test.PowerSupplyTestResults[0].ValueString);
+            await test.StartUsbTestAsync();
+            await test.Proceed();
+            Assert.Equal(ExecutorResult.Passed, ResultOf(test, "UsbTest"));
+        }
+
+        [Fact]
+        public async Task AutoMechanicsTestMovesTowerArmAndRack()
+        {
+            await ConnectAsync(InMotionModel.Pro, "InMotion Pro");
+            var test = await RunAsync<AutoMechanicsTestActivity>("AutoTests.Mechanics.AutoMechanicsTestActivity");
+            await test.AutoOpTowerAAsync();
+            Assert.Equal(AutoMechanicsTestState.RemoveRackState, test.ActAutoMechanicsTestState);
+            _sim.RackPresent = false;
+            await test.AutoOpTowerAAsync();
+            await test.AutoOpArmAAsync();
+            await test.AutoOpRackAsync();
+            Assert.Equal(ExecutorResult.Passed, ResultOf(test, "TowerATest"));
+            Assert.Equal(ExecutorResult.Passed, ResultOf(test, "ArmATest"));
+            Assert.Equal(ExecutorResult.Passed, ResultOf(test, "RackTest"));
+        }
+
+        [Fact]
+        public async Task OptionsTestReadsTheBarcodeAndSmartSampleReaders()
+        {
+            await ConnectAsync(InMotionModel.Pro, "InMotion Pro");
+            var test = await RunAsync<BarcodeRfIdTestActivity>("AutoTests.BarcodeRfId.BarcodeRfIdTestActivity");
+            await test.StartBarcodeOuterTestAsync();
+            await test.Proceed();
+            await test.StartBarcodeInnerTestAsync();
+            await test.Proceed();
+            Assert.Equal(ExecutorResult.Passed, ResultOf(test, "BarcodeOuterTest"));
+            Assert.Equal(ExecutorResult.Failed, ResultOf(test, "BarcodeInnerTest"));
+        }
+
+        [Fact]
+        public async Task CoverUpTestMeasuresTheMagnetVoltages()
+        {
+            await ConnectAsync(InMotionModel.Pro, "InMotion Pro");
+            var test = await RunAsync<CoverUpsTestActivity>("AutoTests.Peripherals.CoverUps.CoverUpsTestActivity");
+            await test.StartCoverUp1TestAsync();
+            await test.Proceed();
+            Assert.Equal(ExecutorResult.Passed, ResultOf(test, "CoverUp1Test"));
+            Assert.Equal(4, test.CoverUpTestResults.Count);
+            await test.StartCoverUp3TestAsync();
+            await test.Proceed();
+            Assert.Equal(ExecutorResult.Failed, ResultOf(test, "CoverUp3Test"));
+        }
+
+        [Fact]
+        public async Task PumpTestMeasuresThePumpOutputs()
+        {
+            await ConnectAsync(InMotionModel.Pro, "InMotion Pro");
+            var test = await RunAsync<PumpsTestActivity>("AutoTests.Peripherals.Pumps.PumpsTestActivity");
+            await test.StartPump1TestAsync();
+            await test.Proceed();
+            Assert.Equal(ExecutorResult.Passed, ResultOf(test, "Pump1Test"));
+            Assert.NotEmpty(test.PumpTestResults);
+        }
+
+        [Fact]
+        public async Task StirrerTestMeasuresTheStirrerVoltages()
+        {
+            await ConnectAsync(InMotionModel.Pro, "InMotion Pro");
+            var test = await RunAsync<StirrersTestActivity>("AutoTests.Peripherals.Stirrers.StirrersTestActivity");
+            await test.StartStirrer1TestAsync();
+            await test.Proceed();
+            Assert.Equal(ExecutorResult.Passed, ResultOf(test, "Stirrer1Test"));
+            Assert.Equal(3, test.StirrerTestResults.Count);
+        }
+
+        [Fact]
+        public async Task SensorsTestDetectsTheRack()
+        {
+            await ConnectAsync(InMotionModel.Pro, "InMotion Pro");
+            var test = await RunAsync<AutoSensorsTestActivity>("AutoTests.Sensors.AutoSensorsTestActivity");
+            await test.RackDetectionTestAsync();
+            Assert.Equal(ExecutorResult.Passed, ResultOf(test, "RackDetectionTest"));
+        }
+
+        [Fact]
+        public async Task ManualMechanicsTestMovesTheTowerAndTurnsTheRack()
+        {
+            await ConnectAsync(InMotionModel.Pro, "InMotion Pro");
+            _sim.RackPresent = false;
+            var test = await RunAsync<ManualMechanics>("MechanicsTestActivity.MechanicsTestActivity");
+            await test.ManOpTowerAAsync();
+            Assert.Equal(ExecutorResult.Passed, ResultOf(test, "TowerATest"));
+            _sim.RackPresent = true;
+            var beaker = _sim.ActualBeaker;
+            await test.ManOpRackCwAsync();
+            Assert.Equal(beaker + 1, _sim.ActualBeaker);
+            await test.StopRackAsync();
+        }
+
+        [Fact]
+        public async Task ManualPumpTestRunsAndStopsAPump()
+        {
+            await ConnectAsync(InMotionModel.Pro, "InMotion Pro");
+            var test = await RunAsync<ManualPumps>("PumpStirrerManTest.Pumps.PumpsTestManualActivity");
+            Assert.True(test.HasSpr200Pump2);
+            await test.StartPump1CwTestAsync();
+            Assert.True(_sim.IsChannelOn(0));
+            await test.StopPump1Async();
+            Assert.False(_sim.IsChannelOn(0));
+        }
+
+        [Fact]
+        public async Task ManualStirrerTestRunsAndStopsAStirrer()
+        {
+            await ConnectAsync(InMotionModel.Pro, "InMotion Pro");
+            var test = await RunAsync<ManualStirrers>("PumpStirrerManTest.Stirrers.StirrersTestManualActivity");
+            await test.StartStirrer1TestAsync();
+            Assert.True(_sim.IsChannelOn(10));
+            await test.StopStirrer1Async();
+            Assert.False(_sim.IsChannelOn(10));
+        }
+
+        [Fact]
+        public async Task KfManualTestsSwitchTheOvenFanAndSetTheGasFlow()
+        {
+            await ConnectAsync(InMotionModel.KFPro, "InMotion KF Pro");
+            var test = await RunAsync<KfManTestsActivity>("KfManTests.KfManTestsActivity");
+            await test.StartKfOvenFanAsync();
+            Assert.Equal(KfManTestsState.OvenFanRunningState, test.ActKfManTestsState);
+            await test.StopKfOvenFanAsync();
+            Assert.Equal(KfManTestsState.OvenFanDoneState, test.ActKfManTestsState);
+            test.TargetFlowRate = 120;
+            await test.RunGasFlowTestAsync();
+            Assert.Equal(KfManTestsState.GasFlowTestRunningState, test.ActKfManTestsState);
+            Assert.Equal(120, _sim.TrueGasFlow, 0);
+        }
+
+        [Fact]
+        public async Task TowerAdjustmentMeasuresTheBeakersAndSavesTheZAdjustment()
+        {
+            await ConnectAsync(InMotionModel.Pro, "InMotion Pro");
+            var test = await RunAsync<TowerAdjustmentActivity>("Adjustments.Tower.TowerAdjustmentActivity");
+            var before = _sim.GetAdjustment(0);
+            await test.Proceed();
+            Assert.Equal(TowerAdjustmentState.ReadyToFinishState, test.ActTowerAdjustmentState);
+            Assert.Equal(ExecutorResult.Passed, ResultOf(test, "RackTest"));
+            Assert.NotEqual(before, _sim.GetAdjustment(0));
+        }
+
+        [Fact]
+        public async Task ArmRackAdjustmentStepsTheArmAndRackAndSavesTheXyAdjustment()
+        {
+            await ConnectAsync(InMotionModel.Pro, "InMotion Pro");
+            var test = await RunAsync<ArmRackAdjustmentActivity>("Adjustments.ArmRack.ArmRackAdjustmentActivity");
+            var arm = _sim.GetAdjustment(2);
+            var rack = _sim.GetAdjustment(4);
+            await test.Proceed();
+            Assert.Equal(ArmRackAdjustmentState.DoAdjustStepState, test.ActArmRackAdjustmentState);
+            await test.ArmAAdjustmentStepIn();
+            await test.ArmAAdjustmentStepIn();
+            await test.RotateRackCw();
+            await test.Proceed();
+            Assert.Equal(arm + 20, _sim.GetAdjustment(2));
+            Assert.Equal(rack + 10, _sim.GetAdjustment(4));
+        }
+
+        [Fact]
+        public async Task RotationPositionAdjustmentStepsTheTowerAndSavesIt()
+        {
+            await ConnectAsync(InMotionModel.KFPro, "InMotion KF Pro");
+            var test = await RunAsync<RotationPositionAdjustmentActivity>("Adjustments.RotationPosition.RotationPositionAdjustmentActivity");
+            var before = _sim.GetAdjustment(5);
+            await test.Proceed();
+            Assert.Equal(RotationPositionAdjustmentState.RotationPositionAdjustmentRunningState, test.ActRotationPositionAdjustmentState);
+            await test.MoveTowerStepDownAsync();
+            await test.Proceed();
+            Assert.Equal(RotationPositionAdjustmentState.RotationPositionAdjustmentTestState, test.ActRotationPositionAdjustmentState);
+            Assert.NotEqual(before, _sim.GetAdjustment(5));
+        }
+
+        [Fact]
+        public async Task GasFlowAdjustmentTakesTwoSetPointsAndSavesThem()
+        {
+            await ConnectAsync(InMotionModel.KFPro, "InMotion KF Pro");
+            var test = await RunAsync<GasFlowAdjustmentActivity>("Adjustments.GasFlow.GasFlowAdjustmentActivity");
+            await test.Proceed();
+            Assert.Equal(GasFlowAdjustmentState.GasFlowAdjustmentStabilisationState, test.ActGasFlowAdjustmentState);
+            test.TargetFlowRate = 48;
+            await test.Proceed();
+            Assert.Equal(GasFlowAdjustmentState.GasFlowAdjustmentStabilisationTwoState, test.ActGasFlowAdjustmentState);
+            test.TargetFlowRate = 200;
+            await test.Proceed();
+            Assert.Equal(GasFlowAdjustmentState.GasFlowAdjustmentSavedState, test.ActGasFlowAdjustmentState);
+            Assert.Equal(ExecutorResult.Passed, test.Result);
+        }
+
+        [Fact]
+        public async Task RinsingStationAdjustmentStepsTheArmAndSavesIt()
+        {
+            await ConnectAsync(InMotionModel.PXPro, "InMotion PX Pro");
+            var test = await RunAsync<RinsingStationAdjustmentActivity>("Adjustments.RinsingStation.RinsingStationAdjustmentActivity");
+            var before = _sim.GetAdjustment(211);
+            await test.Proceed();
+            await test.RinsingStationAdjustmentStepIn();
+            Assert.Equal(RinsingStationAdjustmentState.DoAdjustStepState, test.ActRinsingStationAdjustmentState);
+            await test.Proceed();
+            Assert.NotEqual(before, _sim.GetAdjustment(211));
+        }
+
+        [Fact]
+        public async Task PxValveTestOpensAndClosesAValve()
+        {
+            await ConnectAsync(InMotionModel.PXPro, "InMotion PX Pro");
+            var test = await RunAsync<PxManValveTestActivity>("PxManTests.PxManValveTest.PxManValveTestActivity");
+            await test.OpenWasteValveAsync();
+            Assert.True(_sim.IsValveOpen(2));
+            Assert.True(test.ValveStatusWaste);
+            await test.CloseWasteValveAsync();
+            Assert.False(_sim.IsValveOpen(2));
+        }
+
+        [Fact]
+        public async Task PxPumpTestRunsAndStopsTheFillPump()
+        {
+            await ConnectAsync(InMotionModel.PXPro, "InMotion PX Pro");
+            var test = await RunAsync<PxPumps>("PxManTests.PxManPumpTest.PumpsTestManualActivity");
+            await test.StartFillPumpTestAsync();
+            Assert.True(_sim.IsChannelOn(128));
+            await test.StopFillPumpTestAsync();
+            Assert.False(_sim.IsChannelOn(128));
+        }
+
+        [Fact]
+        public async Task PxPressureTestBuildsAndHoldsThePressure()
+        {
+            await ConnectAsync(InMotionModel.PXPro, "InMotion PX Pro");
+            var service = ((InMotionServiceUsbConnection)_program.Core.Connection).GetInMotionService();
+            var logs = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "InMotionPxLogs_" + Guid.NewGuid().ToString("N"));
+            service.activatePXPressureLogFiles(logs);
+            var tolerances = service.getTolerances();
+            var hold = tolerances.pxFillPump_holdTime;
+            var delay = tolerances.pxFillPump_switchOff_Delay;
+            tolerances.pxFillPump_holdTime = 2;
+            tolerances.pxFillPump_switchOff_Delay = 0;
+            try
+            {
+                var test = await RunAsync<PressureLeakageTestsActivity>("PxManTests.PxPressureLeakageTests.PressureLeakageTestsActivity");
+                await test.StartStandardTestAsync();
+                Assert.Equal(PressureLeakageTestsState.ReadyState, test.ActPxManTestsState);
+                Assert.Equal(7, test.PressureLeakageTestResultItems.Count);
+                Assert.All(test.PressureLeakageTestResultItems, item => Assert.True(item.success, item.itemName));
+            }
+            finally
+            {
+                tolerances.pxFillPump_holdTime = hold;
+                tolerances.pxFillPump_switchOff_Delay = delay;
+                if (System.IO.Directory.Exists(logs))
+                    System.IO.Directory.Delete(logs, true);
+            }
+        }
+
+        [Fact]
+        public async Task HomeShowsTheInstrumentAndHidesTheMenusOfMissingBoards()
+        {
+            await ConnectAsync(InMotionModel.Pro, "InMotion Pro");
+            var home = Assert.IsType<Home>(_program.Executor.CurrentActivity);
+            Assert.Equal("B123456789", home.InstrumentInfo.serialNumber);
+            var hidden = _program.Core.Context.DeviceInfoExclusionList.GetDeviceInfoExclusionList();
+            Assert.Contains(LocalizationManager.Translate("InMotion:KfSpecificTestsManualTitle"), hidden);
+            Assert.DoesNotContain(LocalizationManager.Translate("InMotion:ArmRackAdjustmentTitle"), hidden);
+        }
+
+        [Fact]
+        public async Task DiagnosticsListTheComponentsOfTheInstrument()
+        {
+            await ConnectAsync(InMotionModel.Pro, "InMotion Pro");
+            var test = await RunAsync<DiagnosticsActivity>("Diagnostics.DiagnosticsActivity");
+            var arm = test.MainDeviceStatusList.Single(d => d.DeviceStatusStrings.Key == EInMotionErrorSource.eInMotionErrorSource_ArmA.GetDescription());
+            Assert.Equal(EInMotionComponentStatus.requiredDetected, arm.StatusValue);
+            Assert.DoesNotContain(test.MainDeviceStatusList, d => d.StatusValue == EInMotionComponentStatus.requiredMissing);
+            Assert.Equal(2, test.OptionalDeviceStatusList.Count(d => d.DeviceStatusStrings.Key.StartsWith("Stirrer")));
+        }
+
+        [Fact]
+        public async Task DeviceAndRackTypeAreWrittenToTheInstrument()
+        {
+            await ConnectAsync(InMotionModel.Pro, "InMotion Pro");
+            var test = await RunAsync<DeviceTypeRackTypeActivity>("Data.DeviceTypeRackType.DeviceTypeRackTypeActivity");
+            Assert.Equal(EModernTimes_DeviceType.Pro, test.SelectedDeviceType);
+            Assert.Equal(EModernTimes_RackType.eModernTimes_Rack_3_34_100mL, test.SelectedRackType);
+            test.SelectedDeviceType = EModernTimes_DeviceType.Max;
+            test.SelectedRackType = EModernTimes_RackType.eModernTimes_RackMax_2_24_250mL;
+            await test.Execute();
+            Assert.Equal(4u, _sim.DeviceType);
+            Assert.Equal(11u, _sim.RackType);
+            Assert.Equal(ExecutorResult.Passed, test.Result);
+        }
+
+        [Fact]
+        public async Task ServiceDatesAreWrittenToTheInstrument()
+        {
+            await ConnectAsync(InMotionModel.Pro, "InMotion Pro");
+            var test = await RunAsync<ServiceDateActivity>("Data.ServiceDate.ServiceDateActivity");
+            test.NextServiceDate = DateTime.Today.AddMonths(6);
+            await test.Finish();
+            Assert.Equal(DateTime.Today.AddMonths(6).ToString("dd.MM.yyyy"), _sim.NextServiceDate);
+            Assert.Equal(DateTime.Today.ToString("dd.MM.yyyy"), _sim.LastServiceDate);
+        }
+
+        [Fact]
+        public async Task PxStatisticsAreResetForTheTickedCounters()
+        {
+            await ConnectAsync(InMotionModel.PXPro, "InMotion PX Pro");
+            var connection = (InMotionServiceUsbConnection)_program.Core.Connection;
+            await connection.MoveTowerToPosition(EInMotionTowerPositionLARS.towerPos_Down, EInMotionTower.eInMotionTower_TowerA, CancellationToken.None);
+            var test = await RunAsync<ResetPxStatisticsActivity>("Data.ResetPxStatistics.ResetPxStatisticsActivity");
+            var lift = test.PxDeviceStatistics.Single(s => s.DeviceId == EInMotionErrorSource.eInMotionErrorSource_TowerA);
+            Assert.NotEqual("0", lift.OperatingCycles);
+            lift.Clear = true;
+            await test.ResetStatisticAsync();
+            Assert.Equal("0", test.PxDeviceStatistics.Single(s => s.DeviceId == EInMotionErrorSource.eInMotionErrorSource_TowerA).OperatingCycles);
+            Assert.Equal(ResetPxStatisticsState.ResetDoneState, test.ActResetPxStatisticsState);
+        }
+
+        [Fact]
+        public async Task VisualInspectionListsTheChecksOfTheModel()
+        {
+            await ConnectAsync(InMotionModel.KFPro, "InMotion KF Pro");
+            var test = await RunAsync<VisualInspectionActivity>("Checklist.VisualInspection.VisualInspectionActivity");
+            var ids = test.Checklist.Select(i => i.Identifier).ToList();
+            Assert.Contains("InspectOvenVialCompartment", ids);
+            Assert.DoesNotContain("InspectTitrationHead", ids);
+            Assert.DoesNotContain("InspectRinsingStation", ids);
+            foreach (var item in test.Checklist)
+                item.Options.First().IsChecked = true;
+            await test.Finish();
+            Assert.Equal(ExecutorResult.Passed, test.Result);
+        }
+
+        [Fact]
+        public async Task CleaningChecklistIsRecorded()
+        {
+            await ConnectAsync(InMotionModel.Pro, "InMotion Pro");
+            var test = await RunAsync<CleaningActivity>("Checklist.Cleaning.CleaningActivity");
+            foreach (var item in test.Checklist)
+                item.Options.First().IsChecked = true;
+            await test.Finish();
+            Assert.Equal(ChecklistActivityState.Finished, test.State);
+            Assert.Contains(typeof(CleaningActivity).FullName, _program.LastRecord);
+        }
+
+        [Theory]
+        [InlineData("Checklist.Preparation.PreparationActivity", "ApplicationSettings/Application/View1/ServiceDocument116")]
+        [InlineData("Checklist.Preparation.PmPreparationActivity", "ApplicationSettings/Application/View1/ServiceDocument115")]
+        public async Task PreparationNeedsTheRightsOfTheTechnician(string activity, string right)
+        {
+            await ConnectAsync(InMotionModel.Pro, "InMotion Pro");
+            var test = await RunAsync<PreparationActivity>(activity);
+            Assert.True(test.HasNoUserRights);
+            await _program.Executor.CancelAsync();
+            _program.User.Grant(ServiceTools.BalanceFunctions, right);
+            test = await RunAsync<PreparationActivity>(activity);
+            Assert.False(test.HasNoUserRights);
+            Assert.NotEmpty(test.Checklist);
+        }
+
+        [Theory]
+        [InlineData("Report.CreateReport.CreateReportActivity")]
+        [InlineData("Report.CreateReport.PmCreateReportActivity")]
+        public async Task CreateReportWritesTheInstrumentDataIntoTheReport(string activity)
+        {
+            await ConnectAsync(InMotionModel.Pro, "InMotion Pro");
+            _sim.LastServiceDate = "15.01.2024";
+            _sim.NextServiceDate = "31.01.2025";
+            _program.User.SignatureFile = "Signature.png";
+            var handler = _program.Resolve<ICustomerReportFileHandler>();
+            handler.CreateFile(TypeOfReport.FunctionalTestsReport);
+            var test = await RunAsync<CreateReportActivity>(activity);
+            test.Settings.Remarks = "Rack cleaned";
+            await test.ProceedAsync();
+            Assert.Equal(CreateRecordState.Created, test.State);
+            var report = System.IO.File.ReadAllText(System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "PelnoTro", "LARS III", "Export", "FunctionalTestsReport.xml"));
+            Assert.Contains("Rack cleaned", report);
+            Assert.Contains("15-01-2024", report);
+        }
+
+        [Fact]
+        public async Task SerialNumberIsWrittenToTheInstrument()
+        {
+            await ConnectAsync(InMotionModel.Pro, "InMotion Pro");
+            var activity = await RunAsync<SerialNumberActivity>("Data.SetSerialNumber.SerialNumberActivity");
+            Assert.Equal("B123456789", activity.CurrentSerialNumber);
+            activity.SerialNumber = "B987654321";
+            await activity.Execute();
+            await _program.WaitIdleAsync();
+            Assert.Equal("B987654321", _sim.SerialNumber);
+            Assert.Contains("B987654321", _program.LastRecord);
+        }
+    }
+}
