@@ -1,19 +1,10 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using PRIRONOR.Lars3.Balance.InclinationCorrection;
-using PRIRONOR.Lars3.Communication.Connection;
-using PRIRONOR.Lars3.Persistency.ImportExport;
-using PRIRONOR.Lars3.ServiceAndSetup;
-using PRIRONOR.Lars3.Service.AdjustmentReport;
-using PRIRONOR.Lars3.Core.Communication.Serial;
 using PRIRONOR.Lars3.Core;
 using PRIRONOR.Lars3.Sics;
 using PRIRONOR.Lars3.Sics.Balance;
-using PRIRONOR.Lars3.Balance.Operator;
 using PRIRONOR.Lars3.Balance.Weighing;
-using PRIRONOR.Lars3.Balance.Weighing.Settings;
-using PRIRONOR.Lars3.Balance.Communication;
 
 namespace PRIRONOR.Lars3.Balance.IndustryBalances
 {
@@ -22,7 +13,7 @@ namespace PRIRONOR.Lars3.Balance.IndustryBalances
     /// state handler is never called.
     /// </summary>
     public class BalanceModeManager
-        : ObservableObject, IBalanceModeManager
+        : ObservableObject, IBalanceModeManager, ISharedExtension
     {
         public async Task EnsureModeAsync(BalanceMode mode, Action<BalanceModeManagerState> stateHandler, CancellationToken cancellationToken)
         {

@@ -3,14 +3,8 @@ using System.Threading;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Balance.Home;
 using PRIRONOR.Lars3.Sics;
-using PRIRONOR.Lars3.Balance.Results;
-using PRIRONOR.Lars3.Command;
 using PRIRONOR.Lars3.Balance.Weighing;
 using PRIRONOR.Lars3.Sics.Balance;
-using PRIRONOR.Lars3.Balance.Weighing.Settings;
-using PRIRONOR.Lars3.Balance.Operator;
-using PRIRONOR.Lars3.Balance.Workflow;
-using PRIRONOR.Lars3.Balance.Balances;
 using PRIRONOR.Lars3.Activity;
 using PRIRONOR.Lars3.WorkflowBase.Workflow;
 

@@ -6,7 +6,6 @@ using PRIRONOR.Lars3.Balance.Weighing;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using PRIRONOR.Lars3.Balance.Weighing.SpecialWeights;
 
 namespace PRIRONOR.Lars3.Balance.IndustryBalances
 {
@@ -14,7 +13,7 @@ namespace PRIRONOR.Lars3.Balance.IndustryBalances
     /// Compact balance variant that reads unit and identity data through the SXI, I2, I4 and I14
     /// commands, with fallbacks where a command may not be supported.
     /// </summary>
-    public class IndustryBalance : CompactBalance
+    public class IndustryBalance : CompactBalance, ISharedExtension
     {
         readonly I14Reader _i14Reader;
         readonly ISicsClient _sicsClient;
@@ -79,7 +78,7 @@ namespace PRIRONOR.Lars3.Balance.IndustryBalances
 
             // Reached only when the command does not fail, in which case the unit defaults to
             // gram.
-            return Unit.gram;
+            return Unit.Gram;
         }
 
         public override async Task<IBalanceCondition> GetBalanceCondition(CancellationToken cancellationToken)

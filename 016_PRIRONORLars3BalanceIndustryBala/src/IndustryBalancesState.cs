@@ -1,7 +1,4 @@
 using PRIRONOR.Lars3.Balance.BaseClasses.TypeData;
-using PRIRONOR.Lars3.Balance.Weighing.SpecialWeights;
-using PRIRONOR.Lars3.Command;
-using PRIRONOR.Lars3.Persistency;
 using PRIRONOR.Lars3.Sics;
 using PRIRONOR.Lars3.Sics.Balance;
 using System.Threading;

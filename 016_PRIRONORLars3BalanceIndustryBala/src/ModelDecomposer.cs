@@ -1,13 +1,11 @@
 using System;
-using PRIRONOR.Lars3.Command;
 using PRIRONOR.Lars3.Sics;
 using PRIRONOR.Lars3.Sics.Balance;
 using PRIRONOR.Lars3.Balance.Weighing;
-using PRIRONOR.Lars3.Balance.Weighing.SpecialWeights;
 
 namespace PRIRONOR.Lars3.Balance.IndustryBalances
 {
-    public class ModelDecomposer : IBalanceModelDecomposer
+    public class ModelDecomposer : IBalanceModelDecomposer, ISharedExtension
     {
         /// <summary>
         /// Approved models are those whose name ends in /A, /M or /AC.

@@ -1,7 +1,6 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using PRIRONOR.Lars3.Command;
 using PRIRONOR.Lars3.Sics;
 using PRIRONOR.Lars3.Sics.Balance;
 using PRIRONOR.Lars3.Balance.Weighing;
@@ -69,7 +68,7 @@ namespace PRIRONOR.Lars3.Balance.IndustryBalances
 
             // Reached only when the command succeeds without failing; the result is an invalid,
             // empty gram sample.
-            return new WeightSample(null, LoadRange.Invalid, false, Unit.gram);
+            return new WeightSample(null, LoadRange.Invalid, false, Unit.Gram);
         }
     }
 }

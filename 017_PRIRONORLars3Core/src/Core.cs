@@ -557,14 +557,14 @@ namespace PRIRONOR.Lars3.Core
                                 throw;
                             }
 
+                            CoreState = CoreState.Connected;
+
                             // The default activity starts only on a first connect from
                             // Ready, not on a connect from Disconnected.
                             if (entryState == CoreState.Ready && _context.DefaultActivityInfo != null)
                             {
                                 await _executor.ActivateActivityAsync(_context.DefaultActivityInfo, ActivationFlags.StartSticky);
                             }
-
-                            CoreState = CoreState.Connected;
                         }
                     }
                 }

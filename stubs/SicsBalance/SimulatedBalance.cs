@@ -199,6 +199,8 @@ namespace SicsBalance
                     return Reply(WeightLine("S", NextReadingStable()));
                 case "SIU":
                     return Reply(WeightLine("SIU", NextReadingStable()));
+                case "SXI":
+                    return Reply(WeightRecord(NextReadingStable()));
                 case "Z":
                     return Zero();
                 case "T":
@@ -222,6 +224,8 @@ namespace SicsBalance
                     return ListReply("I85", _serviceRecords);
                 case "C3":
                     return InternalAdjustment();
+                case "XP0603":
+                    return StandardAdjustment(args);
                 case "M12":
                     return Reply("M12 A");
                 case "PWR":
@@ -384,6 +388,22 @@ namespace SicsBalance
             return code + (stable ? " S " : " D ") + Format(net).PadLeft(10) + " g";
         }
 
+        /// <summary>
+        /// The SXI data record of the industry balances: the status, then gross, net and tare,
+        /// each as a label (G, N, T), its value and its unit, e.g. "SX S G 12.5000 g N 12.0000 g T 0.5000 g".
+        /// </summary>
+        private string WeightRecord(bool stable)
+        {
+            var gross = RawGross - _zeroPoint;
+            if (RawGross > Settings.Capacity * 1.01m)
+            {
+                return SicsLine.Format("SX", "+");
+            }
+
+            var net = Math.Round(gross - _tare, Settings.Decimals);
+            return "SX " + (stable ? "S" : "D") + " G " + Format(gross) + " g N " + Format(net) + " g T " + Format(_tare) + " g";
+        }
+
         private SicsReply Zero()
         {
             var raw = RawGross;
@@ -456,6 +476,35 @@ namespace SicsBalance
             _weightMovements += 2;
             _userAdjustments.Add(AdjustmentRecord(5, 1, 0, reference, deviation));
             return Reply("C3 B", "C3 A");
+        }
+
+        /// <summary>
+        /// XP0603 with the reference weight in gram: the operator takes the pan empty (zero), puts
+        /// the reference weight on, and the sensitivity is corrected to it. Each step is reported
+        /// as "XP0603 B step value": 0 zero set, 1 weight applied, 3 load signal read (the reading
+        /// before the correction), 4 adjusted (the deviation corrected).
+        /// </summary>
+        private SicsReply StandardAdjustment(List<string> args)
+        {
+            decimal reference;
+            if (args.Count != 1 || !decimal.TryParse(args[0], NumberStyles.Number, Invariant, out reference)
+                || reference <= 0 || reference > Settings.Capacity)
+            {
+                return Reply("XP0603 L");
+            }
+
+            _zeroPoint = RawGross;
+            _tare = 0;
+            var measured = Math.Round(reference * (1 + _sensitivityErrorPpm / 1000000m), Settings.Decimals);
+            var deviation = measured - reference;
+            _sensitivityErrorPpm = 0;
+            _weightMovements += 2;
+            return Reply(
+                SicsLine.Format("XP0603", "B", new[] { "0", Format(0m) }),
+                SicsLine.Format("XP0603", "B", new[] { "1", Format(reference) }),
+                SicsLine.Format("XP0603", "B", new[] { "3", Format(measured) }),
+                SicsLine.Format("XP0603", "B", new[] { "4", Format(deviation) }),
+                "XP0603 A");
         }
 
         private string[] AdjustmentRecord(int group, int type, int trigger, decimal referenceGram, decimal deviation)

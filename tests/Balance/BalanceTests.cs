@@ -3,7 +3,16 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Balance;
+using PRIRONOR.Lars3.Balance.Adjustment.Standard;
+using PRIRONOR.Lars3.Balance.Adjustment.Standard.StandardAdjustment;
+using PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity;
+using PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity.Test;
+using PRIRONOR.Lars3.Balance.BaseClasses.Repeatability;
+using PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.Internal;
+using PRIRONOR.Lars3.Balance.Home;
 using PRIRONOR.Lars3.Balance.Inspection;
+using PRIRONOR.Lars3.Balance.Weighing;
+using PRIRONOR.Lars3.DSM.Arm.V1;
 using PRIRONOR.Lars3.Sics;
 using PRIRONOR.Lars3.Tests.Harness;
 using SicsBalance;
@@ -23,10 +32,17 @@ namespace PRIRONOR.Lars3.Tests.Balance
 
         public async Task InitializeAsync()
         {
-            _balance = new SimulatedBalance(new SimulatedBalanceSettings());
+            _balance = new SimulatedBalance(new SimulatedBalanceSettings { SensitivityErrorPpm = 25m });
             _server = new SicsBalanceServer(_balance);
             _server.Start();
-            _h.AddDevice(_balance.Settings.Model, _balance.Settings.SerialNumber, "Balance");
+            var device = _h.AddDevice(_balance.Settings.Model, _balance.Settings.SerialNumber, "Balance");
+            device.WeighingData = new DeviceConfigurationWeighing { Capacity1 = 220m, D1 = 0.0001m, UnitOfMeasure = "g" };
+            _h.Dsm.AddModelWeighingConfiguration(device.ModelName, "", new ConfigurationWeighing
+            {
+                Eccentricity = new ConfigurationEccentricity { ReferenceWeight = 100m, Tolerance = 0.0003m },
+                Repeatability = new ConfigurationRepeatability { ReferenceWeight = 100m, Tolerance = 0.0002m, Points = 3 },
+                Sensitivity = new ConfigurationSensitivity { ReferenceWeight = 100m, Tolerance = 0.0005m, WeightClass = "E2" }
+            });
             await _h.StartAsync();
         }
 
@@ -80,6 +96,120 @@ namespace PRIRONOR.Lars3.Tests.Balance
             Assert.Equal(DateTime.Today, await maintenance.GetLastServiceDate(default));
             Assert.Equal(next, await maintenance.GetNextServiceDate(default));
             Assert.Contains(next.ToShortDateString(), _h.LastRecord);
+        }
+
+        private static async Task WaitForAsync(Func<bool> condition, string what, int seconds = 15)
+        {
+            var end = DateTime.UtcNow.AddSeconds(seconds);
+            while (!condition())
+            {
+                if (DateTime.UtcNow > end) throw new TimeoutException(what);
+                await Task.Delay(20);
+            }
+        }
+
+        [Fact]
+        public async Task EccentricityTestWeighsTheFivePositionsAndReportsTheLargestDeviation()
+        {
+            await ConnectAsync();
+            var test = (EccentricityBaseTestActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity.Test.EccentricityBaseTestActivity");
+            var run = test.StartAsync();
+            test.ConfirmSettings();
+            await WaitForAsync(() => test.State == EccentricityState.AwaitingPanEmptyConfirmation, "empty pan");
+            test.ConfirmEmptyPan();
+            // Centre, left front, left rear, right rear, right front, centre.
+            foreach (var load in new[] { 100.0000m, 100.0002m, 99.9996m, 100.0001m, 100.0003m, 100.0000m })
+            {
+                await WaitForAsync(() => test.State.ToString().StartsWith("AwaitingLoad") && !test.State.ToString().Contains("Stability"), "load " + load);
+                _balance.Load = load;
+                await WaitForAsync(() => test.State.ToString().StartsWith("AwaitingWeightTakeover"), "takeover " + load);
+                test.TakeWeight();
+                await WaitForAsync(() => test.State.ToString().StartsWith("AwaitingUnload") || test.State == EccentricityState.ReadyToFinish, "taken " + load);
+                _balance.Load = 0m;
+            }
+
+            Assert.Equal(0.0004m, test.EccentricityTestResult.EccentricityDeviation.Gram);
+            Assert.Equal(ExecutorResult.Failed, test.Result);
+            test.Finish();
+            await run;
+            Assert.Contains("0.0004", _h.LastRecord);
+        }
+
+        [Fact]
+        public async Task InternalRepeatabilityTestLoadsTheBuiltInWeightThreeTimes()
+        {
+            await ConnectAsync();
+            var test = (InternalRepeatabilityBaseTestActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.Internal.InternalRepeatabilityBaseTestActivity");
+            // Its activation reads the built-in weights after the executor is idle.
+            await WaitForAsync(() => test.State == RepeatabilityState.AwaitingSettingsConfirmation, "activated");
+            await Task.Delay(100);
+            var run = test.StartAsync();
+            test.ConfirmSettings();
+            await WaitForAsync(() => test.State == RepeatabilityState.AwaitingPanEmptyConfirmation, "empty pan");
+            test.ConfirmPanEmpty();
+            await WaitForAsync(() => test.State == RepeatabilityState.ReadyToFinish, "series", 60);
+
+            Assert.Equal(3, test.RepeatTestResult.NumberOfTestMeasurementsFinished);
+            Assert.Equal(0m, test.RepeatTestResult.StandardDeviation.Gram);
+            Assert.Equal(ExecutorResult.Passed, test.Result);
+            Assert.Contains(_balance.ReceivedCommands, c => c.StartsWith("XP0328 ") && c != "XP0328 0");
+            test.Finish();
+            await run;
+            Assert.Contains("InternalRepeatabilityBaseTestActivity", _h.LastRecord);
+        }
+
+        [Fact]
+        public async Task StandardAdjustmentInServiceModeCorrectsTheSensitivityToTheReferenceWeight()
+        {
+            await ConnectAsync();
+            var weights = _h.Resolve<IWeightProvider>();
+            _balance.Load = 100m;
+            await WaitForAsync(() => weights.GetCurrentWeight(default).Result.IsStable, "stable");
+            Assert.Equal(100.0025m, (await weights.GetCurrentWeight(default)).Reading.Gram);
+            _balance.Load = 0m;
+
+            var adjustment = (StandardAdjustmentActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.Adjustment.Standard.StandardAdjustment.StandardAdjustmentActivity");
+            var run = adjustment.StartAsync();
+            await WaitForAsync(() => adjustment.State == StandardAdjustmentState.ReadyToFinish, "adjusted", 30);
+
+            Assert.Equal(ExecutorResult.Passed, adjustment.Result);
+            Assert.Equal(1, _balance.Mode);
+            Assert.Contains("XP0603 100", _balance.ReceivedCommands);
+            _balance.Load = 100m;
+            await WaitForAsync(() => weights.GetCurrentWeight(default).Result.IsStable, "stable");
+            Assert.Equal(100m, (await weights.GetCurrentWeight(default)).Reading.Gram);
+            adjustment.Finish();
+            await run;
+            Assert.Contains("StandardAdjustmentActivity", _h.LastRecord);
+        }
+
+        [Fact]
+        public async Task HomeActivityReadsTheBalanceStateAndRecordsTheConnect()
+        {
+            await ConnectAsync();
+            var home = Assert.IsType<HomeActivity>(_h.Executor.CurrentActivity);
+            await WaitForAsync(() => home.IsUpdated, "updated");
+
+            Assert.Equal(BalanceMode.NormalMode, home.BalanceState.BalanceMode);
+            Assert.Equal("XPR205", home.BalanceState.ModelDesignation);
+            Assert.True(home.BalanceState.ModelDesignationIsOk);
+            Assert.True(home.BalanceState.SerialNumberIsOk);
+            Assert.Contains(_balance.Settings.SerialNumber + " (Status Pass)", _h.LastRecord);
+        }
+
+        [Fact]
+        public async Task ClearCounterActivityResetsTheMarkedCounterInTheBalance()
+        {
+            await ConnectAsync();
+            var activity = (ClearCounterActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.Inspection.ClearCounterActivity");
+            var keyPresses = activity.Counters.Single(c => c.Value == "1234");
+            keyPresses.Clear = true;
+
+            await activity.Download();
+
+            Assert.Equal(ClearCounterState.ReadyToFinish, activity.State);
+            Assert.Equal("0", activity.Counters.Single(c => c.Name == keyPresses.Name).Value);
+            Assert.Contains("ClearCounterActivity", _h.LastRecord);
         }
     }
 }

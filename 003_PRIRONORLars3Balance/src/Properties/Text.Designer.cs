@@ -129,6 +129,10 @@ namespace PRIRONOR.Lars3.Balance.Properties {
             get { return ResourceManager.GetString("ArgumentExceptionMaxDecimals", resourceCulture); }
         }
 
+        public static string ArgumentExceptionMinCharacters {
+            get { return ResourceManager.GetString("ArgumentExceptionMinCharacters", resourceCulture); }
+        }
+
         public static string ArgumentExceptionNextServiceDateNotBeforeLastServiceDate {
             get { return ResourceManager.GetString("ArgumentExceptionNextServiceDateNotBeforeLastServiceDate", resourceCulture); }
         }
@@ -1149,6 +1153,10 @@ namespace PRIRONOR.Lars3.Balance.Properties {
             get { return ResourceManager.GetString("PerformTasksStepByStep", resourceCulture); }
         }
 
+        public static string PerformTheMotorTest {
+            get { return ResourceManager.GetString("PerformTheMotorTest", resourceCulture); }
+        }
+
         public static string PlacePreloadWeightMakeSureCloseToZero {
             get { return ResourceManager.GetString("PlacePreloadWeightMakeSureCloseToZero", resourceCulture); }
         }
@@ -1647,6 +1655,10 @@ namespace PRIRONOR.Lars3.Balance.Properties {
 
         public static string Testload {
             get { return ResourceManager.GetString("Testload", resourceCulture); }
+        }
+
+        public static string TestsMenuGroup {
+            get { return ResourceManager.GetString("TestsMenuGroup", resourceCulture); }
         }
 
         public static string TheCellParametersHaveBeenSavedWithWarnings {

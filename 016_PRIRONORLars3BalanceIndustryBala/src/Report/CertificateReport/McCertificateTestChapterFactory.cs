@@ -1,7 +1,4 @@
 using PRIRONOR.Lars3.Balance.BaseClasses.Workflow;
-using PRIRONOR.Lars3.Balance.Report.CertificateReport;
-using PRIRONOR.Lars3.Balance.Workflow;
-using PRIRONOR.Lars3.ExecutorBase.Executor;
 using PRIRONOR.Lars3.Workflow;
 using PRIRONOR.Lars3.WorkflowBase;
 using PRIRONOR.Lars3.WorkflowBase.Report.CertificateReport;
