@@ -10,7 +10,7 @@ namespace PRIRONOR.Lars3.Balance.DaVinci
     /// <summary>
     /// A class that adjusts absolute position between upper and lower height stops.
     /// </summary>
-    public class HeightStopAdjustment : Adjustment.HeightStop.IHeightStopAdjustment, ISharedExtension
+    public class HeightStopAdjustment : Balance.Adjustment.HeightStop.IHeightStopAdjustment, ISharedExtension
     {
         private const int StabilizationTime = 500;
 

@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Threading;
 using System.Threading.Tasks;
-using PRIRONOR.Calralio.Sics;
-using PRIRONOR.Calralio.Balance.DaVinci.Properties;
+using PRIRONOR.Lars3.Sics;
+using PRIRONOR.Lars3.Balance.DaVinci.Properties;
 
-namespace PRIRONOR.Calralio.Balance.DaVinci.Quantos
+namespace PRIRONOR.Lars3.Balance.DaVinci.Quantos
 {
     public class MotorDevicesCtrl : ObservableObject
     {

@@ -1,8 +1,8 @@
-using PRIRONOR.Calralio.Balance.DaVinci.Properties;
-using PRIRONOR.Calralio.Balance.Properties;
-using PRIRONOR.Calralio.Record;
-using PRIRONOR.Calralio.Sics;
-using PRIRONOR.Calralio.Sics.Balance;
+using PRIRONOR.Lars3.Balance.DaVinci.Properties;
+using PRIRONOR.Lars3.Balance.Properties;
+using PRIRONOR.Lars3.Record;
+using PRIRONOR.Lars3.Sics;
+using PRIRONOR.Lars3.Sics.Balance;
 using Prism;
 using Prism.Commands;
 using Prism.Events;
@@ -12,7 +12,7 @@ using System.Threading;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 
-namespace PRIRONOR.Calralio.Balance.DaVinci.Quantos
+namespace PRIRONOR.Lars3.Balance.DaVinci.Quantos
 {
     /// <summary>
     /// Reads the serial numbers of the dosing unit and, if one is present, the sample changer, then
@@ -129,7 +129,7 @@ namespace PRIRONOR.Calralio.Balance.DaVinci.Quantos
                         await _i14Reader.ForceGetParameterAsync(_sicsClient, CancellationTokenSource.Token);
                         ActQuantosSetSerialNumberState = QuantosSetSerialNumberState.FinishedState;
                         CreateRecord();
-                        Result = ExecutorResult.Finished;
+                        Result = ExecutorResult.Passed;
                         RaiseCompleted();
                     }
                     catch (Exception)

@@ -1,11 +1,11 @@
-using PRIRONOR.Calralio.Balance.DaVinci.Properties;
-using PRIRONOR.Calralio.Balance.Properties;
-using PRIRONOR.Calralio.Logging;
-using PRIRONOR.Calralio.Style.Controls;
+using PRIRONOR.Lars3.Balance.DaVinci.Properties;
+using PRIRONOR.Lars3.Balance.Properties;
+using PRIRONOR.Lars3.Logging;
+using PRIRONOR.Lars3.Style.Controls;
 using Prism.Commands;
 using System;
 
-namespace PRIRONOR.Calralio.Balance.DaVinci.Quantos
+namespace PRIRONOR.Lars3.Balance.DaVinci.Quantos
 {
     public partial class QuantosSerialNumberActivityView : Style.Controls.ActivityView
     {
@@ -95,7 +95,7 @@ namespace PRIRONOR.Calralio.Balance.DaVinci.Quantos
 
         private static readonly ILogger Logger = new Logger();
 
-        public string ProceedLabel => PRIRONOR.Calralio.Properties.Text.Finish;
+        public string ProceedLabel => PRIRONOR.Lars3.Properties.Text.Finish;
 
         /// <summary>
         /// Any property change on the activity refreshes every derived binding. A state change

@@ -1,11 +1,11 @@
-using PRIRONOR.Calralio.Sics;
+using PRIRONOR.Lars3.Sics;
 using System;
 using System.Globalization;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 
-namespace PRIRONOR.Calralio.Balance.DaVinci.Quantos
+namespace PRIRONOR.Lars3.Balance.DaVinci.Quantos
 {
     /// <summary>
     /// Reads parameters from a dosing head's tag through XM0057. State changes are published

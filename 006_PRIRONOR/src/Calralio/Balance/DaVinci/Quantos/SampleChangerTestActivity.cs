@@ -1,15 +1,15 @@
-using PRIRONOR.Calralio.Activity.Checklist;
-using PRIRONOR.Calralio.Balance.DaVinci.Properties;
-using PRIRONOR.Calralio.Balance.Properties;
-using PRIRONOR.Calralio.Record;
-using PRIRONOR.Calralio.Sics;
+using PRIRONOR.Lars3.Activity.Checklist;
+using PRIRONOR.Lars3.Balance.DaVinci.Properties;
+using PRIRONOR.Lars3.Balance.Properties;
+using PRIRONOR.Lars3.Record;
+using PRIRONOR.Lars3.Sics;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 
-namespace PRIRONOR.Calralio.Balance.DaVinci.Quantos
+namespace PRIRONOR.Lars3.Balance.DaVinci.Quantos
 {
     /// <summary>
     /// A one-item checklist whose answer is set automatically from the motor test outcome and its
@@ -29,7 +29,7 @@ namespace PRIRONOR.Calralio.Balance.DaVinci.Quantos
 
         public SampleChangerTestActivity(
             IRecordService recordService, IModularBalance modularBalance, ISicsClient sicsClient, ICore core, DaVinciBalanceState daVinciBalanceState) 
-            : base(ChecklistActivityState.Ready, recordService)
+            : base(ChecklistActivityState.Started, recordService)
         {
             _sicsClient = sicsClient;
             _core = core;
@@ -46,9 +46,9 @@ namespace PRIRONOR.Calralio.Balance.DaVinci.Quantos
         {
             return new IChecklistItemOption[]
             {
-                new ChecklistItemOption { Name = Text.ChecklistResultPass, RelatedResult = ExecutorResult.Finished },
+                new ChecklistItemOption { Name = Text.ChecklistResultPass, RelatedResult = ExecutorResult.Passed },
                 new ChecklistItemOption { Name = Text.ChecklistResultFail, RelatedResult = ExecutorResult.Failed },
-                new ChecklistItemOption { Name = Text.NA, RelatedResult = ExecutorResult.None }
+                new ChecklistItemOption { Name = Text.NA, RelatedResult = ExecutorResult.NotAvailable }
             };
         }
 
@@ -108,7 +108,7 @@ namespace PRIRONOR.Calralio.Balance.DaVinci.Quantos
                     _elapsedMovingTime = value;
                     if (MovingState == MovingState.TestOkay && ElapsedMovingTime <= 18)
                     {
-                        SetResult(ExecutorResult.Finished);
+                        SetResult(ExecutorResult.Passed);
                     }
 
                     if (MovingState == MovingState.TestError ||
@@ -246,7 +246,7 @@ namespace PRIRONOR.Calralio.Balance.DaVinci.Quantos
             ResetCheckList();
             MotorTestIsStarted = false;
             await MoveLiftToHomePos();
-            await _motorDevicesCtrl.FetchVial();
+            await _motorDevicesCtrl.FetchVial(0);
             MotorTestIsStarted = true;
             await _motorDevicesCtrl.MotorTest();
         }
@@ -303,7 +303,7 @@ namespace PRIRONOR.Calralio.Balance.DaVinci.Quantos
 
         protected override async Task OnActivateAsync(CancellationToken cancellationToken)
         {
-            if (_core.CoreState != CoreState.Idle)
+            if (_core.CoreState != CoreState.Connected)
             {
                 throw new ConnectionRequiredException();
             }
@@ -346,7 +346,7 @@ namespace PRIRONOR.Calralio.Balance.DaVinci.Quantos
         /// </summary>
         protected override async Task OnCancelAsync()
         {
-            Result = ExecutorResult.Aborted;
+            Result = ExecutorResult.Canceled;
             if (_motorDevicesCtrl is not null)
             {
                 _motorDevicesCtrl.MotorStateChanged -= OnMotorStateChanged;
@@ -363,7 +363,7 @@ namespace PRIRONOR.Calralio.Balance.DaVinci.Quantos
         {
             // The state is Cancelling while the devices move home, then Finishing before the base
             // finish.
-            State = ChecklistActivityState.Cancelling;
+            State = ChecklistActivityState.Finishing;
             await _motorDevicesCtrl.MoveAllDevicesToHome();
             _motorDevicesCtrl.MotorStateChanged -= OnMotorStateChanged;
             _motorDevicesCtrl = null;

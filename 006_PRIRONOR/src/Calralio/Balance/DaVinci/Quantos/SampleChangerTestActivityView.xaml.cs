@@ -1,9 +1,9 @@
-using PRIRONOR.Calralio.Balance.DaVinci.Properties;
-using PRIRONOR.Calralio.Style.Controls;
+using PRIRONOR.Lars3.Balance.DaVinci.Properties;
+using PRIRONOR.Lars3.Style.Controls;
 using System.Windows;
 using System.Windows.Controls;
 
-namespace PRIRONOR.Calralio.Balance.DaVinci.Quantos
+namespace PRIRONOR.Lars3.Balance.DaVinci.Quantos
 {
     public partial class SampleChangerTestActivityView : Style.Controls.ActivityView
     {

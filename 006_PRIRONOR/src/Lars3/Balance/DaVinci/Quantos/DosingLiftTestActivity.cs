@@ -44,7 +44,7 @@ namespace PRIRONOR.Lars3.Balance.DaVinci.Quantos
             new ChecklistItemOption()
             {
                 Name = Text.NA,
-                RelatedResult = ExecutorResult.Aborted
+                RelatedResult = ExecutorResult.Canceled
             }
         };
 
@@ -86,7 +86,7 @@ namespace PRIRONOR.Lars3.Balance.DaVinci.Quantos
 
         public override string Name => DaVinciText.DosingLiftTest;
 
-        public DosingLiftTestActivity(IRecordService recordService,IModularBalance modularBalance, ISicsClient sicsClient, ICore core) : base(ChecklistActivityState.Active, recordService)
+        public DosingLiftTestActivity(IRecordService recordService,IModularBalance modularBalance, ISicsClient sicsClient, ICore core) : base(ChecklistActivityState.Started, recordService)
         {
             _core = core;
             _sicsClient = sicsClient;
@@ -165,7 +165,7 @@ namespace PRIRONOR.Lars3.Balance.DaVinci.Quantos
         /// </summary>
         protected override async Task OnCancelAsync()
         {
-            Result = ExecutorResult.Cancelled;
+            Result = ExecutorResult.Canceled;
 
             // The old controller is detached and replaced before homing, so its state events no
             // longer reach this activity.

@@ -80,9 +80,7 @@ namespace PRIRONOR.Lars3.Balance.DaVinci.Quantos
                 StandStill = true;
                 switch (_activity.State)
                 {
-                    case ChecklistActivityState.StandingBy:
-                    case ChecklistActivityState.RoomTemperatureNotOk:
-                    case ChecklistActivityState.Paused:
+                    case ChecklistActivityState.Started:
                         // Order matters: the moving-state checks run before the device message
                         // fallback, so a pending device message is only shown once no moving state
                         // matches.
@@ -127,7 +125,7 @@ namespace PRIRONOR.Lars3.Balance.DaVinci.Quantos
                             : new Instruction(DaVinciText.PerformTheSampleChangerTest,
                                 DaVinciText.ConfirmResultAndClickFinishToEndTheTask);
 
-                    case ChecklistActivityState.FinishingTask:
+                    case ChecklistActivityState.ReadyToFinish:
                         StandStill = false;
                         return new Instruction(DaVinciText.Finishing, Text.PleaseWait);
                     // Any checklist state not listed here makes the getter throw, so new states

@@ -112,7 +112,7 @@ namespace PRIRONOR.Lars3.Balance.DaVinci.Quantos
 
         protected override async Task OnCancelAsync()
         {
-            Result = ExecutorResult.Cancelled;
+            Result = ExecutorResult.Canceled;
             _motorDevicesCtrl.MotorStateChanged -= OnMotorStateChanged;
             // Cancelling replaces the controller with a fresh, unsubscribed one before homing, so
             // no state change from the homing move reaches this activity.

@@ -1,13 +1,10 @@
 using System.Collections.Generic;
-using PRIRONOR.Calralio.Activity.Checklist;
-using PRIRONOR.Calralio.Balance.Properties;
-using PRIRONOR.Calralio.CoImaging;
-using PRIRONOR.Calralio.ExecutorCoding;
-using PRIRONOR.Calralio.Qualifying.Checklist;
-using PRIRONOR.Calralio.Record;
-using PRIRONOR.Calralio.WorkflowBase.Checklist;
+using PRIRONOR.Lars3.Activity.Checklist;
+using PRIRONOR.Lars3.Balance.Properties;
+using PRIRONOR.Lars3.Record;
+using PRIRONOR.Lars3.WorkflowBase.Checklist;
 
-namespace PRIRONOR.Calralio.Balance.DropLet.Checklist
+namespace PRIRONOR.Lars3.Balance.DropLet.Checklist
 {
     /// <summary>
     /// The CleaningActivity class.
@@ -26,7 +23,7 @@ namespace PRIRONOR.Calralio.Balance.DropLet.Checklist
         /// <param name="recordService">The record service.</param>
         /// <param name="customerReportFileHandler">The customer report file handler.</param>
         public CleaningActivity(IRecordService recordService, ICustomerReportFileHandler customerReportFileHandler)
-            : base(ChecklistActivityState.Executing, recordService, customerReportFileHandler, nameof(CleaningActivity), Text.Cleaning, Text.Task, Text.Status)
+            : base(ChecklistActivityState.Started, recordService, customerReportFileHandler, nameof(CleaningActivity), Text.Cleaning, Text.Task, Text.Status)
         {
         }
 
@@ -47,8 +44,8 @@ namespace PRIRONOR.Calralio.Balance.DropLet.Checklist
         public override IEnumerable<IChecklistItemOption> ChecklistOptions => CreateOptions();
 
         /// <summary>
-        /// Cleaning offers only two answers: done maps to Pass and not applicable maps to
-        /// NotApplicable. There is no Fail option. Each call builds new option objects, so no two
+        /// Cleaning offers only two answers: done maps to Passed and not applicable maps to
+        /// NotAvailable. There is no Failed option. Each call builds new option objects, so no two
         /// items share an option instance.
         /// </summary>
         private static IChecklistItemOption[] CreateOptions()
@@ -60,12 +57,12 @@ namespace PRIRONOR.Calralio.Balance.DropLet.Checklist
                                    // This option is named by a resource key string, while the
                                    // other activities use Text properties.
                                    Name = "Balance:ChecklistResultDone",
-                                   RelatedResult = ExecutorResult.Pass
+                                   RelatedResult = ExecutorResult.Passed
                                },
                            new ChecklistItemOption()
                                {
                                    Name = "Balance:NA",
-                                   RelatedResult = ExecutorResult.NotApplicable
+                                   RelatedResult = ExecutorResult.NotAvailable
                                }
                        };
         }

@@ -1,13 +1,13 @@
-using PRIRONOR.Calralio.Activity.Checklist;
-using PRIRONOR.Calralio.Balance.Checklist.Cleaning;
+using PRIRONOR.Lars3.Activity.Checklist;
+using PRIRONOR.Lars3.Balance.Checklist.Cleaning;
 
-namespace PRIRONOR.Calralio.Balance.DropLet.Checklist
+namespace PRIRONOR.Lars3.Balance.DropLet.Checklist
 {
     /// <summary>
     /// A class presenting the CleaningActivity in a visual way inside of the Workflow view
     /// </summary>
-    /// <seealso cref="PRIRONOR.Calralio.Balance.Checklist.Cleaning.CleaningActivityViewModel" />
-    public class CleaningActivityViewModel : PRIRONOR.Calralio.Balance.Checklist.Cleaning.CleaningActivityViewModel
+    /// <seealso cref="PRIRONOR.Lars3.Balance.Checklist.Cleaning.CleaningActivityViewModel" />
+    public class CleaningActivityViewModel : PRIRONOR.Lars3.Balance.Checklist.Cleaning.CleaningActivityViewModel
     {
         /// <summary>
         /// Initializes a new instance of the <see cref="CleaningActivityViewModel" /> class.

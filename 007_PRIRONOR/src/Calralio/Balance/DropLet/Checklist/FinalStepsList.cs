@@ -1,8 +1,8 @@
 using System.Collections.Generic;
-using PRIRONOR.Calralio.Activity.Checklist;
-using PRIRONOR.Calralio.Balance.Checklist.FinalSteps;
+using PRIRONOR.Lars3.Activity.Checklist;
+using PRIRONOR.Lars3.Balance.Checklist.FinalSteps;
 
-namespace PRIRONOR.Calralio.Balance.DropLet.Checklist
+namespace PRIRONOR.Lars3.Balance.DropLet.Checklist
 {
     /// <summary>
     /// Final handover steps, exposed through IFinalStepsList so the shared workflow can pick up

@@ -1,12 +1,10 @@
 using System.Collections.Generic;
-using PRIRONOR.Calralio.Activity.Checklist;
-using PRIRONOR.Calralio.Balance.Properties;
-using PRIRONOR.Calralio.CoImaging;
-using PRIRONOR.Calralio.ExecutorCoding;
-using PRIRONOR.Calralio.Record;
-using PRIRONOR.Calralio.WorkflowBase.Checklist;
+using PRIRONOR.Lars3.Activity.Checklist;
+using PRIRONOR.Lars3.Balance.Properties;
+using PRIRONOR.Lars3.Record;
+using PRIRONOR.Lars3.WorkflowBase.Checklist;
 
-namespace PRIRONOR.Calralio.Balance.DropLet.Checklist
+namespace PRIRONOR.Lars3.Balance.DropLet.Checklist
 {
     /// <summary>
     /// The FunctionCheckActivity class.
@@ -24,7 +22,7 @@ namespace PRIRONOR.Calralio.Balance.DropLet.Checklist
         /// <param name="recordService">The record service.</param>
         /// <param name="customerReportFileHandler">The customer report file handler.</param>
         public FunctionCheckActivity(IRecordService recordService, ICustomerReportFileHandler customerReportFileHandler)
-            : base(ChecklistActivityState.Executing, recordService, customerReportFileHandler, nameof(FunctionCheckActivity), Text.FunctionCheckTitle, Text.Task, Text.Result)
+            : base(ChecklistActivityState.Started, recordService, customerReportFileHandler, nameof(FunctionCheckActivity), Text.FunctionCheckTitle, Text.Task, Text.Result)
         {
         }
 
@@ -45,7 +43,7 @@ namespace PRIRONOR.Calralio.Balance.DropLet.Checklist
         public override IEnumerable<IChecklistItemOption> ChecklistOptions => CreateOptions();
 
         /// <summary>
-        /// Function check items can be answered Pass, Fail or NotApplicable. A new array is built
+        /// Function check items can be answered Passed, Failed or NotAvailable. A new array is built
         /// on every call so items never share option instances.
         /// </summary>
         private static IChecklistItemOption[] CreateOptions()
@@ -56,17 +54,17 @@ namespace PRIRONOR.Calralio.Balance.DropLet.Checklist
                 {
                     // Display names come from Text, so they follow the localized resources.
                     Name = Text.ChecklistResultPass,
-                    RelatedResult = ExecutorResult.Pass
+                    RelatedResult = ExecutorResult.Passed
                 },
                 new ChecklistItemOption()
                 {
                     Name = Text.ChecklistResultFail,
-                    RelatedResult = ExecutorResult.Fail
+                    RelatedResult = ExecutorResult.Failed
                 },
                 new ChecklistItemOption()
                 {
                     Name = Text.NA,
-                    RelatedResult = ExecutorResult.NotApplicable
+                    RelatedResult = ExecutorResult.NotAvailable
                 }
             };
         }

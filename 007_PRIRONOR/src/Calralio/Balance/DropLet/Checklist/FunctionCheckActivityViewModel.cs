@@ -1,10 +1,10 @@
 using System;
-using PRIRONOR.Calralio.Activity.Checklist;
-using PRIRONOR.Calralio.Balance.Properties;
-using PRIRONOR.Calralio.Style.Controls;
+using PRIRONOR.Lars3.Activity.Checklist;
+using PRIRONOR.Lars3.Balance.Properties;
+using PRIRONOR.Lars3.Style.Controls;
 using Prism.Commands;
 
-namespace PRIRONOR.Calralio.Balance.DropLet.Checklist
+namespace PRIRONOR.Lars3.Balance.DropLet.Checklist
 {
     /// <summary>
     /// The FunctionCheckActivityViewModel class.
@@ -47,10 +47,10 @@ namespace PRIRONOR.Calralio.Balance.DropLet.Checklist
                 // when State changes.
                 switch (_activity.State)
                 {
-                    case ChecklistActivityState.Executing:
+                    case ChecklistActivityState.Started:
                         return new Instruction(Text.FunctionalCheckInstruction);
-                    case ChecklistActivityState.Unchecked:
-                    case ChecklistActivityState.Done:
+                    case ChecklistActivityState.ReadyToFinish:
+                    case ChecklistActivityState.Finished:
                         return new Instruction(Text.FinishInstruction);
                     default:
                         // Any state not listed here throws, so a new ChecklistActivityState value

@@ -1,13 +1,10 @@
 using System.Collections.Generic;
-using PRIRONOR.Calralio.Activity.Checklist;
-using PRIRONOR.Calralio.Balance.Properties;
-using PRIRONOR.Calralio.CoImaging;
-using PRIRONOR.Calralio.ExecutorCoding;
-using PRIRONOR.Calralio.Qualifying.Checklist;
-using PRIRONOR.Calralio.Record;
-using PRIRONOR.Calralio.WorkflowBase.Checklist;
+using PRIRONOR.Lars3.Activity.Checklist;
+using PRIRONOR.Lars3.Balance.Properties;
+using PRIRONOR.Lars3.Record;
+using PRIRONOR.Lars3.WorkflowBase.Checklist;
 
-namespace PRIRONOR.Calralio.Balance.DropLet.Checklist
+namespace PRIRONOR.Lars3.Balance.DropLet.Checklist
 {
     /// <summary>
     /// The InspectionActivity class.
@@ -25,7 +22,7 @@ namespace PRIRONOR.Calralio.Balance.DropLet.Checklist
         /// <param name="recordService">The record service.</param>
         /// <param name="customerReportFileHandler">The customer report file handler.</param>
         public InspectionActivity(IRecordService recordService, ICustomerReportFileHandler customerReportFileHandler)
-            : base(ChecklistActivityState.Executing, recordService, customerReportFileHandler, nameof(InspectionActivity), Text.InspectionTitle, Text.Task, Text.Result)
+            : base(ChecklistActivityState.Started, recordService, customerReportFileHandler, nameof(InspectionActivity), Text.InspectionTitle, Text.Task, Text.Result)
         {
         }
 
@@ -66,7 +63,7 @@ namespace PRIRONOR.Calralio.Balance.DropLet.Checklist
         }
 
         /// <summary>
-        /// A new option array is returned on every call. Pass, Fail and NotApplicable each map to
+        /// A new option array is returned on every call. Passed, Failed and NotAvailable each map to
         /// their ExecutorResult.
         /// </summary>
         private static IChecklistItemOption[] CreateOptions()
@@ -76,17 +73,17 @@ namespace PRIRONOR.Calralio.Balance.DropLet.Checklist
                            new ChecklistItemOption()
                                {
                                    Name = Text.ChecklistResultPass,
-                                   RelatedResult = ExecutorResult.Pass
+                                   RelatedResult = ExecutorResult.Passed
                                },
                           new ChecklistItemOption()
                               {
                                   Name = Text.ChecklistResultFail,
-                                  RelatedResult = ExecutorResult.Fail
+                                  RelatedResult = ExecutorResult.Failed
                               },
                           new ChecklistItemOption()
                               {
                                   Name = Text.NA,
-                                  RelatedResult = ExecutorResult.NotApplicable
+                                  RelatedResult = ExecutorResult.NotAvailable
                               }
                        };
         }

@@ -1,14 +1,14 @@
 using System;
-using PRIRONOR.Calralio.Activity.Checklist;
-using PRIRONOR.Calralio.Balance.Properties;
-using PRIRONOR.Calralio.Style.Controls;
+using PRIRONOR.Lars3.Activity.Checklist;
+using PRIRONOR.Lars3.Balance.Properties;
+using PRIRONOR.Lars3.Style.Controls;
 
-namespace PRIRONOR.Calralio.Balance.DropLet.Checklist
+namespace PRIRONOR.Lars3.Balance.DropLet.Checklist
 {
     /// <summary>
     /// A class presenting the InspectionActivity in a visual way inside of the Workflow view
     /// </summary>
-    /// <seealso cref="PRIRONOR.Calralio.Activity.Checklist.ChecklistActivityViewModel" />
+    /// <seealso cref="PRIRONOR.Lars3.Activity.Checklist.ChecklistActivityViewModel" />
     public class InspectionActivityViewModel : ChecklistActivityViewModel
     {
         private readonly InspectionActivity _activity;
@@ -38,14 +38,14 @@ namespace PRIRONOR.Calralio.Balance.DropLet.Checklist
         {
             get
             {
-                // Executing shows the inspection instruction. Unchecked and Done both show the
+                // Started shows the inspection instruction. ReadyToFinish and Finished both show the
                 // finish instruction.
                 switch (_activity.State)
                 {
-                    case ChecklistActivityState.Executing:
+                    case ChecklistActivityState.Started:
                         return new Instruction(Text.InspectionInstruction);
-                    case ChecklistActivityState.Unchecked:
-                    case ChecklistActivityState.Done:
+                    case ChecklistActivityState.ReadyToFinish:
+                    case ChecklistActivityState.Finished:
                         return new Instruction(Text.FinishInstruction);
                     default:
                         // Any state without a case throws when the instruction is read.

@@ -1,10 +1,8 @@
 using System.Collections.Generic;
-using PRIRONOR.Calralio.Activity.Checklist;
-using PRIRONOR.Calralio.Balance.Checklist.Inspection;
-using PRIRONOR.Calralio.Balance.Workflow;
-using PRIRONOR.Calralio.ExecutorCoding;
+using PRIRONOR.Lars3.Activity.Checklist;
+using PRIRONOR.Lars3.Balance.Checklist.Inspection;
 
-namespace PRIRONOR.Calralio.Balance.DropLet.Checklist
+namespace PRIRONOR.Lars3.Balance.DropLet.Checklist
 {
     /// <summary>
     /// Inspection items exposed through IInspectionList. They use the same keys and order as
@@ -40,7 +38,7 @@ namespace PRIRONOR.Calralio.Balance.DropLet.Checklist
                            new ChecklistItemOption()
                                {
                                    Name = "Balance:ChecklistResultFail",
-                                   RelatedResult = ExecutorResult.Fail
+                                   RelatedResult = ExecutorResult.Failed
                                },
                           new ChecklistItemOption()
                               {

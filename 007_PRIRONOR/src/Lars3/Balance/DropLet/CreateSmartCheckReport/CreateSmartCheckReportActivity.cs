@@ -87,7 +87,7 @@ namespace PRIRONOR.Lars3.Balance.DropLet.CreateSmartCheckReport
 			if (node == null || node.InnerText == "False")
 			{
 				// The balance ID is not in the DSM report, so no record can be created.
-				State = CreateRecordState.CanNotCreateReport;
+				State = CreateRecordState.UserHasNoRights;
 			}
 			else
 			{
@@ -100,12 +100,12 @@ namespace PRIRONOR.Lars3.Balance.DropLet.CreateSmartCheckReport
 		public override async Task ProceedAsync()
 		{
 			// Checks if the balance ID is in DSM report and finishes the activity.
-			if (State == CreateRecordState.CanNotCreateReport)
+			if (State == CreateRecordState.UserHasNoRights)
 			{
-				// Ending as CreationCanceled with Result Proceed lets the workflow continue
+				// Ending as Finished with no result lets the workflow continue
 				// without a record instead of stopping it.
-				State = CreateRecordState.CreationCanceled;
-				Result = ExecutorResult.Proceed;
+				State = CreateRecordState.Finished;
+				Result = ExecutorResult.NotAvailable;
 				// Raised directly because the base ProceedAsync, which would normally complete the
 				// activity, is skipped.
 				RaiseCompleted();

@@ -23,7 +23,7 @@ namespace PRIRONOR.Lars3.Balance.DropLet.CreateSmartCheckReport
 			{
 				// When the device is not registered the user sees an information message instead
 				// of the base creation prompt.
-				if (_activity.State == CreateRecordState.CanNotCreateReport)
+				if (_activity.State == CreateRecordState.UserHasNoRights)
 				{
 					return new Instruction(WorkflowBaseText.DeviceNotinDSMReportNotPossible, InstructionCharacter.Information);
 				}
@@ -54,7 +54,7 @@ namespace PRIRONOR.Lars3.Balance.DropLet.CreateSmartCheckReport
 			{
 				// The proceed button reads Finish because proceeding only completes the activity
 				// in this state.
-				if (_activity.State == CreateRecordState.CanNotCreateReport)
+				if (_activity.State == CreateRecordState.UserHasNoRights)
 				{
 					return Text.Finish;
 				}

@@ -82,7 +82,7 @@ namespace PRIRONOR.Lars3.Balance.DaVinci.Adjustment.Standard
 
             _semaphore = new SemaphoreSlim(0);
             _asyncRequest = AsyncRequest.None;
-            Result = ExecutorResult.None;
+            Result = ExecutorResult.NotAvailable;
             ErrorState = ErrorState.None;
             StepLogs.Clear();
 
@@ -113,15 +113,15 @@ namespace PRIRONOR.Lars3.Balance.DaVinci.Adjustment.Standard
                     // Failed set ReadyToFinish directly without it.
                     switch (Result)
                     {
-                        case ExecutorResult.Succeeded:
-                        case ExecutorResult.TimedOut:
-                        case ExecutorResult.Cancelled:
+                        case ExecutorResult.Passed:
+                        case ExecutorResult.Timeout:
+                        case ExecutorResult.Canceled:
                             {
                                 NewStateHandler(StandardAdjustmentState.ReadyToFinish);
 
                                 break;
                             }
-                        case ExecutorResult.None:
+                        case ExecutorResult.NotAvailable:
                         case ExecutorResult.Failed:
                             {
                                 State = StandardAdjustmentState.ReadyToFinish;
@@ -136,16 +136,16 @@ namespace PRIRONOR.Lars3.Balance.DaVinci.Adjustment.Standard
                 }
                 catch (TimeoutException)
                 {
-                    Result = ExecutorResult.TimedOut;
+                    Result = ExecutorResult.Timeout;
                     State = StandardAdjustmentState.Failed;
                 }
                 catch (OperationCanceledException)
                 {
                     // A cancellation not requested through the outer token comes from the sub-task
                     // source alone and counts as Failed without changing State.
-                    Result = cancellationToken.IsCancellationRequested ? ExecutorResult.Cancelled : ExecutorResult.Failed;
+                    Result = cancellationToken.IsCancellationRequested ? ExecutorResult.Canceled : ExecutorResult.Failed;
 
-                    if (Result == ExecutorResult.Cancelled)
+                    if (Result == ExecutorResult.Canceled)
                     {
                         State = StandardAdjustmentState.Failed;
                     }
@@ -157,12 +157,12 @@ namespace PRIRONOR.Lars3.Balance.DaVinci.Adjustment.Standard
                     // skipping the cleanup below.
                     if (cancellationToken.IsCancellationRequested)
                     {
-                        Result = ExecutorResult.Cancelled;
+                        Result = ExecutorResult.Canceled;
                         State = StandardAdjustmentState.Failed;
                     }
                     else
                     {
-                        Result = ExecutorResult.None;
+                        Result = ExecutorResult.NotAvailable;
                         State = StandardAdjustmentState.Error;
                         ErrorState = ErrorState.UnhandledException;
 

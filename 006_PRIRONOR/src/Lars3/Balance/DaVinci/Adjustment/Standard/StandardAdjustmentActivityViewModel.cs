@@ -1,9 +1,9 @@
 using System;
-using PRIRONOR.Lars3.Balance.Adjustment.Properties;
+using PRIRONOR.Lars3.Balance.Properties;
 using PRIRONOR.Lars3.Balance.Adjustment.Standard;
 using PRIRONOR.Lars3.Balance.Adjustment.Standard.StandardAdjustment;
 using PRIRONOR.Lars3.Style.Controls;
-using Property = PRIRONOR.Lars3.Balance.Adjustment.Properties.Text;
+using Property = PRIRONOR.Lars3.Balance.Properties.Text;
 using BalanceText = PRIRONOR.Lars3.Balance.Properties.Text;
 
 namespace PRIRONOR.Lars3.Balance.DaVinci.Adjustment.Standard

@@ -36,7 +36,7 @@ namespace PRIRONOR.Lars3.Balance.DaVinci.Report.SettingsReport
             }
         }
 
-        public WeighingSettingsReportActivity(ICore core, IArmService armService, Lars3.Record.IRecordService recordService, FileReportCreator reportCreator, IBalance balance, IDsmService dsmService)
+        public WeighingSettingsReportActivity(ICore core, IArmService armService, PRIRONOR.Lars3.Record.IRecordService recordService, FileReportCreator reportCreator, IBalance balance, IDsmService dsmService)
             : base(core, armService, recordService, reportCreator, balance, dsmService)
         {
             // Marks the shared base logic as running for a DaVinci balance.

@@ -11,7 +11,7 @@ namespace PRIRONOR.Lars3.Balance.DaVinci.Adjustment.Sensitivity.InternalUserSens
     /// Internal sensitivity adjustment that reads the number of built-in weights before running
     /// and, on approved models, switches to Service mode.
     /// </summary>
-    public class InternalUserSensitivityAdjustment : UserSensitivityAdjustmentBase, Balance.Adjustment.Sensitivity.InternalUserSensitivity.IIntUserSensitivityAdjustment
+    public class InternalUserSensitivityAdjustment : Balance.Adjustment.Sensitivity.InternalUserSensitivity.InternalUserSensitivityAdjustment, Balance.Adjustment.Sensitivity.InternalUserSensitivity.IIntUserSensitivityAdjustment
     {
         private readonly ISicsClient _sicsClient;
         private readonly IBuiltInWeights _builtInWeights;
@@ -35,7 +35,7 @@ namespace PRIRONOR.Lars3.Balance.DaVinci.Adjustment.Sensitivity.InternalUserSens
             IBuiltInWeights builtInWeights,
             IBalance balance,
             IBalanceModeManager balanceModeManager) 
-            : base(balance, balanceModeManager)
+            : base(sicsClient, balance, balanceModeManager)
         {
             if (sicsClient == null)
                 throw new ArgumentNullException("sicsClient");

@@ -6,7 +6,6 @@ using PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Adjustment;
 using PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Adjustment.ExternalSensitivity;
 using PRIRONOR.Lars3.Balance.Properties;
 using PRIRONOR.Lars3.Balance.Specification;
-using PRIRONOR.Lars3.Balance.Workflow.AsLeftTest;
 using PRIRONOR.Lars3.Record;
 
 namespace PRIRONOR.Lars3.Balance.DropLet.Adjustment.Sensitivity.ExternalServiceSensitivity
@@ -49,8 +48,8 @@ namespace PRIRONOR.Lars3.Balance.DropLet.Adjustment.Sensitivity.ExternalServiceS
       try
       {
         // Only a Finished mode switch maps to Preparing; every intermediate mode-manager state
-        // shows as Waiting.
-        await BalanceModeManager.EnsureModeAsync(BalanceMode.ExpertUser,((state) => { State = state == BalanceModeManagerState.Finished ? SensitivityAdjustmentState.Preparing : SensitivityAdjustmentState.Waiting; }), cancellationToken );
+        // shows as SwitchingMode.
+        await BalanceModeManager.EnsureModeAsync(BalanceMode.ExpertUser,((state) => { State = state == BalanceModeManagerState.Finished ? SensitivityAdjustmentState.Preparing : SensitivityAdjustmentState.SwitchingMode; }), cancellationToken );
       }
       catch (Exception e)
       {

@@ -6,7 +6,6 @@ using PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Adjustment;
 using PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Adjustment.ExternalSensitivity;
 using PRIRONOR.Lars3.Balance.Properties;
 using PRIRONOR.Lars3.Balance.Specification;
-using PRIRONOR.Lars3.Balance.Workflow.AsLeftTest;
 using PRIRONOR.Lars3.Connector;
 using PRIRONOR.Lars3.Record;
 
@@ -142,13 +141,13 @@ namespace PRIRONOR.Lars3.Balance.DropLet.Adjustment.Sensitivity.ExternalUserSens
 		public override void Finish()
 		{
 			// In the approved-model case the activity completes first, then moves to WrongModel
-			// with Retry so the view model can no longer treat it as Finished.
+			// with no result so the view model can no longer treat it as Finished.
 			if (State == SensitivityAdjustmentState.Finished)
 			{
 				// Completed is raised before the state change, so handlers still see Finished.
 				RaiseCompleted();
 				State = SensitivityAdjustmentState.WrongModel;
-				Result = ExecutorResult.Retry;
+				Result = ExecutorResult.NotAvailable;
 			}
 			base.Finish();
 		}

@@ -14,7 +14,7 @@ namespace PRIRONOR.Lars3.Balance.DropLet.Test.Repeatability.External
   /// </summary>
   public class ExternalRepeatabilityDropletTestActivity : ExternalRepeatabilityBaseTestActivity
   {
-    public ExternalRepeatabilityDropletTestActivity( Record.IRecordService recordService, IBalance balance, IBalanceModeManager balanceModeManager, IWeightProvider weightProvider, ITestSpecificationProvider testSpecificationProvider, ICore core, ICustomerReportFileHandler customerReportFileHandler)
+    public ExternalRepeatabilityDropletTestActivity( PRIRONOR.Lars3.Record.IRecordService recordService, IBalance balance, IBalanceModeManager balanceModeManager, IWeightProvider weightProvider, ITestSpecificationProvider testSpecificationProvider, ICore core, ICustomerReportFileHandler customerReportFileHandler)
     :base( recordService, balance, balanceModeManager, weightProvider, testSpecificationProvider, core, customerReportFileHandler)
     { }
 
@@ -24,7 +24,7 @@ namespace PRIRONOR.Lars3.Balance.DropLet.Test.Repeatability.External
 
       // Checked after base initialisation so this error state is the final one; the unit comes
       // from the repeatability settings.
-      if (ExternalRepeatTestSettings.MeasurementUnit != Unit.KG)
+      if (ExternalRepeatTestSettings.MeasurementUnit != Unit.Kilogram)
       {
         ErrorState = ErrorState.UnitNotSetToKilogram;
         State = RepeatabilityState.Error;

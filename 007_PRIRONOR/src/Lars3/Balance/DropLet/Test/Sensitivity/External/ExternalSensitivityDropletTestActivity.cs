@@ -29,7 +29,7 @@ namespace PRIRONOR.Lars3.Balance.DropLet.Test.Sensitivity.External
 
       // Checked after base initialisation so that the error state set here is the one left
       // standing.
-      if ( Settings.MeasurementUnit != Unit.KG)
+      if ( Settings.MeasurementUnit != Unit.Kilogram)
       {
         // ErrorState is set before State so that a handler reacting to the State change already
         // sees the cause.

@@ -1,4 +1,5 @@
 using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 using System.ComponentModel;
 using PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Test;
 using PRIRONOR.Lars3.Balance.Properties;
@@ -42,7 +43,7 @@ namespace PRIRONOR.Lars3.Balance.DropLet.Test.Sensitivity.External
       _cmbNominalWeight = new ObservableCollection<string> { "1", "10" };
 
       Activity.PropertyChanged += _activity_PropertyChanged;
-      Activity.Issues.CollectionChanged += SensitivityTestBaseActivityViewModel_CollectionChanged;
+      ((INotifyCollectionChanged)Activity.Issues).CollectionChanged += SensitivityTestBaseActivityViewModel_CollectionChanged;
     }
 
     /// <summary>

@@ -1,0 +1,97 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Adjustment;
+using PRIRONOR.Lars3.Balance.DaVinci.Adjustment.Sensitivity.InternalUserSensitivity;
+using PRIRONOR.Lars3.Balance.DaVinci.Quantos;
+using PRIRONOR.Lars3.Sics;
+using PRIRONOR.Lars3.Tests.Harness;
+using SicsBalance;
+using Xunit;
+
+namespace PRIRONOR.Lars3.Tests.DaVinci
+{
+    /// <summary>
+    /// The DaVinci jobs (part 006) through the program: the core loads the DaVinci device info and
+    /// connects over the LAN SICS connector to a simulated balance with a Quantos dosing unit.
+    /// </summary>
+    public class DaVinciTests : IAsyncLifetime
+    {
+        private const string Model = "DaVinci-Test";
+        private ProgramHarness _h;
+        private SimulatedBalance _balance;
+        private SicsBalanceServer _server;
+
+        public async Task InitializeAsync()
+        {
+            var settings = new SimulatedBalanceSettings { Model = Model };
+            // XM1104: serial number per Quantos device id (6 = dosing unit).
+            settings.FactoryTables.Add(new IndexedSetting("XM1104", 1, new[] { "6", "Q3-4711" }));
+            _balance = new SimulatedBalance(settings);
+            _server = new SicsBalanceServer(_balance);
+            _server.Start();
+            // The shipped DaVinci device info names no model yet: the test gives it one.
+            var xml = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Extension", "Device", "DaVinci.xml"))
+                .Replace("<DeviceInfo Name=\"DaVinci\">", "<DeviceInfo Name=\"DaVinci\"><Model Name=\"" + Model + "\" />");
+            _h = new ProgramHarness(null, xml);
+            _h.AddDevice(Model, settings.SerialNumber, "Balance");
+            await _h.StartAsync();
+            var connector = _h.Core.Connectors.OfType<LanSicsConnector>().Single();
+            var lan = (LanSicsConfiguration)connector.Configuration;
+            lan.Host = _server.Host;
+            lan.Port = _server.Port;
+            await _h.Core.ConnectAsync(CancellationToken.None, connector);
+            await _h.WaitIdleAsync();
+        }
+
+        public async Task DisposeAsync()
+        {
+            await _h.Core.Shutdown();
+            _server.Dispose();
+            _h.Dispose();
+        }
+
+        [Fact]
+        public async Task QuantosSerialNumberIsReadEditedAndWrittenBack()
+        {
+            Assert.Equal(CoreState.Connected, _h.Core.CoreState);
+            var activity = (QuantosSerialNumberActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.DaVinci.Quantos.QuantosSerialNumberActivity");
+            Assert.Equal("Q3-4711", activity.CurrentQ3SerialNumber);
+            Assert.False(activity.HasSampleChanger);
+            Assert.False(activity.HasUnsavedData);
+
+            activity.NewQ3SerialNumber = "Q3-0815";
+            Assert.True(activity.HasUnsavedData);
+            Assert.Throws<ArgumentException>(() => activity.NewQ3SerialNumber = "TOO-LONG-SERIAL");
+            activity.NewQ3SerialNumber = "Q3-0815";
+            await activity.Proceed();
+            await _h.WaitIdleAsync();
+
+            Assert.Equal(QuantosSerialNumberActivity.QuantosSetSerialNumberState.FinishedState, activity.ActQuantosSetSerialNumberState);
+            Assert.Equal(new[] { "6", "Q3-0815" }, _balance.GetTable("XM1104").Single());
+            Assert.Contains("Q3-0815", _h.LastRecord);
+        }
+
+        [Fact]
+        public async Task InternalUserAdjustmentReadsTheBuiltInWeightsThenAdjustsWithC3()
+        {
+            var activity = (InternalUserSensitivityAdjustmentActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.DaVinci.Adjustment.Sensitivity.InternalUserSensitivity.InternalUserSensitivityAdjustmentActivity");
+            Assert.False(activity.IsApproved);
+            var run = activity.StartAsync();
+            var end = DateTime.UtcNow.AddSeconds(15);
+            while (activity.State != SensitivityAdjustmentState.ReadyToFinish && DateTime.UtcNow < end)
+                await Task.Delay(20);
+
+            Assert.Equal(ExecutorResult.Passed, activity.Result);
+            var commands = _balance.ReceivedCommands.ToList();
+            var c3 = commands.FindIndex(c => c.StartsWith("C3"));
+            Assert.InRange(commands.FindIndex(c => c.StartsWith("XP0327")), 0, c3 - 1);
+            activity.Finish();
+            await run;
+            await _h.WaitIdleAsync();
+            Assert.Contains("PRIRONOR.Lars3.Balance.DaVinci.Adjustment.Sensitivity.InternalUserSensitivity.InternalUserSensitivityAdjustmentActivity", _h.LastRecord);
+        }
+    }
+}

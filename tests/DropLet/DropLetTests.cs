@@ -1,0 +1,68 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using PRIRONOR.Lars3.Activity.Checklist;
+using PRIRONOR.Lars3.Tests.Harness;
+using Xunit;
+
+namespace PRIRONOR.Lars3.Tests.DropLet
+{
+    /// <summary>
+    /// The DropLet jobs (part 007) through the program: the core loads a DropLet balance from the
+    /// DropLet device info (offline), then each checklist runs through the executor.
+    /// </summary>
+    public class DropLetTests : IAsyncLifetime
+    {
+        private const string Model = "DropLet-Test";
+        private const string Ns = "PRIRONOR.Lars3.Balance.DropLet.Checklist.";
+        private ProgramHarness _h;
+
+        public async Task InitializeAsync()
+        {
+            // The shipped DropLet device info names no model yet: the test gives it one.
+            var xml = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Extension", "Device", "DropLet.xml"))
+                .Replace("<DeviceInfo Name=\"DropLet\">", "<DeviceInfo Name=\"DropLet\"><Model Name=\"" + Model + "\" />");
+            _h = new ProgramHarness(null, xml);
+            await _h.StartAsync();
+            await _h.LoadOfflineAsync(Model);
+        }
+
+        public async Task DisposeAsync()
+        {
+            await _h.Core.Shutdown();
+            _h.Dispose();
+        }
+
+        [Theory]
+        [InlineData("CleaningActivity")]
+        [InlineData("InspectionActivity")]
+        [InlineData("FunctionCheckActivity")]
+        public async Task ChecklistAnsweredPassedIsRecorded(string activity)
+        {
+            var checklist = (ChecklistActivity)await _h.RunActivityAsync(Ns + activity);
+            Assert.NotEmpty(checklist.Checklist);
+            foreach (var item in checklist.Checklist)
+                item.Options.First(o => o.RelatedResult == ExecutorResult.Passed).IsChecked = true;
+
+            await checklist.Finish();
+
+            Assert.Equal(ExecutorResult.Passed, checklist.Result);
+            Assert.Contains(Ns + activity, _h.LastRecord);
+        }
+
+        [Fact]
+        public async Task OneFailedFunctionCheckFailsTheChecklist()
+        {
+            var checklist = (ChecklistActivity)await _h.RunActivityAsync(Ns + "FunctionCheckActivity");
+            var items = checklist.Checklist.ToList();
+            foreach (var item in items)
+                item.Options.First(o => o.RelatedResult == ExecutorResult.Passed).IsChecked = true;
+            items.Last().Options.First(o => o.RelatedResult == ExecutorResult.Failed).IsChecked = true;
+
+            await checklist.Finish();
+
+            Assert.Equal(ExecutorResult.Failed, checklist.Result);
+        }
+    }
+}
