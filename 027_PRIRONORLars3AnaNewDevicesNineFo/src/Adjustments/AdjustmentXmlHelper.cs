@@ -1,7 +1,6 @@
 using System.Xml.Linq;
 
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses.Executor;
-using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Configuration.Viewmodels;
 using PRIRONOR.Lars3.Logging;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Adjustments

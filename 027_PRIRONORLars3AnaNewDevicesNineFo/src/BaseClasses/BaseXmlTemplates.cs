@@ -9,6 +9,12 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses
     public class BaseXmlTemplates
     {
         /// <summary>
+        /// Prefix of the sample values in the templates that the tool file or the module must
+        /// replace, so that a value left unfilled stands out in the record.
+        /// </summary>
+        protected readonly string _errorMessageFake = "NOT_SET";
+
+        /// <summary>
         /// Easy-mix stirrer record bound to channel 4; the channel value "4" and its reflection
         /// eChannelId_4 must be changed together.
         /// </summary>

@@ -103,7 +103,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses
 			}
 
 			// None means no item has this identifier or none of its options is checked.
-			return ExecutorResult.None;
+			return ExecutorResult.NoInfo;
 		}
 
 		/// <summary>

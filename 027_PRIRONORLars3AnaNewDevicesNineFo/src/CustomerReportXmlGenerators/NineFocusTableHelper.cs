@@ -1,11 +1,11 @@
 using System;
 using System.ComponentModel;
 using System.Globalization;
+using PRIRONOR.Lars3.Style.Converter;
 using System.Linq;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.PdkDb;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.PdkDb.Data;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.PdkDb.Data.NineFocus;
-using PRIRONOR.Lars3.Style.Converter;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.CustomerReportXmlGenerators
 {
@@ -21,13 +21,13 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.CustomerReportXmlGenerators
             // An empty resources array throws here instead of giving NotDone.
             if (((object[])PdkDbUtility.LoadPdkDb(fullPath).resources)[0] is INineFocusResult testResult)
             {
-                result = (testResult.overall_status == ENineFocusStatus.PASSED)
-                    ? ExecutorResult.Pass
-                    : ExecutorResult.Fail;
+                result = (testResult.overall_status == ENineFocusStatus.eStatus_Passed)
+                    ? ExecutorResult.Passed
+                    : ExecutorResult.Failed;
             }
             else
             {
-                result = ExecutorResult.NotDone;
+                result = ExecutorResult.NotAvailable;
             }
             return result;
         }

@@ -140,8 +140,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests
                 {
                     case ChecklistActivityState.Started:
                         return new Instruction(NineFocusText.ClickTheTestButtons, Text.ClickFinishInstruction);
-                    case ChecklistActivityState.Ready:
-                    case ChecklistActivityState.Done:
+                    case ChecklistActivityState.AwaitingStart:
+                    case ChecklistActivityState.ReadyToFinish:
                         return new Instruction(NineFocusText.ClickTheTestButtons, Text.ClickFinishInstruction);
                     default:
                         throw new ArgumentOutOfRangeException();

@@ -2,12 +2,10 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.HomeActivity
 {
 	using PRIRONOR.Lars3.Activity;
 	using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses;
-	using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Commands;
 	using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data;
 	using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.DeviceCommunication;
 	using PRIRONOR.Lars3.AnaNewDevices.NineFocus.ModuleManager;
 	using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Properties;
-	using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Types;
 	using PRIRONOR.Lars3.Balance.Properties;
 	using PRIRONOR.Lars3.DSM;
 	using PRIRONOR.Lars3.Logging;
@@ -302,39 +300,39 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.HomeActivity
 					// Calibration and adjustment groups are hidden only when no optional module
 					// and none of the four base conductivity or pH modules are present.
 					if (_nineFocusBaseModuleManager.IsOptionalModuleConnected() == false &&
-						_nineFocusBaseModuleManager.IsModuleTypeConnected(ModuleType.BaseAmmoniumCondAndTemp) == false &&
-						_nineFocusBaseModuleManager.IsModuleTypeConnected(ModuleType.BaseSeawaterCondAndTemp) == false &&
-						_nineFocusBaseModuleManager.IsModuleTypeConnected(ModuleType.BaseAmmoniumPhRedox) == false &&
-						_nineFocusBaseModuleManager.IsModuleTypeConnected(ModuleType.BaseSeawaterPhRedox) == false)
+						_nineFocusBaseModuleManager.IsModuleTypeConnected(ModuleType.AmmCond) == false &&
+						_nineFocusBaseModuleManager.IsModuleTypeConnected(ModuleType.SbDesCond) == false &&
+						_nineFocusBaseModuleManager.IsModuleTypeConnected(ModuleType.AmmPhRedoxIon) == false &&
+						_nineFocusBaseModuleManager.IsModuleTypeConnected(ModuleType.SbDesPhRedox) == false)
 					{
 						_core.Context.DeviceInfoExclusionList.AddExclusion(NineFocusText.CalibrationsGroupTitle);
 						_core.Context.DeviceInfoExclusionList.AddExclusion(NineFocusText.AdjustmentsGroupTitle);
 					}
-					if (_nineFocusBaseModuleManager.IsModuleTypeConnected(ModuleType.BaseAmmoniumCondAndTemp) == false)
+					if (_nineFocusBaseModuleManager.IsModuleTypeConnected(ModuleType.AmmCond) == false)
 					{
 						_core.Context.DeviceInfoExclusionList.AddExclusion("NineFocus:AmmCondTestTitle");
 						_core.Context.DeviceInfoExclusionList.AddExclusion("NineFocus:AmmCondCalibrationTitle");
 						_core.Context.DeviceInfoExclusionList.AddExclusion("NineFocus:AmmCondAdjustmentTitle");
 					}
-					if (_nineFocusBaseModuleManager.IsModuleTypeConnected(ModuleType.BaseAmmoniumPhRedox) == false)
+					if (_nineFocusBaseModuleManager.IsModuleTypeConnected(ModuleType.AmmPhRedoxIon) == false)
 					{
 						_core.Context.DeviceInfoExclusionList.AddExclusion("NineFocus:AmmPhRedoxIonTestTitle");
 						_core.Context.DeviceInfoExclusionList.AddExclusion("NineFocus:AmmPhRedoxIonAdjustmentTitle");
 						_core.Context.DeviceInfoExclusionList.AddExclusion("NineFocus:AmmPhRedoxIonCalibrationTitle");
 					}
-					if (_nineFocusBaseModuleManager.IsModuleTypeConnected(ModuleType.BaseSeawaterPhRedox) == false)
+					if (_nineFocusBaseModuleManager.IsModuleTypeConnected(ModuleType.SbDesPhRedox) == false)
 					{
 						_core.Context.DeviceInfoExclusionList.AddExclusion("NineFocus:SbPhRedoxTestTitle");
 						_core.Context.DeviceInfoExclusionList.AddExclusion("NineFocus:SbPhRedoxCalibrationTitle");
 						_core.Context.DeviceInfoExclusionList.AddExclusion("NineFocus:SbPhRedoxAdjustmentTitle");
 					}
-					if (_nineFocusBaseModuleManager.IsModuleTypeConnected(ModuleType.BaseSeawaterCondAndTemp) == false)
+					if (_nineFocusBaseModuleManager.IsModuleTypeConnected(ModuleType.SbDesCond) == false)
 					{
 						_core.Context.DeviceInfoExclusionList.AddExclusion("NineFocus:SbCondTestTitle");
 						_core.Context.DeviceInfoExclusionList.AddExclusion("NineFocus:SbCondCalibrationTitle");
 						_core.Context.DeviceInfoExclusionList.AddExclusion("NineFocus:SbCondAdjustmentTitle");
 					}
-					if (_nineFocusBaseModuleManager.IsModuleTypeConnected(ModuleType.BaseDoCap) == false)
+					if (_nineFocusBaseModuleManager.IsModuleTypeConnected(ModuleType.DoSensorDes) == false)
 					{
 						_core.Context.DeviceInfoExclusionList.AddExclusion("NineFocus:DoCapVerificationTitle");
 					}

@@ -263,7 +263,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.HomeActivity
 					ReconnectStatus = Text.CoreStateUninitialized;
 					break;
 
-				case CoreState.DeviceUnloaded:
+				case CoreState.UnloadingDevice:
 					ReconnectStatus = Text.CoreStateUnloadingDevice;
 					break;
 
@@ -281,7 +281,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.HomeActivity
 					ReconnectStatus = Text.CoreStateIdentifyingDevice;
 					break;
 
-				case CoreState.DeviceLoading:
+				case CoreState.LoadingDevice:
 					ReconnectStatus = Text.CoreStateLoadingDevice;
 					break;
 
@@ -297,7 +297,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.HomeActivity
 					ReconnectStatus = Text.CoreStateConnecting;
 					break;
 
-				case CoreState.Stopped:
+				case CoreState.Shutdowned:
 					// The handler unsubscribes itself on Stopped, so later state changes no longer
 					// update ReconnectStatus.
 					_core.CoreStateChanged -= this._core_CoreStateChanged;

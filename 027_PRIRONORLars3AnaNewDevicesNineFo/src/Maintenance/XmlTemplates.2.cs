@@ -6,7 +6,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance
     /// <summary>
     ///     Represents a collection of xml templates to send messages to the backend.
     /// </summary>
-    public class XmlTemplates : BaseXmlTemplates
+    public partial class XmlTemplates : BaseXmlTemplates
     {
         /// <summary>
         /// Builds a new document on every call, so a caller can fill in or change one copy without

@@ -7,7 +7,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance {
     /// inherited from BaseXmlTemplates. Every string built from it gets a visible prefix, so values
     /// that must still be filled in stand out in the record.
     /// </summary>
-    public class XmlTemplates : BaseXmlTemplates {
+    public partial class XmlTemplates : BaseXmlTemplates {
         public XDocument GetAmmCondExternalNtc30KΩXml() => new XDocument(
               new XElement("pdk-db",
                 new XElement("resources",

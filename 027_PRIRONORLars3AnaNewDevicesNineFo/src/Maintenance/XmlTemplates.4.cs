@@ -10,7 +10,7 @@ using PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses;
 /// Produces the XML record templates for the pH/redox/ion measuring-module functional tests. Each
 /// call builds a new XDocument, so callers can change the result without affecting later calls.
 /// </summary>
-public class XmlTemplates : BaseXmlTemplates {
+public partial class XmlTemplates : BaseXmlTemplates {
 	#region XmlTemplates methodes
 
 	/// <summary>

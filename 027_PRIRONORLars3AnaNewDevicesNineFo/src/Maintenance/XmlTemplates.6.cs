@@ -1,5 +1,4 @@
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses;
-using PRIRONOR.Singularity.Platform.CommonBaseClasses.Utils;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -7,7 +6,7 @@ using System.Xml.Linq;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance
 {
-    public class XmlTemplates : BaseXmlTemplates
+    public partial class XmlTemplates : BaseXmlTemplates
     {
         /// <summary>
         /// Builds the import template for the pH/redox millivolt functional test: one

@@ -10,7 +10,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance
     /// name and a numeric text value, and the two have to be changed together. A template built
     /// here is a starting point that the test run fills in, not a finished result.
     /// </summary>
-    public class XmlTemplates : BaseXmlTemplates
+    public partial class XmlTemplates : BaseXmlTemplates
     {
         public XDocument GetSbDesPhRedoxNtc30kXml()
         {

@@ -6,7 +6,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance
     /// <summary>
     /// Klasse mit den benötigten XML Templates für die Messabläufe
     /// </summary>
-    public class XmlTemplates : BaseXmlTemplates
+    public partial class XmlTemplates : BaseXmlTemplates
     {
         /// <summary>
         /// Gibt die XML Message für eine funktionale Prüfung zurück

@@ -2,7 +2,6 @@
 
 using System.Xml.Linq;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses;
-using PRIRONOR.Lars3.SoftwareComponents.Types.Structured_Text;
 
 #endregion
 
@@ -13,7 +12,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance
     /// a fresh document tree on every call, so a caller that fills in one returned document never
     /// changes what a later call returns.
     /// </summary>
-    public class XmlTemplates : BaseXmlTemplates
+    public partial class XmlTemplates : BaseXmlTemplates
     {
         /// <summary>
         /// Builds the data template for the functional test of an NTC 30 kΩ temperature input. The

@@ -9,7 +9,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance
     /// Produces XML templates for maintenance records. This file holds only the conductivity
     /// functional test.
     /// </summary>
-    public class XmlTemplates : BaseXmlTemplates
+    public partial class XmlTemplates : BaseXmlTemplates
     {
         #region Ammeter
 

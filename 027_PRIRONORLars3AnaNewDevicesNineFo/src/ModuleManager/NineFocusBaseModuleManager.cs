@@ -4,12 +4,11 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using PRIRONOR.Lars3.AnaNewDevices.Style.BaseControls;
 using PRIRONOR.Lars3.DSM;
 using PRIRONOR.Lars3.DSM.Arm.V1;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data;
-using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data.FwUpdateV2;
 using ServiceInterface;
+using Device = PRIRONOR.Lars3.DSM.Arm.V1.Device;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.ModuleManager
 {
@@ -307,7 +306,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.ModuleManager
 
         /// <summary>
         /// Needs an exact, case-sensitive match of the model name; anything else, including null,
-        /// gives ModuleType.Undefined.
+        /// gives ModuleType.None.
         /// </summary>
         private ModuleType GetModuleType(string modelName)
         {
@@ -320,9 +319,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.ModuleManager
                 case "DO Sensor DES":
                     return ModuleType.DoSensorDes;
                 case "AMM Cond":
-                    return ModuleType.Amm_Cond;
+                    return ModuleType.AmmCond;
                 case "AMM pH Redox Ion":
-                    return ModuleType.Amm_PhRedoxIon;
+                    return ModuleType.AmmPhRedoxIon;
                 case "EasyMix":
                     return ModuleType.EasyMix;
                 case "DMM":
@@ -332,7 +331,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.ModuleManager
                 case "Barometric Pressure Sensor USB":
                     return ModuleType.PressureSensor;
                 default:
-                    return ModuleType.Undefined;
+                    return ModuleType.None;
             }
         }
     }

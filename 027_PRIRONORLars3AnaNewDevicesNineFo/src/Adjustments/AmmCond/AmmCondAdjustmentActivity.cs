@@ -21,7 +21,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Adjustments.AmmCond
 {
     /// <summary>
     /// Checklist step that adjusts the internal and external NTC 30 kΩ sensors of a connected
-    /// EasyMix module, pushing an import.xml to the device before each run.
+    /// AMM Cond module, pushing an import.xml to the device before each run.
     /// </summary>
     public class AmmCondAdjustmentActivity : ChecklistActivity
     {
@@ -91,7 +91,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Adjustments.AmmCond
             {
                 // Setting an index while no tool file is listed throws, except in the Finalized
                 // state, which the constructor starts in.
-                if (State != ChecklistActivityState.Finalized && ToolFileList.Count < 1)
+                if (State != ChecklistActivityState.AwaitingStart && ToolFileList.Count < 1)
                 {
                     throw new ArgumentException(NineFocusText.ServiceToolFileMissing);
                 }
@@ -111,9 +111,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Adjustments.AmmCond
         {
             return new IChecklistItemOption[]
             {
-                new ChecklistItemOption {Name = "Balance:ChecklistResultPass", RelatedResult = ExecutorResult.Pass},
-                new ChecklistItemOption {Name = "Balance:ChecklistResultFail", RelatedResult = ExecutorResult.Fail},
-                new ChecklistItemOption {Name = "Balance:NA", RelatedResult = ExecutorResult.NotApplicable, IsChecked = true}
+                new ChecklistItemOption {Name = "Balance:ChecklistResultPass", RelatedResult = ExecutorResult.Passed},
+                new ChecklistItemOption {Name = "Balance:ChecklistResultFail", RelatedResult = ExecutorResult.Failed},
+                new ChecklistItemOption {Name = "Balance:NA", RelatedResult = ExecutorResult.NotAvailable, IsChecked = true}
             };
         }
 
@@ -137,7 +137,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Adjustments.AmmCond
             XmlHelper xmlHelper,
             IDeviceCommunication deviceCommunication,
             INineFocusBaseModuleManager nineFocusBaseModuleManager
-        ) : base(ChecklistActivityState.Finalized, recordService)
+        ) : base(ChecklistActivityState.AwaitingStart, recordService)
         {
             _nineFocusActivityHelper = nineFocusActivityHelper;
             MethodExecutor = methodExecutor;
@@ -152,7 +152,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Adjustments.AmmCond
         {
             // Outside AppReady the step completes at once and never subscribes to executor state
             // changes.
-            if (_core.CoreState != CoreState.AppReady)
+            if (_core.CoreState != CoreState.Connected)
             {
                 RaiseCompleted();
                 return;
@@ -162,7 +162,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Adjustments.AmmCond
             // InProgress.
             if (!IsPartOfAWorkflow)
             {
-                State = ChecklistActivityState.InProgress;
+                State = ChecklistActivityState.Started;
             }
 
             MethodExecutor.PropertyChanged += MethodExecutorOnPropertyChanged;
@@ -172,9 +172,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Adjustments.AmmCond
 
         protected override async Task OnInitializeAsync(CancellationToken cancellationToken)
         {
-            // With no module manager or no EasyMix connected, ModuleList and _serialNumbers stay
+            // With no module manager or no AMM Cond module connected, ModuleList and _serialNumbers stay
             // empty and a later ElementAt on them throws.
-            _foundModules = _nineFocusBaseModuleManager?.GetListOfModuleTypeConnected(ModuleType.EasyMix);
+            _foundModules = _nineFocusBaseModuleManager?.GetListOfModuleTypeConnected(ModuleType.AmmCond);
 
             if (_foundModules != null)
             {
@@ -201,12 +201,12 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Adjustments.AmmCond
             {
                 // While in progress, a remark or any ticked option counts as unsaved; after
                 // saving, the record itself counts as unsaved.
-                if (State == ChecklistActivityState.InProgress && (Remark.Length > 0 || Checklist.Any(item => item.Options.Any(option => option.IsChecked))))
+                if (State == ChecklistActivityState.Started && (Remark.Length > 0 || Checklist.Any(item => item.Options.Any(option => option.IsChecked))))
                 {
                     return true;
                 }
 
-                return State == ChecklistActivityState.OnRecordSaved;
+                return State == ChecklistActivityState.ReadyToFinish;
             }
 
         }
@@ -229,7 +229,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Adjustments.AmmCond
             {
                 // Any outcome other than Pass, an error included, is recorded as Fail against the
                 // checklist item named in actTestString.
-                _nineFocusActivityHelper.SetResult(MethodExecutor.Result == ExecutorResult.Pass ? ExecutorResult.Pass : ExecutorResult.Fail, actTestString, Checklist);
+                _nineFocusActivityHelper.SetResult(MethodExecutor.Result == ExecutorResult.Passed ? ExecutorResult.Passed : ExecutorResult.Failed, actTestString, Checklist);
                 TestIsRunning = false;
             }
         }
@@ -331,7 +331,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Adjustments.AmmCond
             actTestString = textIdentifier;
             // Resets this item to N/A before the run, so a previous pass or fail does not stay
             // visible while the new result is pending.
-            _nineFocusActivityHelper.SetResult(ExecutorResult.NotApplicable, textIdentifier, Checklist);
+            _nineFocusActivityHelper.SetResult(ExecutorResult.NotAvailable, textIdentifier, Checklist);
 
             // Runs the executor on a worker thread; the result arrives through
             // MethodExecutorOnPropertyChanged, not through this await.

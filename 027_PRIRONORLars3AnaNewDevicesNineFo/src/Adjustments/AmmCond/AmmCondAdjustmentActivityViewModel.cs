@@ -127,9 +127,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Adjustments.AmmCond
 
                 switch (_activity.State)
                 {
-                    case ChecklistActivityState.InProgress:
-                    case ChecklistActivityState.OnRecordSaved:
-                    case ChecklistActivityState.Finalized:
+                    case ChecklistActivityState.Started:
+                    case ChecklistActivityState.ReadyToFinish:
+                    case ChecklistActivityState.AwaitingStart:
                         // The selection hint only shows while more than one module exists and no
                         // job has yet been started from this view.
                         return ModuleList.Count > 1 && IsSelectable

@@ -104,7 +104,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Adjustments.AmmPhRedoxIon
                 // The first assignment happens in OnInitializeAsync, before the tool files are
                 // scanned. It only passes because the state is still ActivityWatchingState at that
                 // point. Outside that state, an empty calibkit_meter list throws.
-                if (State != ChecklistActivityState.ActivityWatchingState && ToolFileMeterList.Count < 1)
+                if (State != ChecklistActivityState.AwaitingStart && ToolFileMeterList.Count < 1)
                     throw new ArgumentException(NineFocusText.ServiceToolFileMissing);
                 _selectedToolSnrNtc30kIndex = value;
                 RaisePropertyChanged("SelectedToolSnrNtc30kIndex");
@@ -118,7 +118,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Adjustments.AmmPhRedoxIon
             get { return _selectedToolSnrPt1000Index; }
             set
             {
-                if (State != ChecklistActivityState.ActivityWatchingState && ToolFileMeterList.Count < 1)
+                if (State != ChecklistActivityState.AwaitingStart && ToolFileMeterList.Count < 1)
                     throw new ArgumentException(NineFocusText.ServiceToolFileMissing);
                 _selectedToolSnrPt1000Index = value;
                 RaisePropertyChanged("SelectedToolSnrPt1000Index");
@@ -144,7 +144,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Adjustments.AmmPhRedoxIon
             get { return _selectedVoltMeterToolSnrIndex; }
             set
             {
-                if (State != ChecklistActivityState.ActivityWatchingState && VoltMeterToolFileList.Count < 1)
+                if (State != ChecklistActivityState.AwaitingStart && VoltMeterToolFileList.Count < 1)
                     throw new ArgumentException(NineFocusText.ServiceToolFileMissing);
                 _selectedVoltMeterToolSnrIndex = value;
                 RaisePropertyChanged("SelectedVoltMeterToolSnrIndex");
@@ -165,7 +165,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Adjustments.AmmPhRedoxIon
             XmlHelper xmlHelper,
             IDeviceCommunication deviceCommunication,
             INineFocusBaseModuleManager nineFocusBaseModuleManager)
-            : base(ChecklistActivityState.ActivityWatchingState, recordService)
+            : base(ChecklistActivityState.AwaitingStart, recordService)
         {
             _nineFocusActivityHelper = nineFocusActivityHelper;
             MethodExecutor = methodExecutor;
@@ -182,14 +182,14 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Adjustments.AmmPhRedoxIon
         /// </summary>
         protected override async Task OnActivatedAsync(CancellationToken cancellationToken)
         {
-            if (_core.CoreState != CoreState.WorkflowProcessingState)
+            if (_core.CoreState != CoreState.Connected)
             {
                 RaiseCompleted();
             }
             else
             {
                 if (!IsPartOfAWorkflow)
-                    State = ChecklistActivityState.UnfinishedState;
+                    State = ChecklistActivityState.Started;
 
                 // The handler is removed in OnCancelAsync. Every activation without a cancel adds
                 // one more subscription, and each one writes the result again.
@@ -206,7 +206,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Adjustments.AmmPhRedoxIon
         {
             // A null module manager or no modules leaves ModuleList and _serialNumbers empty. Any
             // later adjustment then fails on _serialNumbers.ElementAt.
-            _foundModules = _nineFocusBaseModuleManager?.GetListOfModuleTypeConnected(ModuleType.AmmPhRedoxModule);
+            _foundModules = _nineFocusBaseModuleManager?.GetListOfModuleTypeConnected(ModuleType.AmmPhRedoxIon);
             if (_foundModules != null)
             {
                 foreach (var module in _foundModules)
@@ -235,9 +235,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Adjustments.AmmPhRedoxIon
         /// the default items already counts as having unsaved data.
         /// </summary>
         public override bool HasUnsavedData =>
-            State == ChecklistActivityState.UnfinishedState &&
+            State == ChecklistActivityState.Started &&
                (Remark.Length > 0 || Checklist.Any(item => item.Options.Any(option => option.IsChecked))) ||
-             State == ChecklistActivityState.AbortedState;
+             State == ChecklistActivityState.ReadyToFinish;
 
         protected override async Task OnCancelAsync()
         {
@@ -261,7 +261,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Adjustments.AmmPhRedoxIon
                 if (MethodExecutor.MethodExecutorState == MethodExecutorState.MethodFinishedState ||
                     MethodExecutor.MethodExecutorState == MethodExecutorState.ExecuteMethodErrorState)
                 {
-                    _nineFocusActivityHelper.SetResult(MethodExecutor.Result == ExecutorResult.PassResult ? ExecutorResult.PassResult : ExecutorResult.FailResult, actTestString, Checklist);
+                    _nineFocusActivityHelper.SetResult(MethodExecutor.Result == ExecutorResult.Passed ? ExecutorResult.Passed : ExecutorResult.Failed, actTestString, Checklist);
                     TestIsRunning = false;
                 }
             }
@@ -295,9 +295,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Adjustments.AmmPhRedoxIon
         {
             return new IChecklistItemOption[]
             {
-                new ChecklistItemOption() { Name = "Balance:ChecklistResultPass", RelatedResult = ExecutorResult.PassResult},
-                new ChecklistItemOption() { Name = "Balance:ChecklistResultFail", RelatedResult = ExecutorResult.FailResult},
-                new ChecklistItemOption() { Name = "Balance:NA", RelatedResult = ExecutorResult.NotExecutedResult, IsChecked = true}
+                new ChecklistItemOption() { Name = "Balance:ChecklistResultPass", RelatedResult = ExecutorResult.Passed},
+                new ChecklistItemOption() { Name = "Balance:ChecklistResultFail", RelatedResult = ExecutorResult.Failed},
+                new ChecklistItemOption() { Name = "Balance:NA", RelatedResult = ExecutorResult.NotAvailable, IsChecked = true}
             };
         }
 
@@ -457,7 +457,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Adjustments.AmmPhRedoxIon
         {
             TestIsRunning = true;
             actTestString = textIdentifier;
-            _nineFocusActivityHelper.SetResult(ExecutorResult.NotExecutedResult, textIdentifier,
+            _nineFocusActivityHelper.SetResult(ExecutorResult.NotAvailable, textIdentifier,
                 Checklist);
             await Task.Run(async () => { await MethodExecutor.ExecuteMethod(actJob, null, CancellationTokenSource.Token, true); });
         }

@@ -156,9 +156,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Adjustments.AmmPhRedoxIon
 
                 switch (_activity.State)
                 {
-                    case ChecklistActivityState.ActivityWatchingState:
-                    case ChecklistActivityState.UnfinishedState:
-                    case ChecklistActivityState.AbortedState:
+                    case ChecklistActivityState.AwaitingStart:
+                    case ChecklistActivityState.Started:
+                    case ChecklistActivityState.ReadyToFinish:
                         // The module choice is offered only while more than one module exists and
                         // no adjustment has yet been started.
                         if (ModuleList.Count > 1 && IsSelectable)

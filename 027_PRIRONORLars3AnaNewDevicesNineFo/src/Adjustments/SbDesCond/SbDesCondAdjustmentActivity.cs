@@ -7,25 +7,17 @@ using System.Linq.Expressions;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
-using FuncExtenders;
 using PRIRONOR.Lars3.Activity;
 using PRIRONOR.Lars3.Activity.Checklist;
-using PRIRONOR.Lars3.Activity.Records;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.DeviceCommunication;
-using PRIRONOR.Lars3.AnaNewDevices.CommonBaseExtensions;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses.Executor;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.ModuleManager;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Properties;
-using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Services;
 using PRIRONOR.Lars3.Record;
-using PRIRONOR.Lars3.Validation;
 using ServiceInterface;
-using Balance.BalanceActivityMsHelpers;
-using PRIRONOR.Lars3.Report;
-using NineFocus.Abstract;
 
 
 
@@ -90,7 +82,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Adjustments.SbDesCond
 
         #region ConstructorDestructor
 
-        public SbDesCondAdjustmentActivity(IRecordService recordService, IMethodExecutor methodExecutor, ICore core, INineFocusActivityHelper nineFocusActivityHelper, AdjustmentXmlHelper adjustmentXmlHelper, XmlHelper xmlHelper, IDeviceCommunication deviceCommunication, INineFocusBaseModuleManager nineFocusBaseModuleManager) : base(ChecklistActivityState.RecordSaved, recordService)
+        public SbDesCondAdjustmentActivity(IRecordService recordService, IMethodExecutor methodExecutor, ICore core, INineFocusActivityHelper nineFocusActivityHelper, AdjustmentXmlHelper adjustmentXmlHelper, XmlHelper xmlHelper, IDeviceCommunication deviceCommunication, INineFocusBaseModuleManager nineFocusBaseModuleManager) : base(ChecklistActivityState.AwaitingStart, recordService)
         {
             _nineFocusActivityHelper = nineFocusActivityHelper;
             MethodExecutor = methodExecutor;
@@ -111,9 +103,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Adjustments.SbDesCond
         {
             return new IChecklistItemOption[]
             {
-                new ChecklistItemOption { Name = "Balance:ChecklistResultPass", RelatedResult = ExecutorResult.Ok },
+                new ChecklistItemOption { Name = "Balance:ChecklistResultPass", RelatedResult = ExecutorResult.Passed },
                 new ChecklistItemOption { Name = "Balance:ChecklistResultFail", RelatedResult = ExecutorResult.Failed },
-                new ChecklistItemOption { Name = "Balance:NA", RelatedResult = ExecutorResult.NotTested, IsChecked = true }
+                new ChecklistItemOption { Name = "Balance:NA", RelatedResult = ExecutorResult.NotAvailable, IsChecked = true }
             };
         }
 
@@ -129,7 +121,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Adjustments.SbDesCond
         {
             // Unless the core is in SinglePackageCreated, the step completes at once and does no
             // device work. The executor handler is then never attached.
-            if (_core.CoreState != CoreState.SinglePackageCreated)
+            if (_core.CoreState != CoreState.Connected)
             {
                 RaiseCompleted();
                 return;
@@ -139,7 +131,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Adjustments.SbDesCond
             // for editing.
             if (!IsPartOfAWorkflow)
             {
-                State = ChecklistActivityState.EditingChecklist;
+                State = ChecklistActivityState.Started;
             }
             // This handler is detached only in OnCancelAsync, so every activation that reaches
             // this line adds it once more.
@@ -153,7 +145,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Adjustments.SbDesCond
         {
             // With no module manager, or no modules of this type connected, the list stays empty.
             // Any use of a selected index then has nothing to point at.
-            _foundModules = _nineFocusBaseModuleManager?.GetListOfModuleTypeConnected(ModuleType.NineFocusSbDesCon);
+            _foundModules = _nineFocusBaseModuleManager?.GetListOfModuleTypeConnected(ModuleType.SbDesCond);
             if (_foundModules != null)
                 foreach (var actModuleDefinition in _foundModules.ToList())
                 {
@@ -173,7 +165,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Adjustments.SbDesCond
         /// Unsaved data means the record is being edited, or the checklist is being edited and has
         /// a remark or any checked option.
         /// </summary>
-        public override bool HasUnsavedData => State==ChecklistActivityState.EditingChecklist && (Remark.Length>0 || Checklist.Any(item => item.Options.Any(option => option.IsChecked))) || State == ChecklistActivityState.EditingRecord;
+        public override bool HasUnsavedData => State==ChecklistActivityState.Started && (Remark.Length>0 || Checklist.Any(item => item.Options.Any(option => option.IsChecked))) || State == ChecklistActivityState.ReadyToFinish;
 
         protected override async Task OnCancelAsync()
         {
@@ -196,7 +188,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Adjustments.SbDesCond
                 {
                     // Any outcome other than Ok, including an executor error, is written as Failed
                     // on the item named by the current test string.
-                    _nineFocusActivityHelper.SetResult(MethodExecutor.Result == ExecutorResult.Ok ? ExecutorResult.Ok : ExecutorResult.Failed, actTestString, Checklist);
+                    _nineFocusActivityHelper.SetResult(MethodExecutor.Result == ExecutorResult.Passed ? ExecutorResult.Passed : ExecutorResult.Failed, actTestString, Checklist);
                     TestIsRunning = false;
                 }
             }
@@ -256,7 +248,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Adjustments.SbDesCond
                     // The file is saved locally first, then pushed to the device root under the
                     // same name.
                     xmlCore.Save(CommonBaseConstants.StdTempPath + @"\import.xml");
-                    await _deviceCommunication.PushFile(CancellationTokenSource.Token, DeviceFileSystem.INIFFSv2RootDir, @"import.xml", CommonBaseConstants.StdTempPath + @"\import.xml");
+                    await _deviceCommunication.PushFile(CancellationTokenSource.Token, DeviceFileSystem.INIFFSv, @"import.xml", CommonBaseConstants.StdTempPath + @"\import.xml");
 
                     await DoNineFocusAdjustment(NineFocusTest.SbDesCondNtc30kAdjustment, NineFocusText.Ntc30k);
                 }
@@ -282,10 +274,10 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Adjustments.SbDesCond
             actTestString = textIdentifier;
             // The item is set back to not tested before the run, so an aborted run cannot leave an
             // older result in place.
-            _nineFocusActivityHelper.SetResult(ExecutorResult.NotTested, textIdentifier, Checklist);
+            _nineFocusActivityHelper.SetResult(ExecutorResult.NotAvailable, textIdentifier, Checklist);
             // The job runs on a worker thread. Its result arrives through
             // MethodExecutorOnPropertyChanged, not through this await.
-            await Task.Run(async () => { await MethodExecutor.ExecuteMethod(actJob, cancellationToken: CancellationTokenSource.Token); });
+            await Task.Run(async () => { await MethodExecutor.ExecuteMethod(actJob, null, cancellationToken: CancellationTokenSource.Token); });
         }
 
         #endregion

@@ -1,24 +1,18 @@
 using System;
 using PRIRONOR.Lars3.Activity.Checklist;
-using PRIRONOR.Lars3.AnaNewDevices.CommonBaseExtensions;
 using Prism.Commands;
 using System.ComponentModel;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Style.Controls;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses.Executor;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Properties;
-using PRIRONOR.Lars3.Validation;
 using System.ComponentModel.DataAnnotations;
 using System.Linq.Expressions;
 using System.Collections.ObjectModel;
-using Balance.BalanceActivityMsHelpers;
-using PRIRONOR.Lars3.Balance.ViewModels;
 using PRIRONOR.Lars3.Balance.Properties;
 using Image = System.Drawing.Image;
 using PRIRONOR.Lars3.Activity;
-using NineFocusCommands = PRIRONOR.Lars3.AnaNewDevices.NineFocus.Commands.NineFocusCommands;
 
-using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Services;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Adjustments.SbDesCond
 {
@@ -130,9 +124,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Adjustments.SbDesCond
                 }
                 switch (_activity.State)
                 {
-                    case ChecklistActivityState.EditingRecord:
-                    case ChecklistActivityState.EditingChecklist:
-                    case ChecklistActivityState.RecordSaved:
+                    case ChecklistActivityState.ReadyToFinish:
+                    case ChecklistActivityState.Started:
+                    case ChecklistActivityState.AwaitingStart:
                     {
                         // The selection prompt appears only when there is more than one module and
                         // no adjustment has been run yet.

@@ -11,7 +11,6 @@ using PRIRONOR.Lars3.Activity.Checklist;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.DeviceCommunication;
-using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Utils;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses.Executor;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.ModuleManager;
@@ -74,14 +73,14 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Adjustments.SbDesPhRedox
                 new ChecklistItemOption
                 {
                     Name = "Balance:ChecklistResultPass",
-                    RelatedResult = ExecutorResult.Pass
+                    RelatedResult = ExecutorResult.Passed
                 },
                 new ChecklistItemOption
                 {
                     Name = "Balance:ChecklistResultFail",
-                    RelatedResult = ExecutorResult.Error
+                    RelatedResult = ExecutorResult.Failed
                 },
-                new ChecklistItemOption {Name = "Balance:NA", RelatedResult = ExecutorResult.NA, IsChecked = true}
+                new ChecklistItemOption {Name = "Balance:NA", RelatedResult = ExecutorResult.NotAvailable, IsChecked = true}
             };
         }
 
@@ -127,14 +126,14 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Adjustments.SbDesPhRedox
         {
             // Outside the Approve core state the step completes at once and never subscribes to
             // executor state changes.
-            if (_core.CoreState != CoreState.Approve)
+            if (_core.CoreState != CoreState.Connected)
             {
                 RaiseCompleted();
             }
             else
             {
                 if (!IsPartOfAWorkflow)
-                    State = ChecklistActivityState.InProgress;
+                    State = ChecklistActivityState.Started;
 
                 MethodExecutor.PropertyChanged += MethodExecutorOnPropertyChanged;
                 // No awaited work happens here; this only gives the async method an await.
@@ -147,7 +146,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Adjustments.SbDesPhRedox
             // The manager may be null, which leaves _foundModules null, ModuleList and
             // _serialNumbers empty, and any module index unusable.
             _foundModules = _nineFocusBaseModuleManager?.GetListOfModuleTypeConnected(
-                ModuleType.D1_Digestore_Control_Module);
+                ModuleType.SbDesPhRedox);
             if (_foundModules != null)
             {
                 foreach (var moduleInList in _foundModules)
@@ -191,9 +190,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Adjustments.SbDesPhRedox
             {
                 // The && group binds before ||, so Rejected counts as unsaved regardless of remark
                 // or checked options.
-                return State == ChecklistActivityState.InProgress &&
+                return State == ChecklistActivityState.Started &&
                        (Remark.Length > 0 || Checklist.Any(item => item.Options.Any(option => option.IsChecked))) ||
-                       State == ChecklistActivityState.Rejected;
+                       State == ChecklistActivityState.ReadyToFinish;
             }
         }
 
@@ -288,7 +287,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Adjustments.SbDesPhRedox
                 {
                     // Any executor result other than Pass is recorded as Error.
                     _nineFocusActivityHelper.SetResult(
-                        MethodExecutor.Result == ExecutorResult.Pass ? ExecutorResult.Pass : ExecutorResult.Error,
+                        MethodExecutor.Result == ExecutorResult.Passed ? ExecutorResult.Passed : ExecutorResult.Failed,
                         actTestString, Checklist);
                     TestIsRunning = false;
                 }
@@ -431,7 +430,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Adjustments.SbDesPhRedox
             actTestString = textIdentifier;
             // Resets the item to NA before the run so a stale result does not remain if the run
             // ends without a finished or error state.
-            _nineFocusActivityHelper.SetResult(ExecutorResult.NA, textIdentifier, Checklist);
+            _nineFocusActivityHelper.SetResult(ExecutorResult.NotAvailable, textIdentifier, Checklist);
             await Task.Run(async () =>
             {
                 // Runs on a worker thread; the result arrives through

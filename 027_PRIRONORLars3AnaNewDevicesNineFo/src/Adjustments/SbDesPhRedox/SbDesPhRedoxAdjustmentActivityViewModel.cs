@@ -8,8 +8,6 @@ using PRIRONOR.Lars3.Balance.Properties;
 using PRIRONOR.Lars3.Activity.Checklist;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses.Executor;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Properties;
-using PRIRONOR.Lars3.Prism.Extensions;
-using PRIRONOR.Lars3.Prism.ViewModels;
 using PRIRONOR.Lars3.Style.Controls;
 using Prism.Commands;
 
@@ -196,8 +194,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Adjustments.SbDesPhRedox
                 switch (_activity.State)
                 {
                     case ChecklistActivityState.Started:
-                    case ChecklistActivityState.InProgress:
-                    case ChecklistActivityState.Rejected:
+                    case ChecklistActivityState.AwaitingStart:
+                    case ChecklistActivityState.ReadyToFinish:
 
                         // The selection hint is shown only when more than one module is connected
                         // and no adjustment has been started yet.

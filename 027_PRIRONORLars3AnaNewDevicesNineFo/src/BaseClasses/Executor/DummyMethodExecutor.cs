@@ -128,12 +128,12 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses.Executor
         {
             // Reset first so a caller never reads the previous run's result while this run is
             // starting or if it throws before a result is read.
-            this.Result = ExecutorResult.NOT_INITIALIZED;
+            this.Result = ExecutorResult.NoInfo;
             _newResult = newResult;
 
             // Even in simulation a running core is required; the exception escapes to the caller
             // before any state change, so the state stays as it was.
-            if (_core.CoreState != CoreState.Running)
+            if (_core.CoreState != CoreState.Connected)
             {
                 throw new ConnectionRequiredException();
             }
@@ -174,13 +174,13 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses.Executor
                 if (e.Message == "The operation failed on the device".ToString())
                 {
                     this.MethodExecutorState = MethodExecutorState.ExecuteMethodErrorState;
-                    this.Result = ExecutorResult.FAILED;
+                    this.Result = ExecutorResult.Failed;
 
                     return;
                 }
 
                 this.MethodExecutorState = MethodExecutorState.ErrorState;
-                this.Result = ExecutorResult.FAILED;
+                this.Result = ExecutorResult.Failed;
             }
         }
 
@@ -247,7 +247,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses.Executor
         {
             // The simulated variant performs no backup; it only resets Result, so Result stays
             // NOT_INITIALIZED.
-            this.Result = ExecutorResult.NOT_INITIALIZED;
+            this.Result = ExecutorResult.NoInfo;
             await Task.FromResult(0);
         }
 
@@ -426,7 +426,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses.Executor
                         catch (Exception)
                         {
                             this.MethodExecutorState = MethodExecutorState.ErrorState;
-                            this.Result = ExecutorResult.ERROR;
+                            this.Result = ExecutorResult.Failed;
                         }
 
                         // Cancelling the token here throws inside the task and ends it silently.

@@ -7,7 +7,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 
-using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Helpers;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Properties;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.DeviceCommunication;
@@ -134,11 +133,11 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses.Executor
         public async Task ExecuteMethod(NineFocusTest testType, List<string> configFileFullPathList, CancellationToken cancellationToken, bool newResult = false)
         {
             // Reset first so observers never see the previous run's result during preparation.
-            this.Result = ExecutorResult.NOT_INITIALIZED;
+            this.Result = ExecutorResult.NoInfo;
 
             _newResult = newResult;
 
-            if (_core.CoreState != CoreState.Running)
+            if (_core.CoreState != CoreState.Connected)
             {
                 throw new ConnectionRequiredException();
             }
@@ -184,13 +183,13 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses.Executor
                 if (e.Message == "The operation failed on the device".ToString())
                 {
                     this.MethodExecutorState = MethodExecutorState.ExecuteMethodErrorState;
-                    this.Result = ExecutorResult.FAILED;
+                    this.Result = ExecutorResult.Failed;
 
                     return;
                 }
 
                 this.MethodExecutorState = MethodExecutorState.ErrorState;
-                this.Result = ExecutorResult.FAILED;
+                this.Result = ExecutorResult.Failed;
             }
         }
 
@@ -323,8 +322,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses.Executor
         {
             // The device writes no result file for a backup, so Result stays NOT_INITIALIZED
             // unless an exception sets it to FAILED.
-            this.Result = ExecutorResult.NOT_INITIALIZED;
-            if (_core.CoreState != CoreState.Running)
+            this.Result = ExecutorResult.NoInfo;
+            if (_core.CoreState != CoreState.Connected)
             {
                 throw new ConnectionRequiredException();
             }
@@ -356,13 +355,13 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses.Executor
                 if (e.Message == "The operation failed on the device".ToString())
                 {
                     this.MethodExecutorState = MethodExecutorState.ExecuteMethodErrorState;
-                    this.Result = ExecutorResult.FAILED;
+                    this.Result = ExecutorResult.Failed;
 
                     return;
                 }
 
                 this.MethodExecutorState = MethodExecutorState.ErrorState;
-                this.Result = ExecutorResult.FAILED;
+                this.Result = ExecutorResult.Failed;
             }
         }
 
@@ -389,7 +388,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses.Executor
                                     if (_method != null && _method.GetError() != MethodError.OK)
                                     {
                                         this.CleanupMethod();
-                                        this.Result = ExecutorResult.ERROR;
+                                        this.Result = ExecutorResult.Failed;
                                         this.MethodExecutorState = MethodExecutorState.MethodCancelledState;
                                         break;
                                     }
@@ -496,7 +495,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses.Executor
                                             Logger.Debug("---End---");
 
                                             _errorMessageFromDevice = AquariusText.ErrorReadingResultFile;
-                                            this.Result = ExecutorResult.ERROR;
+                                            this.Result = ExecutorResult.Failed;
                                             this.MethodExecutorState = MethodExecutorState.ReadingResultError;
 
                                             this.CleanupMethod();
@@ -506,10 +505,10 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses.Executor
                                         // A parse that returns NOT_INITIALIZED, or a run where no
                                         // XML file was pulled, is treated as a failure to read the
                                         // result.
-                                        if (this.Result == ExecutorResult.NOT_INITIALIZED)
+                                        if (this.Result == ExecutorResult.NoInfo)
                                         {
                                             _errorMessageFromDevice = AquariusText.ErrorReadingResultFile;
-                                            this.Result = ExecutorResult.ERROR;
+                                            this.Result = ExecutorResult.Failed;
                                             this.MethodExecutorState = MethodExecutorState.ErrorState;
 
                                             this.CleanupMethod();
@@ -519,7 +518,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses.Executor
                                     else
                                     {
                                         _errorMessageFromDevice = AquariusText.NoResultFilesFound;
-                                        this.Result = ExecutorResult.ERROR;
+                                        this.Result = ExecutorResult.Failed;
                                         this.MethodExecutorState = MethodExecutorState.ErrorState;
 
                                         this.CleanupMethod();
@@ -551,7 +550,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses.Executor
 
                             _errorMessageFromDevice = exc.Message;
                             this.MethodExecutorState = MethodExecutorState.ErrorState;
-                            this.Result = ExecutorResult.ERROR;
+                            this.Result = ExecutorResult.Failed;
                         }
 
                         // Cancelling during this delay throws inside the unawaited task, so the

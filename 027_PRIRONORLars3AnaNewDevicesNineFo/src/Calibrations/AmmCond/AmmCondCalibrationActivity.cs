@@ -73,7 +73,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Calibrations.AmmCond
                 RaisePropertyChanged(nameof(AsFoundAsLeftSelectionList));
             }
         }
-        public AmmCondCalibrationActivity(IRecordService recordService, IMethodExecutor methodExecutor, ICore core, INineFocusActivityHelper nineFocusActivityHelper,  CalibrationXmlHelper calibrationXmlHelper, XmlHelper xmlHelper, ExcelHelper excelHelper, IDeviceCommunication deviceCommunication, INineFocusBaseModuleManager nineFocusBaseModuleManager) : base(ChecklistActivityState.RequireRemark, recordService)
+        public AmmCondCalibrationActivity(IRecordService recordService, IMethodExecutor methodExecutor, ICore core, INineFocusActivityHelper nineFocusActivityHelper,  CalibrationXmlHelper calibrationXmlHelper, XmlHelper xmlHelper, ExcelHelper excelHelper, IDeviceCommunication deviceCommunication, INineFocusBaseModuleManager nineFocusBaseModuleManager) : base(ChecklistActivityState.AwaitingStart, recordService)
         {
             _nineFocusActivityHelper = nineFocusActivityHelper;
             MethodExecutor = methodExecutor;
@@ -88,7 +88,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Calibrations.AmmCond
         protected override async Task OnActivatedAsync(CancellationToken cancellationToken)
         {
             // Check if NineFocus is connected
-            if (_core.CoreState != CoreState.DeviceCommunicating)
+            if (_core.CoreState != CoreState.Connected)
             {
                 RaiseCompleted();
                 return;
@@ -97,7 +97,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Calibrations.AmmCond
             // If not part of Workflow, the Activity State must be changed to Complete, so that later it can be dismissed as usual
             if (IsPartOfAWorkflow == false)
             {
-                State = ChecklistActivityState.Completed;
+                State = ChecklistActivityState.Started;
             }
 
             // Data structure that holds all the results XMLs of the three method runs (is used for excel generation)
@@ -114,7 +114,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Calibrations.AmmCond
         protected override async Task OnInitializeAsync(CancellationToken cancellationToken)
         {
             // Find all modules which fulfill the Module Type (e.g. only the AmmCond Module)
-            _foundModules = _nineFocusBaseModuleManager?.GetListOfModuleTypeConnected(ModuleType.AmmoniumCond);
+            _foundModules = _nineFocusBaseModuleManager?.GetListOfModuleTypeConnected(ModuleType.AmmCond);
             if (_foundModules != null)
             {
                 foreach (var module in _foundModules)
@@ -142,10 +142,10 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Calibrations.AmmCond
         /// starts with "Balance:NA" checked, so a completed checklist normally counts as unsaved.
         /// </summary>
         public override bool HasUnsavedData
-            => State == ChecklistActivityState.Completed
+            => State == ChecklistActivityState.Started
                && (Remark.Length > 0
                    || Checklist.Any(item => item.Options.Any(option => option.IsChecked)))
-            || State == ChecklistActivityState.CommandDone;
+            || State == ChecklistActivityState.ReadyToFinish;
 
         protected override async Task OnCancelAsync()
         {
@@ -210,7 +210,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Calibrations.AmmCond
             {
                 // Outside RequireRemark, selecting a meter tool with no calibkit_meter files found
                 // is refused, because StartJob would otherwise index into an empty list.
-                if (State != ChecklistActivityState.RequireRemark && MeterToolFileList.Count <1)
+                if (State != ChecklistActivityState.AwaitingStart && MeterToolFileList.Count <1)
                 {
                     throw new ArgumentException(NineFocusText.ServiceToolFileMissing);
                 }
@@ -224,7 +224,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Calibrations.AmmCond
             get => _selectedMeterTool2SnrIndex;
             set
             {
-                if (State != ChecklistActivityState.RequireRemark && MeterToolFileList.Count < 1)
+                if (State != ChecklistActivityState.AwaitingStart && MeterToolFileList.Count < 1)
                 {
                     throw new ArgumentException(NineFocusText.ServiceToolFileMissing);
                 }
@@ -238,7 +238,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Calibrations.AmmCond
             get => _selectedIsfetToolSnrIndex;
             set
             {
-                if (State != ChecklistActivityState.RequireRemark && IsfetToolFileList.Count < 1)
+                if (State != ChecklistActivityState.AwaitingStart && IsfetToolFileList.Count < 1)
                 {
                     throw new ArgumentException(NineFocusText.ServiceToolFileMissing);
                 }
@@ -273,7 +273,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Calibrations.AmmCond
                 {
                     // actTestString holds the checklist text of the last job passed to
                     // DoNineFocusJob, so the Cancel result lands on that item.
-                    _nineFocusActivityHelper.SetResult(ExecutorResult.Cancel, actTestString, Checklist);
+                    _nineFocusActivityHelper.SetResult(ExecutorResult.Canceled, actTestString, Checklist);
                     TestIsRunning = false;
                 }
 
@@ -282,7 +282,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Calibrations.AmmCond
                 {
                     // An execution error is recorded as Performed, the same as a normal finish,
                     // and its ResultXml is still stored for the report.
-                    _nineFocusActivityHelper.SetResult(ExecutorResult.Performed, actTestString, Checklist);
+                    _nineFocusActivityHelper.SetResult(ExecutorResult.Passed, actTestString, Checklist);
                     TestIsRunning = false;
                     // Stores the result under the job that was current when the executor changed
                     // state; _actJob is set in StartJob before any work starts, so a second
@@ -337,9 +337,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Calibrations.AmmCond
         {
             return new IChecklistItemOption[]
             {
-                new ChecklistItemOption {Name = "NineFocus:Performed", RelatedResult = ExecutorResult.Performed},
-                new ChecklistItemOption {Name = "NineFocus:Cancelled", RelatedResult = ExecutorResult.Cancel},
-                new ChecklistItemOption {Name = "Balance:NA", RelatedResult = ExecutorResult.NotPerformed, IsChecked = true}
+                new ChecklistItemOption {Name = "NineFocus:Performed", RelatedResult = ExecutorResult.Passed},
+                new ChecklistItemOption {Name = "NineFocus:Cancelled", RelatedResult = ExecutorResult.Canceled},
+                new ChecklistItemOption {Name = "Balance:NA", RelatedResult = ExecutorResult.NotAvailable, IsChecked = true}
             };
         }
 
@@ -470,9 +470,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Calibrations.AmmCond
         /// </summary>
         public bool AreAllMandatoryTestsDone()
         {
-            return _nineFocusActivityHelper.GetResult(NineFocusText.Conductivity, Checklist) == ExecutorResult.Performed
-                && _nineFocusActivityHelper.GetResult(NineFocusText.InclNtc30k, Checklist) == ExecutorResult.Performed
-                && _nineFocusActivityHelper.GetResult(NineFocusText.ExternalNtc30k, Checklist) == ExecutorResult.Performed;
+            return _nineFocusActivityHelper.GetResult(NineFocusText.Conductivity, Checklist) == ExecutorResult.Passed
+                && _nineFocusActivityHelper.GetResult(NineFocusText.InclNtc30k, Checklist) == ExecutorResult.Passed
+                && _nineFocusActivityHelper.GetResult(NineFocusText.ExternalNtc30k, Checklist) == ExecutorResult.Passed;
         }
 
         private async Task DoNineFocusJob(NineFocusTest actJob, string textIdentifier)
@@ -481,7 +481,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Calibrations.AmmCond
             actTestString = textIdentifier;
             // The item is reset to NotPerformed before execution so an earlier Performed or Cancel
             // result does not survive a rerun.
-            _nineFocusActivityHelper.SetResult(ExecutorResult.NotPerformed, textIdentifier, Checklist);
+            _nineFocusActivityHelper.SetResult(ExecutorResult.NotAvailable, textIdentifier, Checklist);
             await Task.Run(async () =>
             {
                 // The executor runs on a thread-pool task; results come back through

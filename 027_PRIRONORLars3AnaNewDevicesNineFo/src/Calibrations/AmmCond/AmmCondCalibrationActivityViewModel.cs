@@ -222,9 +222,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Calibrations.AmmCond
                 // instruction is read.
                 switch (_activity.State)
                 {
-                    case ChecklistActivityState.Measurement1Executing:
-                    case ChecklistActivityState.Measurement1ExecutionEndedOKWaitingForUserSubmission:
-                    case ChecklistActivityState.Measurement2Executing:
+                    case ChecklistActivityState.AwaitingStart:
+                    case ChecklistActivityState.Started:
+                    case ChecklistActivityState.ReadyToFinish:
                         // The module-selection hint is shown only while there is more than one
                         // module and no test has yet been started from this view.
                         if (ModuleList.Count > 1 && IsSelectable)

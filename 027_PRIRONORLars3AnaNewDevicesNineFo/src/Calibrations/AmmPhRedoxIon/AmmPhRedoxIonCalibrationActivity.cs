@@ -1,14 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.ComponentModel.Composition;
 using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 using PRIRONOR.Lars3.Activity.Checklist;
-using PRIRONOR.Lars3.Activity.Checklist.Service;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.DeviceCommunication;
@@ -17,7 +15,6 @@ using PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses.Executor;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.ModuleManager;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Properties;
 using PRIRONOR.Lars3.Record;
-using Aquarius.Helpers;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Calibrations.AmmPhRedoxIon
 {
@@ -59,7 +56,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Calibrations.AmmPhRedoxIon
 
         private string actTestString = "";
 
-        public override string Name => NineFocusText.AmmPhRedoxIonAdjustmentTitle;
+        public override string Name => NineFocusText.AmmPhRedoxIonCalibrationTitle;
 
         public override IEnumerable<IChecklistItem> Checklist => _items;
 
@@ -117,7 +114,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Calibrations.AmmPhRedoxIon
             get => _selectedToolSnrNtc30kIndex;
             set
             {
-                if (State != ChecklistActivityState.Prepared && ToolFileMeterList.Count < 1)
+                if (State != ChecklistActivityState.AwaitingStart && ToolFileMeterList.Count < 1)
                     throw new ArgumentException(NineFocusText.ServiceToolFileMissing);
 
                 _selectedToolSnrNtc30kIndex = value;
@@ -130,7 +127,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Calibrations.AmmPhRedoxIon
             get => _selectedToolSnrPt1000Index;
             set
             {
-                if (State != ChecklistActivityState.Prepared && ToolFileMeterList.Count < 1)
+                if (State != ChecklistActivityState.AwaitingStart && ToolFileMeterList.Count < 1)
                     throw new ArgumentException(NineFocusText.ServiceToolFileMissing);
 
                 _selectedToolSnrPt1000Index = value;
@@ -153,7 +150,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Calibrations.AmmPhRedoxIon
             get => _selectedVoltMeterToolSnrIndex;
             set
             {
-                if (State != ChecklistActivityState.Prepared && VoltMeterToolFileList.Count < 1)
+                if (State != ChecklistActivityState.AwaitingStart && VoltMeterToolFileList.Count < 1)
                     throw new ArgumentException(NineFocusText.ServiceToolFileMissing);
 
                 _selectedVoltMeterToolSnrIndex = value;
@@ -181,17 +178,17 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Calibrations.AmmPhRedoxIon
                 new ChecklistItemOption
                 {
                     Name = "NineFocus:Performed",
-                    RelatedResult = ExecutorResult.CalibPerformed
+                    RelatedResult = ExecutorResult.Passed
                 },
                 new ChecklistItemOption
                 {
                     Name = "NineFocus:Cancelled",
-                    RelatedResult = ExecutorResult.CalibCanceled
+                    RelatedResult = ExecutorResult.Canceled
                 },
                 new ChecklistItemOption
                 {
                     Name = "Balance:NA",
-                    RelatedResult = ExecutorResult.NotTested,
+                    RelatedResult = ExecutorResult.NotAvailable,
                     IsChecked = true
                 }
             };
@@ -207,7 +204,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Calibrations.AmmPhRedoxIon
             ExcelHelper excelHelper,
             IDeviceCommunication deviceCommunication,
             INineFocusBaseModuleManager nineFocusBaseModuleManager)
-			: base(ChecklistActivityState.Prepared, recordService)
+			: base(ChecklistActivityState.AwaitingStart, recordService)
         {
             _nineFocusActivityHelper = nineFocusActivityHelper;
             MethodExecutor = methodExecutor;
@@ -228,7 +225,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Calibrations.AmmPhRedoxIon
             }
 
             if (!IsPartOfAWorkflow)
-                State = ChecklistActivityState.Executing;
+                State = ChecklistActivityState.Started;
 
             ResultXDocuments.Add(NineFocusTest.AmmPhRedoxIonPhMvCalibration, null);
             ResultXDocuments.Add(NineFocusTest.AmmPhRedoxIonNtc30kCalibration, null);
@@ -269,8 +266,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Calibrations.AmmPhRedoxIon
             await base.OnInitializeAsync(cancellationToken);
         }
 
-        public override bool HasUnsavedData => State == ChecklistActivityState.Executing &&
-                                               (Remark.Length > 0 || Checklist.Any(item => item.Options.Any(option => option.IsChecked))) || State == ChecklistActivityState.Aborted;
+        public override bool HasUnsavedData => State == ChecklistActivityState.Started &&
+                                               (Remark.Length > 0 || Checklist.Any(item => item.Options.Any(option => option.IsChecked))) || State == ChecklistActivityState.ReadyToFinish;
         protected override async Task OnCancelAsync()
         {
             MethodExecutor.PropertyChanged -= MethodExecutorOnPropertyChanged;
@@ -298,7 +295,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Calibrations.AmmPhRedoxIon
                 if (MethodExecutor.MethodExecutorState ==
                     MethodExecutorState.MethodCancelledState)
                 {
-                    _nineFocusActivityHelper.SetResult(ExecutorResult.CalibCanceled, actTestString, Checklist);
+                    _nineFocusActivityHelper.SetResult(ExecutorResult.Canceled, actTestString, Checklist);
                     TestIsRunning = false;
                 }
 
@@ -307,7 +304,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Calibrations.AmmPhRedoxIon
                     MethodExecutor.MethodExecutorState ==
                         MethodExecutorState.ExecuteMethodErrorState)
                 {
-                    _nineFocusActivityHelper.SetResult(ExecutorResult.CalibPerformed, actTestString, Checklist);
+                    _nineFocusActivityHelper.SetResult(ExecutorResult.Passed, actTestString, Checklist);
                     ResultXDocuments[_actJob] = MethodExecutor.ResultXml;
                     TestIsRunning = false;
                 }
@@ -515,11 +512,11 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Calibrations.AmmPhRedoxIon
         public bool AreAllMandatoryTestsDone()
         {
             return _nineFocusActivityHelper.GetResult(NineFocusText.PhMv, Checklist) ==
-                   ExecutorResult.CalibPerformed &&
+                   ExecutorResult.Passed &&
                    _nineFocusActivityHelper.GetResult(NineFocusText.Ntc30k, Checklist) ==
-                   ExecutorResult.CalibPerformed &&
+                   ExecutorResult.Passed &&
                    _nineFocusActivityHelper.GetResult(NineFocusText.Pt1000, Checklist) ==
-                   ExecutorResult.CalibPerformed;
+                   ExecutorResult.Passed;
         }
 
         private async Task DoNineFocusAdjustment(NineFocusTest actJob, string textIdentifier)
@@ -528,7 +525,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Calibrations.AmmPhRedoxIon
             
             actTestString = textIdentifier;
 
-            _nineFocusActivityHelper.SetResult(ExecutorResult.NotTested, textIdentifier, Checklist);
+            _nineFocusActivityHelper.SetResult(ExecutorResult.NotAvailable, textIdentifier, Checklist);
 
             await Task.Run ( async () =>
             {

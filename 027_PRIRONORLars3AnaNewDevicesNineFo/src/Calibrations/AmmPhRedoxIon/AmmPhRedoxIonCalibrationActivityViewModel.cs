@@ -1,15 +1,9 @@
-using BalanceMainResources;
 using MahApps.Metro.Controls;
 using PRIRONOR.Lars3.Activity.Checklist;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses.Executor;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Properties;
-using PRIRONOR.Lars3.Balance.Activity.Executor;
-using PRIRONOR.Lars3.Balance.MainComponent;
 using PRIRONOR.Lars3.Balance.Properties;
-using PRIRONOR.Lars3.Balance.Views;
 using PRIRONOR.Lars3.Style.Controls;
-using PRIRONOR.Lars3.Style.Properties;
-using PRIRONOR.Lars3.Style.Utility;
 using Prism.Commands;
 using Prism.Mvvm;
 using System;
@@ -224,9 +218,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Calibrations.AmmPhRedoxIon
                 }
                 switch (_activity.State)
                 {
-                    case ChecklistActivityState.NotReady:
-                    case ChecklistActivityState.Ready:
-                    case ChecklistActivityState.Failed:
+                    case ChecklistActivityState.AwaitingStart:
+                    case ChecklistActivityState.Started:
+                    case ChecklistActivityState.ReadyToFinish:
                         // The selection prompt appears only when there is a real choice (more than
                         // one module) and nothing has been run yet.
                         if (ModuleList.Count > 1 && IsSelectable)

@@ -6,7 +6,6 @@ using PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses.Executor;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Properties;
 using PRIRONOR.Lars3.Balance;
 using PRIRONOR.Lars3.Balance.Properties;
-using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Models;
 using PRIRONOR.Lars3.Activity.Checklist;
 using PRIRONOR.Lars3.Style.Controls;
 using Prism.Commands;
@@ -178,9 +177,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Calibrations.SbDesCond
                 }
                 switch (_activity.State)
                 {
-                    case ChecklistActivityState.OneDone:
-                    case ChecklistActivityState.TwoDone:
-                    case ChecklistActivityState.ThreeDone:
+                    case ChecklistActivityState.AwaitingStart:
+                    case ChecklistActivityState.Started:
+                    case ChecklistActivityState.ReadyToFinish:
                         // The selection hint only applies with more than one module and before any
                         // test has started; IsSelectable turns false after the first successful
                         // StartJob.

@@ -2,7 +2,6 @@ using PRIRONOR.Lars3.Activity.Checklist;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.DeviceCommunication;
-using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Resources;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses.Executor;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.ModuleManager;
@@ -58,7 +57,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Calibrations.SbDesPhRedox
         private IList<NineFocusConstants.AsFoundAsLeftMode> _asFoundAsLeftSelectionList = Enum.GetValues(typeof(NineFocusConstants.AsFoundAsLeftMode)).Cast<NineFocusConstants.AsFoundAsLeftMode>().ToList();
         private NineFocusConstants.AsFoundAsLeftMode _selectedAsFoundAsLeftMode;
 
-        public override string Name => NineFocusText.SbPhRedoxAdjustmentTitle;
+        public override string Name => NineFocusText.SbPhRedoxCalibrationTitle;
 
         public override IEnumerable<IChecklistItem> Checklist => _items;
 
@@ -68,9 +67,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Calibrations.SbDesPhRedox
         {
             return new IChecklistItemOption[]
             {
-                new ChecklistItemOption() {Name = "NineFocus:Performed", RelatedResult = ExecutorResult.Performed},
-                new ChecklistItemOption() {Name = "NineFocus:Cancelled", RelatedResult = ExecutorResult.Cancelled},
-                new ChecklistItemOption() {Name = "Balance:NA", RelatedResult = ExecutorResult.NotApplicable, IsChecked = true}
+                new ChecklistItemOption() {Name = "NineFocus:Performed", RelatedResult = ExecutorResult.Passed},
+                new ChecklistItemOption() {Name = "NineFocus:Cancelled", RelatedResult = ExecutorResult.Canceled},
+                new ChecklistItemOption() {Name = "Balance:NA", RelatedResult = ExecutorResult.NotAvailable, IsChecked = true}
             };
         }
 
@@ -131,7 +130,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Calibrations.SbDesPhRedox
                 // Outside the Result state, a tool index can only be set once at least one
                 // calibration kit file is known. Otherwise the technician sees the missing tool
                 // file message.
-                if (State != ChecklistActivityState.Result && ToolFileMeterList.Count < 1)
+                if (State != ChecklistActivityState.AwaitingStart && ToolFileMeterList.Count < 1)
                 {
                     throw new ArgumentException(NineFocusText.ServiceToolFileMissing);
                 }
@@ -156,7 +155,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Calibrations.SbDesPhRedox
             set
             {
                 // Same rule for the voltmeter tool files.
-                if (State != ChecklistActivityState.Result && VoltMeterToolFileList.Count < 1)
+                if (State != ChecklistActivityState.AwaitingStart && VoltMeterToolFileList.Count < 1)
                 {
                     throw new ArgumentException(NineFocusText.ServiceToolFileMissing);
                 }
@@ -179,7 +178,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Calibrations.SbDesPhRedox
         /// The base class starts in the Result state. The tool index setters skip their file checks
         /// while in that state.
         /// </summary>
-        public SbDesPhRedoxCalibrationActivity(Record.IRecordService recordService, IMethodExecutor methodExecutor, ICore core, INineFocusActivityHelper nineFocusActivityHelper, CalibrationXmlHelper calibrationXmlHelper, XmlHelper xmlHelper, ExcelHelper excelHelper, IDeviceCommunication deviceCommunication, INineFocusBaseModuleManager nineFocusBaseModuleManager) : base(ChecklistActivityState.Result, recordService)
+        public SbDesPhRedoxCalibrationActivity(Record.IRecordService recordService, IMethodExecutor methodExecutor, ICore core, INineFocusActivityHelper nineFocusActivityHelper, CalibrationXmlHelper calibrationXmlHelper, XmlHelper xmlHelper, ExcelHelper excelHelper, IDeviceCommunication deviceCommunication, INineFocusBaseModuleManager nineFocusBaseModuleManager) : base(ChecklistActivityState.AwaitingStart, recordService)
         {
             _nineFocusActivityHelper = nineFocusActivityHelper;
             MethodExecutor = methodExecutor;
@@ -195,7 +194,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Calibrations.SbDesPhRedox
         {
             // Without a ready core the step completes at once, and no executor handler is
             // attached, so nothing here may assume that activation went further.
-            if (_core.CoreState != CoreState.Ready)
+            if (_core.CoreState != CoreState.Connected)
             {
                 RaiseCompleted();
                 return;
@@ -205,7 +204,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Calibrations.SbDesPhRedox
             // passed to the base class.
             if (!IsPartOfAWorkflow)
             {
-                State = ChecklistActivityState.Reprocessing;
+                State = ChecklistActivityState.Started;
             }
 
             // Both result slots are created empty up front. Line 270 can then assign by index, and
@@ -221,7 +220,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Calibrations.SbDesPhRedox
 
         protected override async Task OnInitializeAsync(CancellationToken cancellationToken)
         {
-            _foundModules = _nineFocusBaseModuleManager?.GetListOfModuleTypeConnected((ModuleType)NineFocusModuleType.TemperatureInput);
+            _foundModules = _nineFocusBaseModuleManager?.GetListOfModuleTypeConnected(ModuleType.SbDesPhRedox);
             if (_foundModules != null)
             {
                 foreach (var moduleDefinition in _foundModules)
@@ -256,9 +255,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Calibrations.SbDesPhRedox
         /// </summary>
         public override bool HasUnsavedData =>
             // Save only if in reprocessing state and any remark is set or an option has been selected
-            State == ChecklistActivityState.Reprocessing && (Remark.Length > 0 || Checklist.Any(item => item.Options.Any(option => option.IsChecked))) ||
+            State == ChecklistActivityState.Started && (Remark.Length > 0 || Checklist.Any(item => item.Options.Any(option => option.IsChecked))) ||
             // And always save if in saved state
-            State == ChecklistActivityState.Saved;
+            State == ChecklistActivityState.ReadyToFinish;
 
 
         protected override async Task OnCancelAsync()
@@ -289,7 +288,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Calibrations.SbDesPhRedox
                 if (MethodExecutor.MethodExecutorState == MethodExecutorState.MethodCancelledState)
                 {
                     // execution has been cancelled
-                    _nineFocusActivityHelper.SetResult(ExecutorResult.Cancelled, actTestString, Checklist);
+                    _nineFocusActivityHelper.SetResult(ExecutorResult.Canceled, actTestString, Checklist);
                     TestIsRunning = false;
                 }
 
@@ -298,7 +297,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Calibrations.SbDesPhRedox
                 if (MethodExecutor.MethodExecutorState == MethodExecutorState.MethodFinishedState ||
                     MethodExecutor.MethodExecutorState == MethodExecutorState.ExecuteMethodErrorState)
                 {
-                    _nineFocusActivityHelper.SetResult(ExecutorResult.Performed, actTestString, Checklist);
+                    _nineFocusActivityHelper.SetResult(ExecutorResult.Passed, actTestString, Checklist);
                     // The result is filed under _actJob, which StartAdjustmentJob sets before the
                     // executor starts. This handler therefore relies on only one job running at a
                     // time.
@@ -440,8 +439,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Calibrations.SbDesPhRedox
         public bool AreAllMandatoryTestsDone()
         {
             // Both items must be Performed. Cancelled or not applicable counts as not done.
-            return _nineFocusActivityHelper.GetResult(NineFocusText.PhMv, Checklist) == ExecutorResult.Performed &&
-                   _nineFocusActivityHelper.GetResult(NineFocusText.Ntc30k, Checklist) == ExecutorResult.Performed;
+            return _nineFocusActivityHelper.GetResult(NineFocusText.PhMv, Checklist) == ExecutorResult.Passed &&
+                   _nineFocusActivityHelper.GetResult(NineFocusText.Ntc30k, Checklist) == ExecutorResult.Passed;
         }
 
         private async Task DoNineFocusAdjustment(NineFocusTest actJob, string textIdentifier)
@@ -453,7 +452,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Calibrations.SbDesPhRedox
 
             // The item is reset to not applicable before each run, so a result from an earlier run
             // stays cleared until the executor reports a final state.
-            _nineFocusActivityHelper.SetResult(ExecutorResult.NotApplicable, textIdentifier, Checklist);
+            _nineFocusActivityHelper.SetResult(ExecutorResult.NotAvailable, textIdentifier, Checklist);
             // The executor runs on a pool thread. State changes, and with them TestIsRunning,
             // arrive through MethodExecutorOnPropertyChanged rather than through this await.
             await Task.Run(async () =>

@@ -192,9 +192,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Calibrations.SbDesPhRedox
                 // re-read on every activity property change and error change.
                 switch (_activity.State)
                 {
-                    case ChecklistActivityState.MandatoryTestsNotPerformed:
-                    case ChecklistActivityState.OptionalTestsNotPerformed:
-                    case ChecklistActivityState.MandatoryTestsPassed:
+                    case ChecklistActivityState.AwaitingStart:
+                    case ChecklistActivityState.Started:
+                    case ChecklistActivityState.ReadyToFinish:
                         // The selection hint is shown only when there is more than one module to
                         // choose from and no calibration has yet completed in this view model.
                         if (ModuleList.Count > 1 && IsSelectable)

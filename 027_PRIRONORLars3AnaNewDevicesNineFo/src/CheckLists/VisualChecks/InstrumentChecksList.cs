@@ -58,29 +58,29 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.CheckLists.VisualChecks
                 {
                     // The strings are resource keys in "Section:Key" form, not display text.
                     Name = "Balance:ChecklistResultPass",
-                    RelatedResult = ExecutorResult.Pass
+                    RelatedResult = ExecutorResult.Passed
                 },
                 new ChecklistItemOption()
                 {
                     Name = "Balance:ChecklistResultFail",
-                    RelatedResult = ExecutorResult.Fail
+                    RelatedResult = ExecutorResult.Failed
                 },
                 new ChecklistItemOption()
                 {
                     Name = "Balance:Replaced",
-                    RelatedResult = ExecutorResult.Pass
+                    RelatedResult = ExecutorResult.Passed
                 },
 
                 new ChecklistItemOption()
                 {
                     Name = "Balance:ChecklistResultNeedAttention",
-                    RelatedResult = ExecutorResult.NeedAttention
+                    RelatedResult = ExecutorResult.Attention
                 },
 
                 new ChecklistItemOption()
                 {
                     Name = "Balance:NA",
-                    RelatedResult = ExecutorResult.NotSet
+                    RelatedResult = ExecutorResult.NotAvailable
                 }
             };
         }

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using PRIRONOR.Lars3.Activity.Checklist;
 using PRIRONOR.Lars3.Activity.MultipleChecklist;
 using PRIRONOR.Lars3.Components;
-using PRIRONOR.Lars3.Framework;
 namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.CheckLists.VisualChecks
 {
     /// <summary>
@@ -56,12 +55,12 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.CheckLists.VisualChecks
                     // Keys are resource names; the same option set is used for each item and for
                     // the group.
                     Name = "Balance:ChecklistResultPass",
-                    RelatedResult = ExecutorResult.Pass
+                    RelatedResult = ExecutorResult.Passed
                 },
-                new ChecklistItemOption { Name = "Balance:ChecklistResultFail", RelatedResult = ExecutorResult.Fail },
-                new ChecklistItemOption { Name = "Balance:Replaced", RelatedResult = ExecutorResult.Pass },
-                new ChecklistItemOption { Name = "Balance:ChecklistResultNeedAttention", RelatedResult = ExecutorResult.Warning },
-                new ChecklistItemOption { Name = "Balance:NA", RelatedResult = ExecutorResult.NotDone }
+                new ChecklistItemOption { Name = "Balance:ChecklistResultFail", RelatedResult = ExecutorResult.Failed },
+                new ChecklistItemOption { Name = "Balance:Replaced", RelatedResult = ExecutorResult.Passed },
+                new ChecklistItemOption { Name = "Balance:ChecklistResultNeedAttention", RelatedResult = ExecutorResult.Attention },
+                new ChecklistItemOption { Name = "Balance:NA", RelatedResult = ExecutorResult.NotAvailable }
             };
         }
         #endregion

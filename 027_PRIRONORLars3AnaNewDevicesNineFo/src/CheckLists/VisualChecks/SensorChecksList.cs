@@ -56,12 +56,12 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.CheckLists.VisualChecks
                     // Keys are resource names; the same option set is used for each item and for
                     // the group.
                     Name = "Balance:ChecklistResultPass",
-                    RelatedResult = ExecutorResult.Pass
+                    RelatedResult = ExecutorResult.Passed
                 },
-                new ChecklistItemOption { Name = "Balance:ChecklistResultFail", RelatedResult = ExecutorResult.Fail },
-                new ChecklistItemOption { Name = "Balance:Replaced", RelatedResult = ExecutorResult.Pass },
-                new ChecklistItemOption { Name = "Balance:ChecklistResultNeedAttention", RelatedResult = ExecutorResult.Warning },
-                new ChecklistItemOption { Name = "Balance:NA", RelatedResult = ExecutorResult.NotDone }
+                new ChecklistItemOption { Name = "Balance:ChecklistResultFail", RelatedResult = ExecutorResult.Failed },
+                new ChecklistItemOption { Name = "Balance:Replaced", RelatedResult = ExecutorResult.Passed },
+                new ChecklistItemOption { Name = "Balance:ChecklistResultNeedAttention", RelatedResult = ExecutorResult.Attention },
+                new ChecklistItemOption { Name = "Balance:NA", RelatedResult = ExecutorResult.NotAvailable }
             };
         }
         #endregion

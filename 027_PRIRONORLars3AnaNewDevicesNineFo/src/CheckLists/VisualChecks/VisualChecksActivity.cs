@@ -2,7 +2,6 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Activity.MultipleChecklist;
-using PRIRONOR.Lars3.DeviceCommunication;
 using PRIRONOR.Lars3.Record;
 using PRIRONOR.Lars3.WorkflowBase.StdWfActivities.StdChecklistReportActivity;
 using System.Collections.Generic;
@@ -98,7 +97,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.CheckLists.VisualChecks
             // Subscribes before checking the state, so a change that lands between the two steps
             // still reaches the handler.
             _core.CoreStateChanged += CoreOnCoreStateChanged;
-            if (_core.CoreState == CoreState.Connected || _core.CoreState == CoreState.ConnectionFailed)
+            if (_core.CoreState == CoreState.Connected || _core.CoreState == CoreState.Disconnected)
             {
                 isCoreStateChanging = false;
             }
@@ -119,7 +118,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.CheckLists.VisualChecks
                     await _core.DisconnectAsync(CancellationToken.None);
                 });
             }
-            else if (isCoreStateChanging == false && _core.CoreState == CoreState.ConnectionFailed)
+            else if (isCoreStateChanging == false && _core.CoreState == CoreState.Disconnected)
             {
                 Task.Run(async () =>
                 {
@@ -138,7 +137,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.CheckLists.VisualChecks
         {
             // Only the two settled states re-enable the control; Connecting and Disconnecting
             // leave it blocked.
-            if (_core.CoreState == CoreState.Connected || _core.CoreState == CoreState.ConnectionFailed)
+            if (_core.CoreState == CoreState.Connected || _core.CoreState == CoreState.Disconnected)
             {
                 isCoreStateChanging = false;
             }
@@ -152,7 +151,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.CheckLists.VisualChecks
             }
             // Covers a settled state that was reached without an event arriving, so the flag is
             // cleared here and the bindings are refreshed.
-            if ((_core.CoreState == CoreState.Connected || _core.CoreState == CoreState.ConnectionFailed ))
+            if ((_core.CoreState == CoreState.Connected || _core.CoreState == CoreState.Disconnected ))
             {
                 isCoreStateChanging = false;
                 RaiseAllPropertiesChanged();

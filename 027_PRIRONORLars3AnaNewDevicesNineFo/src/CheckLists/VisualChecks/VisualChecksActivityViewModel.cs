@@ -1,7 +1,6 @@
 using PRIRONOR.Lars3.Activity.Checklist;
 using PRIRONOR.Lars3.Activity.MultipleChecklist;
 using System.ComponentModel;
-using PRIRONOR.Lars3.DeviceCommunication;
 
 
 namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.CheckLists.VisualChecks
@@ -47,7 +46,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.CheckLists.VisualChecks
                 {
                     return Lars3.Properties.Text.Disconnect;
                 }
-                else if (state == CoreState.ConnectionFailed)
+                else if (state == CoreState.Disconnected)
                 {
                     return Lars3.Properties.Text.Connect;
                 }

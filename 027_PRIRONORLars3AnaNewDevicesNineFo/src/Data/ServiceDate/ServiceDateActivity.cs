@@ -4,6 +4,7 @@ using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Properties;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data.ServiceDate;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.DeviceCommunication;
+using PRIRONOR.Lars3.Balance.Inspection;
 using PRIRONOR.Lars3.Balance.Properties;
 using PRIRONOR.Lars3.Logging;
 using PRIRONOR.Lars3.Record;

@@ -1,13 +1,11 @@
 using System;
 using System.ComponentModel;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses;
-using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data.SwUpdate;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Properties;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Properties;
 using PRIRONOR.Lars3.Balance.Properties;
 using PRIRONOR.Lars3.Logging;
 using PRIRONOR.Lars3.Style.Controls;
-using PRIRONOR.Lars3.Style.ViewModel;
 using Prism.Commands;
 using Prism.Interactivity.InteractionRequest;
 

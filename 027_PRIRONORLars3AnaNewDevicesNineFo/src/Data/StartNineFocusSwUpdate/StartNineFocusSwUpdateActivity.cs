@@ -3,7 +3,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Activity;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses.Executor;
-using PRIRONOR.Lars3.Libs.Core.Common.ControlModule;
 using PRIRONOR.Lars3.Logging;
 using PRIRONOR.Lars3.Properties;
 
@@ -113,7 +112,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Data.StartNineFocusSwUpdate
         {
             // A core abort jumps straight to ReadyToFinish so the user can still leave the
             // activity.
-            if (_core.CoreState == CoreState.Aborted)
+            if (_core.CoreState == CoreState.Disconnected)
             {
                 State = LoadSoftwareState.ReadyToFinish;
             }
@@ -150,10 +149,10 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Data.StartNineFocusSwUpdate
                     State = LoadSoftwareState.AwaitingFinishLoadFile;
                     break;
                 case LoadSoftwareState.AwaitingFinishLoadFile:
-                    Result = ExecutorResult.RequiredActionAccomplished;
+                    Result = ExecutorResult.Passed;
                     break;
                 case LoadSoftwareState.ReadyToFinish:
-                    Result = ExecutorResult.RequiredActionAccomplished;
+                    Result = ExecutorResult.Passed;
                     RaiseCompleted();
                     break;
                 case LoadSoftwareState.FileLoadedToDevice:

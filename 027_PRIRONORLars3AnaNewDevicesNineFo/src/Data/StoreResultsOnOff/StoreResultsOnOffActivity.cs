@@ -6,7 +6,6 @@ using PRIRONOR.Lars3.Activity;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.DeviceCommunication;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses.Executor;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Properties;
-using PRIRONOR.Lars3.Libs.Core.Common.ControlModule;
 using PRIRONOR.Lars3.Record;
 using PRIRONOR.Lars3.Style.Controls;
 using Prism.Commands;
@@ -102,7 +101,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Data.StoreResultsOnOff
 
         protected override async Task OnCancelAsync()
         {
-            Result = ExecutorResult.Aborted;
+            Result = ExecutorResult.Canceled;
             await base.OnCancelAsync();
         }
 

@@ -102,7 +102,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Data.StoreResultsOnOff
 
             _activity.PropertyChanged += ActivityOnPropertyChanged;
 
-            RegisterProperty(_activity, () => NewMode);
+            RegisterProperty<StoreResultsOnOffActivity.ActivateDeactivateModes>(_activity, nameof(NewMode));
         }
 
         private void ActivityOnPropertyChanged(object sender, PropertyChangedEventArgs e)

@@ -64,7 +64,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.AmmCond
                                     XmlHelper xmlHelper, 
                                     IDeviceCommunication deviceCommunication, 
                                     INineFocusBaseModuleManager nineFocusBaseModuleManager)
-            : base (ChecklistActivityState.OnInitialize, recordService)
+            : base (ChecklistActivityState.AwaitingStart, recordService)
         {
             _nineFocusActivityHelper = nineFocusActivityHelper;
             MethodExecutor = methodExecutor;
@@ -81,7 +81,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.AmmCond
         {
             // When the core is not ready, the activity completes at once, without subscribing to
             // the executor or changing state.
-            if (_core.CoreState != CoreState.Ready)
+            if (_core.CoreState != CoreState.Connected)
             {
                 RaiseCompleted();
                 return;
@@ -90,7 +90,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.AmmCond
             // Standalone use waits for the user. Inside a workflow, the base class drives the
             // state.
             if (!IsPartOfAWorkflow)
-                State = ChecklistActivityState.PendingUserInput;
+                State = ChecklistActivityState.Started;
 
             MethodExecutor.PropertyChanged += MethodExecutorOnPropertyChanged;
             await base.OnActivatedAsync(cancellationToken);
@@ -145,7 +145,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.AmmCond
             {
                 // Assignments during OnInitialize are allowed even with an empty file list. This
                 // is why OnInitializeAsync can set the index to 0 before the lists are built.
-                if (State != ChecklistActivityState.OnInitialize && MeterToolFileList.Count < 1 && !IsPartOfAWorkflow)
+                if (State != ChecklistActivityState.AwaitingStart && MeterToolFileList.Count < 1 && !IsPartOfAWorkflow)
                     throw new ArgumentException(NineFocusText.ServiceToolFileMissing);
 
                 _selectedMeterToolSnrIndex = value;
@@ -158,7 +158,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.AmmCond
             get => _selectedMeterTool2SnrIndex;
             set
             {
-                if (State != ChecklistActivityState.OnInitialize && MeterToolFileList.Count < 1 && !IsPartOfAWorkflow)
+                if (State != ChecklistActivityState.AwaitingStart && MeterToolFileList.Count < 1 && !IsPartOfAWorkflow)
                     throw new ArgumentException(NineFocusText.ServiceToolFileMissing);
 
                 _selectedMeterTool2SnrIndex = value;
@@ -170,7 +170,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.AmmCond
             get => _selectedIsfetToolSnrIndex;
             set
             {
-                if (State != ChecklistActivityState.OnInitialize && IsfetToolFileList.Count < 1 && !IsPartOfAWorkflow)
+                if (State != ChecklistActivityState.AwaitingStart && IsfetToolFileList.Count < 1 && !IsPartOfAWorkflow)
                     throw new ArgumentException(NineFocusText.ServiceToolFileMissing);
 
                 _selectedIsfetToolSnrIndex = value;
@@ -202,10 +202,10 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.AmmCond
         {
             return new IChecklistItemOption[]
             {
-                new ChecklistItemOption {Name = "Balance:ChecklistResultPass", RelatedResult = ExecutorResult.Ok},
+                new ChecklistItemOption {Name = "Balance:ChecklistResultPass", RelatedResult = ExecutorResult.Passed},
                 new ChecklistItemOption {Name = "Balance:ChecklistResultFail", RelatedResult = ExecutorResult.Failed},
                 new ChecklistItemOption
-                    {Name = "Balance:NA", RelatedResult = ExecutorResult.Unknown, IsChecked = true},
+                    {Name = "Balance:NA", RelatedResult = ExecutorResult.NotAvailable, IsChecked = true},
             };
         }
         #region >< ViewModel Command Events 
@@ -252,9 +252,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.AmmCond
             // Data counts as unsaved while a test is running, or while waiting for input once a
             // remark or any option exists. The default not-applicable check satisfies the option
             // part.
-            get => (State == ChecklistActivityState.PendingUserInput && 
+            get => (State == ChecklistActivityState.Started && 
                     (Remark.Length > 0 || Checklist.Any(item => item.Options.Any(option => option.IsChecked)))) || 
-                   State == ChecklistActivityState.Running;
+                   State == ChecklistActivityState.ReadyToFinish;
         }
 
         protected override async Task OnCancelAsync()
@@ -281,7 +281,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.AmmCond
                     MethodExecutor.MethodExecutorState == MethodExecutorState.ExecuteMethodErrorState)
                 {
                     _nineFocusActivityHelper.SetResult(
-                        MethodExecutor.Result == ExecutorResult.Ok ? ExecutorResult.Ok : ExecutorResult.Failed, actTestString, Checklist);
+                        MethodExecutor.Result == ExecutorResult.Passed ? ExecutorResult.Passed : ExecutorResult.Failed, actTestString, Checklist);
                     TestIsRunning = false;
                 }
             }
@@ -529,7 +529,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.AmmCond
         {
             TestIsRunning = true;
             actTestString = textIdentifier;
-            _nineFocusActivityHelper.SetResult(ExecutorResult.Unknown, textIdentifier, Checklist);
+            _nineFocusActivityHelper.SetResult(ExecutorResult.NotAvailable, textIdentifier, Checklist);
             // Runs the executor off the calling thread. Completion is reported through the
             // executor's state change rather than through this task.
             await Task.Run(async () =>

@@ -103,10 +103,10 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.AmmCond
 
             // These indices are mirrored from the activity; ActivityOnPropertyChanged re-raises
             // them so the view follows activity-side changes.
-            RegisterProperty(_activity, () => SelectedModuleIndex);
-            RegisterProperty(_activity, () => SelectedMeterToolSnrIndex);
-            RegisterProperty(_activity, () => SelectedMeterTool2SnrIndex);
-            RegisterProperty(_activity, () => SelectedIsfetToolSnrIndex);
+            RegisterProperty<int>(_activity, nameof(SelectedModuleIndex));
+            RegisterProperty<int>(_activity, nameof(SelectedMeterToolSnrIndex));
+            RegisterProperty<int>(_activity, nameof(SelectedMeterTool2SnrIndex));
+            RegisterProperty<int>(_activity, nameof(SelectedIsfetToolSnrIndex));
 
             LinkCommand = new DelegateCommand(Link);
 
@@ -183,9 +183,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.AmmCond
 
                 switch (_activity.State)
                 {
-                    case ChecklistActivityState.Ready:
-                    case ChecklistActivityState.WaitingForTestResults:
-                    case ChecklistActivityState.Completed:
+                    case ChecklistActivityState.AwaitingStart:
+                    case ChecklistActivityState.Started:
+                    case ChecklistActivityState.ReadyToFinish:
                         // The selection hint only appears with more than one module and before any
                         // test has started; IsSelectable turns false after the first started test.
                         if (ModuleList.Count > 1 && IsSelectable)

@@ -3,7 +3,6 @@ using PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.ModuleManager;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Properties;
 using PRIRONOR.Lars3.Record;
-using PRIRONOR.Singularity.Platform.Command;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -84,7 +83,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.AmmPhRedoxIon
             {
                 // Outside a workflow, selecting a tool index is refused while no calibration kit
                 // file was found, unless the checklist is already done.
-                if (State != ChecklistActivityState.DoneChecklist
+                if (State != ChecklistActivityState.AwaitingStart
                     && ToolFileMeterList.Count < 1
                     && IsPartOfAWorkflow == false)
                 {
@@ -101,7 +100,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.AmmPhRedoxIon
             get { return _selectedToolSnrPt1000Index; }
             set
             {
-                if (State != ChecklistActivityState.DoneChecklist
+                if (State != ChecklistActivityState.AwaitingStart
                     && ToolFileMeterList.Count < 1
                     && IsPartOfAWorkflow == false)
                 {
@@ -130,7 +129,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.AmmPhRedoxIon
             {
                 // Outside a workflow, a voltmeter index is refused while no voltmeter tool file
                 // was found, unless the checklist is already done.
-                if (State != ChecklistActivityState.DoneChecklist
+                if (State != ChecklistActivityState.AwaitingStart
                     && VoltMeterToolFileList.Count < 1
                     && IsPartOfAWorkflow == false)
                 {
@@ -146,9 +145,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.AmmPhRedoxIon
         {
             return new IChecklistItemOption[]
             {
-                new ChecklistItemOption {Name = "Balance:ChecklistResultPass", RelatedResult = ExecutorResult.Pass},
-                new ChecklistItemOption {Name = "Balance:ChecklistResultFail", RelatedResult = ExecutorResult.Fail},
-                new ChecklistItemOption {Name = "Balance:NA", RelatedResult = ExecutorResult.Undefined, IsChecked = true}
+                new ChecklistItemOption {Name = "Balance:ChecklistResultPass", RelatedResult = ExecutorResult.Passed},
+                new ChecklistItemOption {Name = "Balance:ChecklistResultFail", RelatedResult = ExecutorResult.Failed},
+                new ChecklistItemOption {Name = "Balance:NA", RelatedResult = ExecutorResult.NotAvailable, IsChecked = true}
             };
         }
 
@@ -181,7 +180,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.AmmPhRedoxIon
             XmlHelper xmlHelper,
             IDeviceCommunication deviceCommunication,
             INineFocusBaseModuleManager nineFocusBaseModuleManager)
-            : base(ChecklistActivityState.DoneChecklist, recordService)
+            : base(ChecklistActivityState.AwaitingStart, recordService)
         {
 
             _nineFocusActivityHelper = nineFocusActivityHelper;
@@ -197,7 +196,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.AmmPhRedoxIon
         {
             // Outside the main load state the activity completes at once without subscribing to
             // the executor.
-            if (_core.CoreState != CoreState.MainLoad)
+            if (_core.CoreState != CoreState.Connected)
             {
                 RaiseCompleted();
                 return;
@@ -207,7 +206,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.AmmPhRedoxIon
             // the constructor is kept.
             if (IsPartOfAWorkflow == false)
             {
-                State = ChecklistActivityState.EnterChecklist;
+                State = ChecklistActivityState.Started;
             }
 
             // The handler is removed only in OnCancelAsync, so each activation without a cancel
@@ -220,7 +219,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.AmmPhRedoxIon
         {
             // Only combined pH/redox/ion modules are listed; the text, serial and channel lists
             // are filled together so one index addresses all three.
-            _foundModules = _nineFocusBaseModuleManager?.GetListOfModuleTypeConnected(ModuleType.PHRedoxIonCombined);
+            _foundModules = _nineFocusBaseModuleManager?.GetListOfModuleTypeConnected(ModuleType.AmmPhRedoxIon);
             if (_foundModules != null)
             {
                 foreach (INineFocusModuleDefinition module in _foundModules)
@@ -251,9 +250,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.AmmPhRedoxIon
             {
                 // Outside entry mode only a pending record write counts as unsaved; in entry mode
                 // a remark or any checked option does.
-                if (State != ChecklistActivityState.EnterChecklist)
+                if (State != ChecklistActivityState.Started)
                 {
-                    return State == ChecklistActivityState.WriteToRecord;
+                    return State == ChecklistActivityState.ReadyToFinish;
                 }
 
                 return Remark.Length > 0 || Checklist.Any(item => item.Options.Any(option => option.IsChecked));
@@ -282,7 +281,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.AmmPhRedoxIon
                 if (MethodExecutor.MethodExecutorState == MethodExecutorState.MethodFinishedState
                     || MethodExecutor.MethodExecutorState == MethodExecutorState.ExecuteMethodErrorState)
                 {
-                    _nineFocusActivityHelper.SetResult(MethodExecutor.Result == ExecutorResult.Pass ? ExecutorResult.Pass : ExecutorResult.Fail,
+                    _nineFocusActivityHelper.SetResult(MethodExecutor.Result == ExecutorResult.Passed ? ExecutorResult.Passed : ExecutorResult.Failed,
                         actTestString, Checklist);
                     TestIsRunning = false;
                 }
@@ -513,7 +512,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.AmmPhRedoxIon
             actTestString = textIdentifier;
             // The row is reset to Undefined first so a result from an earlier run is not kept
             // while this one executes.
-            _nineFocusActivityHelper.SetResult(ExecutorResult.Undefined, textIdentifier, Checklist);
+            _nineFocusActivityHelper.SetResult(ExecutorResult.NotAvailable, textIdentifier, Checklist);
             // The executor runs on a worker thread; the awaited task ends when ExecuteMethod
             // returns, and the result is applied through the state change handler.
             await Task.Run(async () =>

@@ -174,9 +174,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.AmmPhRedoxIon
 
                 switch (_activity.State)
                 {
-                    case ChecklistActivityState.Init:
-                    case ChecklistActivityState.WaitForUser:
-                    case ChecklistActivityState.Done:
+                    case ChecklistActivityState.AwaitingStart:
+                    case ChecklistActivityState.Started:
+                    case ChecklistActivityState.ReadyToFinish:
                         // The selection wording appears only while there is more than one module
                         // to pick from and no test has yet completed in this view; after that the
                         // plain button instruction is shown.
@@ -193,7 +193,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.AmmPhRedoxIon
         
         private void Link()
         {
-            _mediaManager.OpenDocument($"{nameof(_activity.CleaningSopDocumentNumber)}");
+            _mediaManager.OpenDocument("CleaningSopDocumentNumber");
         }
 
         /// <summary>
@@ -224,6 +224,6 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.AmmPhRedoxIon
             }
             
         }
-        public bool HasLink => _mediaManager.IsDocumentAvailable($"{nameof(_activity.CleaningSopDocumentNumber)}");
+        public bool HasLink => _mediaManager.IsDocumentAvailable("CleaningSopDocumentNumber");
     }
 }

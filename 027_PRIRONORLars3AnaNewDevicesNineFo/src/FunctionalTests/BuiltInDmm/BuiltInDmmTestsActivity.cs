@@ -8,7 +8,6 @@ using PRIRONOR.Lars3.Activity.Checklist;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses.Executor;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Properties;
-using PRIRONOR.Lars3.Balance.Services;
 using PRIRONOR.Lars3.Record;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.BuiltInDmm
@@ -57,7 +56,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.BuiltInDmm
                 new ChecklistItemOption
                 {
                     Name = "Balance:NA",
-                    RelatedResult = ExecutorResult.NotExecuted,
+                    RelatedResult = ExecutorResult.NotAvailable,
                     IsChecked = true
                 }
             };
@@ -72,7 +71,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.BuiltInDmm
         }
 
         public BuiltInDmmTestsActivity(IRecordService recordService, IMethodExecutor methodExecutor, ICore core, INineFocusActivityHelper nineFocusActivityHelper)
-            : base(ChecklistActivityState.Active, recordService)
+            : base(ChecklistActivityState.AwaitingStart, recordService)
         {
             _nineFocusActivityHelper = nineFocusActivityHelper;
             MethodExecutor = methodExecutor;
@@ -84,7 +83,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.BuiltInDmm
             // Without a ready platform the step completes at once and never subscribes to executor
             // state changes, so a test started afterwards leaves TestIsRunning true and records no
             // result.
-            if (_core.CoreState != CoreState.PlatformReady)
+            if (_core.CoreState != CoreState.Connected)
             {
                 RaiseCompleted();
                 return;
@@ -146,10 +145,10 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.BuiltInDmm
         /// </summary>
         [PublicAPI]
         public override bool HasUnsavedData =>
-            State == ChecklistActivityState.Completed
+            State == ChecklistActivityState.Started
             && !(Remark.Length <= 0
                     && !Checklist.Any(item => item.Options.Any(option => option.IsChecked)))
-        || State == ChecklistActivityState.Partial;
+        || State == ChecklistActivityState.ReadyToFinish;
 
         protected override void AppendChecklistTable(FormattedResult formattedResult)
         {
@@ -194,11 +193,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.BuiltInDmm
                 return true;
             }
 
-            // Looks items up by identifier. The digital input item is created with
-            // DigitalInputTest but queried with DmmDigitalInputTest, so this check passes only if
-            // both texts are equal.
-            return GetResult(NineFocusText.DmmDigitalInputTest) != ExecutorResult.NotExecuted && //ALL TESTS
-                   GetResult(NineFocusText.StirrerTest) != ExecutorResult.NotExecuted;
+            // Looks items up by identifier, the texts the items are created with.
+            return GetResult(NineFocusText.DigitalInputTest) != ExecutorResult.NotAvailable && //ALL TESTS
+                   GetResult(NineFocusText.StirrerTest) != ExecutorResult.NotAvailable;
         }
 
         private ExecutorResult GetResult(string testIdentifier)
@@ -219,7 +216,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.BuiltInDmm
                 }
             }
 
-            return ExecutorResult.NotExecuted;
+            return ExecutorResult.NotAvailable;
         }
 
         private async Task DoNineFocusJob(NineFocusTest actJob, String textIdentifier)
@@ -231,7 +228,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.BuiltInDmm
             actTestString = textIdentifier;
             // Resets the item to not-executed before running, so a result from an earlier run
             // cannot survive a run that is later cancelled.
-            _nineFocusActivityHelper.SetResult(ExecutorResult.NotExecuted, textIdentifier, Checklist);
+            _nineFocusActivityHelper.SetResult(ExecutorResult.NotAvailable, textIdentifier, Checklist);
             await Task.Run(async () =>
             {
                 await MethodExecutor.ExecuteMethod(actJob, null, CancellationTokenSource.Token);

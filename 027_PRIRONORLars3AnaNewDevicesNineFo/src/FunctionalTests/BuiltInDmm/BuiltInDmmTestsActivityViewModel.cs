@@ -3,8 +3,6 @@ using System.ComponentModel;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Activity.Checklist;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses.Executor;
-using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Dmm.Common;
-using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Pump.ConditioningVerification;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Properties;
 using PRIRONOR.Lars3.Balance.Properties;
 using PRIRONOR.Lars3.Style.Controls;
@@ -78,10 +76,10 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.BuiltInDmm
                 // throws.
                 switch (_activity.State)
                 {
-                    case ChecklistActivityState.Initial:
+                    case ChecklistActivityState.AwaitingStart:
                         return new Instruction(NineFocusText.ClickTheTestButton, Text.ClickFinishInstruction);
-                    case ChecklistActivityState.Checking:
-                    case ChecklistActivityState.Adding:
+                    case ChecklistActivityState.Started:
+                    case ChecklistActivityState.ReadyToFinish:
                         return new Instruction(NineFocusText.ClickTheTestButton, Text.ClickFinishInstruction);
                     default:
                         throw new ArgumentOutOfRangeException();

@@ -67,9 +67,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.Dmm
         {
             return new IChecklistItemOption[]
             {
-                new ChecklistItemOption {Name = "Balance:ChecklistResultPass", RelatedResult = ExecutorResult.Pass},
-                new ChecklistItemOption {Name = "Balance:ChecklistResultFail", RelatedResult = ExecutorResult.Fail},
-                new ChecklistItemOption {Name = "Balance:NA", RelatedResult = ExecutorResult.NotVerified, IsChecked = true}
+                new ChecklistItemOption {Name = "Balance:ChecklistResultPass", RelatedResult = ExecutorResult.Passed},
+                new ChecklistItemOption {Name = "Balance:ChecklistResultFail", RelatedResult = ExecutorResult.Failed},
+                new ChecklistItemOption {Name = "Balance:NA", RelatedResult = ExecutorResult.NotAvailable, IsChecked = true}
             };
         }
         
@@ -138,7 +138,7 @@ false;
             base.OnDeactivate();
         }
 
-        public DmmTestsActivity(IRecordService recordService, IMethodExecutor methodExecutor, ICore core, INineFocusActivityHelper nineFocusActivityHelper, INineFocusBaseModuleManager nineFocusBaseModuleManager, XmlHelper xmlHelper, TestXmlTemplates testXmlTemplates, IDeviceCommunication deviceCommunication) : base(ChecklistActivityState.Initial, recordService)
+        public DmmTestsActivity(IRecordService recordService, IMethodExecutor methodExecutor, ICore core, INineFocusActivityHelper nineFocusActivityHelper, INineFocusBaseModuleManager nineFocusBaseModuleManager, XmlHelper xmlHelper, TestXmlTemplates testXmlTemplates, IDeviceCommunication deviceCommunication) : base(ChecklistActivityState.AwaitingStart, recordService)
         {
             _nineFocusBaseModuleManager = nineFocusBaseModuleManager;
             _nineFocusActivityHelper = nineFocusActivityHelper;
@@ -154,7 +154,7 @@ false;
         {
             // Null-conditional because the manager may be absent; in that case the module list
             // stays empty.
-            _foundModules = _nineFocusBaseModuleManager?.GetListOfModuleTypeConnected(ModuleType.DMM);
+            _foundModules = _nineFocusBaseModuleManager?.GetListOfModuleTypeConnected(ModuleType.Dmm);
             if (_foundModules != null)
             {
                 foreach (var module in _foundModules)
@@ -175,13 +175,13 @@ false;
         {
             // When the core is not ready, the activity completes at once without subscribing to
             // executor events or entering Checking.
-            if (_core.CoreState != CoreState.Ready)
+            if (_core.CoreState != CoreState.Connected)
             {
                 RaiseCompleted();
                 return;
             }
 
-            State = ChecklistActivityState.Checking;
+            State = ChecklistActivityState.Started;
             // Subscribed on activation and removed on cancel; activating again without a cancel in
             // between would add the handler twice and record each result twice.
             MethodExecutor.PropertyChanged += MethodExecutorOnPropertyChanged;
@@ -214,7 +214,7 @@ false;
                 {
                     // Anything other than an explicit Pass, including the error state, is recorded
                     // as Fail.
-                    _nineFocusActivityHelper.SetResult(MethodExecutor.Result == ExecutorResult.Pass ? ExecutorResult.Pass : ExecutorResult.Fail, actTestString, Checklist);
+                    _nineFocusActivityHelper.SetResult(MethodExecutor.Result == ExecutorResult.Passed ? ExecutorResult.Passed : ExecutorResult.Failed, actTestString, Checklist);
                     // A run without result XML keeps the earlier stored result for that test type.
                     if (MethodExecutor.ResultXml != null)
                     {
@@ -246,7 +246,7 @@ false;
         /// Unsaved data means a remark or any checked option while Checking, or any state of
         /// Adding; since "NA" starts checked, this is true as soon as Checking begins.
         /// </summary>
-        public override bool HasUnsavedData => State == ChecklistActivityState.Checking && (Remark.Length > 0 || Checklist.Any(item => item.Options.Any(option => option.IsChecked))) || State == ChecklistActivityState.Adding;
+        public override bool HasUnsavedData => State == ChecklistActivityState.Started && (Remark.Length > 0 || Checklist.Any(item => item.Options.Any(option => option.IsChecked))) || State == ChecklistActivityState.ReadyToFinish;
 
         protected override void AppendChecklistTable(FormattedResult formattedResult)
         {
@@ -305,7 +305,7 @@ false;
             actTestString = textIdentifier;
             // Resets the item to NotVerified first, so an aborted run does not leave an older Pass
             // or Fail visible.
-            _nineFocusActivityHelper.SetResult(ExecutorResult.NotVerified, textIdentifier, Checklist);
+            _nineFocusActivityHelper.SetResult(ExecutorResult.NotAvailable, textIdentifier, Checklist);
 
             //PushingXml1
             if (actJob == NineFocusTest.StirrerTest)
@@ -359,7 +359,7 @@ false;
 
         protected override void AddMoreActivityResultData(ref BinSection BinEntry)
         {
-            NineFocusActivityReportHelper.AddModulTypeToBinEntry(ModuleType.DMM, ref BinEntry);
+            NineFocusActivityReportHelper.AddModulTypeToBinEntry(ModuleType.Dmm, ref BinEntry);
             //unknown serial no for DMM ? "set to default"
             NineFocusActivityReportHelper.AddSerialNoToBinEntry("-", ref BinEntry);
             // Uses the selected channel, so this throws if no module was found.

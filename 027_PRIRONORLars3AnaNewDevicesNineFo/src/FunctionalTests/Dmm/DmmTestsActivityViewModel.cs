@@ -93,9 +93,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.Dmm
 
                 switch (_activity.State)
                 {
-                    case ChecklistActivityState.Initial:
-                    case ChecklistActivityState.Checking:
-                    case ChecklistActivityState.Adding:
+                    case ChecklistActivityState.AwaitingStart:
+                    case ChecklistActivityState.Started:
+                    case ChecklistActivityState.ReadyToFinish:
                         // The selection hint is shown only when there is a real choice and no test
                         // has started yet.
                         if (ModuleList.Count > 1 && IsSelectable)

@@ -13,7 +13,6 @@ using PRIRONOR.Lars3.AnaNewDevices.NineFocus.ModuleManager;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Properties;
 using PRIRONOR.Lars3.Balance.Properties;
 using PRIRONOR.Lars3.Record;
-using PRIRONOR.Lars3.Style.Misc;
 using PRIRONOR.Lars3.WorkflowBase;
 using PRIRONOR.Lars3.WorkflowBase.StdWfActivities.StdChecklistReportActivity;
 using PRIRONOR.Lars3.WorkflowBase.WorkflowPro.Report;
@@ -62,17 +61,17 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.DoCapVerificati
                     new ChecklistItemOption
                     {
                         Name = "Balance:ChecklistResultPass",
-                        RelatedResult = ExecutorResult.Pass,
+                        RelatedResult = ExecutorResult.Passed,
                     },
                     new ChecklistItemOption
                     {
                         Name = "Balance:ChecklistResultFail",
-                        RelatedResult = ExecutorResult.Fail,
+                        RelatedResult = ExecutorResult.Failed,
                     },
                     new ChecklistItemOption
                     {
                         Name = "Balance:NA",
-                        RelatedResult = ExecutorResult.NotApplicable,
+                        RelatedResult = ExecutorResult.NotAvailable,
                         IsChecked = true
                     }
                 };
@@ -102,7 +101,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.DoCapVerificati
         private Dictionary<NineFocusTest, XDocument> _usedCertifcationToolData = new Dictionary<NineFocusTest, XDocument>();
         
         public DoCapVerificationTestActivity(IRecordService recordService, IMethodExecutor methodExecutor, ICore core, INineFocusActivityHelper nineFokusActivityHelper, INineFocusBaseModuleManager nineFocusBaseModuleManager)
-            : base(ChecklistActivityState.Waiting, recordService)
+            : base(ChecklistActivityState.AwaitingStart, recordService)
         {
             _nineFocusActivityHelper = nineFokusActivityHelper;
             MethodExecutor = methodExecutor;
@@ -118,7 +117,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.DoCapVerificati
 
         protected override async Task OnActivatedAsync(CancellationToken cancellationToken)
         {
-            if (_core.CoreState != CoreState.Service)
+            if (_core.CoreState != CoreState.Connected)
             {
                 RaiseCompleted();
                 return;
@@ -126,7 +125,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.DoCapVerificati
 
             if (!IsPartOfAWorkflow)
             {
-                State = ChecklistActivityState.CompletedByUser;
+                State = ChecklistActivityState.Started;
             }
 
             MethodExecutor.PropertyChanged += this.MethodExecutorOnPropertyChanged;
@@ -135,7 +134,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.DoCapVerificati
 
         protected override async Task OnInitializeAsync(CancellationToken cancellationToken)
         {
-            var modules = _nineFocusBaseModuleManager?.GetListOfModuleTypeConnected(ModuleType.Port7Board);
+            var modules = _nineFocusBaseModuleManager?.GetListOfModuleTypeConnected(ModuleType.DoSensorDes);
 
             if (modules != null)
             {
@@ -167,7 +166,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.DoCapVerificati
 
                 if (MethodExecutor.MethodExecutorState == MethodExecutorState.MethodFinishedState || MethodExecutor.MethodExecutorState == MethodExecutorState.ExecuteMethodErrorState)
                 {
-                    _nineFocusActivityHelper.SetResult(MethodExecutor.Result == ExecutorResult.Pass ?ExecutorResult.Pass : ExecutorResult.Fail, actTestString, this.Checklist);
+                    _nineFocusActivityHelper.SetResult(MethodExecutor.Result == ExecutorResult.Passed ?ExecutorResult.Passed : ExecutorResult.Failed, actTestString, this.Checklist);
                     if(MethodExecutor.ResultXml!=null)
                     {
               
@@ -193,10 +192,10 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.DoCapVerificati
         {
             get
             {
-                if (!(State == ChecklistActivityState.CompletedByUser
+                if (!(State == ChecklistActivityState.Started
                     && (Remark.Length > 0 || Checklist.Any(item => item.Options.Any(option => option.IsChecked)))))
                 {
-                    return State == ChecklistActivityState.CancelledByUser;
+                    return State == ChecklistActivityState.ReadyToFinish;
                 }
                 return true;
             }
@@ -246,14 +245,14 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.DoCapVerificati
             {
                 return true;
             }
-            return (ExecutorResult)_nineFocusActivityHelper.GetResult(NineFocusText.DoCapVerificationTitle, Checklist) != ExecutorResult.NotSpecified;
+            return (ExecutorResult)_nineFocusActivityHelper.GetResult(NineFocusText.DoCapVerificationTitle, Checklist) != ExecutorResult.NotAvailable;
         }
 
         private async Task DoNineFocusJob(NineFocusTest actJob, string textIdentifier)
         {
             TestIsRunning = true;
             actTestString = textIdentifier;
-            _nineFocusActivityHelper.SetResult(ExecutorResult.NotSpecified, textIdentifier, Checklist);
+            _nineFocusActivityHelper.SetResult(ExecutorResult.NotAvailable, textIdentifier, Checklist);
             await Task.Run(async () =>
             {
                 await MethodExecutor.ExecuteMethod(actJob, null, this.CancellationTokenSource.Token, true);
@@ -262,7 +261,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.DoCapVerificati
 
         protected override void AddMoreActivityResultData(ref BinSection BinEntry)
         {
-            NineFocusActivityReportHelper.AddModulTypeToBinEntry(ModuleType.Port7Board,ref BinEntry);
+            NineFocusActivityReportHelper.AddModulTypeToBinEntry(ModuleType.DoSensorDes,ref BinEntry);
             NineFocusActivityReportHelper.AddSerialNoToBinEntry(_serialNumbers[_selectedModuleIndex],ref BinEntry);
             NineFocusActivityReportHelper.AddChannelToBinEntry(_channels[_selectedModuleIndex].ToString(),ref BinEntry);
             NineFocusActivityReportHelper.AddMethodResultsToBinEntry(this, ref BinEntry,_methodResultDictionary);

@@ -11,7 +11,6 @@ using PRIRONOR.Lars3.AnaNewDevices.NineFocus.ModuleManager;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Properties;
 using PRIRONOR.Lars3.Balance.Properties;
 using PRIRONOR.Lars3.Record;
-using PRIRONOR.Lars3.Style.Misc;
 using Prism.Commands;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.PressureSensorTest
@@ -53,17 +52,17 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.PressureSensorT
                     new ChecklistItemOption
                     {
                         Name = "Balance:ChecklistResultPass",
-                        RelatedResult = ExecutorResult.Pass,
+                        RelatedResult = ExecutorResult.Passed,
                     },
                     new ChecklistItemOption
                     {
                         Name = "Balance:ChecklistResultFail",
-                        RelatedResult = ExecutorResult.Fail,
+                        RelatedResult = ExecutorResult.Failed,
                     },
                     new ChecklistItemOption
                     {
                         Name = "Balance:NA",
-                        RelatedResult = ExecutorResult.NotApplicable,
+                        RelatedResult = ExecutorResult.NotAvailable,
                         IsChecked = true
                     }
                 };
@@ -89,7 +88,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.PressureSensorT
         #region Constructors and Destructors
 
         public PressureSensorTestActivity(IRecordService recordService, IMethodExecutor methodExecutor, ICore core, INineFocusActivityHelper nineFokusActivityHelper)
-            : base(ChecklistActivityState.Waiting, recordService)
+            : base(ChecklistActivityState.AwaitingStart, recordService)
         {
             _nineFocusActivityHelper = nineFokusActivityHelper;
             MethodExecutor = methodExecutor;
@@ -103,7 +102,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.PressureSensorT
 
         protected override async Task OnActivatedAsync(CancellationToken cancellationToken)
         {
-            if (_core.CoreState != CoreState.Service)
+            if (_core.CoreState != CoreState.Connected)
             {
                 RaiseCompleted();
                 return;
@@ -111,7 +110,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.PressureSensorT
 
             if (!IsPartOfAWorkflow)
             {
-                State = ChecklistActivityState.CompletedByUser;
+                State = ChecklistActivityState.Started;
             }
 
             MethodExecutor.PropertyChanged += this.MethodExecutorOnPropertyChanged;
@@ -150,7 +149,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.PressureSensorT
 
                 if (MethodExecutor.MethodExecutorState == MethodExecutorState.MethodFinishedState || MethodExecutor.MethodExecutorState == MethodExecutorState.ExecuteMethodErrorState)
                 {
-                    _nineFocusActivityHelper.SetResult(MethodExecutor.Result==ExecutorResult.Pass ? ExecutorResult.Pass : ExecutorResult.Fail, actTestString, this.Checklist);
+                    _nineFocusActivityHelper.SetResult(MethodExecutor.Result==ExecutorResult.Passed ? ExecutorResult.Passed : ExecutorResult.Failed, actTestString, this.Checklist);
                     TestIsRunning = false;
                 }
              }
@@ -171,10 +170,10 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.PressureSensorT
         {
             get
             {
-                if (!(State == ChecklistActivityState.CompletedByUser
+                if (!(State == ChecklistActivityState.Started
                     && (Remark.Length > 0 || Checklist.Any(item => item.Options.Any(option => option.IsChecked)))))
                 {
-                    return State == ChecklistActivityState.CancelledByUser;
+                    return State == ChecklistActivityState.ReadyToFinish;
                 }
                 return true;
             }
@@ -209,14 +208,14 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.PressureSensorT
             {
                 return true;
             }
-            return (ExecutorResult)_nineFocusActivityHelper.GetResult(NineFocusText.PressureSensorTest, Checklist) != ExecutorResult.NotSpecified;
+            return (ExecutorResult)_nineFocusActivityHelper.GetResult(NineFocusText.PressureSensorTest, Checklist) != ExecutorResult.NotAvailable;
         }
 
         private async Task DoNineFocusJob(NineFocusTest actJob, string textIdentifier)
         {
             TestIsRunning = true;
             actTestString = textIdentifier;
-            _nineFocusActivityHelper.SetResult(ExecutorResult.NotSpecified, textIdentifier, Checklist);
+            _nineFocusActivityHelper.SetResult(ExecutorResult.NotAvailable, textIdentifier, Checklist);
             await Task.Run(async () =>
             {
                 await MethodExecutor.ExecuteMethod(actJob, null, this.CancellationTokenSource.Token, false);

@@ -1,9 +1,7 @@
-using Prisatia.Ranger.Utilities.Misc;
 using System;
 using System.ComponentModel;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Activity.Checklist;
-using PRIRONOR.Lars3.Activity.Checklist.DataEntryControl;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses.Executor;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Properties;
@@ -68,12 +66,12 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.PressureSensorT
 
                 switch (_activity.State)
                 {
-                    case ChecklistActivityState.Waiting:
+                    case ChecklistActivityState.AwaitingStart:
                         return new Instruction(NineFocusText.ClickTheTestButtons,
                         Text.ClickFinishInstruction);
 
-                    case ChecklistActivityState.CompletedByUser:
-                    case ChecklistActivityState.CancelledByUser:
+                    case ChecklistActivityState.Started:
+                    case ChecklistActivityState.ReadyToFinish:
                         return new Instruction(NineFocusText.ClickTheTestButtons,
                            Text.ClickFinishInstruction);
 

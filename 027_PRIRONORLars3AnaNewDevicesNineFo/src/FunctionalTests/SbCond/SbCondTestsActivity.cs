@@ -67,7 +67,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.SbCond
             INineFocusActivityHelper nineFocusActivityHelper, XmlHelper xmlHelper,
             FunctionTestsXmlHelper functionTestsXmlHelper, IDeviceCommunication deviceCommunication,
             INineFocusBaseModuleManager nineFocusBaseModuleManager)
-            : base(ChecklistActivityState.Prepared, recordService)
+            : base(ChecklistActivityState.AwaitingStart, recordService)
         {
             _nineFocusActivityHelper = nineFocusActivityHelper;
             MethodExecutor = methodExecutor;
@@ -80,14 +80,14 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.SbCond
 
         protected override async Task OnActivatedAsync(CancellationToken cancellationToken)
         {
-            if (_core.CoreState != CoreState.ModuleDetection)
+            if (_core.CoreState != CoreState.Connected)
             {
                 RaiseCompleted();
                 return;
             }
             if (!IsPartOfAWorkflow)
             {
-                State = ChecklistActivityState.Ongoing;
+                State = ChecklistActivityState.Started;
             }
             MethodExecutor.PropertyChanged += MethodExecutorOnPropertyChanged;
             await base.OnActivatedAsync(cancellationToken);
@@ -95,7 +95,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.SbCond
 
         protected override async Task OnInitializeAsync(CancellationToken cancellationToken)
         {
-            _foundModules = _nineFocusBaseModuleManager?.GetListOfModuleTypeConnected(ModuleType.Cond);
+            _foundModules = _nineFocusBaseModuleManager?.GetListOfModuleTypeConnected(ModuleType.SbDesCond);
             if (_foundModules != null)
             {
                 foreach (var modu in _foundModules)
@@ -168,7 +168,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.SbCond
             get => _selectedMeterToolSnrIndex;
             set
             {
-                if (State != ChecklistActivityState.Prepared &&
+                if (State != ChecklistActivityState.AwaitingStart &&
                     MeterToolFileList.Count < 1 &&
                     !IsPartOfAWorkflow)
                 {
@@ -189,7 +189,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.SbCond
             get => _selectedMeterTool2SnrIndex;
             set
             {
-                if (State != ChecklistActivityState.Prepared &&
+                if (State != ChecklistActivityState.AwaitingStart &&
                     MeterToolFileList.Count < 1 &&
                     !IsPartOfAWorkflow)
                 {
@@ -211,7 +211,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.SbCond
             get => _selectedIsfetToolSnrIndex;
             set
             {
-                if (State != ChecklistActivityState.Prepared &&
+                if (State != ChecklistActivityState.AwaitingStart &&
                     IsfetToolFileList.Count < 1 &&
                     !IsPartOfAWorkflow)
                 {
@@ -237,7 +237,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.SbCond
             {
                 new ChecklistItemOption {Name = "Balance:ChecklistResultPass", RelatedResult = ExecutorResult.Passed},
                 new ChecklistItemOption {Name = "Balance:ChecklistResultFail", RelatedResult = ExecutorResult.Failed},
-                new ChecklistItemOption {Name = "Balance:NA", RelatedResult = ExecutorResult.NotApplicable, IsChecked = true}
+                new ChecklistItemOption {Name = "Balance:NA", RelatedResult = ExecutorResult.NotAvailable, IsChecked = true}
             };
         }
 
@@ -254,13 +254,13 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.SbCond
         {
             get
             {
-                if (State == ChecklistActivityState.Ongoing &&
+                if (State == ChecklistActivityState.Started &&
                     (Remark.Length > 0
                      || Checklist.Any(item => item.Options.Any(option => option.IsChecked))))
                 {
                     return true;
                 }
-                return State == ChecklistActivityState.Submitted;
+                return State == ChecklistActivityState.ReadyToFinish;
             }
         }
 
@@ -426,7 +426,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.SbCond
         {
             TestIsRunning = true;
             actTestString = textIdentifier;
-            _nineFocusActivityHelper.SetResult(ExecutorResult.NotApplicable, textIdentifier, Checklist);
+            _nineFocusActivityHelper.SetResult(ExecutorResult.NotAvailable, textIdentifier, Checklist);
             await Task.Run(async () =>
             {
                 await MethodExecutor.ExecuteMethod(actJob, null, CancellationTokenSource.Token, true);

@@ -146,9 +146,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.SbCond
                 }
                 switch (_activity.State)
                 {
-                    case ChecklistActivityState.Prepared:
-                    case ChecklistActivityState.Ongoing:
-                    case ChecklistActivityState.Submitted:
+                    case ChecklistActivityState.AwaitingStart:
+                    case ChecklistActivityState.Started:
+                    case ChecklistActivityState.ReadyToFinish:
                         return ModuleList.Count > 1 && IsSelectable
                             ? new Instruction(NineFocusText.ClickTheTestWithSelectionButton, Text.ClickFinishInstruction)
                             : new Instruction(NineFocusText.ClickTheTestButtons, Text.ClickFinishInstruction);

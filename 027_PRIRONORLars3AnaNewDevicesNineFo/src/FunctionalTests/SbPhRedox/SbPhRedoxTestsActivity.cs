@@ -138,18 +138,18 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.SbPhRedox
                 new ChecklistItemOption
                 {
                     Name = "Balance:ChecklistResultPass",
-                    RelatedResult = ExecutorResult.Pass
+                    RelatedResult = ExecutorResult.Passed
                 },
                 new ChecklistItemOption
                 {
                     Name = "Balance:ChecklistResultFail",
-                    RelatedResult = ExecutorResult.Fail
+                    RelatedResult = ExecutorResult.Failed
                 },
                 new ChecklistItemOption()
                 {
                     Name = "Balance:NA",
                     IsChecked = true,
-                    RelatedResult = ExecutorResult.WorseThanFail
+                    RelatedResult = ExecutorResult.NotAvailable
                 },
             };
         }
@@ -181,7 +181,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.SbPhRedox
         /// </summary>
         protected override async Task OnActivatedAsync(CancellationToken cancellationToken)
         {
-            if (_core.CoreState != CoreState.ShowGui)
+            if (_core.CoreState != CoreState.Connected)
             {
                 RaiseCompleted();
                 return;
@@ -191,7 +191,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.SbPhRedox
             // before the step counts as configured.
             if (!IsPartOfAWorkflow)
             {
-                State = ChecklistActivityState.ConfigurationInvalid;
+                State = ChecklistActivityState.Started;
             }
 
             // Subscribed here and removed in OnCancelAsync; activating twice without a cancel in
@@ -205,7 +205,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.SbPhRedox
         {
             // The manager may be null, and so may the list it returns; in that case ModuleList and
             // _serialNumbers stay empty.
-            _foundModules = _nineFocusBaseModuleManager?.GetListOfModuleTypeConnected(ModuleType.DesPro);
+            _foundModules = _nineFocusBaseModuleManager?.GetListOfModuleTypeConnected(ModuleType.SbDesPhRedox);
             if (_foundModules != null)
             {
                 foreach (var foundModule in _foundModules)
@@ -231,9 +231,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.SbPhRedox
         /// In ConfigurationInvalid only a remark or a checked option counts as unsaved; in
         /// ConfigurationValid the data always counts as unsaved.
         /// </summary>
-        public override bool HasUnsavedData => (State == ChecklistActivityState.ConfigurationInvalid &&
+        public override bool HasUnsavedData => (State == ChecklistActivityState.Started &&
                                             (Remark.Length > 0 || Checklist.Any(item => item.Options.Any(option => option.IsChecked))))
-                                           || State == ChecklistActivityState.ConfigurationValid;
+                                           || State == ChecklistActivityState.ReadyToFinish;
 
         protected override async Task OnCancelAsync()
         {
@@ -257,13 +257,13 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.SbPhRedox
                 if (MethodExecutor.MethodExecutorState == MethodExecutorState.MethodFinishedState
                     || MethodExecutor.MethodExecutorState == MethodExecutorState.ExecuteMethodErrorState)
                 {
-                    if (MethodExecutor.Result == ExecutorResult.Pass)
+                    if (MethodExecutor.Result == ExecutorResult.Passed)
                     {
-                        _nineFocusActivityHelper.SetResult(ExecutorResult.Pass, actTestString, Checklist);                        
+                        _nineFocusActivityHelper.SetResult(ExecutorResult.Passed, actTestString, Checklist);                        
                     }
                     else
                     {
-                        _nineFocusActivityHelper.SetResult(ExecutorResult.Fail, actTestString, Checklist);
+                        _nineFocusActivityHelper.SetResult(ExecutorResult.Failed, actTestString, Checklist);
                     }
                     TestIsRunning = false;
                 }
@@ -412,7 +412,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.SbPhRedox
             actTestString = textIdentifier;
             // Marks the item WorseThanFail before the run, so an aborted run leaves an N/A-level
             // result instead of the previous one.
-            _nineFocusActivityHelper.SetResult(ExecutorResult.WorseThanFail, textIdentifier, Checklist);
+            _nineFocusActivityHelper.SetResult(ExecutorResult.NotAvailable, textIdentifier, Checklist);
 
             // Running the executor on the thread pool keeps the UI thread free; the result arrives
             // later through MethodExecutorOnPropertyChanged.

@@ -133,8 +133,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.SbPhRedox
                 switch (_activity.State)
                 {
                     case ChecklistActivityState.Started:
-                    case ChecklistActivityState.ConfigurationInvalid:
-                    case ChecklistActivityState.ConfigurationValid:
+                    case ChecklistActivityState.AwaitingStart:
+                    case ChecklistActivityState.ReadyToFinish:
                         // Module selection is offered only when more than one module is found and
                         // no test has been started yet.
                         if (ModuleList.Count > 1 && IsSelectable)

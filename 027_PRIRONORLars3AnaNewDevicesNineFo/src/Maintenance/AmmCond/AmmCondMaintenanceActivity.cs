@@ -63,7 +63,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmCond
             , XmlHelper xmlHelper
             , IDeviceCommunication deviceCommunication
             , INineFocusBaseModuleManager nineFocusBaseModuleManager)
-            : base(PRIRONOR.Lars3.Activity.Checklist.ChecklistActivityState.Ready, recordService)
+            : base(PRIRONOR.Lars3.Activity.Checklist.ChecklistActivityState.AwaitingStart, recordService)
         {
             _nineFocusActivityHelper = nineFocusActivityHelper;
             MethodExecutor = methodExecutor;
@@ -167,9 +167,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmCond
         {
             return new IChecklistItemOption[]
             {
-                new ChecklistItemOption {Name = "Balance:ChecklistResultPass", RelatedResult = ExecutorResult.Pass},
-                new ChecklistItemOption {Name = "Balance:ChecklistResultFail", RelatedResult = ExecutorResult.Fail },
-                new ChecklistItemOption {Name = "Balance:NA", RelatedResult = ExecutorResult.NotAvailabel, IsChecked = true},
+                new ChecklistItemOption {Name = "Balance:ChecklistResultPass", RelatedResult = ExecutorResult.Passed},
+                new ChecklistItemOption {Name = "Balance:ChecklistResultFail", RelatedResult = ExecutorResult.Failed },
+                new ChecklistItemOption {Name = "Balance:NA", RelatedResult = ExecutorResult.NotAvailable, IsChecked = true},
             };
         }
 
@@ -217,7 +217,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmCond
         protected override async Task OnActivatedAsync(CancellationToken cancellationToken)
         {
             // Outside remote mode the activity completes at once and runs nothing.
-            if (_core.CoreState != CoreState.RemoteMode)
+            if (_core.CoreState != CoreState.Connected)
             {
                 RaiseCompleted();
                 return;
@@ -226,7 +226,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmCond
             // Inside a workflow the state is set by the workflow itself.
             if (!IsPartOfAWorkflow) // Workflow sets state differently!
             {
-                State = ChecklistActivityState.Working;
+                State = ChecklistActivityState.Started;
             }
 
             // The handler is removed in OnCancelAsync. Activating again without cancelling would
@@ -240,7 +240,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmCond
         {
             // If the manager is null or returns null, the module, serial and channel lists stay
             // empty, while the selected index is still set to 0 below.
-            _foundModules = _nineFocusBaseModuleManager?.GetListOfModuleTypeConnected(ModuleType.pA);
+            _foundModules = _nineFocusBaseModuleManager?.GetListOfModuleTypeConnected(ModuleType.AmmCond);
 
             if (_foundModules != null)
             {
@@ -273,8 +273,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmCond
                 // Data counts as unsaved while working if a remark was typed or any option is
                 // checked. The NA option starts checked, so this is true as soon as items exist. A
                 // recorded state always counts as unsaved.
-                return (State == PRIRONOR.Lars3.Activity.Checklist.ChecklistActivityState.Working && (Remark.Length > 0 || Checklist.Any(item => item.Options.Any(option => option.IsChecked))))
-                       || State == PRIRONOR.Lars3.Activity.Checklist.ChecklistActivityState.Recorded;
+                return (State == PRIRONOR.Lars3.Activity.Checklist.ChecklistActivityState.Started && (Remark.Length > 0 || Checklist.Any(item => item.Options.Any(option => option.IsChecked))))
+                       || State == PRIRONOR.Lars3.Activity.Checklist.ChecklistActivityState.ReadyToFinish;
             }
         }
 
@@ -301,7 +301,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmCond
                 // Every outcome other than Pass is stored as Fail, including the error state. The
                 // checklist item is found through actTestString, which DoNineFocusJob set for the
                 // job now running.
-                _nineFocusActivityHelper.SetResult(MethodExecutor.Result == ExecutorResult.Pass ? ExecutorResult.Pass : ExecutorResult.Fail, actTestString, Checklist);
+                _nineFocusActivityHelper.SetResult(MethodExecutor.Result == ExecutorResult.Passed ? ExecutorResult.Passed : ExecutorResult.Failed, actTestString, Checklist);
 
                 if (MethodExecutor.ResultXml != null)
                 {
@@ -354,7 +354,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmCond
                             // same device name. The file must be pushed before the job starts,
                             // because the device runs whatever import.xml it holds.
                             stirrerXml.Save(CommonBaseConstants.StdTempPath + "\\import.xml");
-                            await _deviceCommunication.PushFile(CancellationTokenSource.Token, DeviceFileSystem.TempDir0, "import.xml", CommonBaseConstants.StdTempPath + "\\import.xml");
+                            await _deviceCommunication.PushFile(CancellationTokenSource.Token, DeviceFileSystem.TempDir, "import.xml", CommonBaseConstants.StdTempPath + "\\import.xml");
                             await DoNineFocusJob(NineFocusTest.StirrerTest, NineFocusText.StirrerTest);
                             break;
                         }
@@ -385,7 +385,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmCond
                         _xmlHelper.ChangeResistorCertValues(ref conductivityMaintenanceXml, key, _xmlHelper.GetCertResistorValueFromToolFile(condISFETToolData, key));
 
                         conductivityMaintenanceXml.Save(CommonBaseConstants.StdTempPath + "\\import.xml");
-                        await _deviceCommunication.PushFile(CancellationTokenSource.Token, DeviceFileSystem.TempDir0, "import.xml", CommonBaseConstants.StdTempPath + "\\import.xml");
+                        await _deviceCommunication.PushFile(CancellationTokenSource.Token, DeviceFileSystem.TempDir, "import.xml", CommonBaseConstants.StdTempPath + "\\import.xml");
                         await DoNineFocusJob(NineFocusTest.ConductivityMaintenance, NineFocusText.Conductivity);
 
                         break;
@@ -413,7 +413,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmCond
                         _xmlHelper.ChangeResistorCertValues(ref internalNtcMaintenanceXml, key, _xmlHelper.GetCertResistorValueFromToolFile(sensorToolData, key));
 
                         internalNtcMaintenanceXml.Save(CommonBaseConstants.StdTempPath + "\\import.xml");
-                        await _deviceCommunication.PushFile(CancellationTokenSource.Token, DeviceFileSystem.TempDir0, "import.xml", CommonBaseConstants.StdTempPath + "\\import.xml");
+                        await _deviceCommunication.PushFile(CancellationTokenSource.Token, DeviceFileSystem.TempDir, "import.xml", CommonBaseConstants.StdTempPath + "\\import.xml");
                         await DoNineFocusJob(NineFocusTest.InternalNtc30kMaintenance, NineFocusText.InclNtc30k);
                         break;
                     case NineFocusTest.ExternalNtc30kMaintenance:
@@ -438,7 +438,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmCond
                         _xmlHelper.ChangeResistorCertValues(ref externalNtcMaintenanceXml, key, _xmlHelper.GetCertResistorValueFromToolFile(sensorToolDataExternal, key));
 
                         externalNtcMaintenanceXml.Save(CommonBaseConstants.StdTempPath + "\\import.xml");
-                        await _deviceCommunication.PushFile(CancellationTokenSource.Token, DeviceFileSystem.TempDir0, "import.xml", CommonBaseConstants.StdTempPath + "\\import.xml");
+                        await _deviceCommunication.PushFile(CancellationTokenSource.Token, DeviceFileSystem.TempDir, "import.xml", CommonBaseConstants.StdTempPath + "\\import.xml");
                         await DoNineFocusJob(NineFocusTest.ExternalNtc30kMaintenance, NineFocusText.ExternalNtc30k);
                         break;
                     default:
@@ -458,11 +458,11 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmCond
         {
             // Outside a workflow this always returns true. Inside one, only the three mandatory
             // items A to C must have left NotAvailabel; the optional stirrer item is not checked.
-            return !IsPartOfAWorkflow || (_nineFocusActivityHelper.GetResult(NineFocusText.Conductivity, Checklist) != ExecutorResult.NotAvailabel
+            return !IsPartOfAWorkflow || (_nineFocusActivityHelper.GetResult(NineFocusText.Conductivity, Checklist) != ExecutorResult.NotAvailable
                                           && _nineFocusActivityHelper.GetResult(NineFocusText.InclNtc30k, Checklist) !=
-                                          ExecutorResult.NotAvailabel
+                                          ExecutorResult.NotAvailable
                                           && _nineFocusActivityHelper.GetResult(NineFocusText.ExternalNtc30k, Checklist) !=
-                                          ExecutorResult.NotAvailabel);
+                                          ExecutorResult.NotAvailable);
         }
 
 
@@ -472,7 +472,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmCond
             actTestString = textIdentifier;
             // The item is reset to NotAvailabel before the run, so a result left from an earlier
             // run is not shown while this one is in progress.
-            _nineFocusActivityHelper.SetResult(ExecutorResult.NotAvailabel, textIdentifier, Checklist);
+            _nineFocusActivityHelper.SetResult(ExecutorResult.NotAvailable, textIdentifier, Checklist);
             // The method runs on a pool thread so the UI stays responsive. The result arrives
             // later through MethodExecutorOnPropertyChanged.
             await Task.Run(async () =>
@@ -548,7 +548,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmCond
 
         protected override void AddMoreActivityResultData(ref BinSection BinEntry)
         {
-            NineFocusActivityReportHelper.AddModulTypeToBinEntry(ModuleType.pA, ref BinEntry);
+            NineFocusActivityReportHelper.AddModulTypeToBinEntry(ModuleType.AmmCond, ref BinEntry);
             // The serial number and channel come from the same index, so they always describe one
             // module.
             NineFocusActivityReportHelper.AddSerialNoToBinEntry(_serialNumbers[SelectedModuleIndex], ref BinEntry);

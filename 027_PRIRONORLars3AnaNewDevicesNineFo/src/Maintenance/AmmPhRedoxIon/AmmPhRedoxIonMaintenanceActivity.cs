@@ -20,7 +20,6 @@ using PRIRONOR.Lars3.AnaNewDevices.NineFocus.ModuleManager;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Properties;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers;
 using PRIRONOR.Lars3.Record;
-using PRIRONOR.Lars3.Resources;
 using PRIRONOR.Lars3.WorkflowBase.StdWfActivities.StdChecklistReportActivity;
 using PRIRONOR.Lars3.WorkflowBase.WorkflowPro.Report;
 using ServiceInterface;
@@ -174,9 +173,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmPhRedoxIon
         protected static IChecklistItemOption[] CreateOptions()
         {
             return new IChecklistItemOption[] { 
-                                              new ChecklistItemOption { Name = "Balance:ChecklistResultPass", RelatedResult = ExecutorResult.Pass }, 
-                                              new ChecklistItemOption { Name = "Balance:ChecklistResultFail", RelatedResult = ExecutorResult.Fail }, 
-                                              new ChecklistItemOption { Name = "Balance:NA", RelatedResult = ExecutorResult.BlockedOrSkipped, IsChecked = true } 
+                                              new ChecklistItemOption { Name = "Balance:ChecklistResultPass", RelatedResult = ExecutorResult.Passed }, 
+                                              new ChecklistItemOption { Name = "Balance:ChecklistResultFail", RelatedResult = ExecutorResult.Failed }, 
+                                              new ChecklistItemOption { Name = "Balance:NA", RelatedResult = ExecutorResult.NotAvailable, IsChecked = true } 
                                           };
         }
 
@@ -189,7 +188,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmPhRedoxIon
         }
 
         public AmmPhRedoxIonMaintenanceActivity(PRIRONOR.Lars3.Record.IRecordService recordService, IMethodExecutor methodExecutor, ICore core, INineFocusActivityHelper nineFocusActivityHelper, MaintenanceXmlHelper maintenanceXmlHelper, XmlHelper xmlHelper, IDeviceCommunication deviceCommunication, INineFocusBaseModuleManager nineFocusBaseModuleManager)
-            : base(ChecklistActivityState.ProvideData, recordService)
+            : base(ChecklistActivityState.AwaitingStart, recordService)
         {
             _nineFocusActivityHelper = nineFocusActivityHelper;
             MethodExecutor = methodExecutor;
@@ -205,7 +204,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmPhRedoxIon
         {
             // If the core is not ready, the step completes at once and never subscribes to
             // executor events.
-            if (_core.CoreState != CoreState.Ready)
+            if (_core.CoreState != CoreState.Connected)
             {
                 RaiseCompleted();
                 return;
@@ -214,7 +213,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmPhRedoxIon
             // data entry.
             if (!IsPartOfAWorkflow)
             {
-                State = ChecklistActivityState.MaintenanceProvideData;
+                State = ChecklistActivityState.Started;
             }
 
             ((INotifyPropertyChanged)MethodExecutor).PropertyChanged += MethodExecutorOnPropertyChanged;
@@ -224,7 +223,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmPhRedoxIon
 
         protected override async Task OnInitializeAsync(CancellationToken cancellationToken)
         {
-            _foundModules = _nineFocusBaseModuleManager?.GetListOfModuleTypeConnected(ModuleType.CalibModul);
+            _foundModules = _nineFocusBaseModuleManager?.GetListOfModuleTypeConnected(ModuleType.AmmPhRedoxIon);
             if (_foundModules != null)
             {
                 foreach (INineFocusModuleDefinition item in _foundModules)
@@ -254,9 +253,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmPhRedoxIon
             {
                 // Outside data entry, only a completed maintenance checklist counts as unsaved.
                 // During data entry, any remark counts as unsaved.
-                if (State != ChecklistActivityState.MaintenanceProvideData)
+                if (State != ChecklistActivityState.Started)
                 {
-                    return State == ChecklistActivityState.MaintenanceCheckListComplete;
+                    return State == ChecklistActivityState.ReadyToFinish;
                 }
                 if (Remark.Length <= 0)
                 {
@@ -291,7 +290,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmPhRedoxIon
                     // Anything other than Pass is recorded as Fail, so an error state also marks
                     // the row as failed. The row is the one named by actTestString, which
                     // DoNineFocusJob sets before the run.
-                    _nineFocusActivityHelper.SetResult(MethodExecutor.Result == ExecutorResult.Pass ? ExecutorResult.Pass : ExecutorResult.Fail, actTestString, Checklist);
+                    _nineFocusActivityHelper.SetResult(MethodExecutor.Result == ExecutorResult.Passed ? ExecutorResult.Passed : ExecutorResult.Failed, actTestString, Checklist);
                     // If a run gives no result XML, the earlier result for that test type stays. A
                     // rerun with XML replaces the earlier entry because the dictionary is keyed by
                     // test type.
@@ -381,7 +380,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmPhRedoxIon
                         // under that name before running. Each run overwrites the previous file,
                         // so the push must finish before the next test builds its file.
                         xDocument.Save(CommonBaseConstants.StdTempPath + @"\import.xml");
-                        await _deviceCommunication.PushFile(CancellationTokenSource.Token, DeviceFileSystem.Stp20,
+                        await _deviceCommunication.PushFile(CancellationTokenSource.Token, DeviceFileSystem.Stp,
                             "import.xml", CommonBaseConstants.StdTempPath + @"\import.xml");
                         await DoNineFocusJob(NineFocusTest.StirrerTest, NineFocusText.StirrerTest);
                         break;
@@ -398,7 +397,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmPhRedoxIon
                         _xmlHelper.ChangeSnrValue(ref xmlDocumentpH, "LarsDvm", _xmlHelper.ReadXmlParam(xmlDocumentTool, "serial_id"));
                         _xmlHelper.ChangeSnrValue(ref xmlDocumentpH, "LarsModule", _serialNumbers.ElementAt(SelectedModuleIndex));
                         xmlDocumentpH.Save(CommonBaseConstants.StdTempPath + @"\import.xml");
-                        await _deviceCommunication.PushFile(CancellationTokenSource.Token, DeviceFileSystem.Stp20,
+                        await _deviceCommunication.PushFile(CancellationTokenSource.Token, DeviceFileSystem.Stp,
                             "import.xml", CommonBaseConstants.StdTempPath + @"\import.xml");
                         await DoNineFocusJob(NineFocusTest.AmmPhRedoxIonMvMaintenance, NineFocusText.PhMv);
                         break;
@@ -423,7 +422,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmPhRedoxIon
                         testpoint = "NTC 30 kΩ, 100 °C";
                         _xmlHelper.ChangeResistorCertValues(ref xmlDocumentNtc30k, testpoint, _xmlHelper.GetCertResistorValueFromToolFile(xmlDocumentMeterTool_Ntc30k, testpoint));
                         xmlDocumentNtc30k.Save(CommonBaseConstants.StdTempPath + @"\import.xml");
-                        await _deviceCommunication.PushFile(CancellationTokenSource.Token, DeviceFileSystem.Stp20,
+                        await _deviceCommunication.PushFile(CancellationTokenSource.Token, DeviceFileSystem.Stp,
                             "import.xml", CommonBaseConstants.StdTempPath + @"\import.xml");
                         await DoNineFocusJob(NineFocusTest.AmmPhRedoxIonPhNtc30kMaintenance, NineFocusText.Ntc30k);
                         break;
@@ -447,7 +446,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmPhRedoxIon
                         testpoint = "Pt1000, 100 °C";
                         _xmlHelper.ChangeResistorCertValues(ref xmlDocumentPt1000, testpoint, _xmlHelper.GetCertResistorValueFromToolFile(xmlDocumentMeterTool_Pt1000, testpoint));
                         xmlDocumentPt1000.Save(CommonBaseConstants.StdTempPath + @"\import.xml");
-                        await _deviceCommunication.PushFile(CancellationTokenSource.Token, DeviceFileSystem.Stp20,
+                        await _deviceCommunication.PushFile(CancellationTokenSource.Token, DeviceFileSystem.Stp,
                             "import.xml", CommonBaseConstants.StdTempPath + @"\import.xml");
                         await DoNineFocusJob(NineFocusTest.AmmPhRedoxIonPhPt1000Maintenance, NineFocusText.Pt1000);
                         break;
@@ -465,8 +464,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmPhRedoxIon
         {
             // Outside a workflow this is always true. Inside one, the three mandatory rows must
             // each have a result other than N/A. The optional stirrer row is not checked.
-            return !IsPartOfAWorkflow || (_nineFocusActivityHelper.GetResult(NineFocusText.PhMv, Checklist) != ExecutorResult.BlockedOrSkipped && 
-                _nineFocusActivityHelper.GetResult(NineFocusText.Ntc30k, Checklist) != ExecutorResult.BlockedOrSkipped && _nineFocusActivityHelper.GetResult(NineFocusText.Pt1000, Checklist) != ExecutorResult.BlockedOrSkipped);
+            return !IsPartOfAWorkflow || (_nineFocusActivityHelper.GetResult(NineFocusText.PhMv, Checklist) != ExecutorResult.NotAvailable && 
+                _nineFocusActivityHelper.GetResult(NineFocusText.Ntc30k, Checklist) != ExecutorResult.NotAvailable && _nineFocusActivityHelper.GetResult(NineFocusText.Pt1000, Checklist) != ExecutorResult.NotAvailable);
         }
 
         private async Task DoNineFocusJob(NineFocusTest actJob, string textIdentifier)
@@ -475,7 +474,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmPhRedoxIon
             actTestString = textIdentifier;
             // The row is reset to N/A before the run starts, so a cancelled run never leaves an
             // old pass or fail showing.
-            _nineFocusActivityHelper.SetResult(ExecutorResult.BlockedOrSkipped, textIdentifier, Checklist);
+            _nineFocusActivityHelper.SetResult(ExecutorResult.NotAvailable, textIdentifier, Checklist);
             // The method runs off the calling thread, and results come back through
             // MethodExecutorOnPropertyChanged, not through this await.
             await Task.Run(async () =>
@@ -539,7 +538,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmPhRedoxIon
 
         protected override void AddMoreActivityResultData(ref BinSection BinEntry)
         {
-            NineFocusActivityReportHelper.AddModulTypeToBinEntry(ModuleType.CalibModul, ref BinEntry);
+            NineFocusActivityReportHelper.AddModulTypeToBinEntry(ModuleType.AmmPhRedoxIon, ref BinEntry);
             // All three entries read the lists at SelectedModuleIndex, so a module must have been
             // found and selected.
             NineFocusActivityReportHelper.AddSerialNoToBinEntry(_serialNumbers[SelectedModuleIndex], ref BinEntry);

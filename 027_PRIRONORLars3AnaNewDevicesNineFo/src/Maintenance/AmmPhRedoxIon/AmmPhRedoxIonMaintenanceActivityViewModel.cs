@@ -155,9 +155,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmPhRedoxIon
                 }
                 switch (_activity.State)
                 {
-                    case ChecklistActivityState.PerformTest:
-                    case ChecklistActivityState.Tested:
-                    case ChecklistActivityState.Target:
+                    case ChecklistActivityState.AwaitingStart:
+                    case ChecklistActivityState.Started:
+                    case ChecklistActivityState.ReadyToFinish:
                         // The selection hint only makes sense while there is a real choice of
                         // module and no test has yet been started.
                         if (ModuleList.Count > 1 && IsSelectable)

@@ -8,7 +8,6 @@ using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses.Executor;
-using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.ModuleSelection.Properties;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.ModuleManager;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Properties;
 using PRIRONOR.Lars3.Balance.Properties;
@@ -71,7 +70,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.ModuleSelection
                 if (item.IsSelected == true)
                 {
                     // CondIsfet modules need both the meter kit and the cond ISFET kit.
-                    if (item.ModuleType == ModuleType.CondIsfetPro || item.ModuleType == ModuleType.CondIsfetTank)
+                    if (item.ModuleType == ModuleType.AmmCond || item.ModuleType == ModuleType.SbDesCond)
                     {
                         _isCalibKidNeeded = true;
                         _isCalibKidCondIsfetNeeded = true;
@@ -81,7 +80,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.ModuleSelection
                 if (item.IsSelected == true)
                 {
                     // Cond modules need the meter kit and the voltmeter.
-                    if (item.ModuleType == ModuleType.CondPro || item.ModuleType == ModuleType.CondTank)
+                    if (item.ModuleType == ModuleType.AmmPhRedoxIon || item.ModuleType == ModuleType.SbDesPhRedox)
                     {
                         _isCalibKidNeeded = true;
                         _isVoltMeterNeeded = true;
@@ -103,7 +102,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.ModuleSelection
             SomethingIsSelected = sth;
             // Instruction is raised so that view models listening to PropertyChanged refresh the
             // missing-tool message and the proceed state.
-            RaisePropertyChanged(nameof(Instruction));
+            RaisePropertyChanged("Instruction");
         }
 
         public override string Name { get; } = NineFocusText.ModuleSelection;
@@ -158,7 +157,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.ModuleSelection
 
         protected override async Task OnCancelAsync()
         {
-            Result = ExecutorResult.Cancel;
+            Result = ExecutorResult.Canceled;
             await base.OnCancelAsync();
         }
 
@@ -180,9 +179,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.ModuleSelection
 
         public async Task Proceed()
         {
-            // Proceed is valid only in ActivityFinished; in any other state it throws, and the
+            // Proceed is valid only in ReadyToFinishState; in any other state it throws, and the
             // view model swallows the exception.
-            if (State == ModuleSelectionState.ActivityFinished)
+            if (State == ModuleSelectionState.ReadyToFinishState)
             {
                 await Finish();
                 return;
@@ -195,7 +194,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.ModuleSelection
             Result = GetExecutorResult();
             // Report data is built and written only for an Ok result, so a selection with missing
             // tool files leaves no table in the report.
-            if (Result == ExecutorResult.Ok)
+            if (Result == ExecutorResult.Passed)
             {
                 CreateWorkflowConfigurationData();
                 if (_CustomerReportFileHandler != null)
@@ -212,9 +211,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.ModuleSelection
         {
             if (this.MeterMissing || this.DvmMissing ||this.IsfetMissing)
             {
-                return ExecutorResult.Fail;
+                return ExecutorResult.Failed;
             }
-            return ExecutorResult.Ok;
+            return ExecutorResult.Passed;
         }
 
         protected virtual void CreateRecord() { }
@@ -228,7 +227,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.ModuleSelection
         {
             ResultData = new BinSection(this);
             ResultData.AddKeyValue("BinSectionConverter", "NamedTable",EValueType.kString);
-            ResultData.AddKeyValue("TableLabel", NineFocusText.ModuleSelection, EValueType.kHeader);
+            ResultData.AddKeyValue("TableLabel", NineFocusText.ModuleSelection, EValueType.Text);
             ResultData.AddKeyValue("TableKey", "",EValueType.kString);
             ResultData.AddKeyValue("TableColumnLabel_1", "IsSelected",EValueType.kString);
             ResultData.AddKeyValue("TableColumnLabel_2", "ModuleChannel", EValueType.kString);
@@ -307,7 +306,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.ModuleSelection
             // ToList takes a snapshot, so items can be removed from the collection while
             // iterating.
             foreach (var module in _systemOverview
-                .Where(m => m.ModuleType == ModuleType.CondTank || m.ModuleType == ModuleType.CondIsfetTank)
+                .Where(m => m.ModuleType == ModuleType.SbDesPhRedox || m.ModuleType == ModuleType.SbDesCond)
                 .ToList())
             {
                 _systemOverview.Remove(module);

@@ -2,13 +2,10 @@ using System;
 using System.ComponentModel;
 using System.Threading.Tasks;
 using System.Collections.ObjectModel;
-using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.ModuleSelection.Properties;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.ModuleManager;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Properties;
-using PRIRONOR.Lars3.Balance.Maintenance.Properties;
 using PRIRONOR.Lars3.Balance.Properties;
 using PRIRONOR.Lars3.Style.Controls;
-using PRIRONOR.Lars3.Style.ViewModels.Controls;
 using Prism.Commands;
 using Text = PRIRONOR.Lars3.Balance.Properties.Text;
 

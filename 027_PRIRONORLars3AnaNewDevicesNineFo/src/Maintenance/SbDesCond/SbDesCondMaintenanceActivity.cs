@@ -13,23 +13,14 @@ using PRIRONOR.Lars3.Activity;
 using PRIRONOR.Lars3.Activity.Checklist;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data;
-using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.DataModels;
-using PRIRONOR.Lars3.AnaRecipeExecutor.Checklist;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.DeviceCommunication;
-using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.DeviceLoop;
-using PRIRONOR.Lars3.AnaNewDevices.DeviceManager;
-using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Baseclasses.JobFiles;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses.Executor;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.ModuleManager;
-using PRIRONOR.Lars3.AnaNewDevices.NineFocus.NineFocusBaseFunctionalities;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Properties;
-using PRIRONOR.Lars3.AnaRecipeExecutor.Device;
-using PRIRONOR.Lars3.ManualsManager.Manuals.CalibrationKits;
 using PRIRONOR.Lars3.Record;
 using PRIRONOR.Lars3.WorkflowBase.StdWfActivities.StdChecklistReportActivity;
 using PRIRONOR.Lars3.WorkflowBase.WorkflowPro.Report;
-using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.SbDesCond.Resources;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.SbDesCond
 {
@@ -153,17 +144,17 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.SbDesCond
 					new ChecklistItemOption()
 					{
 						Name = "Balance:ChecklistResultPass",
-						RelatedResult = ExecutorResult.Pass
+						RelatedResult = ExecutorResult.Passed
 					},
 					new ChecklistItemOption()
 					{
 						Name = "Balance:ChecklistResultFail",
-						RelatedResult = ExecutorResult.Fail
+						RelatedResult = ExecutorResult.Failed
 					},
 					new ChecklistItemOption()
 					{
 						Name = "Balance:NA",
-						RelatedResult = ExecutorResult.NA,
+						RelatedResult = ExecutorResult.NotAvailable,
 						IsChecked = true
 					}
 				};
@@ -182,7 +173,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.SbDesCond
 			INineFocusActivityHelper nineFocusActivityHelper, MaintenanceXmlHelper maintenanceXmlHelper,
 			XmlHelper xmlHelper,IDeviceCommunication deviceCommunication, INineFocusBaseModuleManager nineFocusBaseModuleManager 
 			)
-			: base(ChecklistActivityState.IsReadyToEdit, recordService)
+			: base(ChecklistActivityState.AwaitingStart, recordService)
 		{
 			_nineFocusActivityHelper = nineFocusActivityHelper;
 			MethodExecutor = methodExecutor;
@@ -199,7 +190,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.SbDesCond
 		{
 			// Outside operation mode the activity completes at once, without subscribing to
 			// executor events or running base activation.
-			if (_core.CoreState != CoreState.InOperationMode)
+			if (_core.CoreState != CoreState.Connected)
 			{
 				RaiseCompleted();
 				return;
@@ -207,7 +198,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.SbDesCond
 
 			// Standalone use starts editable; inside a workflow the state set by the base
 			// constructor is kept.
-			if (!IsPartOfAWorkflow) { State = ChecklistActivityState.Editable; };
+			if (!IsPartOfAWorkflow) { State = ChecklistActivityState.Started; };
 
 			MethodExecutor.PropertyChanged += MethodExecutorOnPropertyChanged;
 			await base.OnActivatedAsync(cancellationToken);
@@ -217,7 +208,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.SbDesCond
 		{
 			// A null module manager leaves _foundModules null, and the module, serial and channel
 			// lists stay empty.
-			_foundModules = _nineFocusBaseModuleManager?.GetListOfModuleTypeConnected(ModuleType.ColorimeterAndCondSimulator);
+			_foundModules = _nineFocusBaseModuleManager?.GetListOfModuleTypeConnected(ModuleType.SbDesCond);
 
 			if (_foundModules != null)
 			{
@@ -247,13 +238,13 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.SbDesCond
 		/// Unsaved data means editable with a remark or any checked option, or a test still
 		/// processing.
 		/// </summary>
-		public override bool HasUnsavedData => State == ChecklistActivityState.Editable
+		public override bool HasUnsavedData => State == ChecklistActivityState.Started
 											   && (Remark.Length > 0 ||
 												   Checklist.Any(
 													   item =>
 														   item.Options.Any(
 															   option => option.IsChecked)))
-											   || State == ChecklistActivityState.IsProcessing;
+											   || State == ChecklistActivityState.ReadyToFinish;
 
 		protected override async Task OnCancelAsync()
 		{
@@ -276,7 +267,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.SbDesCond
 					// Anything other than Pass, including an executor error, is recorded as Fail
 					// against the item named by actTestString, so actTestString must be set before
 					// the job starts.
-					_nineFocusActivityHelper.SetResult(MethodExecutor.Result == ExecutorResult.Pass ? ExecutorResult.Pass : ExecutorResult.Fail, actTestString, Checklist);
+					_nineFocusActivityHelper.SetResult(MethodExecutor.Result == ExecutorResult.Passed ? ExecutorResult.Passed : ExecutorResult.Failed, actTestString, Checklist);
 					if (MethodExecutor.ResultXml != null)
 					{
 						// Keyed by test type, so rerunning a test replaces its earlier result in
@@ -432,8 +423,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.SbDesCond
 			}
 			// In a workflow, both items must hold Pass or Fail; NA means the test has not
 			// finished.
-			return _nineFocusActivityHelper.GetResult(NineFocusText.Conductivity, Checklist) != ExecutorResult.NA
-				&& _nineFocusActivityHelper.GetResult(NineFocusText.Ntc30k, Checklist) != ExecutorResult.NA;
+			return _nineFocusActivityHelper.GetResult(NineFocusText.Conductivity, Checklist) != ExecutorResult.NotAvailable
+				&& _nineFocusActivityHelper.GetResult(NineFocusText.Ntc30k, Checklist) != ExecutorResult.NotAvailable;
 		}
 
 		private async Task DoNineFocusJob(NineFocusTest actJob, string textIdentifier)
@@ -442,7 +433,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.SbDesCond
 			actTestString = textIdentifier;
 			// The item is reset to NA before the run, so a mandatory check sees it as not done
 			// until the executor reports a final state.
-			_nineFocusActivityHelper.SetResult(ExecutorResult.NA, textIdentifier, Checklist);
+			_nineFocusActivityHelper.SetResult(ExecutorResult.NotAvailable, textIdentifier, Checklist);
 			await Task.Run(async () =>
 			{
 				// The executor runs on a worker thread; results come back through
@@ -551,7 +542,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.SbDesCond
 
 		protected override void AddMoreActivityResultData(ref BinSection BinEntry)
 		{
-			NineFocusActivityReportHelper.AddModulTypeToBinEntry(ModuleType.ColorimeterAndCondSimulator, ref BinEntry);
+			NineFocusActivityReportHelper.AddModulTypeToBinEntry(ModuleType.SbDesCond, ref BinEntry);
 			// Uses the selected index into the serial and channel lists, so at least one module
 			// must have been found when the report is built.
 			NineFocusActivityReportHelper.AddSerialNoToBinEntry(_serialNumbers[SelectedModuleIndex], ref BinEntry);

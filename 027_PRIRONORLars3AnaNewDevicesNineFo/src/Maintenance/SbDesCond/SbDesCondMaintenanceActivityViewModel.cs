@@ -5,28 +5,14 @@ using PRIRONOR.Lars3.Activity;
 using PRIRONOR.Lars3.Activity.Checklist;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data;
-using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Logging;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses.Executor;
-using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.SbDesCond.Properties;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Properties;
-using PRIRONOR.Lars3.AquariusBase;
 using PRIRONOR.Lars3.Balance.Properties;
-using PRIRONOR.Lars3.CommonBaseClasses;
 using PRIRONOR.Lars3.Style.Controls;
-using PRIRONOR.Lars3.Style.ViewModels.Controls;
 using Prism.Commands;
 using System.Threading.Tasks;
 using System.Collections.ObjectModel;
-using PRIRONOR.Lars3.CommonBaseClasses.MMT;
-using PRIRONOR.Lars3.DsmBase;
-using PRIRONOR.Lars3.DsmBase.BaseClasses;
-using PRIRONOR.Lars3.SQExecutorBase.Dsm;
-using PRIRONOR.Lars3.SQExecutorBase.Global;
-using PRIRONOR.Lars3.Style.Controls.Properties;
-using PRIRONOR.Lars3.ToolsRegionBase.Data.ToolLimit;
-using PRIRONOR.Lars3.ToolsRegionBase.Tools.Manager;
 using PRIRONOR.Lars3.CustomerReportFunctions.Interfaces;
-using PRIRONOR.Lars3.SQExecutorBase.Common;
 using PRIRONOR.Lars3.WorkflowBase.WorkflowPro.Report;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.SbDesCond
@@ -166,10 +152,10 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.SbDesCond
                 {
                     // Preconditions is not an expected state for this step, so asking for an
                     // instruction there throws.
-                    case ChecklistActivityState.Preconditions:
+                    case ChecklistActivityState.AwaitingStart:
                         throw new ArgumentOutOfRangeException();
-                    case ChecklistActivityState.Execution:
-                    case ChecklistActivityState.Execution2:
+                    case ChecklistActivityState.Started:
+                    case ChecklistActivityState.ReadyToFinish:
                     case ChecklistActivityState.Finished:
                         // The selection hint is shown only while there is more than one module to
                         // choose from and no test has started yet.

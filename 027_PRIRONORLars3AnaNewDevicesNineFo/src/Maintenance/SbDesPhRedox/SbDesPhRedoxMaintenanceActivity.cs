@@ -13,12 +13,10 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Activity;
-using PRIRONOR.Lars3.Activity.ActivityResult;
 using PRIRONOR.Lars3.Activity.Checklist;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.DeviceCommunication;
-using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Protocol;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses.Executor;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.ModuleManager;
@@ -70,13 +68,13 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.SbDesPhRedox
         private ObservableCollection<string> moduleList = new ObservableCollection<string>();
         #endregion
         #region Properties
-        public override string Name => NineFocusText.SbPhRedoxAdjustmentTitle;
+        public override string Name => NineFocusText.SbPhRedoxTestTitle;
         #endregion
         #endregion Fields
         #region Constructor
         public SbDesPhRedoxMaintenanceActivity(IRecordService recordService,
             IMethodExecutor methodExecutor, ICore core, INineFocusActivityHelper nineFocusActivityHelper,
-            MaintenanceXmlHelper maintenanceXmlHelper, XmlHelper xmlHelper, IDeviceCommunication deviceCommunication, INineFocusBaseModuleManager nineFocusBaseModuleManager) : base(ChecklistActivityState.Signing, recordService)
+            MaintenanceXmlHelper maintenanceXmlHelper, XmlHelper xmlHelper, IDeviceCommunication deviceCommunication, INineFocusBaseModuleManager nineFocusBaseModuleManager) : base(ChecklistActivityState.AwaitingStart, recordService)
         {
             _nineFocusActivityHelper = nineFocusActivityHelper;
             MethodExecutor = methodExecutor;
@@ -96,7 +94,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.SbDesPhRedox
         /// </summary>
         protected override async Task OnActivatedAsync(CancellationToken cancellationToken)
         {
-            if (_core.CoreState != CoreState.LoggedIn)
+            if (_core.CoreState != CoreState.Connected)
             {
                 RaiseCompleted();
                 return;
@@ -104,7 +102,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.SbDesPhRedox
             // Outside a workflow the step opens already signed and read-only.
             if (!IsPartOfAWorkflow)
             {
-                State = ChecklistActivityState.ReadOnlySigned;
+                State = ChecklistActivityState.Started;
             }
             MethodExecutor.PropertyChanged += MethodExecutorOnPropertyChanged;
             await base.OnActivatedAsync(cancellationToken);
@@ -113,7 +111,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.SbDesPhRedox
         {
             // The manager may be null, which leaves _foundModules null and the lists empty.
             _foundModules =
-                _nineFocusBaseModuleManager?.GetListOfModuleTypeConnected(ModuleType.LarsModDiode);
+                _nineFocusBaseModuleManager?.GetListOfModuleTypeConnected(ModuleType.SbDesPhRedox);
             if (_foundModules != null)
             {
                 foreach (var moduleDefinition in _foundModules)
@@ -149,7 +147,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.SbDesPhRedox
         /// checked. Because every item defaults to NA checked, that is true whenever the checklist
         /// has items.
         /// </summary>
-        public override bool HasUnsavedData => State == ChecklistActivityState.Editing || (State == ChecklistActivityState.ReadOnlySigned && !((Remark.Length <= 0) && !Checklist.Any(item => item.Options.Any(option => option.IsChecked))));
+        public override bool HasUnsavedData => State == ChecklistActivityState.ReadyToFinish || (State == ChecklistActivityState.Started && !((Remark.Length <= 0) && !Checklist.Any(item => item.Options.Any(option => option.IsChecked))));
 
         protected override async Task OnCancelAsync()
         {
@@ -174,7 +172,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.SbDesPhRedox
                 if (MethodExecutor.MethodExecutorState == MethodExecutorState.MethodFinishedState ||
                     MethodExecutor.MethodExecutorState == MethodExecutorState.ExecuteMethodErrorState)
                 {
-                    _nineFocusActivityHelper.SetResult(MethodExecutor.Result == ExecutorResult.Pass ? ExecutorResult.Pass : ExecutorResult.Fail, actTestString, Checklist);
+                    _nineFocusActivityHelper.SetResult(MethodExecutor.Result == ExecutorResult.Passed ? ExecutorResult.Passed : ExecutorResult.Failed, actTestString, Checklist);
 
                     if (MethodExecutor.ResultXml != null)
                     {
@@ -197,17 +195,17 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.SbDesPhRedox
                 new ChecklistItemOption
                 {
                     Name = "Balance:ChecklistResultPass",
-                    RelatedResult = ExecutorResult.Pass
+                    RelatedResult = ExecutorResult.Passed
                 },
                 new ChecklistItemOption
                 {
                     Name = "Balance:ChecklistResultFail",
-                    RelatedResult = ExecutorResult.Fail
+                    RelatedResult = ExecutorResult.Failed
                 },
                 new ChecklistItemOption
                 {
                     Name = "Balance:NA",
-                    RelatedResult = ExecutorResult.NA,
+                    RelatedResult = ExecutorResult.NotAvailable,
                     IsChecked = true
                 }
             };
@@ -404,9 +402,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.SbDesPhRedox
         {
             // Outside a workflow this always reports done. Inside one, both items must have been
             // set to Pass or Fail.
-            return !IsPartOfAWorkflow || ((_nineFocusActivityHelper.GetResult(NineFocusText.PhMv, Checklist) != ExecutorResult.NA) &&
+            return !IsPartOfAWorkflow || ((_nineFocusActivityHelper.GetResult(NineFocusText.PhMv, Checklist) != ExecutorResult.NotAvailable) &&
                     (_nineFocusActivityHelper.GetResult(NineFocusText.Ntc30k, Checklist) !=
-                     ExecutorResult.NA));
+                     ExecutorResult.NotAvailable));
         }
 
         private async Task DoNineFocusAdjustment(NineFocusTest actJob, string textIdentifier)
@@ -415,7 +413,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.SbDesPhRedox
             actTestString = textIdentifier;
             // Resets the item to NA before the run, so a run that is cancelled leaves it open
             // again.
-            _nineFocusActivityHelper.SetResult(ExecutorResult.NA, textIdentifier, Checklist);
+            _nineFocusActivityHelper.SetResult(ExecutorResult.NotAvailable, textIdentifier, Checklist);
             // Runs on the thread pool so that execution does not hold the UI thread. Results
             // arrive through MethodExecutorOnPropertyChanged, not through this task.
             await Task.Run(async () =>
@@ -510,7 +508,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.SbDesPhRedox
         {
 
             // Add Module type information.
-            NineFocusActivityReportHelper.AddModulTypeToBinEntry(ModuleType.LarsModDiode, ref BinEntry);
+            NineFocusActivityReportHelper.AddModulTypeToBinEntry(ModuleType.SbDesPhRedox, ref BinEntry);
             // Add Serial number.
             NineFocusActivityReportHelper.AddSerialNoToBinEntry(_serialNumbers[SelectedModuleIndex], ref BinEntry);
             // Add Channel numbers.

@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using Prism.Commands;
 using PRIRONOR.Lars3.Activity.Checklist;
-using PRIRONOR.Lars3.Activity.Checklist.MediaManagerBase;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses.Executor;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Properties;
 using PRIRONOR.Lars3.Balance.Properties;
@@ -131,7 +130,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.SbDesPhRedox
                 {
                     case ChecklistActivityState.Started:
                     case ChecklistActivityState.Finished:
-                    case ChecklistActivityState.Entered:
+                    case ChecklistActivityState.ReadyToFinish:
                         // The selection wording appears only when there is more than one module
                         // and no test has yet been started from this step.
                         if (ModuleList.Count > 1 && IsSelectable)

@@ -57,7 +57,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.Chapters
 
                     switch (Module.ModuleType)
                     {
-                        case ModuleType.BaseUnit:
+                        case ModuleType.NineFocus:
                             // The base unit step gets only the channel, not the configuration, and
                             // its title carries no channel label.
                             AddActivityWorkflowItem(typeof(FunctionTestsActivity), true, NineFocusText.BaseUnitTitle, config.ModulChannel);
@@ -97,7 +97,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.Chapters
 
                         // This module type and the next get the same step in both kinds of
                         // workflow.
-                        case ModuleType.DoCap:
+                        case ModuleType.DoSensorDes:
                             AddActivityWorkflowItem(typeof(DoCapVerificationTestActivity), true,
                                 NineFocusText.DoCapVerificationTitle + strChannel, config);
                             break;
@@ -140,17 +140,16 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.Chapters
                     foreach (var item in Items)
                     {
                         // only not started items
-                        if (item != null && item.Result == ExecutorResult.NotPerformed)
+                        if (item != null && item.Result == ExecutorResult.NotAvailable)
                         {
                             NineFocusActivityConfiguration config = item.WorkflowItemConfiguration as NineFocusActivityConfiguration;
                             // Steps without a NineFocus configuration, such as the base unit step,
                             // are skipped.
                             if (config != null)
                             {
+                                // Merged in place: config is the item's own configuration
+                                // object, so the item hands the merged values to its activity.
                                 config.Merge(changeWorkflow);
-                                // Assigned back so the item receives the merged configuration
-                                // through its setter.
-                                item.WorkflowItemConfiguration = config;
                             }
                         }
                     }

@@ -1,5 +1,4 @@
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data;
-using PRIRONOR.Lars3.AnaNewDevices.Core.DataStructures.Result;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Properties;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers;
 using PRIRONOR.Lars3.CustomerReportFunctions;
@@ -8,6 +7,7 @@ using PRIRONOR.Lars3.CustomerReportFunctions.Interfaces;
 using PRIRONOR.Lars3.CustomerReportGenerators.StdSerializer;
 using PRIRONOR.Lars3.DSM.Arm.V1;
 using PRIRONOR.Lars3.Properties;
+using Text = PRIRONOR.Lars3.Properties.Text;
 using PRIRONOR.Lars3.WorkflowBase.WorkflowPro.Report;
 using System.Threading.Tasks;
 
@@ -106,14 +106,14 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.FunctionalTest
             // Baseline for the check below, so a section that gains no tables is not added.
             int sensorInputSectionChildrenCountBeforeAdding = sensorInputSection.getNoOfChildren();
             // Tables appear in call order: pH, redox, moisture input, analog input.
-            NineFocusReportHelper.AddAllSensorResultTablesToSection(reportType, ModuleType.pHSensor, MainContentItemOfBinData, ref sensorInputSection);
-            NineFocusReportHelper.AddAllSensorResultTablesToSection(reportType, ModuleType.RedoxSensor, MainContentItemOfBinData, ref sensorInputSection);
+            NineFocusReportHelper.AddAllSensorResultTablesToSection(reportType, ModuleType.AmmPhRedoxIon, MainContentItemOfBinData, ref sensorInputSection);
+            NineFocusReportHelper.AddAllSensorResultTablesToSection(reportType, ModuleType.AmmCond, MainContentItemOfBinData, ref sensorInputSection);
 
             // Add interface input measurements
             NineFocusReportHelper.AddAllInterfaceTestResultTablesToReportSection(
-                reportType, ModuleType.MoistureInput, MainContentItemOfBinData, ref sensorInputSection);
+                reportType, ModuleType.DoSensorDes, MainContentItemOfBinData, ref sensorInputSection);
             NineFocusReportHelper.AddAllInterfaceTestResultTablesToReportSection(
-                reportType, ModuleType.AnalogInput, MainContentItemOfBinData, ref sensorInputSection);
+                reportType, ModuleType.Dmm, MainContentItemOfBinData, ref sensorInputSection);
 
             // only add sensor input section if table items are available
             if (sensorInputSection.getNoOfChildren() > sensorInputSectionChildrenCountBeforeAdding)

@@ -8,10 +8,7 @@ using PRIRONOR.Lars3.AnaNewDevices.NineFocus.ModuleManager;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Properties;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.Chapters;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.Maintenance;
-using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.Maintenance.AmmCond;
-using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.Maintenance.AmmPhRedoxIon;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers;
-using PRIRONOR.Lars3.Prism.UIServices;
 using PRIRONOR.Lars3.Properties;
 using PRIRONOR.Lars3.Style.Controls;
 using PRIRONOR.Lars3.WorkflowBase.StdWfActivities.ClosingStepsRemark;
@@ -19,7 +16,6 @@ using PRIRONOR.Lars3.WorkflowBase.StdWfActivities.CreateReport;
 using PRIRONOR.Lars3.WorkflowBase.WorkflowPro;
 using PRIRONOR.Lars3.WorkflowBase.WorkflowPro.Report;
 using PRIRONOR.Lars3.WorkflowBase.WorkflowPro.StdChapter;
-using PRIRONOR.Singularity.Collections;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Data.ServiceDate;
 using System;
 using PRIRONOR.Lars3.CustomerReportFunctions.CustomerReportItems;
@@ -102,9 +98,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.FunctionalTest
                 if (((CustomerReportItem)binSection).getItemId().Contains("ModuleSelection"))
                 { // the module selection activity ended
                     // Compares the stored "ActivityResult" string with the text of
-                    // ExecutorResult.SUCCESS; a missing value yields the empty default and so
+                    // ExecutorResult.Passed; a missing value yields the empty default and so
                     // counts as failure.
-                    if (((ExecutorResult)ExecutorResult.SUCCESS).ToString().Equals(binSection.GetValueAsString("ActivityResult", ""))) // the activity result
+                    if (((ExecutorResult)ExecutorResult.Passed).ToString().Equals(binSection.GetValueAsString("ActivityResult", ""))) // the activity result
                     { // everything was fine
 
                         // update workflow configuration

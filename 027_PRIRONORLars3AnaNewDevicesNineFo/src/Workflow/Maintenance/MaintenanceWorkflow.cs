@@ -1,5 +1,6 @@
 using PRIRONOR.Lars3.Activity;
 using PRIRONOR.Lars3.Activity.Checklist;
+using PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Data.ServiceDate;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.ModuleSelection;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.ModuleManager;
@@ -59,7 +60,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.Maintenance
         // selection calls AddPreconfiguredChapters again and appends another set.
         if (binSection.getItemId().Contains("ModuleSelection"))
         {
-          if (ExecutorResult.Completed.ToString().Equals(binSection.GetValueAsString("ActivityResult", "")))
+          if (ExecutorResult.Passed.ToString().Equals(binSection.GetValueAsString("ActivityResult", "")))
           {
             // Slot 1 keeps the raw selection section and slot 2 the parsed module list; neither is
             // handed out by GetWorkflowConfigurationObject.

@@ -1,13 +1,11 @@
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses;
-using PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses.Data;
-using PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses.Data.BaseValues;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Properties;
 using PRIRONOR.Lars3.CustomerReportFunctions.CustomerReportItems;
 using PRIRONOR.Lars3.CustomerReportFunctions.Interfaces;
-using PRIRONOR.Lars3.GenericFramework.Interfaces;
 using PRIRONOR.Lars3.Logging;
 using PRIRONOR.Lars3.Properties;
+using Text = PRIRONOR.Lars3.Properties.Text;
 using PRIRONOR.Lars3.WorkflowBase.Properties;
 using PRIRONOR.Lars3.WorkflowBase.WorkflowPro.Report;
 using System;
@@ -295,7 +293,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
                     checkListBinSection.ReplaceValue("TableColumnMappingKey_4", "", EValueType.String);
                     checkListBinSection.ReplaceValue("TableColumnMappingKey_5", "", EValueType.String);
 
-                    ICustomerReportItem checkListTable = BinSectionConverter.ConverterBinSectionToNamedTableWithRow(checkListBinSection, NamedTableType.TableType2Col);
+                    ICustomerReportItem checkListTable = BinSectionConverter.ConverterBinSectionToNamedTableWithRow(checkListBinSection, NamedTableType.TwoColumnTable);
                     if (checkListTable != null)
                     {
                         visualCleanSection.addChild(ref checkListTable);
@@ -360,7 +358,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
                 EValueType.String);
             functionTestsActivityResult.ReplaceValue("TableColumnMappingKey_5", "",
                 EValueType.String);
-            ICustomerReportItem baseUnitTable = BinSectionConverter.ConverterBinSectionToNamedTableWithRow(functionTestsActivityResult, NamedTableType.TableType5Col);
+            ICustomerReportItem baseUnitTable = BinSectionConverter.ConverterBinSectionToNamedTableWithRow(functionTestsActivityResult, NamedTableType.LabeledFiveColumnsTable);
             if (baseUnitTable != null)
             {
                 verificationAndFunctionalChecksSection.addChild(ref baseUnitTable);
@@ -406,12 +404,12 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
                     hasInterfaceTestActivityOutput = false;
                     continue;
                 }
-                if (modulType == ModuleType.ModuleDoSensorDes)
+                if (modulType == ModuleType.DoSensorDes)
                 {
                     AddOneDoSensorDesResultTablesToSection(interfaceTestBinSection, ref reportSection);
                 }
                 else
-                if (modulType == ModuleType.ModuleNewDmm)
+                if (modulType == ModuleType.Dmm)
                 {
                     AddOneDmmResultTablesToSection(interfaceTestBinSection, ref reportSection);
                 }
@@ -460,7 +458,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
             newDmmActivityBinSection.ReplaceValue("TableColumnMappingKey_5", "",
                 EValueType.String);
 
-            ICustomerReportItem interfaceTestTable = BinSectionConverter.ConverterBinSectionToNamedTableWithRow(newDmmActivityBinSection, NamedTableType.TableType5Col);
+            ICustomerReportItem interfaceTestTable = BinSectionConverter.ConverterBinSectionToNamedTableWithRow(newDmmActivityBinSection, NamedTableType.LabeledFiveColumnsTable);
             if (interfaceTestTable != null)
             {
                 reportSection.addChild(ref interfaceTestTable);
@@ -508,8 +506,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
             string tableTitle = "oDO sensor cap (" + NineFocusText.SN + ": " + serialNumberVal + ")";
             WorkflowBase.WorkflowPro.Report.FinalReportHelper.UpdateRemarkLabel(ref newDoSensorDesActivityBinSection, tableTitle);
 
-            ICustomerReportItem interfaceTestTable = NamedTableCreator.NamedTable(NamedTableType.TableType5Col, tableTitle, "", NineFocusText.InterfaceTest, NineFocusText.Requirement, WorkflowBaseText.Result, "", "");
-            ICustomerReportItem tableRow = NamedRowCreator.NamedRow(NamedRowType.RowType5Col, "", "", NineFocusText.oDoSensorCapExpiryDate, NineFocusText.TheExpiryDateMustBeInTheFuture, optionVal, "", "");
+            ICustomerReportItem interfaceTestTable = NamedTableCreator.NamedTable(NamedTableType.LabeledFiveColumnsTable, tableTitle, "", NineFocusText.InterfaceTest, NineFocusText.Requirement, WorkflowBaseText.Result, "", "");
+            ICustomerReportItem tableRow = NamedRowCreator.NamedRow(NamedRowType.LabeledFiveColumnsRow, "", "", NineFocusText.oDoSensorCapExpiryDate, NineFocusText.TheExpiryDateMustBeInTheFuture, optionVal, "", "");
             interfaceTestTable.addChild(ref tableRow);
 
             reportSection.addChild(ref interfaceTestTable);
@@ -574,7 +572,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
                 return retVal;
             }
 
-            if (sensorType == ModuleType.ModuleNewDmm)
+            if (sensorType == ModuleType.Dmm)
             {
                 string channelVal = modulActivityBinSection.GetValueAsString("Channel");
                 if (String.IsNullOrEmpty(channelVal))
@@ -605,8 +603,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
             }
             //interface testdata of sensor modul
             //create the resule table
-            ICustomerReportItem interfaceTestTable = NamedTableCreator.NamedTable(NamedTableType.TableType5Col, title, "", NineFocusText.InterfaceTest, NineFocusText.Requirement, WorkflowBaseText.Result, "", "");
-            ICustomerReportItem interfaceTestStirrerTestRow = GetStirrerTestRow(NamedRowType.RowType5Col, sensorType, activityBinSection);
+            ICustomerReportItem interfaceTestTable = NamedTableCreator.NamedTable(NamedTableType.LabeledFiveColumnsTable, title, "", NineFocusText.InterfaceTest, NineFocusText.Requirement, WorkflowBaseText.Result, "", "");
+            ICustomerReportItem interfaceTestStirrerTestRow = GetStirrerTestRow(NamedRowType.LabeledFiveColumnsRow, sensorType, activityBinSection);
             // The table is added only when a stirrer row exists.
             if (interfaceTestStirrerTestRow != null)
             {
@@ -664,7 +662,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
             else
             {
                 // Without a stirrer checklist entry the result shows as Unknown.
-                optionVal = ExecutorResult.Unknown.ToString();
+                optionVal = ExecutorResult.NotAvailable.ToString();
             }
             ICustomerReportItem tableRow = NamedRowCreator.NamedRow(namedRowType, "", "", NineFocusText.StirrerTest, NineFocusText.StirrerTestIsSuccessful, optionVal, "", "");
             return tableRow;
@@ -685,24 +683,23 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
             {
                 switch (moduleType)
                 {
-                    case ModuleType.ModulePhCond:
-                    case ModuleType.ModulePhRedox:
+                    case ModuleType.NineFocus:
                         return "ChecklistReportActivity::PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.FunctionTestsActivity";
-                    case ModuleType.ModuleAmmPhRedoxIon:
+                    case ModuleType.AmmPhRedoxIon:
                         // AmmPhRedoxIon and AmmCond use a workflow activity in the Lite report and
                         // a maintenance activity in the full one.
                         return TypeOfReport.MainteinanceReport == reportType ? "ChecklistReportActivity::PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmPhRedoxIon.AmmPhRedoxIonMaintenanceActivity"
                         : "ChecklistReportActivity::PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.FunctionalTest.AmmPhRedoxIon.AmmPhRedoxIonFtWorkflowActivity";
-                    case ModuleType.ModuleAmmCond:
+                    case ModuleType.AmmCond:
                         return TypeOfReport.MainteinanceReport == reportType ? "ChecklistReportActivity::PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmCond.AmmCondMaintenanceActivity"
                              : "ChecklistReportActivity::PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.FunctionalTest.AmmCond.AmmCondFtWorkflowActivity";
-                    case ModuleType.ModuleSbDesPhRedox:
+                    case ModuleType.SbDesPhRedox:
                         return "ChecklistReportActivity::PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.SbDesPhRedox.SbDesPhRedoxMaintenanceActivity";
-                    case ModuleType.ModuleSbDesCond:
+                    case ModuleType.SbDesCond:
                         return "ChecklistReportActivity::PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.SbDesCond.SbDesCondMaintenanceActivity";
-                    case ModuleType.ModuleDoSensorDes:
+                    case ModuleType.DoSensorDes:
                         return "ChecklistReportActivity::PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.DoCapVerification.DoCapVerificationTestActivity";
-                    case ModuleType.ModuleNewDmm:
+                    case ModuleType.Dmm:
                         return "ChecklistReportActivity::PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.Dmm.DmmTestsActivity";
                     default:
                         return null;
@@ -722,7 +719,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
         public static bool AddOneSensorResultTablesToSection(TypeOfReport reportType, ModuleType sensorType, BinSection activityResultBinSection,
             ref Section sensorInputSection, string defaultTableLable)
         {
-            BinSection xmlResultBinSection = BinReportReader.GetNextXDocumentBinSelection(activityResultBinSection);
+            BinSection xmlResultBinSection = BinReportReader.GetNextXDocumentBinSelection(activityResultBinSection, null);
             if (xmlResultBinSection == null)
             {
                 return false;
@@ -738,7 +735,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
             string resultTableLabel = GetSenorResultTableLabelFromXML(xmlSensorResult, chNo, defaultTableLable);
             WorkflowBase.WorkflowPro.Report.FinalReportHelper.UpdateRemarkLabel(ref activityResultBinSection, resultTableLabel);
             // get the std result table
-            NamedTable resultTable = GetStdSensorResultTable(NamedTableType.TableType4ColWithLabel, resultTableLabel);
+            NamedTable resultTable = GetStdSensorResultTable(NamedTableType.LabeledFourColumnsTable, resultTableLabel);
             if (resultTable == null)
             {
                 (new Logger()).Error("Error: Result Table could not be created for Sensor Type: " + sensorType.ToString());
@@ -750,7 +747,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
             // document that yields no rows ends the loop.
             while (xmlSensorResult != null)
             {
-                List<NamedRow> testPointRowsByRecord = GetAllTestPointsFromSensorResultAsResultRows(NamedRowType.RowType4ColWithLabel, xmlSensorResult, sensorType);
+                List<NamedRow> testPointRowsByRecord = GetAllTestPointsFromSensorResultAsResultRows(NamedRowType.LabeledFourColumnsRow, xmlSensorResult, sensorType);
                 if (testPointRowsByRecord != null && testPointRowsByRecord.Count > 0)
                 {
                     // add it to the Result table
@@ -805,7 +802,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
             }
             string resultTableLabel = GetPressureSensorResultTableLabel(xmlSensorResult);
 
-            NamedTable resultTable = GetStdSensorResultTable(NamedTableType.TableType4ColWithLabel, resultTableLabel);
+            NamedTable resultTable = GetStdSensorResultTable(NamedTableType.LabeledFourColumnsTable, resultTableLabel);
             if (resultTable == null)
             {
                 (new Logger()).Error("Error: PressureSensor Result Table could not be created");
@@ -868,7 +865,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
             resultVal = XmlHelper.GetTextFromNineFocusEStatusValue(resultVal);
 
 
-            ICustomerReportItem tableRow = NamedRowCreator.NamedRow(NamedRowType.RowType4ColWithLabel, NineFocusText.PressureValue, "", expectedValueVal, measuredValueVal, maxTolaranceValPercent, resultVal, "");
+            ICustomerReportItem tableRow = NamedRowCreator.NamedRow(NamedRowType.LabeledFourColumnsRow, NineFocusText.PressureValue, "", expectedValueVal, measuredValueVal, maxTolaranceValPercent, resultVal, "");
             resultTable.addChild(ref tableRow);
 
             ICustomerReportItem tableItem = resultTable;
@@ -878,13 +875,13 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
         /// <summary>
         /// create an empty result table with title and column names
         /// </summary>
-        /// <param name="tableType">the type of the table, e.g. NamedTableType.TableType4ColWithLabel</param>
+        /// <param name="tableType">the type of the table, e.g. NamedTableType.LabeledFourColumnsTable</param>
         /// <param name="tableLabel">the label / title of the table</param>
         protected static NamedTable GetStdSensorResultTable(NamedTableType tableType, string tableLabel)
         {
             // Only the four-column labelled type is supported; other types yield null, which
             // callers log as an error.
-            if (NamedTableType.TableType4ColWithLabel == tableType)
+            if (NamedTableType.LabeledFourColumnsTable == tableType)
             {
                 return NamedTableCreator.NamedTable(tableType, tableLabel, "", NineFocusText.ExpectedValue,
                     NineFocusText.MeasuredValue, NineFocusText.MaxTolerance, NineFocusText.Result, "");
@@ -895,7 +892,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
         /// <summary>
         /// create a std NamedRow for the given test point (xml record)
         /// </summary>
-        /// <param name="rowType">the type of the row, e.g. NamedRowType.RowType4ColWithLabel</param>
+        /// <param name="rowType">the type of the row, e.g. NamedRowType.LabeledFourColumnsRow</param>
         /// <param name="stdTestParameters">the xml tag that is representing the test parameters</param>
         /// <param name="stdTestPoint">the xml tag that is representing the test point</param>
         /// <param name="rowLabel">the label / title of the row</param>
@@ -941,7 +938,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
         {
             // The tolerance comes from predefined constants per module type and row label prefix,
             // not from the result data; unmatched rows show "-".
-            if (ModuleType.ModuleAmmPhRedoxIon == sensorType || ModuleType.ModuleSbDesPhRedox == sensorType)
+            if (ModuleType.AmmPhRedoxIon == sensorType || ModuleType.SbDesPhRedox == sensorType)
             {
                 if (rowLabel.StartsWith(NineFocusConstants.PredefinedResultLables_PhMv_HIGH_IMPEDANCE))
                 {
@@ -958,7 +955,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
                     return NineFocusConstants.PredefinedTolerance_xxxPhRedox_Temperature;
                 }
             }
-            if (ModuleType.ModuleAmmCond == sensorType || ModuleType.ModuleSbDesCond == sensorType)
+            if (ModuleType.AmmCond == sensorType || ModuleType.SbDesCond == sensorType)
             {
                 // Conductivity needs an exact label match, while the temperature rows are matched
                 // by prefix because they carry a resistor designation.
@@ -1043,7 +1040,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
         /// <summary>
         /// get a List of NamedRows of the given record, each NamedRow represents a test point 
         /// </summary>
-        /// <param name="RowType">the type of the row, e.g. NamedRowType.RowType4ColWithLabel</param>
+        /// <param name="RowType">the type of the row, e.g. NamedRowType.LabeledFourColumnsRow</param>
         /// <param name="testRecord">the record that contains all test parameters</param>
         /// <param name="sensorType">the type of the sensor</param>
         protected static List<NamedRow> GetAllTestPointsFromSensorResultAsResultRows(NamedRowType RowType, XDocument testRecord, ModuleType sensorType)
@@ -1352,9 +1349,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
             {// get all tool sha keys
                 // Certificates are collected only from sweep and automatic calibration activity
                 // sections.
-                if (currentSection.SectionType == BinSectionType.EPSweepActivity
-                    || currentSection.SectionType == BinSectionType.ModuleAutomaticCalibrationActivity
-                    || currentSection.SectionType == BinSectionType.ModuleTemperatureAutomaticCalibrationActivity)
+                if (currentSection.SectionType == BinSectionType.ChecklistReportActivity
+                    || currentSection.SectionType == BinSectionType.ChecklistReportActivity
+                    || currentSection.SectionType == BinSectionType.ChecklistReportActivity)
                 {
                     List<ICustomerReportItem> toolTypeItems = currentSection.getChildrenWhereIdContains("MethodResultToolType_");
                     foreach (ICustomerReportItem toolTypeItem in toolTypeItems)
@@ -1469,9 +1466,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
 
 
             string title = tabelTitle + " (" + NineFocusText.SN + ": " + serialNumberVal + ")";
-            ICustomerReportItem infoTable = NamedTableCreator.NamedTable(NamedTableType.TableType4Col, title, "", "", "", "", "", "");
-            ICustomerReportItem tableRow1 = NamedRowCreator.NamedRow(NamedRowType.RowType4Col, "", "", NineFocusText.Manufacturer + ":", manufacturerVal, NineFocusText.CertificationNumber + ":", certificateIDVal, "");
-            ICustomerReportItem tableRow2 = NamedRowCreator.NamedRow(NamedRowType.RowType4Col, "", "", NineFocusText.Type + ":", articleIDVal, NineFocusText.DateOfCertification + ":", dateOfCertificateVal, "");
+            ICustomerReportItem infoTable = NamedTableCreator.NamedTable(NamedTableType.FourColumnTable, title, "", "", "", "", "", "");
+            ICustomerReportItem tableRow1 = NamedRowCreator.NamedRow(NamedRowType.FourColumnRow, "", "", NineFocusText.Manufacturer + ":", manufacturerVal, NineFocusText.CertificationNumber + ":", certificateIDVal, "");
+            ICustomerReportItem tableRow2 = NamedRowCreator.NamedRow(NamedRowType.FourColumnRow, "", "", NineFocusText.Type + ":", articleIDVal, NineFocusText.DateOfCertification + ":", dateOfCertificateVal, "");
 
             infoTable.addChild(ref tableRow1);
             infoTable.addChild(ref tableRow2);
@@ -1492,7 +1489,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
                 return;
             }
 
-            ICustomerReportItem certificateDataTable = NamedTableCreator.NamedTable(NamedTableType.TableType3Col, "", "", NineFocusText.Designation, NineFocusText.NominalValue, NineFocusText.CertifiedValue, "", "");
+            ICustomerReportItem certificateDataTable = NamedTableCreator.NamedTable(NamedTableType.ThreeColumnTable, "", "", NineFocusText.Designation, NineFocusText.NominalValue, NineFocusText.CertifiedValue, "", "");
 
             List<XDocument> serviceValueRecords = XmlHelper.GetRecordsByType(certXDoc, "ServiceValuesRecord");
             foreach (XDocument serviceValueRecord in serviceValueRecords)
@@ -1567,7 +1564,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
                 nominalValueVal = nominalValueVal + " " + unitVal;
                 certifiedValueVal = certifiedValueVal + " " + unitVal;
 
-                ICustomerReportItem tableRow = NamedRowCreator.NamedRow(NamedRowType.RowType3Col, "", "", designationVal, nominalValueVal, certifiedValueVal, "", "");
+                ICustomerReportItem tableRow = NamedRowCreator.NamedRow(NamedRowType.ThreeColumnRow, "", "", designationVal, nominalValueVal, certifiedValueVal, "", "");
                 certificateDataTable.addChild(ref tableRow);
             }
 
@@ -1596,14 +1593,14 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
                 // throws if any file is missing.
                 XDocument xmlSensorResult = XDocument.Load(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "ExampleVendor\\LARS III\\Export\\Temp", resultXmlName));
                 string defaultTableLabel = GetSenorResultTableLabelFromXML(xmlSensorResult, -1, "- / -");
-                NamedTable resultTable = GetStdSensorResultTable(NamedTableType.TableType4ColWithLabel, defaultTableLabel);
+                NamedTable resultTable = GetStdSensorResultTable(NamedTableType.LabeledFourColumnsTable, defaultTableLabel);
 
                 //get the modul type
-                ModuleType moduleType = ModuleType.Unknown;
+                ModuleType moduleType = ModuleType.None;
 
                 // With module type Unknown no tolerances are found, so every tolerance cell shows
                 // "-".
-                List<NamedRow> resultRows = GetAllTestPointsFromSensorResultAsResultRows(NamedRowType.RowType4ColWithLabel, xmlSensorResult, moduleType);
+                List<NamedRow> resultRows = GetAllTestPointsFromSensorResultAsResultRows(NamedRowType.LabeledFourColumnsRow, xmlSensorResult, moduleType);
                 foreach (NamedRow resultRow in resultRows)
                 {
                     ICustomerReportItem tableItem = resultRow;

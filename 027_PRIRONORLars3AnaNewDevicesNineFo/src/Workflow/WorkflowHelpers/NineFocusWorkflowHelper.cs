@@ -155,10 +155,10 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
     {
       switch (sensorType)
       {
-        case PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data.ModuleType.TypeNX19030S:
-        case PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data.ModuleType.TypeNX19021S:
-        case PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data.ModuleType.TypeNX190xxSet:
-        case PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data.ModuleType.EasyMave:
+        case PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data.ModuleType.Dmm:
+        case PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data.ModuleType.AmmCond:
+        case PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data.ModuleType.AmmPhRedoxIon:
+        case PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data.ModuleType.EasyMix:
           return true;
         default:
           return false;
@@ -173,9 +173,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
     {
       switch (sensorType)
       {
-        case PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data.ModuleType.Unknown:
-        case PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data.ModuleType.TypeNX19030S:
-        case PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data.ModuleType.EasyMave:
+        case PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data.ModuleType.None:
+        case PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data.ModuleType.Dmm:
+        case PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data.ModuleType.EasyMix:
           return false;
         default:
           return true;

@@ -1,24 +1,13 @@
 using PRIRONOR.Lars3.Activity.Checklist;
-using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Adjustment;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.DeviceCommunication;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses.Executor;
-using PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses.Instructions;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmCond;
-using PRIRONOR.Lars3.AnaNewDevices.NineFocus.MethodManager.Executor;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.ModuleManager;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Properties;
-using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.NineFocus;
-using PRIRONOR.Lars3.Compare;
-using PRIRONOR.Lars3.Customer;
-using PRIRONOR.Lars3.Prism.UIServices;
 using PRIRONOR.Lars3.Record;
-using PRIRONOR.Lars3.Xml;
-using PRIRONOR.Singularity.Collections;
-using PRIRONOR.Singularity.Data;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.Maintenance;
-using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.Maintenance.BalanceChecklist;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.FunctionalTest.AmmCond
 {

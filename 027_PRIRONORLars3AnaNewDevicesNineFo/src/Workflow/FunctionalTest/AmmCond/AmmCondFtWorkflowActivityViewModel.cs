@@ -2,17 +2,11 @@ using System;
 using PRIRONOR.Lars3.Activity.Checklist;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmCond;
-using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.BalanceChecklist;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Properties;
-using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Views;
-using PRIRONOR.Lars3.Prism.UIServices;
 using PRIRONOR.Lars3.Properties;
 using PRIRONOR.Lars3.Style.Controls;
 using PRIRONOR.Lars3.Workflow;
-using PRIRONOR.Singularity.Data;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.FunctionalTest.AmmCond;
-using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.Maintenance.AmmCond;
-using PRIRONOR.Singularity.Data.Services;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.FunctionalTest.AmmCond
 {
@@ -43,7 +37,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.FunctionalTest.AmmCond
         public override void Proceed()
         {
             // State is set before base.Proceed so the base logic sees the activity as visited.
-            _activity.State =   ChecklistActivityState.Visited;
+            _activity.State =   ChecklistActivityState.ReadyToFinish;
             base.Proceed();
         }
 

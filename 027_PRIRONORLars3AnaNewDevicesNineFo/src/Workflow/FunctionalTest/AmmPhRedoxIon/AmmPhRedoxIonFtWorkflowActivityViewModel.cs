@@ -1,20 +1,10 @@
 using System;
 using PRIRONOR.Lars3.Activity.Checklist;
-using PRIRONOR.Lars3.Activity.Checklist.Updated;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmPhRedoxIon;
-using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.BalanceChecklist;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Properties;
-using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Views;
-using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.NineFocus;
-using PRIRONOR.Lars3.Customer;
-using PRIRONOR.Lars3.PlugIns.VisionX96;
-using PRIRONOR.Lars3.Prism.UIServices;
 using PRIRONOR.Lars3.Properties;
 using PRIRONOR.Lars3.Style.Controls;
 using PRIRONOR.Lars3.Workflow;
-using PRIRONOR.Singularity.Data;
-using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.Maintenance.AmmPhRedoxIon;
-using PRIRONOR.Singularity.Data.Services;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.FunctionalTest.AmmPhRedoxIon
 {
@@ -45,7 +35,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.FunctionalTest.AmmPhRe
         public override void Proceed()
         {
             // State is set before base.Proceed so the base logic sees the activity as visited.
-            _activity.State = ChecklistActivityState.Visited;
+            _activity.State = ChecklistActivityState.ReadyToFinish;
             base.Proceed();
         }
 

@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReportXmlGenerators.TableBuilder;
-using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.ReportRows;
 using PRIRONOR.Lars3.CustomerReportFunctions.Interfaces;
 using PRIRONOR.Lars3.WorkflowBase.CustomerReportXmlGenerators.CertificateReport;
 using PRIRONOR.Lars3.CustomerReportFunctions.ReportHelper;

@@ -1,3 +1,4 @@
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow.SingleModule.DefineModules.Data;
 using System;
 using System.Collections.Generic;
 using PRIRONOR.Lars3.CustomerReportFunctions.CustomerReportItems;
@@ -6,11 +7,6 @@ using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow.DefineModules.Data;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data;
 using PRIRONOR.Lars3.CustomerReportFunctions.Interfaces;
-using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.SingleModule.FunctionalTest.Data;
-using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.ReportRows;
-using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.BaseCertificateParts;
-using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Common.Data;
-using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReportXmlGenerators.TableBuilder;
 using PRIRONOR.Lars3.CustomerReportFunctions.ReportHelper;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.CustomerReportXmlGenerators
@@ -66,7 +62,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.CustomerReportXmlGenerators
             // by prefix.
             if (tableId == "EvaTerminalTests")
             {
-                return ModuleType.EVA;
+                return ModuleType.Eva;
             }
             return base.GetModuleTypeFromTableId(tableId);
         }

@@ -2,15 +2,10 @@ using System;
 using System.CodeDom;
 using System.Collections.Generic;
 using System.Linq;
-using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Data.DeviceModeData.AdjustmentData;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Data.ServiceTools.CalibrationTestTools;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.PdkDb;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.PdkDb.Data.Aquarius;
-using PRIRONOR.Lars3.AnaNewDevices.CoulEngCoreLib.Data.EngCenterData;
-using PRIRONOR.Lars3.AnaNewDevices.CoulEngCoreLib.Data.EngCenterData.ExchangeValues;
-using PRIRONOR.Lars3.AnaNewDevices.CoulEngCoreLib.Data.Enums;
-using PRIRONOR.Lars3.Device.SharedComponents.CoreView;
 using PRIRONOR.Lars3.Localization;
 using PRIRONOR.Lars3.Record;
 

@@ -4,14 +4,9 @@ using System.Linq;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Calibration;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Data.ServiceTools.CalibrationTestTools;
-using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Data.ServiceTools.InformationTools;
-using PRIRONOR.Lars3.AnaNewDevices.Aquarius.PcXmlData.Calibration;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data;
-using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Devices;
-using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Devices.Additionals;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.PdkDb;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.PdkDb.Data.Aquarius;
-using PRIRONOR.Lars3.PropertyFieldMapper.XmlMapper;
 using PRIRONOR.Lars3.Record;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.CustomerReportXmlGenerators
@@ -82,9 +77,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.CustomerReportXmlGenerators
             formattedResult.AppendParameter(new Parameter { Key = "" });
 
             // The leading empty cell keeps this table's columns aligned with the DMM table above.
-            formattedResult
-                .AppendTableHeader(new TableHeaderFixedEqualWidthBigText { Keys = new[] { "", "Aquarius:CertificedValueAt10kOhm", "Aquarius:ExpUncertaintyResistorMOhm", "Aquarius:TemperatureCoefficientPPMC" } })
-                .AppendTableRow(new TableRowFixedEqualWidth { Values = new[] { "", resistorBoxRecord.CertifiedValue, resistorBoxRecord.UncertaintyResistor, resistorBoxRecord.TemperatureCoefficient } });
+            formattedResult.AppendTableHeader(new TableHeaderFixedEqualWidthBigText { Keys = new[] { "", "Aquarius:CertificedValueAt10kOhm", "Aquarius:ExpUncertaintyResistorMOhm", "Aquarius:TemperatureCoefficientPPMC" } });
+            formattedResult.AppendTableRow(new TableRowFixedEqualWidth { Values = new[] { "", resistorBoxRecord.CertifiedValue, resistorBoxRecord.UncertaintyResistor, resistorBoxRecord.TemperatureCoefficient } });
 
             //Check if Data is available
             if (larsCalibrateDSensRecord.sequence_calibration_parameters == null ||
@@ -99,9 +93,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.CustomerReportXmlGenerators
             // Two header rows: the first labels each pair of columns with its base voltage and
             // leaves the second cell of each pair empty, and the second names what each of the six
             // columns holds. Both must keep six entries to match the data rows.
-            formattedResult
-                .AppendTableHeader(new TableHeaderFixedEqualWidthBigTextWide { Keys = new[] { "2000", "", "0", "", "-2000", "" } })
-                .AppendTableHeader(new TableHeaderFixedEqualWidthBigTextWide { Keys = new[] { "Aquarius:ValueMeasuredByDmmMV", "Aquarius:ValueMeasuredBySensorUA", "Aquarius:ValueMeasuredByDmmMV", "Aquarius:ValueMeasuredBySensorUA", "Aquarius:ValueMeasuredByDmmMV", "Aquarius:ValueMeasuredBySensorUA" } });
+            formattedResult.AppendTableHeader(new TableHeaderFixedEqualWidthBigTextWide { Keys = new[] { "2000", "", "0", "", "-2000", "" } });
+            formattedResult.AppendTableHeader(new TableHeaderFixedEqualWidthBigTextWide { Keys = new[] { "Aquarius:ValueMeasuredByDmmMV", "Aquarius:ValueMeasuredBySensorUA", "Aquarius:ValueMeasuredByDmmMV", "Aquarius:ValueMeasuredBySensorUA", "Aquarius:ValueMeasuredByDmmMV", "Aquarius:ValueMeasuredBySensorUA" } });
 
             // The guard above ensures at least three sequences with ten or more values each, so
             // indexes 0..9 are in range here; values beyond the tenth are never shown.
@@ -184,9 +177,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.CustomerReportXmlGenerators
             formattedResult.AppendParameter(new TranslatableParameterKeyOnly { Key = "Aquarius:LastCalibrationDate", Value = resistorBoxRecord.LastCertificationDate.ToShortDateString() });
             formattedResult.AppendParameter(new Parameter { Key = "" });
 
-            formattedResult
-                .AppendTableHeader(new TableHeaderFixedEqualWidthBigText { Keys = new[] { "", "Aquarius:CertificedValueAt10kOhm", "Aquarius:ExpUncertaintyResistorMOhm", "Aquarius:TemperatureCoefficientPPMC" } })
-                .AppendTableRow(new TableRowFixedEqualWidth { Values = new[] { "", resistorBoxRecord.CertifiedValue, resistorBoxRecord.UncertaintyResistor, resistorBoxRecord.TemperatureCoefficient } });
+            formattedResult.AppendTableHeader(new TableHeaderFixedEqualWidthBigText { Keys = new[] { "", "Aquarius:CertificedValueAt10kOhm", "Aquarius:ExpUncertaintyResistorMOhm", "Aquarius:TemperatureCoefficientPPMC" } });
+
+            formattedResult.AppendTableRow(new TableRowFixedEqualWidth { Values = new[] { "", resistorBoxRecord.CertifiedValue, resistorBoxRecord.UncertaintyResistor, resistorBoxRecord.TemperatureCoefficient } });
 
             //Check if Data is available
             if (larsCalibrateDSensRecord.sequence_calibration_parameters == null ||
@@ -200,9 +193,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.CustomerReportXmlGenerators
 
             // Two header rows: base voltage per column pair, then the quantity per column. Both
             // must keep six entries to match the data rows.
-            formattedResult
-                .AppendTableHeader(new TableHeaderFixedEqualWidthBigTextWide { Keys = new[] { "2000", "", "0", "", "-2000", "" } })
-                .AppendTableHeader(new TableHeaderFixedEqualWidthBigTextWide { Keys = new[] { "Aquarius:ValueMeasuredByDmmMV", "Aquarius:ValueMeasuredBySensorUA", "Aquarius:ValueMeasuredByDmmMV", "Aquarius:ValueMeasuredBySensorUA", "Aquarius:ValueMeasuredByDmmMV", "Aquarius:ValueMeasuredBySensorUA" } });
+            formattedResult.AppendTableHeader(new TableHeaderFixedEqualWidthBigTextWide { Keys = new[] { "2000", "", "0", "", "-2000", "" } });
+            formattedResult.AppendTableHeader(new TableHeaderFixedEqualWidthBigTextWide { Keys = new[] { "Aquarius:ValueMeasuredByDmmMV", "Aquarius:ValueMeasuredBySensorUA", "Aquarius:ValueMeasuredByDmmMV", "Aquarius:ValueMeasuredBySensorUA", "Aquarius:ValueMeasuredByDmmMV", "Aquarius:ValueMeasuredBySensorUA" } });
 
             // The guard above ensures at least three sequences with ten or more values each, so
             // indexes 0..9 are in range here; values beyond the tenth are never shown.

@@ -24,7 +24,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.CustomerReportXmlGenerators
         {
             // Rows appear in the order they are appended, so the title must come before the limit
             // parameters.
-            formattedResult.AppendTitle(new Title() { Key = "Aquarius:Limits"});
+            formattedResult.AppendTitle(new PRIRONOR.Lars3.Record.Title() { Key = "Aquarius:Limits"});
             formattedResult.AppendParameter(new TranslatableParameterKeyOnly() { Key = "Aquarius:DummyKey", Value = adjustmentLimits.dummy_key});
             formattedResult.AppendParameter(new TranslatableParameterKeyOnly() { Key = "Aquarius:LowerTemperatureLimit", Value = GetMergedValueAndUnitString(adjustmentLimits.lower_temperature_limit, adjustmentLimits.lower_temperature_limit_unit)});
             formattedResult.AppendParameter(new TranslatableParameterKeyOnly() { Key = "Aquarius:UpperTemperatureLimit", Value = GetMergedValueAndUnitString(adjustmentLimits.upper_temperature_limit, adjustmentLimits.upper_temperature_limit_unit)});
@@ -73,7 +73,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.CustomerReportXmlGenerators
 
         /// <summary>
         /// Converts the enum value to a string using the display-attribute
-        /// If one of the skipped states is applied, the string of EAquariusStatus.NotApplied is used instead
+        /// If one of the skipped states is applied, the string of EAquariusStatus.eStatus_NotApplicable is used instead
         /// </summary>
         /// <param name="status"></param>
         /// <returns></returns>
@@ -84,12 +84,12 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.CustomerReportXmlGenerators
             // Every Skipped variant is shown as NotApplied, so the report never tells why a step
             // was skipped. A new Skipped value added to the enum must also be added here, or it
             // appears under its own name.
-            if (status == EAquariusStatus.Skipped || status == EAquariusStatus.SkippedByCallReferer || status == EAquariusStatus.SkippedByUser
-                || status == EAquariusStatus.SkippedMoreThanOneErr || status == EAquariusStatus.SkippedNoCommunication ||
-                status == EAquariusStatus.SkippedNoContact || status == EAquariusStatus.SkippedNotFound || status == EAquariusStatus.SkippedNotPlausible ||
-                status == EAquariusStatus.SkippedNotSelected || status == EAquariusStatus.SkippedOtherError)
+            if (status == EAquariusStatus.eStatus_Skipped || status == EAquariusStatus.eStatus_Skipped || status == EAquariusStatus.eStatus_Skipped
+                || status == EAquariusStatus.eStatus_Skipped || status == EAquariusStatus.eStatus_Skipped ||
+                status == EAquariusStatus.eStatus_Skipped || status == EAquariusStatus.eStatus_Skipped || status == EAquariusStatus.eStatus_Skipped ||
+                status == EAquariusStatus.eStatus_Skipped || status == EAquariusStatus.eStatus_Skipped)
             {
-                convertedStatus = EAquariusStatus.NotApplied;
+                convertedStatus = EAquariusStatus.eStatus_NotApplicable;
             }
 
             return GetEnumStringName(convertedStatus);

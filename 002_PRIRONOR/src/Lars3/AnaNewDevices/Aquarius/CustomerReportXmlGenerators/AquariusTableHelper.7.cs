@@ -130,13 +130,13 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.CustomerReportXmlGenerators
         {
             // Any LED in a state other than Successful, including an unset or intermediate state,
             // makes the overall result NotSuccessful.
-            if (statusLightTest.red == EAquariusStatus.Successful && statusLightTest.green == EAquariusStatus.Successful && statusLightTest.yellow == EAquariusStatus.Successful)
+            if (statusLightTest.red == EAquariusStatus.eStatus_Passed && statusLightTest.green == EAquariusStatus.eStatus_Passed && statusLightTest.yellow == EAquariusStatus.eStatus_Passed)
             {
-                return EAquariusStatus.Successful;
+                return EAquariusStatus.eStatus_Passed;
             }
             else
             {
-                return EAquariusStatus.NotSuccessful;
+                return EAquariusStatus.eStatus_Failed;
             }
         }
 
@@ -147,13 +147,13 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.CustomerReportXmlGenerators
         {
             // All three brightness levels (100, 50 and 0) must be Successful. Any other value on
             // any level yields NotSuccessful.
-            if (statusLightTest.backlight_100 == EAquariusStatus.Successful && statusLightTest.backlight_50 == EAquariusStatus.Successful && statusLightTest.backlight_0 == EAquariusStatus.Successful)
+            if (statusLightTest.backlight_100 == EAquariusStatus.eStatus_Passed && statusLightTest.backlight_50 == EAquariusStatus.eStatus_Passed && statusLightTest.backlight_0 == EAquariusStatus.eStatus_Passed)
             {
-                return EAquariusStatus.Successful;
+                return EAquariusStatus.eStatus_Passed;
             }
             else
             {
-                return EAquariusStatus.NotSuccessful;
+                return EAquariusStatus.eStatus_Failed;
             }
         }
 

@@ -52,51 +52,51 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.CustomerReportXmlGenerators
         /// built in this class exactly and are case-sensitive; an unknown id yields an empty list
         /// rather than null.
         /// </summary>
-        public static List<string> GetReportTableColumns(string tableId)
+        public static string[] GetReportTableColumns(string tableId)
         {
             switch (tableId)
             {
                 case "EvaTerminalTests":
-                    return new List<string>() { AquariusText.TerminalTests, AquariusText.Result };
+                    return new[] { AquariusText.TerminalTests, AquariusText.Result };
                 case "EvaMainBoardInterfaceTests":
-                    return new List<string>() { AquariusText.MainBoardInterfaceTests, AquariusText.Result };
+                    return new[] { AquariusText.MainBoardInterfaceTests, AquariusText.Result };
                 case "EvaDeviceBoardInterfaceTests":
-                    return new List<string>() { AquariusText.DeviceBoardInterfaceTests, AquariusText.Result };
+                    return new[] { AquariusText.DeviceBoardInterfaceTests, AquariusText.Result };
                 case "CoulometerBoardInterfaceTests":
-                    return new List<string>() { AquariusText.CoulometerBoardInterfaceTests, AquariusText.Result };
+                    return new[] { AquariusText.CoulometerBoardInterfaceTests, AquariusText.Result };
                 case "EvaInternalStirrerTests":
-                    return new List<string>() { AquariusText.InternalStirrerTests, AquariusText.Result };
+                    return new[] { AquariusText.InternalStirrerTests, AquariusText.Result };
                 case "EvaSensorCableTests":
-                    return new List<string>() { AquariusText.SensorCableTests, AquariusText.Result };
+                    return new[] { AquariusText.SensorCableTests, AquariusText.Result };
                 case "EvaSensorCableAdditionalTests":
-                    return new List<string>() { AquariusText.AdditionalSensorCableTests, AquariusText.Result };
+                    return new[] { AquariusText.AdditionalSensorCableTests, AquariusText.Result };
                 case "DDriveCheck":
                 case "DBuretteCheck":
                 case "DPumpCheck":
                     // The three check tables share one header pair, so a change here changes all
                     // of them.
-                    return new List<string>() { AquariusText.Check, AquariusText.Result };
+                    return new[] { AquariusText.Check, AquariusText.Result };
                 case "DDrivePistonStroke":
                     // Piston stroke is the only four-column layout; its rows must supply a value
                     // for each of these columns.
-                    return new List<string>() { AquariusText.Result, AquariusText.LowerLimit, AquariusText.UpperLimit, AquariusText.Status };
+                    return new[] { AquariusText.Result, AquariusText.LowerLimit, AquariusText.UpperLimit, AquariusText.Status };
                 case "DSensSensorCommunicationTest":
-                    return new List<string>() { AquariusText.SensorCommunicationTest, AquariusText.Result };
+                    return new[] { AquariusText.SensorCommunicationTest, AquariusText.Result };
                 case "DSensPolarizedSensorFunctionalTest":
-                    return new List<string>() { AquariusText.PolarizedSensorFunctionalTest, AquariusText.Result };
+                    return new[] { AquariusText.PolarizedSensorFunctionalTest, AquariusText.Result };
                 // Both ids share the same headers, but only "GeneratorElectrodeInterfaceTest" has
                 // a not-applicable table.
                 case "EvaGeneratorElectrodeInterfaceTest":
                 case "GeneratorElectrodeInterfaceTest":
-                    return new List<string>() { AquariusText.GeneratorElectrodeInterfaceTest, AquariusText.Result };
+                    return new[] { AquariusText.GeneratorElectrodeInterfaceTest, AquariusText.Result };
                 case "EvaGeneratorInterfaceCableTest":
-                    return new List<string>() { AquariusText.GeneratorElectrodeCableTest, AquariusText.Result };
+                    return new[] { AquariusText.GeneratorElectrodeCableTest, AquariusText.Result };
                 case "GeneratorElectrodeFunctionalTest":
-                    return new List<string>() { AquariusText.GeneratorElectrodeCommunicationTest, AquariusText.Result };
+                    return new[] { AquariusText.GeneratorElectrodeCommunicationTest, AquariusText.Result };
                 case "Adjustment":
-                    return new List<string>() { AquariusText.Adjustment, AquariusText.Result };
+                    return new[] { AquariusText.Adjustment, AquariusText.Result };
                 default:
-                    return new List<string>();
+                    return new string[0];
             }
         }
 

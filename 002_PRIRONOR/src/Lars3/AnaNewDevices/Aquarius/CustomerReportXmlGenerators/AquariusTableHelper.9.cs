@@ -10,7 +10,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.CustomerReportXmlGenerators
 	{
 		/// <summary>
 		/// Builds the report table for the interface cable test when the check was not performed.
-		/// Both rows carry Text.NA as the result, and each label starts with the interface prefix
+		/// Both rows carry PRIRONOR.Lars3.Balance.Properties.Text.NA as the result, and each label starts with the interface prefix
 		/// and ": ".
 		/// </summary>
 		public static Table GetGeneratorInterfaceCableTestNaTable(string tableIdWithSerialNumber)
@@ -19,20 +19,20 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.CustomerReportXmlGenerators
 			// The column set is looked up from the table id taken out of the id with serial
 			// number. The full id with serial number stays the table's own id.
 			var table = (Table)TableBuilder.createTable(tableIdWithSerialNumber, "", GetReportTableColumns(GetTableId(tableIdWithSerialNumber)));
-			TableBuilder.addDataRowToTable(table, "1", "", interfacePrefix + ": " + AquariusText.GeneratorElectrodeSuccessfullyDetected, Text.NA);
-			TableBuilder.addDataRowToTable(table, "2", "", interfacePrefix + ": " + AquariusText.GeneratorElectrodeSignalIntegrityTestSuccessful, Text.NA);
+			TableBuilder.addDataRowToTable(table, "1", "", interfacePrefix + ": " + AquariusText.GeneratorElectrodeSuccessfullyDetected, PRIRONOR.Lars3.Balance.Properties.Text.NA);
+			TableBuilder.addDataRowToTable(table, "2", "", interfacePrefix + ": " + AquariusText.GeneratorElectrodeSignalIntegrityTestSuccessful, PRIRONOR.Lars3.Balance.Properties.Text.NA);
 			return (Table)table;
 		}
 
 		/// <summary>
 		/// Same two checks as the cable table, but without the interface prefix, and both results
-		/// are marked Text.NA.
+		/// are marked PRIRONOR.Lars3.Balance.Properties.Text.NA.
 		/// </summary>
 		private static Table GetGeneratorElectrodeFunctionalTestNaTable(string tableIdWithSerialNumber)
 		{
 			var table = (Table)TableBuilder.createTable(tableIdWithSerialNumber, "", GetReportTableColumns(GetTableId(tableIdWithSerialNumber)));
-			TableBuilder.addDataRowToTable(table, "1", "", AquariusText.GeneratorElectrodeSuccessfullyDetected, Text.NA);
-			TableBuilder.addDataRowToTable(table, "2", "", AquariusText.GeneratorElectrodeIntegrityTestSuccessful, Text.NA);
+			TableBuilder.addDataRowToTable(table, "1", "", AquariusText.GeneratorElectrodeSuccessfullyDetected, PRIRONOR.Lars3.Balance.Properties.Text.NA);
+			TableBuilder.addDataRowToTable(table, "2", "", AquariusText.GeneratorElectrodeIntegrityTestSuccessful, PRIRONOR.Lars3.Balance.Properties.Text.NA);
 			return (Table)table;
 		}
 	}

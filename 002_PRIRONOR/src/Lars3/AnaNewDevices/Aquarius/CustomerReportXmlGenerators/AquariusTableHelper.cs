@@ -1,11 +1,9 @@
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data;
-using PRIRONOR.Lars3.AnaNewDevices.BaseClasses.Data;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.PdkDb;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.PdkDb.Data;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.PdkDb.Data.Aquarius;
 using PRIRONOR.Lars3.Localization;
 using PRIRONOR.Lars3.Record;
-using NCommon;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.CustomerReportXmlGenerators
 {
@@ -18,13 +16,13 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.CustomerReportXmlGenerators
         /// </summary>
         public static ExecutorResult GetExecutorResultFromResultFile(string fullPath)
         {
-            var result = ExecutorResult.NotTested;
+            var result = ExecutorResult.NotAvailable;
             // If that resource is not an IAquariusResult, or is null, the pattern does not match
             // and the result stays NotTested.
             if (PdkDbUtility.LoadPdkDb(fullPath).resources[0] is IAquariusResult aquariusResult)
             {
                 // Every status other than Pass maps to Fail, not just an explicit failure.
-                result = aquariusResult.overall_status == EAquariusStatus.Pass ? ExecutorResult.Pass : ExecutorResult.Fail;
+                result = aquariusResult.overall_status == EAquariusStatus.eStatus_Passed ? ExecutorResult.Passed : ExecutorResult.Failed;
             }
             return result;
         }

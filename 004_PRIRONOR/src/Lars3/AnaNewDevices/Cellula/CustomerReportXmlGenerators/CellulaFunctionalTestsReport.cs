@@ -3,6 +3,7 @@ using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Properties;
 using PRIRONOR.Lars3.CustomerReportFunctions.CustomerReportItems;
 using PRIRONOR.Lars3.CustomerReportFunctions.ReportHelper;
 using PRIRONOR.Lars3.CustomerReportGenerators;
+using StdSerializer = PRIRONOR.Lars3.CustomerReportGenerators.StdSerializer;
 using PRIRONOR.Lars3.CustomerReportFunctions.Interfaces;
 using PRIRONOR.Lars3.AnaNewDevices.Cellula.BaseClasses.CustomerReportXmlGenerators;
 using PRIRONOR.Lars3.WorkflowBase.CustomerReportXmlGenerators.CertificateReport;

@@ -19,7 +19,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.CustomerReportXmlGenerators
          /// </summary>
          public static ExecutorResult GetExecutorResultFromResultFile(string fullPath)
         {
-            ExecutorResult executorResult = ExecutorResult.NotSet;
+            ExecutorResult executorResult = ExecutorResult.NotAvailable;
 
                 var pdkDb = PdkDbUtility.LoadPdkDb(fullPath);
                 // Only the first resource is read, and resources is cast to object[]; any other

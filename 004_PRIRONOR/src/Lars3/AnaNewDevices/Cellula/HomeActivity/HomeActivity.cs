@@ -2,7 +2,6 @@ using PRIRONOR.Lars3.AnaNewDevices.Cellula.BaseClasses;
 using PRIRONOR.Lars3.AnaNewDevices.Cellula.Properties;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.DeviceCommunication;
-using PRIRONOR.Lars3.AnaNewDevices.Cellula.BaseClasses.Commands;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Properties;
 using PRIRONOR.Lars3.Balance.Properties;
@@ -32,7 +31,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.HomeActivity
 
         private IDsmDevice _dsmDevice { get; set; }
 
-        public bool IsConnected => _core.CoreState == CoreState.BaseConnected;
+        public bool IsConnected => _core.CoreState == CoreState.Connected;
 
         /// <summary>
         /// Null when either the instrument info or the DSM device is missing, which the record
@@ -121,7 +120,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.HomeActivity
 
         private async Task ClosingHandler(CancellationToken cancellationToken)
         {
-            if (_core.CoreState == CoreState.BaseConnected)
+            if (_core.CoreState == CoreState.Connected)
             {
                 CreateRecord("Base:Disconnect");
             }
@@ -147,7 +146,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.HomeActivity
 
         private async Task CheckCoreState()
         {
-            if (_core.CoreState == CoreState.BaseConnected)
+            if (_core.CoreState == CoreState.Connected)
             {
                 try
                 {
@@ -181,7 +180,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.HomeActivity
 
             try
             { 
-                if (_core.CoreState == CoreState.BaseConnected)
+                if (_core.CoreState == CoreState.Connected)
                 {
                     await UpdateContent(cancellationToken);
                 }
@@ -258,7 +257,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.HomeActivity
                 // a base failure; any error from that is ignored and IsUpdated drops to false.
                 try
                 {
-                    if (_core.CoreState != CoreState.BaseFailure)
+                    if (_core.CoreState != CoreState.Disconnected)
                     {
                         await _deviceCommunication.DisconnectAsync(cancellationToken);
                     }

@@ -108,7 +108,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.HomeActivity
                     ReconnectStatus = "";
                     break;
                 case CoreState.Connected:
-                case CoreState.Unavailable:
+                case CoreState.Disconnected:
                     ReconnectStatus = "";
                     break;
                 case CoreState.Connecting:
@@ -123,13 +123,13 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.HomeActivity
                 case CoreState.Uninitialized:
                     ReconnectStatus = Text.CoreStateUninitialized;
                     break;
-                case CoreState.Scanning:
+                case CoreState.ScanningForDevice:
                     ReconnectStatus = Text.CoreStateScanningForDevice;
                     break;
-                case CoreState.Identifying:
+                case CoreState.IdentifyingDevice:
                     ReconnectStatus = Text.CoreStateIdentifyingDevice;
                     break;
-                case CoreState.Detached:
+                case CoreState.UnloadingDevice:
                     ReconnectStatus = Text.CoreStateUnloadingDevice;
                     break;
                 default:
@@ -178,7 +178,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.HomeActivity
         /// </summary>
         private bool CanReconnect()
         {
-            return _core.CoreState == CoreState.Unavailable;
+            return _core.CoreState == CoreState.Disconnected;
         }
 
         /// <summary>

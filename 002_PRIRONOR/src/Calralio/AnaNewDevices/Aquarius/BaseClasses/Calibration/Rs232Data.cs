@@ -1,20 +1,18 @@
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Data;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Data.DeviceProperties;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.Data.ExecutableCommands;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.Data.ServiceTools.CalibrationTestTools;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.Properties;
-using PRIRONOR.Calralio.AnaNewDevices.CommonBaseClasses;
-using PRIRONOR.Calralio.AnaNewDevices.CommonBaseClasses.Data;
-using PRIRONOR.Calralio.AnaNewDevices.CommonBaseClasses.PdkDb.Data;
-using PRIRONOR.Calralio.AnaNewDevices.CommonBaseClasses.PdkDb.Data.Aquarius;
-using PRIRONOR.Calralio.AnaNewDevices.CommonBaseClasses.Services.ExceptionHandling;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.DeviceProperties;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Data.ServiceTools.CalibrationTestTools;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Properties;
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses;
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data;
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.PdkDb.Data;
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.PdkDb.Data.Aquarius;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 
-namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Calibration
+namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Calibration
 {
     public class FlowControlProperty : DeviceEnumBaseProperty
     {
@@ -83,9 +81,9 @@ namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Calibration
             {
                 return new ObservableCollection<Enum>()
                 {
-                    EParity.None,
-                    EParity.Odd,
-                    EParity.Even,
+                    EParity.eParity_None,
+                    EParity.eParity_Odd,
+                    EParity.eParity_Even,
                 };
             }
         }
@@ -113,7 +111,7 @@ namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Calibration
         #endregion
 
         #region Constructors
-        public ParityProperty(string propertyNameKey, string xmlAttributeName, EParity defaultSelectedValue = EParity.None)
+        public ParityProperty(string propertyNameKey, string xmlAttributeName, EParity defaultSelectedValue = EParity.eParity_None)
                     : base(propertyNameKey, defaultSelectedValue)
         {
             XmlAttributeName = xmlAttributeName;
@@ -282,8 +280,8 @@ namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Calibration
             {
                 return new ObservableCollection<Enum>()
                 {
-                    EStopBits.One,
-                    EStopBits.Two,
+                    EStopBits.eStopBits1,
+                    EStopBits.eStopBits2,
                 };
             }
         }
@@ -311,7 +309,7 @@ namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Calibration
         #endregion
 
         #region Constructors
-        public StopBitsProperty(string propertyNameKey, string xmlAttributeName, EStopBits defaultSelectedValue = EStopBits.One)
+        public StopBitsProperty(string propertyNameKey, string xmlAttributeName, EStopBits defaultSelectedValue = EStopBits.eStopBits1)
                     : base(propertyNameKey, defaultSelectedValue)
         {
             XmlAttributeName = xmlAttributeName;

@@ -1,17 +1,16 @@
-namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Executor
+namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Executor
 {
-  using PRIRONOR.Calralio.Activity;
-  using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Data;
-  using PRIRONOR.Calralio.AnaNewDevices.CommonBaseClasses.DeviceCommunication;
-  using PRIRONOR.Calralio.AnaNewDevices.CommonBaseClasses.PdkDb.Data;
-  using PRIRONOR.Calralio.CustomerReportFunctions.CustomerReportItems;
-  using PRIRONOR.Calralio.CustomerReportFunctions.Interfaces;
-  using PRIRONOR.Calralio.Localization;
-  using PRIRONOR.Calralio.Logging;
-  using PRIRONOR.Calralio.Record;
-  using PRIRONOR.Calralio.UserManagement.Rights;
-  using PRIRONOR.Calralio.AnaNewDevices.CommonBaseClasses;
-  using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Executor;
+  using PRIRONOR.Lars3.Activity;
+  using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data;
+  using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.DeviceCommunication;
+  using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.PdkDb.Data;
+  using PRIRONOR.Lars3.CustomerReportFunctions.CustomerReportItems;
+  using PRIRONOR.Lars3.CustomerReportFunctions.Interfaces;
+  using PRIRONOR.Lars3.Localization;
+  using PRIRONOR.Lars3.Logging;
+  using PRIRONOR.Lars3.Record;
+  using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses;
+  using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Executor;
   using Properties;
   using ServiceInterface;
   using System;
@@ -97,7 +96,7 @@ namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Executor
         // apply the same rule for 2 and 3.
         if (string.IsNullOrEmpty(value) && AmountOfToolFiles > 0)
         {
-          throw new ArgumentException(PRIRONOR.Calralio.Properties.Text.ArgumentExceptionCannotBeEmpty);
+          throw new ArgumentException(PRIRONOR.Lars3.Properties.Text.ArgumentExceptionCannotBeEmpty);
         }
       }
     }
@@ -116,7 +115,7 @@ namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Executor
         RaisePropertyChanged();
         if (string.IsNullOrEmpty(value) && AmountOfToolFiles > 0)
         {
-          throw new ArgumentException(PRIRONOR.Calralio.Properties.Text.ArgumentExceptionCannotBeEmpty);
+          throw new ArgumentException(PRIRONOR.Lars3.Properties.Text.ArgumentExceptionCannotBeEmpty);
         }
       }
     }
@@ -135,7 +134,7 @@ namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Executor
         RaisePropertyChanged();
         if (string.IsNullOrEmpty(value) && AmountOfToolFiles > 1)
         {
-          throw new ArgumentException(PRIRONOR.Calralio.Properties.Text.ArgumentExceptionCannotBeEmpty);
+          throw new ArgumentException(PRIRONOR.Lars3.Properties.Text.ArgumentExceptionCannotBeEmpty);
         }
       }
     }
@@ -154,7 +153,7 @@ namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Executor
         RaisePropertyChanged();
         if (string.IsNullOrEmpty(value) && AmountOfToolFiles > 1)
         {
-          throw new ArgumentException(PRIRONOR.Calralio.Properties.Text.ArgumentExceptionCannotBeEmpty);
+          throw new ArgumentException(PRIRONOR.Lars3.Properties.Text.ArgumentExceptionCannotBeEmpty);
         }
       }
     }
@@ -173,7 +172,7 @@ namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Executor
         RaisePropertyChanged();
         if (string.IsNullOrEmpty(value) && AmountOfToolFiles > 2)
         {
-          throw new ArgumentException(PRIRONOR.Calralio.Properties.Text.ArgumentExceptionCannotBeEmpty);
+          throw new ArgumentException(PRIRONOR.Lars3.Properties.Text.ArgumentExceptionCannotBeEmpty);
         }
       }
     }
@@ -192,7 +191,7 @@ namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Executor
         RaisePropertyChanged();
         if (string.IsNullOrEmpty(value) && AmountOfToolFiles > 2)
         {
-          throw new ArgumentException(PRIRONOR.Calralio.Properties.Text.ArgumentExceptionCannotBeEmpty);
+          throw new ArgumentException(PRIRONOR.Lars3.Properties.Text.ArgumentExceptionCannotBeEmpty);
         }
       }
     }
@@ -397,7 +396,7 @@ namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Executor
                 {
                   CleanupMethod();
                   AquariusExecutorState = AquariusExecutorState.MethodCancelledState;
-                  Result = ExecutorResult.TestRunAbortedByUser;
+                  Result = ExecutorResult.Canceled;
                   break;
                 }
                 else
@@ -435,7 +434,7 @@ namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Executor
               // ErrorState by cleaning up and completing without a record.
               _errorMessageFromDevice = AquariusText.MessageFromTheDevice + ": " + ex.Message + ".";
               AquariusExecutorState = AquariusExecutorState.ErrorState;
-              Result = ExecutorResult.TestRunAbortedByUser;
+              Result = ExecutorResult.Canceled;
               await _deviceCommunication.DisconnectAsync(CancellationToken.None);
             }
 
@@ -587,7 +586,7 @@ namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Executor
       }
 
       _methodExecutor.Cleanup();
-      Result = ExecutorResult.TestRunAbortedByUser;
+      Result = ExecutorResult.Canceled;
       await base.OnCancelAsync();
     }
 

@@ -1,9 +1,10 @@
-using PRIRONOR.Calralio.Activity;
-using PRIRONOR.Calralio.Activity.Checklist;
-using PRIRONOR.Calralio.Activity.MultipleChecklist;
-using PRIRONOR.Calralio.AnaNewDevices.CommonBaseClasses;
+using System.Collections.Generic;
+using PRIRONOR.Lars3.Activity;
+using PRIRONOR.Lars3.Activity.Checklist;
+using PRIRONOR.Lars3.Activity.MultipleChecklist;
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses;
 
-namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.Test.Burette
+namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Test.Burette
 {
     /// <summary>
     /// Supplies the pass, fail and not applicable choices for the manual burette checklist.
@@ -15,6 +16,24 @@ namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.Test.Burette
         public bool ShowTitle => false;
 
         /// <summary>
+        /// The glass cylinder, piston, valve head and tubes of the burette; a new set of items is
+        /// built on every read, so no answer is shared between modules.
+        /// </summary>
+        public IEnumerable<IChecklistItem> Checklist
+        {
+            get
+            {
+                return new IChecklistItem[]
+                {
+                    new ChecklistItem("A)", "", "Aquarius:GlassCylinderHasNoDamage", CreateOptions()),
+                    new ChecklistItem("B)", "", "Aquarius:PistonHasNoDamage", CreateOptions()),
+                    new ChecklistItem("C)", "", "Aquarius:ValueHeadHasNoDamage", CreateOptions()),
+                    new ChecklistItem("D)", "", "Aquarius:TubesHaveNoDamage", CreateOptions())
+                };
+            }
+        }
+
+        /// <summary>
         /// A new array is built on every read, so callers never share or change one common set of
         /// options.
         /// </summary>
@@ -24,9 +43,9 @@ namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.Test.Burette
         {
             return new IChecklistItemOption[]
             {
-                new ChecklistItemOption { Name = "Balance:ChecklistResultPass", RelatedResult = ExecutorResult.Clear },
-                new ChecklistItemOption { Name = "Balance:ChecklistResultFail", RelatedResult = ExecutorResult.ErrorOccurred },
-                new ChecklistItemOption { Name = "Balance:NA", RelatedResult = ExecutorResult.Unknown }
+                new ChecklistItemOption { Name = "Balance:ChecklistResultPass", RelatedResult = ExecutorResult.Passed },
+                new ChecklistItemOption { Name = "Balance:ChecklistResultFail", RelatedResult = ExecutorResult.Failed },
+                new ChecklistItemOption { Name = "Balance:NA", RelatedResult = ExecutorResult.NotAvailable }
             };
         }
     }

@@ -1,6 +1,6 @@
 using System.Windows.Controls;
 
-namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.Test.Burette
+namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Test.Burette
 {
     public partial class BuretteTestActivityView : UserControl
     {

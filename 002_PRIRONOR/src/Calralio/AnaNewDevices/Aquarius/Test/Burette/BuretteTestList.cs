@@ -1,11 +1,10 @@
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.ChecklistTest;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Data;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Test.Burette;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.Data.TestResultDatabase;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.Properties;
-using PRIRONOR.Calralio.AnaNewDevices.CommonBaseClasses;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ChecklistTest;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Test.Burette;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Properties;
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses;
 
-namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.Test.Burette
+namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Test.Burette
 {
     /// <summary>
     /// Burette checklist with two steps: the RFID check and then rinsing. The numbers and letters

@@ -1,15 +1,15 @@
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Executor;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.ModuleManager.Connected;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Test.DDrive;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.Data.ServiceTools.FunctionalTestTools;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.Test.DDrive;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.Workflow.FunctionalTest.DefineModules.Data;
-using PRIRONOR.Calralio.AnaNewDevices.CommonBaseClasses;
-using PRIRONOR.Calralio.AnaNewDevices.CommonBaseClasses.DeviceCommunication;
-using PRIRONOR.Calralio.DSM.Arm.V1;
-using PRIRONOR.Calralio.Record;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Executor;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ModuleManager.Connected;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Test.DDrive;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Data.ServiceTools.FunctionalTestTools;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Test.DDrive;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.FunctionalTest.DefineModules.Data;
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses;
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.DeviceCommunication;
+using PRIRONOR.Lars3.DSM.Arm.V1;
+using PRIRONOR.Lars3.Record;
 
-namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.Test.DDriveV2
+namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Test.DDriveV2
 {
     /// <summary>
     /// Drive test for the V2 list. It reuses the drive base activity and passes both module

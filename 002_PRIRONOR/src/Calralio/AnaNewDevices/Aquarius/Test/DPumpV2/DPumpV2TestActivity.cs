@@ -1,15 +1,15 @@
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.ChecklistTest;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Data;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Executor;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.ModuleManager.Connected;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.Workflow.FunctionalTest.DefineModules.Data;
-using PRIRONOR.Calralio.AnaNewDevices.CommonBaseClasses;
-using PRIRONOR.Calralio.AnaNewDevices.CommonBaseClasses.Data;
-using PRIRONOR.Calralio.AnaNewDevices.CommonBaseClasses.DeviceCommunication;
-using PRIRONOR.Calralio.DSM.Arm.V1;
-using PRIRONOR.Calralio.Record;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ChecklistTest;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Executor;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ModuleManager.Connected;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.FunctionalTest.DefineModules.Data;
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses;
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data;
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.DeviceCommunication;
+using PRIRONOR.Lars3.DSM.Arm.V1;
+using PRIRONOR.Lars3.Record;
 
-namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.Test.DPumpV2
+namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Test.DPumpV2
 {
     /// <summary>
     /// Dosing pump functional test. Its module type and test type decide which modules are checked

@@ -1,6 +1,6 @@
 using System.Windows.Controls;
 
-namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.Test.DPumpV2
+namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Test.DPumpV2
 {
     /// <summary>
     /// Logique d'interaction pour DPumpV2TestActivityView.xaml

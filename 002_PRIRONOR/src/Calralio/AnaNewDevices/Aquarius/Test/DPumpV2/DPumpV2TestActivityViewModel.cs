@@ -1,10 +1,9 @@
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.ChecklistTest;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Data;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.Properties;
-using PRIRONOR.Calralio.Habitat;
-using PRIRONOR.Calralio.Style.Controls;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ChecklistTest;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Properties;
+using PRIRONOR.Lars3.Style.Controls;
 
-namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.Test.DPumpV2
+namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Test.DPumpV2
 {
     /// <summary>
     /// View model for the dosing pump test. Before the test starts, it shows module validation

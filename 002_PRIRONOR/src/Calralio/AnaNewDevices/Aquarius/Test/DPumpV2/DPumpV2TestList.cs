@@ -1,10 +1,9 @@
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.ChecklistTest;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Data;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.Data.TestResultDatabase;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.Properties;
-using PRIRONOR.Calralio.AnaNewDevices.CommonBaseClasses;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ChecklistTest;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Properties;
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses;
 
-namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.Test.DPumpV2
+namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Test.DPumpV2
 {
     /// <summary>
     /// Dosing pump checklist with a single fill-and-drain step.

@@ -1,6 +1,6 @@
 using System.Windows.Controls;
 
-namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.Test.TerminalV2
+namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Test.TerminalV2
 {
     public partial class TerminalV2TestActivityView : UserControl
     {

@@ -1,11 +1,10 @@
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Test.TerminalV2;
-using PRIRONOR.Calralio.Habitat;
-using PRIRONOR.Calralio.Style.Controls;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.ChecklistTest;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Data;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.Properties;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Test.TerminalV2;
+using PRIRONOR.Lars3.Style.Controls;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ChecklistTest;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Properties;
 
-namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.Test.TerminalV2
+namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Test.TerminalV2
 {
     /// <summary>
     /// Terminal view model that overrides only the service manual reference shown with the

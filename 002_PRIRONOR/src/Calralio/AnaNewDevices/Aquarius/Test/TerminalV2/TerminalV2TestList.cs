@@ -1,11 +1,10 @@
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.ChecklistTest;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Data;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Test.TerminalV2;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.Data.TestResultDatabase;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.Properties;
-using PRIRONOR.Calralio.AnaNewDevices.CommonBaseClasses;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ChecklistTest;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Test.TerminalV2;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Properties;
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses;
 
-namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.Test.TerminalV2
+namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Test.TerminalV2
 {
     /// <summary>
     /// Terminal checklist with a single step, labelled 1 and A).

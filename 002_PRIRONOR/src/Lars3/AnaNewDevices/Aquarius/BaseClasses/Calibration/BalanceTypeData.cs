@@ -7,7 +7,6 @@ using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Properties;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.PdkDb.Data;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.PdkDb.Data.Aquarius;
-using PRIRONOR.Lars3.Style.Commands;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Calibration
 {
@@ -30,7 +29,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Calibration
         public Rs232Data Rs232Data => _rs232Data;
         private BalanceTypeProperty _balanceTypeProperty;
 
-        public bool ShowRs232Data => _balanceTypeProperty != null && (EBalanceType)_balanceTypeProperty.NewSelectedValue == EBalanceType.BalanceConnectedRs232;
+        public bool ShowRs232Data => _balanceTypeProperty != null && (EBalanceType)_balanceTypeProperty.NewSelectedValue == EBalanceType.eBalanceType_RS232;
 
         public void InitializeData()
         {

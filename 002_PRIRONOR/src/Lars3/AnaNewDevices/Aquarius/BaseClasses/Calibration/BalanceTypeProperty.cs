@@ -18,13 +18,13 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Calibration
         /// </summary>
         private ObservableCollection<Enum> _compatibilityList => new ObservableCollection<Enum>()
         {
-            EBalanceType.BalanceConnectedInternal,
-            EBalanceType.BalanceConnectedRs232
+            EBalanceType.eBalanceType_Usb,
+            EBalanceType.eBalanceType_RS232
         };
         public override ObservableCollection<Enum> EnumList => _compatibilityList;
         public string XmlAttributeName { get; }
 
-        public BalanceTypeProperty(string propertyNameKey, string xmlAttributeName, EBalanceType defaultSelectedValue = EBalanceType.BalanceConnectedInternal) : base(propertyNameKey, defaultSelectedValue)
+        public BalanceTypeProperty(string propertyNameKey, string xmlAttributeName, EBalanceType defaultSelectedValue = EBalanceType.eBalanceType_Usb) : base(propertyNameKey, defaultSelectedValue)
         {
             XmlAttributeName = xmlAttributeName;
         }

@@ -7,7 +7,7 @@ using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.PdkDb.Data;
 namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Calibration
 {
     /// <summary>
-    /// Enum property listing the selectable serial baud rates, from 300 to 57600, with 2400 as the
+    /// Enum property listing the selectable serial baud rates the device supports, from 1200 to 57600, with 2400 as the
     /// default.
     /// </summary>
     public class BaudRateProperty : DeviceEnumBaseProperty
@@ -17,20 +17,18 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Calibration
         /// </summary>
         private ObservableCollection<Enum> _compatibilityList => new ObservableCollection<Enum>()
         {
-            EBaudRate.For300,
-            EBaudRate.For600,
-            EBaudRate.For1200,
-            EBaudRate.For2400,
-            EBaudRate.For4800,
-            EBaudRate.For9600,
-            EBaudRate.For19200,
-            EBaudRate.For38400,
-            EBaudRate.For57600
+            EBaudRate.eBaudRate_1200,
+            EBaudRate.eBaudRate_2400,
+            EBaudRate.eBaudRate_4800,
+            EBaudRate.eBaudRate_9600,
+            EBaudRate.eBaudRate_19200,
+            EBaudRate.eBaudRate_38400,
+            EBaudRate.eBaudRate_57600
         };
         public override ObservableCollection<Enum> EnumList => _compatibilityList;
         public string XmlAttributeName { get; }
 
-        public BaudRateProperty(string propertyNameKey, string xmlAttributeName, EBaudRate defaultSelectedValue = EBaudRate.For2400) : base(propertyNameKey, defaultSelectedValue)
+        public BaudRateProperty(string propertyNameKey, string xmlAttributeName, EBaudRate defaultSelectedValue = EBaudRate.eBaudRate_2400) : base(propertyNameKey, defaultSelectedValue)
         {
             XmlAttributeName = xmlAttributeName;
         }

@@ -5,6 +5,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Calibration
     /// </summary>
     public enum CalibrationActivityState
     {
+        /// <summary>The activity has not been initialized yet (default value).</summary>
+        NotStarted,
         Initializing,
         SelectingCalibrationTools,
         SavingSelectedTools,

@@ -10,7 +10,6 @@ using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Executor;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ModuleManager;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ModuleManager.Connected;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Data.ServiceTools.CalibrationTestTools;
-using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.DeviceCommunication.ModuleCommunication;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.ModuleManager;
 using PRIRONOR.Lars3.DSM.Arm.V1;
 using PRIRONOR.Lars3.Record;

@@ -19,7 +19,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Calibration
         private readonly CalibrationBaseActivity _activity;
         #endregion
         #region Properties
-        protected override string ChecklistServiceManualNumber => nameof(AquariusConstants.CalibrationPreparationInstruction);
+        protected override string ChecklistServiceManualNumber => nameof(AquariusText.CalibrationPreparationInstruction);
         protected abstract string CalibrationInstruction { get; }
         protected abstract string ModuleNotInDsmInstruction { get; }
         protected abstract string ModuleHasDifferentCustomerIdInstruction { get; }

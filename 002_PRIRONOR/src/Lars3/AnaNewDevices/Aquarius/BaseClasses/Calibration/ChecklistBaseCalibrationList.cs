@@ -26,7 +26,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Calibration
                 {
                     Name = AquariusText.Performed,
                     NameKey = "Performed",
-                    RelatedResult = ExecutorResult.Successful
+                    RelatedResult = ExecutorResult.Passed
                 },
 
                 new AquariusChecklistItemOption
@@ -40,7 +40,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Calibration
                 {
                     Name = PRIRONOR.Lars3.Balance.Properties.Text.NA,
                     NameKey = "n/a",
-                    RelatedResult = ExecutorResult.NA,
+                    RelatedResult = ExecutorResult.NotAvailable,
                     IsChecked = true
                 },
             };

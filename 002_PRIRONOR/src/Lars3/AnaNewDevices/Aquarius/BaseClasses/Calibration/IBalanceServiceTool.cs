@@ -1,6 +1,4 @@
 using System.ComponentModel;
-using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Calibration.Balance;
-using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Data.ServiceTools.CalibrationTools;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Calibration
 {

@@ -13,7 +13,6 @@ using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Executor;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ModuleManager;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ModuleManager.Connected;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ModuleManager.Defined;
-using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Variables;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.CustomerReportXmlGenerators;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Data.ServiceTools.FunctionalTestTools;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Properties;
@@ -21,15 +20,14 @@ using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.DeviceCommunication;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.ModuleManager;
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.PdkDb;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.PdkDb.Data;
-using PRIRONOR.Lars3.AnaNewDevices.CustomerReportXmlGenerators;
 using PRIRONOR.Lars3.CustomerReportFunctions.CustomerReportItems;
 using PRIRONOR.Lars3.CustomerReportFunctions.Interfaces;
 using PRIRONOR.Lars3.DSM.Arm.V1;
 using PRIRONOR.Lars3.Localization;
 using PRIRONOR.Lars3.Logging;
 using PRIRONOR.Lars3.Record;
-using ExecutorResult = PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Executor.ExecutorResult;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ChecklistTest {
 	public abstract class ChecklistTestBaseActivity : BaseActivity, IReportActivity {
@@ -322,7 +320,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ChecklistTest {
 				// use it.
 				case MethodExecutorState.MethodFinishedState:
 					_currentTest.SetResult(_methodExecutor.Result);
-					if (_methodExecutor.Result == ExecutorResult.Pass || _methodExecutor.Result == ExecutorResult.Fail) {
+					if (_methodExecutor.Result == ExecutorResult.Passed || _methodExecutor.Result == ExecutorResult.Failed) {
 						_currentTest.SetErrorText("");
 					}
 
@@ -403,7 +401,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ChecklistTest {
 			_methodExecutor.PropertyChanged -= MethodExecutor_PropertyChanged;
 			_methodExecutor.Cancel();
 			// Cancelling the activity always reports Cancel, whatever the tests reached.
-			Result = ExecutorResult.Cancel;
+			Result = ExecutorResult.Canceled;
 			await base.OnCancelAsync();
 		}
 
@@ -423,11 +421,11 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ChecklistTest {
 		/// </summary>
 		public void CreateRecord() {
 			var results = new FormattedResult();
-			results.AppendTitle(new Title { Key = "Base:Results" });
+			results.AppendTitle(new PRIRONOR.Lars3.Record.Title { Key = "Base:Results" });
 			foreach (IChecklistTest t in _checklistTests) {
 				if (t.ChecklistOptions.Any()) {
 					if (t.Name != string.Empty) {
-						results.AppendTitle(new Title { Key = t.Name });
+						results.AppendTitle(new PRIRONOR.Lars3.Record.Title { Key = t.Name });
 					}
 					foreach (IChecklistTestItem ti in t.Checklist) {
 						// This assumes every item has a checked option, since First throws
@@ -466,15 +464,15 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ChecklistTest {
 		/// </summary>
 		private ExecutorResult GetExecutorResult() {
 			if (ChecklistOptions.Any()) {
-				ExecutorResult result = _checklistTests.All(checklistTest => checklistTest.GetExecutorResult() != ExecutorResult.Fail) ? ExecutorResult.Pass : ExecutorResult.Fail;
+				ExecutorResult result = _checklistTests.All(checklistTest => checklistTest.GetExecutorResult() != ExecutorResult.Failed) ? ExecutorResult.Passed : ExecutorResult.Failed;
 				// This check runs after the Fail check and overrides it, but only when all tests
 				// are MethodNotInitialized, so no Fail can be present then.
-				if (_checklistTests.All(checklistTest => checklistTest.GetExecutorResult() == ExecutorResult.MethodNotInitialized)) {
-					result = ExecutorResult.MethodNotInitialized;
+				if (_checklistTests.All(checklistTest => checklistTest.GetExecutorResult() == ExecutorResult.NotAvailable)) {
+					result = ExecutorResult.NotAvailable;
 				}
 				return result;
 			}
-			return ExecutorResult.Pass;
+			return ExecutorResult.Passed;
 		}
 
 		#region CustomerReport

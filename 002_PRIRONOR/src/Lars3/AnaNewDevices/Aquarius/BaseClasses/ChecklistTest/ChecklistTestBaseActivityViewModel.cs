@@ -8,11 +8,8 @@ using PRIRONOR.Lars3.Logging;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Properties;
 using PRIRONOR.Lars3.Style.Controls;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data;
-using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Model;
 using PRIRONOR.Lars3.Localization;
 using PRIRONOR.Lars3.Properties;
-using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Services;
-using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Media;
 using PRIRONOR.Lars3.Activity.MultipleChecklist;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ChecklistTest

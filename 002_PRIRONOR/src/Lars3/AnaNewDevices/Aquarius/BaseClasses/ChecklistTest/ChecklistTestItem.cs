@@ -141,7 +141,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ChecklistTest
         public void ResetTest()
         {
             // Checks the NoResult options and restores the Mandatory or Optional text.
-            SetResult(ExecutorResult.NoResult);
+            SetResult(ExecutorResult.NotAvailable);
             ResetErrorText();
         }
 
@@ -184,16 +184,16 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ChecklistTest
         /// <param name="testType">Test name</param>
         /// <param name="index">Item number</param>
         /// <param name="options">Item options</param>
-        /// <param name="isEditable">Item is editable</param>
-        /// <param name="isMandatory">Is mandatory</param>
+        /// <param name="isEditable">Item is editable (default: not editable)</param>
+        /// <param name="isMandatory">Is mandatory (default: mandatory)</param>
         /// <param name="moduleData">Module data</param>
         public ChecklistTestItem(
             string identifier,
             AquariusTest testType,
             string index,
             IChecklistItemOption[] options,
-            bool isEditable,
-            bool isMandatory,
+            bool isEditable = false,
+            bool isMandatory = true,
             IModuleData moduleData = null)
             : base(identifier, testType, index, options, isEditable, isMandatory, moduleData)
         {

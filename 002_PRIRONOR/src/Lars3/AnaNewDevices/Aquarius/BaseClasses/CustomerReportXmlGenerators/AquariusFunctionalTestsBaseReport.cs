@@ -10,7 +10,7 @@ using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Properties;
 using PRIRONOR.Lars3.CustomerReportFunctions.ReportHelper;
 using PRIRONOR.Lars3.CustomerReportGenerators;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.CustomerReportXmlGenerators;
-using PRIRONOR.Lars3.Balance.Properties;
+using BalanceText = PRIRONOR.Lars3.Balance.Properties.Text;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReportXmlGenerators
 {
@@ -62,17 +62,17 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReportXmlGen
 			Dictionary<ModuleType, List<IAquariusModule>> definedModules = GetDefinedModulesSerialNumbers();
 			Dictionary<ModuleType, List<AquariusTest>> subTestsForModulesDictionary = new Dictionary<ModuleType, List<AquariusTest>>
 			{
-				{ModuleType.mainPcb, new List<AquariusTest> {
+				{ModuleType.Eva, new List<AquariusTest> {
 					AquariusTest.Usb, AquariusTest.EthernetInterface, AquariusTest.ActorBus, AquariusTest.SensorInput,
 					AquariusTest.InternalStirrer, AquariusTest.SensorCable, AquariusTest.SensorCableAdditional, AquariusTest.Terminal,
 					AquariusTest.TerminalV2, AquariusTest.GeneratorElectrodeInterface, AquariusTest.GeneratorInterfaceCable}},
-				{ModuleType.driveUnit, new List<AquariusTest> {
+				{ModuleType.DDrive, new List<AquariusTest> {
 					AquariusTest.MovePiston, AquariusTest.PistonForce, AquariusTest.DDriveRfid, AquariusTest.BuretteRfid,
 					AquariusTest.PistonStroke, AquariusTest.DDriveFunctionalTest, AquariusTest.LockingMechanism}},
 				{ModuleType.GeneratorElectrode, GeneratorElectrodeTestList},
-				{ModuleType.SampleCarrierModule, new List<AquariusTest> {AquariusTest.SensorCommunication, AquariusTest.SensorFunctional}},
-				{ModuleType.MeasurementBurette, new List<AquariusTest> {AquariusTest.RinseBurette, AquariusTest.BuretteRfid, AquariusTest.BuretteFunctionalTest}},
-				{ModuleType.cybiPump, new List<AquariusTest> {AquariusTest.DPump, AquariusTest.FillAndDrain}},
+				{ModuleType.DSens, new List<AquariusTest> {AquariusTest.SensorCommunication, AquariusTest.SensorFunctional}},
+				{ModuleType.Burette, new List<AquariusTest> {AquariusTest.RinseBurette, AquariusTest.BuretteRfid, AquariusTest.BuretteFunctionalTest}},
+				{ModuleType.DPump, new List<AquariusTest> {AquariusTest.DPump, AquariusTest.FillAndDrain}},
 				{ModuleType.Terminal, new List<AquariusTest> {AquariusTest.Terminal, AquariusTest.TerminalV2}}
 			};
 
@@ -111,18 +111,18 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReportXmlGen
 			//Creates a dictionary that lists what table IDs belongs to a given module type.
 			Dictionary<ModuleType, List<string>> groupTestTableIdList = new Dictionary<ModuleType, List<string>>();
 			// These ids must agree with the cases in GetModuleTypeFromTableId. Otherwise the
-			// tables are collected but end up under ModuleType.Unknown, with no defined instance.
-			groupTestTableIdList.Add(ModuleType.mainPcb, new List<string>
+			// tables are collected but end up under ModuleType.None, with no defined instance.
+			groupTestTableIdList.Add(ModuleType.Eva, new List<string>
 			{
 					"EvaTerminalTests", "EvaMainBoardInterfaceTests", "EvaDeviceBoardInterfaceTests",
 					"EvaInternalStirrerTests", "EvaSensorCableTests", "EvaSensorCableAdditionalTests",
 					"EvaGeneratorElectrodeInterfaceTest", "EvaGeneratorInterfaceCableTest"});
-			groupTestTableIdList.Add(ModuleType.driveUnit, new List<string> {"DDriveCheck", "DDrivePistonStroke"});
+			groupTestTableIdList.Add(ModuleType.DDrive, new List<string> {"DDriveCheck", "DDrivePistonStroke"});
 			groupTestTableIdList.Add(ModuleType.GeneratorElectrode, GeneratorElectrodeTableIds);
-			groupTestTableIdList.Add(ModuleType.SampleCarrierModule,
+			groupTestTableIdList.Add(ModuleType.DSens,
 				new List<string> {"DSensSensorCommunicationTest", "DSensPolarizedSensorFunctionalTest"});
-			groupTestTableIdList.Add(ModuleType.MeasurementBurette, new List<string> {"DBuretteCheck"});
-			groupTestTableIdList.Add(ModuleType.cybiPump, new List<string> {"DPumpCheck"});
+			groupTestTableIdList.Add(ModuleType.Burette, new List<string> {"DBuretteCheck"});
+			groupTestTableIdList.Add(ModuleType.DPump, new List<string> {"DPumpCheck"});
 			// "EvaTerminalTests" is also listed under mainPcb. Both types being defined with the
 			// same serial number, or both undefined, gives the same key twice, and Dictionary.Add
 			// then throws.
@@ -292,12 +292,12 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReportXmlGen
 				}
 
 				// Return columnLabelRow for first param
-				ICustomerReportItem reportTable = TableBuilder.createTable(String.Empty, currentSection.getNoOfChildren() == 0 ? AquariusText.FunctionalTests : String.Empty, columnTitles);
+				ICustomerReportItem reportTable = TableBuilder.createTable(String.Empty, currentSection.getNoOfChildren() == 0 ? AquariusText.FunctionalTests : String.Empty, columnTitles.ToArray());
 
 				foreach (ICustomerReportItem reportItm2 in sortedList)
 				{
 					Row row = reportItm2 as Row;
-					if (row == null || row is ColumnLabelRow) continue;
+					if (row == null || IsColumnLabelRow(row)) continue;
 					int resultIndex = 0;
 
 					// Subsystem tests returning result + specification
@@ -315,21 +315,21 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReportXmlGen
 					{
 
 						String result = row.getChild(resultIndex).getValue();
-						if (result == Text.ChecklistResultPass)
+						if (result == BalanceText.ChecklistResultPass)
 						{
-							asFoundAsLeftResultList.Add(ExecutorResult.Success);
+							asFoundAsLeftResultList.Add(ExecutorResult.Passed);
 						}
-						else if (result == Text.NA)
+						else if (result == BalanceText.NA)
 						{
-							asFoundAsLeftResultList.Add(ExecutorResult.NA);
+							asFoundAsLeftResultList.Add(ExecutorResult.NotAvailable);
 						}
-						else if (result == Text.ChecklistResultFail)
+						else if (result == BalanceText.ChecklistResultFail)
 						{
-							asFoundAsLeftResultList.Add(ExecutorResult.Fail);
+							asFoundAsLeftResultList.Add(ExecutorResult.Failed);
 						}
 					}
 
-					TableBuilder.addDataRowToTable((Table)reportTable, row);
+					{ ICustomerReportItem dataRow = row; reportTable.addChild(ref dataRow); }
 				}
 				currentSection.addChild(ref reportTable);
 			}
@@ -433,22 +433,22 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReportXmlGen
 				case "EvaSensorCableAdditionalTests":
 				case "EvaGeneratorElectrodeInterfaceTest":
 				case "EvaGeneratorInterfaceCableTest":
-					return ModuleType.mainPcb;
+					return ModuleType.Eva;
 				case "DDriveCheck":
 				case "DDrivePistonStroke":
-					return ModuleType.driveUnit;
+					return ModuleType.DDrive;
 				case "GeneratorElectrodeInterfaceTest":
 				case "GeneratorElectrodeFunctionalTest":
 					return ModuleType.GeneratorElectrode;
 				case "DSensSensorCommunicationTest":
 				case "DSensPolarizedSensorFunctionalTest":
-					return ModuleType.SampleCarrierModule;
+					return ModuleType.DSens;
 				case "DBuretteCheck":
-					return ModuleType.MeasurementBurette;
+					return ModuleType.Burette;
 				case "DPumpCheck":
-					return ModuleType.cybiPump;
+					return ModuleType.DPump;
 				default:
-					return ModuleType.Unknown;
+					return ModuleType.None;
 			}
 		}
 
@@ -461,17 +461,17 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReportXmlGen
 			// One failed subtest makes the whole module fail. Pass needs at least one pass and no
 			// fail. A module with only n/a rows, or with no recognised result at all (an empty
 			// list), is reported as n/a.
-			if (resultList.Contains(ExecutorResult.Fail))
+			if (resultList.Contains(ExecutorResult.Failed))
 			{
-				result = Text.ChecklistResultFail;
+				result = BalanceText.ChecklistResultFail;
 			}
-			else if (resultList.Contains(ExecutorResult.Success))
+			else if (resultList.Contains(ExecutorResult.Passed))
 			{
-				result = Text.ChecklistResultPass;
+				result = BalanceText.ChecklistResultPass;
 			}
 			else
 			{
-				result = Text.NA;
+				result = BalanceText.NA;
 			}
 			TableBuilder.addDataRowToTable(table, String.Empty, moduleName, serialNumber, softwareVersion, result);
 		}

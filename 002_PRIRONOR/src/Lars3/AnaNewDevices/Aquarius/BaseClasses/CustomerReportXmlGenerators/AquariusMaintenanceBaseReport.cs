@@ -8,26 +8,16 @@ using System.ServiceModel;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data;
 using PRIRONOR.Lars3.CustomerReportFunctions.Interfaces;
 using PRIRONOR.Lars3.CustomerReportFunctions.ReportHelper;
-using PRIRONOR.Lars3.Balance.Communication.Exceptions;
 using PRIRONOR.Lars3.CustomerReportFunctions.CustomerReportItems;
-using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Communication;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow.DefineModules.Data;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.FunctionalTest.DefineModules.Data;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.CustomerReportXmlGenerators;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data;
-using PRIRONOR.Lars3.Balance.Dsm.Rds.ServiceInterface;
-using PRIRONOR.Lars3.Style.Helper;
-using PRIRONOR.Lars3.CustomerReportService.Client.Useful;
-using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReport;
 using PRIRONOR.Lars3.Style.Converter;
-using PRIRONOR.Lars3.Balance.Helper;
-using PRIRONOR.Lars3.Balance.Properties;
-using PRIRONOR.Lars3.CustomerReportService.Interfaces;
+using BalanceText = PRIRONOR.Lars3.Balance.Properties.Text;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Properties;
-using PRIRONOR.Lars3.CustomerReportService.Concrete;
 using PRIRONOR.Lars3.CustomerReportGenerators;
-using PRIRONOR.Lars3.CustomerReportFunctions.Xml;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReportXmlGenerators
@@ -294,7 +284,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReportXmlGen
 
             var outputSummarySectionTitle = new Section("Summary", AquariusText.Summary);
 
-            var table1 = TableBuilder.createTable("Summary", SummaryTableTitle, GetSummaryFunctionalTestColumns());
+            var table1 = TableBuilder.createTable("Summary", SummaryTableTitle, GetSummaryFunctionalTestColumns().ToArray());
 
             outputSummarySectionTitle.addChild(ref table1);
 
@@ -303,7 +293,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReportXmlGen
             string moduleName = string.Empty;
             string serialNumber = string.Empty;
             string softwareVersion = string.Empty;
-            ModuleType moduleType = ModuleType.Undefined;
+            ModuleType moduleType = ModuleType.None;
 
             var results = GetMaintenanceResults();
             string currentModuleSerialNumber = null;
@@ -391,8 +381,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReportXmlGen
                     if (HasAsFoundFunctionalTestsColumn(table.Key))
                     {
                         tableId = "AsFoundAsLeft";
-                        columnTitles.Add(Text.AsFoundWithoutQuotes);
-                        columnTitles.Add(Text.AsLeftWithoutQuotes);
+                        columnTitles.Add(BalanceText.AsFoundWithoutQuotes);
+                        columnTitles.Add(BalanceText.AsLeftWithoutQuotes);
                     }
                     else
                     {
@@ -404,16 +394,16 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReportXmlGen
 
                     // Only the first table in a module section gets the "Functional tests"
                     // heading.
-                    var reportTable = TableBuilder.createTable(tableId, currentSection.getNoOfChildren() == 0 ? AquariusText.FunctionalTests : string.Empty, columnTitles);
+                    var reportTable = TableBuilder.createTable(tableId, currentSection.getNoOfChildren() == 0 ? AquariusText.FunctionalTests : string.Empty, columnTitles.ToArray());
 
                     foreach (var row in rows)
                     {
-                        if (!(row is Row) || row is ColumnLabelRow)
+                        if (!(row is Row) || IsColumnLabelRow(row))
                         {
                             continue;
                         }
 
-                        TableBuilder.addDataRowToTable((Table)reportTable, (Row)row);
+                        { ICustomerReportItem dataRow = (Row)row; reportTable.addChild(ref dataRow); }
                     }
 
                     // As-found/as-left tables come before the checklists. When the piston-stroke
@@ -435,9 +425,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReportXmlGen
                     {
                         var prefix = GetPrefix(currentModuleType);
 
-                        ICustomerReportItem visualChecks = GetChecklistTable(prefix + "VisualChecks", moduleSerialNumber, AquariusText.VisualChecks, AquariusText.Check, Text.Result);
+                        ICustomerReportItem visualChecks = GetChecklistTable(prefix + "VisualChecks", moduleSerialNumber, AquariusText.VisualChecks, AquariusText.Check, BalanceText.Result);
 
-                        ICustomerReportItem cleaning = GetChecklistTable(prefix + "Cleaning", moduleSerialNumber, Text.Cleaning, AquariusText.CleaningTask, Text.Result);
+                        ICustomerReportItem cleaning = GetChecklistTable(prefix + "Cleaning", moduleSerialNumber, BalanceText.Cleaning, AquariusText.CleaningTask, BalanceText.Result);
 
                         if (HasAnyRow(visualChecks))
                         {
@@ -506,7 +496,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReportXmlGen
             {
                 var child = table.getChild(index);
                 
-                if (!(child is ColumnLabelRow) && child is Row)
+                if (!(IsColumnLabelRow(child)) && child is Row)
                 {
                     return true;
                 }
@@ -627,13 +617,13 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReportXmlGen
                 }
             }
 
-            var labelRow = new ColumnLabelRow();
+            var labelRow = new Row("", "");
 
             for (int row = 0; row < table.getNoOfChildren(); row++)
             {
                 var buffRow = table.getChild(row);
 
-                var customerRow = buffRow as ColumnLabelRow;
+                var customerRow = (IsColumnLabelRow(buffRow) ? (Row)buffRow : null);
 
                 if (customerRow != null)
                 {
@@ -648,8 +638,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReportXmlGen
                         var rowTitle = buffRow.getChild(0).getValue();
                         var row2 = new Row(buffRow.getItemId(), rowTitle);
 
-                        string result1 = Text.NA;
-                        string result2 = Text.NA;
+                        string result1 = BalanceText.NA;
+                        string result2 = BalanceText.NA;
 
                         // Results are matched by row title, and the last matching row wins. A test
                         // with n/a in both columns is dropped.
@@ -663,15 +653,15 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReportXmlGen
                             result2 = asLeftRow.getChild(1).getValue();
                         }
 
-                        if (result1 == Text.NA && result2 == Text.NA)
+                        if (result1 == BalanceText.NA && result2 == BalanceText.NA)
                         {
                             continue;
                         }
 
-                        ICustomerReportItem cell1 = new Cell("", "", result1);
+                        ICustomerReportItem cell1 = new Text("", "", result1);
                         row2.addChild(ref cell1);
 
-                        ICustomerReportItem cell2 = new Cell("", "", result2);
+                        ICustomerReportItem cell2 = new Text("", "", result2);
                         row2.addChild(ref cell2);
 
                         rows.Add(row2);
@@ -681,24 +671,24 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReportXmlGen
                         // funcTestTable with 4 results
                         // functional test with 2 rows
 
-                        var row1 = new Row(buffRow.getItemId(), buffRow.getTitle() + " " + Text.AsFoundWithoutQuotes);
+                        var row1 = new Row(buffRow.getItemId(), buffRow.getTitle() + " " + BalanceText.AsFoundWithoutQuotes);
 
                         foreach (var asFoundRow in GetAsFoundFunctionalTestsTableRows().Where(item => item.getTitle() == buffRow.getTitle()))
                         {
                             for (int i = 0; i < asFoundRow.getNoOfChildren(); i++)
                             {
-                                ICustomerReportItem cell = new Cell("", "", asFoundRow.getChild(i).getValue());
+                                ICustomerReportItem cell = new Text("", "", asFoundRow.getChild(i).getValue());
                                 row1.addChild(ref cell);
                             }
                         }
 
-                        var row3 = new Row(buffRow.getItemId(), buffRow.getTitle() + " " + Text.AsLeftWithoutQuotes);
+                        var row3 = new Row(buffRow.getItemId(), buffRow.getTitle() + " " + BalanceText.AsLeftWithoutQuotes);
 
                         foreach (var asLeftRow in GetAsLeftFunctionalTestsTableRows().Where(item => item.getTitle() == buffRow.getTitle()))
                         {
                             for (int i = 0; i < asLeftRow.getNoOfChildren(); i++)
                             {
-                                ICustomerReportItem cell = new Cell("", "", asLeftRow.getChild(i).getValue());
+                                ICustomerReportItem cell = new Text("", "", asLeftRow.getChild(i).getValue());
                                 row3.addChild(ref cell);
                             }
                         }
@@ -796,7 +786,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReportXmlGen
                                             {
                                                 var customerRow = customerTable.getChild(contentItemTableRow) as Row;
 
-                                                if (customerRow != null && !(customerRow is ColumnLabelRow))
+                                                if (customerRow != null && !(IsColumnLabelRow(customerRow)))
                                                 {
                                                     rows.Add(customerRow);
                                                 }
@@ -821,11 +811,11 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReportXmlGen
         /// column starts as n/a and is overwritten by matching SummaryList entries. NA and Nothing
         /// results never overwrite.
         /// </summary>
-        private void AddSummaryRowToSummaryTable(Table table, ModuleType moduleType, string moduleName, string serialNumber, string softwareVersion, MaintenanceReport.MaintenanceResult results)
+        private void AddSummaryRowToSummaryTable(Table table, ModuleType moduleType, string moduleName, string serialNumber, string softwareVersion, PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.MaintenanceReport.MaintenanceResult results)
         {
-            string visualCheckResult = Text.NA;
-            string asFoundFunctionalTest = Text.NA;
-            string asLeftFunctionalTest = Text.NA;
+            string visualCheckResult = BalanceText.NA;
+            string asFoundFunctionalTest = BalanceText.NA;
+            string asLeftFunctionalTest = BalanceText.NA;
 
             string module = GetPrefix(moduleType);
 
@@ -835,7 +825,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReportXmlGen
             // serial matches any key for that module.
             foreach (var result in results.SummaryList.Reverse())
             {
-                if (result.Value == ExecutorResult.NA || result.Value == ExecutorResult.Nothing)
+                if (result.Value == ExecutorResult.NotAvailable || result.Value == ExecutorResult.NotAvailable)
                 {
                     continue;
                 }
@@ -906,7 +896,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReportXmlGen
                         // A template row carries one n/a value. For two-column tables that value
                         // fills both the as-found and the as-left cell.
                         var tempRow = new Row(itemId, customerReportItem.getChild(0).getValue());
-                        ICustomerReportItem cell = new Cell("", "", customerReportItem.getChild(1).getValue());
+                        ICustomerReportItem cell = new Text("", "", customerReportItem.getChild(1).getValue());
                         tempRow.addChild(ref cell);
                         tempRow.addChild(ref cell);
                         rowList.Add(tempRow);
@@ -926,9 +916,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReportXmlGen
         /// and later phases are repeats after adjustment. With three markers, the sections after
         /// the last marker end with actWorkflow 3, so they are treated as repeat 1.
         /// </summary>
-        public MaintenanceReport.MaintenanceResult GetMaintenanceResults()
+        public PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.MaintenanceReport.MaintenanceResult GetMaintenanceResults()
         {
-            var eMaintenanceResult = new MaintenanceReport.MaintenanceResult
+            var eMaintenanceResult = new PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.MaintenanceReport.MaintenanceResult
             {
                 List = new Dictionary<object, ExecutorResult>(),
                 SummaryList = new Dictionary<string, ExecutorResult>()
@@ -1011,7 +1001,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReportXmlGen
             return eMaintenanceResult;
         }
 
-        private void GetChecklistResult(ref MaintenanceReport.MaintenanceResult maintenanceResult, ICustomerReportItem section, ref List<string> uniqueList, string suffix)
+        private void GetChecklistResult(ref PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.MaintenanceReport.MaintenanceResult maintenanceResult, ICustomerReportItem section, ref List<string> uniqueList, string suffix)
         {
             string sectionId = section.getItemId();
             if (uniqueList.Contains(sectionId) || !sectionId.Contains(suffix))
@@ -1031,7 +1021,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReportXmlGen
         /// branch wins, so the order of the Contains checks matters. For example, a
         /// "SensorCableAdditional" id is caught by the "SensorCable" test.
         /// </summary>
-        private void GetFunctionalTestResult(ref MaintenanceReport.MaintenanceResult maintenanceResult, ICustomerReportItem section, ref List<string> uniqueList, string suffix, string appendText = "")
+        private void GetFunctionalTestResult(ref PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.MaintenanceReport.MaintenanceResult maintenanceResult, ICustomerReportItem section, ref List<string> uniqueList, string suffix, string appendText = "")
         {
             string id = section.getItemId();
 
@@ -1045,13 +1035,13 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReportXmlGen
                 {
                     var res = GetExecutorResult(section.getValue());
 
-                    if (res == ExecutorResult.Fail || _evaResult == ExecutorResult.Fail)
+                    if (res == ExecutorResult.Failed || _evaResult == ExecutorResult.Failed)
                     {
-                        _evaResult = ExecutorResult.Fail;
+                        _evaResult = ExecutorResult.Failed;
                     }
-                    else if (res == ExecutorResult.Pass)
+                    else if (res == ExecutorResult.Passed)
                     {
-                        _evaResult = ExecutorResult.Pass;
+                        _evaResult = ExecutorResult.Passed;
                     }
 
                     uniqueList.Add(id);
@@ -1119,7 +1109,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReportXmlGen
                     // Seeds the generator-electrode as-left summary with NA, so the key exists
                     // before CanSaveSummaryResult inspects it. AddResult never lets NA replace an
                     // earlier Pass or Fail.
-                    AddResult(maintenanceResult, AquariusConstants.GeneratorElectrodeAsLeftSummary, ExecutorResult.NA);
+                    AddResult(maintenanceResult, AquariusConstants.GeneratorElectrodeAsLeftSummary, ExecutorResult.NotAvailable);
 
                     var result = GetExecutorResult(section.getValue());
 
@@ -1153,7 +1143,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReportXmlGen
         /// Adds each check in a checklist section to the summary as "&lt;sectionId&gt;
         /// &lt;checkId&gt;". The free-text remarks are left out.
         /// </summary>
-        private void AddChecklistSectionToSummaryResult(MaintenanceReport.MaintenanceResult maintenanceResult, ICustomerReportItem section)
+        private void AddChecklistSectionToSummaryResult(PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.MaintenanceReport.MaintenanceResult maintenanceResult, ICustomerReportItem section)
         {
             string startId = section.getItemId();
 
@@ -1195,9 +1185,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReportXmlGen
         /// appendText " 2" parses both as 2 and returns true. A two-word repeat key allows any
         /// RepeatAfterAdj phase, and an AsLeft key allows the AsLeft phase.
         /// </summary>
-        private bool CanSaveSummaryResult(MaintenanceReport.MaintenanceResult maintenanceResult, string key, string suffix, string appendText)
+        private bool CanSaveSummaryResult(PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.MaintenanceReport.MaintenanceResult maintenanceResult, string key, string suffix, string appendText)
         {
-            if (maintenanceResult.List.Count == 0 || !maintenanceResult.List.ContainsKey(key) || maintenanceResult.List[key] == ExecutorResult.NA)
+            if (maintenanceResult.List.Count == 0 || !maintenanceResult.List.ContainsKey(key) || maintenanceResult.List[key] == ExecutorResult.NotAvailable)
             {
                 return true;
             }
@@ -1238,17 +1228,17 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReportXmlGen
         /// and otherwise the new value is stored. For example, old Pass with new NA keeps Pass, old
         /// NA with new Pass gives Pass, and old Pass with new Fail gives Fail.
         /// </summary>
-        private void AddResult(MaintenanceReport.MaintenanceResult maintenanceResult, string key, ExecutorResult result)
+        private void AddResult(PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.MaintenanceReport.MaintenanceResult maintenanceResult, string key, ExecutorResult result)
         {
             ExecutorResult oldResult;
 
             if (maintenanceResult.List.TryGetValue(key, out oldResult))
             {
-                if (result == ExecutorResult.Fail || oldResult == ExecutorResult.Fail)
+                if (result == ExecutorResult.Failed || oldResult == ExecutorResult.Failed)
                 {
-                    result = ExecutorResult.Fail;
+                    result = ExecutorResult.Failed;
                 }
-                else if (oldResult == ExecutorResult.Pass)
+                else if (oldResult == ExecutorResult.Passed)
                 {
                     result = oldResult;
                 }
@@ -1259,17 +1249,17 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReportXmlGen
         /// <summary>
         /// Same merge rule as AddResult, applied to SummaryList.
         /// </summary>
-        private void AddSummaryResult(MaintenanceReport.MaintenanceResult maintenanceResult, string key, ExecutorResult result)
+        private void AddSummaryResult(PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.MaintenanceReport.MaintenanceResult maintenanceResult, string key, ExecutorResult result)
         {
             ExecutorResult oldResult;
 
             if (maintenanceResult.SummaryList.TryGetValue(key, out oldResult))
             {
-                if (result == ExecutorResult.Fail || oldResult == ExecutorResult.Fail)
+                if (result == ExecutorResult.Failed || oldResult == ExecutorResult.Failed)
                 {
-                    result = ExecutorResult.Fail;
+                    result = ExecutorResult.Failed;
                 }
-                else if (oldResult == ExecutorResult.Pass)
+                else if (oldResult == ExecutorResult.Passed)
                 {
                     result = oldResult;
                 }
@@ -1282,7 +1272,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReportXmlGen
         /// &lt;suffix&gt;&lt;appendText&gt;". Dictionary.Add throws on a duplicate key, so each key
         /// can be added only once.
         /// </summary>
-        private void GetAdjustmentResult(ref MaintenanceReport.MaintenanceResult maintenanceResult, ICustomerReportItem section, ref List<string> uniqueList, string suffix, string appendText = "")
+        private void GetAdjustmentResult(ref PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.MaintenanceReport.MaintenanceResult maintenanceResult, ICustomerReportItem section, ref List<string> uniqueList, string suffix, string appendText = "")
         {
             var id = section.getItemId();
 
@@ -1360,7 +1350,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReportXmlGen
                     {
                         var currentCheck = currentSection.getChild(check);
 
-                        if (currentCheck is ColumnLabelRow || currentCheck.getNoOfChildren() <= 1)
+                        if (IsColumnLabelRow(currentCheck) || currentCheck.getNoOfChildren() <= 1)
                         {
                             continue;
                         }
@@ -1403,7 +1393,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReportXmlGen
                                 {
                                     var currentRow = currentTable.getChild(row);
 
-                                    if (currentRow is ColumnLabelRow || currentRow.getNoOfChildren() <= 1)
+                                    if (IsColumnLabelRow(currentRow) || currentRow.getNoOfChildren() <= 1)
                                     {
                                         continue;
                                     }
@@ -1447,7 +1437,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReportXmlGen
                 adjustmentList.Add(new Tuple<string, string>(string.Format("{0}", AquariusTest.GeneratorInterfaceAdjustment), AquariusText.GeneratorInterfaceAdjustment));
             }
 
-            var table = (Table)TableBuilder.createTable("", Text.Adjustments, AquariusText.Adjustment, Text.Result);
+            var table = (Table)TableBuilder.createTable("", BalanceText.Adjustments, AquariusText.Adjustment, BalanceText.Result);
 
             if (ContentItem != null)
             {
@@ -1664,12 +1654,12 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReportXmlGen
         /// </summary>
         protected virtual List<string> GetSummaryFunctionalTestColumns()
         {
-            return new List<string> { AquariusText.SerialNumber, AquariusText.SwVersion, AquariusText.VisualCheck, Text.AsFoundWithoutQuotes, Text.AsLeftWithoutQuotes };
+            return new List<string> { AquariusText.SerialNumber, AquariusText.SwVersion, AquariusText.VisualCheck, BalanceText.AsFoundWithoutQuotes, BalanceText.AsLeftWithoutQuotes };
         }
 
         protected virtual void AppendSummaryTableRow(Table table, string moduleName, string serialNumber, string softwareVersion, string visualCheckResult, string asFoundResult, string asLeftResult)
         {
-            TableBuilder.addDataRowToTable(table, "", moduleName, new List<string> { serialNumber, softwareVersion, visualCheckResult, asFoundResult, asLeftResult });
+            TableBuilder.addDataRowToTable(table, "", moduleName, serialNumber, softwareVersion, visualCheckResult, asFoundResult, asLeftResult);
         }
 
         protected virtual string SummaryTableTitle

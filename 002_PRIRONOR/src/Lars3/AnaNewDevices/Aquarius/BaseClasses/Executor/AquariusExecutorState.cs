@@ -1,4 +1,3 @@
-using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Executor;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Executor
 {

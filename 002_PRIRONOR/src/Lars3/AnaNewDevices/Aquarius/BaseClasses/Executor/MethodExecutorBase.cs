@@ -95,7 +95,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Executor
 
 		public virtual async Task ExecuteMethod(AquariusTest testType, List<string> configFileFullPathList, IModuleData moduleData, CancellationToken cancellationToken)
 		{
-			Result = ExecutorResult.None;
+			Result = ExecutorResult.NotAvailable;
 
 			// Only allow to continue if the titrator is connected.
 			if (_core.CoreState != CoreState.Connected)
@@ -187,7 +187,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Executor
 		/// </summary>
 		public async Task InitiatBackup(CancellationToken cancellationToken, string fileName)
 		{
-			Result = ExecutorResult.None;
+			Result = ExecutorResult.NotAvailable;
 
 			if (_core.CoreState != CoreState.Connected)
 			{
@@ -218,14 +218,14 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Executor
 				if (ex.Message == "The operation failed on the device")
 				{
 					MethodExecutorState = MethodExecutorState.ExecuteMethodErrorState;
-					Result = ExecutorResult.Fail;
+					Result = ExecutorResult.Failed;
 
 					return;
 				}
 				else
 				{
 					MethodExecutorState = MethodExecutorState.ErrorState;
-					Result = ExecutorResult.Fail;
+					Result = ExecutorResult.Failed;
 				}
 			}
 		}
@@ -280,7 +280,12 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Executor
 				switch (value)
 				{
 				case MethodState.Running:
-					MethodExecutorState = MethodExecutorState.RunningState;
+					// A Running event that arrives after Finished (events of a short method can come
+					// in out of order) must not take the run back from reading its results.
+					if (MethodExecutorState != MethodExecutorState.ReadingResultState)
+					{
+						MethodExecutorState = MethodExecutorState.RunningState;
+					}
 					break;
 				case MethodState.Finished:
 					// Finished only leads to reading results from RunningState, so a late Finished
@@ -340,7 +345,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Executor
 
 									CleanupMethod();
 
-									Result = ExecutorResult.NotCompleted;
+									Result = ExecutorResult.NoInfo;
 									MethodExecutorState = MethodExecutorState.MethodCancelledState;
 
 									break;
@@ -426,12 +431,12 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Executor
 											string customerID = _core.Context.DsmDevice.DsmCustomer.Id;
 											// special case
 											string deviceSerialNumber = ModuleData.SerialNumber;
-											if (ModuleData.ModuleType == ModuleType.Titrator)
+											if (ModuleData.ModuleType == ModuleType.Terminal)
 											{
 												deviceSerialNumber = _core.Context.DsmDevice.SerialNumber;
 											}
 
-											Device device = null;
+											PRIRONOR.Lars3.DSM.Arm.V1.Device device = null;
 
 											try
 											{
@@ -458,7 +463,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Executor
 
 										_errorMessageFromDevice = AquariusText.ErrorReadingResultFile;
 										// raised when reading the result file failed. This occur if the result file is empty, or if the result file exist but malform
-										Result = ExecutorResult.NotCompleted;
+										Result = ExecutorResult.NoInfo;
 										// keep this, because communication to the titrator must have been good, since we were able to pull the titrator
 										MethodExecutorState = MethodExecutorState.ReadingResultError;
 
@@ -468,10 +473,10 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Executor
 									}
 
 									// Result can still be 'NONE' when no result could be read, which is treated as a failed test.
-									if (Result == ExecutorResult.None)
+									if (Result == ExecutorResult.NotAvailable)
 									{
 										_errorMessageFromDevice = AquariusText.ErrorReadingResultFile;
-										Result = ExecutorResult.NotCompleted;
+										Result = ExecutorResult.NoInfo;
 
 										MethodExecutorState = MethodExecutorState.ErrorState;
 
@@ -483,7 +488,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Executor
 								else
 								{
 									_errorMessageFromDevice = AquariusText.NoResultFilesFound;
-									Result = ExecutorResult.NotCompleted;
+									Result = ExecutorResult.NoInfo;
 
 									MethodExecutorState = MethodExecutorState.ErrorState;
 
@@ -523,7 +528,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Executor
 						// keeps polling until _stopWorker or the token stops it.
 						_errorMessageFromDevice = ex.Message;
 						MethodExecutorState = MethodExecutorState.ErrorState;
-						Result = ExecutorResult.NotCompleted;
+						Result = ExecutorResult.NoInfo;
 					}
 
 					// Wait for the specified duration before the next background worker cycle

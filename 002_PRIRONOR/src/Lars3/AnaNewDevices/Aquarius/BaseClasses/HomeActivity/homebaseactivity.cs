@@ -1,3 +1,4 @@
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data;
 using System;
 using System.ComponentModel;
 using System.Linq;

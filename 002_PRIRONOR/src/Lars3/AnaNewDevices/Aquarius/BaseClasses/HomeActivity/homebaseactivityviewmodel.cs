@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Threading;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.HomeActivity.Data;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow.DefineModules.Data;
-using PRIRONOR.Lars3.BaseClasses;
 using PRIRONOR.Lars3.DSM;
 using Prism.Commands;
 
@@ -120,8 +119,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.HomeActivity
                 case CoreState.UnloadingDevice:
                     ReconnectStatus = PRIRONOR.Lars3.Properties.Text.CoreStateUnloadingDevice;
                     break;
-                case CoreState.Unloaded:
-                    // Unloaded is final, so the handler detaches itself to let this view model be
+                case CoreState.Shutdowned:
+                    // Shutdowned is final, so the handler detaches itself to let this view model be
                     // released.
                     _core.CoreStateChanged -= _core_CoreStateChanged;
                     ReconnectStatus = "";

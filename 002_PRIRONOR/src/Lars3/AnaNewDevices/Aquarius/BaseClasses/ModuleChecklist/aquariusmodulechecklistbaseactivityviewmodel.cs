@@ -44,16 +44,16 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ModuleChecklist
 
                     switch (_activity.ModuleType)
                     {
-                        case ModuleType.BuretteDevice:
+                        case ModuleType.Burette:
                             infoText = AquariusText.ConnectedBuretteDoesNotExistInDsm;
                             break;
-                        case ModuleType.DDriveDevice:
+                        case ModuleType.DDrive:
                             infoText = AquariusText.ConnectedDDriveDoesNotExistInDsm;
                             break;
-                        case ModuleType.DSensDevice:
+                        case ModuleType.DSens:
                             infoText = AquariusText.ConnectedDSensDoesNotExistInDsm;
                             break;
-                        case ModuleType.DPumpDevice:
+                        case ModuleType.DPump:
                             infoText = AquariusText.ConnectedDPumpDoesNotExistInDsm;
                             break;
                     }
@@ -70,16 +70,16 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ModuleChecklist
 
                     switch (_activity.ModuleType)
                     {
-                        case ModuleType.BuretteDevice:
+                        case ModuleType.Burette:
                             infoText = AquariusText.ConnectedBuretteHasDifferentCustomerId;
                             break;
-                        case ModuleType.DDriveDevice:
+                        case ModuleType.DDrive:
                             infoText = AquariusText.ConnectedDDriveHasDifferentCustomerId;
                             break;
-                        case ModuleType.DSensDevice:
+                        case ModuleType.DSens:
                             infoText = AquariusText.ConnectedDSensHasDifferentCustomerId;
                             break;
-                        case ModuleType.DPumpDevice:
+                        case ModuleType.DPump:
                             infoText = AquariusText.ConnectedDPumpHasDifferentCustomerId;
                             break;
                     }

@@ -67,7 +67,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ModuleTestSettings
           }
           // If the balance type fails to parse, ebt holds the enum's default value, so this branch
           // runs only when that default is rs232 or the parse succeeded with rs232.
-          if (ebt == EBalanceType.rs232)
+          if (ebt == EBalanceType.eBalanceType_RS232)
           {
             var rs232    = lbci.BalanceRecord.BalanceTypeRecord.Rs232Record;
 

@@ -1,4 +1,5 @@
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data;
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.PdkDb;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.PdkDb.Data;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.PdkDb.Data.Aquarius;
 

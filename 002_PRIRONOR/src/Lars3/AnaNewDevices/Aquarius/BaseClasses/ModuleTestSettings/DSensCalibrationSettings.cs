@@ -48,7 +48,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ModuleTestSettings
       {
         new LarsSensorCalibrationParameters()
         {
-          polarization_mode =  ESensorPolarizationMode.Polarized,
+          polarization_mode =  ESensorPolarizationMode.eSensorPolarizationMode_Upol,
           polarization_value = -2000,
           number_of_replicates = 10,
           delay = 5000
@@ -56,7 +56,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ModuleTestSettings
 
         new LarsSensorCalibrationParameters()
         {
-          polarization_mode =  ESensorPolarizationMode.Polarized,
+          polarization_mode =  ESensorPolarizationMode.eSensorPolarizationMode_Upol,
           polarization_value = 0,
           number_of_replicates = 10,
           delay = 5000
@@ -65,7 +65,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ModuleTestSettings
 
         new LarsSensorCalibrationParameters()
         {
-          polarization_mode =  ESensorPolarizationMode.Polarized,
+          polarization_mode =  ESensorPolarizationMode.eSensorPolarizationMode_Upol,
           polarization_value = 2000,
           number_of_replicates = 10,
           delay = 5000

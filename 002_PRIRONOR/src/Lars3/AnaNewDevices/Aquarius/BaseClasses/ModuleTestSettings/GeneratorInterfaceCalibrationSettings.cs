@@ -51,7 +51,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ModuleTestSettings
                 {
                     new LarsCoulGeneratorCalibrationParameters()
                     {
-                        generator_current_mode = ELarsCoulGeneratorCurrent.LARS_COUL_GENERATOR_CURRENT_0MA, //0
+                        generator_current_mode = ELarsCoulGeneratorCurrent.eLarsCoulGeneratorCurrent_0mA, //0
                         number_of_replicates = 10,
                         delay_time = 2000, // [ms] 
                         break_time = 0, // [ms]
@@ -59,7 +59,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ModuleTestSettings
                     },
                     new LarsCoulGeneratorCalibrationParameters()
                     {
-                        generator_current_mode = ELarsCoulGeneratorCurrent.LARS_COUL_GENERATOR_CURRENT_OFF, //8
+                        generator_current_mode = ELarsCoulGeneratorCurrent.eLarsCoulGeneratorCurrent_50mA, //8
                         number_of_replicates = 10,
                         delay_time = 2000, // [ms] 
                         break_time = 0, // [ms]
@@ -67,7 +67,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ModuleTestSettings
                     },
                      new LarsCoulGeneratorCalibrationParameters()
                     {
-                        generator_current_mode = ELarsCoulGeneratorCurrent.LARS_COUL_GENERATOR_CURRENT_0_1_MA,//1
+                        generator_current_mode = ELarsCoulGeneratorCurrent.eLarsCoulGeneratorCurrent_100mA,//1
                         number_of_replicates = 10,
                         delay_time = 2000, // [ms] 
                         break_time = 0, // [ms]
@@ -75,7 +75,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ModuleTestSettings
                     },
                      new LarsCoulGeneratorCalibrationParameters()
                     {
-                        generator_current_mode = ELarsCoulGeneratorCurrent.LARS_COUL_GENERATOR_CURRENT_0_2_MA,//2
+                        generator_current_mode = ELarsCoulGeneratorCurrent.eLarsCoulGeneratorCurrent_200mA,//2
                         number_of_replicates = 10,
                         delay_time = 2000, // [ms] 
                         break_time = 0, // [ms]
@@ -83,7 +83,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ModuleTestSettings
                     },
                      new LarsCoulGeneratorCalibrationParameters()
                     {
-                        generator_current_mode = ELarsCoulGeneratorCurrent.LARS_COUL_GENERATOR_CURRENT_0_4_MA,//3
+                        generator_current_mode = ELarsCoulGeneratorCurrent.eLarsCoulGeneratorCurrent_300mA,//3
                         number_of_replicates = 10,
                         delay_time = 2000, // [ms] 
                         break_time = 0, // [ms]
@@ -91,7 +91,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ModuleTestSettings
                     },
                     new LarsCoulGeneratorCalibrationParameters()
                     {
-                        generator_current_mode = ELarsCoulGeneratorCurrent.LARS_COUL_GENERATOR_CURRENT_0_8_MA, //4
+                        generator_current_mode = ELarsCoulGeneratorCurrent.eLarsCoulGeneratorCurrent_400mA, //4
                         number_of_replicates = 10,
                         delay_time = 2000, // [ms] 
                         break_time = 0, // [ms]

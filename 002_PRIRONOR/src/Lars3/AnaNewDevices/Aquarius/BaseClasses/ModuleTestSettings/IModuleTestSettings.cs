@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.PdkDb;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.PdkDb.Data;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ModuleTestSettings

@@ -1,7 +1,6 @@
 namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow
 {
     using Balance;
-    using CertificateReportDLL.Workflow.CalibrateTestWorkflow;
     using PRIRONOR.Lars3.WorkflowBase.Report.CertificateReport;
     using PRIRONOR.Lars3.Workflow;
     using PRIRONOR.Lars3.WorkflowBase.Workflow.AsFoundTest;
@@ -136,8 +135,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow
                 && test.IsMandatory
                 && (test.Result == ExecutorResult.Passed
                 || test.Result == ExecutorResult.Failed
-                || test.Result == ExecutorResult.NotApplicable
-                || test.Result == ExecutorResult.OutOfSpecification));
+                || test.Result == ExecutorResult.NotAvailable
+                || test.Result == ExecutorResult.Failed));
         }
 
         public void SetToActive()

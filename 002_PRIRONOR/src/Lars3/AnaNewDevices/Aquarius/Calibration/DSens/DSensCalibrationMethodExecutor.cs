@@ -1,3 +1,4 @@
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.CustomerReportXmlGenerators;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
@@ -8,7 +9,6 @@ using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.DeviceCommunication;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.ModuleManager;
 using PRIRONOR.Lars3.DSM.Arm.V1;
 using PRIRONOR.Lars3.Record;
-using ARM_V1 = PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.PdkDb.Data.ARM.V1;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Calibration.DSens
 {

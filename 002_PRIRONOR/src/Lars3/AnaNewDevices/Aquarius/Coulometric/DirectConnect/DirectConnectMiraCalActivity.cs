@@ -4,10 +4,8 @@ using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Coulometric.Calibration.GeneratorInt
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Data.ServiceTools.CalibrationTestTools;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.DirectConnect;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.DeviceCommunication;
-using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Errors;
 using PRIRONOR.Lars3.DirectConnect.v2;
 using PRIRONOR.Lars3.DSM.Arm.V1;
-using Prism.Logging;
 using System;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Coulometric.DirectConnect

@@ -1,7 +1,6 @@
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ModuleManager;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.DirectConnect;
-using PRIRONOR.Lars3.AnaNewDevices.Aquarius.UI;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.DeviceCommunication;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.ModuleManager;

@@ -37,12 +37,12 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Coulometric.DirectConnect
             if (testName == AquariusConstants.MethodName[AquariusTest.CalibrateDSens])
             {
                 aquariusTest = AquariusTest.CalibrateDSens;
-                moduleType = ModuleType.Sensor;
+                moduleType = ModuleType.DSens;
             }
             else
             {
                 aquariusTest = BaseClasses.Data.AquariusTest.CalibrateGeneratorInterface;
-                moduleType = ModuleType.ChargeFloatControl;
+                moduleType = ModuleType.GeneratorInterface;
             }
             
             return true;
@@ -66,7 +66,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Coulometric.DirectConnect
             _methodExecutorCoulometric.PropertyChanged += DirectConnectMethodExecutor_PropertyChanged;
             _directConnectMethodExecutor = _methodExecutorCoulometric;            
 
-            _multiMeterData = _calibrationToolsDataList.MultiMeterDataList.GetSelectedMultiMeter() ?? _calibrationToolsDataList.MultiMeterDataList.List.FirstOrDefault();
+            _multiMeterData = MultiMeter;
             await ((IGeneratorInterfaceCalibrationMethodExecutor) _methodExecutorCoulometric).ExecuteMethod(testType, configFileFullPathList, moduleData, _multiMeterData, cancellationToken);
         }
 
@@ -75,8 +75,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Coulometric.DirectConnect
             _methodExecutorDSens.PropertyChanged += DirectConnectMethodExecutor_PropertyChanged;
             _directConnectMethodExecutor = _methodExecutorDSens;            
 
-            _multiMeterData = _calibrationToolsDataList.MultiMeterDataList.GetSelectedMultiMeter() ?? _calibrationToolsDataList.MultiMeterDataList.List.FirstOrDefault();
-            ResistorBoxData resistorBoxData = _calibrationToolsDataList.ResistorBoxDataList.GetSelectedResistorBox();
+            _multiMeterData = MultiMeter;
+            ResistorBoxData resistorBoxData = ResistorBox;
             await ((IDSensCalibrationMethodExecutor) _methodExecutorDSens).ExecuteMethod(testType, configFileFullPathList, moduleData, _multiMeterData, resistorBoxData, cancellationToken);
         }
     }

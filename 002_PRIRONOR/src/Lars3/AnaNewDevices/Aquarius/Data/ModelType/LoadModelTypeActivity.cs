@@ -9,7 +9,6 @@ using PRIRONOR.Lars3.DSM.Arm.V1;
 using PRIRONOR.Lars3.Record;
 using System.Threading;
 using System.Threading.Tasks;
-using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Extensions;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Data.ModelType
 {
@@ -139,7 +138,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Data.ModelType
             // the device, if there was one.
             var singleEnumProperty = new ModelTypeProperty(PropertyName, AquariusModel.EvaV3, currentValue);
             SingleStringProperty = new SingleEnumProperty(singleEnumProperty);
-            Result = ExecutorResult.Fail;
+            Result = ExecutorResult.Failed;
             State = ModifyDataState.Error;
             ErrorDetails = errorDetails;
         }

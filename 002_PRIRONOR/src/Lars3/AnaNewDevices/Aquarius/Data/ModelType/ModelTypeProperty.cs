@@ -59,6 +59,16 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Data.ModelType
             CurrentValue = currentValue;
         }
 
+        /// <summary>
+        /// Returns to the default model, entered through <see cref="NewValue"/> so that the value
+        /// is held in the form the device stores it ("EVA V3", not the enum name).
+        /// </summary>
+        public override void Reset()
+        {
+            base.Reset();
+            NewValue = DefaultValue;
+        }
+
         /// <inheritdoc />
         public override void UpdateNewSelectedValue(string stringValue)
         {
@@ -72,8 +82,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Data.ModelType
         /// <inheritdoc />
         protected override void CheckValue(string value)
         {
-            // Only the type already on the device can be loaded; any other value is rejected.
-            if (value != CurrentValue)
+            // Only the type already on the device can be loaded; any other value is rejected. A
+            // device without a model type accepts any model (see LoadModelTypeActivity).
+            if (!string.IsNullOrEmpty(CurrentValue) && value != CurrentValue)
             {
                 throw new ArgumentException(AquariusText.LoadingThisTypeNotAllowed);
             }

@@ -1,3 +1,4 @@
+using PRIRONOR.Lars3.Balance.Inspection;
 using System;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Properties;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.Counters;
@@ -102,6 +103,15 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Data.ServiceProvider
             // Set only after the rows are added, so anything watching the state never sees Ready
             // with an empty list.
             State = ModifyMultipleDataState.Ready;
+        }
+
+        /// <summary>
+        /// The rows have no device address: the service provider data goes to the service record
+        /// only, so nothing is written to the titrator.
+        /// </summary>
+        protected override IReadOnlyList<SingleStringBaseDeviceProperty> GetPropertiesToModify(IDevicePropertiesBaseList propertiesList)
+        {
+            return propertiesList.List.Where(property => !string.IsNullOrEmpty(property.PropertyAddress)).ToList();
         }
 
         /// <inheritdoc/>

@@ -1,3 +1,6 @@
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Data.DPump.SetCounters;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Data.DDrive.SetCounters;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Data.Burette.SetCounters;
 using System.Collections.Generic;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.HomeActivity.Data;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ModuleManager.Connected;

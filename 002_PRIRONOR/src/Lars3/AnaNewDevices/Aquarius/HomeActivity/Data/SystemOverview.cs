@@ -38,11 +38,11 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.HomeActivity.Data
             {
                 return new List<ModuleType>
                        {
-                           ModuleType.MainDevice,
+                           ModuleType.Eva,
                            ModuleType.DDrive,
                            ModuleType.Burette,
-                           ModuleType.InternalDPump,
-                           ModuleType.DisplayBar
+                           ModuleType.DPump,
+                           ModuleType.Terminal
                        };
             }
         }

@@ -1,4 +1,4 @@
-namespace PRIRONOR.Calralio.AnaNewDevices.Cellula.PerformanceTests.TestWithSlides
+namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.PerformanceTests.TestWithSlides
 {
     /// <summary>
     /// Data extracted from the slides used for the tests

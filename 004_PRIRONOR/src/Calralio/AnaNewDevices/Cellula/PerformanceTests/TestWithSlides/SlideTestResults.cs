@@ -1,4 +1,4 @@
-namespace PRIRONOR.Calralio.AnaNewDevices.Cellula.PerformanceTests.TestWithSlides
+namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.PerformanceTests.TestWithSlides
 {
     /// <summary>
     /// Results computed from the data provided by the measurement

@@ -2,7 +2,7 @@ using System;
 using System.Security.Cryptography;
 using System.Text;
 
-namespace PRIRONOR.Calralio.AnaNewDevices.Cellula.Tools.PasswordReset
+namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.Tools.PasswordReset
 {
     class AuthenticationToken
     {

@@ -1,11 +1,11 @@
-using PRIRONOR.Calralio.AnaNewDevices.CommonBaseClasses.Properties;
-using PRIRONOR.Calralio.Properties;
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Properties;
+using PRIRONOR.Lars3.Properties;
 using System;
 using System.Text.RegularExpressions;
-using PRIRONOR.Calralio.Activity;
-using PRIRONOR.Calralio.AnaNewDevices.Cellula.Properties;
+using PRIRONOR.Lars3.Activity;
+using PRIRONOR.Lars3.AnaNewDevices.Cellula.Properties;
 
-namespace PRIRONOR.Calralio.AnaNewDevices.Cellula.Tools.PasswordReset
+namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.Tools.PasswordReset
 {
     public class PasswordResetActivity : BaseActivity
     {

@@ -1,12 +1,11 @@
 using System;
 using System.ComponentModel;
-using PRIRONOR.Calralio.Infra;
-using PRIRONOR.Calralio.AnaNewDevices.Cellula.Properties;
-using PRIRONOR.Calralio.Style;
-using PRIRONOR.Calralio.Style.Controls;
+using PRIRONOR.Lars3.AnaNewDevices.Cellula.Properties;
+using PRIRONOR.Lars3.Style;
+using PRIRONOR.Lars3.Style.Controls;
 using Prism.Commands;
 
-namespace PRIRONOR.Calralio.AnaNewDevices.Cellula.Tools.PasswordReset
+namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.Tools.PasswordReset
 {
     public class PasswordResetActivityViewModel : ValidatableObservableObject, IViewModel
     {
@@ -39,7 +38,7 @@ namespace PRIRONOR.Calralio.AnaNewDevices.Cellula.Tools.PasswordReset
             }
         }
 
-        public string ProceedLabel => _activity.State == PasswordResetState.ReadyToFinish ? PRIRONOR.Calralio.Properties.Text.Close : PRIRONOR.Calralio.Properties.Text.Next;
+        public string ProceedLabel => _activity.State == PasswordResetState.ReadyToFinish ? PRIRONOR.Lars3.Properties.Text.Close : PRIRONOR.Lars3.Properties.Text.Next;
 
         public PasswordResetActivityViewModel(PasswordResetActivity activity)
         {

@@ -1,11 +1,11 @@
-using PRIRONOR.Calralio.AnaNewDevices.Cellula.Checklist.FunctionalChecks;
-using PRIRONOR.Calralio.AnaNewDevices.Cellula.FunctionalTests.DiagnosticsTests;
-using PRIRONOR.Calralio.AnaNewDevices.Cellula.FunctionalTests.InterfaceTests;
-using PRIRONOR.Calralio.AnaNewDevices.Cellula.Properties;
-using PRIRONOR.Calralio.AnaNewDevices.CommonBaseClasses.Properties;
-using PRIRONOR.Calralio.WorkflowBase.WorkflowPro;
+using PRIRONOR.Lars3.AnaNewDevices.Cellula.Checklist.FunctionalChecks;
+using PRIRONOR.Lars3.AnaNewDevices.Cellula.FunctionalTests.DiagnosticsTests;
+using PRIRONOR.Lars3.AnaNewDevices.Cellula.FunctionalTests.InterfaceTests;
+using PRIRONOR.Lars3.AnaNewDevices.Cellula.Properties;
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Properties;
+using PRIRONOR.Lars3.WorkflowBase.WorkflowPro;
 
-namespace PRIRONOR.Calralio.AnaNewDevices.Cellula.Workflow.Chapter
+namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.Workflow.Chapter
 {
     internal class FunctionalTestsChapter : ChapterBasePro
     {

@@ -2,6 +2,7 @@ using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Properties;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.DeviceCommunication;
 using PRIRONOR.Lars3.AnaNewDevices.Cellula.CustomerReportXmlGenerators;
 using PRIRONOR.Lars3.AnaNewDevices.Cellula.Properties;
+using PRIRONOR.Lars3.Localization;
 using PRIRONOR.Lars3.Logging;
 using PRIRONOR.Lars3.Record;
 using Prism.Logging;
@@ -89,9 +90,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.BaseClasses.Executor
         }
         public async Task ExecuteMethod(CellulaTest testType, List<string> configFileFullPathList, CancellationToken cancellationToken)
         {
-            Result = ExecutorResult.None;
+            Result = ExecutorResult.NotAvailable;
 
-            if (_core.CoreState != CoreState.Idle)
+            if (_core.CoreState != CoreState.Connected)
             {
                 throw new ConnectionRequiredException();
             }
@@ -125,13 +126,19 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.BaseClasses.Executor
                 MethodExecutorState = MethodExecutorState.ErrorState;
                 Result = ExecutorResult.Failed;
             }
+            finally
+            {
+                // The run's record tells only that the test was started; the activity records the
+                // results, so this record must not stay open around it.
+                _recordService.FinishRecord(EnumToTranslatableKey.GetKey(testType));
+            }
         }
 
         public async Task InitiatBackup(CancellationToken cancellationToken, string fileName)
         {
-            Result = ExecutorResult.None;
+            Result = ExecutorResult.NotAvailable;
 
-            if (_core.CoreState != CoreState.Idle)
+            if (_core.CoreState != CoreState.Connected)
             {
                 throw new ConnectionRequiredException();
             }
@@ -161,6 +168,10 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.BaseClasses.Executor
                 }
                 MethodExecutorState = MethodExecutorState.ErrorState;
                 Result = ExecutorResult.Failed;
+            }
+            finally
+            {
+                _recordService.FinishRecord();
             }
         }
 
@@ -335,7 +346,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.BaseClasses.Executor
             {
                 PerformanceTests.TestWithSlides.ISlideTestData slideTestData = new PerformanceTests.TestWithSlides.SlideTestData();
                 PerformanceTests.TestWithSlides.ISlideTestResults testResults = new PerformanceTests.TestWithSlides.SlideTestResults();
-                string subRun = PerformanceTestPath + "\\SANCACDPVKSlide_" + i + ".xml";
+                string subRun = Path.Combine(PerformanceTestPath, "SANCACDPVKSlide_" + i + ".xml");
                 XmlDocument doc = LoadAndValidate(subRun);
 
                 XmlNode status = doc.SelectSingleNode("//param[@name='overall_status']");
@@ -570,7 +581,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.BaseClasses.Executor
                                         if (_method != null && _method.GetError() != MethodError.Success)
                                         {
                                             CleanupMethod();
-                                            Result = ExecutorResult.Error;
+                                            Result = ExecutorResult.Failed;
                                             MethodExecutorState = MethodExecutorState.MethodCancelledState;
                                             break;
                                         }
@@ -645,7 +656,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.BaseClasses.Executor
 
                                                 if (fileNameWithResult != string.Empty)
                                                 {
-                                                    if (Result == ExecutorResult.None)
+                                                    if (Result == ExecutorResult.NotAvailable)
                                                     {
                                                         Result = CellulaTableHelper.GetExecutorResultFromResultFile(actTestResultPath);
                                                     }
@@ -656,17 +667,17 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.BaseClasses.Executor
                                             catch
                                             {
                                                 _errorMessageFromDevice = AquariusText.ErrorReadingResultFile;
-                                                Result = ExecutorResult.Error;
+                                                Result = ExecutorResult.Failed;
                                                 CleanupMethod();
                                                 MethodExecutorState = MethodExecutorState.ReadingResultError;
 
                                                 break;
                                             }
 
-                                            if (Result == ExecutorResult.None)
+                                            if (Result == ExecutorResult.NotAvailable)
                                             {
                                                 _errorMessageFromDevice = AquariusText.ErrorReadingResultFile;
-                                                Result = ExecutorResult.Error;
+                                                Result = ExecutorResult.Failed;
                                                 MethodExecutorState = MethodExecutorState.ErrorState;
                                                 CleanupMethod();
                                                 break;
@@ -677,7 +688,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.BaseClasses.Executor
                                         else
                                         {
                                             _errorMessageFromDevice = AquariusText.NoResultFilesFound;
-                                            Result = ExecutorResult.Error;
+                                            Result = ExecutorResult.Failed;
                                             MethodExecutorState = MethodExecutorState.ErrorState;
                                             CleanupMethod();
                                             break;
@@ -708,7 +719,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.BaseClasses.Executor
                     {
                         _errorMessageFromDevice = ex.Message;
                         MethodExecutorState = MethodExecutorState.ErrorState;
-                        Result = ExecutorResult.Error;
+                        Result = ExecutorResult.Failed;
                     }
 
                     await Task.Delay(TimeSpan.FromMilliseconds(milliseconds), cancellationToken);

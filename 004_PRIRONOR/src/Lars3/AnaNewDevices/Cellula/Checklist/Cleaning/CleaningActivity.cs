@@ -42,13 +42,13 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.Checklist.Cleaning
                 new ChecklistItemOption
                 {
                     Name = ("Balance:NA"),
-                    RelatedResult = ExecutorResult.NotSet,
+                    RelatedResult = ExecutorResult.NotAvailable,
                 }
             };
         }
 
         public CleaningActivity(IRecordService recordService)
-            : base(ChecklistActivityState.ChecklistConfirmation, recordService)
+            : base(ChecklistActivityState.Started, recordService)
         {
         }
 

@@ -51,18 +51,18 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.Checklist.FunctionalChecks
                 new ChecklistItemOption
                 {
                     Name = "Balance:ChecklistResultNeedAttention",
-                    RelatedResult = ExecutorResult.Escalated,
+                    RelatedResult = ExecutorResult.Attention,
                 },
                 new ChecklistItemOption
                 {
                     Name = ("Balance:NA"),
-                    RelatedResult = ExecutorResult.NotSet,
+                    RelatedResult = ExecutorResult.NotAvailable,
                 }
             };
         }
 
         public FunctionalChecksActivity(IRecordService recordService)
-            : base(ChecklistActivityState.ChecklistConfirmation, recordService)
+            : base(ChecklistActivityState.Started, recordService)
         {
         }
 

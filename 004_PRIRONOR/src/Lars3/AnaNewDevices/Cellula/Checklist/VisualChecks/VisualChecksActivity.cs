@@ -58,19 +58,19 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.Checklist.VisualChecks
                 new ChecklistItemOption
                 {
                     Name = "Balance:ChecklistResultNeedAttention",
-                    RelatedResult = ExecutorResult.Escalated,
+                    RelatedResult = ExecutorResult.Attention,
                 },
                 new ChecklistItemOption
                 {
                     Name = ("Balance:NA"),
-                    RelatedResult = ExecutorResult.NotSet,
+                    RelatedResult = ExecutorResult.NotAvailable,
 
                 }
             };
         }
 
         public VisualChecksActivity(IRecordService recordService)
-            : base(ChecklistActivityState.ChecklistConfirmation, recordService)
+            : base(ChecklistActivityState.Started, recordService)
         {
         }
 

@@ -34,10 +34,10 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.Checklist.VisualChecks
             {
                 switch (_activity.State)
                 {
-                    case ChecklistActivityState.ChecklistConfirmation:
+                    case ChecklistActivityState.Started:
                         return new Instruction(CellulaText.CleaningInstruction, Text.ClickFinishInstruction);
-                    case ChecklistActivityState.ChecklistReplaceConfirmation:
-                    case ChecklistActivityState.UserReplacedComplete:
+                    case ChecklistActivityState.ReadyToFinish:
+                    case ChecklistActivityState.Finishing:
                         return new Instruction(CellulaText.CleaningInstruction, Text.ClickFinishInstruction);
                 }
 

@@ -10,7 +10,6 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.Data.SetToShippingMode
 	using PRIRONOR.Lars3.Balance.Record;
 	using PRIRONOR.Lars3.Logging;
 	using PRIRONOR.Lars3.Record;
-	using PRIRONOR.Lars3.Record.Editor;
 	using Properties = PRIRONOR.Lars3.Properties;
 
 	/// <summary>
@@ -110,7 +109,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.Data.SetToShippingMode
 		{
 			// Marks the result as failed before the base cancel logic runs, so a cancelled step is
 			// never reported as passed.
-			this.Result = ExecutorResult.Fail;
+			this.Result = ExecutorResult.Failed;
 			await base.OnCancelAsync();
 		}
 		#endregion
@@ -147,7 +146,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.Data.SetToShippingMode
 					{
 						// Set the property
 					    this.State = SetToShippingModeState.ActivationStarted;
-					    this._deviceCommunication.SetProperty(
+					    await this._deviceCommunication.SetProperty(
                             this.CancellationTokenSource.Token,
 					        CellulaConstants.SetToShippingModePropertyAddress,
 					        true);

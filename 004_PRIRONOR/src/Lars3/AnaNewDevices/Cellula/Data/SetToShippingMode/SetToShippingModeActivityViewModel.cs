@@ -5,7 +5,6 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.Data.SetToShippingMode
     using System.ComponentModel;
     using System.Linq;
     using System.Threading.Tasks;
-    using PRIRONOR.Lars3.AnaNewDevices.Style.ViewModel;
     using PRIRONOR.Lars3.Style.Controls;
     using Prism.Commands;
     using Prism.Interactivity.InteractionRequest;

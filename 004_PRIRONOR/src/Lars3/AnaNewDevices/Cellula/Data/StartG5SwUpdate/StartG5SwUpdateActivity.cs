@@ -92,7 +92,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.Data.StartG5SwUpdate
 
         protected override async Task OnInitializeAsync(CancellationToken cancellationToken)
         {
-            if (_core.CoreState != CoreState.ConnectedSessionStarted)
+            if (_core.CoreState != CoreState.Connected)
             {
                 throw new ConnectionRequiredException();
             }
@@ -104,7 +104,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.Data.StartG5SwUpdate
         {
             // An internal device error moves the activity straight to ReadyToFinish so the
             // technician can still close it.
-            if (_core.CoreState == CoreState.ApplicationInternalStateError)
+            if (_core.CoreState == CoreState.Disconnected)
             {
                 State = LoadSoftwareState.ReadyToFinish;
             }
@@ -138,10 +138,10 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.Data.StartG5SwUpdate
                     State = LoadSoftwareState.AwaitingFinishLoadFile;
                     break;
                 case LoadSoftwareState.AwaitingFinishLoadFile:
-                    Result = ExecutorResult.Pass;
+                    Result = ExecutorResult.Passed;
                     break;
                 case LoadSoftwareState.ReadyToFinish:
-                    Result = ExecutorResult.Pass;
+                    Result = ExecutorResult.Passed;
                     RaiseCompleted();
                     break;
                 case LoadSoftwareState.FileLoadedToDevice:

@@ -8,7 +8,6 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.Data.StartG5SwUpdate
 	using PRIRONOR.Lars3.Balance.Properties;
 	using PRIRONOR.Lars3.Logging;
 	using PRIRONOR.Lars3.Style.Controls;
-	using PRIRONOR.Lars3.AnaNewDevices.Style.ViewModel;
 	using Prism.Commands;
 	using Prism.Interactivity.InteractionRequest;
 	using Properties = PRIRONOR.Lars3.Properties;

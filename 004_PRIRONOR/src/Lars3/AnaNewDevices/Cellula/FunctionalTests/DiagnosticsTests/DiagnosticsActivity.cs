@@ -70,18 +70,18 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.FunctionalTests.DiagnosticsTests
                 new ChecklistItemOption
                 {
                     Name = "Balance:ChecklistResultPass",
-                    RelatedResult = ExecutorResult.Pass
+                    RelatedResult = ExecutorResult.Passed
                 }
                 ,
                 new ChecklistItemOption
                 {
                     Name = "Balance:ChecklistResultFail",
-                    RelatedResult = ExecutorResult.Fail
+                    RelatedResult = ExecutorResult.Failed
                 },
                 new ChecklistItemOption
                 {
                     Name = "Balance:NA",
-                    RelatedResult = ExecutorResult.None,
+                    RelatedResult = ExecutorResult.NotAvailable,
                     IsChecked = true
                 }
             };
@@ -89,7 +89,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.FunctionalTests.DiagnosticsTests
 
         private string actTestString = "";
 		
-        public DiagnosticsActivity(IRecordService recordService, IMethodExecutor methodExecutor,ICore core) : base(ChecklistActivityState.ChecklistIsReady, recordService)
+        public DiagnosticsActivity(IRecordService recordService, IMethodExecutor methodExecutor,ICore core) : base(ChecklistActivityState.Started, recordService)
         {
             MethodExecutor = methodExecutor;
             _core = core;
@@ -97,7 +97,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.FunctionalTests.DiagnosticsTests
 
         protected override Task OnInitializeAsync(CancellationToken cancellationToken)
         {
-            if (_core.CoreState != CoreState.ConnectedSessionStarted)
+            if (_core.CoreState != CoreState.Connected)
             {
                 throw new ConnectionRequiredException();
             }
@@ -109,7 +109,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.FunctionalTests.DiagnosticsTests
         {
             // Without a started session the activity completes at once instead of listening to the
             // executor.
-            if (_core.CoreState != CoreState.ConnectedSessionStarted)
+            if (_core.CoreState != CoreState.Connected)
             {
                 RaiseCompleted();
                 return;
@@ -216,7 +216,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.FunctionalTests.DiagnosticsTests
                     // Any finished or errored run that did not report Pass is recorded as Fail;
                     // actTestString says which checklist row gets the result, so it must be set
                     // before the method starts.
-                    SetResult(MethodExecutor.Result == ExecutorResult.Pass ? ExecutorResult.Pass : ExecutorResult.Fail, actTestString);
+                    SetResult(MethodExecutor.Result == ExecutorResult.Passed ? ExecutorResult.Passed : ExecutorResult.Failed, actTestString);
                     TestIsRunning = false;
                 }
             }
@@ -291,16 +291,16 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.FunctionalTests.DiagnosticsTests
             {
                 // Fan is optional even inside a workflow, so it is not required here; memory
                 // availability has no checklist row, so its result is never recorded.
-                return GetResult(CellulaText.BatteryStateReadout) != ExecutorResult.None &&
-                    GetResult(CellulaText.MicroscopeSensorCheck) != ExecutorResult.None &&
-                    GetResult(CellulaText.LightSourceCheck) != ExecutorResult.None &&
-                    GetResult(CellulaText.StatusLightTest) != ExecutorResult.None;
+                return GetResult(CellulaText.BatteryStateReadout) != ExecutorResult.NotAvailable &&
+                    GetResult(CellulaText.MicroscopeSensorCheck) != ExecutorResult.NotAvailable &&
+                    GetResult(CellulaText.LightSourceCheck) != ExecutorResult.NotAvailable &&
+                    GetResult(CellulaText.StatusLightTest) != ExecutorResult.NotAvailable;
             }
             else
             {
                 // Outside a workflow every test is optional, so proceeding is always allowed and
                 // the state is forced to Completed as a side effect of this query.
-                State = ChecklistActivityState.Completed;
+                State = ChecklistActivityState.Finishing;
                 return true;
             }
 
@@ -322,7 +322,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.FunctionalTests.DiagnosticsTests
                     }
                 }
             }
-            return ExecutorResult.None;
+            return ExecutorResult.NotAvailable;
         }
 
         private async Task DoCellulaJob(CellulaTest actJob, string textIdentifier)
@@ -331,7 +331,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.FunctionalTests.DiagnosticsTests
             actTestString = textIdentifier;
             // Selecting the None option first marks this row as not done while the test runs;
             // SetResult only ever checks options and never clears the others.
-            SetResult(ExecutorResult.None, textIdentifier);
+            SetResult(ExecutorResult.NotAvailable, textIdentifier);
             await MethodExecutor.ExecuteMethod(actJob, null, CancellationTokenSource.Token);
         }
     }

@@ -84,10 +84,10 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.FunctionalTests.DiagnosticsTests
                 }
                 switch (_activity.State)
                 {
-                    case ChecklistActivityState.ChecklistIsReady:
+                    case ChecklistActivityState.Started:
                         return new Instruction(CellulaText.ClickTheTestButtons, Text.ClickFinishInstruction);
-                    case ChecklistActivityState.WarningIndicated:
-                    case ChecklistActivityState.Completed:
+                    case ChecklistActivityState.ReadyToFinish:
+                    case ChecklistActivityState.Finishing:
                         return new Instruction(CellulaText.ClickTheTestButtons, Text.ClickFinishInstruction);
                     default:
                         throw new ArgumentOutOfRangeException();

@@ -59,17 +59,17 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.FunctionalTests.InterfaceTests
                 new ChecklistItemOption()
                 {
                     Name = "Balance:ChecklistResultPass",
-                    RelatedResult = ExecutorResult.PASSED
+                    RelatedResult = ExecutorResult.Passed
                 } as IChecklistItemOption,
                 new ChecklistItemOption()
                 {
                     Name = "Balance:ChecklistResultFail",
-                    RelatedResult = ExecutorResult.FAILED
+                    RelatedResult = ExecutorResult.Failed
                 },
                 new ChecklistItemOption()
                 {
                     Name = "Balance:NA",
-                    RelatedResult = ExecutorResult.NOT_AVAILABLE,
+                    RelatedResult = ExecutorResult.NotAvailable,
                     IsChecked = true
                 }
             };
@@ -79,7 +79,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.FunctionalTests.InterfaceTests
 
         #region CONSTRUCTORS
 
-        public InterfaceTestsActivity(IRecordService recordService, ICore core, IMethodExecutor methodExecutor) : base(ChecklistActivityState.Running, recordService)
+        public InterfaceTestsActivity(IRecordService recordService, ICore core, IMethodExecutor methodExecutor) : base(ChecklistActivityState.Started, recordService)
         {
             MethodExecutor = methodExecutor;
             _core = core;
@@ -97,7 +97,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.FunctionalTests.InterfaceTests
         /// </summary>
         protected override Task OnInitializeAsync(CancellationToken cancellationToken)
         {
-            if (_core.CoreState != CoreState.Idle)
+            if (_core.CoreState != CoreState.Connected)
             {
                 throw new ConnectionRequiredException();
             }
@@ -111,7 +111,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.FunctionalTests.InterfaceTests
         {
             // When the core is not idle, the step completes at once without subscribing to the
             // executor, so no results are recorded.
-            if (_core.CoreState != CoreState.Idle)
+            if (_core.CoreState != CoreState.Connected)
             {
                 RaiseCompleted();
                 return;
@@ -252,13 +252,13 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.FunctionalTests.InterfaceTests
                 {
                     // Any result other than PASSED, including an error state, is recorded as
                     // FAILED.
-                    if (MethodExecutor.Result == ExecutorResult.PASSED)
+                    if (MethodExecutor.Result == ExecutorResult.Passed)
                     {
-                        SetResult(ExecutorResult.PASSED, actTestString);
+                        SetResult(ExecutorResult.Passed, actTestString);
                     }
                     else
                     {
-                        SetResult(ExecutorResult.FAILED, actTestString);
+                        SetResult(ExecutorResult.Failed, actTestString);
                     }
 
                     TestIsRunning = false;
@@ -345,9 +345,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.FunctionalTests.InterfaceTests
             if (IsPartOfAWorkflow)
             {
                 // A test counts as done once its first checked option is not NOT_AVAILABLE.
-                return GetResult(CellulaText.RfidReadWrite) != ExecutorResult.NOT_AVAILABLE &&
-                       GetResult(CellulaText.AdapterDetection) != ExecutorResult.NOT_AVAILABLE &&
-                       GetResult(CellulaText.SampleCarrierDetection) != ExecutorResult.NOT_AVAILABLE;
+                return GetResult(CellulaText.RfidReadWrite) != ExecutorResult.NotAvailable &&
+                       GetResult(CellulaText.AdapterDetection) != ExecutorResult.NotAvailable &&
+                       GetResult(CellulaText.SampleCarrierDetection) != ExecutorResult.NotAvailable;
             }
 
             State = ChecklistActivityState.Finishing;
@@ -373,7 +373,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.FunctionalTests.InterfaceTests
                     }
                 }
             }
-            return ExecutorResult.NOT_AVAILABLE;
+            return ExecutorResult.NotAvailable;
         }
 
         #endregion
@@ -388,7 +388,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.FunctionalTests.InterfaceTests
             actTestString = textIdentifier;
             // Ticks not-available again before the run; with the option order above, the earlier
             // result still wins in GetResult until it is unchecked.
-            SetResult(ExecutorResult.NOT_AVAILABLE, textIdentifier);
+            SetResult(ExecutorResult.NotAvailable, textIdentifier);
             // Runs the executor off the calling thread so the UI stays responsive while the
             // hardware test runs.
             await Task.Run(async () =>

@@ -98,9 +98,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.FunctionalTests.InterfaceTests
                     // instruction is read.
                     return _activity.State switch
                     {
-                        ChecklistActivityState.Running
+                        ChecklistActivityState.Started
                             => new Instruction(CellulaText.ClickTheTestButtons, Text.ClickFinishInstruction),
-                        ChecklistActivityState.Finishing or ChecklistActivityState.FinishingFailed
+                        ChecklistActivityState.Finishing or ChecklistActivityState.ReadyToFinish
                             => new Instruction(CellulaText.ClickTheTestButtons, Text.ClickFinishInstruction),
                         _ => throw new ArgumentOutOfRangeException(),
                     };
@@ -111,7 +111,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.FunctionalTests.InterfaceTests
         {
             // Opens the cleaning SOP, identified by the name of the constant rather than its
             // value.
-            _mediaManager.OpenDocument(nameof(DocumentNumbers.CleaningSopDocumentNumber));
+            _mediaManager.OpenDocument("CleaningSopDocumentNumber");
         }
         private bool CanDo()
         {
@@ -134,7 +134,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.FunctionalTests.InterfaceTests
         }
         #endregion
 
-        public bool HasLink => _mediaManager.IsDocumentAvailable(nameof(DocumentNumbers.CleaningSopDocumentNumber));
+        public bool HasLink => _mediaManager.IsDocumentAvailable("CleaningSopDocumentNumber");
 
     }
 }

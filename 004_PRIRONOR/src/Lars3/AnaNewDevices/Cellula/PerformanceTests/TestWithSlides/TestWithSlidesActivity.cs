@@ -78,24 +78,24 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.PerformanceTests.TestWithSlides
                 new ChecklistItemOption()
                 {
                     Name = "Balance:ChecklistResultPass",
-                    RelatedResult=ExecutorResult.TEST_PASSED
+                    RelatedResult=ExecutorResult.Passed
                 },
                 new ChecklistItemOption()
                 {
                     Name = "Balance:ChecklistResultFail",
-                    RelatedResult=ExecutorResult.TEST_FAILED
+                    RelatedResult=ExecutorResult.Failed
                 },
                 new ChecklistItemOption()
                 {
                     Name = "Balance:NA",
-                    RelatedResult=ExecutorResult.NONE,
+                    RelatedResult=ExecutorResult.NotAvailable,
                     IsChecked = true
                 }
             };
         }
 
         public TestWithSlidesActivity(IRecordService recordService, IMethodExecutor methodExecutor, ICore core)
-            : base(Activity.Checklist.ChecklistActivityState.Idle, recordService)
+            : base(Activity.Checklist.ChecklistActivityState.Started, recordService)
         {
             _recordService = recordService;
             MethodExecutor = methodExecutor;
@@ -112,7 +112,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.PerformanceTests.TestWithSlides
         {
             // The connection check is made before base initialisation, so an unconnected core
             // fails initialisation early.
-            if (_core.CoreState != PRIRONOR.Lars3.Device.CoreState.Connected)
+            if (_core.CoreState != PRIRONOR.Lars3.CoreState.Connected)
             {
                 throw new ConnectionRequiredException();
             }
@@ -164,7 +164,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.PerformanceTests.TestWithSlides
                     {
                         // Any executor result other than TEST_PASSED counts as a failure.
                         // actTestString selects the checklist entry that the run was started for.
-                        SetResult(MethodExecutor.Result == ExecutorResult.TEST_PASSED ? ExecutorResult.TEST_PASSED : ExecutorResult.TEST_FAILED,
+                        SetResult(MethodExecutor.Result == ExecutorResult.Passed ? ExecutorResult.Passed : ExecutorResult.Failed,
                             actTestString);
                     }
                     
@@ -183,7 +183,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.PerformanceTests.TestWithSlides
         {
             // When the core is not connected, the activity completes at once and never subscribes
             // to executor events.
-            if (_core.CoreState != PRIRONOR.Lars3.Device.CoreState.Connected)
+            if (_core.CoreState != PRIRONOR.Lars3.CoreState.Connected)
             {
                 // Raise completed event
                 RaiseCompleted();
@@ -265,27 +265,27 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.PerformanceTests.TestWithSlides
                 switch (test)
                 {
                     case CellulaTest.Concentration_1_Test:
-                        SetResult(ExecutorResult.NONE, CellulaText.Concentration_1);
+                        SetResult(ExecutorResult.NotAvailable, CellulaText.Concentration_1);
                         await DoCellulaJob(CellulaTest.Concentration_1_Test, CellulaText.Concentration_1);
                         break;
                     case CellulaTest.Concentration_2_Test:
-                        SetResult(ExecutorResult.NONE, CellulaText.Concentration_2);
+                        SetResult(ExecutorResult.NotAvailable, CellulaText.Concentration_2);
                         await DoCellulaJob(CellulaTest.Concentration_2_Test, CellulaText.Concentration_2);
                         break;
                     case CellulaTest.Concentration_3_Test:
-                        SetResult(ExecutorResult.NONE, CellulaText.Concentration_3);
+                        SetResult(ExecutorResult.NotAvailable, CellulaText.Concentration_3);
                         await DoCellulaJob(CellulaTest.Concentration_3_Test, CellulaText.Concentration_3);
                         break;
                     case CellulaTest.Concentration_4_Test:
-                        SetResult(ExecutorResult.NONE, CellulaText.Concentration_4);
+                        SetResult(ExecutorResult.NotAvailable, CellulaText.Concentration_4);
                         await DoCellulaJob(CellulaTest.Concentration_4_Test, CellulaText.Concentration_4);
                         break;
                     case CellulaTest.Concentration_5_Test:
-                        SetResult(ExecutorResult.NONE, CellulaText.Concentration_5);
+                        SetResult(ExecutorResult.NotAvailable, CellulaText.Concentration_5);
                         await DoCellulaJob(CellulaTest.Concentration_5_Test, CellulaText.Concentration_5);
                         break;
                     case CellulaTest.Concentration_6_Test:
-                        SetResult(ExecutorResult.NONE, CellulaText.Concentration_6);
+                        SetResult(ExecutorResult.NotAvailable, CellulaText.Concentration_6);
                         await DoCellulaJob(CellulaTest.Concentration_6_Test, CellulaText.Concentration_6);
                         break;
                 }
@@ -347,9 +347,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.PerformanceTests.TestWithSlides
                 return true;
             }
             // An N/A mark maps to NONE, so a check counts only once a run has set Pass or Fail.
-            return GetResult(CellulaText.Concentration_1, Checklist) != ExecutorResult.NONE &&
-                   GetResult(CellulaText.Concentration_2, Checklist) != ExecutorResult.NONE &&
-                   GetResult(CellulaText.Concentration_3, Checklist) != ExecutorResult.NONE;
+            return GetResult(CellulaText.Concentration_1, Checklist) != ExecutorResult.NotAvailable &&
+                   GetResult(CellulaText.Concentration_2, Checklist) != ExecutorResult.NotAvailable &&
+                   GetResult(CellulaText.Concentration_3, Checklist) != ExecutorResult.NotAvailable;
         }
 
         /// <summary>
@@ -373,7 +373,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.PerformanceTests.TestWithSlides
                 }
             }
 
-            return ExecutorResult.NONE;
+            return ExecutorResult.NotAvailable;
         }
 
         /// <summary>
@@ -508,25 +508,25 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.PerformanceTests.TestWithSlides
                 // the same slide type produce sections with the same name. An empty data
                 // collection throws here.
                 BinSection SlideSection = new BinSection(this, "Data_" + slideTestData[0].Id);
-                SlideSection.AddKeyValue("BinSectionConverter", "NamedTable");
-                SlideSection.AddKeyValue("TableLabel", slideTestData[0].Id);
-                SlideSection.AddKeyValue("TableKey", "");
-                SlideSection.AddKeyValue("TableColumnLabel_1", " ");
-                SlideSection.AddKeyValue("TableColumnLabel_2", " ");
+                SlideSection.AddKeyValue("BinSectionConverter", "NamedTable", EValueType.String);
+                SlideSection.AddKeyValue("TableLabel", slideTestData[0].Id, EValueType.String);
+                SlideSection.AddKeyValue("TableKey", "", EValueType.String);
+                SlideSection.AddKeyValue("TableColumnLabel_1", " ", EValueType.String);
+                SlideSection.AddKeyValue("TableColumnLabel_2", " ", EValueType.String);
                       
                 // The row count is the number of header keys, seven, because each data key becomes
                 // one Name/Value row taken from the single row of values.
                 SlideSection.AddKeyValue("NoOfRows", keys.Length.ToString(), EValueType.INTEGER);
-                SlideSection.AddKeyValue("TableColumnMappingKey_1", "Name");
-                SlideSection.AddKeyValue("TableColumnMappingKey_2", "Value");
+                SlideSection.AddKeyValue("TableColumnMappingKey_1", "Name", EValueType.String);
+                SlideSection.AddKeyValue("TableColumnMappingKey_2", "Value", EValueType.String);
                 y = 0;
                 foreach (var key in keys)
                 {
                     string rowLabel = "_" + (y + 1).ToString();
-                    SlideSection.AddKeyValue("RowLabel" + rowLabel, "");
-                    SlideSection.AddKeyValue("RowKey" + rowLabel, "");
+                    SlideSection.AddKeyValue("RowLabel" + rowLabel, "", EValueType.String);
+                    SlideSection.AddKeyValue("RowKey" + rowLabel, "", EValueType.String);
                     SlideSection.AddKeyValue("Name" + rowLabel, key, EValueType.CULTURE_DEPENDEND_STRING);
-                    SlideSection.AddKeyValue("Value" + rowLabel, row[y]);
+                    SlideSection.AddKeyValue("Value" + rowLabel, row[y], EValueType.String);
                     y++;
                 }
                 BinEntry.addChild(ref SlideSection);
@@ -545,32 +545,32 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.PerformanceTests.TestWithSlides
                 // wrong key.
                 string keysResult_1 = keysResult[1], keysResult_2 = keysResult[2], keysResult_3 = keysResult[3], keysResult_4 = keysResult[5], keysResult_5 = keysResult[4], keysResult_6 = keysResult[0];
                 BinSection ResultSection = new BinSection(this, "Result_" + slideTestData[0].Id);
-                ResultSection.AddKeyValue("BinSectionConverter", "NamedTable");
-                ResultSection.AddKeyValue("TableLabel", slideTestData[0].Id);
-                ResultSection.AddKeyValue("TableKey", "");
+                ResultSection.AddKeyValue("BinSectionConverter", "NamedTable", EValueType.String);
+                ResultSection.AddKeyValue("TableLabel", slideTestData[0].Id, EValueType.String);
+                ResultSection.AddKeyValue("TableKey", "", EValueType.String);
                 ResultSection.AddKeyValue("TableColumnLabel_1", keysResult_1, EValueType.CULTURE_DEPENDEND_STRING);
                 ResultSection.AddKeyValue("TableColumnLabel_2", keysResult_2, EValueType.CULTURE_DEPENDEND_STRING);
                 ResultSection.AddKeyValue("TableColumnLabel_3", keysResult_3, EValueType.CULTURE_DEPENDEND_STRING);
                 ResultSection.AddKeyValue("TableColumnLabel_4", keysResult_4, EValueType.CULTURE_DEPENDEND_STRING);
                 ResultSection.AddKeyValue("NoOfRows", keysResult.Length.ToString(), EValueType.INTEGER);
-                ResultSection.AddKeyValue("TableColumnMappingKey_1", keysResult_1);
-                ResultSection.AddKeyValue("TableColumnMappingKey_2", keysResult_2);
-                ResultSection.AddKeyValue("TableColumnMappingKey_3", keysResult_3);
-                ResultSection.AddKeyValue("TableColumnMappingKey_4", keysResult_4);
+                ResultSection.AddKeyValue("TableColumnMappingKey_1", keysResult_1, EValueType.String);
+                ResultSection.AddKeyValue("TableColumnMappingKey_2", keysResult_2, EValueType.String);
+                ResultSection.AddKeyValue("TableColumnMappingKey_3", keysResult_3, EValueType.String);
+                ResultSection.AddKeyValue("TableColumnMappingKey_4", keysResult_4, EValueType.String);
 
                 y = 0;
                 foreach (var actData in actSlideTestResult)
                 {
                     string actRow = "_" + (y + 1).ToString(), actTranslateKey = "Repetition ";
                     actTranslateKey += getSlideTestResultRowValues(actData)[0];
-                    ResultSection.AddKeyValue("RowLabel" + actRow, actTranslateKey);
-                    ResultSection.AddKeyValue("RowKey" + actRow, "");
-                    ResultSection.AddKeyValue(keysResult_1 + actRow, getSlideTestResultRowValues(actData)[1]);
-                    ResultSection.AddKeyValue(keysResult_2 + actRow, getSlideTestResultRowValues(actData)[2]);
-                    ResultSection.AddKeyValue(keysResult_3 + actRow, getSlideTestResultRowValues(actData)[3]);
-                    ResultSection.AddKeyValue(keysResult_4 + actRow, getSlideTestResultRowValues(actData)[5]);
-                    ResultSection.AddKeyValue(keysResult_5 + actRow, getSlideTestResultRowValues(actData)[4]);
-                    ResultSection.AddKeyValue(keysResult_6 + actRow, getSlideTestResultRowValues(actData)[0]);
+                    ResultSection.AddKeyValue("RowLabel" + actRow, actTranslateKey, EValueType.String);
+                    ResultSection.AddKeyValue("RowKey" + actRow, "", EValueType.String);
+                    ResultSection.AddKeyValue(keysResult_1 + actRow, getSlideTestResultRowValues(actData)[1], EValueType.String);
+                    ResultSection.AddKeyValue(keysResult_2 + actRow, getSlideTestResultRowValues(actData)[2], EValueType.String);
+                    ResultSection.AddKeyValue(keysResult_3 + actRow, getSlideTestResultRowValues(actData)[3], EValueType.String);
+                    ResultSection.AddKeyValue(keysResult_4 + actRow, getSlideTestResultRowValues(actData)[5], EValueType.String);
+                    ResultSection.AddKeyValue(keysResult_5 + actRow, getSlideTestResultRowValues(actData)[4], EValueType.String);
+                    ResultSection.AddKeyValue(keysResult_6 + actRow, getSlideTestResultRowValues(actData)[0], EValueType.String);
                     y++;
                 }
                 BinEntry.addChild(ref ResultSection);

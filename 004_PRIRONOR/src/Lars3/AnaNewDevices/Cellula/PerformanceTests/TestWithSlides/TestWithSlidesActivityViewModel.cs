@@ -138,10 +138,10 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.PerformanceTests.TestWithSlides
 
                 switch (_activity.State)
                 {
-                    case ChecklistActivityState.Idle:
+                    case ChecklistActivityState.Started:
                         return new Instruction(CellulaText.TestWithPfkSlidesInstructions, Text.ClickFinishInstruction);
                     case ChecklistActivityState.Finished:
-                    case ChecklistActivityState.Skipped:
+                    case ChecklistActivityState.ReadyToFinish:
                         // Finished and Skipped share one message; a detected wrong slide package
                         // turns it into a warning.
                         if (_activity.WrongSlidePackageDetected)

@@ -11,7 +11,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.Workflow.Chapter
     {
         private Lars3.WorkflowBase.StdWfActivities.ClosingStepsRemark.ClosingStepsRemarkConfiguration _config;
 
-        public CellulaClosingStepChapter(string chapterName, Lars3.Activity.IActivityFactory factory,
+        public CellulaClosingStepChapter(string chapterName, Lars3.IActivityFactory factory,
             Lars3.WorkflowBase.WorkflowPro.IWorkflowBaseProHandle workflowhandle, string ActivityTitle, bool isMandory = true) :
             base(chapterName, factory, workflowhandle, typeof(Lars3.WorkflowBase.StdWfActivities.ClosingStepsRemark.ClosingStepsRemarkActivity), ActivityTitle, isMandory)
         {

@@ -1,7 +1,5 @@
 using System;
 
-using Xml = PRIRONOR.Lars3.CustomerReportFunctions.XmlCreationHelper;
-using Table = PRIRONOR.Lars3.CustomerReportFunctions.TableCreationHelper;
 using PRIRONOR.Lars3.DSM.Arm.V1;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.WorkflowBase.WorkflowPro.Report;

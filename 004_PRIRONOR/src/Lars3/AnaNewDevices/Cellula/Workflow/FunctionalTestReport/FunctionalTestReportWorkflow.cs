@@ -13,7 +13,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.Workflow.FunctionalTestReport
         /// <param="workflowName">Name of Workflow</param>
         /// <param="activityFactory">Lars framework activity factory</param> 
         /// </summary>
-        public FunctionalTestReportWorkflow(string workflowName, Lars3.Activity.IActivityFactory activityFactory, Lars3.Resources.MediaRecord.IMediaManager mediaManager) :
+        public FunctionalTestReportWorkflow(string workflowName, Lars3.IActivityFactory activityFactory, Lars3.IMediaManager mediaManager) :
             base(workflowName, activityFactory, mediaManager)
         {
 

@@ -1,7 +1,5 @@
 using System;
 
-using Xml = PRIRONOR.Lars3.CustomerReportFunctions.XmlCreationHelper;
-using Table = PRIRONOR.Lars3.CustomerReportFunctions.TableCreationHelper;
 using PRIRONOR.Lars3.DSM.Arm.V1;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.WorkflowBase.WorkflowPro.Report;
@@ -112,7 +110,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.Workflow.PerformanceVerification
                 var resultSet = getNextPvkTestResultSet(looseSection, null);
                 while (resultSet != null)
                 {
-                    CustomerReportFunctions.Interfaces.ICustomerReportItem ItemToAdd = BinSectionConverter.ConverterBinSectionToNamedTableWithRow(resultSet, CustomerReportFunctions.CustomerReportItems.NamedTableType.WithRowLimit7For10Columns);
+                    CustomerReportFunctions.Interfaces.ICustomerReportItem ItemToAdd = BinSectionConverter.ConverterBinSectionToNamedTableWithRow(resultSet, CustomerReportFunctions.CustomerReportItems.NamedTableType.FourColumnTable);
                     // A result set that does not convert is skipped, and the loop still moves on
                     // from it.
                     if (ItemToAdd != null)
@@ -147,7 +145,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.Workflow.PerformanceVerification
                 {
                     // Equipment tables use the plain table layout, not the row-limited layout of
                     // the result tables.
-                    CustomerReportFunctions.Interfaces.ICustomerReportItem ItemToAdd = BinSectionConverter.ConverterBinSectionToNamedTableWithRow(dataSet, CustomerReportFunctions.CustomerReportItems.NamedTableType.table);
+                    CustomerReportFunctions.Interfaces.ICustomerReportItem ItemToAdd = BinSectionConverter.ConverterBinSectionToNamedTableWithRow(dataSet, CustomerReportFunctions.CustomerReportItems.NamedTableType.TwoColumnTable);
                     if (ItemToAdd != null)
                     {
                         mainSection.addChild(ref ItemToAdd);

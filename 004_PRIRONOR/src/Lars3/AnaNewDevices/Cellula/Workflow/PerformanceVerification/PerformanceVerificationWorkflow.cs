@@ -8,8 +8,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.Workflow.PerformanceVerification
     /// </summary>
     public class PerformanceVerificationWorkflow : Lars3.WorkflowBase.WorkflowPro.WorkflowBasePro
     {
-        public PerformanceVerificationWorkflow(string workflowName, Lars3.Activity.IActivityFactory activityFactory,
-            Lars3.Resources.MediaRecord.IMediaManager mediaManager) :
+        public PerformanceVerificationWorkflow(string workflowName, Lars3.IActivityFactory activityFactory,
+            Lars3.IMediaManager mediaManager) :
             base(workflowName, activityFactory, mediaManager)
         {
             _workflowInstruction = new Lars3.Style.Controls.Instruction(Properties.CellulaText.PerformanceVerificationWorkflowInstruction);

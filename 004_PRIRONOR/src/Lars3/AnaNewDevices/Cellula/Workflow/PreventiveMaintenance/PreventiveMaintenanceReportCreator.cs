@@ -124,7 +124,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.Workflow.PreventiveMaintenance
             Chapters.Add("ChapterBasePro::PRIRONOR.Lars3.WorkflowBase.WorkflowPro.StdChapter.SingleActivityChapter::Cleaning");
             Chapters.Add("ChapterBasePro::PRIRONOR.Lars3.AnaNewDevices.Cellula.Workflow.Chapter.FunctionalTestsChapter::Functional tests");
 
-            FinalReportHelper.addSectionSummaryToMainPage(NamedTableType.TitleTextSource, ref BinParent, ref finalReport, TableForSummaryPageContent, Chapters);
+            FinalReportHelper.addSectionSummaryToMainPage(NamedTableType.ThreeColumnTable, ref BinParent, ref finalReport, TableForSummaryPageContent, Chapters);
         }
 
         #endregion

@@ -2,11 +2,11 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 
-using PRIRONOR.Calralio.AnaNewDevices.CommonBaseClasses.Data;
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data;
 
 using ServiceInterface;
 
-namespace PRIRONOR.Calralio.AnaNewDevices.NineFocus.ModuleManager
+namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.ModuleManager
 {
     /// <summary>
     /// Module queries for a device. The bool checks take no instrument argument, so they depend on

@@ -1,6 +1,6 @@
-using PRIRONOR.Calralio.AnaNewDevices.CommonBaseClasses.Data;
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data;
 
-namespace PRIRONOR.Calralio.AnaNewDevices.NineFocus.ModuleManager
+namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.ModuleManager
 {
     /// <summary>
     /// Describes one module of a device. IsSelected is the only settable member, so a selection

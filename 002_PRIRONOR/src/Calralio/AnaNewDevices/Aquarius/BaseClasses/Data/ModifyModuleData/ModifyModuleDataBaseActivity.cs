@@ -1,18 +1,19 @@
+using JetBrains.Annotations;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Data.Counters;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Data.ModifyMultipleData;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.ModuleManager;
-using PRIRONOR.Calralio.AnaNewDevices.CommonBaseClasses.Data;
-using PRIRONOR.Calralio.AnaNewDevices.CommonBaseClasses.DeviceCommunication;
-using PRIRONOR.Calralio.AnaNewDevices.CommonBaseClasses.ModuleManager;
-using PRIRONOR.Calralio.DSM.Arm.V1;
-using PRIRONOR.Calralio.Record;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.Counters;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.ModifyMultipleData;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ModuleManager;
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data;
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.DeviceCommunication;
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.ModuleManager;
+using PRIRONOR.Lars3.DSM.Arm.V1;
+using PRIRONOR.Lars3.Record;
 
-namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Data.ModifyModuleData
+namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.ModifyModuleData
 {
     /// <summary>
     /// Builds one property list per connected module of ModuleType, copying the first property

@@ -1,11 +1,11 @@
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Data.Counters;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Data.DeviceProperties;
-using PRIRONOR.Calralio.AnaNewDevices.CommonBaseClasses.ModuleManager;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.Counters;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.DeviceProperties;
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.ModuleManager;
 
-namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Data.ModifyMultipleData
+namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.ModifyMultipleData
 {
     /// <summary>
     /// A list of device properties to be modified.

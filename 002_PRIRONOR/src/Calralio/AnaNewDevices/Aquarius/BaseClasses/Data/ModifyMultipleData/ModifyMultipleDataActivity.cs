@@ -1,19 +1,19 @@
+using JetBrains.Annotations;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Data.Counters;
-using PRIRONOR.Calralio.AnaNewDevices.CommonBaseClasses.DeviceCommunication;
-using PRIRONOR.Calralio.AnaNewDevices.CommonBaseClasses.Helpers;
-using PRIRONOR.Calralio.DSM.Arm.V1;
-using PRIRONOR.Calralio.Logging;
-using PRIRONOR.Calralio.Record;
-using PRIRONOR.Calralio.Activity;
-using PRIRONOR.Calralio.Localization;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.Counters;
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.DeviceCommunication;
+using PRIRONOR.Lars3.DSM.Arm.V1;
+using PRIRONOR.Lars3.Logging;
+using PRIRONOR.Lars3.Record;
+using PRIRONOR.Lars3.Activity;
+using PRIRONOR.Lars3.Localization;
 
-namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Data.ModifyMultipleData
+namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.ModifyMultipleData
 {
     /// <summary>
     /// Reads a set of device properties, lets them be edited, writes them back and stores a service
@@ -111,7 +111,7 @@ namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Data.ModifyMultip
         /// </summary>
         protected override async Task OnInitializeAsync(CancellationToken cancellationToken)
         {
-            if (_core.CoreState != CoreState.Controlling)
+            if (_core.CoreState != CoreState.Connected)
             {
                 throw new ConnectionRequiredException();
             }
@@ -170,7 +170,7 @@ namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Data.ModifyMultip
             {
                 State = ModifyMultipleDataState.Downloading;
                 await UpdateProperties(CancellationTokenSource.Token);
-                Result = ExecutorResult.Ok;
+                Result = ExecutorResult.Passed;
                 // CreateRecord is async void and is not awaited, so its failures never reach this
                 // catch and the state can become ReadyToFinish before the record is stored.
                 CreateRecord();
@@ -178,7 +178,7 @@ namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Data.ModifyMultip
             }
             catch (Exception)
             {
-                Result = ExecutorResult.Fail;
+                Result = ExecutorResult.Failed;
                 State = ModifyMultipleDataState.Error;
             }
         }

@@ -1,6 +1,6 @@
-using PRIRONOR.Calralio.Style.Controls;
+using PRIRONOR.Lars3.Style.Controls;
 
-namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Data.ModifyMultipleData
+namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.ModifyMultipleData
 {
     public partial class ModifyMultipleDataActivityView : ActivityView
     {

@@ -1,16 +1,15 @@
+using JetBrains.Annotations;
 using System;
 using System.Linq;
 using Prism.Commands;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Data.Counters;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.Localization;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.Properties;
-using PRIRONOR.Calralio.AnaNewDevices.Common.MediaManager;
-using PRIRONOR.Calralio.Balance.Properties;
-using PRIRONOR.Calralio.Connector;
-using PRIRONOR.Calralio.Logging;
-using PRIRONOR.Calralio.Style.Controls;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.Counters;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Properties;
+using PRIRONOR.Lars3.Balance.Properties;
+using PRIRONOR.Lars3.Connector;
+using PRIRONOR.Lars3.Logging;
+using PRIRONOR.Lars3.Style.Controls;
 
-namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Data.ModifyMultipleData
+namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.ModifyMultipleData
 {
     /// <summary>
     /// Maps the activity state to instructions and drives the Proceed command. Both constructors

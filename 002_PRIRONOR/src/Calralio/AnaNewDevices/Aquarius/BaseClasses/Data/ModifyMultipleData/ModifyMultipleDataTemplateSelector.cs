@@ -1,14 +1,12 @@
 using System.Windows;
 using System.Windows.Controls;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Data.Counters.ResetCounters;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Data.Counters.SetCounters;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.Data.Burette.SetVolume;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Data.ModuleCounters;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Data.ModifyModuleData.Workflow;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Data.ModuleSerialNumber;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.Data.ServiceProvider;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Data.Burette.SetVolume;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.ModuleCounters;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.ModuleSerialNumber;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Data.ServiceProvider;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.ModifyModuleData.Workflow;
 
-namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Data.ModifyMultipleData
+namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.ModifyMultipleData
 {
     /// <summary>
     /// Selects template to show if you want to reset, set a counter/value, change serial number or change service provider data. 
@@ -30,11 +28,9 @@ namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Data.ModifyMultip
             if (controlTemplate == null)
                 return null;
 
-            if (controlTemplate?.DataContext is ResetCountersBaseActivityViewModel)
-                return element.FindResource("ResetCountersTemplate") as DataTemplate;
-
-            if (controlTemplate?.DataContext is SetCountersBaseActivityViewModel ||
-                controlTemplate?.DataContext is ModuleCountersBaseActivityViewModel)
+            // Setting and resetting counters share one view model base (ModuleCountersBaseActivityViewModel);
+            // no separate reset-only view model exists, so the "ResetCountersTemplate" is not selected here.
+            if (controlTemplate?.DataContext is ModuleCountersBaseActivityViewModel)
                 return element.FindResource("SetCountersTemplate") as DataTemplate;
        
             if (controlTemplate?.DataContext is ServiceProviderActivityViewModel)

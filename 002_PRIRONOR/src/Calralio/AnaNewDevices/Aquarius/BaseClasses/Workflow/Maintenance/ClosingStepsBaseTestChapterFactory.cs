@@ -1,12 +1,11 @@
 using System.Collections.Generic;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.Data.ServiceDate;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.Workflow.FunctionalTest.ClosingSteps;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.Workflow.Maintenance.WearAndSpareParts;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.Workflow.Maintenance.Workflows;
-using PRIRONOR.Calralio.Workflow;
-using PRIRONOR.Calralio.WorkflowBase.Workflow;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Data.ServiceDate;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.WearAndSpareParts;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.Workflows;
+using PRIRONOR.Lars3.Workflow;
+using PRIRONOR.Lars3.WorkflowBase.Workflow;
 
-namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Workflow.Maintenance
+namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow.Maintenance
 {
   /// <summary>
   /// Builds the closing-step chapters: the closing steps themselves, wear and spare parts, service

@@ -3,14 +3,14 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.FirmwareChecker;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.Properties;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.Test.DDrive.Workflow;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.Workflow.Maintenance.Workflows;
-using PRIRONOR.Calralio.Workflow;
-using PRIRONOR.Calralio.WorkflowBase.Workflow;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.FirmwareChecker;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Properties;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Test.DDrive.Workflow;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.Workflows;
+using PRIRONOR.Lars3.Workflow;
+using PRIRONOR.Lars3.WorkflowBase.Workflow;
 
-namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Workflow.Maintenance
+namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow.Maintenance
 {
   /// <summary>
   /// Builds the functional tests that follow adjustments. The DDrive test type depends on the

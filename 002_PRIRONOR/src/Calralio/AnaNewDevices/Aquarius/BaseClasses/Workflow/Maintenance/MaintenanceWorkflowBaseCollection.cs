@@ -1,13 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.Workflow.Maintenance.MaintenanceReport;
-using PRIRONOR.Calralio.WorkflowBase.Properties;
-using PRIRONOR.Calralio.WorkflowBase.Report.CertificateReport;
-using PRIRONOR.Calralio.WorkflowBase.Workflow;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.MaintenanceReport;
+using PRIRONOR.Lars3.WorkflowBase.Properties;
+using PRIRONOR.Lars3.WorkflowBase.Report.CertificateReport;
+using PRIRONOR.Lars3.WorkflowBase.Workflow;
 
 
-namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Workflow.Maintenance
+namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow.Maintenance
 {
   public abstract class MaintenanceWorkflowBaseCollection : AquariusBaseWorkflowCollection, IMaintenanceWorkflowBaseCollection
   {

@@ -1,7 +1,7 @@
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Data.ModuleSerialNumber;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.Properties;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.ModuleSerialNumber;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Properties;
 
-namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.Data.Burette.SerialNumber
+namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Data.Burette.SerialNumber
 {
     public class SerialNumberActivityViewModel : ModuleSerialNumberBaseActivityViewModel
     {

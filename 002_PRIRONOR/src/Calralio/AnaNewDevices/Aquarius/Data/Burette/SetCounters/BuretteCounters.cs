@@ -1,9 +1,9 @@
 using System.Collections.Generic;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Data;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Data.Counters;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Data.ModifyMultipleData;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.Counters;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.ModifyMultipleData;
 
-namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.Data.Burette.SetCounters
+namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Data.Burette.SetCounters
 {
     /// <summary>
     /// Each read of DeviceProperties builds new property objects, so values changed in one returned

@@ -1,6 +1,6 @@
 using System.Windows.Controls;
 
-namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.Data.Burette.SetCounters
+namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Data.Burette.SetCounters
 {
     /// <summary>
     /// Interaction logic for SetCountersActivityView.xaml

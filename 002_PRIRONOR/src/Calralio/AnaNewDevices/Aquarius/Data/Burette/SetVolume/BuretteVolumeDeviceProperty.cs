@@ -1,11 +1,11 @@
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Data;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Data.Counters;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Data.DeviceProperties;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.Properties;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.Counters;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.DeviceProperties;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Properties;
 using System;
 using System.Collections.ObjectModel;
 
-namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.Data.Burette.SetVolume
+namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Data.Burette.SetVolume
 {
 
     public class BuretteVolumeDeviceProperty : DeviceEnumBaseProperty

@@ -1,16 +1,17 @@
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Data;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Data.ModifyModuleData;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Data.ModifyMultipleData;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.ModuleManager.Connected;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.Properties;
-using PRIRONOR.Calralio.AnaNewDevices.CommonBaseClasses.Data;
-using PRIRONOR.Calralio.AnaNewDevices.CommonBaseClasses.DeviceCommunication;
-using PRIRONOR.Calralio.DSM.Arm.V1;
-using PRIRONOR.Calralio.Record;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.Counters;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.ModifyModuleData;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.ModifyMultipleData;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ModuleManager.Connected;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Properties;
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data;
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.DeviceCommunication;
+using PRIRONOR.Lars3.DSM.Arm.V1;
+using PRIRONOR.Lars3.Record;
 using System.Threading;
 using System.Threading.Tasks;
 
-namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.Data.Burette.SetVolume
+namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Data.Burette.SetVolume
 {
     /// <summary>
     /// Changes the burette volume on the main module and writes a service record for each property
@@ -25,7 +26,7 @@ namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.Data.Burette.SetVolume
         public override string ActivityNameTextId => "Aquarius:SetBuretteVolumeTitle";
         public bool NoBuretteError { get; private set; }
 
-        protected override ModuleType ModuleType => ModuleType.MainModule;
+        protected override ModuleType ModuleType => ModuleType.Burette;
         public SetVolumeActivity(ISetVolumeProperties propertyList, IConnectedModuleManager moduleManager,
             ICore core, IDeviceCommunication deviceCommunication, IRecordService recordService,
             IArmService armService) : base(propertyList, moduleManager, core,
@@ -78,13 +79,13 @@ namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.Data.Burette.SetVolume
                     if (dev != null)
                     {
                         _recordService.StartRecord(GetType().FullName);
-                        var value = new Calralio.Record.FormattedResult();
-                        value.AppendTitle(new Calralio.Record.Title { Key = ActivityNameTextId });
+                        var value = new Lars3.Record.FormattedResult();
+                        value.AppendTitle(new Lars3.Record.Title { Key = ActivityNameTextId });
                         // Each property adds a current/new pair, so one property gives two
                         // parameters and two properties give four.
                         foreach (var x in propertiesList.List)
                         {
-                            value.AppendParameter(new Calralio.Record.TranslatableParameter
+                            value.AppendParameter(new Lars3.Record.TranslatableParameter
                             {
                                 Key = "Aquarius:CurrentBuretteVolumeML",
                                 Value = x.CurrentValue

@@ -1,7 +1,7 @@
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Data.ModifyModuleData;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.Properties;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.ModifyModuleData;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Properties;
 
-namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.Data.Burette.SetVolume
+namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Data.Burette.SetVolume
 {
     /// <summary>
     /// Unlike the counters and serial number view models, this one uses the modify-module-data base

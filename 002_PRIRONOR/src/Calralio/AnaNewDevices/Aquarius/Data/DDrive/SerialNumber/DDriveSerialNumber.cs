@@ -1,10 +1,10 @@
 using System.Collections.Generic;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Data;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Data.Counters;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Data.DeviceProperties;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Data.ModifyMultipleData;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.Counters;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.DeviceProperties;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.ModifyMultipleData;
 
-namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.Data.DDrive.SerialNumber
+namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Data.DDrive.SerialNumber
 {
     /// <summary>
     /// The drive has a single serial number property, read from and written to the drive serial

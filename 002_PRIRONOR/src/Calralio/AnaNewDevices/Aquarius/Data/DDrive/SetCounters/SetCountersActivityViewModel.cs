@@ -1,7 +1,7 @@
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Data.ModuleCounters;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.Properties;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.ModuleCounters;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Properties;
 
-namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.Data.DDrive.SetCounters
+namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Data.DDrive.SetCounters
 {
     /// <summary>
     /// The drive version of the counters view model only supplies its own texts for three cases: no

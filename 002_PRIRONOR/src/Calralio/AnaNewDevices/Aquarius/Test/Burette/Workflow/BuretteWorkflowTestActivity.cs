@@ -1,15 +1,15 @@
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Test.Burette;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Data;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Executor;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.Data.ServiceTools.FunctionalTestTools;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.Properties;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.Workflow.FunctionalTest.DefineModules.Data;
-using PRIRONOR.Calralio.AnaNewDevices.CommonBaseClasses.DeviceCommunication;
-using PRIRONOR.Calralio.DSM.Arm.V1;
-using PRIRONOR.Calralio.Record;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.ModuleManager.Connected;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Test.Burette;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Executor;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Data.ServiceTools.FunctionalTestTools;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Properties;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.FunctionalTest.DefineModules.Data;
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.DeviceCommunication;
+using PRIRONOR.Lars3.DSM.Arm.V1;
+using PRIRONOR.Lars3.Record;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ModuleManager.Connected;
 
-namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.Test.Burette.Workflow
+namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Test.Burette.Workflow
 {
     /// <summary>
     /// Burette test run inside the functional test workflow. Unlike the single-module variant, it

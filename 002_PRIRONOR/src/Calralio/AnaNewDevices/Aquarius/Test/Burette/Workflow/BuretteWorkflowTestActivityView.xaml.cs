@@ -1,4 +1,4 @@
-namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.Test.Burette.Workflow
+namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Test.Burette.Workflow
 {
     public partial class BuretteWorkflowTestActivityView
     {

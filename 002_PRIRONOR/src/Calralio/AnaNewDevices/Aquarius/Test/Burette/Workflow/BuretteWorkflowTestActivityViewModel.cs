@@ -1,11 +1,10 @@
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Test.Burette;
-using PRIRONOR.Calralio.Habitat;
-using PRIRONOR.Calralio.Style.Controls;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.ChecklistTest;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Data;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.Properties;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Test.Burette;
+using PRIRONOR.Lars3.Style.Controls;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ChecklistTest;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Properties;
 
-namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.Test.Burette.Workflow
+namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Test.Burette.Workflow
 {
     /// <summary>
     /// Adds nothing to the base view model. It exists so the view model can be bound to the

@@ -1,9 +1,9 @@
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.ChecklistTest;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Data;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.Properties;
-using PRIRONOR.Calralio.AnaNewDevices.CommonBaseClasses;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ChecklistTest;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Properties;
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses;
 
-namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.Test.DDrive.Workflow
+namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Test.DDrive.Workflow
 {
     /// <summary>
     /// Checklist of manual steps for a drive tested inside the functional test workflow. Each step

@@ -1,20 +1,21 @@
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.ChecklistTest;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Data;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Executor;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.ModuleManager.Connected;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Test.TerminalV2;
-using PRIRONOR.Calralio.AnaNewDevices.CommonBaseClasses;
-using PRIRONOR.Calralio.AnaNewDevices.CommonBaseClasses.Data;
-using PRIRONOR.Calralio.AnaNewDevices.CommonBaseClasses.DeviceCommunication;
-using PRIRONOR.Calralio.AnaNewDevices.CommonBaseClasses.ModuleManager;
-using PRIRONOR.Calralio.AnaNewDevices.CommonBaseClasses.PdkDb.Data;
-using PRIRONOR.Calralio.DSM.Arm.V1;
-using PRIRONOR.Calralio.Record;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ChecklistTest;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Executor;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ModuleManager.Connected;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Test.TerminalV2;
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses;
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data;
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.DeviceCommunication;
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.ModuleManager;
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.PdkDb;
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.PdkDb.Data;
+using PRIRONOR.Lars3.DSM.Arm.V1;
+using PRIRONOR.Lars3.Record;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 
-namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.Test.TerminalV2.SingleModule
+namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Test.TerminalV2.SingleModule
 {
     /// <summary>
     /// Terminal test that reads the serial number straight from the connected terminal and uses it

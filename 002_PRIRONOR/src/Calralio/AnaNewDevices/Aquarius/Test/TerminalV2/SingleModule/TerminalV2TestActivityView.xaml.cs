@@ -1,6 +1,6 @@
 using System.Windows.Controls;
 
-namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.Test.TerminalV2.SingleModule
+namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Test.TerminalV2.SingleModule
 {
     public partial class TerminalV2TestActivityView : UserControl
     {

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
-using PRIRONOR.Calralio.Workflow;
+using PRIRONOR.Lars3.Workflow;
 
-namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.Workflow.Maintenance.MaintenanceReport
+namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.MaintenanceReport
 {
     /// <summary>
     /// 维护结果

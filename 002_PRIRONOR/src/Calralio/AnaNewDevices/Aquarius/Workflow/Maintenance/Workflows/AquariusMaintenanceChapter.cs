@@ -1,47 +1,16 @@
-using System.Linq;
-using PRIRONOR.Calralio.Workflow;
+using PRIRONOR.Lars3.Workflow;
 
-namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.Workflow.Maintenance.Workflows
+namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.Workflows
 {
     /// <summary>
     /// 定义维护流程Chapter类型
+    /// The chapter type of the maintenance workflow's chapters. Its result is the chapter's own
+    /// (Chapter.Result: the worst result of the mandatory steps, Failed before Attention, and a
+    /// step not run yet keeps the chapter from counting as passed); Chapter.Result is not
+    /// overridable and the framework's results have no "prepared"/"working" states, so the
+    /// former override that ranked those is not kept.
     /// </summary>
     public class AquariusMaintenanceChapter : Chapter
     {
-        /// <summary>
-        /// 执行结果
-        /// </summary>
-        public override ExecutorResult Result
-        {
-            // Precedence is ERROR, then FAILED, then PREPARED, then WORKING. So one ERROR step
-            // outweighs any number of failures, and a chapter with any step not yet run or still
-            // running is never reported as success.
-            get
-            {
-                if (Items.Any(item => item.Result == ExecutorResult.ERROR))
-                {
-                    return ExecutorResult.ERROR;
-                }
-
-                if (Items.Any(item => item.Result == ExecutorResult.FAILED))
-                {
-                    return ExecutorResult.FAILED;
-                }
-
-                if (Items.Any(item => item.Result == ExecutorResult.PREPARED))
-                {
-                    return ExecutorResult.PREPARED;
-                }
-
-                if (Items.Any(item => item.Result == ExecutorResult.WORKING))
-                {
-                    return ExecutorResult.WORKING;
-                }
-
-                // Also reached when Items is empty, so a chapter with no steps counts as
-                // succeeded.
-                return ExecutorResult.SUCCESSED;
-            }
-        }
     }
 }

@@ -1,24 +1,24 @@
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Workflow;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Workflow.Maintenance;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.Coulometric.Checklist.Cleaning.GeneratorElectrode;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.Workflow.FunctionalTest.DefineModules.Data;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.Workflow.Maintenance.Checklist.Cleaning.Burette;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.Workflow.Maintenance.Checklist.Cleaning.DDrive;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.Workflow.Maintenance.Checklist.Cleaning.DPump;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.Workflow.Maintenance.Checklist.Cleaning.DSens;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.Workflow.Maintenance.Checklist.Cleaning.MainDevice;
-using PRIRONOR.Calralio.AnaNewDevices.CommonBaseClasses.Data;
-using PRIRONOR.Calralio.AnaNewDevices.CommonBaseClasses.ModuleManager;
-using PRIRONOR.Calralio.Balance.Properties;
-using PRIRONOR.Calralio.Workflow;
-using PRIRONOR.Calralio.WorkflowBase.Report.CertificateReport;
-using PRIRONOR.Calralio.WorkflowBase.Workflow;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow.Maintenance;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Coulometric.Checklist.Cleaning.GeneratorElectrode;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.FunctionalTest.DefineModules.Data;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.Checklist.Cleaning.Burette;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.Checklist.Cleaning.DDrive;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.Checklist.Cleaning.DPump;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.Checklist.Cleaning.DSens;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.Checklist.Cleaning.MainDevice;
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data;
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.ModuleManager;
+using PRIRONOR.Lars3.Balance.Properties;
+using PRIRONOR.Lars3.Workflow;
+using PRIRONOR.Lars3.WorkflowBase.Report.CertificateReport;
+using PRIRONOR.Lars3.WorkflowBase.Workflow;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 
-namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.Workflow.Maintenance.Workflows
+namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.Workflows
 {
     /// <summary>
     /// Builds the cleaning chapter of the maintenance procedure in three ways: a fixed list of
@@ -132,7 +132,7 @@ namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.Workflow.Maintenance.Workflow
             {
                 cleaningChapter.AddItem(GetWorkflowItem(typeof(DPumpWorkflowCleaningActivity), cleaningChapter));
             }
-            if ((await _moduleManager.GetModuleNamesAndSerialNumbersAsync(ModuleType.GeneratorElectrodeModuleC, cancellationToken)).Any())
+            if ((await _moduleManager.GetModuleNamesAndSerialNumbersAsync(ModuleType.GeneratorElectrode, cancellationToken)).Any())
             {
                 cleaningChapter.AddItem(GetWorkflowItem(typeof(GeneratorElectrodeCleaningActivity), cleaningChapter));
             }

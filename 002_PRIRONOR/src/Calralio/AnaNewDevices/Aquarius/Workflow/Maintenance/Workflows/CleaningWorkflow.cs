@@ -1,14 +1,14 @@
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Workflow;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Workflow.Maintenance;
-using PRIRONOR.Calralio.AnaNewDevices.CommonBaseClasses.Data;
-using PRIRONOR.Calralio.AnaNewDevices.CommonBaseClasses.ModuleManager;
-using PRIRONOR.Calralio.Balance.Properties;
-using PRIRONOR.Calralio.Workflow;
-using PRIRONOR.Calralio.WorkflowBase.Report.CertificateReport;
-using PRIRONOR.Calralio.WorkflowBase.Workflow;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow.Maintenance;
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data;
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.ModuleManager;
+using PRIRONOR.Lars3.Balance.Properties;
+using PRIRONOR.Lars3.Workflow;
+using PRIRONOR.Lars3.WorkflowBase.Report.CertificateReport;
+using PRIRONOR.Lars3.WorkflowBase.Workflow;
 using System.Collections.Generic;
 
-namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.Workflow.Maintenance.Workflows
+namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.Workflows
 {
     /// <summary>
     /// Maintenance workflow that holds a single cleaning chapter.

@@ -1,10 +1,10 @@
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Workflow;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Workflow.Maintenance;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.Workflow.Maintenance.CreateReport;
-using PRIRONOR.Calralio.Workflow;
-using PRIRONOR.Calralio.WorkflowBase.Report.CertificateReport;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.CreateReport;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow.Maintenance;
+using PRIRONOR.Lars3.Workflow;
+using PRIRONOR.Lars3.WorkflowBase.Report.CertificateReport;
 
-namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.Workflow.Maintenance.Workflows
+namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.Workflows
 {
     /// <summary>
     /// Supplies the closing chapter, which holds only the step that creates the final report.

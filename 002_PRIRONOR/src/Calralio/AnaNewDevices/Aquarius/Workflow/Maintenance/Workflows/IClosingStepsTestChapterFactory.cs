@@ -1,13 +1,12 @@
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Workflow;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Workflow.Maintenance;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow.Maintenance;
 
-namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.Workflow.Maintenance.Workflows
+namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.Workflows
 {
     /// <summary>
-    /// Marker interface for this closing factory; it is internal, so it can only be used inside
-    /// this assembly.
+    /// Marker interface for this closing factory.
     /// </summary>
-    internal interface IClosingStepsTestChapterFactory : IClosingStepsBaseTestChapterFactory
+    public interface IClosingStepsTestChapterFactory : IClosingStepsBaseTestChapterFactory
     {
     }
 }

@@ -6,7 +6,6 @@ using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Data.ServiceTools.FunctionalTestTool
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.FunctionalTest.DefineModules.Data;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.DeviceCommunication;
-using PRIRONOR.Lars3.Prism.Helpers;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Adjustment.DDrive.PistonForceV2
 {

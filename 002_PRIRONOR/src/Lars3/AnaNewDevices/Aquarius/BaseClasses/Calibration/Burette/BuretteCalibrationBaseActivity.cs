@@ -148,7 +148,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Calibration.Burette
 		/// </summary>
 		protected override async Task OnInitializeAsync(CancellationToken cancellationToken)
 		{
-			if (_core.CoreState != CoreState.Online)
+			if (_core.CoreState != CoreState.Connected)
 			{
 				throw new ConnectionRequiredException();
 			}
@@ -442,7 +442,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Calibration.Burette
 				var path = Path.Combine(_resultPath, resultFiles[buretteList.TenPercentTestType]);
 				// The formatted table is always built as the plain 10% burette test, even for a
 				// reference burette, so the summary block reads the same for both kinds.
-				var record = CustomerReportXmlGenerators.AquariusTableHelper.GetCalibrateBuretteFormattedResult(AquariusTest.CalibrateBurette10Percent, path, _core.Context.DsmDevice.SerialNumber, _balanceData, _buretteData);
+				var record = PRIRONOR.Lars3.AnaNewDevices.Aquarius.CustomerReportXmlGenerators.AquariusTableHelper.GetCalibrateBuretteFormattedResult(AquariusTest.CalibrateBurette10Percent, path, _core.Context.DsmDevice.SerialNumber, _balanceData, _buretteData);
 
 				using (var package = new ExcelPackage())
 				{

@@ -1,5 +1,5 @@
-using System.Diagnostics.CodeAnalysis;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.ModifyModuleData.Workflow;
+using System.Diagnostics.CodeAnalysis;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Properties;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.ModuleCounters

@@ -7,7 +7,6 @@ using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.DeviceProperties;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Properties;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.DeviceCommunication;
-using PRIRONOR.Lars3.Balance.Exceptions;
 using PRIRONOR.Lars3.DSM.Arm.V1;
 using PRIRONOR.Lars3.Record;
 
@@ -105,7 +104,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.SerialNumber
             {
                 var serialNumberProperty = GetSerialNumberProperty(PropertyName, string.Empty, string.Empty);
                 this.SingleStringProperty = new SingleStringProperty(serialNumberProperty);
-                Result = ExecutorResult.FinishedWithError;
+                Result = ExecutorResult.Failed;
                 State = ModifyDataState.Error;
             }
         }

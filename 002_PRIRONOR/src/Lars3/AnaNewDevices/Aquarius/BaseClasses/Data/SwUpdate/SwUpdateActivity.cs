@@ -3,7 +3,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Activity;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Executor;
-using PRIRONOR.Lars3.Balance.Exceptions;
 using PRIRONOR.Lars3.Logging;
 using PRIRONOR.Lars3.Properties;
 
@@ -84,8 +83,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.SwUpdate
                 throw new ConnectionRequiredException();
             }
 
-            // The device can ask to continue on its own; AwaitingProceed then advances the flow
-            // just as a click would.
+            // When the device comes back after the update (core Connected again), the flow
+            // advances just as a click would.
             _core.CoreStateChanged += CoreOnCoreStateChanged;
 
             await base.OnInitializeAsync(cancellationToken);
@@ -93,7 +92,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.SwUpdate
 
         private void CoreOnCoreStateChanged(object sender, EventArgs e)
         {
-            if(_core.CoreState == CoreState.AwaitingProceed)
+            if(_core.CoreState == CoreState.Connected)
             {
                 Proceed();
             }
@@ -136,7 +135,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.SwUpdate
                     State = LoadSoftwareState.ReadyToFinish;
                     break;
                 case LoadSoftwareState.ReadyToFinish:
-                    Result = ExecutorResult.FinishedOk;
+                    Result = ExecutorResult.Passed;
                     RaiseCompleted();
                     break;
                 case LoadSoftwareState.FileLoadedToDevice:

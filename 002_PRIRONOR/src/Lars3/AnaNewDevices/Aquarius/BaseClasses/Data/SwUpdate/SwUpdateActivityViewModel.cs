@@ -234,7 +234,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.SwUpdate
             // back to file selection.
             try
             {
-                OkWrongFileTypeConfirmationRequest.Raise(new OkDialog
+                OkWrongFileTypeConfirmationRequest.Raise(new Confirmation(Confirmation.ConfirmationMode.Notify)
                 {
                     Title = Balance.Properties.Text.LoadCellData,
                     Content = Balance.Properties.Text.TheSelectedFileDoesNotMatch

@@ -55,9 +55,12 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.HomeActivity.Data
 			foreach (IStatusAndStatisticsCounters counters in Counters)
 			{
 				// Every counter group is queried as a titrator module, whatever group it is.
-				ObservableCollection<IDevicePropertiesList> moduleCounters = await InitializeCounters(ModuleType.Titrator, counters.NameTextId, counters.DeviceProperties, cancellationToken);
+				ObservableCollection<IDevicePropertiesList> moduleCounters = await InitializeCounters(ModuleType.Terminal, counters.NameTextId, counters.DeviceProperties, cancellationToken);
 				await UpdateCounterValues(moduleCounters, cancellationToken);
-				CountersList.AddRange(moduleCounters);
+				foreach (IDevicePropertiesList moduleCounter in moduleCounters)
+				{
+					CountersList.Add(moduleCounter);
+				}
 			}
 
 			// Raised under the name "Initialize" rather than a property name, so listeners must
@@ -85,7 +88,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.HomeActivity.Data
 				{
 					foreach (IDevicePropertiesList devicePropertiesList2 in devicePropertiesList)
 					{
-						ModifyMultipleData.DevicePropertiesList devicePropertiesList3 = new ModifyMultipleData.DevicePropertiesList(devicePropertiesList2.List, moduleCounter++, module);
+						PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.ModifyMultipleData.DevicePropertiesList devicePropertiesList3 = new PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.ModifyMultipleData.DevicePropertiesList(devicePropertiesList2.List, moduleCounter++, module);
 						devicePropertiesList3.NameKey = nameKey;
 						// With several modules the serial number is appended so the entries can be
 						// told apart; with one module the plain translated name is used.

@@ -4,7 +4,6 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ModuleManager.Connec
     using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.DeviceCommunication;
     using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.ModuleManager;
     using PRIRONOR.Lars3.DSM.Arm.V1;
-    using PRIRONOR.Lars3.Utility.Config;
     using ServiceInterface;
     using System;
     using System.Collections.Generic;
@@ -67,10 +66,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ModuleManager.Connec
         /// </summary>
         public async override Task Initialize(System.Threading.CancellationToken cancellationToken)
         {
-            // Both Connected and Standby count as usable; any other core state throws before the
-            // device is queried.
-            if (_core.CoreState != CoreState.Connected
-                && _core.CoreState != CoreState.Standby)
+            // Only Connected counts as usable (the core has no standby state); any other core state
+            // throws before the device is queried.
+            if (_core.CoreState != CoreState.Connected)
             {
                 throw new ConnectionRequiredException();
             }
@@ -80,8 +78,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ModuleManager.Connec
 
         public async override Task<ICollection<IModuleData>> GetModuleNamesAndSerialNumbersAsync(ModuleType moduleType, System.Threading.CancellationToken cancellationToken)
         {
-            if (_core.CoreState != CoreState.Connected
-                && _core.CoreState != CoreState.Standby)
+            if (_core.CoreState != CoreState.Connected)
             {
                 throw new ConnectionRequiredException();
             }
@@ -106,7 +103,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ModuleManager.Connec
                 case ModuleType.Burette:
                     modulePropertyAddress = AquariusConstants.BuretteNumberPropertyAddress;
                     break;
-                case ModuleType.DSensor:
+                case ModuleType.DSens:
                     modulePropertyAddress = AquariusConstants.DSensNumberPropertyAddress;
                     break;
                 case ModuleType.DPump:
@@ -118,8 +115,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ModuleManager.Connec
                 case ModuleType.Terminal:
                 // These types have no count property on the device and are always reported as
                 // exactly one.
-                case ModuleType.Undefined:
-                case ModuleType.CoulometerBoard:
+                case ModuleType.None:
+                case ModuleType.GeneratorInterface:
                     result = 1;
                     return result;
                 default:
@@ -159,7 +156,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ModuleManager.Connec
                 ModuleType moduleTypeLocal = moduleType;
                 // MicroBurette has no entry of its own in the module info names, so it is matched
                 // under the Burette name.
-                if (moduleTypeLocal == ModuleType.MicroBurette)
+                if (moduleTypeLocal == ModuleType.Burette)
                 {
                     moduleTypeLocal = ModuleType.Burette;
                 }
@@ -179,7 +176,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ModuleManager.Connec
                 }
 
                 // Burette volume if necessary
-                if (moduleType == ModuleType.MicroBurette || moduleType == ModuleType.Burette)
+                if (moduleType == ModuleType.Burette || moduleType == ModuleType.Burette)
                 {
                     int burVolume = (int)await _deviceCommunication.GetProperty(cancellationToken, AquariusConstants.GetBuretteVolumePropertyAddress(moduleNumber));
 
@@ -203,7 +200,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ModuleManager.Connec
                 case "Instrument":
                     return ModuleType.Terminal;
                 case "Terminal":
-                    return ModuleType.Undefined;
+                    return ModuleType.None;
                 case "dDrive":
                     return ModuleType.DDrive;
                 case "Burette":
@@ -211,13 +208,13 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ModuleManager.Connec
                 case "Pump":
                     return ModuleType.DPump;
                 case "Sensor":
-                    return ModuleType.DSensor;
+                    return ModuleType.DSens;
                 case "Generator Electrode":
                     return ModuleType.GeneratorElectrode;
                 case "Coulometer Board":
-                    return ModuleType.CoulometerBoard;
+                    return ModuleType.GeneratorInterface;
                 default:
-                    return ModuleType.Not_Available;
+                    return ModuleType.None;
             }
         }
 
@@ -227,7 +224,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ModuleManager.Connec
 
             try
             {
-                if (moduleType == ModuleType.Burette || moduleType == ModuleType.MicroBurette)
+                if (moduleType == ModuleType.Burette || moduleType == ModuleType.Burette)
                 {
                     // Burettes report no software version of their own, so a fixed NA text is
                     // shown.
@@ -258,7 +255,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ModuleManager.Connec
                 case ModuleType.Burette:
                     modulePropertyAddress = AquariusConstants.GetBuretteSerialNumberPropertyAddress(moduleNumber);
                     break;
-                case ModuleType.DSensor:
+                case ModuleType.DSens:
                     modulePropertyAddress = AquariusConstants.GetDSensorSerialNumberPropertyAddress(moduleNumber);
                     break;
                 case ModuleType.DPump:
@@ -267,7 +264,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ModuleManager.Connec
                 case ModuleType.GeneratorElectrode:
                     modulePropertyAddress = AquariusConstants.GetGeneratorElectrodeSerialNumberPropertyAddress(moduleNumber);
                     break;
-                case ModuleType.CoulometerBoard:
+                case ModuleType.GeneratorInterface:
                     modulePropertyAddress = AquariusConstants.GetGeneratorInterfaceSerialNumberPropertyAddress(moduleNumber);
                     break;
                 // The Terminal serial number is the main device's, so moduleNumber is ignored for

@@ -12,6 +12,7 @@ using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.FunctionalTest.DefineModule
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.DeviceCommunication;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.ModuleManager;
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.PdkDb;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.PdkDb.Data;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.PdkDb.Data.Aquarius;
 using PRIRONOR.Lars3.Record;

@@ -1,8 +1,8 @@
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Test.ChecklistOnly;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Activity.MultipleChecklist;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data;
-using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Test.ChecklistOnly;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Checklist.MultipleChecklist;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.DeviceCommunication;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Properties;

@@ -5,7 +5,6 @@ using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ModuleManager.Connected;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.DeviceCommunication;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.PdkDb.Data;
-using PRIRONOR.Lars3.AnaNewDevices.Test.CommonBaseClasses.TerminalV2;
 using PRIRONOR.Lars3.Record;
 using PRIRONOR.Lars3.DSM.Arm.V1;
 

@@ -115,7 +115,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow.ClosingStep
                     {
                         // Disconnect only when the core is online; disconnect failures are
                         // swallowed so the technician can still finish.
-                        if (this._core.CoreState == PRIRONOR.Lars3.CoreType.CoreState.Online)
+                        if (this._core.CoreState == PRIRONOR.Lars3.CoreState.Connected)
                         {
                             await this._deviceCommunication.DisconnectAsync(this.CancellationTokenSource.Token);
                         }
@@ -129,7 +129,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow.ClosingStep
                 // Second press: marks success and completes; presses in any other state do
                 // nothing.
                 case ClosingStepsActivityState.Started:
-                    this.Result = ExecutorResult.Sucess;
+                    this.Result = ExecutorResult.Passed;
 
                     this.RaiseCompleted();
                     break;

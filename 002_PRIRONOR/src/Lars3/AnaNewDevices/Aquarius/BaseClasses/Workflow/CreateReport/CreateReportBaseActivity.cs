@@ -47,7 +47,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow.CreateRepor
             // With no child in the section, NextServiceDate keeps its previous value.
             if (serviceDueDate.getNoOfChildren() > 0)
             {
-                this.Settings.NextServiceDate = serviceDueDate.getChild(childIndex: 0).getValue();
+                this.Settings.NextServiceDate = serviceDueDate.getChild(0).getValue();
             }
         }
     }

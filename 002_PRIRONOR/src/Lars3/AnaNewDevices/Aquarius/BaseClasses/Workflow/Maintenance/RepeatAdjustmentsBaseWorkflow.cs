@@ -3,7 +3,6 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
-using CommonExtensions;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.CustomerReportFileHandler;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.CustomerReportXmlGenerators;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Properties;
@@ -192,7 +191,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow.Maintenance
         {
             // With isInternal true, no Completed handlers are attached. Only the public overloads,
             // which pass false, wire items to TestCompleted.
-            var chapter = _adjustmentsChapterFactory.CreateTestChapter();
+            var chapter = _adjustmentsChapterFactory.CreateTestChapter(TestChapterType.Full);
             foreach (var item in chapter.Items)
             {
                 if (isInternal == false)
@@ -225,7 +224,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow.Maintenance
         /// </summary>
         private Chapter CreateFunctionalTestsAfterAdjustmentsChapter(bool isInternal)
         {
-            var chapter = _testChapterFactory.CreateTestChapter();
+            var chapter = _testChapterFactory.CreateTestChapter(TestChapterType.Full);
             foreach (var item in chapter.Items)
             {
                 if (isInternal == false)
@@ -250,7 +249,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow.Maintenance
         /// </summary>
         private Chapter CreateSpecialDefineNextStepsChapter(bool isInternal)
         {
-            var chapter = _nextStepsChapterFactory.CreateTestChapter();
+            var chapter = _nextStepsChapterFactory.CreateTestChapter(TestChapterType.Full);
             foreach (var item in chapter.Items)
             {
                 if (isInternal == false)
@@ -298,7 +297,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow.Maintenance
                 if (item.Name == AquariusText.PistonHomePositionTitle || item.Name == AquariusText.SpindleCompensationTitle ||
                     item.Name == AquariusText.PistonForceAdjustmentTitle || item.Name == AquariusText.GeneratorInterfaceTitle)
                 {
-                    if (item.Result == ExecutorResult.Done || item.Result == ExecutorResult.DoneAndApproved)
+                    if (item.Result == ExecutorResult.Passed)
                     {
                         if (lastActualChapter.Name == AquariusText.FunctionalTestsAfterAdjustmentsWorkflowTitle)
                         {
@@ -336,9 +335,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow.Maintenance
                     }
                 }
 
-                else if (item.Name == WorkflowBaseText.DefineNextStepsTitle && item.Result == ExecutorResult.Done &&
+                else if (item.Name == WorkflowBaseText.DefineNextStepsTitle && item.Result == ExecutorResult.Passed &&
                          new AquariusMaintenanceReport(_customerReportFileHandler.GetActCustomerReport(), "")
-                             .GetLastWorkflowControl() == TypeOfWorkflowControl.GotOffMachine)
+                             .GetLastWorkflowControl() == TypeOfWorkflowControl.Repeat)
                 {
                     // Closing every earlier chapter before the new round starts keeps only the new
                     // chapters open for work.

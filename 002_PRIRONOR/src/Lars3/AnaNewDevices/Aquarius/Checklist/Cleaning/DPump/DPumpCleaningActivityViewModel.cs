@@ -2,7 +2,6 @@ using System.Runtime.CompilerServices;
 using System.Windows;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ModuleChecklist;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Properties;
-using PRIRONOR.Lars3.Avicenna.Canvas.ServiceInterface;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Checklist.Cleaning.DPump
 {

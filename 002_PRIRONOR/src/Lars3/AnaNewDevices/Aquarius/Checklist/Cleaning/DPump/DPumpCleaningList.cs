@@ -1,6 +1,5 @@
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ModuleChecklist;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Properties;
-using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.SingleModule.Maintenance.Report.MaintenanceReport.Data.Modules;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Checklist.Cleaning.DPump
 {

@@ -18,7 +18,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Coulometric.Adjustment.Generator
     public class GeneratorInterfaceAdjustmentActivity : ChecklistTestBaseActivity
     {
         public override string ActivityNameTextId { get { return "Aquarius:GeneratorInterfaceTitle"; } }
-        protected override ModuleType ModuleType { get { return ModuleType.InterfaceModule; } }
+        protected override ModuleType ModuleType { get { return ModuleType.GeneratorInterface; } }
         protected override AquariusTest TestType { get { return AquariusTest.GeneratorInterfaceAdjustment; } }
 
         /// <summary>

@@ -1,5 +1,4 @@
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ChecklistTest;
-using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Coulometric.Calibration.AnodeCompartment;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Properties;
 using PRIRONOR.Lars3.Style.Controls;
 

@@ -1,6 +1,5 @@
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ChecklistTest;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data;
-using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Coulometric.Calibration.AnodeCompartment;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Properties;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Coulometric.Adjustment.GeneratorInterface

@@ -58,7 +58,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Coulometric.Calibration.Generato
 
         #region Protected members
 
-        protected override ModuleType ModuleType { get { return ModuleType.InterfaceModule; } }
+        protected override ModuleType ModuleType { get { return ModuleType.GeneratorInterface; } }
 
         protected override AquariusTest TestType { get { return AquariusTest.GeneratorInterfaceCalibration; } }
 

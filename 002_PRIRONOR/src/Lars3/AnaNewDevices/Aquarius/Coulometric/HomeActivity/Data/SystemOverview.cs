@@ -17,10 +17,10 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Coulometric.HomeActivity.Data
         /// </summary>
         protected override List<ModuleType> ModuleTypesToShow => new List<ModuleType>
         {
-            ModuleType.InfluentPump,
+            ModuleType.DPump,
             ModuleType.GeneratorElectrode,
-            ModuleType.MultiPortPump,
-            ModuleType.CoulometerBoard
+            ModuleType.DSens,
+            ModuleType.GeneratorInterface
         };
         /// <summary>
         /// Connected modules use the same filter, so both views list the same module types.

@@ -5,9 +5,7 @@ using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.Counters;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.DeviceProperties;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.ModifyMultipleData;
-using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Data.ModifyMultipleData.SetMultipleProperties;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Properties;
-using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data.ActivitySpecials;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Data.DSensor.SetCounters
 {

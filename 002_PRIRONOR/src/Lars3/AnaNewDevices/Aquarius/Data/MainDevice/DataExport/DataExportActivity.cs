@@ -156,7 +156,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Data.MainDevice.DataExport
 
         public void Finish()
         {
-            Result = ExecutorResult.successful;
+            Result = ExecutorResult.Passed;
             RaiseCompleted();
         }
         
@@ -295,13 +295,13 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Data.MainDevice.DataExport
                     {
                         // Unlisted module types leave counterType empty, so their header row has
                         // an empty key.
-                        case ModuleType.ldiFiberFlow:
+                        case ModuleType.DDrive:
                             counterType = "Aquarius:CountersDDrive";
                             break;
-                        case ModuleType.ldiFiberBuret:
+                        case ModuleType.Burette:
                             counterType = "Aquarius:CountersBurette";
                             break;
-                        case ModuleType.ldiFiberDsens:
+                        case ModuleType.DSens:
                             counterType = "Aquarius:CountersDSens";
                             break;
                     }

@@ -1,3 +1,4 @@
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Data.MainDevice.MainboardExchange.Data;
 using System;
 using System.Threading;
 using System.Threading.Tasks;

@@ -186,11 +186,13 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.Maintenance
             // A repeat choice in define-next-steps, or a finishable repeat-adjustments workflow,
             // is a point where the report may be paused; it is paused only when the saved workflow
             // control asks whether to continue.
-            if (defineNextStepsWorkflow != null && ((IWorkflow)defineNextStepsWorkflow).Chapters.First().Result == ExecutorResult.Repeat ||
+            // The repeat choice is the workflow control that define-next-steps wrote to the report
+            // (the framework's results have no "repeat").
+            if (defineNextStepsWorkflow != null && GetLastWorkflowControl(CustomerReportFileHandler.GetActCustomerReport()) == TypeOfWorkflowControl.Repeat ||
                 repeatAdjustmentsWorkflow != null && ((IWorkflow)repeatAdjustmentsWorkflow).CanFinish)
             {
                 if (GetWorkflowControl(CustomerReportFileHandler.GetActCustomerReport()) ==
-                    TypeOfWorkflowControl.AskContinue)
+                    TypeOfWorkflowControl.Suspend)
                 {
                     // Setting IsSuspended here stops the next workflows from being opened further
                     // down.

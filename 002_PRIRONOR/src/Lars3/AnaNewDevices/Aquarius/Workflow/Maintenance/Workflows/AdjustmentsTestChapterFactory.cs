@@ -105,7 +105,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.Workflows
             }
 
             if ((await _moduleManager
-                .GetModuleNamesAndSerialNumbersAsync(ModuleType.DDriveAquarius, cancellationToken)).Any())
+                .GetModuleNamesAndSerialNumbersAsync(ModuleType.DDrive, cancellationToken)).Any())
             {
                 if (finishedResults.TryGetValue("DDrive Adj",
                     out ExecutorResult executorResult))
@@ -145,7 +145,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.Workflows
             }
 
             if ((await _moduleManager
-                .GetModuleNamesAndSerialNumbersAsync(ModuleType.GeneratorElectrodeInterface, cancellationToken))
+                .GetModuleNamesAndSerialNumbersAsync(ModuleType.GeneratorInterface, cancellationToken))
                 .Any())
             {
                 if (finishedResults.TryGetValue("GeneratorElectrode Adj",
@@ -179,7 +179,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.Workflows
             }
 
             if ((await _moduleManager
-                .GetModuleNamesAndSerialNumbersAsync(ModuleType.DDriveAquarius, cancellationToken)).Any())
+                .GetModuleNamesAndSerialNumbersAsync(ModuleType.DDrive, cancellationToken)).Any())
             {
                 chapter.AddItem(GetWorkflowItem(typeof(DDriveAdjustmentActivity), chapter));
                 chapter.AddItem(GetWorkflowItem(GetSpindleCompensationAdjustmentType(firmwareIsV2AndAbove), chapter));
@@ -187,7 +187,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.Workflows
             }
 
             if ((await _moduleManager
-                .GetModuleNamesAndSerialNumbersAsync(ModuleType.GeneratorElectrodeInterface, cancellationToken))
+                .GetModuleNamesAndSerialNumbersAsync(ModuleType.GeneratorInterface, cancellationToken))
                 .Any())
             {
                 chapter.AddItem(GetWorkflowItem(typeof(GeneratorInterfaceAdjustmentActivity), chapter));

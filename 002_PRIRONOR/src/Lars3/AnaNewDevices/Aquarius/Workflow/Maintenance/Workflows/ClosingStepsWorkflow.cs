@@ -58,12 +58,12 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.Workflows
             // finished or item-less chapter before the visible list is cleared.
             if (InactiveChapters.Count == 1)
             {
-                var lastChapterFinished = Chapters.Any(chapter => chapter.MandatoryItems.Count > 0 && (chapter.Result == ExecutorResult.Passed || chapter.Result == ExecutorResult.Skipped));
+                var lastChapterFinished = Chapters.Any(chapter => chapter.MandatoryItems.Count > 0 && (chapter.Result == ExecutorResult.Passed || chapter.Result == ExecutorResult.NotAvailable));
                 if (lastChapterFinished)
                 {
                     foreach (var chapter in Chapters)
                     {
-                        if (chapter.MandatoryItems.Count < 1 || chapter.Result == ExecutorResult.Passed || chapter.Result == ExecutorResult.Skipped)
+                        if (chapter.MandatoryItems.Count < 1 || chapter.Result == ExecutorResult.Passed || chapter.Result == ExecutorResult.NotAvailable)
                         {
                             chapter.IsOpen = false;
                         }

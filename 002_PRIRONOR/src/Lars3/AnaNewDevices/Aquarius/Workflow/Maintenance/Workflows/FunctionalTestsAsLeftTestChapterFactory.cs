@@ -5,7 +5,6 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.Workflows
     using System.Linq;
     using System.Threading;
     using System.Threading.Tasks;
-    using AnaNewDevices.Workflow.Workflow;
     using BaseClasses.Workflow;
     using CommonBaseClasses.Data;
     using Lars3.Workflow;

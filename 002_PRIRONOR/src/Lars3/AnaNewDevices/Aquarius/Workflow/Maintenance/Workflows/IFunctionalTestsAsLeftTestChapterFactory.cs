@@ -10,7 +10,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.Workflows
     /// <summary>
     /// Builds the as-left test chapter from the defined modules, after maintenance.
     /// </summary>
-    public interface IFunctionalTestsAsLeftTestChapterFactory : IAquariusBaseTestChapterFactory
+    public interface IFunctionalTestsAsLeftTestChapterFactory : IDefinableModulesTestChapterFactory
     {
         /// <summary>
         /// Reads the defined modules first; cancellation stops the read.

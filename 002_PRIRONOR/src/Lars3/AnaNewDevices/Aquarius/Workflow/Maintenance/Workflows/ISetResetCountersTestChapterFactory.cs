@@ -1,6 +1,4 @@
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow;
-using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.Data;
-using PRIRONOR.Lars3.AnaNewDevices.ServiceLayer.Port.ServiceInterface.Data.Constants;
 using PRIRONOR.Lars3.WorkflowBase.Report.CertificateReport;
 using PRIRONOR.Lars3.WorkflowBase.Workflow;
 using System.Threading.Tasks;

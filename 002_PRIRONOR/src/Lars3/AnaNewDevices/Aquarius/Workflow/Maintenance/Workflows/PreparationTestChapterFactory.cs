@@ -1,7 +1,7 @@
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.Preparation;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Data.MainDevice.DataExport;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Properties;
-using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.Preparation;
 using PRIRONOR.Lars3.Workflow;
 using System.Collections.Generic;
 
@@ -43,8 +43,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.Workflows
                 Name = AquariusText.PreparationTitle
             };
 
-            chapter.AddItem(GetWorkflowItem(typeof(PreparationActivity), chapter, true, ExecutorResult.Success));
-            chapter.AddItem(GetWorkflowItem(typeof(DataExportActivity), chapter, true, ExecutorResult.Success));
+            chapter.AddItem(GetWorkflowItem(typeof(PreparationActivity), chapter, true, ExecutorResult.Passed));
+            chapter.AddItem(GetWorkflowItem(typeof(DataExportActivity), chapter, true, ExecutorResult.Passed));
 
             return chapter;
         }

@@ -59,7 +59,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.Workflows
 
             // A step is added only when at least one module of its type is defined; an empty
             // result leaves that step out, so the chapter can end up with no items.
-            if ((await _moduleManager.GetModuleNamesAndSerialNumbersAsync(ModuleType.DrivingSyringe, cancellationToken))
+            if ((await _moduleManager.GetModuleNamesAndSerialNumbersAsync(ModuleType.DDrive, cancellationToken))
                 .Any())
             {
                 maintenanceChapter.AddItem(GetWorkflowItem(typeof(SetCounters.DDrive.WorkflowSetCountersActivity), maintenanceChapter));
@@ -72,7 +72,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.Workflows
                 maintenanceChapter.AddItem(GetWorkflowItem(typeof(SetCounters.Burette.WorkflowSetCountersActivity), maintenanceChapter));
             }
 
-            if ((await _moduleManager.GetModuleNamesAndSerialNumbersAsync(ModuleType.DispensePump, cancellationToken))
+            if ((await _moduleManager.GetModuleNamesAndSerialNumbersAsync(ModuleType.DPump, cancellationToken))
                 .Any())
             {
                 maintenanceChapter.AddItem(GetWorkflowItem(typeof(SetCounters.DPump.WorkflowSetCountersActivity), maintenanceChapter));

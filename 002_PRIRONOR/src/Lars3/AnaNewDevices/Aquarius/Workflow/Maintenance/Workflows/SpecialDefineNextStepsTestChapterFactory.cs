@@ -57,7 +57,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.Workflows
             // The finished results are not consulted; the activity is always recorded as Success
             // for the certificate.
             chapter.AddItem(GetWorkflowItem(typeof(SpecialDefineNextStepsActivity), chapter,
-                true, ExecutorResult.Success));
+                true, ExecutorResult.Passed));
 
             return chapter;
         }

@@ -1,8 +1,8 @@
 using System.ComponentModel.DataAnnotations;
 
-using PRIRONOR.Calralio.AnaNewDevices.NineFocus.Properties;
+using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Properties;
 
-namespace PRIRONOR.Calralio.AnaNewDevices.NineFocus.BaseClasses.Executor
+namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses.Executor
 {
     /// <summary>
     /// Lists every test, adjustment, maintenance step, calibration and function test the executor

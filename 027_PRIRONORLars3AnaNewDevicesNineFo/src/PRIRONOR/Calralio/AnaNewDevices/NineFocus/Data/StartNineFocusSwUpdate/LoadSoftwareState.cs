@@ -1,4 +1,4 @@
-namespace PRIRONOR.Calralio.AnaNewDevices.NineFocus.Data.StartNineFocusSwUpdate
+namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Data.StartNineFocusSwUpdate
 {
     /// <summary>
     /// Describes the state of the Load Software process.

@@ -1,4 +1,4 @@
-namespace PRIRONOR.Calralio.AnaNewDevices.NineFocus.Data.StoreResultsOnOff
+namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Data.StoreResultsOnOff
 {
     /// <summary>
     /// Describes the state of the Store Results On/Off process.

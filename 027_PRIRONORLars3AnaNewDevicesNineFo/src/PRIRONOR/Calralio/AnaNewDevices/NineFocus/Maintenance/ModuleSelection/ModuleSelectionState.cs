@@ -1,4 +1,4 @@
-namespace PRIRONOR.Calralio.AnaNewDevices.NineFocus.Maintenance.ModuleSelection
+namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.ModuleSelection
 {
     /// <summary>
     /// Describes the status of the module selection flow.

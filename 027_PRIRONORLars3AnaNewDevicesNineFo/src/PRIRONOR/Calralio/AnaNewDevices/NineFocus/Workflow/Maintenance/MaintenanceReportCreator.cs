@@ -1,16 +1,17 @@
-using PRIRONOR.Calralio.AnaNewDevices.CommonBaseClasses.Data;
-using PRIRONOR.Calralio.AnaNewDevices.NineFocus.Properties;
-using PRIRONOR.Calralio.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers;
-using PRIRONOR.Calralio.CustomerReportFunctions;
-using PRIRONOR.Calralio.CustomerReportFunctions.CustomerReportItems;
-using PRIRONOR.Calralio.CustomerReportFunctions.Interfaces;
-using PRIRONOR.Calralio.CustomerReportGenerators.StdSerializer;
-using PRIRONOR.Calralio.DSM.Arm.V1;
-using PRIRONOR.Calralio.Properties;
-using PRIRONOR.Calralio.WorkflowBase.WorkflowPro.Report;
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data;
+using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Properties;
+using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers;
+using PRIRONOR.Lars3.CustomerReportFunctions;
+using PRIRONOR.Lars3.CustomerReportFunctions.CustomerReportItems;
+using PRIRONOR.Lars3.CustomerReportFunctions.Interfaces;
+using PRIRONOR.Lars3.CustomerReportGenerators.StdSerializer;
+using PRIRONOR.Lars3.DSM.Arm.V1;
+using PRIRONOR.Lars3.Properties;
+using Text = PRIRONOR.Lars3.Properties.Text;
+using PRIRONOR.Lars3.WorkflowBase.WorkflowPro.Report;
 using System.Threading.Tasks;
 
-namespace PRIRONOR.Calralio.AnaNewDevices.NineFocus.Workflow.Maintenance
+namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.Maintenance
 {
     /// <summary>
     /// Maintenance-only report creator. Initialize must be called before AssembleFinalReport,
@@ -132,12 +133,12 @@ namespace PRIRONOR.Calralio.AnaNewDevices.NineFocus.Workflow.Maintenance
             int noOfChildren = sensorInputsSection.getNoOfChildren();
             // The call order fixes the table order: conductivity, oxygen, pH, ORP, then the two
             // interface results.
-            NineFocusReportHelper.AddAllSensorResultTablesToSection(reportType, ModuleType.Conductivity, MainContentItemOfBinData, ref sensorInputsSection);
-            NineFocusReportHelper.AddAllSensorResultTablesToSection(reportType, ModuleType.Oxygen, MainContentItemOfBinData, ref sensorInputsSection);
-            NineFocusReportHelper.AddAllSensorResultTablesToSection(reportType, ModuleType.pH, MainContentItemOfBinData, ref sensorInputsSection);
-            NineFocusReportHelper.AddAllSensorResultTablesToSection(reportType, ModuleType.ORP, MainContentItemOfBinData, ref sensorInputsSection);
-            NineFocusReportHelper.AddAllInterfaceTestResultTablesToReportSection(reportType, ModuleType.TriStimulusAdapter, MainContentItemOfBinData, ref sensorInputsSection);
-            NineFocusReportHelper.AddAllInterfaceTestResultTablesToReportSection(reportType, ModuleType.GlassRefElectrode, MainContentItemOfBinData, ref sensorInputsSection);
+            NineFocusReportHelper.AddAllSensorResultTablesToSection(reportType, ModuleType.AmmCond, MainContentItemOfBinData, ref sensorInputsSection);
+            NineFocusReportHelper.AddAllSensorResultTablesToSection(reportType, ModuleType.SbDesCond, MainContentItemOfBinData, ref sensorInputsSection);
+            NineFocusReportHelper.AddAllSensorResultTablesToSection(reportType, ModuleType.AmmPhRedoxIon, MainContentItemOfBinData, ref sensorInputsSection);
+            NineFocusReportHelper.AddAllSensorResultTablesToSection(reportType, ModuleType.SbDesPhRedox, MainContentItemOfBinData, ref sensorInputsSection);
+            NineFocusReportHelper.AddAllInterfaceTestResultTablesToReportSection(reportType, ModuleType.DoSensorDes, MainContentItemOfBinData, ref sensorInputsSection);
+            NineFocusReportHelper.AddAllInterfaceTestResultTablesToReportSection(reportType, ModuleType.Dmm, MainContentItemOfBinData, ref sensorInputsSection);
 
             if (sensorInputsSection.getNoOfChildren() > noOfChildren)
             {

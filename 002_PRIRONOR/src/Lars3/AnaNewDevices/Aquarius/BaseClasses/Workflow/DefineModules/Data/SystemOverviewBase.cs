@@ -114,7 +114,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow.DefineModul
                 // The main device is not reported by the module manager, so it is built from the
                 // DSM record plus the firmware version read from the instrument, always as one
                 // entry.
-                if (moduleType == ModuleType.MainDevice)
+                if (moduleType == ModuleType.Eva)
                 {
                     string firmwareVersion = (string)await this._deviceCommunication.GetProperty(cancellationToken, AquariusConstants.MainDeviceFirmwareVersionPropertyAddress);
 

@@ -1,14 +1,9 @@
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Properties;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Certification.CertificateReport.CreateCertificate;
-using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Workflow;
 using PRIRONOR.Lars3.CustomerReportFunctions;
-using PRIRONOR.Lars3.CustomerReportFunctions.Activity;
-using PRIRONOR.Lars3.CustomerReportFunctions.Data;
 using PRIRONOR.Lars3.WorkflowBase.Report.CreateCertificate;
-using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Coulometric.CreateReport;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow.CreateReport;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.CustomerReportXmlGenerators;
-using PRIRONOR.Lars3.Style.Utils;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow.Maintenance.CreateReport
 {
@@ -33,8 +28,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow.Maintenance
 
         private void UpdateNextServiceDate()
         {
-            var maintenanceReport = new AquariusMaintenanceReport(_customerReportFileHandler.GetActCustomerReport(),
-                StandardsCacheUtil.Standards);
+            // Only the next service date section is read, so the report needs no device name.
+            var maintenanceReport = new AquariusMaintenanceReport(_customerReportFileHandler.GetActCustomerReport(), string.Empty);
 
             var nextServiceDate = maintenanceReport.GetNextServiceDateSection();
             // When the section has no children, the date stays as it was in the settings and is

@@ -1,7 +1,5 @@
 using System.Windows.Controls;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Properties;
-using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Workflow;
-using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Coulometric.CreateReport;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow.Maintenance.CreateReport
 {

@@ -1,6 +1,4 @@
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Properties;
-using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.MVVM;
-using PRIRONOR.Lars3.CustomerReportFunctions.Data;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow.CreateReport;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow.Maintenance.CreateReport

@@ -57,7 +57,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow.SingleModul
         /// </summary>
         public override bool HasUnsavedData
         {
-            get { return this.SystemOverview.SelectedModuleType != ModuleType.ModuleNone || base.HasUnsavedData; }
+            get { return this.SystemOverview.SelectedModuleType != ModuleType.None || base.HasUnsavedData; }
         }
 
         public SingleModuleDefineModulesBaseActivity(ISingleModuleSystemOverviewBase systemOverview, ICore core, IRecordService recordService)

@@ -43,7 +43,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow.SingleModul
             {
                 switch (this._activity.State)
                 {
-                    case DefineModulesState.Initialized:
+                    case DefineModulesState.Initializing:
                     case DefineModulesState.SelectingModuleType:
                         return true;
 
@@ -84,7 +84,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow.SingleModul
             switch (this._activity.State)
             {
                 case DefineModulesState.SelectingModuleType:
-                    return this.SelectedModuleType != ModuleType.ModuleNone;
+                    return this.SelectedModuleType != ModuleType.None;
 
                 case DefineModulesState.SelectingModules:
 

@@ -18,7 +18,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Coulometric.Checklist.VisualChec
         /// <summary>
         /// Overrides the shown manual text with the PM work instruction.
         /// </summary>
-        public override string ServiceManualText => AquariusText.PmWorkInstruction;
+        public string ServiceManualText => AquariusText.PmWorkInstruction;
 
         public GeneratorElectrodeVisualChecksActivityViewModel(
             GeneratorElectrodeVisualChecksActivity activity, IMediaManager mediaManager) : base(activity, mediaManager)

@@ -1,6 +1,5 @@
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.ModuleCounters;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Properties;
-using PRIRONOR.Lars3.WorkflowBase.Workflow.Maintenance;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.SetCounters.DPump
 {

@@ -1,3 +1,5 @@
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.SingleModule.FunctionalTest.Report.FunctionalTestReport.Data;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.FunctionalTest.Workflows;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -21,8 +23,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.SingleModule.Functional
             new ObservableCollection<IAquariusBaseWorkflow>();
 
         public SingleModuleFunctionalTestsWorkflowCollection(IDefineModulesWorkflow defineModulesWorkflow, 
-            FunctionalTest.Workflows.IPreparationWorkflow preparationWorkflow,
-            IFunctionalTestsWorkflow functionalTestsWorkflow, FunctionalTest.Workflows.IClosingStepsWorkflow closingStepsWorkflow)
+            PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.FunctionalTest.Workflows.IPreparationWorkflow preparationWorkflow,
+            IFunctionalTestsWorkflow functionalTestsWorkflow, PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.FunctionalTest.Workflows.IClosingStepsWorkflow closingStepsWorkflow)
         {
             // All four stages are required, so a missing one fails at construction instead of
             // leaving a gap in the list.

@@ -1,18 +1,18 @@
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Workflow.DefineModules.Data;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.ModuleManager.Connected;
-using PRIRONOR.Calralio.AnaNewDevices.Aquarius.FirmwareChecker;
-using PRIRONOR.Calralio.AnaNewDevices.CommonBaseClasses.DeviceCommunication;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow.DefineModules.Data;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ModuleManager.Connected;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.FirmwareChecker;
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.DeviceCommunication;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using PRIRONOR.Calralio.AnaNewDevices.CommonBaseClasses.Data;
-using PRIRONOR.Calralio.AnaNewDevices.CommonBaseClasses.ModuleManager;
-using PRIRONOR.Calralio.DSM.Arm.V1;
-using PRIRONOR.Calralio.WorkflowBase.Workflow;
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data;
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.ModuleManager;
+using PRIRONOR.Lars3.DSM.Arm.V1;
+using PRIRONOR.Lars3.WorkflowBase.Workflow;
 
-namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Workflow.SingleModule.DefineModules.Data
+namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow.SingleModule.DefineModules.Data
 {
   /// <summary>
   /// Overview for testing one module at a time: the module chosen in SelectedModuleType is shown
@@ -68,12 +68,12 @@ namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Workflow.SingleMo
     {
       get { return new List<ModuleType>()
                    {
-                      ModuleType.EcSensor1,
-                      ModuleType.IndustrialSensor,
-                      ModuleType.IsfetSensor,
-                      ModuleType.Iepe,
+                      ModuleType.DSens,
+                      ModuleType.Burette,
+                      ModuleType.DPump,
+                      ModuleType.Terminal,
                       ModuleType.DDrive,
-                      ModuleType.FlowPath
+                      ModuleType.GeneratorElectrode
                    };}
     }
 
@@ -86,7 +86,7 @@ namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Workflow.SingleMo
 
 
     #region Construction
-    public SingleModuleSystemOverviewBase(ISingleModuleFunctionalTestModuleBaseList moduleList, ICore core, PRIRONOR.Calralio.DSM.Arm.V1.IArmService armService, IConnectedModuleManager moduleManager, IDeviceCommunication deviceCommunication, IFirmwareChecker firmwareChecker)
+    public SingleModuleSystemOverviewBase(ISingleModuleFunctionalTestModuleBaseList moduleList, ICore core, PRIRONOR.Lars3.DSM.Arm.V1.IArmService armService, IConnectedModuleManager moduleManager, IDeviceCommunication deviceCommunication, IFirmwareChecker firmwareChecker)
       : base(core, armService, moduleManager, deviceCommunication)
     {
       if (firmwareChecker == null) throw new ArgumentNullException("firmwareChecker");
@@ -129,7 +129,7 @@ namespace PRIRONOR.Calralio.AnaNewDevices.Aquarius.BaseClasses.Workflow.SingleMo
       {
         // Below firmware V2, picking the industrial sensor also keeps the DDrive list visible.
         // From V2 on, only the selected module's list stays visible.
-        list.IsVisible = list.ModuleType == selectedModuleType || (!_firmwareIsV2AndAbove && selectedModuleType == ModuleType.IndustrialSensor && list.ModuleType == ModuleType.DDrive);
+        list.IsVisible = list.ModuleType == selectedModuleType || (!_firmwareIsV2AndAbove && selectedModuleType == ModuleType.Burette && list.ModuleType == ModuleType.DDrive);
       }
     }
   }

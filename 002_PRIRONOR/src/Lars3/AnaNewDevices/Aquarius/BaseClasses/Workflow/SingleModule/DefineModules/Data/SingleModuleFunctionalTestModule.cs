@@ -24,12 +24,12 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow.SingleModul
                 // These types are mandatory in every single-module test regardless of the type
                 // chosen.
                 return
-                    this.ModuleType == ModuleType.MainDevice ||
-                    this.ModuleType == ModuleType.IRTransmission ||
-                    this.ModuleType == ModuleType.DrivingUnit ||
-                    this.ModuleType == ModuleType.Detector ||
-                    this.ModuleType == ModuleType.KF912ControlUnit ||
-                    this.ModuleType == ModuleType.IRControlUnit;
+                    this.ModuleType == ModuleType.Eva ||
+                    this.ModuleType == ModuleType.Eva ||
+                    this.ModuleType == ModuleType.Eva ||
+                    this.ModuleType == ModuleType.Eva ||
+                    this.ModuleType == ModuleType.Eva ||
+                    this.ModuleType == ModuleType.Eva;
             }
         }
 
@@ -39,7 +39,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow.SingleModul
             {
                 // The main device is enabled only when connected; every other type is always
                 // enabled.
-                return this.ModuleType != ModuleType.MainDevice || this.IsConnected;
+                return this.ModuleType != ModuleType.Eva || this.IsConnected;
             }
         }
 

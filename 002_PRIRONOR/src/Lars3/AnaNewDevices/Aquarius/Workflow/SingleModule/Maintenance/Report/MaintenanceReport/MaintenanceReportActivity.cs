@@ -9,20 +9,14 @@ using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.DeviceCommunication;
 using PRIRONOR.Lars3.Workflow;
 using PRIRONOR.Lars3.Activity;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.SingleModule.Maintenance.Report.MaintenanceReport.Data;
-using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.SingleModule.Maintenance.Report.MaintenanceReport.Data.Inlets;
-using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.SingleModule.Maintenance.Report.MaintenanceReport.Data.Modules;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data;
-using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data.DataStructures;
 using PRIRONOR.Lars3.CustomerReportFunctions.Interfaces;
-using PRIRONOR.Lars3.Data.DataAccessLayer.Settings;
 using PRIRONOR.Lars3.DSM;
 using PRIRONOR.Lars3.DSM.Arm.V1;
 using PRIRONOR.Lars3.Record;
-using PRIRONOR.Lars3.SerialCommunication.CommandHandler;
 using PRIRONOR.Lars3.WorkflowBase;
 using PRIRONOR.Lars3.WorkflowBase.CustomerReportXmlGenerators.CertificateReport;
 using PRIRONOR.Lars3.WorkflowBase.Report;
-using PRIRONOR.SingleWire.CommandHelperClasses.CommandResults.Parsing;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.SingleModule.Maintenance.Report.MaintenanceReport
 {

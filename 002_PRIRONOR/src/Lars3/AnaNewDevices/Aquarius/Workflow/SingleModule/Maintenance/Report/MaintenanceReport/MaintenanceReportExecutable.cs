@@ -1,3 +1,4 @@
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow.Maintenance;
 using System;
 using System.Collections.ObjectModel;
 using System.Runtime.CompilerServices;
@@ -15,17 +16,10 @@ using PRIRONOR.Lars3.Activity;
 using PRIRONOR.Lars3.CustomerReportFunctions.Interfaces;
 using PRIRONOR.Lars3.DSM;
 using PRIRONOR.Lars3.DSM.Arm.V1;
-using PRIRONOR.Lars3.MediaDocumentation;
 using PRIRONOR.Lars3.Record;
-using PRIRONOR.Lars3.SerialCommunication.CommandHandler;
 using PRIRONOR.Lars3.Workflow;
 using PRIRONOR.Lars3.WorkflowBase;
 using PRIRONOR.Lars3.WorkflowBase.CustomerReportXmlGenerators.CertificateReport;
-using PRIRONOR.Lars3.DSM.Interchange;
-using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.SingleModule.Maintenance.Report.MaintenanceReport.Data.Inlets;
-using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.SingleModule.Maintenance.Report.MaintenanceReport.Data.Modules;
-using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data.DataStructures;
-using PRIRONOR.Lars3.Data.DataAccessLayer.Settings;
 using PRIRONOR.Lars3.WorkflowBase.Report;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.SingleModule.Maintenance.Report.MaintenanceReport

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow;
-using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow.Data;
-using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow.Interfaces;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Coulometric.Workflow.Calibration.GeneratorElectrode.GeneratorInterfaceCalibration.Data
 {

@@ -1,10 +1,10 @@
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.SingleModule.FunctionalTest.Report.CreateReport;
 using System;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow.FunctionalTest;
-using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.SingleModule.FunctionalTest.Report.CreateReport;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Coulometric.Test.GeneratorElectrode.SingleModule;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.FirmwareChecker;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Properties;
@@ -85,7 +85,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.SingleModule.Functional
                 isDDriveSelected = true;
             }
 
-            if ((await _moduleManager.GetModuleNamesAndSerialNumbersAsync(ModuleType.DSensor, cancellationToken)).Any())
+            if ((await _moduleManager.GetModuleNamesAndSerialNumbersAsync(ModuleType.DSens, cancellationToken)).Any())
             {
                 // D-Sensor
                 chapter.AddItem(GetWorkflowItem(typeof(DSensorWorkflowTestActivity), chapter));
@@ -93,7 +93,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.SingleModule.Functional
 
             // The burette test is skipped whenever a D-Drive is present, so a system with both
             // gets only the D-Drive test.
-            if ((await _moduleManager.GetModuleNamesAndSerialNumbersAsync(ModuleType.Casino, cancellationToken)).Any()
+            if ((await _moduleManager.GetModuleNamesAndSerialNumbersAsync(ModuleType.Burette, cancellationToken)).Any()
                 && isDDriveSelected == false)
             {
                 // Burette
@@ -106,7 +106,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.SingleModule.Functional
                 chapter.AddItem(GetWorkflowItem(typeof(GeneratorElectrodeTestSingleModuleActivity), chapter));
             }
 
-            if ((await _moduleManager.GetModuleNamesAndSerialNumbersAsync(ModuleType.EVM, cancellationToken)).Any())
+            if ((await _moduleManager.GetModuleNamesAndSerialNumbersAsync(ModuleType.DPump, cancellationToken)).Any())
             {
                 // D-Pump
                 chapter.AddItem(GetWorkflowItem(GetDPumpTestType(firmwareIsV2AndAbove), chapter));

@@ -1,18 +1,25 @@
-using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow.SingleModule.DefineModules.Data;
+using System.Collections.Generic;
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.SingleModule.Maintenance.Report.DefineModules.Data
 {
     /// <summary>
-    /// Model that holds the module list that will be used when AQ is performing the maintenance
+    /// The module types offered in the single-module maintenance of a volumetric titrator, in this order.
     /// </summary>
     public class SingleModuleMaintenanceModuleList : ISingleModuleMaintenanceModuleList
     {
-        /// <summary>
-        /// Model that holds the module list that will be used when AQ is performing the maintenance
-        /// </summary>
-        public SingleModuleMaintenanceModuleList()
+        public IEnumerable<ModuleType> ModuleTypeList
         {
+            get
+            {
+                return new[]
+                {
+                    ModuleType.DDrive,
+                    ModuleType.Burette,
+                    ModuleType.DSens,
+                    ModuleType.DPump
+                };
+            }
         }
-		
     }
 }

@@ -1,13 +1,8 @@
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ModuleManager;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ModuleManager.Connected;
-using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Properties;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow.SingleModule.DefineModules.Data;
-using PRIRONOR.Lars3.AnaNewDevices.Aquarius.ClientHelpers.Workflow;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Data;
-using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Data.Calibration.SystemOverview.TemperatureSensor;
-using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Data.Verification.SystemOverview.TemperatureSensor;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.FirmwareChecker;
-using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Certification.Certificate;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.DeviceCommunication;
 using PRIRONOR.Lars3.DSM.Arm.V1;
 

@@ -11,7 +11,6 @@ using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.Workflows;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data;
 using PRIRONOR.Lars3.Balance.Properties;
 using PRIRONOR.Lars3.Workflow;
-using PRIRONOR.Lars3.Workflow.Chapters;
 
 using System.Linq;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Coulometric.Checklist.Cleaning.GeneratorElectrode;
@@ -23,7 +22,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.SingleModule.Maintenanc
   /// Builds the cleaning chapter in three ways: every cleaning step, only the steps found in a set
   /// of finished results, or only the steps for modules defined through the module manager.
   /// </summary>
-  public class CleaningTestChapterFactory : AquariusBaseTestChapterFactory, ICleaningTestChapterFactory {
+  public class CleaningTestChapterFactory : AquariusBaseTestChapterFactory, ISingleModuleCleaningTestChapterFactory {
     private readonly IFunctionalTestDefinedModuleManager _moduleManager;
 
     public
@@ -129,7 +128,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.SingleModule.Maintenanc
 
       // Any() means one or more modules of this type with a name and serial number; none means the
       // step is left out.
-      if ( ( await _moduleManager.GetModuleNamesAndSerialNumbersAsync( ModuleType.DDRIVE,
+      if ( ( await _moduleManager.GetModuleNamesAndSerialNumbersAsync( ModuleType.DDrive,
                                                                        cancellationToken ) ).Any() ) {
         chapter.AddItem( GetWorkflowItem( typeof( DDriveWorkflowCleaningActivity ),
                                           chapter,
@@ -139,21 +138,21 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.SingleModule.Maintenanc
 
       // The drive check has to stay ahead of this one, otherwise isDDriveSelected is still false
       // here and the burette step would be added as well.
-      if ( ( await _moduleManager.GetModuleNamesAndSerialNumbersAsync( ModuleType.BURETTE,
+      if ( ( await _moduleManager.GetModuleNamesAndSerialNumbersAsync( ModuleType.Burette,
                                                                        cancellationToken ) ).Any() && !isDDriveSelected ) {
         chapter.AddItem( GetWorkflowItem( typeof( BuretteWorkflowCleaningActivity ),
                                           chapter,
                                           true ) );
       }
 
-      if ( ( await _moduleManager.GetModuleNamesAndSerialNumbersAsync( ModuleType.SENSELECTRODE,
+      if ( ( await _moduleManager.GetModuleNamesAndSerialNumbersAsync( ModuleType.DSens,
                                                                        cancellationToken ) ).Any() ) {
         chapter.AddItem( GetWorkflowItem( typeof( DSensWorkflowCleaningActivity ),
                                           chapter,
                                           true ) );
       }
 
-      if ( ( await _moduleManager.GetModuleNamesAndSerialNumbersAsync( ModuleType.DPUMP,
+      if ( ( await _moduleManager.GetModuleNamesAndSerialNumbersAsync( ModuleType.DPump,
                                                                        cancellationToken ) ).Any() ) {
         chapter.AddItem( GetWorkflowItem( typeof( DPumpWorkflowCleaningActivity ),
                                           chapter,
@@ -161,7 +160,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.SingleModule.Maintenanc
       }
 
       // If no module of any type is defined, the chapter is returned with no items.
-      if ( ( await _moduleManager.GetModuleNamesAndSerialNumbersAsync( ModuleType.COULOMETRIC_GENERATOR_ELECTRODE,
+      if ( ( await _moduleManager.GetModuleNamesAndSerialNumbersAsync( ModuleType.GeneratorElectrode,
                                                                        cancellationToken ) ).Any() ) {
         chapter.AddItem( GetWorkflowItem( typeof( GeneratorElectrodeCleaningActivity ),
                                           chapter,

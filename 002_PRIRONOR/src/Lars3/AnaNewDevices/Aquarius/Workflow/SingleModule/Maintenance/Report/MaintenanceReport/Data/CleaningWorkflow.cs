@@ -1,3 +1,4 @@
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.Workflows;
 using System.Collections.Generic;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow.Maintenance;
@@ -11,11 +12,11 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.SingleModule.Maintenanc
   /// <summary>
   /// Workflow made of a single cleaning chapter from the injected factory.
   /// </summary>
-  public class CleaningWorkflow : DefinableModulesWorkflow, ICleaningWorkflow {
-    private readonly ICleaningTestChapterFactory _testChapterFactory;
+  public class CleaningWorkflow : DefinableModulesWorkflow, ISingleModuleCleaningWorkflow {
+    private readonly ISingleModuleCleaningTestChapterFactory _testChapterFactory;
 
     public
-    CleaningWorkflow( ICleaningTestChapterFactory testChapterFactory )
+    CleaningWorkflow( ISingleModuleCleaningTestChapterFactory testChapterFactory )
       : base( testChapterFactory ) {
       _testChapterFactory = testChapterFactory;
     }
@@ -24,7 +25,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.SingleModule.Maintenanc
     /// A fresh run always asks for the FULL chapter type, which lists every cleaning step.
     /// </summary>
     protected override List<Chapter> CreateChapters() =>
-      new List<Chapter>( new[] { _testChapterFactory.CreateTestChapter( TestChapterType.FULL ) } );
+      new List<Chapter>( new[] { _testChapterFactory.CreateTestChapter( TestChapterType.Full ) } );
 
     /// <summary>
     /// When results already exist, the chapter lists only the steps that have a stored result.

@@ -3,13 +3,12 @@ using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow.Maintenance;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.Workflows;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.SingleModule.Maintenance.Report.CreateReport;
 using PRIRONOR.Lars3.Workflow;
-using PRIRONOR.Lars3.Workflow.Chapters;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.SingleModule.Maintenance.Report.MaintenanceReport.Data {
   /// <summary>
   /// Supplies the closing chapter that holds the maintenance report step.
   /// </summary>
-  public class ClosingStepsTestChapterFactory : ClosingStepsBaseTestChapterFactory, IClosingStepsTestChapterFactory {
+  public class ClosingStepsTestChapterFactory : ClosingStepsBaseTestChapterFactory, ISingleModuleClosingStepsTestChapterFactory {
     private readonly IActivityFactory _activityFactory;
 
     public

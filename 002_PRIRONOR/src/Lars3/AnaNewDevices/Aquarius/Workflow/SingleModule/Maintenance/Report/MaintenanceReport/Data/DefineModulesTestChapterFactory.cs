@@ -1,7 +1,7 @@
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.Workflows;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.SingleModule.Maintenance.Report.DefineModules;
 using PRIRONOR.Lars3.Workflow;
-using PRIRONOR.Lars3.Workflow.Chapters;
 using System.Collections.Generic;
 using PRIRONOR.Lars3.WorkflowBase.Workflow;
 
@@ -9,7 +9,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.SingleModule.Maintenanc
   /// <summary>
   /// Builds a chapter with the single step for defining which modules are installed.
   /// </summary>
-  public class DefineModulesTestChapterFactory : AquariusBaseTestChapterFactory, IDefineModulesTestChapterFactory {
+  public class DefineModulesTestChapterFactory : AquariusBaseTestChapterFactory, ISingleModuleDefineModulesTestChapterFactory {
     private readonly IActivityFactory _activityFactory;
 
     private System.Type _activityType => typeof( DefineModulesActivity );
@@ -31,7 +31,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.SingleModule.Maintenanc
       var chapter = new AquariusChapter { Name = _activityFactory.GetActivityDisplayName( _activityType ) };
       // The step is always marked Finished, whatever the dictionary holds, so a rebuilt workflow
       // treats module definition as done even when no result for it was stored.
-      chapter.AddItem( GetWorkflowItem( _activityType, chapter, true, ExecutorResult.Finished ) );
+      chapter.AddItem( GetWorkflowItem( _activityType, chapter, true, ExecutorResult.Passed ) );
       return chapter;
     }
   }

@@ -1,3 +1,4 @@
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.Workflows;
 using System.Collections.Generic;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Properties;
@@ -10,13 +11,13 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.SingleModule.Maintenanc
   /// <summary>
   /// Workflow made of a single define-modules chapter from the injected factory.
   /// </summary>
-  public class DefineModulesWorkflow : AquariusBaseWorkflow, IDefineModulesWorkflow
+  public class DefineModulesWorkflow : AquariusBaseWorkflow, ISingleModuleDefineModulesWorkflow
   {
-    private readonly IDefineModulesTestChapterFactory _testChapterFactory;
+    private readonly ISingleModuleDefineModulesTestChapterFactory _testChapterFactory;
 
     public override string Name => AquariusText.DefineModulesWorkflowTItle;
 
-    public DefineModulesWorkflow( IDefineModulesTestChapterFactory testChapterFactory ) : base( testChapterFactory )
+    public DefineModulesWorkflow( ISingleModuleDefineModulesTestChapterFactory testChapterFactory ) : base( testChapterFactory )
     {
       _testChapterFactory = testChapterFactory;
     }
@@ -25,7 +26,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.SingleModule.Maintenanc
     /// A fresh run asks for the FULL chapter type, which the factory ignores anyway.
     /// </summary>
     protected override List<Chapter> CreateChapters() =>
-      new List<Chapter>( new[] { _testChapterFactory.CreateTestChapter( TestChapterType.FULL ) } );
+      new List<Chapter>( new[] { _testChapterFactory.CreateTestChapter( TestChapterType.Full ) } );
 
     /// <summary>
     /// With finished results the factory marks the define-modules step as finished.

@@ -1,3 +1,4 @@
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.Workflows;
 using System;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Test;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow.Maintenance;
@@ -11,7 +12,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.SingleModule.Maintenanc
     /// so the chapters it builds use the single-module variant.
     /// </summary>
     public class FunctionalTestsAfterAdjustmentsTestChapterFactory : FunctionalTestsAfterAdjustmentsBaseTestChapterFactory,
-        IFunctionalTestsAfterAdjustmentsTestChapterFactory
+        ISingleModuleFunctionalTestsAfterAdjustmentsTestChapterFactory
     {
         protected override Type GetGeneratorElectrodeTestType
         {

@@ -13,7 +13,6 @@ using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Test.Burette.Workflow;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Test.DDrive.Workflow;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Test.DPump.Workflow;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Test.DSensor.Workflow;
-using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.FunctionalTest.AsLeft.Report.CertificateReport.Data;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.FunctionalTest.DefineModules.Data;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.Workflows;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data;
@@ -27,7 +26,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.SingleModule.Maintenanc
     /// Builds the as-left functional test chapter in three ways: a fixed list of all tests, the
     /// tests that already have results, or the tests for the modules currently defined.
     /// </summary>
-    public class FunctionalTestsAsLeftTestChapterFactory : AquariusBaseTestChapterFactory, IFunctionalTestsAsLeftTestChapterFactory
+    public class FunctionalTestsAsLeftTestChapterFactory : AquariusBaseTestChapterFactory, ISingleModuleFunctionalTestsAsLeftTestChapterFactory
     {
         private readonly IFunctionalTestDefinedModuleManager _moduleManager;
         private readonly IFirmwareChecker _firmwareChecker;
@@ -140,7 +139,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.SingleModule.Maintenanc
             {
                 maintenanceChapter.AddItem(GetWorkflowItem(typeof(BuretteWorkflowTestActivity), maintenanceChapter));
             }
-            if ((await _moduleManager.GetModuleNamesAndSerialNumbersAsync(ModuleType.DSensor, cancellationToken)).Any())
+            if ((await _moduleManager.GetModuleNamesAndSerialNumbersAsync(ModuleType.DSens, cancellationToken)).Any())
             {
                 maintenanceChapter.AddItem(GetWorkflowItem(typeof(DSensorWorkflowTestActivity), maintenanceChapter));
             }

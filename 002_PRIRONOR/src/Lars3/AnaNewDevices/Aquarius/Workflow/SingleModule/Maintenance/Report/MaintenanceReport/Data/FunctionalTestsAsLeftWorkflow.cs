@@ -1,8 +1,7 @@
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.Workflows;
 using System.Collections.Generic;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Properties;
-using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.FunctionalTest.AsLeft;
-using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.FunctionalTest.AsLeft.Report.CertificateReport.Data;
 using PRIRONOR.Lars3.Workflow;
 using PRIRONOR.Lars3.WorkflowBase.Report.CertificateReport;
 using PRIRONOR.Lars3.WorkflowBase.Workflow;
@@ -12,16 +11,16 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.SingleModule.Maintenanc
     /// <summary>
     /// Hands out one chapter per call, taking its content from the as-left chapter factory.
     /// </summary>
-    public class FunctionalTestsAsLeftWorkflow : DefinableModulesWorkflow, IFunctionalTestsAsLeftWorkflow
+    public class FunctionalTestsAsLeftWorkflow : DefinableModulesWorkflow, ISingleModuleFunctionalTestsAsLeftWorkflow
     {
-        private readonly IFunctionalTestsAsLeftTestChapterFactory _testChapterFactory;
+        private readonly ISingleModuleFunctionalTestsAsLeftTestChapterFactory _testChapterFactory;
 
         public override string Name
         {
             get { return AquariusText.FunctionalTestsTitle; }
         }
 
-        public FunctionalTestsAsLeftWorkflow(IFunctionalTestsAsLeftTestChapterFactory testChapterFactory) : base(testChapterFactory)
+        public FunctionalTestsAsLeftWorkflow(ISingleModuleFunctionalTestsAsLeftTestChapterFactory testChapterFactory) : base(testChapterFactory)
         {
             _testChapterFactory = testChapterFactory;
         }

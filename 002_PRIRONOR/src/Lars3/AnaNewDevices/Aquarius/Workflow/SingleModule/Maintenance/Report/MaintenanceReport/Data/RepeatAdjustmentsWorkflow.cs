@@ -1,3 +1,4 @@
+using PRIRONOR.Lars3.WorkflowBase.Workflow;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,20 +16,20 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.SingleModule.Maintenanc
     /// Extends the repeated adjustments with closing chapters and opens them one by one, so a
     /// chapter is reachable only after the mandatory steps before it.
     /// </summary>
-    public class RepeatAdjustmentsWorkflow : RepeatAdjustmentsBaseWorkflow, IRepeatAdjustmentsWorkflow
+    public class RepeatAdjustmentsWorkflow : RepeatAdjustmentsBaseWorkflow, ISingleModuleRepeatAdjustmentsWorkflow
     {
         public RepeatAdjustmentsWorkflow(IAdjustmentsTestChapterFactory adjustmentsChapterFactory,
-            IFunctionalTestsAfterAdjustmentsTestChapterFactory testChapterFactory,
-            IClosingStepsTestChapterFactory closingStepsChapterFactory,
-            ISetResetCountersTestChapterFactory countersChapterFactory,
+            ISingleModuleFunctionalTestsAfterAdjustmentsTestChapterFactory testChapterFactory,
+            ISingleModuleClosingStepsTestChapterFactory closingStepsChapterFactory,
+            ISingleModuleSetResetCountersTestChapterFactory countersChapterFactory,
             IAquariusCustomerReportFileHandler customerReportFileHandler)
             : base(adjustmentsChapterFactory, testChapterFactory, null, customerReportFileHandler)
         {
             _closingStepsChapterFactory = closingStepsChapterFactory;
             _countersChapterFactory = countersChapterFactory;
         }
-        private readonly IClosingStepsTestChapterFactory _closingStepsChapterFactory;
-        private readonly ISetResetCountersTestChapterFactory _countersChapterFactory;
+        private readonly ISingleModuleClosingStepsTestChapterFactory _closingStepsChapterFactory;
+        private readonly ISingleModuleSetResetCountersTestChapterFactory _countersChapterFactory;
 
         /// <summary>
         /// Order matters: chapters open in list order, so the counters are reset before service
@@ -40,10 +41,10 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.SingleModule.Maintenanc
             chapters.AddRange(new List<Chapter>
             {
                 _closingStepsChapterFactory.CreateWearAndSparePartsChapter(),
-                _countersChapterFactory.CreateTestChapter(),
+                _countersChapterFactory.CreateTestChapter(TestChapterType.Full),
                 _closingStepsChapterFactory.CreateServiceDataChapter(),
                 _closingStepsChapterFactory.CreateCreateReportChapter(),
-                _closingStepsChapterFactory.CreateTestChapter()
+                _closingStepsChapterFactory.CreateTestChapter(TestChapterType.Full)
             });
             return chapters;
         }

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow;
-using PRIRONOR.Lars3.AnaNewDevices.Aquarius.IndependentModuleManager;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Properties;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.FunctionalTest.DefineModules.Data;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.Workflows;
@@ -18,7 +17,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.SingleModule.Maintenanc
     /// <summary>
     /// Builds the chapter that resets usage counters for drives, burettes and pumps.
     /// </summary>
-    public class SetResetCountersTestChapterFactory : AquariusBaseTestChapterFactory, ISetResetCountersTestChapterFactory
+    public class SetResetCountersTestChapterFactory : AquariusBaseTestChapterFactory, ISingleModuleSetResetCountersTestChapterFactory
     {
         private readonly IFunctionalTestDefinedModuleManager _moduleManager;
 

@@ -12,12 +12,12 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.SingleModule.Maintenanc
     /// </summary>
     public class SingleModuleMaintenanceWorkflowCollection : MaintenanceWorkflowBaseCollection, ISingleModuleMaintenanceWorkflowCollection
     {
-        public SingleModuleMaintenanceWorkflowCollection(IDefineModulesWorkflow defineModulesWorkflow,
+        public SingleModuleMaintenanceWorkflowCollection(ISingleModuleDefineModulesWorkflow defineModulesWorkflow,
             IPreparationWorkflow preparationWorkflow,
-            IVisualInspectionWorkflow visualInspectionWorkflow,
-            ICleaningWorkflow cleaningWorkflow,
-            IFunctionalTestsAsLeftWorkflow functionalTestsAsLeftWorkflow,
-            IRepeatAdjustmentsWorkflow repeatAdjustmentWorkflow)
+            ISingleModuleVisualInspectionWorkflow visualInspectionWorkflow,
+            ISingleModuleCleaningWorkflow cleaningWorkflow,
+            ISingleModuleFunctionalTestsAsLeftWorkflow functionalTestsAsLeftWorkflow,
+            ISingleModuleRepeatAdjustmentsWorkflow repeatAdjustmentWorkflow)
         {
             if (defineModulesWorkflow == null) throw new ArgumentNullException(nameof(defineModulesWorkflow));
             if (preparationWorkflow == null) throw new ArgumentNullException(nameof(preparationWorkflow));

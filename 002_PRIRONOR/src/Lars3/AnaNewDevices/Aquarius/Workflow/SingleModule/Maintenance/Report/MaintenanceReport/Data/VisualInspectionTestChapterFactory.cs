@@ -22,7 +22,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.SingleModule.Maintenanc
     /// 	Adds a test chapter to the workflow
     /// 	id: VisualInspectionWorkflow.TestChapter
     /// </summary>
-    public class VisualInspectionTestChapterFactory : AquariusBaseTestChapterFactory, IVisualInspectionTestChapterFactory
+    public class VisualInspectionTestChapterFactory : AquariusBaseTestChapterFactory, ISingleModuleVisualInspectionTestChapterFactory
     {
         /// <summary>
         /// Used only by CreateTestChapterFromDefinedModules; the other chapter builders never
@@ -153,7 +153,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.SingleModule.Maintenanc
             }
             // Generator modules map to the generator electrode check, which the TestChapterType
             // overload never adds.
-            if ((await _moduleManager.GetModuleNamesAndSerialNumbersAsync(ModuleType.Generator, cancellationToken)).Any())
+            if ((await _moduleManager.GetModuleNamesAndSerialNumbersAsync(ModuleType.GeneratorElectrode, cancellationToken)).Any())
             {
                 chapter.AddItem(GetWorkflowItem(typeof(GeneratorElectrodeVisualChecksActivity), chapter, true));
             }

@@ -1,3 +1,4 @@
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.Workflows;
 using System.Collections.Generic;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow.Maintenance;
@@ -12,13 +13,13 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.SingleModule.Maintenanc
    /// 	This is the workflow that have logic for preparing a Result tests
    /// 	id: VisualInspectionWorkflow
    /// </summary>
-   public class VisualInspectionWorkflow : DefinableModulesWorkflow, IVisualInspectionWorkflow
+   public class VisualInspectionWorkflow : DefinableModulesWorkflow, ISingleModuleVisualInspectionWorkflow
    {
         /// <summary>
         /// Held separately from the base class so both CreateChapters overloads can call the
         /// factory's public chapter builders.
         /// </summary>
-        private readonly IVisualInspectionTestChapterFactory _testChapterFactory;
+        private readonly ISingleModuleVisualInspectionTestChapterFactory _testChapterFactory;
 
         /// <summary>
         /// The displayName of this workflow
@@ -35,7 +36,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.SingleModule.Maintenanc
         /// Activity implementation that will trigger visual test chapter creator
         /// </summary>
         /// <param name="testChapterFactory">The test chapter factory to use</param>
-        public VisualInspectionWorkflow(IVisualInspectionTestChapterFactory testChapterFactory) : base (testChapterFactory)
+        public VisualInspectionWorkflow(ISingleModuleVisualInspectionTestChapterFactory testChapterFactory) : base (testChapterFactory)
         {
             _testChapterFactory = testChapterFactory;
         }

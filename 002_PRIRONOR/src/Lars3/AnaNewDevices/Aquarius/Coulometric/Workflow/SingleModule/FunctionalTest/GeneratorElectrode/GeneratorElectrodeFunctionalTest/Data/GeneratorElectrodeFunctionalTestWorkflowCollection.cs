@@ -1,8 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow;
-using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow.Data;
-using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow.Interfaces;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow.SingleModule.DefineModules.Data;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Coulometric.Workflow.SingleModule.FunctionalTest.GeneratorElectrode.GeneratorElectrodeFunctionalTest.Data

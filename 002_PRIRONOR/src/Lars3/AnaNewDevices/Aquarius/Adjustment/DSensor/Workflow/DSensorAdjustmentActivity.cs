@@ -1,0 +1,35 @@
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ChecklistTest;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Executor;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ModuleManager.Connected;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Data.ServiceTools.FunctionalTestTools;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.FunctionalTest.DefineModules.Data;
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data;
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.DeviceCommunication;
+using PRIRONOR.Lars3.DSM.Arm.V1;
+using PRIRONOR.Lars3.Record;
+
+namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Adjustment.DSensor.Workflow
+{
+    /// <summary>
+    /// Adjusts the gain and offset of a polarized dSens sensor by its device method, on the modules defined for the workflow; a step of
+    /// the adjustments chapter of the maintenance workflow.
+    /// </summary>
+    public class DSensorAdjustmentActivity : ChecklistTestBaseActivity
+    {
+        public override string ActivityNameTextId => "Aquarius:DSensM143AdjustmentTitle";
+
+        protected override ModuleType ModuleType => ModuleType.DSens;
+
+        protected override AquariusTest TestType => AquariusTest.PolarizedSensorAdjustment;
+
+        public DSensorAdjustmentActivity(IDSensorAdjustmentList adjustmentList, ICore core, IArmService armService,
+            IDeviceCommunication deviceCommunication, IFunctionalTestDefinedModuleManager moduleManager,
+            IConnectedModuleManager connectedModuleManager, IMethodExecutor methodExecutor,
+            IFunctionalTestToolsDataList functionalTestToolDataList, IEventNotifier eventNotifier, IRecordService recordService)
+            : base(adjustmentList, core, armService, deviceCommunication, moduleManager, connectedModuleManager, methodExecutor,
+                functionalTestToolDataList, eventNotifier, recordService)
+        {
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow;
+
+namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Coulometric.Workflow.Calibration.DSens.DSensCalibration.Data
+{
+    /// <summary>
+    /// The workflow of the dSens calibration of a coulometric titrator.
+    /// </summary>
+    public interface IDSensCalibrationWorkflow : IAquariusBaseWorkflow
+    {
+    }
+}

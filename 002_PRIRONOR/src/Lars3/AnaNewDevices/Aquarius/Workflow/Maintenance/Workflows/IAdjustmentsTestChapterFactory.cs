@@ -1,0 +1,11 @@
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow;
+
+namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.Workflows
+{
+    /// <summary>
+    /// Builds the adjustments chapter of a maintenance.
+    /// </summary>
+    public interface IAdjustmentsTestChapterFactory : IDefinableModulesTestChapterFactory
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow;
+
+namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.Workflows
+{
+    /// <summary>
+    /// Builds the chapter in which the technician chooses the next steps.
+    /// </summary>
+    public interface IDefineNextStepsTestChapterFactory : IAquariusBaseTestChapterFactory
+    {
+    }
+}

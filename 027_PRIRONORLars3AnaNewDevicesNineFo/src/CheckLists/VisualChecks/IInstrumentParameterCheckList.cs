@@ -1,0 +1,11 @@
+using PRIRONOR.Lars3.Activity.MultipleChecklist;
+
+namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.CheckLists.VisualChecks
+{
+    /// <summary>
+    /// The checklist group of the instrument parameter checks (InstrumentParameterCheckList) that VisualChecksActivity shows.
+    /// </summary>
+    public interface IInstrumentParameterCheckList : IMultipleBaseChecklist
+    {
+    }
+}
