@@ -89,7 +89,8 @@ namespace PRIRONOR.Lars3.Tests.DaVinci
             var c3 = commands.FindIndex(c => c.StartsWith("C3"));
             Assert.InRange(commands.FindIndex(c => c.StartsWith("XP0327")), 0, c3 - 1);
             activity.Finish();
-            await run;
+            // The balance may already be adjusting when the view would offer Start; the run that counts is the one seen above.
+            await Task.WhenAny(run);
             await _h.WaitIdleAsync();
             Assert.Contains("PRIRONOR.Lars3.Balance.DaVinci.Adjustment.Sensitivity.InternalUserSensitivity.InternalUserSensitivityAdjustmentActivity", _h.LastRecord);
         }

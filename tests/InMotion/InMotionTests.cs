@@ -28,7 +28,9 @@ using PRIRONOR.Lars3.AnaNewDevices.InMotion.Diagnostics;
 using PRIRONOR.Lars3.AnaNewDevices.InMotion.KfManTests;
 using PRIRONOR.Lars3.AnaNewDevices.InMotion.PxManTests.PxManValveTest;
 using PRIRONOR.Lars3.AnaNewDevices.InMotion.PxManTests.PxPressureLeakageTests;
+using PRIRONOR.Lars3.AnaNewDevices.InMotion.Properties;
 using PRIRONOR.Lars3.AnaNewDevices.InMotion.Report.CreateReport;
+using PRIRONOR.Lars3.AnaNewDevices.InMotion.Workflow.Maintenance;
 using PRIRONOR.Lars3.DSM.Arm.V1;
 using PRIRONOR.Lars3.Localization;
 using PRIRONOR.Lars3.Tests.Harness;
@@ -458,6 +460,30 @@ namespace PRIRONOR.Lars3.Tests.InMotion
             test = await RunAsync<PreparationActivity>(activity);
             Assert.False(test.HasNoUserRights);
             Assert.NotEmpty(test.Checklist);
+        }
+
+        /// <summary>
+        /// The preventive maintenance opens with its preparation; the passed preparation opens the
+        /// inspection, the next of the upcoming chapters.
+        /// </summary>
+        [Fact]
+        public async Task PreventiveMaintenanceOpensTheInspectionAfterThePreparation()
+        {
+            await ConnectAsync(InMotionModel.Pro, "InMotion Pro");
+            _program.User.Grant(ServiceTools.BalanceFunctions, "ApplicationSettings/Application/View1/ServiceDocument115");
+            var workflow = (MaintenanceExecutable)await _program.RunExecutableAsync(Ns + "Workflow.Maintenance.MaintenanceExecutable");
+            Assert.IsType<MaintenanceActivity>(_program.Executor.CurrentActivity);
+            Assert.Equal(8, workflow.UpcomingChapters.Count);
+
+            workflow.StartItem(workflow.Chapters[0].Items[0]);
+            await _program.WaitIdleAsync();
+            var preparation = (PreparationActivity)_program.Executor.CurrentActivity;
+            await preparation.Finish();
+            await _program.WaitIdleAsync();
+
+            Assert.Equal(ExecutorResult.Passed, workflow.Chapters[0].Items[0].Result);
+            Assert.Equal(InMotionText.InspectionCleaningAndPartsTitle, workflow.Chapters[1].Name);
+            Assert.Equal(7, workflow.UpcomingChapters.Count);
         }
 
         [Theory]

@@ -45,6 +45,10 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Properties {
             get { return ResourceManager.GetString("AdjustTheRotatingPositionAccordinglyTheDocument", resourceCulture); }
         }
 
+        public static string AdjustmentsTitle {
+            get { return ResourceManager.GetString("AdjustmentsTitle", resourceCulture); }
+        }
+
         public static string Arm {
             get { return ResourceManager.GetString("Arm", resourceCulture); }
         }
@@ -299,6 +303,10 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Properties {
 
         public static string ClickTheTestStartButton {
             get { return ResourceManager.GetString("ClickTheTestStartButton", resourceCulture); }
+        }
+
+        public static string ClosingStepsTitle {
+            get { return ResourceManager.GetString("ClosingStepsTitle", resourceCulture); }
         }
 
         public static string Code {
@@ -611,6 +619,10 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Properties {
 
         public static string InspectVialSeal {
             get { return ResourceManager.GetString("InspectVialSeal", resourceCulture); }
+        }
+
+        public static string InspectionCleaningAndPartsTitle {
+            get { return ResourceManager.GetString("InspectionCleaningAndPartsTitle", resourceCulture); }
         }
 
         public static string InstrumentInfo {
@@ -1391,6 +1403,10 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Properties {
 
         public static string TestTheOppositeAndLastPositionDocument {
             get { return ResourceManager.GetString("TestTheOppositeAndLastPositionDocument", resourceCulture); }
+        }
+
+        public static string TestsAfterAdjustmentTitle {
+            get { return ResourceManager.GetString("TestsAfterAdjustmentTitle", resourceCulture); }
         }
 
         public static string TheRackIsTurningCcwWithoutProblems {

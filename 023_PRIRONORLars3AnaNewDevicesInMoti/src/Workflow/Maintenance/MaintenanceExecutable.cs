@@ -153,12 +153,12 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Workflow.Maintenance
             };
 
             // Resume path: inspection was finished, so preparation and define next steps are
-            // rebuilt as already Ready items with closed chapters, and their Completed handlers
+            // rebuilt as already Passed items with closed chapters, and their Completed handlers
             // are not attached. Functional tests become the active phase.
             if (_inspectionCleaningAndPartsResults != null)
             {
                 _preparationItem = new CertificateActivityWorkflowItem(_activityFactory, typeof(PmPreparationActivity),
-                    preparationChapter, ExecutorResult.Ready) { IsMandatory = true };
+                    preparationChapter, ExecutorResult.Passed) { IsMandatory = true };
                 preparationChapter.AddItem(_preparationItem);
                 Chapters.Add(preparationChapter);
                 _preparationItem.Chapter.IsOpen = false;
@@ -174,7 +174,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Workflow.Maintenance
                 CloseChaptersForWorkflow(_inspectionCleaningAndPartsWorkflow);
                 ActiveSubWorkflows.Remove(_inspectionCleaningAndPartsWorkflow);
 
-                _defineNextStepsItem = new CertificateActivityWorkflowItem(_activityFactory, typeof(DefineNextStepsActivity), _defineNextStepsChapter, ExecutorResult.Ready) { IsMandatory = true };
+                _defineNextStepsItem = new CertificateActivityWorkflowItem(_activityFactory, typeof(DefineNextStepsActivity), _defineNextStepsChapter, ExecutorResult.Passed) { IsMandatory = true };
                 _defineNextStepsChapter.AddItem(_defineNextStepsItem);
 
                 // Removal by name also drops the first of the two identical define-next-steps
@@ -239,7 +239,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Workflow.Maintenance
                 CloseChaptersForWorkflow(_testsAfterAdjustmentWorkflow);
                 ActiveSubWorkflows.Remove(_testsAfterAdjustmentWorkflow);
 
-                _specialDefineNextStepsItem = new CertificateActivityWorkflowItem(_activityFactory, typeof(SpecialDefineNextStepsActivity), _specialDefineNextStepsChapter, ExecutorResult.Ready) { IsMandatory = true };
+                _specialDefineNextStepsItem = new CertificateActivityWorkflowItem(_activityFactory, typeof(SpecialDefineNextStepsActivity), _specialDefineNextStepsChapter, ExecutorResult.Passed) { IsMandatory = true };
                 _specialDefineNextStepsChapter.AddItem(_specialDefineNextStepsItem);
 
                 // The special chapter has its own display name, which does not match any upcoming
@@ -305,12 +305,12 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Workflow.Maintenance
         }
 
         /// <summary>
-        /// This handler runs on every completion but acts only on Ready. On any other result it
+        /// This handler runs on every completion but acts only on Passed. On any other result it
         /// stays subscribed, so the step can be repeated.
         /// </summary>
         private void _preparationActivity_Completed(object sender, EventArgs e)
         {
-            if (_preparationItem.Result == ExecutorResult.Ready)
+            if (_preparationItem.Result == ExecutorResult.Passed)
             {
                 Chapters.First(x => x?.Name == _preparationItem.Name).IsOpen = false;
 
@@ -339,13 +339,13 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Workflow.Maintenance
 
         /// <summary>
         /// The next steps chosen are read back from the customer report, so the activity must have
-        /// saved them there before completing. Normal goes on to functional tests. Finish keeps the
+        /// saved them there before completing. Continue goes on to functional tests. Suspend keeps the
         /// job suspended and allows it to end early. Any other value leaves the job without a next
         /// chapter.
         /// </summary>
         private void _defineNextStepsActivity_Completed(object sender, EventArgs e)
         {
-            if (_defineNextStepsItem.Result == ExecutorResult.Ready)
+            if (_defineNextStepsItem.Result == ExecutorResult.Passed)
             {
                 CloseChaptersForWorkflow(_inspectionCleaningAndPartsWorkflow);
                 ActiveSubWorkflows.Remove(_inspectionCleaningAndPartsWorkflow);
@@ -357,7 +357,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Workflow.Maintenance
 
                 switch (workflowControl)
                 {
-                    case TypeOfWorkflowControl.Normal:
+                    case TypeOfWorkflowControl.Continue:
                         ActiveSubWorkflows.Add(_functionalTestsWorkflow);
                         UpcomingChapters.RemoveAt(0);
                         foreach (var chapter in _functionalTestsWorkflow.Chapters)
@@ -365,7 +365,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Workflow.Maintenance
                             Chapters.Add(chapter);
                         }
                         break;
-                    case TypeOfWorkflowControl.Finish:
+                    case TypeOfWorkflowControl.Suspend:
                         // IsSuspended stays true so the unfinished job can be resumed later from
                         // the saved report.
                         IsSuspended = true;
@@ -442,7 +442,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Workflow.Maintenance
         /// </summary>
         private void _specialDefineNextStepsActivity_Completed(object sender, EventArgs e)
         {
-            if (_specialDefineNextStepsItem.Result == ExecutorResult.Ready)
+            if (_specialDefineNextStepsItem.Result == ExecutorResult.Passed)
             {
                 CloseChaptersForWorkflow(_functionalTestsWorkflow);
                 ActiveSubWorkflows.Remove(_functionalTestsWorkflow);
@@ -455,14 +455,14 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Workflow.Maintenance
 
                 Chapters.Last(x => x?.Name == _specialDefineNextStepsItem.Name).IsOpen = false;
 
-                // The same Normal and Finish rule as the first define next steps, read from the
+                // The same Continue and Suspend rule as the first define next steps, read from the
                 // current customer report.
                 var workflowControl =
                     GetWorkflowControl(CustomerReportFileHandler.GetActCustomerReport());
 
                 switch (workflowControl)
                 {
-                    case TypeOfWorkflowControl.Normal:
+                    case TypeOfWorkflowControl.Continue:
                         ActiveSubWorkflows.Add(_closingStepsWorkflow);
                         UpcomingChapters.RemoveAt(0);
                         foreach (var chapter in _closingStepsWorkflow.Chapters)
@@ -470,7 +470,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Workflow.Maintenance
                             Chapters.Add(chapter);
                         }
                         break;
-                    case TypeOfWorkflowControl.Finish:
+                    case TypeOfWorkflowControl.Suspend:
                         IsSuspended = true;
                         CanFinish = true;
                         break;
@@ -490,12 +490,11 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Workflow.Maintenance
             _closingStepsWorkflow.Completed -= _closingStepsWorkflow_Completed;
         }
         /// <summary>
-        /// Ready and Success both close the job. Only Success clears IsSuspended, so a report that
-        /// is only Ready leaves the job resumable while still letting it finish.
+        /// A passed report closes the job and clears IsSuspended.
         /// </summary>
         private void _createReportActivity_Completed(object sender, EventArgs e)
         {
-            if ((_createReportItem.Result == ExecutorResult.Ready || _createReportItem.Result == ExecutorResult.Passed))
+            if ((_createReportItem.Result == ExecutorResult.Passed))
             {
                 CloseChaptersForWorkflow(_closingStepsWorkflow);
                 ActiveSubWorkflows.Remove(_closingStepsWorkflow);

@@ -1,0 +1,48 @@
+using System;
+using PRIRONOR.Lars3.Record;
+using PRIRONOR.Lars3.Workflow;
+using PRIRONOR.Lars3.WorkflowBase.Report;
+
+namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Workflow.Maintenance
+{
+    /// <summary>
+    /// Base of the InMotion report workflows: the report file of <see cref="ReportBaseExecutable"/>,
+    /// the preparation and create report steps and the test phases the derived workflow runs.
+    /// </summary>
+    public abstract class InMotionBaseWorkflowExecutable : ReportBaseExecutable
+    {
+        protected ActivityWorkflowItem _preparationItem;
+        protected ActivityWorkflowItem _createReportItem;
+        protected Chapter _createReportChapter;
+        protected IFunctionalTestsWorkflow _functionalTestsWorkflow;
+        protected IAdjustmentsWorkflow _adjustmentsWorkflow;
+        protected ITestsAfterAdjustmentWorkflow _testsAfterAdjustmentWorkflow;
+
+        protected InMotionBaseWorkflowExecutable(ICustomerReportFileHandler customerReportFileHandler, IRecordService recordService)
+            : base(customerReportFileHandler, recordService)
+        {
+            if (customerReportFileHandler == null) { throw new ArgumentNullException(nameof(customerReportFileHandler)); }
+        }
+
+        /// <summary>
+        /// The report file is kept on leaving the dashboard only while the job is suspended.
+        /// </summary>
+        public override System.Threading.Tasks.Task InitializeAsync()
+        {
+            DashBoard.Completed += DashBoard_Completed;
+            return base.InitializeAsync();
+        }
+    }
+
+    /// <summary>
+    /// A step restored from a suspended report: it starts with its saved result.
+    /// </summary>
+    public class CertificateActivityWorkflowItem : ActivityWorkflowItem
+    {
+        public CertificateActivityWorkflowItem(IActivityFactory activityFactory, Type activityType, Chapter chapter, ExecutorResult result)
+            : base(activityFactory, activityType, chapter)
+        {
+            Result = result;
+        }
+    }
+}
