@@ -20,7 +20,8 @@ namespace PRIRONOR.Lars3.Balance
         Repetition,
         Sensitivity,
         Service,
-        ServiceMode,
+        // The balance reports its service mode under either name (XP0600 1).
+        ServiceMode = Service,
         Sics,
         Stand_By,
         StepMode,

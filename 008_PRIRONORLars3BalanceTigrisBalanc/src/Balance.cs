@@ -6,7 +6,7 @@ using PRIRONOR.Lars3.Sics.Balance;
 
 namespace PRIRONOR.Lars3.Balance.TigrisBalances
 {
-   public class Balance : ModularBalance
+   public class Balance : ModularBalance, ISharedExtension
    {
       readonly IEventNotifier _eventNotifier;
 

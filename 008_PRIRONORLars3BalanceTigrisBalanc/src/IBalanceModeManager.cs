@@ -10,7 +10,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances
 	using System.Threading;
 	using System.Threading.Tasks;
 
-	public interface IBalanceModeManager : Balance.IBalanceModeManager, INotifyPropertyChanged
+	public interface IBalanceModeManager : PRIRONOR.Lars3.Balance.IBalanceModeManager, INotifyPropertyChanged
 	{
 		/// <summary>
 		/// Unlike the base interface this overload takes the core explicitly, and reports every

@@ -1,6 +1,6 @@
 namespace PRIRONOR.Lars3.Balance.TigrisBalances
 {
-	public interface IModularBalanceModelDecomposer : Balance.IModularBalanceModelDecomposer, IBalanceModelDecomposer
+	public interface IModularBalanceModelDecomposer : PRIRONOR.Lars3.Balance.IModularBalanceModelDecomposer, IBalanceModelDecomposer
 	{
 		/// <summary>
 		/// The wild type defaults to zero when a caller does not give one.

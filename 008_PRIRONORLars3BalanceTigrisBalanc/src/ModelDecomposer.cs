@@ -1,5 +1,4 @@
 using System;
-using PRIRONOR.Lars3.Balance.Spec;
 
 namespace PRIRONOR.Lars3.Balance.TigrisBalances
 {

@@ -22,7 +22,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances
     private readonly IModularBalanceModelDecomposer _modelDecomposer;
     private readonly IModularBalance _modularBalance;
     private readonly IBalanceStatistics _balanceStatistics;
-    private readonly Record.IRecordService _recordService;
+    private readonly PRIRONOR.Lars3.Record.IRecordService _recordService;
     public string BridgeModelDesignation { get; private set; }
     /// <summary>
     /// True only when the bridge model read from the device equals the bridge model derived from
@@ -68,12 +68,12 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances
       get { return _modularBalance; }
     }
 
-    protected Record.IRecordService RecordService
+    protected PRIRONOR.Lars3.Record.IRecordService RecordService
     {
       get { return _recordService; }
     }
 
-    public TigrisBalanceState(ICore core, IBalance balance, IBalanceStatistics balanceStatistics, Record.IRecordService recordService, IBalanceMaintenanceInfo balanceMaintenanceInfo,
+    public TigrisBalanceState(ICore core, IBalance balance, IBalanceStatistics balanceStatistics, PRIRONOR.Lars3.Record.IRecordService recordService, IBalanceMaintenanceInfo balanceMaintenanceInfo,
       IModularBalanceModelDecomposer modelDecomposer,
       BaseClasses.TypeData.ITypeDataStore typeDataStore, IModularBalance modularBalance)
       : base(core, balance, balanceMaintenanceInfo, modelDecomposer, typeDataStore)
@@ -213,7 +213,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances
         formattedResult.AppendParameter(new Record.TranslatableParameter() { Key = "Balance:ServiceMenu", Value = ServiceMenuLock != null ? Localization.EnumToTranslatableKey.GetKey(ServiceMenuLock) : "Balance:NotReadable" });
 
         formattedResult.AppendTitle(new Record.Title() { Key = "Balance:SettingsTitle" });
-        formattedResult.AppendParameter(new Record.TranslatableParameter() { Key = "Balance:StandardCalibrationWeight", Value = StandardCalibrationWeight != null ? StandardCalibrationWeight.FormatWeight(DefinitionUnit) : "Balance:NotReadable" });
+        formattedResult.AppendParameter(new Record.TranslatableParameter() { Key = "Balance:StandardCalibrationWeight", Value = StandardCalibrationWeight != null ? PRIRONOR.Lars3.Balance.Record.RecordHelper.FormatWeight(StandardCalibrationWeight, DefinitionUnit) : "Balance:NotReadable" });
         // WeighingSetting must be set by UpdateState, otherwise these four lines throw.
         formattedResult.AppendParameter(new Record.TranslatableParameter() { Key = "Balance:WeighingMode", Value = Localization.EnumToTranslatableKey.GetKey(WeighingSetting.WeighingMode) });
         formattedResult.AppendParameter(new Record.TranslatableParameter() { Key = "Balance:Environment", Value = Localization.EnumToTranslatableKey.GetKey(WeighingSetting.EnvironmentMode) });

@@ -15,7 +15,7 @@ namespace PRIRONOR.Lars3.Balance.MarcoPolo
     /// Driver for this balance family. Inclination is reported as not supported, and units, mode
     /// and weighing settings are read and written through SICS commands.
     /// </summary>
-    public class Balance : CompactBalance
+    public class Balance : CompactBalance, ISharedExtension
     {
         private readonly IEventNotifier _eventNotifier;
 
@@ -58,7 +58,7 @@ namespace PRIRONOR.Lars3.Balance.MarcoPolo
         public override async Task<Unit> GetUnitAsync(int index, CancellationToken cancellationToken)
         {
             var version = await GetSoftwareVersionAsync(cancellationToken);
-            var unit = Unit.g;
+            var unit = Unit.Gram;
 
             // With software version 3.30 the unit is read through M21BugCommand, and its unit is
             // returned whatever the index.
@@ -369,7 +369,7 @@ namespace PRIRONOR.Lars3.Balance.MarcoPolo
             var unit = new List<Unit>
             {
                 data[2] == "-1"
-                    ? Unit.g //no unit active, use g as fallback
+                    ? Unit.Gram //no unit active, use g as fallback
                     : Converter.UnitFromId(int.Parse(data[2]))
             };
 
@@ -392,7 +392,7 @@ namespace PRIRONOR.Lars3.Balance.MarcoPolo
         {
             // An inactive factory unit and g are both sent as -1, which the read side turns back
             // into g. A disabled selection menu sends an empty bitset, 0.
-            var factory = !unitsActive ? -1 : factoryUnit == Unit.g ? -1 : Converter.IdFromUnit(factoryUnit);
+            var factory = !unitsActive ? -1 : factoryUnit == Unit.Gram ? -1 : Converter.IdFromUnit(factoryUnit);
             var selectable = !selectionMenuEnabled ? 0 : Converter.BitsetFromUnits(selectableUnits);
 
             // Arguments go in response order: the bitset first, then the factory id.

@@ -40,13 +40,13 @@ namespace PRIRONOR.Lars3.Balance.MarcoPolo
 
         /// <summary>
         /// ReferenceWeight must be set first, and it is sent in grams. Result and the error type
-        /// are reset so a repeated run does not report the previous outcome. Result becomes Ok only
+        /// are reset so a repeated run does not report the previous outcome. Result becomes Passed only
         /// when the command completes, and any exception other than a command failure leaves it at
-        /// None and propagates.
+        /// NotAvailable and propagates.
         /// </summary>
         public async Task Execute(CancellationToken cancellationToken)
         {
-            Result = ExecutorResult.None;
+            Result = ExecutorResult.NotAvailable;
             _typeOfError = EErrorType.NoError;
             try
             {
@@ -55,7 +55,7 @@ namespace PRIRONOR.Lars3.Balance.MarcoPolo
                 command.TimeoutMs = 180000;
                 command.AddArgument(ReferenceWeight.Gram);
                 await command.ExecuteAsync(cancellationToken, true, false);
-                Result = ExecutorResult.Ok;
+                Result = ExecutorResult.Passed;
             }
             catch (CommandFailedException exception)
             {
@@ -65,19 +65,19 @@ namespace PRIRONOR.Lars3.Balance.MarcoPolo
                 {
                     case "0":
                         _typeOfError = EErrorType.BalanceNotTaredWithPrescribedWeight;
-                        Result = ExecutorResult.Wrongly;
+                        Result = ExecutorResult.Failed;
                         break;
                     case "1":
                         _typeOfError = EErrorType.LoadOutsideAllowedRange;
-                        Result = ExecutorResult.Inaccessible;
+                        Result = ExecutorResult.Failed;
                         break;
                     case "2":
                         _typeOfError = EErrorType.WeightInMotion;
-                        Result = ExecutorResult.LoadChanged;
+                        Result = ExecutorResult.Failed;
                         break;
                     default:
                         _typeOfError = EErrorType.AdjustmentError;
-                        Result = ExecutorResult.LoadChanged;
+                        Result = ExecutorResult.Failed;
                         break;
                 }
             }

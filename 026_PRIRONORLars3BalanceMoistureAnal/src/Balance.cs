@@ -12,7 +12,7 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer
     /// Moisture-analyzer balance: falls back to simpler commands or default values where the device
     /// lacks a command.
     /// </summary>
-    public class Balance : ModularBalance
+    public class Balance : ModularBalance, IModularBalance, ISharedExtension
     {
         readonly IBuiltInWeights _builtInWeights;
 

@@ -8,7 +8,7 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer
     /// <summary>
     /// Brings the balance into a requested mode, reporting progress through the state handler.
     /// </summary>
-    public class BalanceModeManager : ObservableObject, IBalanceModeManager
+    public class BalanceModeManager : ObservableObject, IBalanceModeManager, ISharedExtension
     {
         private readonly ISicsClient _sicsClient;
         private readonly IBalance _balance;
@@ -60,7 +60,7 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer
                         catch (PRIRONOR.Lars3.Connector.ConnectorException)
                         {
                             //When application hibernate and balance in service mode, wake up needs to reconnect.
-                            if (_core.CoreState == CoreState.BalanceReadyBusy)
+                            if (_core.CoreState == CoreState.Connected)
                             {
                                 await _core.DisconnectAsync(cancellationToken);
                             }

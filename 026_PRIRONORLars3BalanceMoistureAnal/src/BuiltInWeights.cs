@@ -8,7 +8,7 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer
     /// <summary>
     /// Caches whether built-in weights exist after the first successful probe.
     /// </summary>
-    public class BuiltInWeights : Sics.Balance.BuiltInWeights
+    public class BuiltInWeights : Sics.Balance.BuiltInWeights, IBuiltInWeights
     {
         private readonly ISicsClient _sicsProcessor;
         private bool? _hasBuiltInWeights;

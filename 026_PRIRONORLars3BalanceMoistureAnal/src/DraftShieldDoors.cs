@@ -7,7 +7,7 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer
     /// <summary>
     /// Describes a balance without draft shield doors; width reads give 0 and writes send nothing.
     /// </summary>
-    public class DraftShieldDoors : Sics.Balance.DraftShieldDoors
+    public class DraftShieldDoors : Sics.Balance.DraftShieldDoors, ISharedExtension
     {
         public DraftShieldDoors(ISicsClient sicsClient) : base(sicsClient)
         {

@@ -6,7 +6,7 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer
     /// <summary>
     /// Only charge data and usage statistics can be downloaded from this device.
     /// </summary>
-    public class FileTypes : IFileTypes
+    public class FileTypes : IFileTypes, ISharedExtension
     {
         public IEnumerable<FileType> SupportedFileTypes
         {

@@ -3,14 +3,12 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Balance.BaseClasses.TypeData;
-using PRIRONOR.Lars3.Balance.Controller;
 using PRIRONOR.Lars3.Balance.Properties;
 using PRIRONOR.Lars3.Balance.Record;
 using PRIRONOR.Lars3.Balance.Weighing;
 using PRIRONOR.Lars3.Localization;
 using PRIRONOR.Lars3.Logging;
 using PRIRONOR.Lars3.Record;
-using PRIRONOR.Lars3.Record.Formats;
 using PRIRONOR.Lars3.Sics;
 using PRIRONOR.Lars3.Sics.Balance;
 
@@ -654,12 +652,12 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer
 				// The HX check keeps this line out for other model prefixes; with AdjustmentInfo
 				// null the comparison is true and the state key is built from null.
 				if (ModelDesignation.StartsWith("HX")
-					&& AdjustmentInfo?.InclinationSensor != AdjustmentState.NotAvailable)
+					&& (AdjustmentInfo as MoistureAnalyzer.AdjustmentInfo)?.InclinationSensor != AdjustmentState.NotAvailable)
 				{
 					recordResult.AppendParameter(new TranslatableParameter
 					{
 						Key = "MoistureAnalyzer:InclinationSensor",
-						Value = AdjustmentStateToKey(AdjustmentInfo?.InclinationSensor)
+						Value = AdjustmentStateToKey((AdjustmentInfo as MoistureAnalyzer.AdjustmentInfo)?.InclinationSensor)
 					});
 				}
 

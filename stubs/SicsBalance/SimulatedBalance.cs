@@ -3,12 +3,15 @@
 // zero point, tare, built-in weights, adjustment history, counters and stored settings: weight (S,
 // SI, SIU), zero (Z), tare (T, TA, TAC), identification (I2, I3, I4, I11, I14), internal adjustment
 // (C3), mode switch (XP0600), restart (XP0400), command-set unlock (XU0000, XP0000, XM0000), serial
-// number write (XP0304), tolerance profiles, min weigh data, histories and settings reads and writes.
+// number write (XP0304), tolerance profiles, min weigh data, histories and settings reads and writes,
+// the external (C1), service (XP0624), factory zero (XP0605) and linearity (XP0622) adjustments,
+// calibrations (XM1073, XM1074) and the height stops of a dosing head (XP2404, XP2401).
 // Unknown commands get "ES".
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Text;
 
 namespace SicsBalance
 {
@@ -56,6 +59,10 @@ namespace SicsBalance
         private int _appliedWeights;
         private int _settlingLeft;
         private decimal _sensitivityErrorPpm;
+        private decimal _zeroDrift;
+        private decimal _linearityError;
+        private int _heightStopPosition;
+        private readonly List<string[]> _calibrations = new List<string[]>();
         private int _mode;
         private bool _poweredOn = true;
         private long _weighings;
@@ -74,6 +81,9 @@ namespace SicsBalance
             _tables = Settings.FactoryTables.ToDictionary(t => t.Code, t => new IndexedSetting(t.Code, t.KeyCount, t.Rows.Select(r => r.ToArray()).ToArray()));
             _tables["XM0021"] = new IndexedSetting("XM0021", 1, Components().Select((c, i) => new[] { i.ToString(Invariant), c.Name, c.SoftwareVersion }).ToArray());
             _sensitivityErrorPpm = Settings.SensitivityErrorPpm;
+            _zeroDrift = Settings.ZeroDrift;
+            _linearityError = Settings.LinearityErrorGram;
+            _calibrations.Add(new[] { "1", "CERT-1", "Factory calibration", "2024-01-10", "2030-01-10", "0", "0", "2", "1", "0" });
             _toleranceProfiles.Add(new[] { "1", "Standard", "0", "1", "11", "0", "0", "2", "1", "0" });
         }
 
@@ -107,6 +117,31 @@ namespace SicsBalance
         public decimal Tare
         {
             get { lock (_sync) return _tare; }
+        }
+
+        /// <summary>
+        /// The signal of the empty pan in gram until a factory zero adjustment (XP0605).
+        /// </summary>
+        public decimal ZeroDrift
+        {
+            get { lock (_sync) return _zeroDrift; }
+        }
+
+        /// <summary>
+        /// The linearity error at half the capacity in gram until a linearity adjustment (XP0622).
+        /// </summary>
+        public decimal LinearityError
+        {
+            get { lock (_sync) return _linearityError; }
+        }
+
+        /// <summary>
+        /// The calibrations kept in the balance (XM1073): id, certificate, description, date, due
+        /// date, weighing mode, environment, value release, auto zero, readability.
+        /// </summary>
+        public IReadOnlyList<string[]> Calibrations
+        {
+            get { lock (_sync) return _calibrations.Select(r => r.ToArray()).ToList(); }
         }
 
         /// <summary>
@@ -189,6 +224,14 @@ namespace SicsBalance
         {
             switch (code)
             {
+                case "XP0620":
+                case "C5":
+                    return StepControl(code, args);
+                case "XP0623":
+                case "XP0632":
+                case "C2":
+                case "XP0624" when _stepControl || (args.Count == 1 && args[0] == "C"):
+                    return StepControlledAdjustment(code, args);
                 case "@":
                     _tare = 0;
                     return Reply(Identification());
@@ -226,10 +269,40 @@ namespace SicsBalance
                     return InternalAdjustment();
                 case "XP0603":
                     return StandardAdjustment(args);
+                case "C1":
+                    return ExternalAdjustment();
+                case "XP0605":
+                    return FactoryZeroAdjustment();
+                case "XP0622":
+                    return LinearityAdjustment(args);
+                case "XP0624":
+                    return ServiceSensitivityAdjustment(args);
+                case "XP2404":
+                    return MoveHeightStop(args);
+                case "XP2401":
+                    return ReadHeightStop(args);
+                case "XM1073":
+                    return Calibration(args);
+                case "XM1074":
+                    return Delete(code, _calibrations, args, 1);
                 case "M12":
                     return Reply("M12 A");
+                case "XP3100":
+                case "XP3101":
+                case "XP3102":
+                case "XP3103":
+                    return BootMonitor(code, args);
                 case "PWR":
                     return Power(args);
+                case "XP0000" when args.Count == 0:
+                    return HooverParameterList();
+                case "XM0001":
+                    return Reply(SicsLine.Format(code, "A", HooverParameters()));
+                case "XM0002":
+                    return HooverStream(code, args);
+                case "XM0003":
+                case "XM0004":
+                    return Reply(SicsLine.Format(code, "A"));
                 case "XU0000":
                 case "XP0000":
                 case "XM0000":
@@ -320,6 +393,15 @@ namespace SicsBalance
                     return MinWeighEntry(args);
                 case "XM1076":
                     return Delete(code, _minWeighEntries, args, 2);
+                case "HA24":
+                case "XM0028":
+                case "XM1036":
+                case "XM1038":
+                case "XM1042":
+                case "XM1061":
+                case "XP0163":
+                case "XP0243":
+                    return DryerUnit(code, args);
             }
 
             SicsReply counter;
@@ -363,7 +445,17 @@ namespace SicsBalance
         /// <summary>
         /// Load on the load cell as the balance weighs it, relative to the factory zero.
         /// </summary>
-        private decimal RawGross => (_load + _appliedWeights * Settings.BuiltInWeightMass) * (1 + _sensitivityErrorPpm / 1000000m);
+        private decimal RawGross => LoadCellSignal(_load + _appliedWeights * Settings.BuiltInWeightMass);
+
+        /// <summary>
+        /// The reading of a load: its sensitivity error, the linearity error (a parabola through
+        /// zero and the capacity, largest at half the capacity) and the zero drift.
+        /// </summary>
+        private decimal LoadCellSignal(decimal load)
+        {
+            var fraction = load / Settings.Capacity;
+            return load * (1 + _sensitivityErrorPpm / 1000000m) + 4 * _linearityError * fraction * (1 - fraction) + _zeroDrift;
+        }
 
         private string WeightLine(string code, bool stable)
         {
@@ -462,6 +554,134 @@ namespace SicsBalance
             }
         }
 
+        private bool _stepControl;
+        private readonly Dictionary<string, Queue<string>> _pendingSteps = new Dictionary<string, Queue<string>>();
+
+        /// <summary>
+        /// XP0620 (service mode) and C5 (user mode) with 1 or 0 switch the step control on or off:
+        /// with it the adjustments stop at each step that needs the operator.
+        /// </summary>
+        private SicsReply StepControl(string code, List<string> args)
+        {
+            if (args.Count != 1 || (args[0] != "0" && args[0] != "1"))
+            {
+                return Reply(SicsLine.Format(code, "L"));
+            }
+
+            _stepControl = args[0] == "1";
+            return Reply(SicsLine.Format(code, "A"));
+        }
+
+        /// <summary>
+        /// The adjustments of the OEM balances that know step control. XP0623 ctrl weight (standard
+        /// adjustment): "B code reference unit reading deviation", code 3 initialising, 1 the weight
+        /// to apply, 0 adjusted. XP0632 method weight (linearity, three points with half the weight
+        /// each): "B step flag method pattern load" as XP0622, W while the weights change. XP0624 with
+        /// the weight: the steps of XP0624 in service mode, R while the weight is loaded or unloaded. C2 (user adjustment with
+        /// the external weight M19): "B step R unit value weight", the weight to load, then 0 to
+        /// unload. With step control on, the line of a step that needs the operator has the status
+        /// C and ends the reply; "code C" gives the lines up to the next such step.
+        /// </summary>
+        private SicsReply StepControlledAdjustment(string code, List<string> args)
+        {
+            Queue<string> pending;
+            if (args.Count == 1 && args[0] == "C")
+            {
+                return _pendingSteps.TryGetValue(code, out pending) && pending.Count > 0
+                    ? NextSteps(pending)
+                    : Reply(SicsLine.Format(code, "I"));
+            }
+
+            // Each step: whether it waits for the operator, and its values.
+            var steps = new List<KeyValuePair<bool, string[]>>();
+            decimal weight;
+            switch (code)
+            {
+                case "XP0623":
+                    if (args.Count != 2 || !decimal.TryParse(args[1], NumberStyles.Number, Invariant, out weight) || weight <= 0 || weight > Settings.Capacity)
+                    {
+                        return Reply(SicsLine.Format(code, "L"));
+                    }
+
+                    var reading = Math.Round(weight * (1 + _sensitivityErrorPpm / 1000000m), Settings.Decimals);
+                    steps.Add(new KeyValuePair<bool, string[]>(false, new[] { "3", Format(weight), "g", Format(0m), Format(0m) }));
+                    steps.Add(new KeyValuePair<bool, string[]>(true, new[] { "1", Format(weight), "g", Format(0m), Format(0m) }));
+                    steps.Add(new KeyValuePair<bool, string[]>(false, new[] { "0", Format(weight), "g", Format(reading), Format(reading - weight) }));
+                    _zeroPoint = RawGross;
+                    _tare = 0;
+                    _sensitivityErrorPpm = 0;
+                    _weightMovements += 2;
+                    break;
+                case "XP0632":
+                    if (args.Count != 2 || !decimal.TryParse(args[1], NumberStyles.Number, Invariant, out weight) || weight <= 0 || weight > Settings.Capacity)
+                    {
+                        return Reply(SicsLine.Format(code, "L"));
+                    }
+
+                    var testWeight = Math.Round(weight / 2, Settings.Decimals);
+                    var patterns = new[] { "1+0", "1+2", "0+2", "0+0" };
+                    for (int step = 0; step < patterns.Length; step++)
+                    {
+                        var load = (patterns[step].Count(c => c != '0' && c != '+')) * testWeight;
+                        var values = new[] { (step + 1).ToString(Invariant), "W", args[0], patterns[step], Format(LoadCellSignal(load) - LoadCellSignal(0)) + " g" };
+                        steps.Add(new KeyValuePair<bool, string[]>(true, values));
+                        steps.Add(new KeyValuePair<bool, string[]>(false, values.Select((v, i) => i == 1 ? "R" : v).ToArray()));
+                    }
+
+                    _linearityError = 0;
+                    _weightMovements += patterns.Length;
+                    break;
+                case "XP0624":
+                    if (args.Count != 1 || !decimal.TryParse(args[0], NumberStyles.Number, Invariant, out weight) || weight <= 0 || weight > Settings.Capacity)
+                    {
+                        return Reply(SicsLine.Format(code, "L"));
+                    }
+
+                    foreach (var step in new[] { "1", "2" })
+                    {
+                        steps.Add(new KeyValuePair<bool, string[]>(true, new[] { step, "R", "g", Format(weight), string.Empty }));
+                        steps.Add(new KeyValuePair<bool, string[]>(false, new[] { step, "D", "g", Format(weight), string.Empty }));
+                    }
+
+                    var correction = Math.Round((LoadCellSignal(weight) - LoadCellSignal(0)) / weight * 100 - 100, 6).ToString(Invariant);
+                    steps.Add(new KeyValuePair<bool, string[]>(false, new[] { "3", "C", "g", Format(weight), correction }));
+                    _sensitivityErrorPpm = 0;
+                    _weightMovements += 2;
+                    break;
+                default:
+                    var value = _settings["M19"][0];
+                    var unit = _settings["M19"][1];
+                    steps.Add(new KeyValuePair<bool, string[]>(true, new[] { "1", "R", unit, value, value + " " + unit }));
+                    steps.Add(new KeyValuePair<bool, string[]>(true, new[] { "2", "R", unit, value, Format(0m) + " " + unit }));
+                    _sensitivityErrorPpm = 0;
+                    _weightMovements += 2;
+                    break;
+            }
+
+            pending = new Queue<string>(steps.Select(step => SicsLine.Format(code, step.Key && _stepControl ? "C" : "B", step.Value)));
+            pending.Enqueue(SicsLine.Format(code, "A"));
+            _pendingSteps[code] = pending;
+            return NextSteps(pending);
+        }
+
+        /// <summary>
+        /// The pending lines up to and with the next one that waits for the operator.
+        /// </summary>
+        private static SicsReply NextSteps(Queue<string> pending)
+        {
+            var lines = new List<string>();
+            while (pending.Count > 0)
+            {
+                lines.Add(pending.Dequeue());
+                if (SicsLine.Tokenize(lines[lines.Count - 1])[1] == "C")
+                {
+                    break;
+                }
+            }
+
+            return new SicsReply(lines);
+        }
+
         private SicsReply InternalAdjustment()
         {
             if (Settings.BuiltInWeights == 0)
@@ -505,6 +725,203 @@ namespace SicsBalance
                 SicsLine.Format("XP0603", "B", new[] { "3", Format(measured) }),
                 SicsLine.Format("XP0603", "B", new[] { "4", Format(deviation) }),
                 "XP0603 A");
+        }
+
+        /// <summary>
+        /// C1: the adjustment with the external weight of M19. The balance asks for the weight
+        /// ("C1 B value unit"), then for the empty pan ("C1 B 0 unit"), and corrects the
+        /// sensitivity to the weight.
+        /// </summary>
+        private SicsReply ExternalAdjustment()
+        {
+            var weight = decimal.Parse(_settings["M19"][0], NumberStyles.Number, Invariant);
+            var unit = _settings["M19"][1];
+            if (ToGram(weight, unit) > Settings.Capacity)
+            {
+                return Reply("C1 I");
+            }
+
+            _sensitivityErrorPpm = 0;
+            _weightMovements += 2;
+            return Reply(
+                SicsLine.Format("C1", "B", new[] { _settings["M19"][0], unit }),
+                SicsLine.Format("C1", "B", new[] { Format(0m), unit }),
+                "C1 A");
+        }
+
+        /// <summary>
+        /// XP0605 (service mode): the signal of the empty pan becomes the factory zero. With load
+        /// on the pan the balance answers "XP0605 +".
+        /// </summary>
+        private SicsReply FactoryZeroAdjustment()
+        {
+            if (_mode != 1)
+            {
+                return Reply("XP0605 I");
+            }
+
+            if (Math.Abs(RawGross - _zeroDrift) > Settings.Capacity * 0.02m)
+            {
+                return Reply("XP0605 +");
+            }
+
+            _zeroDrift = 0;
+            _zeroPoint = 0;
+            _tare = 0;
+            _settlingLeft = Settings.SettlingReadings;
+            return Reply("XP0605 A");
+        }
+
+        /// <summary>
+        /// XP0622 with the method (service mode; 1 three points internal, 2 three points external,
+        /// 4 five points external): each step as "XP0622 B step flag method pattern load", flag W
+        /// for the weights to change and R while measuring, the pattern naming the test weights on
+        /// the pan (e.g. "1+2"), the load their sum as the balance reads it before the correction.
+        /// Then the linearity error is corrected.
+        /// </summary>
+        private SicsReply LinearityAdjustment(List<string> args)
+        {
+            if (_mode != 1)
+            {
+                return Reply("XP0622 I");
+            }
+
+            string[][] patterns;
+            switch (args.Count == 1 ? args[0] : string.Empty)
+            {
+                case "1":
+                    if (Settings.BuiltInWeights == 0)
+                    {
+                        return Reply("XP0622 I");
+                    }
+
+                    patterns = new[] { new[] { "INT", "INT" } };
+                    break;
+                case "2":
+                    patterns = new[] { new[] { "1", "0" }, new[] { "1", "2" }, new[] { "0", "2" }, new[] { "0", "0" } };
+                    break;
+                case "4":
+                    patterns = new[]
+                    {
+                        new[] { "1", "0", "0", "0" }, new[] { "1", "2", "0", "0" }, new[] { "1", "2", "3", "0" }, new[] { "1", "2", "3", "4" },
+                        new[] { "0", "2", "3", "4" }, new[] { "0", "2", "3", "0" }, new[] { "0", "2", "0", "0" }, new[] { "0", "0", "0", "0" }
+                    };
+                    break;
+                default:
+                    return Reply("XP0622 L");
+            }
+
+            // The test weights split the capacity: halves for three points, quarters for five.
+            var testWeight = Math.Round(Settings.Capacity / (args[0] == "4" ? 4 : 2), Settings.Decimals);
+            _zeroPoint = RawGross;
+            var lines = new List<string>();
+            for (int step = 0; step < patterns.Length; step++)
+            {
+                var weights = patterns[step].Count(w => w != "0");
+                var load = args[0] == "1" ? Settings.BuiltInWeights * Settings.BuiltInWeightMass : weights * testWeight;
+                var reading = Format(LoadCellSignal(load) - _zeroPoint) + " g";
+                foreach (var flag in new[] { "W", "R" })
+                {
+                    lines.Add(SicsLine.Format("XP0622", "B", new[] { (step + 1).ToString(Invariant), flag, args[0], string.Join("+", patterns[step]), reading }));
+                }
+            }
+
+            _linearityError = 0;
+            _weightMovements += patterns.Length;
+            lines.Add("XP0622 A");
+            return new SicsReply(lines);
+        }
+
+        /// <summary>
+        /// XP0624 (service mode) with the reference weight in gram, or without one for the
+        /// built-in weights: each step as "XP0624 B step kind unit weight correction", kind R for
+        /// the weight to load (odd step) or unload (even step; step 1 of the built-in weights
+        /// pushes them), D while measuring, C with the correction in percent. Then the sensitivity
+        /// is corrected.
+        /// </summary>
+        private SicsReply ServiceSensitivityAdjustment(List<string> args)
+        {
+            if (_mode != 1 || (args.Count == 0 && Settings.BuiltInWeights == 0))
+            {
+                return Reply("XP0624 I");
+            }
+
+            decimal reference = Settings.BuiltInWeights * Settings.BuiltInWeightMass;
+            if (args.Count > 0 && (!decimal.TryParse(args[0], NumberStyles.Number, Invariant, out reference) || reference <= 0 || reference > Settings.Capacity))
+            {
+                return Reply("XP0624 L");
+            }
+
+            var weight = args.Count > 0 ? Format(reference) : string.Empty;
+            var correction = Math.Round((LoadCellSignal(reference) - LoadCellSignal(0)) / reference * 100 - 100, 6).ToString(Invariant);
+            var lines = new List<string>();
+            foreach (var step in new[] { "1", "2" })
+            {
+                lines.Add(SicsLine.Format("XP0624", "B", new[] { step, "R", "g", weight, string.Empty }));
+                lines.Add(SicsLine.Format("XP0624", "B", new[] { step, "D", "g", weight, string.Empty }));
+            }
+
+            lines.Add(SicsLine.Format("XP0624", "B", new[] { "3", "C", "g", weight, correction }));
+            lines.Add("XP0624 A");
+            _sensitivityErrorPpm = 0;
+            _weightMovements += 2;
+            return new SicsReply(lines);
+        }
+
+        /// <summary>
+        /// XP2404 11 0 direction drives the dosing head against the upper (1) or lower (-1) height
+        /// stop, or back to neutral (0).
+        /// </summary>
+        private SicsReply MoveHeightStop(List<string> args)
+        {
+            int direction;
+            if (args.Count != 3 || args[0] != "11" || !int.TryParse(args[2], NumberStyles.Integer, Invariant, out direction) || Math.Abs(direction) > 1)
+            {
+                return Reply("XP2404 L");
+            }
+
+            _heightStopPosition = direction;
+            return Reply("XP2404 A");
+        }
+
+        /// <summary>
+        /// XP2401 1: the position sensor reading at the height stop driven to, 0 at neutral.
+        /// </summary>
+        private SicsReply ReadHeightStop(List<string> args)
+        {
+            if (args.Count != 1 || args[0] != "1")
+            {
+                return Reply("XP2401 L");
+            }
+
+            var position = _heightStopPosition > 0 ? Settings.UpperHeightStop : _heightStopPosition < 0 ? Settings.LowerHeightStop : 0m;
+            return Reply(SicsLine.Format("XP2401", "A", new[] { "1", position.ToString("0.000", Invariant) }));
+        }
+
+        /// <summary>
+        /// XM1073 lists the calibrations or writes one (10 values; id 0 gets the next id).
+        /// </summary>
+        private SicsReply Calibration(List<string> args)
+        {
+            if (args.Count == 0)
+            {
+                return ListReply("XM1073", _calibrations);
+            }
+
+            if (args.Count != 10)
+            {
+                return Reply("XM1073 L");
+            }
+
+            var row = args.ToArray();
+            if (row[0] == "0")
+            {
+                row[0] = (_calibrations.Select(c => ulong.Parse(c[0], Invariant)).DefaultIfEmpty(0UL).Max() + 1).ToString(Invariant);
+            }
+
+            _calibrations.RemoveAll(c => c[0] == row[0]);
+            _calibrations.Add(row);
+            return Reply("XM1073 A");
         }
 
         private string[] AdjustmentRecord(int group, int type, int trigger, decimal referenceGram, decimal deviation)
@@ -695,6 +1112,163 @@ namespace SicsBalance
             return Reply(SicsLine.Format(code, "A"));
         }
 
+        // The dryer unit of a moisture analyzer (part 026). The heater follows XM0028 ("1 target 0"
+        // heats towards the target, "0" stops): every HA24 reading finds it one degree nearer the
+        // target, or nearer the ambient temperature when it is off, and its running time adds to
+        // the heater hours of XM1061. The fan runs at the speed of XM1038 ("1 speed"). XP0163 reads
+        // what is mounted on the temperature kit contacts. XP0243 resets the temperature
+        // calibration points one index at a time; an index past the last is a syntax error.
+        private decimal? _heaterTarget;
+        private decimal? _heaterTemperature;
+        private decimal? _contactsTemperature;
+        private DateTime? _heaterOnAt;
+        private TimeSpan _heaterOperating = TimeSpan.FromMinutes(754);
+        private DateTime _heaterSince = DateTime.Today.AddDays(-90);
+        private int _doorCycles = 321;
+        private DateTime _doorCyclesSince = DateTime.Today.AddDays(-90);
+        private int _fanSpeed;
+        private bool _parameterControl = true;
+        private readonly List<int> _resetTemperatureCalibrationPoints = new List<int>();
+
+        /// <summary>The heater target of XM0028; null while the heater is off.</summary>
+        public decimal? HeaterTarget
+        {
+            get { lock (_sync) return _heaterTarget; }
+        }
+
+        /// <summary>The heating unit temperature as the last HA24 read it.</summary>
+        public decimal HeaterTemperature
+        {
+            get { lock (_sync) return _heaterTemperature ?? Settings.Temperature; }
+        }
+
+        /// <summary>The fan speed of XM1038 (0 off, 1000 full power).</summary>
+        public int FanSpeed
+        {
+            get { lock (_sync) return _fanSpeed; }
+        }
+
+        /// <summary>Whether the parameters control the dryer unit (XM1036 0 switches it off).</summary>
+        public bool ParameterControl
+        {
+            get { lock (_sync) return _parameterControl; }
+        }
+
+        /// <summary>
+        /// The reading of the temperature kit contacts: the ambient temperature with the kit
+        /// mounted (the default), about 130.45 with the reference resistor, above 210 with none.
+        /// </summary>
+        public decimal ContactsTemperature
+        {
+            get { lock (_sync) return _contactsTemperature ?? Settings.Temperature; }
+            set { lock (_sync) _contactsTemperature = value; }
+        }
+
+        /// <summary>The number of temperature calibration points (XP0243 indexes).</summary>
+        public int TemperatureCalibrationPoints { get; set; } = 3;
+
+        /// <summary>The temperature calibration points reset with XP0243, in order.</summary>
+        public IReadOnlyList<int> ResetTemperatureCalibrationPoints
+        {
+            get { lock (_sync) return _resetTemperatureCalibrationPoints.ToList(); }
+        }
+
+        private SicsReply DryerUnit(string code, List<string> args)
+        {
+            var now = DateTime.Now;
+            switch (code)
+            {
+                case "HA24":
+                    var temperature = _heaterTemperature ?? Settings.Temperature;
+                    var goal = _heaterTarget ?? Settings.Temperature;
+                    temperature = temperature < goal ? Math.Min(goal, temperature + 1) : Math.Max(goal, temperature - 1);
+                    _heaterTemperature = temperature;
+                    return Reply(SicsLine.Format(code, "A", new[] { temperature.ToString("0.0", Invariant) }));
+                case "XM0028":
+                    if (args.Count == 3 && args[0] == "1")
+                    {
+                        var target = decimal.Parse(args[1], NumberStyles.Number, Invariant);
+                        if (target < 0 || target > 230)
+                        {
+                            return Reply(SicsLine.Format(code, "L"));
+                        }
+
+                        _heaterOnAt = _heaterOnAt ?? now;
+                        _heaterTarget = target;
+                    }
+                    else if (args.Count == 1 && args[0] == "0")
+                    {
+                        if (_heaterOnAt != null)
+                        {
+                            _heaterOperating += now - _heaterOnAt.Value;
+                        }
+
+                        _heaterOnAt = null;
+                        _heaterTarget = null;
+                    }
+                    else
+                    {
+                        return Reply(SicsLine.Format(code, "L"));
+                    }
+
+                    return Reply(SicsLine.Format(code, "A"));
+                case "XM1036":
+                    if (args.Count != 1 || (args[0] != "0" && args[0] != "1"))
+                    {
+                        return Reply(SicsLine.Format(code, "L"));
+                    }
+
+                    _parameterControl = args[0] == "1";
+                    return Reply(SicsLine.Format(code, "A"));
+                case "XM1038":
+                    int speed;
+                    if (args.Count != 2 || args[0] != "1" || !int.TryParse(args[1], NumberStyles.Integer, Invariant, out speed) || speed < 0 || speed > 1000)
+                    {
+                        return Reply(SicsLine.Format(code, "L"));
+                    }
+
+                    _fanSpeed = speed;
+                    return Reply(SicsLine.Format(code, "A"));
+                case "XM1042":
+                    if (args.Count > 0)
+                    {
+                        _doorCycles = 0;
+                        _doorCyclesSince = now.Date;
+                        return Reply(SicsLine.Format(code, "A"));
+                    }
+
+                    return Reply(SicsLine.Format(code, "A", new[] { _doorCycles.ToString(Invariant) }.Concat(DateFields(_doorCyclesSince))));
+                case "XM1061":
+                    if (args.Count > 0)
+                    {
+                        _heaterOperating = TimeSpan.Zero;
+                        _heaterOnAt = _heaterOnAt == null ? (DateTime?)null : now;
+                        _heaterSince = now.Date;
+                        return Reply(SicsLine.Format(code, "A"));
+                    }
+
+                    var operating = _heaterOperating + (_heaterOnAt == null ? TimeSpan.Zero : now - _heaterOnAt.Value);
+                    return Reply(SicsLine.Format(code, "A", new[] { ((int)operating.TotalHours).ToString(Invariant), operating.Minutes.ToString(Invariant) }.Concat(DateFields(_heaterSince))));
+                case "XP0163":
+                    return Reply(SicsLine.Format(code, "A", new[] { (_contactsTemperature ?? Settings.Temperature).ToString("0.00", Invariant) }));
+                default:
+                    // XP0243 index value: the point is set to its default value.
+                    int index;
+                    if (args.Count != 2 || !int.TryParse(args[0], NumberStyles.Integer, Invariant, out index) || index < 0 || index >= TemperatureCalibrationPoints)
+                    {
+                        return Reply("ES");
+                    }
+
+                    _resetTemperatureCalibrationPoints.Add(index);
+                    return Reply(SicsLine.Format(code, "A"));
+            }
+        }
+
+        private static IEnumerable<string> DateFields(DateTime date)
+        {
+            return new[] { date.Day.ToString("00", Invariant), date.Month.ToString("00", Invariant), date.Year.ToString(Invariant) };
+        }
+
         private bool TryCounter(string code, List<string> args, out SicsReply reply)
         {
             reply = null;
@@ -814,6 +1388,110 @@ namespace SicsBalance
         private string Format(decimal value)
         {
             return value.ToString("F" + Settings.Decimals, Invariant);
+        }
+
+        /// <summary>
+        /// The parameter commands a Hoover run reads: one line per command (index and code), the
+        /// last one "A".
+        /// </summary>
+        private SicsReply HooverParameterList()
+        {
+            var codes = new[] { "XP0126", "XP0304", "XP0327", "XP0400", "XP0600" };
+            return new SicsReply(codes.Select((c, i) => SicsLine.Format("XP0000", i == codes.Length - 1 ? "A" : "B", new[] { (i + 1).ToString(Invariant), "\"" + c + "\"" })));
+        }
+
+        /// <summary>
+        /// The Hoover stream parameters: frequency, ramp length, ramps to sum, scale factor, sample
+        /// period in seconds and the channels (bit set).
+        /// </summary>
+        private static string[] HooverParameters()
+        {
+            return new[] { "1000", "2", "4", "1", "0.1", "7" };
+        }
+
+        /// <summary>
+        /// Starts the Hoover stream of the channels (bit set): the acknowledgement and then a block
+        /// of 20 raw frames of the current reading. A frame is a sequence byte, three bytes per
+        /// channel and a check byte that makes the frame's byte sum 0 modulo 256. The line server
+        /// sends 7-bit text, so every byte is kept below 0x80.
+        /// </summary>
+        private SicsReply HooverStream(string code, List<string> args)
+        {
+            int channels = args.Count > 0 ? int.Parse(args[0], Invariant) : 7;
+            int channelCount = Enumerable.Range(0, 8).Count(bit => (channels & (1 << bit)) != 0);
+            var frames = new StringBuilder();
+            for (int frame = 0; frame < 20; frame++)
+            {
+                long reading = (long)Math.Abs(RawGross * 1000m) + frame;
+                var bytes = new List<int> { 0 };
+                for (int channel = 0; channel < channelCount; channel++)
+                {
+                    long value = channel == 0 ? reading : (long)(Settings.Temperature * 100m) + channel;
+                    bytes.Add(0x20 + (int)((value >> 12) & 0x3F));
+                    bytes.Add(0x20 + (int)((value >> 6) & 0x3F));
+                    bytes.Add(0x20 + (int)(value & 0x3F));
+                }
+
+                int sum = bytes.Sum();
+                if (sum % 0x100 == 1)
+                {
+                    bytes[1]++;
+                    sum++;
+                }
+
+                // The sequence byte is chosen so that the check byte stays below 0x80.
+                int sequence = Enumerable.Range(0, 0x80).First(b => (0x100 - (sum + b) % 0x100) % 0x100 < 0x80);
+                bytes[0] = sequence;
+                bytes.Add((0x100 - (sum + sequence) % 0x100) % 0x100);
+                foreach (var b in bytes)
+                {
+                    frames.Append((char)b);
+                }
+            }
+
+            return Reply(SicsLine.Format(code, "A"), frames.ToString());
+        }
+
+        /// <summary>
+        /// Firmware update: XP3100 (XP command set unlocked) enters the boot monitor, XP3101 reads
+        /// the hardware id (setting "XP3101", else "HW-" and the model), XP3102 "line" takes one
+        /// line of the firmware in the boot monitor, XP3103 starts the received firmware; its
+        /// lines then stand in the setting "XP3102".
+        /// </summary>
+        private SicsReply BootMonitor(string code, List<string> args)
+        {
+            string[] value;
+            bool inBootMonitor = _settings.TryGetValue("XP3100", out value) && value[0] == "1";
+            switch (code)
+            {
+                case "XP3100":
+                    if (!_unlockedCommandSets.Contains(2))
+                    {
+                        return Reply(SicsLine.Format(code, "I"));
+                    }
+
+                    _settings["XP3100"] = new[] { "1" };
+                    _settings["XP3102"] = new string[0];
+                    return Reply(SicsLine.Format(code, "A"));
+                case "XP3101":
+                    return Reply(SicsLine.Format(code, "A", new[] { _settings.TryGetValue("XP3101", out value) ? value[0] : "HW-" + Settings.Model }));
+                case "XP3102":
+                    if (!inBootMonitor || args.Count != 1)
+                    {
+                        return Reply(SicsLine.Format(code, "L"));
+                    }
+
+                    _settings["XP3102"] = _settings["XP3102"].Concat(args).ToArray();
+                    return Reply(SicsLine.Format(code, "A"));
+                default:
+                    if (!inBootMonitor)
+                    {
+                        return Reply(SicsLine.Format(code, "L"));
+                    }
+
+                    _settings["XP3100"] = new[] { "0" };
+                    return Reply(SicsLine.Format(code, "A"));
+            }
         }
 
         private static SicsReply Reply(params string[] lines)

@@ -56,6 +56,22 @@ namespace SicsBalance
         public decimal SensitivityErrorPpm { get; set; }
 
         /// <summary>
+        /// Signal of the empty pan in gram until a factory zero adjustment (XP0605) takes it as
+        /// the factory zero.
+        /// </summary>
+        public decimal ZeroDrift { get; set; }
+
+        /// <summary>
+        /// Linearity error in gram at half the capacity until a linearity adjustment (XP0622).
+        /// </summary>
+        public decimal LinearityErrorGram { get; set; }
+
+        /// <summary>Position sensor readings at the upper and lower height stop of a dosing head.</summary>
+        public decimal UpperHeightStop { get; set; } = 0.12m;
+
+        public decimal LowerHeightStop { get; set; } = -0.10m;
+
+        /// <summary>
         /// Factory values of the plain settings: command code and its stored values, e.g.
         /// "M02" = { "2" }. They are read back as the balance holds them and can be written.
         /// </summary>
@@ -70,6 +86,7 @@ namespace SicsBalance
             { "M23", new[] { "0" } },      // readability
             { "M29", new[] { "2" } },      // value release
             { "M34", new[] { "1" } },      // min weigh method
+            { "M37", new[] { "100" } },    // draft shield opening width in percent
             { "WS", new[] { "0" } },       // draft shield doors closed
             { "I28", new[] { "0" } },      // levelled
             { "XA1001", new[] { "PRT" } }, // terminal type
@@ -100,12 +117,13 @@ namespace SicsBalance
             { "XP0325", new[] { "1.0002" } },
             { "XP0333", new[] { "1" } },
             { "XP0336", new[] { "7" } },
-            { "XP0348", new[] { "31" } },
+            { "XP0330", new[] { "0", "0", "2" } }, // auto zero configuration (2: changeable)
+            { "XP0348", new[] { "31", "0" } }, // weighing modes allowed (bitset), set
             { "XP0357", new[] { "2" } },
             { "XP0361", new[] { "LC-778899" } },
             { "XP0366", new[] { "0" } },
-            { "XP0371", new[] { "31" } },
-            { "XP0372", new[] { "31" } },
+            { "XP0371", new[] { "31", "0" } }, // environments allowed (bitset), set
+            { "XP0372", new[] { "31", "0" } }, // value releases allowed (bitset), set
             { "XP0393", new[] { "30012345" } },
             { "XP0700", new[] { "0", "0" } },
             { "XP0959", new[] { "1023" } },
@@ -134,6 +152,8 @@ namespace SicsBalance
             new IndexedSetting("XP0239", 1, new[] { "0", "0" }),
             new IndexedSetting("XP0244", 1, new[] { "0", "1" }, new[] { "1", "1.01" }, new[] { "2", "5.00" }, new[] { "3", "2.00" }, new[] { "13", "9.19" }),
             new IndexedSetting("XP0324", 1, new[] { "0", "200.0000", "g" }),
+            // XP1700 block 7: linearity adjustment method (0 five points, 1 three points external, 2 internal)
+            new IndexedSetting("XP1700", 1, new[] { "7", "1" }),
             new IndexedSetting("XM1004", 1, new[] { "1", "USP", "0.10" }),
             new IndexedSetting("XM1005", 2, new[] { "1", "1", "0.0000", "0.0820" }),
             new IndexedSetting("XM1006", 2, new[] { "1", "0", "0" }, new[] { "1", "1", "0" }, new[] { "1", "2", "2" }, new[] { "1", "3", "1" }),

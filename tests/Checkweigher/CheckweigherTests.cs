@@ -124,7 +124,6 @@ namespace PRIRONOR.Lars3.Tests.Checkweigher
         [Fact]
         public async Task BackupStoresTheDeviceBackupInDsmAndRestoreWritesItBack()
         {
-            _checkweigher.CreateDatabaseBackup(DateTime.Now.AddHours(-1));
             await ConnectAsync();
 
             var backup = (BackupActivity)await _h.RunActivityAsync(Ns + "Backup.BackupActivity");

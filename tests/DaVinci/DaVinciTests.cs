@@ -4,9 +4,12 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Adjustment;
+using PRIRONOR.Lars3.Balance.DaVinci;
+using PRIRONOR.Lars3.Balance.Diagnostics.Hoover;
 using PRIRONOR.Lars3.Balance.DaVinci.Adjustment.Sensitivity.InternalUserSensitivity;
 using PRIRONOR.Lars3.Balance.DaVinci.Quantos;
 using PRIRONOR.Lars3.Sics;
+using PRIRONOR.Lars3.Sics.Hoover;
 using PRIRONOR.Lars3.Tests.Harness;
 using SicsBalance;
 using Xunit;
@@ -93,6 +96,33 @@ namespace PRIRONOR.Lars3.Tests.DaVinci
             await Task.WhenAny(run);
             await _h.WaitIdleAsync();
             Assert.Contains("PRIRONOR.Lars3.Balance.DaVinci.Adjustment.Sensitivity.InternalUserSensitivity.InternalUserSensitivityAdjustmentActivity", _h.LastRecord);
+        }
+
+        [Fact]
+        public async Task HooverRunStreamsFramesIntoItsDataFileAndGivesTheBalanceBack()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "hoover-" + Guid.NewGuid().ToString("N"));
+            var hoover = new HooverCore(new HooverSicsManager(_h.Core)) { RAndDHooverMode = true };
+            Assert.Equal(7, (await hoover.GetHooverParamsFromBalanceAsync(CancellationToken.None)).Count);
+            // Research mode: 1 s on the pan, 1 s off, once, then 1 s off again.
+            var settings = new HooverSettings { HooverModeValue = HooverMode.WeightDriftOnPan, WeightOnPanTime = 1, WeightOffPanTime = 1, Repetitions = 1, Channels = 7, DataFolder = folder };
+            await hoover.ExecuteAsync(settings, CancellationToken.None);
+
+            Assert.Equal(HooverActivityState.Finished, hoover.State);
+            Assert.Equal(ExecutorResult.Passed, hoover.Result);
+            var commands = _balance.ReceivedCommands.ToList();
+            Assert.Contains("XM0002 7", commands);
+            Assert.Contains("XP0328 3", commands);
+            Assert.Contains("XP0304", commands);
+            Assert.True(commands.IndexOf("XM0003") > commands.IndexOf("XM0002 7"));
+            var file = File.ReadAllBytes(Directory.GetFiles(folder).Single());
+            var text = System.Text.Encoding.ASCII.GetString(file);
+            Assert.Contains("SamplesPerSecond:", text);
+            // 20 frames of 3 channels (11 bytes each) follow the header.
+            Assert.True(file.Length - (text.IndexOf("DataV7:\r\n") + 9) >= 20 * 11);
+            // The balance's own connection works again.
+            Assert.Equal(_balance.Settings.SerialNumber, await new SingleStringReadCommand(new SicsClient(_h.Core), "I4").ExecuteAsync(CancellationToken.None));
+            Directory.Delete(folder, true);
         }
     }
 }

@@ -1,7 +1,6 @@
 using System.Runtime.CompilerServices;
 using PRIRONOR.Lars3.Activity;
 using PRIRONOR.Lars3.Balance.BaseClasses.FirmwareUpdate;
-using PRIRONOR.Lars3.Common;
 using PRIRONOR.Lars3.Configuration;
 using PRIRONOR.Lars3.FirmwareUpdate;
 using PRIRONOR.Lars3.Logging;

@@ -5,7 +5,6 @@ using PRIRONOR.Lars3.Configuration;
 using PRIRONOR.Lars3.FirmwareUpdate;
 using PRIRONOR.Lars3.Record;
 using System.Linq;
-using PRIRONOR.Lars3.Common;
 using System.Threading;
 using PRIRONOR.Lars3.Logging;
 using PRIRONOR.Lars3.Properties;

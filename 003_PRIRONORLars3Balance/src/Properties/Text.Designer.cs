@@ -169,16 +169,32 @@ namespace PRIRONOR.Lars3.Balance.Properties {
             get { return ResourceManager.GetString("ArgumentExceptionWeightCannotBeNegative", resourceCulture); }
         }
 
+        public static string AsFound {
+            get { return ResourceManager.GetString("AsFound", resourceCulture); }
+        }
+
         public static string AsFoundTestMCWorkflowTitle {
             get { return ResourceManager.GetString("AsFoundTestMCWorkflowTitle", resourceCulture); }
+        }
+
+        public static string AsFoundTestWorkflowTitle {
+            get { return ResourceManager.GetString("AsFoundTestWorkflowTitle", resourceCulture); }
         }
 
         public static string AsFoundWithoutQuotes {
             get { return ResourceManager.GetString("AsFoundWithoutQuotes", resourceCulture); }
         }
 
+        public static string AsLeft {
+            get { return ResourceManager.GetString("AsLeft", resourceCulture); }
+        }
+
         public static string AsLeftTestMCWorkflowTitle {
             get { return ResourceManager.GetString("AsLeftTestMCWorkflowTitle", resourceCulture); }
+        }
+
+        public static string AsLeftTestWorkflowTitle {
+            get { return ResourceManager.GetString("AsLeftTestWorkflowTitle", resourceCulture); }
         }
 
         public static string AsLeftTestsAfterAdjustments {
@@ -291,6 +307,10 @@ namespace PRIRONOR.Lars3.Balance.Properties {
 
         public static string CertificateIdAlreadyExists {
             get { return ResourceManager.GetString("CertificateIdAlreadyExists", resourceCulture); }
+        }
+
+        public static string CertificateType {
+            get { return ResourceManager.GetString("CertificateType", resourceCulture); }
         }
 
         public static string Certificatereference {
@@ -445,6 +465,10 @@ namespace PRIRONOR.Lars3.Balance.Properties {
             get { return ResourceManager.GetString("CountersClearedInstruction", resourceCulture); }
         }
 
+        public static string Customer {
+            get { return ResourceManager.GetString("Customer", resourceCulture); }
+        }
+
         public static string DataDownloadFailedIntruction {
             get { return ResourceManager.GetString("DataDownloadFailedIntruction", resourceCulture); }
         }
@@ -491,6 +515,10 @@ namespace PRIRONOR.Lars3.Balance.Properties {
 
         public static string DeviationAbsolute {
             get { return ResourceManager.GetString("DeviationAbsolute", resourceCulture); }
+        }
+
+        public static string DeviceInformation {
+            get { return ResourceManager.GetString("DeviceInformation", resourceCulture); }
         }
 
         public static string DeviceNotListedInDsm {
@@ -585,6 +613,10 @@ namespace PRIRONOR.Lars3.Balance.Properties {
             get { return ResourceManager.GetString("EnvironmentalConditions", resourceCulture); }
         }
 
+        public static string ExportingReportInstruction {
+            get { return ResourceManager.GetString("ExportingReportInstruction", resourceCulture); }
+        }
+
         public static string ExternalEccentricityTestTitle {
             get { return ResourceManager.GetString("ExternalEccentricityTestTitle", resourceCulture); }
         }
@@ -661,6 +693,26 @@ namespace PRIRONOR.Lars3.Balance.Properties {
             get { return ResourceManager.GetString("FinishTestInstruction", resourceCulture); }
         }
 
+        public static string FirmwareHistoryTitle {
+            get { return ResourceManager.GetString("FirmwareHistoryTitle", resourceCulture); }
+        }
+
+        public static string FirmwareUpdateFailedInstruction {
+            get { return ResourceManager.GetString("FirmwareUpdateFailedInstruction", resourceCulture); }
+        }
+
+        public static string FirmwareUpdateFinishedInstruction {
+            get { return ResourceManager.GetString("FirmwareUpdateFinishedInstruction", resourceCulture); }
+        }
+
+        public static string FirmwareUpdateRunningInstruction {
+            get { return ResourceManager.GetString("FirmwareUpdateRunningInstruction", resourceCulture); }
+        }
+
+        public static string FirmwareUpdateTitle {
+            get { return ResourceManager.GetString("FirmwareUpdateTitle", resourceCulture); }
+        }
+
         public static string Front {
             get { return ResourceManager.GetString("Front", resourceCulture); }
         }
@@ -703,6 +755,10 @@ namespace PRIRONOR.Lars3.Balance.Properties {
 
         public static string HistoryMenuGroup {
             get { return ResourceManager.GetString("HistoryMenuGroup", resourceCulture); }
+        }
+
+        public static string HomeTitle {
+            get { return ResourceManager.GetString("HomeTitle", resourceCulture); }
         }
 
         public static string HooverActivityTitle {
@@ -941,6 +997,22 @@ namespace PRIRONOR.Lars3.Balance.Properties {
             get { return ResourceManager.GetString("LoadCellData", resourceCulture); }
         }
 
+        public static string LoadCellDataFailedInstruction {
+            get { return ResourceManager.GetString("LoadCellDataFailedInstruction", resourceCulture); }
+        }
+
+        public static string LoadCellDataSucceededInstruction {
+            get { return ResourceManager.GetString("LoadCellDataSucceededInstruction", resourceCulture); }
+        }
+
+        public static string LoadCellDataToBalanceInstruction {
+            get { return ResourceManager.GetString("LoadCellDataToBalanceInstruction", resourceCulture); }
+        }
+
+        public static string LoadDataTitle {
+            get { return ResourceManager.GetString("LoadDataTitle", resourceCulture); }
+        }
+
         public static string LoadMinWeighData {
             get { return ResourceManager.GetString("LoadMinWeighData", resourceCulture); }
         }
@@ -1015,6 +1087,10 @@ namespace PRIRONOR.Lars3.Balance.Properties {
 
         public static string MinWeighRangeProblem {
             get { return ResourceManager.GetString("MinWeighRangeProblem", resourceCulture); }
+        }
+
+        public static string Model {
+            get { return ResourceManager.GetString("Model", resourceCulture); }
         }
 
         public static string MountServicePanClickNext {
@@ -1189,6 +1265,18 @@ namespace PRIRONOR.Lars3.Balance.Properties {
             get { return ResourceManager.GetString("PrepareTheFollowingWeights", resourceCulture); }
         }
 
+        public static string ProcedureTextAsFoundAndAsLeft {
+            get { return ResourceManager.GetString("ProcedureTextAsFoundAndAsLeft", resourceCulture); }
+        }
+
+        public static string ProcedureTextAsFoundOnly {
+            get { return ResourceManager.GetString("ProcedureTextAsFoundOnly", resourceCulture); }
+        }
+
+        public static string ProcedureTextAsLeftOnly {
+            get { return ResourceManager.GetString("ProcedureTextAsLeftOnly", resourceCulture); }
+        }
+
         public static string ProcedureTextXPRXSRAsFoundAndAsLeft1 {
             get { return ResourceManager.GetString("ProcedureTextXPRXSRAsFoundAndAsLeft1", resourceCulture); }
         }
@@ -1229,6 +1317,10 @@ namespace PRIRONOR.Lars3.Balance.Properties {
             get { return ResourceManager.GetString("ProcedureTextXPRXSRAsLeftOnly3", resourceCulture); }
         }
 
+        public static string ProfileUsed {
+            get { return ResourceManager.GetString("ProfileUsed", resourceCulture); }
+        }
+
         public static string PushInternalWeight {
             get { return ResourceManager.GetString("PushInternalWeight", resourceCulture); }
         }
@@ -1267,6 +1359,10 @@ namespace PRIRONOR.Lars3.Balance.Properties {
 
         public static string RegularExpressions {
             get { return ResourceManager.GetString("RegularExpressions", resourceCulture); }
+        }
+
+        public static string Remarks {
+            get { return ResourceManager.GetString("Remarks", resourceCulture); }
         }
 
         public static string RemoveCauseAndRestartTest {
@@ -1337,8 +1433,16 @@ namespace PRIRONOR.Lars3.Balance.Properties {
             get { return ResourceManager.GetString("Replaced", resourceCulture); }
         }
 
+        public static string ReportExportFailedInstruction {
+            get { return ResourceManager.GetString("ReportExportFailedInstruction", resourceCulture); }
+        }
+
         public static string ReportExportedInstruction {
             get { return ResourceManager.GetString("ReportExportedInstruction", resourceCulture); }
+        }
+
+        public static string ReportSavedInstruction {
+            get { return ResourceManager.GetString("ReportSavedInstruction", resourceCulture); }
         }
 
         public static string ReportUserRightsError {
@@ -1417,8 +1521,16 @@ namespace PRIRONOR.Lars3.Balance.Properties {
             get { return ResourceManager.GetString("SelectFileTypeInstruction", resourceCulture); }
         }
 
+        public static string SelectFirmwareInstruction {
+            get { return ResourceManager.GetString("SelectFirmwareInstruction", resourceCulture); }
+        }
+
         public static string SelectFrequency {
             get { return ResourceManager.GetString("SelectFrequency", resourceCulture); }
+        }
+
+        public static string SelectLoadCellDataFileInstruction {
+            get { return ResourceManager.GetString("SelectLoadCellDataFileInstruction", resourceCulture); }
         }
 
         public static string SelectOrType {
@@ -1533,6 +1645,10 @@ namespace PRIRONOR.Lars3.Balance.Properties {
             get { return ResourceManager.GetString("SevenConductivityIsfetKit", resourceCulture); }
         }
 
+        public static string Signature {
+            get { return ResourceManager.GetString("Signature", resourceCulture); }
+        }
+
         public static string SmallestNetWeight {
             get { return ResourceManager.GetString("SmallestNetWeight", resourceCulture); }
         }
@@ -1571,6 +1687,14 @@ namespace PRIRONOR.Lars3.Balance.Properties {
 
         public static string StartAdjustmentInstruction {
             get { return ResourceManager.GetString("StartAdjustmentInstruction", resourceCulture); }
+        }
+
+        public static string StartFirmwareUpdate {
+            get { return ResourceManager.GetString("StartFirmwareUpdate", resourceCulture); }
+        }
+
+        public static string StartFirmwareUpdateInstruction {
+            get { return ResourceManager.GetString("StartFirmwareUpdateInstruction", resourceCulture); }
         }
 
         public static string Status {
@@ -1823,6 +1947,10 @@ namespace PRIRONOR.Lars3.Balance.Properties {
 
         public static string WorkflowMenuGroup {
             get { return ResourceManager.GetString("WorkflowMenuGroup", resourceCulture); }
+        }
+
+        public static string WrongLoadCellDataFileInstruction {
+            get { return ResourceManager.GetString("WrongLoadCellDataFileInstruction", resourceCulture); }
         }
 
         public static string Yes {

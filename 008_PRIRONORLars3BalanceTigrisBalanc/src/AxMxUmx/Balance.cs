@@ -18,7 +18,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx
     /// client, and the parsing callbacks throw ResponseParsingException on any response shape they
     /// do not expect.
     /// </summary>
-    public class Balance : Lars3.Balance.TigrisBalances.Balance
+    public class Balance : PRIRONOR.Lars3.Balance.TigrisBalances.Balance
     {
         #region Environment
 

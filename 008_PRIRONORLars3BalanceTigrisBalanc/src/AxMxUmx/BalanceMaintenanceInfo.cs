@@ -9,7 +9,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx
     /// Maps service and battery dates for this family onto device-specific XP parameters, using the
     /// base ReadDate and WriteDate.
     /// </summary>
-    public class BalanceMaintenanceInfo : Lars3.Balance.TigrisBalances.BalanceMaintenanceInfo
+    public class BalanceMaintenanceInfo : PRIRONOR.Lars3.Balance.TigrisBalances.BalanceMaintenanceInfo
     {
         private readonly ISicsClient _sicsClient;
 

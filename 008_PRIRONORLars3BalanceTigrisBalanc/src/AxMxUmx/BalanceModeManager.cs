@@ -11,7 +11,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx
     /// Switches the balance between communication modes. Switching to SICS may drop the link, so
     /// that path waits for the device to come back.
     /// </summary>
-    public class BalanceModeManager : ObservableObject, IBalanceModeManager
+    public class BalanceModeManager : ObservableObject, IBalanceModeManager, ISharedExtension
     {
         private readonly IBalance _balance;
         private ICore _core;
@@ -160,7 +160,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx
                 catch (ConnectorException)
                 {
                     // Disconnect only if the core is still online, then reconnect.
-                    if (core.CoreState == CoreState.Online)
+                    if (core.CoreState == CoreState.Connected)
                     {
                         await core.DisconnectAsync(cancellationToken);
                     }

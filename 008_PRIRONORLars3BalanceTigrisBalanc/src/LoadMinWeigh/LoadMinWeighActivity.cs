@@ -265,7 +265,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.LoadMinWeigh
                             CreateRecord(LoadMinWeighDataSettings.SelectedMinWeighData, LoadMinWeighDataSettings.NextMinWeighTestDate);
 
                             State = LoadMinWeighState.Finished;
-                            Result = ExecutorResult.Successful;
+                            Result = ExecutorResult.Passed;
                             RaiseCompleted();
                             break;
                         }
@@ -396,7 +396,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.LoadMinWeigh
             {
                 ErrorState = ErrorState.InstrumentBusy;
                 State = LoadMinWeighState.ReadyToFinish;
-                Result = ExecutorResult.ActivityToBlockOthers;
+                Result = ExecutorResult.Canceled;
 
                 _logger.Debug(ce);
                 Console.WriteLine(ce);

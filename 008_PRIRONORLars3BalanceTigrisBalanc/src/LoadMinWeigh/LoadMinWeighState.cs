@@ -5,6 +5,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.LoadMinWeigh
 	/// </summary>
 	public enum LoadMinWeighState
 	{
+		Unknown,
 		Initializing,
 		InInitState,
 

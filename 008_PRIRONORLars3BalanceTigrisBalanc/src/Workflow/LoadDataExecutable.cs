@@ -2,10 +2,10 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.Workflow
 {
   using System;
   using System.Collections.ObjectModel;
-  using Balance.Checklist.Maintenance;
-  using Balance.TigrisBalances.LoadCellData;
-  using Balance.TigrisBalances.TypeData;
-  using Balance.Workflow.Configuration;
+  using PRIRONOR.Lars3.Balance.Checklist.Maintenance;
+  using PRIRONOR.Lars3.Balance.TigrisBalances.LoadCellData;
+  using PRIRONOR.Lars3.Balance.TigrisBalances.TypeData;
+  using PRIRONOR.Lars3.Balance.Workflow.Configuration;
   using PRIRONOR.Lars3.Balance.ShippingLock;
   using PRIRONOR.Lars3.Balance.Workflow;
   using PRIRONOR.Lars3.Record;

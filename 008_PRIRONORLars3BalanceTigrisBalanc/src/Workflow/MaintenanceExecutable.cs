@@ -2,7 +2,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.Workflow
 {
   using System;
   using System.Linq;
-  using Balance.TigrisBalances.LoadMinWeigh;
+  using PRIRONOR.Lars3.Balance.TigrisBalances.LoadMinWeigh;
   using PRIRONOR.Lars3.Balance.BaseClasses.Workflow.Maintenance;
   using PRIRONOR.Lars3.Balance.ShippingLock;
   using PRIRONOR.Lars3.Balance.Workflow;

@@ -13,7 +13,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.WxsWxt
     /// Driver for the WXS/WXT family; adds terminal detection, service reads and mode switching on
     /// top of the shared XP balance.
     /// </summary>
-    public class Balance : XP.Balance
+    public class Balance : X_Precision.Balance
     {
         private readonly IBalanceInfo _balanceInfo;
 
@@ -235,7 +235,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.WxsWxt
         /// </summary>
         public override async Task<Unit> GetUnitAsync(int index, CancellationToken cancellationToken)
         {
-            var unitRes = Unit.g;
+            var unitRes = Unit.Gram;
             // The handler is async, so if the list reader treats it as fire-and-forget, a terminal
             // lookup may finish after ExecuteAsync returns.
             var command = new ListReadCommand(SicsClient, async data =>

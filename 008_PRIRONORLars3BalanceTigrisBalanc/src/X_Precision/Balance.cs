@@ -60,7 +60,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.X_Precision
     /// </summary>
     public override async Task<Unit> GetUnitAsync(int index, CancellationToken cancellationToken)
     {
-      Unit unit = Unit.Gramm;
+      Unit unit = Unit.Gram;
       ListReadCommand unitsListReadCommand = new ListReadCommand(SicsClient, data =>
       {
         if (data.Count != 3)

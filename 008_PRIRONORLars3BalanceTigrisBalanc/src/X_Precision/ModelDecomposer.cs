@@ -1,4 +1,3 @@
-using PRIRONOR.Lars3.Balance.Workflow.Configuration;
 
 namespace PRIRONOR.Lars3.Balance.TigrisBalances.X_Precision
 {

@@ -15,7 +15,7 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.Balance
     /// Network variant: switching to standby may drop the connection, so it reconnects, and
     /// adjustment and temperature data come from XP18xx commands.
     /// </summary>
-    public class EthernetBalance : Balance
+    public class EthernetBalance : Balance, ISharedExtension
     {
         private static readonly ILogger Logger = new Logger();
         private readonly IEventNotifier _eventNotifier;

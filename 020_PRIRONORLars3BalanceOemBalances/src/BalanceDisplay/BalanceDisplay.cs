@@ -113,7 +113,7 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.BalanceDisplay
         /// </summary>
         public Task Start(CancellationToken cancellationToken)
         {
-            ToolState = ToolState.Running;
+            ToolState = ToolState.Started;
             _cancellationTokenSource = new CancellationTokenSource();
             PollWeight();
             return Task.FromResult(0);
@@ -127,7 +127,7 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.BalanceDisplay
 
         private async Task PollWeight()
         {
-            while (ToolState == ToolState.Running)
+            while (ToolState == ToolState.Started)
             {
                 try
                 {

@@ -1,8 +1,6 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using PRIRONOR.Lars3.Balance.OemBalances.BaseClasses.Activity;
-using PRIRONOR.Lars3.Balance.Weighing.Setup;
 using PRIRONOR.Lars3.Logging;
 
 namespace PRIRONOR.Lars3.Balance.OemBalances.DRAVOLIA

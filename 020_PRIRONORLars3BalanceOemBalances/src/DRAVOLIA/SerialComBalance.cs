@@ -1,4 +1,3 @@
-using PRIRONOR.Lars3.Balance.OemBalances.DRAVOLIA.Commands.Balance;
 using PRIRONOR.Lars3.Sics;
 using PRIRONOR.Lars3.Sics.Balance;
 
@@ -7,7 +6,7 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.DRAVOLIA
     /// <summary>
     /// Serial-port variant that adds nothing to Balance.
     /// </summary>
-    public class SerialComBalance : Balance
+    public class SerialComBalance : Balance, ISharedExtension
     {
         public SerialComBalance(ISicsClient sicsClient, IBalanceModelDecomposer modelDecomposer, IEventNotifier eventNotifier, I14Reader i14Reader, IBuiltInWeights builtInWeights, ICore core)
             : base(sicsClient, modelDecomposer, eventNotifier, i14Reader, builtInWeights, core)

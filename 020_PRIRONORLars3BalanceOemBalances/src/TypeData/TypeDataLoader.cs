@@ -8,7 +8,7 @@ using PRIRONOR.Lars3.Sics;
 
 namespace PRIRONOR.Lars3.Balance.OemBalances.TypeData
 {
-    public class TypeDataLoader : TypeDataBaseLoader
+    public class TypeDataLoader : TypeDataBaseLoader, ISharedExtension
     {
         private readonly ICore _core;
 

@@ -1,11 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using PRIRONOR.Lars3.Balance.MarcoPolo.DataObjects;
-using PRIRONOR.Lars3.Balance.MarcoPolo.DataObjectsXmlWithSics;
-using PRIRONOR.Lars3.Balance.MarcoPolo.SicsCommandsXmlWithSics;
-using PRIRONOR.Lars3.Balance.MarcoPolo.SicsCommandsXmlFile;
-using PRIRONOR.Lars3.CommandWithResultAsync;
-using PRIRONOR.Lars3.DeviceManager;
 using PRIRONOR.Lars3.Sics;
 using sysExcept = System.Exception;
 using System.Threading;

@@ -1,9 +1,10 @@
 namespace PRIRONOR.Lars3.Balance.MarcoPolo.Juno
 {
-    using Balance;
-    using Balance.BaseClasses.TypeData;
-    using Record;
+    using PRIRONOR.Lars3.Balance;
+    using PRIRONOR.Lars3.Balance.BaseClasses.TypeData;
+    using PRIRONOR.Lars3.Record;
     using Style.Converter;
+    using Sics;
     using Sics.Balance;
     using System;
     using System.Collections.Generic;
@@ -45,7 +46,7 @@ namespace PRIRONOR.Lars3.Balance.MarcoPolo.Juno
         public JunoBalanceState(
             ICore core,
             IBalance balance,
-            Record.IRecordService recordService,
+            IRecordService recordService,
             IBalanceMaintenanceInfo balanceMaintenanceInfo,
             IBalanceModelDecomposer modelDecomposer,
             ITypeDataStore typeDataStore,
@@ -125,7 +126,7 @@ namespace PRIRONOR.Lars3.Balance.MarcoPolo.Juno
             }
             try
             {
-                var weighingProfiles = await this.Balance.GetWeighingProfiles(cancellationToken);
+                var weighingProfiles = await this.Balance.GetWeighingProfiles(cancellationToken, false);
                 // Item2 holds one flag per profile and only true entries are counted. For example,
                 // [true, false, true] gives "2".
                 this.TotalNumberOfActiveWeighingProfiles = weighingProfiles.Item2.Where(profile => profile).Count().ToString();

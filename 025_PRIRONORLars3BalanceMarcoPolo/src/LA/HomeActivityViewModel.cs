@@ -1,5 +1,4 @@
 using PRIRONOR.Lars3;
-using PRIRONOR.Lars3.Utilities;
 
 namespace PRIRONOR.Lars3.Balance.MarcoPolo.LA
 {

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Activity;
-using PRIRONOR.Lars3.Balance.Balance;
 using PRIRONOR.Lars3.Balance.MinWeigh;
 using PRIRONOR.Lars3.Balance.Properties;
 using PRIRONOR.Lars3.Connector;
@@ -186,7 +185,7 @@ namespace PRIRONOR.Lars3.Balance.MarcoPolo.LoadMinWeigh
         protected override async Task OnInitializeAsync(CancellationToken cancellationToken)
         {
             // The step cannot start unless the core is connected.
-            if (_core.CoreState != CoreState.ConnectedToCore)
+            if (_core.CoreState != CoreState.Connected)
             {
                 throw new ConnectionRequiredException();
             }
@@ -349,7 +348,7 @@ namespace PRIRONOR.Lars3.Balance.MarcoPolo.LoadMinWeigh
         private void Finish()
         {
             State = LoadMinWeighState.Finished;
-            Result = ExecutorResult.Success;
+            Result = ExecutorResult.Passed;
             CreateRecord();
             RaiseCompleted();
         }
@@ -418,8 +417,9 @@ namespace PRIRONOR.Lars3.Balance.MarcoPolo.LoadMinWeigh
             {
                 // The three writes run in order. If one fails, the earlier ones are not undone and
                 // the user goes back to editing.
-                await _balance.SaveMinWeighParametersAsync(methodName, parameters, CancellationTokenSource.Token);
-                await _balance.SaveMinWeighSettingsAsync(SmallestNetWeight, CancellationTokenSource.Token);
+                // The balance holds one method (index 1) with one range (index 1) and no tare.
+                await _balance.SaveMinWeighParametersAsync(1, methodName, parameters, CancellationTokenSource.Token);
+                await _balance.SaveMinWeighSettingsAsync(1, 1, 0M, SmallestNetWeight, CancellationTokenSource.Token);
                 await _balance.SaveDueDateAsync(NextMinWeighTestDate, CancellationTokenSource.Token);
 
             }

@@ -28,21 +28,21 @@ namespace PRIRONOR.Lars3.Balance.MarcoPolo.LoadMinWeigh
                 switch (_activity.State)
                 {
                     case LoadMinWeighState.HandleNoConnection:
-                        return new Instruction(Properties.Text.NoCommunication, InstructionCharacter.Exclamation);
+                        return new Instruction(PRIRONOR.Lars3.Balance.Properties.Text.NoCommunication, InstructionCharacter.Exclamation);
                     case LoadMinWeighState.InTryToConnectState:
                     case LoadMinWeighState.ConnectionDialogCanceledState:
-                        return new Instruction(Properties.Text.NoConnectionToTheBalance, InstructionCharacter.Exclamation);
+                        return new Instruction(PRIRONOR.Lars3.Balance.Properties.Text.NoConnectionToTheBalance, InstructionCharacter.Exclamation);
                     case LoadMinWeighState.InInitState:
-                        return new Instruction(Properties.Text.PleaseWait);
+                        return new Instruction(PRIRONOR.Lars3.Balance.Properties.Text.PleaseWait);
                     case LoadMinWeighState.HandleWrongSoftwareVersion:
-                        return new Instruction(Properties.Text.LoadMinWeighDataNotSuported, InstructionCharacter.Exclamation);
+                        return new Instruction(PRIRONOR.Lars3.Balance.Properties.Text.LoadMinWeighDataNotSuported, InstructionCharacter.Exclamation);
                     case LoadMinWeighState.EnterMinWeighValues:
-                        return new Instruction(Properties.Text.EnterMinWeghDataAndClickNext);
+                        return new Instruction(PRIRONOR.Lars3.Balance.Properties.Text.EnterMinWeghDataAndClickNext);
                     case LoadMinWeighState.ReadyToFinish:
                     case LoadMinWeighState.Finished:
-                        return new Instruction(Properties.Text.DataSuccesfullyLoaded, InstructionCharacter.Checkmark);
+                        return new Instruction(PRIRONOR.Lars3.Balance.Properties.Text.DataSuccesfullyLoaded, InstructionCharacter.Checkmark);
                     case LoadMinWeighState.LoadingData:
-                        return new Instruction(Properties.Text.DownloadingDataInstruction);
+                        return new Instruction(PRIRONOR.Lars3.Balance.Properties.Text.DownloadingDataInstruction);
                     default:
                         throw new ArgumentOutOfRangeException();
                 }
@@ -141,7 +141,7 @@ namespace PRIRONOR.Lars3.Balance.MarcoPolo.LoadMinWeigh
             if (_activity.State == LoadMinWeighState.HandleNoConnection)
             {
                 _eventNotifier.Publish(new ConnectionRequiredEvent());
-                if (_core.CoreState == CoreState.ConnectedToCore)
+                if (_core.CoreState == CoreState.Connected)
                 {
                     _activity.SetActivityState(LoadMinWeighState.InTryToConnectState);
                 }
@@ -161,7 +161,7 @@ namespace PRIRONOR.Lars3.Balance.MarcoPolo.LoadMinWeigh
             // enabled.
             if (_activity.State == LoadMinWeighState.InInitState || _activity.State == LoadMinWeighState.LoadingData || HasErrors)
             {
-                if (_core.CoreState == CoreState.ConnectedToCore)
+                if (_core.CoreState == CoreState.Connected)
                 {
                     return _activity.State == LoadMinWeighState.HandleWrongSoftwareVersion;
                 }
@@ -193,7 +193,7 @@ namespace PRIRONOR.Lars3.Balance.MarcoPolo.LoadMinWeigh
             // fails here.
             if (!decimal.TryParse(stringValue, NumberStyles.Any, CultureInfo.CurrentCulture, out var value))
             {
-                throw new ArgumentException(Properties.Text.ArgumentExceptionNotWithinExpectedRange);
+                throw new ArgumentException(PRIRONOR.Lars3.Balance.Properties.Text.ArgumentExceptionNotWithinExpectedRange);
             }
             return value;
         }

@@ -12,7 +12,7 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.Properties {
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "17.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
-    public class MoistureAnalyzerText {
+    public partial class MoistureAnalyzerText {
         
         private static global::System.Resources.ResourceManager resourceMan;
         

@@ -6,7 +6,7 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.TerminalTest
     using System.Threading.Tasks;
     using Activity;
     using Connector;
-    using Record;
+    using PRIRONOR.Lars3.Record;
     using Sics;
     using Style.Controls;
     using Task = System.Threading.Tasks.Task;

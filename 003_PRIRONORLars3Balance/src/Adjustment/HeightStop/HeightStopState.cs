@@ -5,10 +5,11 @@ namespace PRIRONOR.Lars3.Balance.Adjustment.HeightStop
     /// </summary>
     public enum HeightStopState
     {
+        // First: the state the activity starts in (TestPositions starts from it).
+        ReadyToTest,
         AwaitingModeSwitch,
         Finished,
         ReadyToFinish,
-        ReadyToTest,
         StartingTest,
         SwitchingMode,
         Testing

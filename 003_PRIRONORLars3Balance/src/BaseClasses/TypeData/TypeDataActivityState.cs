@@ -19,6 +19,8 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.TypeData
         QualityCodeMismatch,
         ReadyToFinish,
         Selected,
-        SwitchingMode
+        SwitchingMode,
+        Opening,
+        Closing
     }
 }

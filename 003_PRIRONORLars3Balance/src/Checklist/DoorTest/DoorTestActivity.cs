@@ -90,22 +90,22 @@ namespace PRIRONOR.Lars3.Balance.Checklist.DoorTest
 
 		public Task OpenLeft()
 		{
-			return CurrentTask = _doors.Open(DraftShieldDoor.Left, CancellationTokenSource.Token);
+			return CurrentTask = _doors.Open(DraftShieldDoor.Door1, CancellationTokenSource.Token);
 		}
 
 		public Task OpenRight()
 		{
-			return CurrentTask = _doors.Open(DraftShieldDoor.Right, CancellationTokenSource.Token);
+			return CurrentTask = _doors.Open(DraftShieldDoor.Door2, CancellationTokenSource.Token);
 		}
 
 		public Task OpenTop()
 		{
-			return CurrentTask = _doors.Open(DraftShieldDoor.Top, CancellationTokenSource.Token);
+			return CurrentTask = _doors.Open(DraftShieldDoor.Door3, CancellationTokenSource.Token);
 		}
 
 		public virtual Task OpenAll()
 		{
-			return CurrentTask = _doors.Open(DraftShieldDoor.All, CancellationTokenSource.Token);
+			return CurrentTask = _doors.Open(DraftShieldDoor.Default, CancellationTokenSource.Token);
 		}
 
 		public Task CloseAll()

@@ -1,4 +1,5 @@
 using System.Collections.ObjectModel;
+using System.Linq;
 
 namespace PRIRONOR.Lars3.Balance.Report.SettingsReport
 {
@@ -14,5 +15,21 @@ namespace PRIRONOR.Lars3.Balance.Report.SettingsReport
         public ObservableCollection<CertificateReferenceItem> Items { get; set; } = new ObservableCollection<CertificateReferenceItem>();
 
         public bool IsEditable { get; set; }
+
+        /// <summary>
+        /// Adds an empty certificate reference with a key of its own and returns it.
+        /// </summary>
+        public CertificateReferenceItem AddItem_Get()
+        {
+            int number = 0;
+            while (Items.Any(item => item.Key == "CertificateReferenceItem" + number))
+            {
+                number++;
+            }
+
+            var newItem = new CertificateReferenceItem { Key = "CertificateReferenceItem" + number };
+            Items.Add(newItem);
+            return newItem;
+        }
     }
 }

@@ -3,14 +3,10 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
-using PRIRONOR.Lars3.Balance.Error;
 using Prism.Commands;
-using PRIRONOR.Lars3.Balance.Events;
-using PRIRONOR.Lars3.MediaManager;
 using PRIRONOR.Lars3.Base;
 using PRIRONOR.Lars3.Balance.Properties;
 using PRIRONOR.Lars3.Style.Controls;
-using LogManager = PRIRONOR.Lars3.Balance.Log.LogManager;
 using Text = PRIRONOR.Lars3.Balance.Properties.Text;
 
 namespace PRIRONOR.Lars3.Balance.Report.SettingsReport

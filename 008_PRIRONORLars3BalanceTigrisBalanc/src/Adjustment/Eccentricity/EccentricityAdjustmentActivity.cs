@@ -50,7 +50,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.Adjustment.Eccentricity
 				{
 					// A lost connection is closed first, so the reconnect below does not start on
 					// a link still marked as lost.
-					if (Core.CoreState == CoreState.ConnectionLost)
+					if (Core.CoreState == CoreState.Error)
 					{
 						await Core.DisconnectAsync(cancellationToken);
 					}

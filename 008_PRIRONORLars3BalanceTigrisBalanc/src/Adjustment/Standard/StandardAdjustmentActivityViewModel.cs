@@ -1,14 +1,8 @@
 using PRIRONOR.Lars3.Balance.Adjustment.Standard.StandardAdjustment;
 using PRIRONOR.Lars3.Balance.Properties;
 using PRIRONOR.Lars3.Balance.Report;
-using PRIRONOR.Lars3.Core.Common.Balance.Report;
-using PRIRONOR.Lars3.Media;
 using PRIRONOR.Lars3.Record;
 using PRIRONOR.Lars3.Style.Controls;
-using PRIRONOR.Lars3.Style.Dialog;
-using PRIRONOR.Lars3.Style.Extension.Dialog.OverLoad;
-using PRIRONOR.Lars3.Style.Framework;
-using PRIRONOR.Lars3.Style.Misc.Helpers;
 using PRIRONOR.Lars3.Utility;
 
 namespace PRIRONOR.Lars3.Balance.TigrisBalances.Adjustment.Standard

@@ -151,7 +151,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.LoadMinWeigh
         /// </summary>
         protected override async Task OnInitializeAsync(CancellationToken cancellationToken)
         {
-            if (_core.CoreState != CoreState.InstrumentReady)
+            if (_core.CoreState != CoreState.Connected)
             {
                 throw new ConnectionRequiredException();
             }
@@ -201,14 +201,14 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.LoadMinWeigh
                 if (cancellationToken.IsCancellationRequested)
                 {
                     // Don't show an error messagebox if an explicit cancellation is requested
-                    Result = ExecutorResult.Cancelled;
+                    Result = ExecutorResult.Canceled;
 
                     State = LoadMinWeighState.Finished;
                     RaiseCompleted();
                 }
                 else
                 {
-                    Result = ExecutorResult.Error;
+                    Result = ExecutorResult.Failed;
                 }
             }
             catch (Exception ex)
@@ -247,7 +247,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.LoadMinWeigh
                     // record is never written for a partial load.
                     CreateRecord(LoadMinWeighDataSettings.SelectedMinWeighData, LoadMinWeighDataSettings.NextMinWeighTestDate);
                     State = LoadMinWeighState.Finished;
-                    Result = ExecutorResult.Ok;
+                    Result = ExecutorResult.Passed;
                     RaiseCompleted();
                 }
             }
@@ -255,7 +255,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.LoadMinWeigh
             {
                 ErrorState = ErrorState.LoadMinWeighFailed;
                 State = LoadMinWeighState.LoadingDataFailed;
-                Result = ExecutorResult.Error;
+                Result = ExecutorResult.Failed;
                 _logger.Debug(ex);
                 Console.WriteLine(ex);
                 throw;
@@ -371,7 +371,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.LoadMinWeigh
             {
                 ErrorState = ErrorState.InstrumentBusy;
                 State = LoadMinWeighState.ReadyToFinish;
-                Result = ExecutorResult.Cancelled;
+                Result = ExecutorResult.Canceled;
                 _logger.Debug(ex2);
                 throw;
             }

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using PRIRONOR.Lars3.Activity;
 using PRIRONOR.Lars3.Activity.Checklist;
-using PRIRONOR.Lars3.Curtain.Record;
 using PRIRONOR.Lars3.Balance.Properties;
 using PRIRONOR.Lars3.Record;
 
@@ -51,7 +50,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.Checklist.FunctionTest
                 {
                     // Pass maps to Finished, Fail to Failed and N/A to NA.
                     Name = "Balance:ChecklistResultPass",
-                    RelatedResult = ExecutorResult.Finished
+                    RelatedResult = ExecutorResult.Passed
                 },
                 new ChecklistItemOption
                 {
@@ -61,7 +60,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.Checklist.FunctionTest
                 new ChecklistItemOption
                 {
                     Name = "Balance:NA",
-                    RelatedResult = ExecutorResult.NA
+                    RelatedResult = ExecutorResult.NotAvailable
                 },
             };
         }
@@ -71,7 +70,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.Checklist.FunctionTest
 #region Constructor
 
         public FunctionTestActivity(IRecordService recordService)
-            : base(ChecklistActivityState.TestState, recordService)
+            : base(ChecklistActivityState.Started, recordService)
         {
         }
 

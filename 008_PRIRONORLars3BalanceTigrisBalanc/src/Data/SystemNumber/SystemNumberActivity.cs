@@ -3,15 +3,11 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Activity;
-using PRIRONOR.Lars3.ComponentModel;
 using PRIRONOR.Lars3.Connector;
 using PRIRONOR.Lars3.Record;
 using PRIRONOR.Lars3.Core;
-using PRIRONOR.Lars3.Curtain;
-using PRIRONOR.Lars3.Infrastructure;
 using PRIRONOR.Lars3.Sics;
 using PRIRONOR.Lars3.Balance.Properties;
-using PRIRONOR.Lars3.DocumentService;
 
 namespace PRIRONOR.Lars3.Balance.TigrisBalances.Data.SystemNumber
 {   
@@ -170,7 +166,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.Data.SystemNumber
                         // The record is written only after both writes succeeded.
                         CreateRecord();
 
-                        Result = ExecutorResult.Finished;
+                        Result = ExecutorResult.Passed;
                         RaiseCompleted();
                     }
                     catch (ConnectorException)

@@ -15,6 +15,8 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.Data.SystemNumber
 		EditState,
 		SwitchingMode,
 		AwaitingApprovedModeSwitch,
+		StartServiceModeState,
+		WaitForServiceModeState,
 		NotPossibleToContinue
 	}
 }

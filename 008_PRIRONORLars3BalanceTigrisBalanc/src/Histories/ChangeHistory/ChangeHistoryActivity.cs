@@ -5,7 +5,7 @@ using PRIRONOR.Lars3.Connector;
 
 namespace PRIRONOR.Lars3.Balance.TigrisBalances.Histories.ChangeHistory
 {
-	public class ChangeHistoryActivity : Balance.History.ChangeHistoryActivity
+	public class ChangeHistoryActivity : PRIRONOR.Lars3.Balance.History.ChangeHistoryActivity
 	{
 		public ChangeHistoryActivity(ChangeHistoryProvider historyProvider, IBalanceModeManager modeManager, IBalance balance, ICore core, IEventNotifier eventNotifier)
 			: base((IChangeHistoryProvider)historyProvider, modeManager, balance, core, eventNotifier)

@@ -8,7 +8,7 @@ using PRIRONOR.Lars3.Logging;
 
 namespace PRIRONOR.Lars3.Balance.TigrisBalances.Histories.FirmwareHistory
 {
-	public class FirmwareHistoryActivity : Balance.History.FirmwareHistoryActivity
+	public class FirmwareHistoryActivity : PRIRONOR.Lars3.Balance.History.FirmwareHistoryActivity
 	{
 		private static readonly ILogger Logger = new PRIRONOR.Lars3.Logging.Logger();
 

@@ -3,7 +3,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Connector;
 using PRIRONOR.Lars3.Localization;
-using PRIRONOR.Lars3.Balance.TigrisBalances.Instrument;
 using PRIRONOR.Lars3.Logging;
 using PRIRONOR.Lars3.Record;
 
@@ -175,7 +174,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.Inspections.ServiceMenuLock
                     Logger.Debug(e);
                     // Disconnects first only if the core reports a connection exception, so a
                     // reconnect starts from a clean state.
-                    if (_core.CoreState == CoreState.ConnectionException)
+                    if (_core.CoreState == CoreState.Error)
                     {
                         await _core.DisconnectAsync(cancellationToken);
                     }
@@ -231,7 +230,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.Inspections.ServiceMenuLock
                 throw;
             }
 
-            Result = ExecutorResult.Completed;
+            Result = ExecutorResult.Passed;
             RaiseCompleted();
         }
 

@@ -9,6 +9,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.Inspections.ServiceMenuLock
 		Ready,
 		SwitchingMode,
 		AwaitingApprovedModeSwitch,
+		AwaitingWeighModeSwitch,
 		Downloading,
 		Error
 	}

@@ -51,7 +51,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.WxsWxt.TypeData
             await base.OnInitializeAsync(cancellationToken);
 
             // The base initialization runs first; the terminal check follows it.
-            HasTerminal = await Balance.HasTerminal(cancellationToken);
+            HasTerminal = await ((global::PRIRONOR.Lars3.Balance.TigrisBalances.WxsWxt.Balance)Balance).HasTerminal(cancellationToken);
         }
 
         protected override async Task InitializeTDNRsAsync(CancellationToken cancellationToken)
@@ -61,7 +61,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.WxsWxt.TypeData
             {
                 // A failed model lookup is only logged, leaving MainModel unset; the
                 // null-conditional below then yields null sets instead of throwing.
-                MainModel = TypeDataStore.SearchModel(Decomposer.GetBridgeModelByBalanceModel(Model));
+                MainModel = TypeDataStore.SearchModel(((PRIRONOR.Lars3.Balance.IModularBalanceModelDecomposer)Decomposer).GetBridgeModelByBalanceModel(Model));
             }
             catch (Exception e)
             {
@@ -70,12 +70,12 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.WxsWxt.TypeData
 
             if (HasTerminal)
             {
-                var modelEntry = Decomposer.GetTerminalModelByBalanceModel(Model);
+                var modelEntry = ((PRIRONOR.Lars3.Balance.IModularBalanceModelDecomposer)Decomposer).GetTerminalModelByBalanceModel(Model);
                 // An empty name from the decomposer means the terminal model is not derived from
                 // the balance model, so it is read from the instrument instead.
                 if (modelEntry == string.Empty)
                 {
-                    modelEntry = await Balance.GetTerminalModelDesignationAsync(cancellationToken);
+                    modelEntry = await ((IModularBalance)Balance).GetTerminalModelDesignationAsync(cancellationToken);
                 }
 
                 try
@@ -90,14 +90,14 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.WxsWxt.TypeData
 
             try
             {
-                MainTdnr = await Balance.GetBridgeTdnrAsync(cancellationToken);
+                MainTdnr = await ((IModularBalance)Balance).GetBridgeTdnrAsync(cancellationToken);
                 // Sets sharing a Tdnr are collapsed to the first one, so each number is offered
                 // once.
                 MainTypeDataSets = MainModel?.TypeDataSetsByHwId(HwID).GroupBy(o => o.Tdnr).Select(group => group.First()).ToArray();
 
                 if (HasTerminal)
                 {
-                    TerminalTdnr = await Balance.GetTerminalTdnrAsync(cancellationToken);
+                    TerminalTdnr = await ((IModularBalance)Balance).GetTerminalTdnrAsync(cancellationToken);
                     TerminalTypeDataSets = TerminalModel?.AllTypeDataSets.GroupBy(o => o.Tdnr)
                         .Select(group => group.First()).ToArray();
                 }
@@ -117,7 +117,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.WxsWxt.TypeData
         protected override async Task SwitchBalanceMode(CancellationToken cancellationToken)
         {
             // Closed maps to Closing and every other manager state maps to Opening.
-            await BalanceModeManager.EnsureModeAsync(_core, BalanceMode.Remote, state => State = (state == BalanceModeManagerState.Closed)? TypeDataActivityState.Closing : TypeDataActivityState.Opening, cancellationToken);
+            await ((TigrisBalances.IBalanceModeManager)BalanceModeManager).EnsureModeAsync(_core, BalanceMode.Remote, state => State = (state == BalanceModeManagerState.Closed)? TypeDataActivityState.Closing : TypeDataActivityState.Opening, cancellationToken);
         }
     }
 }

@@ -17,7 +17,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.WxsWxt.Workflow
     /// Load-data step that loads the load cell data first, unless it is skipped, and then the type
     /// data, both in one chapter.
     /// </summary>
-    public class LoadDataExecutable : Lars3.Balance.Workflow.Configuration.LoadDataExecutable
+    public class LoadDataExecutable : PRIRONOR.Lars3.Balance.Workflow.Configuration.LoadDataExecutable
     {
         public LoadDataExecutable(
             IActivityFactory activityFactory,
@@ -45,7 +45,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.WxsWxt.Workflow
             }
             LoadTypeDataItem = new ActivityWorkflowItem(
                 activityFactory: activityFactory,
-                activityType: typeof(Lars3.Balance.TigrisBalances.WxsWxt.TypeData.TypeDataActivity),
+                activityType: typeof(PRIRONOR.Lars3.Balance.TigrisBalances.WxsWxt.TypeData.TypeDataActivity),
                 chapter: loadCellDataChapter);
             LoadTypeDataItem.IsMandatory = true;
             LoadTypeDataItem.Completed += _loadTypeDataItem_Completed;
@@ -53,7 +53,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.WxsWxt.Workflow
 
             State = SkipLoadCellData ? LoadDataState.TypeDataOnIdle : LoadDataState.LoadCellOnIdle;
             Chapters.Add(loadCellDataChapter);
-            DashBoard = new Lars3.Balance.Workflow.Configuration.LoadDataActivity(this, core);
+            DashBoard = new PRIRONOR.Lars3.Balance.Workflow.Configuration.LoadDataActivity(this, core);
         }
 
         /// <summary>

@@ -28,7 +28,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.WxsWxt.Workflow
     /// Maintenance flow that drops the min-weigh data loading chapter for balances without a
     /// terminal.
     /// </summary>
-    public class MaintenanceExecutable : Lars3.Balance.TigrisBalances.Workflow.MaintenanceExecutable
+    public class MaintenanceExecutable : PRIRONOR.Lars3.Balance.TigrisBalances.Workflow.MaintenanceExecutable
     {
         /// <summary>
         /// This stays false until the async terminal check completes. Until then, the overrides

@@ -29,7 +29,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.WxsWxt.Workflow
     /// Test and adjustment chapters for this family. It uses external repeatability, eccentricity,
     /// differential linearity and sensitivity tests.
     /// </summary>
-    public class TestChapterFactory : Lars3.Balance.TigrisBalances.Workflow.TestChapterFactory
+    public class TestChapterFactory : PRIRONOR.Lars3.Balance.TigrisBalances.Workflow.TestChapterFactory
     {
         public TestChapterFactory(IActivityFactory activityFactory, IBuiltInWeights builtInWeights, ICore core)
             : base(activityFactory, builtInWeights, core)
@@ -41,20 +41,20 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.WxsWxt.Workflow
             var testChapter = new Chapter();
 
             // Only the as-found test starts with a certificate item.
-            if (testChapterType == TestChapterType.AsFoundTest)
+            if (testChapterType == TestChapterType.QuickTest)
                 testChapter.AddItem(new CertificateWorkflowItem(testChapter));
 
             // The first three tests are mandatory only in the as-left test. The sensitivity test
             // is always mandatory.
             testChapter.AddItem(GetWorkflowItem(typeof(ExternalRepeatabilityTestActivity),
                                                 testChapter,
-                                                (testChapterType == TestChapterType.AsLeftTest)));
+                                                (testChapterType == TestChapterType.AfterAdjustmentTest)));
             testChapter.AddItem(GetWorkflowItem(typeof(ExternalEccentricityTestActivity),
                                                 testChapter,
-                                                (testChapterType == TestChapterType.AsLeftTest)));
+                                                (testChapterType == TestChapterType.AfterAdjustmentTest)));
             testChapter.AddItem(GetWorkflowItem(typeof(LinearityDifferentialTestActivity),
                                                 testChapter,
-                                                (testChapterType == TestChapterType.AsLeftTest)));
+                                                (testChapterType == TestChapterType.AfterAdjustmentTest)));
             testChapter.AddItem(GetWorkflowItem(typeof(ExternalSensitivityTestActivity),
                                                 testChapter,
                                                 isMandatory: true));

@@ -1,4 +1,6 @@
 using PRIRONOR.Lars3.Balance.CustomerReportXmlGenerators.MassComparator;
+using PRIRONOR.Lars3.Balance.Test.Repeatability.ABA.External;
+using PRIRONOR.Lars3.Balance.Test.Repeatability.ABA.ExternalCombined;
 using PRIRONOR.Lars3.Workflow;
 using PRIRONOR.Lars3.WorkflowBase;
 

@@ -1,6 +1,4 @@
-using PRIRONOR.Lars3.Balance.OemBalances.Workflow;
 using PRIRONOR.Lars3.Balance.Properties;
-using PRIRONOR.Lars3.IoC;
 using PRIRONOR.Lars3.Workflow;
 using PRIRONOR.Lars3.WorkflowBase.Workflow;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using PRIRONOR.Lars3.IoC;
 using PRIRONOR.Lars3.Workflow;
 using System.Collections.Generic;
 

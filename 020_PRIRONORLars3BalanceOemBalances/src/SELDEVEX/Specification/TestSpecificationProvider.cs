@@ -18,7 +18,7 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.SELDEVEX.Specification
     /// first. On any failure it logs the error and builds the specification from values read from
     /// the balance.
     /// </summary>
-    public class TestSpecificationProvider : Balance.Specification.TestSpecificationProvider, ITestSpecificationProvider
+    public class TestSpecificationProvider : global::PRIRONOR.Lars3.Balance.Specification.TestSpecificationProvider, ITestSpecificationProvider
     {
         private static readonly ILogger Logger = new Logger();
         private readonly ICore _core;

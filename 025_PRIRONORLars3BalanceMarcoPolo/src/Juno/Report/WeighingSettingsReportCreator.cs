@@ -168,7 +168,7 @@ namespace PRIRONOR.Lars3.Balance.MarcoPolo.Juno.Report
                 {
                     smallestNetWeightValue = null;
                     // Falls back to grams so the label still gets a unit when the value is null.
-                    unit = Unit.g;
+                    unit = Unit.Gram;
                 }
                 string minweighItemlabel = Text.SmallestNetWeight + " (" + unit.LocaleInvariantAbbreviation() + ")";
                 group.Items.Add(new SettingsItem { Key = "Smallestnetweight", Label = minweighItemlabel, Value = smallestNetWeightValue});

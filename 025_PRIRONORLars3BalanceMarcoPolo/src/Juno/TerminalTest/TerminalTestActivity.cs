@@ -2,7 +2,7 @@ namespace PRIRONOR.Lars3.Balance.MarcoPolo.Juno.TerminalTest
 {
     using Activity;
     using MarcoPolo.Properties;
-    using Record;
+    using PRIRONOR.Lars3.Record;
     using Style.Controls;
     using Sics;
     using Sics.Balance;
@@ -71,7 +71,7 @@ namespace PRIRONOR.Lars3.Balance.MarcoPolo.Juno.TerminalTest
         /// </summary>
         protected override Task OnInitializeAsync(CancellationToken cancellationToken)
         {
-            if (_core.CoreState != CoreState.Ready)
+            if (_core.CoreState != CoreState.Connected)
             {
                 throw new ConnectionRequiredException();
             }
@@ -81,7 +81,7 @@ namespace PRIRONOR.Lars3.Balance.MarcoPolo.Juno.TerminalTest
 
         protected override async Task OnActivateAsync(CancellationToken cancellationToken)
         {
-            if (_core.CoreState != CoreState.Ready)
+            if (_core.CoreState != CoreState.Connected)
             {
                 throw new ConnectionRequiredException();
             }
@@ -146,19 +146,19 @@ namespace PRIRONOR.Lars3.Balance.MarcoPolo.Juno.TerminalTest
                 throw new InvalidOperationException();
             }
 
-            // Any failure gives Fail. Otherwise any pass gives Pass, else NotCompleted. For
-            // example, Passed, NotStarted, NotStarted gives Pass.
+            // Any failure gives Failed. Otherwise any pass gives Passed, else NotAvailable. For
+            // example, Passed, NotStarted, NotStarted gives Passed.
             if (Items.Any(item => item.Status == ItemStatus.Failed))
             {
-                Result = ExecutorResult.Fail;
+                Result = ExecutorResult.Failed;
             }
             else if (Items.Any(item => item.Status == ItemStatus.Passed))
             {
-                Result = ExecutorResult.Pass;
+                Result = ExecutorResult.Passed;
             }
             else
             {
-                Result = ExecutorResult.NotCompleted;
+                Result = ExecutorResult.NotAvailable;
             }
 
             // Result is set before the record is written.

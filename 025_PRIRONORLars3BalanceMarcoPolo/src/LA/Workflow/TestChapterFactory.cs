@@ -1,5 +1,4 @@
 using PRIRONOR.Lars3;
-using PRIRONOR.Lars3.Balance.MarcoPolo.Adjustment.CalPoint;
 using PRIRONOR.Lars3.Workflow;
 
 namespace PRIRONOR.Lars3.Balance.MarcoPolo.LA.Workflow
@@ -17,7 +16,7 @@ namespace PRIRONOR.Lars3.Balance.MarcoPolo.LA.Workflow
 		/// </summary>
 		public override IWorkflowItem GetExternalUserSensitivityAdjustmentWorkflowItem(Chapter chapter, bool isMandatory)
 		{
-			return GetWorkflowItem(typeof(Adjustment.ExternalUserSensitivity.ExternalUserSensitivityAdjustmentActivity), chapter, isMandatory);
+			return GetWorkflowItem(typeof(Adjustment.Sensitivity.ExternalUserSensitivity.ExternalUserSensitivityAdjustmentActivity), chapter, isMandatory);
 		}
 	}
 }

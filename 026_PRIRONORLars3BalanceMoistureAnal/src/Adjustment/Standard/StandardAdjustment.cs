@@ -44,7 +44,7 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.Adjustment.Standard
         public async Task Execute(CancellationToken cancellationToken)
         {           
             // Reset first so a rerun never reports the previous result or error.
-            Result = ExecutorResult.NotExecuted;
+            Result = ExecutorResult.NoInfo;
             _typeOfError = EErrorType.None;
 
             try
@@ -54,7 +54,7 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.Adjustment.Standard
                     .AddArgument(ReferenceWeight.Gram)
                     .ExecuteAsync(cancellationToken);
 
-                Result = ExecutorResult.Successful;
+                Result = ExecutorResult.Passed;
             }
             catch (CommandFailedException e)
             {
@@ -64,11 +64,11 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.Adjustment.Standard
                 {
                     case ("0"):
                         _typeOfError = EErrorType.InvalidWeight;
-                        Result = ExecutorResult.Aborted;
+                        Result = ExecutorResult.Canceled;
                         return;
                     case ("1"):
                         _typeOfError = EErrorType.DifferenceTooBig;
-                        Result = ExecutorResult.Unsuccessful;
+                        Result = ExecutorResult.Failed;
                         return;
                     case ("2"):
                         _typeOfError = EErrorType.Unstable;

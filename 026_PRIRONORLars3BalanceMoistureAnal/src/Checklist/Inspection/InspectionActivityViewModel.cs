@@ -13,7 +13,7 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.Checklist.Inspection
 	/// internal checklist.
 	/// </summary>
 	public class InspectionActivityViewModel
-        : Balance.Checklist.Inspection.InspectionActivityViewModel
+        : global::PRIRONOR.Lars3.Balance.Checklist.Inspection.InspectionActivityViewModel
 	{
         public DelegateCommand<IChecklistItemOption> VisualInspectionCheckAllCommand { get; }
         public DelegateCommand<IChecklistItemOption> InternalInspectionCheckAllCommand { get; }

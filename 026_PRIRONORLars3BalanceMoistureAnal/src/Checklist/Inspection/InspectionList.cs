@@ -50,9 +50,9 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.Checklist.Inspection
 		{
 			return new IChecklistItemOption[]
 			{
-                new ChecklistItemOption { Name = "Balance:ChecklistResultPass",  RelatedResult = PRIRONOR.Lars3.ExecutorResult.Successful },
+                new ChecklistItemOption { Name = "Balance:ChecklistResultPass",  RelatedResult = PRIRONOR.Lars3.ExecutorResult.Passed },
                 new ChecklistItemOption { Name = "Balance:ChecklistResultFail",  RelatedResult = PRIRONOR.Lars3.ExecutorResult.Failed },
-                new ChecklistItemOption { Name = "Balance:NA",                   RelatedResult = PRIRONOR.Lars3.ExecutorResult.NotExecuted }
+                new ChecklistItemOption { Name = "Balance:NA",                   RelatedResult = PRIRONOR.Lars3.ExecutorResult.NotAvailable }
             };
         }
     }

@@ -17,7 +17,7 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.DryerUnit.FanTest
     /// </summary>
     public class FanTestActivity : ChecklistActivity
     {
-        private readonly Sics.Balance.Balance _balance;
+        private readonly MoistureAnalyzer.Balance _balance;
         private readonly ICore _core;
 
         private ChecklistItem[] _items;
@@ -45,21 +45,21 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.DryerUnit.FanTest
         {
             return new IChecklistItemOption[]
             {
-                new ChecklistItemOption {Name = "Balance:ChecklistResultPass", RelatedResult = ExecutorResult.Pass},
-                new ChecklistItemOption {Name = "Balance:ChecklistResultFail", RelatedResult = ExecutorResult.Fail},
-                new ChecklistItemOption {Name = "Balance:NA", RelatedResult = ExecutorResult.None},
+                new ChecklistItemOption {Name = "Balance:ChecklistResultPass", RelatedResult = ExecutorResult.Passed},
+                new ChecklistItemOption {Name = "Balance:ChecklistResultFail", RelatedResult = ExecutorResult.Failed},
+                new ChecklistItemOption {Name = "Balance:NA", RelatedResult = ExecutorResult.NotAvailable},
             };
         }
 
         public FanTestActivity(PRIRONOR.Lars3.Record.IRecordService recordService, IBalance balance, ICore core)
-            : base(ChecklistActivityState.Instruction, recordService)
+            : base(ChecklistActivityState.Started, recordService)
         {
             if (balance == null)
                 throw new ArgumentNullException("balance");
             if (core == null)
                 throw new ArgumentNullException("core");
 
-            this._balance = (Sics.Balance.Balance) balance;
+            this._balance = (MoistureAnalyzer.Balance) balance;
             this._core = core;
         }
 
@@ -67,7 +67,7 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.DryerUnit.FanTest
         {
             // Refuses to start unless the core is idle. The base then treats this as a connection
             // requirement.
-            if(this._core.CoreState != CoreState.Idle)
+            if(this._core.CoreState != CoreState.Connected)
                 throw new ConnectionRequiredException();
 
             return base.OnInitializeAsync(cancellationToken);
@@ -126,7 +126,7 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.DryerUnit.FanTest
             {
                 this._items = new ChecklistItem[]
                 {
-                    new ChecklistItem("A)", "FanTestResult", "MoistureAnalyzer:FanTestResult", CreateOptions(), required: true)
+                    new ChecklistItem("A)", "FanTestResult", "MoistureAnalyzer:FanTestResult", CreateOptions(), isEditable: true)
                 };
             }
             else

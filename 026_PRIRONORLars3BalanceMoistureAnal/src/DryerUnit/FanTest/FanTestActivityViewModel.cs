@@ -4,7 +4,6 @@ using PRIRONOR.Lars3.Activity.Checklist;
 using PRIRONOR.Lars3.Balance.MoistureAnalyzer.Properties;
 using PRIRONOR.Lars3.Connector;
 using PRIRONOR.Lars3.Logging;
-using PRIRONOR.Lars3.Style.Balance.Streams;
 using PRIRONOR.Lars3.Style.Controls;
 using Prism.Commands;
 
@@ -65,9 +64,9 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.DryerUnit.FanTest
                 // state throws.
                 switch (this._activity.State)
                 {
-                    case ChecklistActivityState.Ecr:
-                    case ChecklistActivityState.Instruction:
-                    case ChecklistActivityState.EcrInstruction:
+                    case ChecklistActivityState.AwaitingStart:
+                    case ChecklistActivityState.Started:
+                    case ChecklistActivityState.ReadyToFinish:
                         return new Instruction(MoistureAnalyzerText.FanTestActivityInstruction);
 
                     default:

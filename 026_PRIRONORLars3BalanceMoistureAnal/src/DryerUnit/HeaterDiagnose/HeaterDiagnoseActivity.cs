@@ -16,7 +16,7 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.DryerUnit.HeaterDiagnose
     /// </summary>
     public class HeaterDiagnoseActivity : BaseActivity
     {
-        private readonly Sics.Balance.Balance _balance;
+        private readonly MoistureAnalyzer.Balance _balance;
         private readonly IDraftShieldDoors _draftShieldDoors;
         private readonly IEventNotifier _eventNotifier;
         private readonly SynchronizationContext _context;
@@ -38,7 +38,7 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.DryerUnit.HeaterDiagnose
         /// Starts at the minimum, so the first value shown is within the range the setter checks.
         /// </summary>
         private decimal _heaterTemperature = DefaultValue;
-        private ErrorState _errorState;
+        private ErrorState _errorState = ErrorState.NoError;
         private ClosedManualDoorDetection _manualDoorMonitoring;
 
         public ErrorState ErrorState
@@ -138,7 +138,7 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.DryerUnit.HeaterDiagnose
             if (eventNotifier == null)
                 throw new ArgumentNullException("eventNotifier");
 
-            this._balance = (Sics.Balance.Balance) balance;
+            this._balance = (MoistureAnalyzer.Balance) balance;
             this._draftShieldDoors = draftShieldDoors;
             this._eventNotifier = eventNotifier;
             // Captured on the constructing thread, so timer ticks run their work there. If there

@@ -2,12 +2,10 @@ using System;
 using System.ComponentModel;
 using System.Globalization;
 using PRIRONOR.Lars3.Activity.Checklist;
-using PRIRONOR.Lars3.Balance.Controls;
 using PRIRONOR.Lars3.Balance.MoistureAnalyzer.Properties;
 using PRIRONOR.Lars3.Balance.Properties;
 using PRIRONOR.Lars3.Connector;
 using PRIRONOR.Lars3.Logging;
-using PRIRONOR.Lars3.Style.Balance.Streams;
 using PRIRONOR.Lars3.Style.Controls;
 using Prism.Commands;
 
@@ -105,8 +103,8 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.DryerUnit.HeaterDiagnose
             this.SetHeaterCommand = new DelegateCommand(this.SetHeaterTemperature, this.CanSetTemperature);
             // Invariant culture both ways, so the text round-trips to decimal the same way in any
             // UI language.
-            this.RegisterProperty(this._activity, nameof(this._activity.HeaterTemperature), d => decimal.Parse(d, CultureInfo.InvariantCulture), d => d.ToString(CultureInfo.InvariantCulture));
-            this.RegisterProperty(this._activity, nameof(this._activity.HeaterTemperatureSlider), d => decimal.Parse(d, CultureInfo.InvariantCulture), d => d.ToString(CultureInfo.InvariantCulture));
+            this.RegisterProperty<decimal, string>(this._activity, nameof(this._activity.HeaterTemperature), d => decimal.Parse(d, CultureInfo.InvariantCulture), d => d.ToString(CultureInfo.InvariantCulture));
+            this.RegisterProperty<decimal, string>(this._activity, nameof(this._activity.HeaterTemperatureSlider), d => decimal.Parse(d, CultureInfo.InvariantCulture), d => d.ToString(CultureInfo.InvariantCulture));
         }
 
         private void _activity_PropertyChanged(object sender, PropertyChangedEventArgs e)

@@ -163,7 +163,7 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.DryerUnit.ReferenceResistorAdj
                     // the cool-down check, not the contact reading. Setting Success marks the
                     // cool-down check done even when it fails, so the next pass does not repeat
                     // it.
-                    if (Result != ExecutorResult.Success)
+                    if (Result != ExecutorResult.Passed)
                     {
                         // A heater above 50 leaves ErrorState non-zero, which stops
                         // RunStateMachine from going on to the contact reading and waits for
@@ -173,25 +173,25 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.DryerUnit.ReferenceResistorAdj
                             State = ResistorAdjustmentState.AwaitingReferenceResistorCalibration;
                             ErrorState = ErrorState.DryerUnitNotAmbientTemperature;
                         }
-                        Result = ExecutorResult.Success;
+                        Result = ExecutorResult.Passed;
                     }
                     else if (!IsReferenceResistorMounted(reading))
                     {
                         State = ResistorAdjustmentState.AwaitingReferenceResistorCalibration;
                         ErrorState = ErrorState.NoReferenceResistor;
-                        Result = ExecutorResult.Fail;
+                        Result = ExecutorResult.Failed;
                     }
                     else if (IsWithinTolerance(reading))
                     {
                         State = ResistorAdjustmentState.ReferenceResistorCalibrationDone;
-                        Result = ExecutorResult.Continue;
+                        Result = ExecutorResult.NoInfo;
                     }
                     else
                     {
                         // State stays at ReferenceResistorCalibrationStarted. Because ErrorState
                         // is now set, the loop waits for confirmation and does not measure again.
                         ErrorState = ErrorState.ReferenceResistorCalibrationFailed;
-                        Result = ExecutorResult.Retry;
+                        Result = ExecutorResult.Attention;
                     }
                     break;
                 case ResistorAdjustmentState.TemperatureResistorAdjustmentStarted:
@@ -199,18 +199,18 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.DryerUnit.ReferenceResistorAdj
                     {
                         State = ResistorAdjustmentState.AwaitingTemperatureResistorAdjustment;
                         ErrorState = ErrorState.NoReferenceResistor;
-                        Result = ExecutorResult.Fail;
+                        Result = ExecutorResult.Failed;
                     }
                     else if (IsWithinTolerance(reading))
                     {
                         State = ResistorAdjustmentState.TemperatureResistorAdjustmentDone;
-                        Result = ExecutorResult.Continue;
+                        Result = ExecutorResult.NoInfo;
                     }
                     else
                     {
                         State = ResistorAdjustmentState.AwaitingTemperatureResistorAdjustment;
                         ErrorState = ErrorState.TemperatureResistorAdjustmentFailed;
-                        Result = ExecutorResult.Retry;
+                        Result = ExecutorResult.Attention;
                     }
                     break;
                 case ResistorAdjustmentState.AmbientTemperatureAdjustmentStarted:
@@ -218,25 +218,25 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.DryerUnit.ReferenceResistorAdj
                     {
                         State = ResistorAdjustmentState.AwaitingAmbientTemperatureAdjustment;
                         ErrorState = ErrorState.ReferenceResistorMounted;
-                        Result = ExecutorResult.Retry;
+                        Result = ExecutorResult.Attention;
                     }
                     else if (IsTemperatureKitNotMounted(reading))
                     {
                         State = ResistorAdjustmentState.AwaitingAmbientTemperatureAdjustment;
                         ErrorState = ErrorState.NoTemperatureKit;
-                        Result = ExecutorResult.Retry;
+                        Result = ExecutorResult.Attention;
                     }
                     else if (IsTemperatureKitAmbientTemperature(reading))
                     {
                         State = ResistorAdjustmentState.AmbientTemperatureAdjustmentDone;
                         ErrorState = ErrorState.NoErrorWithNotice;
-                        Result = ExecutorResult.Continue;
+                        Result = ExecutorResult.NoInfo;
                     }
                     else
                     {
                         State = ResistorAdjustmentState.AwaitingAmbientTemperatureAdjustment;
                         ErrorState = ErrorState.TemperatureKitNotAmbientTemperature;
-                        Result = ExecutorResult.Retry;
+                        Result = ExecutorResult.Attention;
                     }
                     break;
             }
@@ -271,7 +271,7 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.DryerUnit.ReferenceResistorAdj
                     if (State == ResistorAdjustmentState.AwaitingReferenceResistorCalibration &&
                         ErrorState != ErrorState.DryerUnitNotAmbientTemperature)
                     {
-                        status.Result = ExecutorResult.Fail;
+                        status.Result = ExecutorResult.Failed;
                     }
                     break;
                 case ResistorAdjustmentState.AmbientTemperatureAdjustmentDone:
@@ -352,7 +352,7 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.DryerUnit.ReferenceResistorAdj
             // Result starts as Fail so that in ReferenceResistorCalibrationStarted the first
             // reading taken is the heater cool-down check.
             _asyncRequest = AsyncRequest.None;
-            Result = ExecutorResult.Fail;
+            Result = ExecutorResult.Failed;
             ErrorState = ErrorState.NoError;
             try
             {
@@ -369,7 +369,7 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.DryerUnit.ReferenceResistorAdj
                 {
                     State = ResistorAdjustmentState.Start;
                     ErrorState = ErrorState.NoError;
-                    Result = ExecutorResult.Fail;
+                    Result = ExecutorResult.Failed;
                 }
                 else if (State == ResistorAdjustmentState.Finished)
                 {
@@ -432,7 +432,7 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.DryerUnit.ReferenceResistorAdj
                     // holds the step here until the user confirms.
                     if (ErrorState == ErrorState.NoError)
                     {
-                        if (Result != ExecutorResult.Success)
+                        if (Result != ExecutorResult.Passed)
                         {
                             SetNextStepFromMeasurementResult(await ((Balance)_balance).GetHeatingUnitTemperature(cancellationToken));
                         }

@@ -41,8 +41,8 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.DryerUnit.TemperatureAdjustmen
         {
             return new IChecklistItemOption[]
             {
-                new ChecklistItemOption { Name = "Balance:ChecklistResultPass", RelatedResult = ExecutorResult.Pass},
-                new ChecklistItemOption {Name = "Balance:ChecklistResultFail", RelatedResult = ExecutorResult.Fail},
+                new ChecklistItemOption { Name = "Balance:ChecklistResultPass", RelatedResult = ExecutorResult.Passed},
+                new ChecklistItemOption {Name = "Balance:ChecklistResultFail", RelatedResult = ExecutorResult.Failed},
             };
         }
 
@@ -58,7 +58,7 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.DryerUnit.TemperatureAdjustmen
             private set;
         }
 
-        public TemperatureAdjustmentActivity(IRecordService recordService, ICore core) : base(ChecklistActivityState.Instructions, recordService)
+        public TemperatureAdjustmentActivity(IRecordService recordService, ICore core) : base(ChecklistActivityState.Started, recordService)
         {
             if (core == null)
             {

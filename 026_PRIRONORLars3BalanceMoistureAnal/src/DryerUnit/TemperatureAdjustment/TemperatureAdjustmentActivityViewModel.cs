@@ -67,9 +67,9 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.DryerUnit.TemperatureAdjustmen
 
                 switch (_activity.State)
                 {
-                    case ChecklistActivityState.Instructions:
-                    case ChecklistActivityState.Result:
-                    case ChecklistActivityState.Summary:
+                    case ChecklistActivityState.Started:
+                    case ChecklistActivityState.ReadyToFinish:
+                    case ChecklistActivityState.Finished:
                         {
                             // HC and HE models get the no-terminal instruction text.
                             if (_activity.IsHcOrHeModel)

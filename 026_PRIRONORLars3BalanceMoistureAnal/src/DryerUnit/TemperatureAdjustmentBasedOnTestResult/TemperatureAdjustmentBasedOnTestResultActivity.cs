@@ -26,12 +26,12 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.DryerUnit.TemperatureAdjustmen
         {
             return new IChecklistItemOption[]
             {
-                new ChecklistItemOption { Name = "Balance:ChecklistResultPass", RelatedResult = ExecutorResult.Pass},
-                new ChecklistItemOption {Name = "Balance:ChecklistResultFail", RelatedResult = ExecutorResult.Fail},
+                new ChecklistItemOption { Name = "Balance:ChecklistResultPass", RelatedResult = ExecutorResult.Passed},
+                new ChecklistItemOption {Name = "Balance:ChecklistResultFail", RelatedResult = ExecutorResult.Failed},
             };
         }
 
-        public TemperatureAdjustmentBasedOnTestResultActivity(IRecordService recordService) : base(ChecklistActivityState.Instructions, recordService)
+        public TemperatureAdjustmentBasedOnTestResultActivity(IRecordService recordService) : base(ChecklistActivityState.Started, recordService)
         {
             
         }

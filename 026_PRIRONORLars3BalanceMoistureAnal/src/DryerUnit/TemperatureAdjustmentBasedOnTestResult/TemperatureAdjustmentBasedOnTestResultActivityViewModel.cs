@@ -52,9 +52,9 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.DryerUnit.TemperatureAdjustmen
                 // Uses the terminal instruction text for every model; unknown states throw.
                 switch (_activity.State)
                 {
-                    case ChecklistActivityState.Instructions:
-                    case ChecklistActivityState.Result:
-                    case ChecklistActivityState.Summary:
+                    case ChecklistActivityState.Started:
+                    case ChecklistActivityState.ReadyToFinish:
+                    case ChecklistActivityState.Finished:
                         {
                             return new Instruction(MoistureAnalyzerText.TemperatureAdjustmentInstruction);
                         }

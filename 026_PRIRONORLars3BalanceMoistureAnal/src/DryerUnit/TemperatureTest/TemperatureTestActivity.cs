@@ -45,8 +45,8 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.DryerUnit.TemperatureTest
         {
             return new IChecklistItemOption[]
             {
-                new ChecklistItemOption { Name = "Balance:ChecklistResultPass", RelatedResult = ExecutorResult.Pass},
-                new ChecklistItemOption {Name = "Balance:ChecklistResultFail", RelatedResult = ExecutorResult.Fail},
+                new ChecklistItemOption { Name = "Balance:ChecklistResultPass", RelatedResult = ExecutorResult.Passed},
+                new ChecklistItemOption {Name = "Balance:ChecklistResultFail", RelatedResult = ExecutorResult.Failed},
             };
         }
 
@@ -59,7 +59,7 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.DryerUnit.TemperatureTest
             private set;
         }
 
-        public TemperatureTestActivity(IRecordService recordService, ICore core) : base(ChecklistActivityState.Instructions, recordService)
+        public TemperatureTestActivity(IRecordService recordService, ICore core) : base(ChecklistActivityState.Started, recordService)
         {
             if (core == null)
             {

@@ -63,9 +63,9 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.DryerUnit.TemperatureTest
                 // value throws.
                 switch (_activity.State)
                 {
-                    case ChecklistActivityState.Instructions:
-                    case ChecklistActivityState.Result:
-                    case ChecklistActivityState.Summary:
+                    case ChecklistActivityState.Started:
+                    case ChecklistActivityState.ReadyToFinish:
+                    case ChecklistActivityState.Finished:
                         {
                             // HC and HE models get the instruction text for units without a
                             // terminal.

@@ -2,9 +2,7 @@ using System.Linq;
 using System.Windows.Controls;
 using System.Windows;
 using PRIRONOR.Lars3.Balance.BaseClasses.TypeData;
-using PRIRONOR.Lars3.Calibration.Dna;
 using PRIRONOR.Lars3.Style.Controls;
-using PRIRONOR.Lars3.Style.Converters;
 
 namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.HE.TypeData
 {

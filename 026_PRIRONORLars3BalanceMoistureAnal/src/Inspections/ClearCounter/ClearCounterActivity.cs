@@ -1,5 +1,6 @@
 #region
 
+using PRIRONOR.Lars3.Balance.Inspection;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -107,7 +108,7 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.Inspections.ClearCounter
             // Load, weighings and weight movements exist only with built-in weights. Door cycles
             // exist only with an automated door. Heater hours are always present.
             bool hasBuiltInWeights = _builtInWeights.HasBuiltInWeights;
-            _hasAutomatedDoor = await _balance.HasAutomatedDoor(cancellationToken);
+            _hasAutomatedDoor = await ((IModularBalance)_balance).HasAutomatedDoor(cancellationToken);
 
             // Counters are collected in a new dictionary and swapped in only after every read
             // succeeds. A connector failure therefore leaves the previous _counters and Counters

@@ -4,7 +4,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Activity.Checklist;
 using PRIRONOR.Lars3.Balance.MoistureAnalyzer.Properties;
-using PRIRONOR.Lars3.ExpandedUncertainty;
 using PRIRONOR.Lars3.Record;
 
 namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.Test.DoorTest
@@ -43,15 +42,15 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.Test.DoorTest
         {
             return new IChecklistItemOption[]
             {
-                new ChecklistItemOption {Name = "Balance:ChecklistResultPass", RelatedResult = ExecutorResult.Pass},
+                new ChecklistItemOption {Name = "Balance:ChecklistResultPass", RelatedResult = ExecutorResult.Passed},
                 new ChecklistItemOption {Name = "Balance:ChecklistResultFail", RelatedResult = ExecutorResult.Failed},
-                new ChecklistItemOption {Name = "Balance:NA", RelatedResult = ExecutorResult.NA}
+                new ChecklistItemOption {Name = "Balance:NA", RelatedResult = ExecutorResult.NotAvailable}
             };
         }
 
         public DoorTestActivity(IRecordService recordService, ICore core,
             IDraftShieldDoors draftShieldDoors)
-            : base(ChecklistActivityState.NotStarted, recordService)
+            : base(ChecklistActivityState.Started, recordService)
         {
             if (core == null)
             {
@@ -68,11 +67,11 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.Test.DoorTest
         }
 
         /// <summary>
-        /// Door moves need a connected device, so initialization fails unless the core is Ready.
+        /// Door moves need a connected device, so initialization fails unless the core is Connected.
         /// </summary>
         protected override Task OnInitializeAsync(CancellationToken cancellationToken)
         {
-            if (_core.CoreState != CoreState.Ready)
+            if (_core.CoreState != CoreState.Connected)
             {
                 throw new ConnectionRequiredException();
             }
@@ -95,7 +94,7 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.Test.DoorTest
         /// </summary>
         public Task OpenDoor()
         {
-            CurrentTask = _draftShieldDoors.Open(DraftShieldDoor.Side, CancellationTokenSource.Token);
+            CurrentTask = _draftShieldDoors.Open(DraftShieldDoor.Default, CancellationTokenSource.Token);
             return CurrentTask;
         }
 

@@ -47,9 +47,9 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.Test.DoorTest
                 // ArgumentOutOfRangeException.
                 switch (_activity.State)
                 {
-                    case ChecklistActivityState.WaitingForAutomaticStep:
-                    case ChecklistActivityState.ReadyToContinue:
-                    case ChecklistActivityState.Error:
+                    case ChecklistActivityState.Started:
+                    case ChecklistActivityState.ReadyToFinish:
+                    case ChecklistActivityState.Finished:
                         return new Instruction(Properties.MoistureAnalyzerText.DoorTestActivityInstruction);
 
                     default:

@@ -45,5 +45,28 @@ namespace PRIRONOR.Lars3.Balance.Adjustment.Sensitivity.InternalServiceSensitivi
 
             await base.OnInitializeAsync(cancellationToken);
         }
+
+        /// <summary>
+        /// The adjustment brings the balance into service mode before the base run starts; on
+        /// failure the state goes back to Activated, and only errors other than cancellation mark
+        /// the instrument busy.
+        /// </summary>
+        protected override async Task RunAsync(CancellationToken cancellationToken)
+        {
+            State = SensitivityAdjustmentState.SettingsConfirmed;
+            try
+            {
+                await Adjustment.EnsureModeAsync(cancellationToken);
+            }
+            catch (Exception ex)
+            {
+                State = SensitivityAdjustmentState.Activated;
+                if (!(ex is OperationCanceledException))
+                    ErrorState = ErrorState.InstrumentBusy;
+                throw;
+            }
+
+            await base.RunAsync(cancellationToken);
+        }
     }
 }

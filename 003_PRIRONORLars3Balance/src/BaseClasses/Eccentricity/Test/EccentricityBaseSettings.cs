@@ -35,7 +35,31 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity.Test
             }
         }
 
-        public Weight TestWeight
+        /// <summary>
+        /// The specification for the range checks of derived settings.
+        /// </summary>
+        protected IEccentricitySpecification BaseSpecification => _specification;
+
+        /// <summary>
+        /// The stored test weight, for derived settings that check a value before they store it
+        /// (they raise the change themselves).
+        /// </summary>
+        protected Weight TestWeightBase
+        {
+            get { return _testWeight; }
+            set { _testWeight = value; }
+        }
+
+        /// <summary>
+        /// The stored tolerance, for derived settings that check a value before they store it.
+        /// </summary>
+        protected Weight ToleranceBase
+        {
+            get { return _tolerance; }
+            set { _tolerance = value; }
+        }
+
+        public virtual Weight TestWeight
         {
             get { return _testWeight; }
             set
@@ -45,7 +69,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity.Test
             }
         }
 
-        public Weight Tolerance
+        public virtual Weight Tolerance
         {
             get { return _tolerance; }
             set

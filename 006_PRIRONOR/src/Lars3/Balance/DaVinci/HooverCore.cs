@@ -139,6 +139,18 @@ namespace PRIRONOR.Lars3.Balance.DaVinci
             this.State = HooverActivityState.Initial;
             this._typeOfError = EErrorType.NoError;
             // Lets WPF bindings read HooverLogs while other threads add to it, using _lock.
+            if (OperatingSystem.IsWindows())
+            {
+                EnableCollectionSynchronization();
+            }
+        }
+
+        /// <summary>
+        /// Kept in a method of its own so that the WPF assembly is loaded only where WPF runs
+        /// (the headless tests run without it).
+        /// </summary>
+        private void EnableCollectionSynchronization()
+        {
             BindingOperations.EnableCollectionSynchronization(HooverLogs, _lock);
         }
 
@@ -680,7 +692,7 @@ namespace PRIRONOR.Lars3.Balance.DaVinci
         /// </summary>
         private async Task Stop(CancellationToken cancellationToken)
         {
-            this.Result = cancellationToken.IsCancellationRequested ? ExecutorResult.Abort : ExecutorResult.Success;
+            this.Result = cancellationToken.IsCancellationRequested ? ExecutorResult.Canceled : ExecutorResult.Passed;
 
             this._hooverSicsManager.DetachListener(this);
 
@@ -1271,11 +1283,11 @@ namespace PRIRONOR.Lars3.Balance.DaVinci
         #endregion HooverCalculateEndOfSequence
 
         /// <summary>
-        /// Marks the run finished with result E3 and a connection error, so the polling loop exits.
+        /// Marks the run finished with result Failed and a connection error, so the polling loop exits.
         /// </summary>
         private void SetConnectionFailedStatus()
         {
-            this.Result = ExecutorResult.E3;
+            this.Result = ExecutorResult.Failed;
             this.State = HooverActivityState.Finished;
             this._typeOfError = EErrorType.ConnectionFailed;
         }

@@ -7,10 +7,7 @@ using PRIRONOR.Lars3.Balance.Properties;
 using PRIRONOR.Lars3.Balance.Report;
 using PRIRONOR.Lars3.Balance.Specification;
 using PRIRONOR.Lars3.Record;
-using PRIRONOR.Lars3.Style.Framework;
-using PRIRONOR.Lars3.Style.Misc.Helpers;
 using PRIRONOR.Lars3.Utility;
-using PRIRONOR.Lars3.Balance.FunctionalTest;
 
 namespace PRIRONOR.Lars3.Balance.TigrisBalances.Adjustment.Sensitivity.ExternalService
 {
@@ -37,7 +34,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.Adjustment.Sensitivity.ExternalS
 			{
 				// On failure the state returns to Initial; only errors other than cancellation are
 				// recorded as a mode-switch failure.
-				await BalanceModeManager.EnsureModeAsync(_core, BalanceMode.Service, state => State = state == BalanceModeManagerState.SwitchingToDefaultMode ? SensitivityAdjustmentState.SwitchingIn : SensitivityAdjustmentState.SwitchingOut, cancellationToken);
+				await ((IBalanceModeManager)BalanceModeManager).EnsureModeAsync(_core, BalanceMode.Service, state => State = state == BalanceModeManagerState.SwitchingToDefaultMode ? SensitivityAdjustmentState.SwitchingIn : SensitivityAdjustmentState.SwitchingOut, cancellationToken);
 			}
 			catch (Exception e)
 			{
@@ -67,7 +64,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.Adjustment.Sensitivity.ExternalS
 			}
 			catch
 			{
-				Settings.SetDefinitionUnit(Weighing.Unit.g);
+				Settings.SetDefinitionUnit(Weighing.Unit.Gram);
 			}
 		}
 		/// <summary>

@@ -3,16 +3,10 @@ using System.Threading;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Adjustment;
 using PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Adjustment.InternalService;
-using PRIRONOR.Lars3.Balance.CustomWeight.BuiltInWeight;
 using PRIRONOR.Lars3.Balance.Properties;
 using PRIRONOR.Lars3.Balance.Report;
-using PRIRONOR.Lars3.ReadOnlyModel;
 using PRIRONOR.Lars3.Record;
-using PRIRONOR.Lars3.Style.Framework;
-using PRIRONOR.Lars3.Style.Misc.Helpers;
 using PRIRONOR.Lars3.Utility;
-using PRIRONOR.Lars3.Balance.FunctionalTest;
-using PRIRONOR.Lars3.Core.Common.Balance.Report;
 
 namespace PRIRONOR.Lars3.Balance.TigrisBalances.Adjustment.Sensitivity.InternalService
 {
@@ -83,7 +77,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.Adjustment.Sensitivity.InternalS
 		{
 			// The manager's switch states map onto SwitchingIn for SwitchingToDefaultMode and
 			// SwitchingOut for any other state.
-			await BalanceModeManager.EnsureModeAsync(_core, BalanceMode.Service, state => State = state == BalanceModeManagerState.SwitchingToDefaultMode ? SensitivityAdjustmentState.SwitchingIn : SensitivityAdjustmentState.SwitchingOut, cancellationToken);
+			await ((IBalanceModeManager)BalanceModeManager).EnsureModeAsync(_core, BalanceMode.Service, state => State = state == BalanceModeManagerState.SwitchingToDefaultMode ? SensitivityAdjustmentState.SwitchingIn : SensitivityAdjustmentState.SwitchingOut, cancellationToken);
 		}
 
 		protected virtual async Task GetNumberOfBuiltInWeights(CancellationToken cancellationToken)

@@ -1,16 +1,11 @@
 using System.ComponentModel;
 using PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Adjustment;
 using PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Adjustment.InternalService;
-using PRIRONOR.Lars3.Balance.FunctionalTest;
-using PRIRONOR.Lars3.Balance.Interfaces;
 using PRIRONOR.Lars3.Balance.Properties;
 using PRIRONOR.Lars3.Balance.Report;
 using PRIRONOR.Lars3.Balance.Weighing;
-using PRIRONOR.Lars3.Core.Common.Balance.Report;
 using PRIRONOR.Lars3.Record;
 using PRIRONOR.Lars3.Style.Controls;
-using PRIRONOR.Lars3.Style.Media;
-using PRIRONOR.Lars3.Style.Misc.Helpers;
 
 namespace PRIRONOR.Lars3.Balance.TigrisBalances.Adjustment.Sensitivity.InternalService
 {

@@ -1,6 +1,5 @@
 using PRIRONOR.Lars3.Balance.Adjustment.Eccentricity;
 using PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity;
-using PRIRONOR.Lars3.Balance.BaseClasses.Weighing.Odyssey.Mode;
 using PRIRONOR.Lars3.Balance.Specification;
 using PRIRONOR.Lars3.Balance.TigrisBalances.Adjustment.Eccentricity;
 using PRIRONOR.Lars3.Balance.Weighing;

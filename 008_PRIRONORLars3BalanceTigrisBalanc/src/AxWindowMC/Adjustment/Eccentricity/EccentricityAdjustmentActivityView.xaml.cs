@@ -1,9 +1,7 @@
 using System.Windows.Controls;
 using PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity;
 using PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity.Adjustment;
-using PRIRONOR.Lars3.Balance.BaseClasses.Weighing.Odyssey.Mode;
 using PRIRONOR.Lars3.Balance.Properties;
-using PRIRONOR.Lars3.Balance.UserControls;
 using PRIRONOR.Lars3.Style;
 using PRIRONOR.Lars3.Style.Controls;
 

@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using PRIRONOR.Lars3.Balance.Adjustment.LevelSensitivity;
 using PRIRONOR.Lars3.Balance.Properties;
 using PRIRONOR.Lars3.Balance.Specification;
-using PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.Adjustment.LevelSensitivity;
 using PRIRONOR.Lars3.Balance.Weighing;
 using PRIRONOR.Lars3.Record;
 using UnitMethods = PRIRONOR.Lars3.Balance.Weighing.UnitMethods;
@@ -12,7 +11,7 @@ using UnitMethods = PRIRONOR.Lars3.Balance.Weighing.UnitMethods;
 namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxWindowMC.Adjustment.LevelSensitivity
 {
     public class LevelSensitivityAdjustmentActivity : 
-        global::PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.Adjustment.LevelSensitivity.LevelSensitivityAdjustmentActivity
+        global::PRIRONOR.Lars3.Balance.Adjustment.LevelSensitivity.LevelSensitivityAdjustmentActivity
     {
         public LevelSensitivityAdjustmentActivity(
             IBalance balance, 
@@ -30,7 +29,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxWindowMC.Adjustment.LevelSensi
         /// </summary>
         protected override async Task OnInitializeAsync(CancellationToken cancellationToken)
         {
-            if (_core.CoreState != CoreState.Operational)
+            if (_core.CoreState != CoreState.Connected)
             {
                 throw new ConnectionRequiredException();
             }

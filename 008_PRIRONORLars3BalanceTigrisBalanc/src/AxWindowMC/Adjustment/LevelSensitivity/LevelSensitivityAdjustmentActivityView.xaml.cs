@@ -4,10 +4,7 @@ using PRIRONOR.Lars3.Balance.Adjustment.LevelSensitivity;
 using PRIRONOR.Lars3.Balance.Properties;
 using PRIRONOR.Lars3.Balance.Specification;
 using PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.Adjustment.LevelSensitivity;
-using PRIRONOR.Lars3.Balance.TigrisBalances.UserControls;
-using PRIRONOR.Lars3.Balance.UserControls;
 using PRIRONOR.Lars3.Balance.Weighing;
-using PRIRONOR.Lars3.ConnectorV1.CommandSender;
 using PRIRONOR.Lars3.Record;
 using PRIRONOR.Lars3.Style.Controls;
 

@@ -5,7 +5,6 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.WxsWxt.Adjustment.Eccentricity
   using System.Threading.Tasks;
   using Core;
   using PRIRONOR.Lars3.Balance.Weighing;
-  using PRIRONOR.Lars3.ObjectModel;
 
   /// <summary>
   /// Variant of the shared eccentricity adjustment that chooses, once per run, how the current

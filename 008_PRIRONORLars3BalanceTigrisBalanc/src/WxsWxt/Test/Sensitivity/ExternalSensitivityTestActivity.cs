@@ -35,7 +35,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.WxsWxt.Test.Sensitivity
 
             // The terminal check runs after base initialization. A terminal change is not seen
             // until the activity initializes again.
-            if (await Balance.HasTerminal(cancellationToken))
+            if (await ((global::PRIRONOR.Lars3.Balance.TigrisBalances.WxsWxt.Balance)Balance).HasTerminal(cancellationToken))
             {
                 _getCurrentWeight = GetCurrentWeightWithTerminal;
             }
@@ -53,7 +53,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.WxsWxt.Test.Sensitivity
         private async Task<IWeightSample> GetCurrentWeightWithTerminal(CancellationToken cancellationToken)
         {
             // With a terminal, weights come from GetCurrentSiuWeight.
-            return await WeightProvider.GetCurrentSiuWeight(cancellationToken);
+            return await ((global::PRIRONOR.Lars3.Balance.TigrisBalances.WxsWxt.WeightProvider)WeightProvider).GetCurrentSiuWeight(cancellationToken);
         }
 
         private async Task<IWeightSample> GetCurrentWeightWithoutTerminal(CancellationToken cancellationToken)

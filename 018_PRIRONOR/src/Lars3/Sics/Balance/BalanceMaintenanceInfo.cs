@@ -31,12 +31,12 @@ namespace PRIRONOR.Lars3.Sics.Balance
         /// <summary>
         /// Null when the balance holds no last service date.
         /// </summary>
-        public Task<DateTime?> GetLastServiceDate(CancellationToken cancellationToken)
+        public virtual Task<DateTime?> GetLastServiceDate(CancellationToken cancellationToken)
         {
             return ReadDate("XM1001", cancellationToken);
         }
 
-        public Task SetLastServiceDate(DateTime date, CancellationToken cancellationToken)
+        public virtual Task SetLastServiceDate(DateTime date, CancellationToken cancellationToken)
         {
             return WriteDate("XM1001", date, cancellationToken);
         }
@@ -57,12 +57,12 @@ namespace PRIRONOR.Lars3.Sics.Balance
         /// <summary>
         /// Null when the balance holds no battery change date.
         /// </summary>
-        public Task<DateTime?> GetNextBatteryChangeDate(CancellationToken cancellationToken)
+        public virtual Task<DateTime?> GetNextBatteryChangeDate(CancellationToken cancellationToken)
         {
             return ReadDate("XM1003", cancellationToken);
         }
 
-        public Task SetNextBatteryChangeDate(DateTime date, CancellationToken cancellationToken)
+        public virtual Task SetNextBatteryChangeDate(DateTime date, CancellationToken cancellationToken)
         {
             return WriteDate("XM1003", date, cancellationToken);
         }

@@ -10,7 +10,7 @@ namespace PRIRONOR.Lars3.Sics.Balance
 	/// <summary>
 	/// Sends raw text commands to the balance, one at a time and under exclusive access.
 	/// </summary>
-	public class TextCommandManager : ITextCommandManager
+	public class TextCommandManager : ITextCommandManager, ISharedExtension
 	{
 		private readonly ISicsClient _sicsClient;
 

@@ -1,5 +1,6 @@
 using System;
 using PRIRONOR.Lars3.Balance.Specification;
+using PRIRONOR.Lars3.Balance.Weighing;
 namespace PRIRONOR.Lars3.Balance.OemBalances.BaseClasses.Adjustment.Linearity
 {
 	/// <summary>
@@ -64,10 +65,10 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.BaseClasses.Adjustment.Linearity
 				{
 					if (ReferenceWeight == null && Specification.Capacity2 != null)
 					{
-						throw new BalanceCapacityException($"{string.Format(Properties.Text.BalanceCapacityExceptionWeightCannotExceedCapacity, Specification.Capacity1.ToString(Specification.Unit, true) + Specification.Unit.LocaleInvariantAbbreviation())}{Properties.Text.MakeSureRangesAreCorrectInDsmDeviceConfig}");
+						throw new BalanceCapacityException($"{string.Format(Properties.Text.BalanceCapacityExceptionWeightCannotExceedCapacity, Specification.Capacity1.ToString(Specification.Unit, true) + UnitMethods.LocaleInvariantAbbreviation(Specification.Unit))}{Properties.Text.MakeSureRangesAreCorrectInDsmDeviceConfig}");
 					}
 
-					throw new BalanceCapacityException(string.Format(Properties.Text.BalanceCapacityExceptionWeightCannotExceedCapacity, Specification.Capacity1.ToString(Specification.Unit, true) + Specification.Unit.LocaleInvariantAbbreviation()));
+					throw new BalanceCapacityException(string.Format(Properties.Text.BalanceCapacityExceptionWeightCannotExceedCapacity, Specification.Capacity1.ToString(Specification.Unit, true) + UnitMethods.LocaleInvariantAbbreviation(Specification.Unit)));
 				}
 
 				// The field changes only after every check passes, so a rejected value leaves the

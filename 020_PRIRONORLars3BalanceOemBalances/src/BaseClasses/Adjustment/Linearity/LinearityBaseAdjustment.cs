@@ -14,7 +14,7 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.BaseClasses.Adjustment.Linearity
 	/// Represents the base adjustment routine for a Linearity adjustment
 	/// </summary>
 	/// <seealso cref="LinearityBaseAdjustment" />
-	public abstract class LinearityBaseAdjustment : global::PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Adjustment.LinearityBaseAdjustment
+	public abstract class LinearityBaseAdjustment : global::PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Adjustment.LinearityBaseAdjustment, ILinearityBaseAdjustment
 	{
 		/// <summary>
 		/// Gets or sets the reference weight.
@@ -63,7 +63,7 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.BaseClasses.Adjustment.Linearity
 			// Results are reset first, so a run that throws early reports Failure and a zero test
 			// weight.
 			TestWeight = Weight.Zero;
-			ExecutorResult = ExecutorResult.Failure;
+			ExecutorResult = ExecutorResult.Failed;
 
 			int method = GetLinearityMethodNumber(linearityMethod);
 
@@ -77,7 +77,7 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.BaseClasses.Adjustment.Linearity
 					State = LinearityState.ChangingMode;
 					// Only a balance that is not already in service mode is switched, with its
 					// backlight on.
-					await Balance.SetBalanceModeAsync(BalanceMode.Service, cancellationToken, setBacklightLightsOnWhenInServiceMode: true);
+					await Balance.SetBalanceModeAsync(BalanceMode.Service, cancellationToken);
 				}
 				State = LinearityState.SetToZero;
 				await Balance.SetBalanceToZeroAsync(cancellationToken);
@@ -90,12 +90,12 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.BaseClasses.Adjustment.Linearity
 			}
 			catch (TimeoutException)
 			{
-				ExecutorResult = ExecutorResult.TimeoutFailure;
+				ExecutorResult = ExecutorResult.Timeout;
 				throw;
 			}
 			catch (Exception)
 			{
-				ExecutorResult = ExecutorResult.BalanceRejected;
+				ExecutorResult = ExecutorResult.Failed;
 				throw;
 			}
 
@@ -114,7 +114,7 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.BaseClasses.Adjustment.Linearity
 
 				await GetSicsCommand(method, decimalParseable ? refWeight : ReferenceWeight.Gram).ExecuteAsync(cancellationToken, true, false);
 
-				ExecutorResult = ExecutorResult.Success;
+				ExecutorResult = ExecutorResult.Passed;
 			}
 			catch (CommandFailedException exception)
 			{
@@ -122,16 +122,16 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.BaseClasses.Adjustment.Linearity
 				// run without an exception; any other failure is rethrown as Error.
 				if (exception.Response.Data.Count == 2 && exception.Response.Data[0] == "E" && exception.Response.Data[1] == "0")
 				{
-					ExecutorResult = ExecutorResult.TimeoutFailure;
+					ExecutorResult = ExecutorResult.Timeout;
 					return;
 				}
 
 				if (exception.Response.Data.Count == 2 && exception.Response.Data[0] == "E" && exception.Response.Data[1] == "1")
 				{
-					ExecutorResult = ExecutorResult.BalanceRejected;
+					ExecutorResult = ExecutorResult.Failed;
 					return;
 				}
-				ExecutorResult = ExecutorResult.Error;
+				ExecutorResult = ExecutorResult.Failed;
 				throw;
 			}
 		}

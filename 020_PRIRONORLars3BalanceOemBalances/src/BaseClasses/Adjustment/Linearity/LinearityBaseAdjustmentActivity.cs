@@ -1,3 +1,4 @@
+using System.Collections.ObjectModel;
 using System.Threading;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Adjustment;
@@ -8,7 +9,7 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.BaseClasses.Adjustment.Linearity
 {
 	/// <summary>A base workflow activity to handle a linearity adjustment</summary>
 	/// <inheritdoc />
-	public abstract class LinearityBaseAdjustmentActivity : LinearityBase2AdjustmentActivity
+	public abstract class LinearityBaseAdjustmentActivity : PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Adjustment.LinearityBaseAdjustmentActivity
 	{
 		/// <summary>
 		/// Exposes the settings read-only; the settings object is created once per activity.
@@ -52,6 +53,13 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.BaseClasses.Adjustment.Linearity
 		}
 
 		private readonly LinearityAdjustmentSettings _settings = new LinearityAdjustmentSettings();
+
+		/// <summary>
+		/// The methods the user can choose from: those the OEM linearity adjustments send to the
+		/// balance.
+		/// </summary>
+		public ObservableCollection<LinearityMethod> AvailableMethods { get; } =
+			new ObservableCollection<LinearityMethod> { LinearityMethod.AdjustCommand, LinearityMethod.TaskSingleTestIterative };
 
 		/// <summary>Called when inintializing test weight unit asynchronously.</summary>
 		/// <param name="cancellationToken">A token to monitor for cancellation requests.</param>

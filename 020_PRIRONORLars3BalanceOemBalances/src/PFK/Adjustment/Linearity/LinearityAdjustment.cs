@@ -15,7 +15,7 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.PFK.Adjustment.Linearity
     /// Linearity adjustment driven by XP0632 that pauses on each "C" response until Continue is
     /// called.
     /// </summary>
-    public class LinearityAdjustment : LinearityBaseAdjustment, ILinearityAdjustmentWithStepControl
+    public class LinearityAdjustment : OemBalances.BaseClasses.Adjustment.Linearity.LinearityBaseAdjustment, ILinearityAdjustmentWithStepControl, ISharedExtension
     {
         private AdjustmentWithStepControlCommand _command;
         public bool IsWaitingToContinue { get; private set; }
@@ -84,13 +84,13 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.PFK.Adjustment.Linearity
                 switch (commandFailedException.Message)
                 {
                     case "0":
-                        ExecutorResult = ExecutorResult.Fail;
+                        ExecutorResult = ExecutorResult.Failed;
                         break;
                     case "1":
-                        ExecutorResult = ExecutorResult.NoSignificantReading;
+                        ExecutorResult = ExecutorResult.Failed;
                         break;
                     default:
-                        ExecutorResult = ExecutorResult.Failure;
+                        ExecutorResult = ExecutorResult.Failed;
                         break;
                 }
             }

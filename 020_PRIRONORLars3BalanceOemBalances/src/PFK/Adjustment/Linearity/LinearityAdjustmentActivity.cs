@@ -5,7 +5,6 @@ using PRIRONOR.Lars3.Balance.Adjustment.Linearity;
 using PRIRONOR.Lars3.Balance.OemBalances.BaseClasses.Adjustment.Linearity;
 using PRIRONOR.Lars3.Balance.OemBalances.SELDEVEX.Specification;
 using PRIRONOR.Lars3.Balance.Weighing;
-using PRIRONOR.Lars3.IoC;
 using PRIRONOR.Lars3.Record;
 
 namespace PRIRONOR.Lars3.Balance.OemBalances.PFK.Adjustment.Linearity

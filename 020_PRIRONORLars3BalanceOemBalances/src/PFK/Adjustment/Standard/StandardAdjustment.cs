@@ -3,9 +3,9 @@ using System.Threading;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Balance.Adjustment.Standard;
 using PRIRONOR.Lars3.Balance.OemBalances.BaseClasses.Adjustment;
-using PRIRONOR.Lars3.Balance.OemBalances.BaseClasses.Adjustment.Standard;
 using PRIRONOR.Lars3.Balance.Weighing;
 using PRIRONOR.Lars3.Sics;
+using PRIRONOR.Lars3.Balance.OemBalances.BaseClasses.Adjustment.Standard;
 
 namespace PRIRONOR.Lars3.Balance.OemBalances.PFK.Adjustment.Standard
 {
@@ -13,7 +13,7 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.PFK.Adjustment.Standard
     /// Standard adjustment that talks to the balance with step control, so the device can pause and
     /// wait for the operator before each step goes on.
     /// </summary>
-    public class StandardAdjustment : OemStandardBaseAdjustment, IStandardAdjustmentWithStepControl
+    public class StandardAdjustment : OemStandardBaseAdjustment, IStandardAdjustmentWithStepControl, ISharedExtension
     {
         // FIELDS
         private AdjustmentWithStepControlCommand _command;
@@ -121,23 +121,23 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.PFK.Adjustment.Standard
                 {
                     case "0": // Adjustment failure
                         TypeOfError = EErrorType.FailureDuringAdjustment;
-                        Result = ExecutorResult.RepeatableError;
+                        Result = ExecutorResult.Failed;
                         break;
 
                     case "1": // value out of tolerance 
                         TypeOfError = EErrorType.AdjustmentWeightOfTolerance;
-                        Result = ExecutorResult.MeasurementUncertified;
+                        Result = ExecutorResult.Failed;
                         break;
 
                     case "2":// communication error between equipment and adjustment module
                         TypeOfError = EErrorType.DiagnosticError;
-                        Result = ExecutorResult.UnrepeatableError;
+                        Result = ExecutorResult.Failed;
                         break;
 
                     // Any code not listed is treated as not repeatable.
                     default: // in case we do not know about new type of the error
                         TypeOfError = EErrorType.Unknown;
-                        Result = ExecutorResult.UnrepeatableError;
+                        Result = ExecutorResult.Failed;
                         break;
                 }
             }

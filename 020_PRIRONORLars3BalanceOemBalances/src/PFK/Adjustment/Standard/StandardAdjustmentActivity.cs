@@ -1,12 +1,12 @@
 using System.Threading;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Balance.BaseClasses.Standard;
-using PRIRONOR.Lars3.Balance.Indication;
-using PRIRONOR.Lars3.Balance.OemBalances.BaseClasses.Adjustment.Standard;
 using PRIRONOR.Lars3.Balance.OemBalances.SELDEVEX.Adjustment.Standard;
 using PRIRONOR.Lars3.Balance.OemBalances.SELDEVEX.Specification;
 using PRIRONOR.Lars3.Balance.Weighing;
 using PRIRONOR.Lars3.Record;
+using PRIRONOR.Lars3.Balance.OemBalances.BaseClasses.Adjustment.Standard;
+using StandardAdjustmentSettings = PRIRONOR.Lars3.Balance.Adjustment.Standard.StandardAdjustment.StandardAdjustmentSettings;
 
 namespace PRIRONOR.Lars3.Balance.OemBalances.PFK.Adjustment.Standard
 {

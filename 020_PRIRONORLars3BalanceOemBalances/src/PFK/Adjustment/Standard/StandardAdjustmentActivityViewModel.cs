@@ -1,10 +1,8 @@
 using Prism.Commands;
 using PRIRONOR.Lars3.Balance.Adjustment.Standard;
-using PRIRONOR.Lars3.Balance.Indication;
-using PRIRONOR.Lars3.Balance.Load;
-using PRIRONOR.Lars3.Balance.OemBalances.BaseClasses.Adjustment.Standard;
 using PRIRONOR.Lars3.Balance.OemBalances.SELDEVEX.Adjustment.Standard;
 using PRIRONOR.Lars3.Balance.Weighing;
+using PRIRONOR.Lars3.Balance.OemBalances.BaseClasses.Adjustment.Standard;
 
 namespace PRIRONOR.Lars3.Balance.OemBalances.PFK.Adjustment.Standard
 {

@@ -1,9 +1,9 @@
 using PRIRONOR.Lars3.Balance.BaseClasses.Standard;
-using PRIRONOR.Lars3.Balance.OemBalances.BaseClasses.Adjustment.Standard;
-using PRIRONOR.Lars3.Balance.OemBalances.DRAVOLIA.Adjustment.Standard;
 using PRIRONOR.Lars3.Balance.OemBalances.SELDEVEX.Specification;
 using PRIRONOR.Lars3.Balance.Weighing;
 using PRIRONOR.Lars3.Record;
+using PRIRONOR.Lars3.Balance.OemBalances.BaseClasses.Adjustment.Standard;
+using StandardAdjustmentSettings = PRIRONOR.Lars3.Balance.Adjustment.Standard.StandardAdjustment.StandardAdjustmentSettings;
 using System;
 using System.Threading;
 using System.Threading.Tasks;

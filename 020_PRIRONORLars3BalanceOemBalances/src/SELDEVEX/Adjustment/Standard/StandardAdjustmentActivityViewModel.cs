@@ -1,6 +1,6 @@
 using PRIRONOR.Lars3.Balance.BaseClasses.Standard;
-using PRIRONOR.Lars3.Balance.OemBalances.BaseClasses.Adjustment.Standard;
 using PRIRONOR.Lars3.Balance.OemBalances.SELDEVEX.Adjustment.Standard;
+using PRIRONOR.Lars3.Balance.OemBalances.BaseClasses.Adjustment.Standard;
 
 namespace PRIRONOR.Lars3.Balance.OemBalances.SELDEVEX.Adjustment.Standard
 {

@@ -1,9 +1,9 @@
 using System;
 using PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity;
+using PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity.Test;
 using PRIRONOR.Lars3.Balance.Properties;
 using PRIRONOR.Lars3.Balance.Specification;
 using PRIRONOR.Lars3.Balance.Weighing;
-using PRIRONOR.Lars3.DSM.Wpf.Controls.Primitives;
 
 namespace PRIRONOR.Lars3.Balance.OemBalances.SELDEVEX.Test.Eccentricity
 {
@@ -19,10 +19,10 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.SELDEVEX.Test.Eccentricity
         /// </summary>
         public override Weight TestWeight
         {
-            get => TestWeightBase;
+            get => base.TestWeight;
             set {
                 // Assigning the same value again does nothing and raises no change notification.
-                if (value == TestWeightBase) {
+                if (value == base.TestWeight) {
                     return;
                 }
                 // Null skips all checks and clears the weight.
@@ -38,29 +38,29 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.SELDEVEX.Test.Eccentricity
                         throw new ArgumentException(Text.ValueCannotBeZeroOrNegative);
                     }
                     // Only Capacity1 is checked, even on a balance that has a second range.
-                    if (value > BaseSpecification.Capacity1)
+                    if (value > Specification.Capacity1)
                     {
                         // On the first assignment of a two-range balance, the message also points
                         // to the range setup in the device configuration, because the value most
                         // likely came from there.
-                        if (TestWeight == null && BaseSpecification.Capacity2 != null) {
-                            throw new BalanceCapacityException(string.Format(Text.BalanceCapacityExceptionWeightCannotExceedCapacity, BaseSpecification.Capacity1.ToString(BaseSpecification.Unit, true) + BaseSpecification.Unit.LocaleInvariantAbbreviation()) + Text.MakeSureRangesAreCorrectInDsmDeviceConfig);
+                        if (TestWeight == null && Specification.Capacity2 != null) {
+                            throw new BalanceCapacityException(string.Format(Text.BalanceCapacityExceptionWeightCannotExceedCapacity, Specification.Capacity1.ToString(Specification.Unit, true) + UnitMethods.LocaleInvariantAbbreviation(Specification.Unit)) + Text.MakeSureRangesAreCorrectInDsmDeviceConfig);
                         }
-                        throw new BalanceCapacityException(string.Format(Text.BalanceCapacityExceptionWeightCannotExceedCapacity, BaseSpecification.Capacity1.ToString(BaseSpecification.Unit, true) + BaseSpecification.Unit.LocaleInvariantAbbreviation()));
+                        throw new BalanceCapacityException(string.Format(Text.BalanceCapacityExceptionWeightCannotExceedCapacity, Specification.Capacity1.ToString(Specification.Unit, true) + UnitMethods.LocaleInvariantAbbreviation(Specification.Unit)));
                     }
                 }
-                TestWeightBase = value;
+                base.TestWeight = value;
                 ReferenceCenterWeight = value;
                 RaisePropertyChanged("TestWeight");
             }
         }
         public override Weight Tolerance
         {
-            get => ToleranceBase;
+            get => base.Tolerance;
             // Works like TestWeight, except that zero is allowed and the center reference weight
             // is left alone.
             set {
-                if (value == ToleranceBase) {
+                if (value == base.Tolerance) {
                     return;
                 }
                 if (value != null) {
@@ -72,15 +72,15 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.SELDEVEX.Test.Eccentricity
                     {
                         throw new ArgumentException(Text.ArgumentExceptionWeightCannotBeNegative);
                     }
-                    if (value > BaseSpecification.Capacity1)
+                    if (value > Specification.Capacity1)
                     {
-                        if (Tolerance == null && BaseSpecification.Capacity2 != null) {
-                            throw new BalanceCapacityException(string.Format(Text.BalanceCapacityExceptionToleranceCannotExceedCapacity, BaseSpecification.Capacity1.ToString(BaseSpecification.Unit, true) + BaseSpecification.Unit.LocaleInvariantAbbreviation()) + Text.MakeSureRangesAreCorrectInDsmDeviceConfig);
+                        if (Tolerance == null && Specification.Capacity2 != null) {
+                            throw new BalanceCapacityException(string.Format(Text.BalanceCapacityExceptionToleranceCannotExceedCapacity, Specification.Capacity1.ToString(Specification.Unit, true) + UnitMethods.LocaleInvariantAbbreviation(Specification.Unit)) + Text.MakeSureRangesAreCorrectInDsmDeviceConfig);
                         }
-                        throw new BalanceCapacityException(string.Format(Text.BalanceCapacityExceptionToleranceCannotExceedCapacity, BaseSpecification.Capacity1.ToString(BaseSpecification.Unit, true) + BaseSpecification.Unit.LocaleInvariantAbbreviation()));
+                        throw new BalanceCapacityException(string.Format(Text.BalanceCapacityExceptionToleranceCannotExceedCapacity, Specification.Capacity1.ToString(Specification.Unit, true) + UnitMethods.LocaleInvariantAbbreviation(Specification.Unit)));
                     }
                 }
-                ToleranceBase = value;
+                base.Tolerance = value;
                 RaisePropertyChanged("Tolerance");
             }
         }
@@ -93,19 +93,19 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.SELDEVEX.Test.Eccentricity
         public override bool HasModifications
         {
             get {
-                if (BaseSpecification == null) {
+                if (Specification == null) {
                     return false;
                 }
-                if (TestWeight != null && BaseSpecification.ReferenceWeight != null
-                    && TestWeight.Gram != BaseSpecification.ReferenceWeight.Gram) {
+                if (TestWeight != null && Specification.ReferenceWeight != null
+                    && TestWeight.Gram != Specification.ReferenceWeight.Gram) {
                     return true;
                 }
                 // Tolerance is compared only when the specification also has a reference weight.
-                if (Tolerance != null && BaseSpecification.ReferenceWeight != null && BaseSpecification.ToleranceWeight != null
-                    && Tolerance.Gram != BaseSpecification.ToleranceWeight.Gram) {
+                if (Tolerance != null && Specification.ReferenceWeight != null && Specification.ToleranceWeight != null
+                    && Tolerance.Gram != Specification.ToleranceWeight.Gram) {
                     return true;
                 }
-                if (NumberOfTestsRequested != BaseSpecification.Points) {
+                if (NumberOfTestsRequested != Specification.Points) {
                     return true;
                 }
                 return false;

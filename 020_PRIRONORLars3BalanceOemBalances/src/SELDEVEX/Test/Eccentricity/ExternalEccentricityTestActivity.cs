@@ -62,7 +62,7 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.SELDEVEX.Test.Eccentricity
             PendingIssueProvider.ClearIssues();
             EccentricityTestResult.Reset(Weight.Zero, Settings.NumberOfTestsRequested);
             // A reset result counts as cancelled, with no error and no open issues.
-            Result = ExecutorResult.Cancel;
+            Result = ExecutorResult.Canceled;
             ErrorState = ErrorState.None;
         }
     }

@@ -27,7 +27,7 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.SELDEVEX.Test.Eccentricity
         {
             try {
                 if (Activity.HasUnsavedData) {
-                    CancelConfirmationRequest.Raise(new PRIRONOR.Lars3.Confirmation(PRIRONOR.Lars3.Confirmation.ConfirmationMode.YesNo) {
+                    CancelConfirmationRequest.Raise(new Prism.Interactivity.InteractionRequest.Confirmation(Prism.Interactivity.InteractionRequest.Confirmation.ConfirmationMode.YesNo) {
                         Title = PRIRONOR.Lars3.Properties.Text.CancelConfirmationTitle,
                         Content = PRIRONOR.Lars3.Properties.Text.CancelConfirmationMessage
                     }, async r => {

@@ -2,7 +2,6 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Adjustment;
-using PRIRONOR.Lars3.Balance.OemBalances.Adjustment.Linearity;
 using PRIRONOR.Lars3.Balance.Weighing;
 using PRIRONOR.Lars3.Connector;
 using PRIRONOR.Lars3.Sics;

@@ -258,20 +258,20 @@ namespace PRIRONOR.Lars3.Balance.MarcoPolo.Juno.Diagnostics.Hoover
         {
             switch (e.PropertyName)
             {
-                case nameof(HooverCore.State):
+                case nameof(IHooverCore.State):
                     NewStateHandler(_hooverCore.State);
                     break;
-                case nameof(HooverCore.ProgressPercent):
+                case nameof(IHooverCore.ProgressPercent):
                     // The forwarded names match this activity's own properties, which pass through
                     // to the core, so bindings re-read them.
-                    RaisePropertyChanged(nameof(HooverCore.ProgressPercent));
+                    RaisePropertyChanged(nameof(IHooverCore.ProgressPercent));
                     break;
-                case nameof(HooverCore.TimeLeft):
-                    RaisePropertyChanged(nameof(HooverCore.TimeLeft));
-                    RaisePropertyChanged(nameof(HooverCore.State));
+                case nameof(IHooverCore.TimeLeft):
+                    RaisePropertyChanged(nameof(IHooverCore.TimeLeft));
+                    RaisePropertyChanged(nameof(IHooverCore.State));
                     break;
-                case nameof(HooverCore.HooverLogs):
-                    RaisePropertyChanged(nameof(HooverCore.HooverLogs));
+                case nameof(IHooverCore.HooverLogs):
+                    RaisePropertyChanged(nameof(IHooverCore.HooverLogs));
                     break;
                 default:  //don't forward these events
                     break;

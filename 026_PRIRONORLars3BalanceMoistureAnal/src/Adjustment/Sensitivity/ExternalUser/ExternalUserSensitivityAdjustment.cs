@@ -31,7 +31,7 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.Adjustment.Sensitivity.Externa
         {
             await new ListReadCommand(_sicsClient, OnNewResponse, "XP0603") { TimeoutMs = 180000 }
                 .AddArgument(SensitivityAdjustmentWeight.ExternallyDefined)
-                .AddArgument(AdjustmentWeight.Gram)
+                .AddArgument(ReferenceWeight.Gram)
                 .ExecuteAsync(cancellationToken);
         }
 

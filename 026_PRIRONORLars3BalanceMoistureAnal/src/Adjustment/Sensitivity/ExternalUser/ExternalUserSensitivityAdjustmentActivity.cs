@@ -11,7 +11,7 @@ using PRIRONOR.Lars3.Record;
 
 namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.Adjustment.Sensitivity.ExternalUser
 {
-    public class ExternalUserSensitivityAdjustmentActivity : Balance.Adjustment.Sensitivity.ExternalUserSensitivity.ExternalUserSensitivityAdjustmentActivity
+    public class ExternalUserSensitivityAdjustmentActivity : global::PRIRONOR.Lars3.Balance.Adjustment.Sensitivity.ExternalUserSensitivity.ExternalUserSensitivityAdjustmentActivity
 	{
         public ExternalUserSensitivityAdjustmentActivity(IBalance balance, IExtUserSensitivityAdjustment adjustment, IBalanceModeManager balanceModeManager
             , ITestSpecificationProvider testSpecificationProvider, IRecordService recordService, ICore core)

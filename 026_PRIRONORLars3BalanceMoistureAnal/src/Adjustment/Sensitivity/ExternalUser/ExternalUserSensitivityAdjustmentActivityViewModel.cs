@@ -6,7 +6,7 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.Adjustment.Sensitivity.Externa
     /// Adds nothing of its own; it ties the base view model to this analyzer's activity type.
     /// </summary>
     public class ExternalUserSensitivityAdjustmentActivityViewModel
-        : Balance.Adjustment.Sensitivity.ExternalUserSensitivity.ExternalUserSensitivityAdjustmentActivityViewModel
+        : global::PRIRONOR.Lars3.Balance.Adjustment.Sensitivity.ExternalUserSensitivity.ExternalUserSensitivityAdjustmentActivityViewModel
 	{
         public ExternalUserSensitivityAdjustmentActivityViewModel(ExternalUserSensitivityAdjustmentActivity activity, IEventNotifier eventNotifier, IMediaManager mediaManager)
             : base(activity, eventNotifier, mediaManager) { }

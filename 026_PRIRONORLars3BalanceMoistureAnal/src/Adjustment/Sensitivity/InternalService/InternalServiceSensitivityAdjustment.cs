@@ -33,7 +33,7 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.Adjustment.Sensitivity.Interna
             // Timeout is 60000 ms, one minute.
             await new ListReadCommand(_sicsClient, OnNewResponse,"MANSAV") { TimeoutMs = 60000 }
                 .AddArgument("B")
-                .AddArgument(SensitivityAdjustmentWeight.Gram) 
+                .AddArgument(ReferenceWeight.Gram) 
                 .ExecuteAsync(cancellationToken);
         }
 

@@ -27,7 +27,7 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.Adjustment.Sensitivity.Interna
 		{
 			try
 			{
-				Result = ExecutorResult.NotExecuted;
+				Result = ExecutorResult.NoInfo;
 				// Set before the command runs, because no progress updates arrive to change it.
 				State = SensitivityAdjustmentState.FindSensitivity;
 
@@ -37,7 +37,7 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.Adjustment.Sensitivity.Interna
 				}
 					.ExecuteAsync(cancellationToken); 
 
-				Result = ExecutorResult.Successful;
+				Result = ExecutorResult.Passed;
 			}
 			catch (CommandFailedException e)
 			{

@@ -4,9 +4,9 @@ using PRIRONOR.Lars3.Style.Controls;
 
 namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.HE.DryerUnit.TemperatureAdjustment
 {
-    public class TemperatureAdjustmentActivityViewModel : Balance.MoistureAnalyzer.DryerUnit.TemperatureAdjustment.TemperatureAdjustmentActivityViewModel
+    public class TemperatureAdjustmentActivityViewModel : global::PRIRONOR.Lars3.Balance.MoistureAnalyzer.DryerUnit.TemperatureAdjustment.TemperatureAdjustmentActivityViewModel
     {
-        public TemperatureAdjustmentActivityViewModel(Balance.MoistureAnalyzer.DryerUnit.TemperatureAdjustment.TemperatureAdjustmentActivity activity, IMediaManager mediaManager)
+        public TemperatureAdjustmentActivityViewModel(global::PRIRONOR.Lars3.Balance.MoistureAnalyzer.DryerUnit.TemperatureAdjustment.TemperatureAdjustmentActivity activity, IMediaManager mediaManager)
             : base(activity, mediaManager)
         {
 

@@ -1,9 +1,5 @@
 using System.Windows.Controls;
 using System.Windows;
-using PRIRONOR.Lars3.Balance.DryerUnit;
-using PRIRONOR.Lars3.Balance.DryerUnit.TemperatureTest;
-using PRIRONOR.Lars3.Balance.BaseClasses.Weighing;
-using PRIRONOR.Lars3.Balance.MoistureAnalyzer.Recipes;
 using PRIRONOR.Lars3.Balance.Properties;
 using PRIRONOR.Lars3.Connector;
 using PRIRONOR.Lars3.Localization;

@@ -1,9 +1,7 @@
 using PRIRONOR.Lars3.Balance.MoistureAnalyzer.DryerUnit;
 using PRIRONOR.Lars3.Balance.MoistureAnalyzer.DryerUnit.TemperatureTest;
-using PRIRONOR.Lars3.Balance.MoistureAnalyzer.Specification;
 using PRIRONOR.Lars3.Balance.Properties;
 using PRIRONOR.Lars3.Configuration;
-using PRIRONOR.Lars3.Securitys;
 using PRIRONOR.Lars3.Style.Controls;
 using TemperatureTestActivity = PRIRONOR.Lars3.Balance.MoistureAnalyzer.HE.DryerUnit.TemperatureTest.TemperatureTestActivity;
 

@@ -1,3 +1,4 @@
+using PRIRONOR.Lars3.Balance.Inspection;
 using PRIRONOR.Lars3.Balance.MoistureAnalyzer.Inspections.ClearCounter;
 using PRIRONOR.Lars3.Record;
 using System.Collections.Generic;

@@ -69,7 +69,7 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.HE.Inspections.SerialNumber
                 await CurrentTask;
 
                 CreateRecord();
-                Result = ExecutorResult.Action;
+                Result = ExecutorResult.Passed;
                 State = SerialNumberState.Completed;
                 RaiseCompleted();
             }

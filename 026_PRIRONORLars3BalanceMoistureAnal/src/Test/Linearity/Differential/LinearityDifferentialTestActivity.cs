@@ -1,32 +1,13 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using PRIRONOR.Lars3.Balance.BaseClasses.ExpandedUncertainty.Staging.WeighJudge;
 using PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Test.Differential;
-using PRIRONOR.Lars3.Balance.BaseClasses.Specification;
-using PRIRONOR.Lars3.Balance.BaseClasses.Specification.DataModels.Key.Parameters;
-using PRIRONOR.Lars3.Balance.BaseClasses.StabilityDetection.Strategy;
 using PRIRONOR.Lars3.Balance.BaseClasses.Test;
-using PRIRONOR.Lars3.Balance.BaseClasses.Test.AccuracyTest;
-using PRIRONOR.Lars3.Balance.Executors;
 using PRIRONOR.Lars3.Balance.Properties;
 using PRIRONOR.Lars3.Balance.Specification;
-using PRIRONOR.Lars3.Balance.Test.DataModels;
-using PRIRONOR.Lars3.Balance.Test.Enums;
-using PRIRONOR.Lars3.Balance.Test.Inteface;
 using PRIRONOR.Lars3.Balance.Weighing;
-using PRIRONOR.Lars3.Balance.Weighing.Enums;
-using PRIRONOR.Lars3.Balance.Weighing.PrintOnDemand;
 using PRIRONOR.Lars3.Connector;
-using PRIRONOR.Lars3.ExpandedUncertainty;
-using PRIRONOR.Lars3.Factories.Abstract;
-using PRIRONOR.Lars3.Interface;
 using PRIRONOR.Lars3.Record;
-using PRIRONOR.Lars3.Record.Output.Mapping;
-using PRIRONOR.Lars3.Record.Output.Mapping.Adapter;
-using PRIRONOR.Lars3.Record.Output.Mapping.Adapter.Builder;
-using PRIRONOR.Lars3.Services.Base;
-using PRIRONOR.Lars3.Utils.Base;
 
 namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.Test.Linearity.Differential
 {

@@ -18,7 +18,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Adjustment.ExternalSens
         protected readonly ICore _core;
         protected readonly PendingIssueProvider _pendingIssueProvider = new PendingIssueProvider();
         private readonly ITestSpecificationProvider _testSpecificationProvider;
-        private ExternalSensitivityAdjustmentSettings _settings;
+        protected ExternalSensitivityAdjustmentSettings _settings;
 
         protected ExternalSensitivityAdjustmentActivityBase(IBalance balance, ISensitivityAdjustmentBase adjustment, IBalanceModeManager balanceModeManager,
             ITestSpecificationProvider testSpecificationProvider, IRecordService recordService, ICore core)

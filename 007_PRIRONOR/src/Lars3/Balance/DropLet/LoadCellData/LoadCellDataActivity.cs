@@ -5,7 +5,6 @@ using PRIRONOR.Lars3.Balance.BaseClasses.LoadCellData;
 using PRIRONOR.Lars3.Balance.BaseClasses.LoadCellData.Commands;
 using PRIRONOR.Lars3.Connector;
 using PRIRONOR.Lars3.DSM.Arm.V1;
-using PRIRONOR.Lars3.ExecutorObject.Core;
 using PRIRONOR.Lars3.Record;
 
 namespace PRIRONOR.Lars3.Balance.DropLet.LoadCellData
@@ -31,13 +30,13 @@ namespace PRIRONOR.Lars3.Balance.DropLet.LoadCellData
           // Data is loaded before the restart so the balance starts with the new load-cell data.
           await LoadDataToBalance();
           await RestartBalance();
-          Result = ExecutorResult.Ok;
+          Result = ExecutorResult.Passed;
           State = LoadCellDataState.Success;
         }
         catch (Exception e)
         {
           Logger.Error(e);
-          Result = ExecutorResult.Error;
+          Result = ExecutorResult.Failed;
           State = LoadCellDataState.ErrorLoading;
         }
       }

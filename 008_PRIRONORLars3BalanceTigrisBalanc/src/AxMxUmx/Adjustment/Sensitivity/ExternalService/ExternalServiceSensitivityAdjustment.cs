@@ -1,4 +1,3 @@
-using PRIRONOR.Lars3.Balance.Adjustment.Sensitivity.ExternalService;
 using PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Adjustment;
 using System;
 using System.Threading;

@@ -2,7 +2,6 @@ using PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Adjustment;
 using PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Adjustment.ExternalSensitivity;
 using PRIRONOR.Lars3.Balance.Record;
 using PRIRONOR.Lars3.Balance.Specification;
-using PRIRONOR.Lars3.ExtensionMethods;
 using PRIRONOR.Lars3.Record;
 using System;
 using System.Threading;
@@ -72,7 +71,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.Adjustment.Sensitivity.E
             // being true.
             Adjustment.ReferenceWeight = Settings.ConventionalWeight;
             _asyncRequest = AsyncRequest.Nothing;
-            Result = ExecutorResult.NotCompleted;
+            Result = ExecutorResult.NotAvailable;
             ResultString = string.Empty;
             ErrorState = ErrorState.None;
             StepLogs.Clear();
@@ -113,8 +112,8 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.Adjustment.Sensitivity.E
                     Result = _adjustment.Result;
 
                     if(Result == ExecutorResult.Passed || Result == ExecutorResult.Failed ||
-                       Result == ExecutorResult.Aborted ||
-                       (Result == ExecutorResult.Exception && _adjustment.ErrorType() == EErrorType.Pattern))
+                       Result == ExecutorResult.Canceled ||
+                       (Result == ExecutorResult.Failed && _adjustment.ErrorType() == EErrorType.Pattern))
                     {
                         this.NewStateHandler(SensitivityAdjustmentState.Completed);
                     }
@@ -131,24 +130,24 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.Adjustment.Sensitivity.E
             {
                 if(cancellationToken.IsCancellationRequested)
                 {
-                    Result = ExecutorResult.Aborted;
+                    Result = ExecutorResult.Canceled;
                     State = SensitivityAdjustmentState.CancelledByOperator;
                 }
                 else
                 {
-                    Result = ExecutorResult.Exception;
+                    Result = ExecutorResult.Failed;
                 }
             }
             catch(Exception)
             {
                 if(cancellationToken.IsCancellationRequested)
                 {
-                    Result = ExecutorResult.Aborted;
+                    Result = ExecutorResult.Canceled;
                     State = SensitivityAdjustmentState.CancelledByOperator;
                 }
                 else
                 {
-                    Result = ExecutorResult.NotCompleted;
+                    Result = ExecutorResult.NotAvailable;
                     State = SensitivityAdjustmentState.CompletedWithException;
                     ErrorState = ErrorState.Error;
                 }
@@ -191,7 +190,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.Adjustment.Sensitivity.E
             catch
             {
                 // Default needed when SICS Server is not available
-                Settings.SetDefinitionUnit(PRIRONOR.Lars3.Balance.Weighing.Unit.Kg);
+                Settings.SetDefinitionUnit(PRIRONOR.Lars3.Balance.Weighing.Unit.Kilogram);
             }
         }
 

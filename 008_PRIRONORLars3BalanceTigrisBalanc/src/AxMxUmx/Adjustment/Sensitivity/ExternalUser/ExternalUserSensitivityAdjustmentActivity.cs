@@ -70,7 +70,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.Adjustment.Sensitivity.E
             // later edits do not affect a running adjustment.
             Adjustment.ReferenceWeight = Settings.ConventionalWeight;
             _asyncRequest = AsyncRequest.Nothing;
-            Result = ExecutorResult.NotCompleted;
+            Result = ExecutorResult.NotAvailable;
             ResultString = string.Empty;
             ErrorState = ErrorState.None;
             StepLogs.Clear();
@@ -112,8 +112,8 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.Adjustment.Sensitivity.E
                     Result = Adjustment.Result;
 
                     if(Result == ExecutorResult.Passed || Result == ExecutorResult.Failed ||
-                       Result == ExecutorResult.Aborted ||
-                       (Result == ExecutorResult.Exception && Adjustment.ErrorType() == EErrorType.Pattern))
+                       Result == ExecutorResult.Canceled ||
+                       (Result == ExecutorResult.Failed && Adjustment.ErrorType() == EErrorType.Pattern))
                     {
                         NewStateHandler(SensitivityAdjustmentState.Completed);
                     }
@@ -132,24 +132,24 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.Adjustment.Sensitivity.E
                 // the current State.
                 if(cancellationToken.IsCancellationRequested)
                 {
-                    Result = ExecutorResult.Aborted;
+                    Result = ExecutorResult.Canceled;
                     State = SensitivityAdjustmentState.CancelledByOperator;
                 }
                 else
                 {
-                    Result = ExecutorResult.Exception;
+                    Result = ExecutorResult.Failed;
                 }
             }
             catch(Exception)
             {
                 if(cancellationToken.IsCancellationRequested)
                 {
-                    Result = ExecutorResult.Aborted;
+                    Result = ExecutorResult.Canceled;
                     State = SensitivityAdjustmentState.CancelledByOperator;
                 }
                 else
                 {
-                    Result = ExecutorResult.NotCompleted;
+                    Result = ExecutorResult.NotAvailable;
                     State = SensitivityAdjustmentState.CompletedWithException;
                     ErrorState = ErrorState.Error;
                 }

@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using PRIRONOR.Lars3.Activity;
 using PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Adjustment;
 using PRIRONOR.Lars3.Balance.Record;
+using PRIRONOR.Lars3.Balance.TigrisBalances.Adjustment.Sensitivity.InternalService;
 using PRIRONOR.Lars3.Record;
 
 namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.Adjustment.Sensitivity.InternalService
@@ -73,7 +74,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.Adjustment.Sensitivity.I
             // Built-in weights are read only after the mode switch has succeeded.
             await GetNumberOfBuiltInWeights(cancellationToken);
             _asyncRequest = AsyncRequest.Nothing;
-            Result = ExecutorResult.NotCompleted;
+            Result = ExecutorResult.NotAvailable;
             ResultString = string.Empty;
             ErrorState = ErrorState.None;
             StepLogs.Clear();
@@ -119,8 +120,8 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.Adjustment.Sensitivity.I
                     // Passed, Failed, Aborted and pattern errors go through NewStateHandler; any
                     // other result only sets the state to Completed.
                     if(Result == ExecutorResult.Passed || Result == ExecutorResult.Failed ||
-                       Result == ExecutorResult.Aborted ||
-                       (Result == ExecutorResult.Exception && _adjustment.ErrorType() == EErrorType.Pattern))
+                       Result == ExecutorResult.Canceled ||
+                       (Result == ExecutorResult.Failed && _adjustment.ErrorType() == EErrorType.Pattern))
                     {
                         NewStateHandler(SensitivityAdjustmentState.Completed);
                     }
@@ -140,24 +141,24 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.Adjustment.Sensitivity.I
                 // alone, as from Reset, is recorded as an exception without changing State.
                 if(cancellationToken.IsCancellationRequested)
                 {
-                    Result = ExecutorResult.Aborted;
+                    Result = ExecutorResult.Canceled;
                     State = SensitivityAdjustmentState.CancelledByOperator;
                 }
                 else
                 {
-                    Result = ExecutorResult.Exception;
+                    Result = ExecutorResult.Failed;
                 }
             }
             catch(Exception)
             {
                 if(cancellationToken.IsCancellationRequested)
                 {
-                    Result = ExecutorResult.Aborted;
+                    Result = ExecutorResult.Canceled;
                     State = SensitivityAdjustmentState.CancelledByOperator;
                 }
                 else
                 {
-                    Result = ExecutorResult.NotCompleted;
+                    Result = ExecutorResult.NotAvailable;
                     State = SensitivityAdjustmentState.CompletedWithException;
                     ErrorState = ErrorState.Error;
                 }

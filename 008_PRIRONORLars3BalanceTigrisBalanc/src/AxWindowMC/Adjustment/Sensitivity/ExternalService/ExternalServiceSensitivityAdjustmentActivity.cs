@@ -2,7 +2,6 @@ using PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Adjustment.ExternalSensitiv
 using PRIRONOR.Lars3.Balance.Specification;
 using PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.Adjustment.Sensitivity.ExternalService;
 using PRIRONOR.Lars3.Record;
-using PRIRONOR.Lars3.Balance.BaseClasses.Weighing.Odyssey.Mode;
 
 namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxWindowMC.Adjustment.Sensitivity.ExternalService
 {

@@ -2,8 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using PRIRONOR.Lars3.Balance.Properties;
 using PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.Adjustment.Sensitivity.ExternalService;
-using PRIRONOR.Lars3.Balance.TigrisBalances.UserControls;
-using PRIRONOR.Lars3.Balance.UserControls;
 using PRIRONOR.Lars3.Style.Controls;
 
 namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxWindowMC.Adjustment.Sensitivity.ExternalService

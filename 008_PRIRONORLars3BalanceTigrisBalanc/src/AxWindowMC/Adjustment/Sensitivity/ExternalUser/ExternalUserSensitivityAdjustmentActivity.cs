@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using PRIRONOR.Lars3.Balance.Adjustment.Sensitivity.ExternalUserSensitivity;
 using PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Adjustment;
 using PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Adjustment.ExternalSensitivity;
-using PRIRONOR.Lars3.Balance.BaseClasses.Weighing.Odyssey.Mode;
 using PRIRONOR.Lars3.Balance.Record;
 using PRIRONOR.Lars3.Balance.Specification;
 using PRIRONOR.Lars3.Connector;
@@ -84,7 +83,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxWindowMC.Adjustment.Sensitivit
             // weight, not the settings' ReferenceWeight property.
             Adjustment.ReferenceWeight = Settings.ConventionalWeight;
             _asyncRequest = AsyncRequest.None;
-            Result = ExecutorResult.NotAssigned;
+            Result = ExecutorResult.NotAvailable;
             ResultString = string.Empty;
             ErrorState = ErrorState.Undefined;
             StepLogs.Clear();
@@ -123,9 +122,9 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxWindowMC.Adjustment.Sensitivit
                     // Failures, inconclusive, cancelled and successes with exceeded repeatability
                     // go through NewStateHandler; only a clean success sets WaitConfirmation
                     // directly.
-                    if (Result == ExecutorResult.Failure || Result == ExecutorResult.Inconclusive ||
+                    if (Result == ExecutorResult.Failed || Result == ExecutorResult.Attention ||
                         Result == ExecutorResult.Canceled ||
-                        Result == ExecutorResult.Success &&
+                        Result == ExecutorResult.Passed &&
                         Adjustment.ErrorType() == EErrorType.RepeatabilityExceeded)
                     {
                         NewStateHandler(SensitivityAdjustmentState.WaitConfirmation);
@@ -151,7 +150,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxWindowMC.Adjustment.Sensitivit
                 }
                 else
                 {
-                    Result = ExecutorResult.Success;
+                    Result = ExecutorResult.Passed;
                 }
             }
             catch (Exception)
@@ -163,7 +162,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxWindowMC.Adjustment.Sensitivit
                 }
                 else
                 {
-                    Result = ExecutorResult.NotAssigned;
+                    Result = ExecutorResult.NotAvailable;
                     State = SensitivityAdjustmentState.Completed;
                     ErrorState = ErrorState.InitializationFailure;
                 }

@@ -3,8 +3,6 @@ using System.Windows.Controls;
 using PRIRONOR.Lars3.Balance.Adjustment.Sensitivity.ExternalUserSensitivity;
 using PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Adjustment;
 using PRIRONOR.Lars3.Balance.Properties;
-using PRIRONOR.Lars3.Balance.TigrisBalances.UserControls;
-using PRIRONOR.Lars3.Balance.UserControls;
 using PRIRONOR.Lars3.Style.Controls;
 
 namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxWindowMC.Adjustment.Sensitivity.ExternalUser

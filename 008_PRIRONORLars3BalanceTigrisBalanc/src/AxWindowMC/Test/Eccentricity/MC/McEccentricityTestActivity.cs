@@ -6,7 +6,6 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxWindowMC.Test.Eccentricity.MC
     using PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity.Test;
     using PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity.Test.MC;
     using PRIRONOR.Lars3.Balance.CustomerReportXmlGenerators.MassComparator;
-    using PRIRONOR.Lars3.Balance.Extensions;
     using PRIRONOR.Lars3.Balance.Properties;
     using PRIRONOR.Lars3.Balance.Record;
     using PRIRONOR.Lars3.Balance.Specification;
@@ -15,7 +14,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxWindowMC.Test.Eccentricity.MC
     using PRIRONOR.Lars3.CustomerReportFunctions;
     using PRIRONOR.Lars3.CustomerReportFunctions.CustomerReportItems;
     using PRIRONOR.Lars3.CustomerReportFunctions.Interfaces;
-    using PRIRONOR.Lars3.CustomerReportFunctions.ReportHelper;
+    using ReportHelper = PRIRONOR.Lars3.CustomerReportFunctions.ReportHelper;
     using PRIRONOR.Lars3.Localization;
     using PRIRONOR.Lars3.Record;
     using PRIRONOR.Lars3.Style.Converter;
@@ -24,13 +23,14 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxWindowMC.Test.Eccentricity.MC
     using System.Linq;
     using System.Threading;
     using System.Threading.Tasks;
-    using AsyncRequest = PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity.AsyncRequest;
+    using AsyncRequest = PRIRONOR.Lars3.Balance.AsyncRequest;
     using ExecutorResult = PRIRONOR.Lars3.ExecutorResult;
     using FormattedResult = PRIRONOR.Lars3.Record.FormattedResult;
     using ReportItemId = PRIRONOR.Lars3.ReportItemId;
     using TableHeader = PRIRONOR.Lars3.Record.TableHeader;
     using TableRow = PRIRONOR.Lars3.Record.TableRow;
-    using ValueVariationBy = PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity.ValueVariationBy;
+    using Text = PRIRONOR.Lars3.Balance.Properties.Text;
+    using Title = PRIRONOR.Lars3.Record.Title;
 
 #pragma warning disable OPT006 // Invalid semanticModel
 
@@ -206,7 +206,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxWindowMC.Test.Eccentricity.MC
         protected override async Task OnInitializeAsync(CancellationToken cancellationToken)
         {
             // The test can only start while the instrument is idle and connected.
-            if (this._core.CoreState != CoreState.WaitingCommand)
+            if (this._core.CoreState != CoreState.Connected)
             {
                 throw new ConnectionRequiredException();
             }
@@ -277,7 +277,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxWindowMC.Test.Eccentricity.MC
                 this.McEccTestResult.PropertyChanged += this._testResult_PropertyChanged;
                 this._stabilizationTimer.PropertyChanged += this._stabilizationTimer_PropertyChanged;
                 this.PendingIssueProvider.ClearIssues();
-                this.Result = ExecutorResult.NotFinished;
+                this.Result = ExecutorResult.NotAvailable;
                 this.ErrorState = ErrorState.Ok;
                 this.State = EccentricityState.Initialized;
             }
@@ -286,7 +286,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxWindowMC.Test.Eccentricity.MC
 
             // This combination is only produced by the ConnectorException path above, and
             // completing here ends the activity without running the test.
-            if (this.State == EccentricityState.Finished && this.Result == ExecutorResult.NotFinished && this.ErrorState == ErrorState.SystemError)
+            if (this.State == EccentricityState.Finished && this.Result == ExecutorResult.NotAvailable && this.ErrorState == ErrorState.SystemError)
             {
                 this.RaiseCompleted();
             }
@@ -388,7 +388,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxWindowMC.Test.Eccentricity.MC
             }
             catch (Exception exception)
             {
-                this.Result = ExecutorResult.SystemError;
+                this.Result = ExecutorResult.Failed;
                 this.ResetInternal();
                 this.State = EccentricityState.Initialized;
                 // Cancellation and connection loss are reported through Result alone; other
@@ -707,7 +707,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxWindowMC.Test.Eccentricity.MC
                         catch (ConnectorException)
                         {
                             this.McEccTestResult.EccTestResult = EccTestResult.Error;
-                            this.Result = ExecutorResult.Cancelled;
+                            this.Result = ExecutorResult.Canceled;
                             this.State = EccentricityState.Finishing;
                             // A connection error ends the test and is also rethrown so RunAsync
                             // resets the activity.
@@ -718,13 +718,13 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxWindowMC.Test.Eccentricity.MC
                             // A zeroing timeout ends the test as cancelled without rethrowing; the
                             // operator still completes it through Finishing.
                             this.McEccTestResult.EccTestResult = EccTestResult.Error;
-                            this.Result = ExecutorResult.Cancelled;
+                            this.Result = ExecutorResult.Canceled;
                             this.State = EccentricityState.Finishing;
                         }
                         catch (OperationCanceledException)
                         {
                             this.McEccTestResult.EccTestResult = EccTestResult.Error;
-                            this.Result = ExecutorResult.SystemError;
+                            this.Result = ExecutorResult.Failed;
                             this.State = EccentricityState.Finishing;
                         }
                     }
@@ -940,7 +940,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxWindowMC.Test.Eccentricity.MC
             // The result is sized from the current settings, so settings must be reset first when
             // both are reset.
             this.BaseResult.Reset(this.McEccTestSettings.Tolerance, this.McEccTestSettings.NumberOfTestsRequested);
-            this.Result = ExecutorResult.NotFinished;
+            this.Result = ExecutorResult.NotAvailable;
             this.ErrorState = ErrorState.Ok;
         }
 
@@ -1084,7 +1084,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxWindowMC.Test.Eccentricity.MC
             result.AppendParameter(new TranslatableParameter
             {
                 Key = "Balance:TestResult",
-                Value = (this.Result == ExecutorResult.Cancelled ? TestResult.Cancelled : this.BaseResult.TestResult).GetKey()
+                Value = (this.Result == ExecutorResult.Canceled ? TestResult.Cancelled : this.BaseResult.TestResult).GetKey()
             });
 
             this.RecordService.AppendPart(result);

@@ -8,7 +8,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.WxsWxt.Test.Repeatability.Extern
 {
   public class ExternalRepeatabilityTestActivity : ExternalRepeatabilityBaseTestActivity
   {
-    public ExternalRepeatabilityTestActivity(Record.IRecordService recordService, IBalance balance, IBalanceModeManager balanceModeManager, IWeightProvider weightProvider, Specification.ITestSpecificationProvider testSpecificationProvider, ICore core)
+    public ExternalRepeatabilityTestActivity(PRIRONOR.Lars3.Record.IRecordService recordService, IBalance balance, IBalanceModeManager balanceModeManager, IWeightProvider weightProvider, Specification.ITestSpecificationProvider testSpecificationProvider, ICore core)
       : base(recordService, balance, balanceModeManager, weightProvider, testSpecificationProvider, core)
     {
     }

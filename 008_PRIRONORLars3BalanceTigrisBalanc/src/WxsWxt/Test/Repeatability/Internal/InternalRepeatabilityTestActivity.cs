@@ -38,7 +38,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.WxsWxt.Test.Repeatability.Intern
 
             // This runs after base initialization. The result holds until the activity initializes
             // again.
-            if (await Balance.HasTerminal(cancellationToken))
+            if (await ((global::PRIRONOR.Lars3.Balance.TigrisBalances.WxsWxt.Balance)Balance).HasTerminal(cancellationToken))
             {
                 _getCurrentWeight = GetCurrentWeightWithTerminal;
             }
@@ -56,7 +56,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.WxsWxt.Test.Repeatability.Intern
         private async Task<IWeightSample> GetCurrentWeightWithTerminal(CancellationToken cancellationToken)
         {
             // With a terminal, weights come from GetCurrentSiuWeight.
-            return await WeightProvider.GetCurrentSiuWeight(cancellationToken);
+            return await ((global::PRIRONOR.Lars3.Balance.TigrisBalances.WxsWxt.WeightProvider)WeightProvider).GetCurrentSiuWeight(cancellationToken);
         }
 
         private async Task<IWeightSample> GetCurrentWeightWithoutTerminal(CancellationToken cancellationToken)

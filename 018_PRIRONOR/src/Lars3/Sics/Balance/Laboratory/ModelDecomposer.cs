@@ -4,9 +4,10 @@ using PRIRONOR.Lars3.Balance;
 namespace PRIRONOR.Lars3.Sics.Balance.Laboratory
 {
     /// <summary>
-    /// Reads the model designations of the laboratory balances.
+    /// Reads the model designations of the laboratory balances. Their weighing bridge and terminal
+    /// carry the model designation of the balance, under which their type data are kept.
     /// </summary>
-    public class ModelDecomposer : IBalanceModelDecomposer, ISharedExtension
+    public class ModelDecomposer : IModularBalanceModelDecomposer, ISharedExtension
     {
         /// <summary>
         /// Approved models are those whose name ends in /A or /M.
@@ -19,6 +20,16 @@ namespace PRIRONOR.Lars3.Sics.Balance.Laboratory
             }
 
             return systemModel.EndsWith("/A") || systemModel.EndsWith("/M");
+        }
+
+        public string GetBridgeModelByBalanceModel(string systemModel)
+        {
+            return systemModel;
+        }
+
+        public string GetTerminalModelByBalanceModel(string systemModel)
+        {
+            return systemModel;
         }
     }
 }

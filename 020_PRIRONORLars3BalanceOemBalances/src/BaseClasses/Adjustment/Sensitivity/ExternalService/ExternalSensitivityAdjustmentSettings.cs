@@ -136,7 +136,7 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.BaseClasses.Adjustment.Sensitivity.
 
         public override void ResetToDefaults()
         {
-            MeasurementUnit = _definitionUnit == Unit.Undefined ? _specification.Unit : _definitionUnit;
+            MeasurementUnit = _definitionUnit == Unit.None ? _specification.Unit : _definitionUnit;
             ReferenceWeight = _newReferenceWeight ?? _specification.ReferenceWeight;
             // Set to null explicitly when the specification has no reference weight, unlike the
             // user variant, which leaves it untouched.

@@ -12,7 +12,7 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.BaseClasses.Adjustment.Sensitivity.
     /// Service-mode adjustment that sends the reference weight to the instrument and maps its error
     /// codes to results.
     /// </summary>
-    public abstract class ExternalServiceSensitivityBaseAdjustment : ServiceSensitivityAdjustmentBase
+    public abstract class ExternalServiceSensitivityBaseAdjustment : ServiceSensitivityAdjustmentBase, IOemExternalServiceSensitivityAdjustment
     {
         public Unit DefinitionUnit { get; set; }
 
@@ -49,7 +49,7 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.BaseClasses.Adjustment.Sensitivity.
 
         public override async Task Execute(CancellationToken cancellationToken)
         {
-            Result = ExecutorResult.None;
+            Result = ExecutorResult.NotAvailable;
             ResultString = string.Empty;
             TypeOfError = EErrorType.None;
 
@@ -63,7 +63,7 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.BaseClasses.Adjustment.Sensitivity.
                 var hasParsedWeightContent = decimal.TryParse(ReferenceWeight.ToString(DefinitionUnit, true),
                     out parsedWeightContent);
                 await GetSicsCommand(hasParsedWeightContent ? parsedWeightContent : ReferenceWeight.Gram).ExecuteAsync(cancellationToken, true, false);
-                Result = ExecutorResult.Ok;
+                Result = ExecutorResult.Passed;
             }
             catch (CommandFailedException e)
             {
@@ -80,33 +80,33 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.BaseClasses.Adjustment.Sensitivity.
                 {
                     case "0":
                         TypeOfError = EErrorType.WeightDeltaTooHigh;
-                        Result = ExecutorResult.TerminatedByCustomerScriptIgnoreResult;
+                        Result = ExecutorResult.Failed;
                         return;
                     case "1":
                         TypeOfError = EErrorType.WeightDeltaTooLow;
-                        Result = ExecutorResult.TerminatedByCustomerScriptRetryResult;
+                        Result = ExecutorResult.Failed;
                         return;
                     case "2":
                         TypeOfError = EErrorType.WeightNotStable;
-                        Result = ExecutorResult.OperationalFailure;
+                        Result = ExecutorResult.Failed;
                         return;
                     case "3":
                         TypeOfError = EErrorType.WeightBelowMinCapacity;
-                        Result = ExecutorResult.OperationalFailure;
+                        Result = ExecutorResult.Failed;
                         return;
                     case "4":
                         TypeOfError = EErrorType.WeightAboveMaxCapacity;
-                        Result = ExecutorResult.OperationalFailure;
+                        Result = ExecutorResult.Failed;
                         return;
                     case "5":
                         TypeOfError = EErrorType.WeightMismatchAuto;
-                        Result = ExecutorResult.OperationalFailure;
+                        Result = ExecutorResult.Failed;
                         return;
                     default:
                         if (e.Message.StartsWith("Command failed with status I"))
                         {
                             TypeOfError = EErrorType.InvalidSicsCommand;
-                            Result = ExecutorResult.OperationalFailure;
+                            Result = ExecutorResult.Failed;
                             return;
                         }
                         break;

@@ -35,6 +35,22 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.BaseClasses.Adjustment.Sensitivity.
 		public ExternalServiceSensitivityBaseAdjustmentActivity(IBalance balance, IOemExternalServiceSensitivityAdjustment adjustment, IBalanceModeManager balanceModeManager, ITestSpecificationProvider testSpecificationProvider, IRecordService recordService, ICore core) :
 			base(balance, (ISensitivityAdjustmentBase)adjustment, balanceModeManager, testSpecificationProvider, recordService, core)
 		{
+			_testSpecificationProvider = testSpecificationProvider as SELDEVEX.Specification.ITestSpecificationProvider;
+		}
+
+		/// <summary>The OEM specification provider (null for a provider of another kind).</summary>
+		protected readonly SELDEVEX.Specification.ITestSpecificationProvider _testSpecificationProvider;
+
+		/// <summary>The settings the derived activity creates in its Settings.</summary>
+		protected PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Adjustment.ExternalSensitivity.ExternalSensitivityAdjustmentSettings _settings;
+
+		/// <summary>
+		/// Lets a derived activity put its own specification into the settings after the base
+		/// initialization; the settings are then reset to its defaults.
+		/// </summary>
+		protected virtual Task OnInitializeSpecificationAsync(CancellationToken cancellationToken)
+		{
+			return Task.FromResult(0);
 		}
 
 		/// <summary>Called when inintializing the activity asynchronously.</summary>
@@ -46,6 +62,8 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.BaseClasses.Adjustment.Sensitivity.
 			// The base initialization runs first, so Settings and Balance are ready before the
 			// definition unit is read from the balance.
 			await base.OnInitializeAsync(cancellationToken);
+			await OnInitializeSpecificationAsync(cancellationToken);
+			Settings.ResetToDefaults();
 
 			try
 			{
@@ -84,7 +102,7 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.BaseClasses.Adjustment.Sensitivity.
 			try
 			{
 				// Handle balance mode entering.
-				await BalanceModeManager.EnsureModeAsync(BalanceMode.Service, state => State = state == BalanceModeManagerState.Succeeded ? SensitivityAdjustmentState.HasEnteredMode : SensitivityAdjustmentState.FailedToEnterMode, cancellationToken);
+				await BalanceModeManager.EnsureModeAsync(BalanceMode.Service, state => State = state == BalanceModeManagerState.Succeeded ? SensitivityAdjustmentState.HasEnteredMode : SensitivityAdjustmentState.EnsuringBalanceModeFailed, cancellationToken);
 			}
 			catch (Exception exception)
 			{

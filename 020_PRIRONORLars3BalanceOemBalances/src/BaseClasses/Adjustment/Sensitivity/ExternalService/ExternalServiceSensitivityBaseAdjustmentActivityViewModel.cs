@@ -11,6 +11,9 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.BaseClasses.Adjustment.Sensitivity.
     /// <inheritdoc />
     public abstract class ExternalServiceSensitivityBaseAdjustmentActivityViewModel : ExternalSensitivityAdjustmentActivityViewModelBase
     {
+        /// <summary>The tolerance of the settings, shown in the display unit.</summary>
+        public string Tolerance => ((ExternalSensitivityAdjustmentActivityBase)Activity).Settings.Tolerance?.ToString(DisplayUnit, false);
+
         /// <summary>Gets the instruction to show in the header of the view.</summary>
         /// <value>The instruction.</value>
         /// <inheritdoc />

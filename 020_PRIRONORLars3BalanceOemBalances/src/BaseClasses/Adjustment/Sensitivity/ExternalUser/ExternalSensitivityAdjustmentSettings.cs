@@ -87,7 +87,7 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.BaseClasses.Adjustment.Sensitivity.
         /// </summary>
         public override void ResetToDefaults()
         {
-            MeasurementUnit = _definitionUnit == Unit.Undefined ? _specification.Unit : _definitionUnit;
+            MeasurementUnit = _definitionUnit == Unit.None ? _specification.Unit : _definitionUnit;
             // This goes through the validating setter, so a specification weight outside 30–100%
             // of capacity throws here.
             ReferenceWeight = _newReferenceWeight ?? _specification.ReferenceWeight;
@@ -178,7 +178,7 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.BaseClasses.Adjustment.Sensitivity.
         /// has a reference weight, and this becomes the default used by ResetToDefaults and
         /// HasModifications.
         /// </summary>
-        public override void SetNewReferenceWeight(Weight newReferenceWeight)
+        public new void SetNewReferenceWeight(Weight newReferenceWeight)
         {
             if (newReferenceWeight != null)
             {

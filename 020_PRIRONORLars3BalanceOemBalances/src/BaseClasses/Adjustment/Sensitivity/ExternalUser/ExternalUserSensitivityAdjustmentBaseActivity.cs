@@ -25,6 +25,29 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.BaseClasses.Adjustment.Sensitivity.
             : base(balance, adjustment, balanceModeManager, testSpecificationProvider, recordService,
                 core)
         {
+            _testSpecificationProvider = testSpecificationProvider as SELDEVEX.Specification.ITestSpecificationProvider;
+        }
+
+        /// <summary>The OEM specification provider (null for a provider of another kind).</summary>
+        protected readonly SELDEVEX.Specification.ITestSpecificationProvider _testSpecificationProvider;
+
+        /// <summary>The settings the derived activity creates in its Settings.</summary>
+        protected PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Adjustment.ExternalSensitivity.ExternalSensitivityAdjustmentSettings _settings;
+
+        /// <summary>
+        /// After the base initialization a derived activity may put its own specification into the
+        /// settings; they are then reset to its defaults.
+        /// </summary>
+        protected override async Task OnInitializeAsync(CancellationToken cancellationToken)
+        {
+            await base.OnInitializeAsync(cancellationToken);
+            await OnInitializeSpecificationAsync(cancellationToken);
+            Settings.ResetToDefaults();
+        }
+
+        protected virtual Task OnInitializeSpecificationAsync(CancellationToken cancellationToken)
+        {
+            return Task.FromResult(0);
         }
 
         protected override async Task RunAsync(CancellationToken cancellationToken)

@@ -8,6 +8,9 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.BaseClasses.Adjustment.Sensitivity.
 {
     public abstract class ExternalUserSensitivityAdjustmentBaseActivityViewModel : ExternalSensitivityAdjustmentActivityViewModelBase
     {
+        /// <summary>The tolerance of the settings, shown in the display unit.</summary>
+        public string Tolerance => ((ExternalSensitivityAdjustmentActivityBase)Activity).Settings.Tolerance?.ToString(DisplayUnit, false);
+
         /// <summary>
         /// The base instruction wins whenever its text is non-empty. This class only adds the text
         /// for the mode switch.

@@ -34,11 +34,11 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.BaseClasses.Adjustment.Sensitivity.
         {
             try
             {
-                Result = ExecutorResult.None;
+                Result = ExecutorResult.NotAvailable;
                 State = SensitivityAdjustmentState.SensitivityAdjustmentMode;
                 await PerformAdditionalTasksBeforeStartingAdjustment(cancellationToken);
                 await GetSicsCommand().ExecuteAsync(cancellationToken, true, false);
-                Result = ExecutorResult.Ok;
+                Result = ExecutorResult.Passed;
             }
             catch (CommandFailedException e)
             {
@@ -47,7 +47,7 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.BaseClasses.Adjustment.Sensitivity.
                 if (e.Response.Data[0] == "I" || e.Message == "0")
                 {
                     TypeOfError = EErrorType.InvalidSicsCommand;
-                    Result = ExecutorResult.OperationalFailure;
+                    Result = ExecutorResult.Failed;
                     return;
                 }
 

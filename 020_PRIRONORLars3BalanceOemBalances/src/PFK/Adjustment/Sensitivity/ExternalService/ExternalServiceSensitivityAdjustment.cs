@@ -34,6 +34,17 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.PFK.Adjustment.Sensitivity.External
             _sicsClient = sicsClient;
         }
 
+        /// <summary>
+        /// The external adjustment command XP0624 with the reference weight; it is kept because
+        /// Continue resumes this same command.
+        /// </summary>
+        protected override SicsCommand GetSicsCommand(decimal weight)
+        {
+            _command = new AdjustmentWithStepControlCommand(_sicsClient, OnNewResponse, "XP0624");
+            _command.AddArgument(weight);
+            return _command;
+        }
+
         protected override async Task PerformAdditionalTasksBeforeStartingAdjustment(CancellationToken cancellationToken)
         {
             // Sends XP0620 with argument 1 before the adjustment starts; the StatusCommand waits
@@ -70,27 +81,27 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.PFK.Adjustment.Sensitivity.External
                 {
                     case "0":
                         TypeOfError = EErrorType.FileCreation;
-                        Result = ExecutorResult.Fail;
+                        Result = ExecutorResult.Failed;
                         break;
                     case "1":
                         TypeOfError = EErrorType.NoSignificantReading;
-                        Result = ExecutorResult.NoSignificantReading;
+                        Result = ExecutorResult.Failed;
                         break;
                     case "2":
                         TypeOfError = EErrorType.UjmBadValue;
-                        Result = ExecutorResult.Failure;
+                        Result = ExecutorResult.Failed;
                         break;
                     case "3":
                         TypeOfError = EErrorType.OperationFailed;
-                        Result = ExecutorResult.Failure;
+                        Result = ExecutorResult.Failed;
                         break;
                     case "4":
                         TypeOfError = EErrorType.OperationDelay;
-                        Result = ExecutorResult.Failure;
+                        Result = ExecutorResult.Failed;
                         break;
                     case "5":
                         TypeOfError = EErrorType.UserSoftwareError;
-                        Result = ExecutorResult.Failure;
+                        Result = ExecutorResult.Failed;
                         break;
                     default:
                         // Any other message fails with ArgumentOutOfRangeException, unless it is a
@@ -98,7 +109,7 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.PFK.Adjustment.Sensitivity.External
                         if (especialException.Message.StartsWith("Command failed with status I"))
                         {
                             TypeOfError = EErrorType.BadOperatorSequence;
-                            Result = ExecutorResult.Failure;
+                            Result = ExecutorResult.Failed;
                             break;
                         }
 

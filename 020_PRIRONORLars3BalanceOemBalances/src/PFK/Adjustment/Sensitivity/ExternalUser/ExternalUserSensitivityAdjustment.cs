@@ -23,7 +23,7 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.PFK.Adjustment.Sensitivity.External
 
         // PROPERTIES
         public bool IsWaitingToContinue { get; private set; }
-        private Unit _definitionUnit = Unit.g;
+        private Unit _definitionUnit = Unit.Gram;
 
         // CONSTRUCTORS
         public ExternalUserSensitivityAdjustment(ISicsClient sicsClient, IBalance balance, IBalanceModeManager balanceModeManager) : base(sicsClient, balance, balanceModeManager)
@@ -32,6 +32,16 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.PFK.Adjustment.Sensitivity.External
             _balance = balance;
         }
         // PROTECTED METHODS
+        /// <summary>
+        /// The user adjustment with an external weight, C2; it is kept because Continue resumes
+        /// this same command.
+        /// </summary>
+        protected override SicsCommand GetSicsCommand()
+        {
+            _command = new AdjustmentWithStepControlCommand(_sicsClient, OnNewResponse, "C2");
+            return _command;
+        }
+
         protected override async Task PerformAdditionalTasksBeforeStartingAdjustment(CancellationToken cancellationToken)
         {
             // Sent before the adjustment starts; the definition unit is read afterwards.
@@ -88,7 +98,7 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.PFK.Adjustment.Sensitivity.External
                 if (exception.Response.Data[0] == "I")
                 {
                     TypeOfError = EErrorType.FailureDuringAdjustment;
-                    Result = ExecutorResult.UnrepeatableError;
+                    Result = ExecutorResult.Failed;
                     return;
                 }
 

@@ -1,7 +1,6 @@
 using JetBrains.Annotations;
 using PRIRONOR.Lars3.Balance.Adjustment.Sensitivity.ExternalUserSensitivity;
 using PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Adjustment;
-using PRIRONOR.Lars3.Balance.OemBalances.Adjustment.Sensitivity.ExternalUser;
 using PRIRONOR.Lars3.Balance.OemBalances.BaseClasses.Adjustment.Sensitivity.ExternalUser;
 using PRIRONOR.Lars3.Sics;
 

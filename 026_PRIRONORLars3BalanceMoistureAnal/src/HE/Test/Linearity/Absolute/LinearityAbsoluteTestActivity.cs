@@ -1,5 +1,4 @@
 using PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Test.Absolute;
-using PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Test.Measuring;
 using PRIRONOR.Lars3.Balance.Specification;
 using PRIRONOR.Lars3.Record;
 using PRIRONOR.Lars3.Balance.Weighing;

@@ -1,0 +1,364 @@
+using System;
+using System.IO;
+using System.Globalization;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using PRIRONOR.Lars3.Balance;
+using PRIRONOR.Lars3.Balance.Adjustment.FactoryZero;
+using PRIRONOR.Lars3.Balance.Adjustment.HeightStop;
+using PRIRONOR.Lars3.Balance.Adjustment.Linearity.General;
+using PRIRONOR.Lars3.Balance.Adjustment.Sensitivity.ExternalServiceSensitivity;
+using PRIRONOR.Lars3.Balance.Adjustment.Sensitivity.ExternalUserSensitivity;
+using PRIRONOR.Lars3.Balance.Adjustment.Sensitivity.InternalServiceSensitivity;
+using PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Adjustment;
+using PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Adjustment;
+using PRIRONOR.Lars3.Balance.Calibration;
+using PRIRONOR.Lars3.Balance.Checklist.DoorTest;
+using PRIRONOR.Lars3.Balance.FileDownload;
+using PRIRONOR.Lars3.Balance.LoadData;
+using PRIRONOR.Lars3.Balance.Weighing;
+using PRIRONOR.Lars3.DSM.Arm.V1;
+using PRIRONOR.Lars3.Sics;
+using PRIRONOR.Lars3.Tests.Harness;
+using SicsBalance;
+using Stubs.Dsm;
+using Xunit;
+
+namespace PRIRONOR.Lars3.Tests.Balance
+{
+    /// <summary>
+    /// The adjustments, calibrations, draft shield doors and file downloads of the laboratory
+    /// balance (parts 003 and 018) through the program, on a simulated XPR205 whose load cell has
+    /// a sensitivity error, a zero drift and a linearity error until they are adjusted.
+    /// </summary>
+    public class AdjustmentTests : IAsyncLifetime
+    {
+        private readonly ProgramHarness _h = new ProgramHarness();
+        private SimulatedBalance _balance;
+        private SicsBalanceServer _server;
+
+        public async Task InitializeAsync()
+        {
+            _balance = new SimulatedBalance(new SimulatedBalanceSettings { SensitivityErrorPpm = 25m, ZeroDrift = 0.015m, LinearityErrorGram = 0.0003m });
+            _server = new SicsBalanceServer(_balance);
+            _server.Start();
+            var device = _h.AddDevice(_balance.Settings.Model, _balance.Settings.SerialNumber, "Balance");
+            device.WeighingData = new DeviceConfigurationWeighing { Capacity1 = 220m, D1 = 0.0001m, UnitOfMeasure = "g" };
+            _h.Dsm.AddModelWeighingConfiguration(device.ModelName, "", new ConfigurationWeighing
+            {
+                Linearity = new ConfigurationLinearity { ReferenceWeight = 100m, Tolerance = 0.0002m, MaxCap = 220m },
+                Sensitivity = new ConfigurationSensitivity { ReferenceWeight = 100m, Tolerance = 0.0005m, WeightClass = "E2" }
+            });
+            await _h.StartAsync();
+            var connector = _h.Core.Connectors.OfType<LanSicsConnector>().Single();
+            var lan = (LanSicsConfiguration)connector.Configuration;
+            lan.Host = _server.Host;
+            lan.Port = _server.Port;
+            await _h.Core.ConnectAsync(CancellationToken.None, connector);
+            await _h.WaitIdleAsync();
+        }
+
+        public async Task DisposeAsync()
+        {
+            await _h.Core.Shutdown();
+            _server.Dispose();
+            _h.Dispose();
+        }
+
+        private static async Task WaitForAsync(Func<bool> condition, string what, int seconds = 20)
+        {
+            var end = DateTime.UtcNow.AddSeconds(seconds);
+            while (!condition())
+            {
+                if (DateTime.UtcNow > end) throw new TimeoutException(what);
+                await Task.Delay(20);
+            }
+        }
+
+        /// <summary>The stable net reading of the load after zeroing the empty pan.</summary>
+        private async Task<decimal> WeighAsync(decimal load)
+        {
+            var weights = _h.Resolve<IWeightProvider>();
+            _balance.Load = 0m;
+            await _h.Resolve<IBalance>().ZeroAsync(default);
+            _balance.Load = load;
+            await WaitForAsync(() => weights.GetCurrentWeight(default).Result.IsStable, "stable");
+            return (await weights.GetCurrentWeight(default)).Reading.Gram;
+        }
+
+        [Fact]
+        public async Task FactoryZeroAdjustmentTakesTheEmptyPanAsFactoryZeroInServiceMode()
+        {
+            var activity = (FactoryZeroAdjustmentActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.Adjustment.FactoryZero.FactoryZeroAdjustmentActivity");
+            var run = activity.StartAsync();
+            await WaitForAsync(() => activity.State == FactoryZeroAdjustmentState.ReadyToFinish, "adjusted");
+
+            Assert.Equal(ExecutorResult.Passed, activity.Result);
+            Assert.Equal(1, _balance.Mode);
+            Assert.Equal(0m, _balance.ZeroDrift);
+            activity.Finish();
+            await run;
+            Assert.Contains("FactoryZeroAdjustmentActivity", _h.LastRecord);
+        }
+
+        [Fact]
+        public async Task FactoryZeroAdjustmentWithLoadOnThePanFails()
+        {
+            _balance.Load = 50m;
+            var activity = (FactoryZeroAdjustmentActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.Adjustment.FactoryZero.FactoryZeroAdjustmentActivity");
+            var run = activity.StartAsync();
+            await WaitForAsync(() => activity.State == FactoryZeroAdjustmentState.ReadyToFinish, "refused");
+
+            Assert.Equal(ExecutorResult.Failed, activity.Result);
+            Assert.Equal(0.015m, _balance.ZeroDrift);
+            Assert.Equal(EErrorType.CalibrationAdjustmentLoadError, _h.Resolve<IFactoryZeroAdjustment>().ErrorType());
+            activity.Finish();
+            await run;
+        }
+
+        [Fact]
+        public async Task GeneralLinearityAdjustmentRunsTheMethodOfTheBalanceAndCorrectsTheLinearity()
+        {
+            var activity = (GeneralLinearityAdjustmentActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.Adjustment.Linearity.General.GeneralLinearityAdjustmentActivity");
+            Assert.Equal(LinearityState.AwaitingStart, activity.State);
+            var run = activity.StartAsync();
+            await WaitForAsync(() => activity.State == LinearityState.ReadyToFinish, "adjusted", 30);
+
+            // XP1700 block 7 = 1: three points with external weights of half the capacity.
+            Assert.Equal(LinearityMethod.ThreePointExternal, activity.SelectedMethod);
+            Assert.Equal(ExecutorResult.Passed, activity.Result);
+            Assert.Contains("XP0622 2", _balance.ReceivedCommands);
+            Assert.Equal(0m, _balance.LinearityError);
+            activity.Finish();
+            await run;
+            Assert.Contains("GeneralLinearityAdjustmentActivity", _h.LastRecord);
+        }
+
+        [Fact]
+        public async Task ExternalUserSensitivityAdjustmentAdjustsWithTheWeightOfM19()
+        {
+            var activity = (ExternalUserSensitivityAdjustmentActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.Adjustment.Sensitivity.ExternalUserSensitivity.ExternalUserSensitivityAdjustmentActivity");
+            Assert.Equal(200m, activity.Settings.ReferenceWeight.Gram);
+            var run = activity.StartAsync();
+            await WaitForAsync(() => activity.State == SensitivityAdjustmentState.ReadyToFinish, "adjusted", 30);
+
+            Assert.Equal(ExecutorResult.Passed, activity.Result);
+            Assert.Contains("C1", _balance.ReceivedCommands);
+            activity.Finish();
+            await run;
+            // The sensitivity is corrected; the linearity error at 100 g (0.3 mg * 4 * 100/220 * 120/220) stays.
+            Assert.Equal(100.0003m, await WeighAsync(100m));
+            Assert.Contains("ExternalUserSensitivityAdjustmentActivity", _h.LastRecord);
+        }
+
+        [Fact]
+        public async Task ExternalServiceSensitivityAdjustmentReportsTheCorrectionOfTheReferenceWeight()
+        {
+            var activity = (ExternalServiceSensitivityAdjustmentActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.Adjustment.Sensitivity.ExternalServiceSensitivity.ExternalServiceSensitivityAdjustmentActivity");
+            var run = activity.StartAsync();
+            await WaitForAsync(() => activity.State == SensitivityAdjustmentState.ReadyToFinish, "adjusted", 30);
+
+            Assert.Equal(ExecutorResult.Passed, activity.Result);
+            Assert.Equal(1, _balance.Mode);
+            Assert.Contains(_balance.ReceivedCommands, c => c.StartsWith("XP0624 100"));
+            // In percent: the 25 ppm and the linearity error at 100 g (4 * 0.3 mg * 100/220 * 120/220).
+            Assert.Equal(0.002798m.ToString(CultureInfo.CurrentCulture) + " %", activity.ResultString);
+            activity.Finish();
+            await run;
+            Assert.Contains("ExternalServiceSensitivityAdjustmentActivity", _h.LastRecord);
+        }
+
+        [Fact]
+        public async Task InternalServiceSensitivityAdjustmentAdjustsWithTheBuiltInWeights()
+        {
+            var activity = (InternalServiceSensitivityAdjustmentActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.Adjustment.Sensitivity.InternalServiceSensitivity.InternalServiceSensitivityAdjustmentActivity");
+            var run = activity.StartAsync();
+            await WaitForAsync(() => activity.State == SensitivityAdjustmentState.ReadyToFinish, "adjusted", 30);
+
+            Assert.Equal(ExecutorResult.Passed, activity.Result);
+            Assert.Contains("XP0624", _balance.ReceivedCommands);
+            Assert.NotEmpty(activity.ResultString);
+            activity.Finish();
+            await run;
+            Assert.Contains("InternalServiceSensitivityAdjustmentActivity", _h.LastRecord);
+        }
+
+        [Fact]
+        public async Task CalibrationActivityListsTheCalibrationsOfTheBalanceAndSavesANewOne()
+        {
+            var activity = (CalibrationActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.Calibration.CalibrationActivity");
+
+            Assert.Equal(CalibrationState.AwaitingSelectionConfirmation, activity.State);
+            var factory = Assert.Single(activity.ActivityCalibrations);
+            Assert.Equal("CERT-1", factory.CertificateId);
+            Assert.Equal(CalibrationValidity.Valid, factory.Validity);
+
+            var calibration = activity.CreateNewCalibration();
+            calibration.CertificateId = "CERT-2";
+            calibration.Description = "Annual calibration";
+            await activity.SaveCalibrationAsync(calibration);
+            activity.Finish();
+            await _h.WaitIdleAsync();
+
+            Assert.Contains(_balance.Calibrations, c => c[0] == "2" && c[1] == "CERT-2" && c[2] == "Annual calibration");
+            Assert.Contains("CERT-2", _h.LastRecord);
+        }
+
+        [Fact]
+        public async Task DoorTestOpensTheLeftRightAndTopDoorAndClosesThemOnFinish()
+        {
+            var activity = (DoorTestActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.Checklist.DoorTest.DoorTestActivity");
+            Assert.True(activity.HasTopDoor);
+            Assert.Equal(100, activity.DoorOpeningWidthPercent);
+
+            await activity.OpenLeft();
+            Assert.Equal(new[] { "2" }, _balance.GetSetting("WS"));
+            await activity.OpenRight();
+            Assert.Equal(new[] { "1" }, _balance.GetSetting("WS"));
+            await activity.OpenTop();
+            Assert.Equal(new[] { "3" }, _balance.GetSetting("WS"));
+            activity.DoorOpeningWidthPercent = 50;
+            await WaitForAsync(() => _balance.GetSetting("M37")[0] == "50", "width");
+
+            await activity.Finish();
+            await _h.WaitIdleAsync();
+            Assert.Equal(new[] { "0" }, _balance.GetSetting("WS"));
+        }
+
+        [Fact]
+        public async Task FileDownloadFetchesTheDeviceConfigurationOfTheSerialNumber()
+        {
+            var serialNumber = _balance.Settings.SerialNumber;
+            _h.Dsm.StoreFile(PsdFileServiceStandIn.FolderOf(2, 2) + serialNumber + "_v1.xml", System.Text.Encoding.UTF8.GetBytes("<Configuration />"));
+            var activity = (FileDownloadActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.FileDownload.FileDownloadActivity");
+            Assert.Equal(FileType.DeviceConfigurationFile, activity.SelectedFileType);
+            Assert.Equal(serialNumber, activity.SerialNumber);
+
+            await activity.DownloadAsync();
+
+            Assert.Equal(FileDownloadState.DownloadCompleted, activity.State);
+            var downloader = _h.Resolve<FileDownloader>();
+            Assert.NotNull(downloader.GetDownloadedFile(FileType.DeviceConfigurationFile, serialNumber));
+        }
+    }
+
+    /// <summary>
+    /// The load cell data job (003 with the text commands of 018) on the simulated balance.
+    /// </summary>
+    public class LoadCellDataTests : IAsyncLifetime
+    {
+        private readonly ProgramHarness _h = new ProgramHarness();
+        private SimulatedBalance _balance;
+        private SicsBalanceServer _server;
+
+        public async Task InitializeAsync()
+        {
+            _balance = new SimulatedBalance();
+            _server = new SicsBalanceServer(_balance);
+            _server.Start();
+            _h.AddDevice(_balance.Settings.Model, _balance.Settings.SerialNumber, "Balance");
+            await _h.StartAsync();
+            var connector = _h.Core.Connectors.OfType<LanSicsConnector>().Single();
+            var lan = (LanSicsConfiguration)connector.Configuration;
+            lan.Host = _server.Host;
+            lan.Port = _server.Port;
+            await _h.Core.ConnectAsync(CancellationToken.None, connector);
+            await _h.WaitIdleAsync();
+        }
+
+        public async Task DisposeAsync()
+        {
+            await _h.Core.Shutdown();
+            _server.Dispose();
+            _h.Dispose();
+        }
+
+        [Fact]
+        public async Task LoadCellDataActivitySendsTheCommandsOfTheFileAndRestartsTheBalance()
+        {
+            var activity = (LoadCellDataActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.LoadData.LoadCellDataActivity");
+            // The activation switches the balance on and reads the cell id after the executor is idle.
+            var end = DateTime.UtcNow.AddSeconds(15);
+            while (activity.State == LoadCellDataState.AwaitBalanceIsReady && DateTime.UtcNow < end)
+                await Task.Delay(20);
+            Assert.Equal(LoadCellDataState.AwaitingFileName, activity.State);
+            var file = Path.GetTempFileName();
+            var content = "<data><context>LoadCell</context><key>LC-778899</key><parameters>XP0361 \"LC-778899\"\nM01 2</parameters></data>";
+            File.WriteAllText(file, _h.Resolve<IArmService>().Encrypt(content) + Environment.NewLine);
+
+            activity.OpenFile(file);
+            Assert.Equal(LoadCellDataState.FileIsOpen, activity.State);
+            activity.Proceed();
+            Assert.Equal(LoadCellDataState.AwaitingLoadFileConfirmation, activity.State);
+            activity.Proceed();
+            activity.Proceed();
+            end = DateTime.UtcNow.AddSeconds(15);
+            while (activity.State == LoadCellDataState.AwaitingFinishLoadFile && DateTime.UtcNow < end)
+                await Task.Delay(20);
+
+            Assert.Equal(LoadCellDataState.FileLoadedToDevice, activity.State);
+            Assert.Equal(ExecutorResult.Passed, activity.Result);
+            Assert.Equal(new[] { "2" }, _balance.GetSetting("M01"));
+            Assert.Contains("XP0400", _balance.ReceivedCommands);
+            File.Delete(file);
+        }
+    }
+
+    /// <summary>
+    /// The height stop adjustment of the DaVinci dosing head (IHeightStopAdjustment of part 006)
+    /// on a simulated balance, with the DaVinci device info listing the 003 activity.
+    /// </summary>
+    public class HeightStopAdjustmentTests : IAsyncLifetime
+    {
+        private const string Model = "DaVinci-Test";
+        private ProgramHarness _h;
+        private SimulatedBalance _balance;
+        private SicsBalanceServer _server;
+
+        public async Task InitializeAsync()
+        {
+            _balance = new SimulatedBalance(new SimulatedBalanceSettings { Model = Model, UpperHeightStop = 0.30m, LowerHeightStop = -0.15m });
+            _server = new SicsBalanceServer(_balance);
+            _server.Start();
+            var xml = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Extension", "Device", "DaVinci.xml"))
+                .Replace("<DeviceInfo Name=\"DaVinci\">", "<DeviceInfo Name=\"DaVinci\"><Model Name=\"" + Model + "\" />")
+                .Replace("<Group DisplayName=\"Balance:AdjustmentsMenuGroup\">", "<Group DisplayName=\"Balance:AdjustmentsMenuGroup\"><Item Class=\"Activity\" Type=\"PRIRONOR.Lars3.Balance.Adjustment.HeightStop.HeightStopAdjustmentActivity\" DisplayName=\"Balance:HeightStopAdjustmentTitle\" />");
+            _h = new ProgramHarness(null, xml);
+            _h.AddDevice(Model, _balance.Settings.SerialNumber, "Balance");
+            await _h.StartAsync();
+            var connector = _h.Core.Connectors.OfType<LanSicsConnector>().Single();
+            var lan = (LanSicsConfiguration)connector.Configuration;
+            lan.Host = _server.Host;
+            lan.Port = _server.Port;
+            await _h.Core.ConnectAsync(CancellationToken.None, connector);
+            await _h.WaitIdleAsync();
+        }
+
+        public async Task DisposeAsync()
+        {
+            await _h.Core.Shutdown();
+            _server.Dispose();
+            _h.Dispose();
+        }
+
+        [Fact]
+        public async Task HeightStopAdjustmentReadsBothStopsAndProposesTheCorrection()
+        {
+            var activity = (HeightStopAdjustmentActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.Adjustment.HeightStop.HeightStopAdjustmentActivity");
+            Assert.Equal(HeightStopState.ReadyToTest, activity.State);
+
+            await activity.TestPositions();
+
+            Assert.Equal(HeightStopState.ReadyToFinish, activity.State);
+            Assert.Equal(0.30, activity.UpperPosition, 3);
+            Assert.Equal(-0.15, activity.LowerPosition, 3);
+            Assert.Equal(PositionStatus.OutsideTolerance, activity.PositionStatus);
+            Assert.Equal(Correction.Down, activity.Correction);
+            Assert.Equal("XP2404 11 0 0", _balance.ReceivedCommands.Last());
+            activity.Finish();
+            Assert.Equal(ExecutorResult.Failed, activity.Result);
+            Assert.Contains("HeightStopAdjustmentActivity", _h.LastRecord);
+        }
+    }
+}

@@ -1,0 +1,153 @@
+using System;
+using System.IO;
+using System.IO.Ports;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using PRIRONOR.Lars3.Balance;
+using PRIRONOR.Lars3.Balance.FirmwareUpdate;
+using PRIRONOR.Lars3.Balance.Home;
+using PRIRONOR.Lars3.Balance.Report.SettingsReport;
+using PRIRONOR.Lars3.DSM.Arm.V1;
+using PRIRONOR.Lars3.FirmwareUpdate;
+using PRIRONOR.Lars3.Sics;
+using PRIRONOR.Lars3.Style.Controls;
+using PRIRONOR.Lars3.Tests.Harness;
+using SicsBalance;
+using Xunit;
+
+namespace PRIRONOR.Lars3.Tests.Balance
+{
+    /// <summary>
+    /// The firmware updates of part 003 (with the SICS updater and archive of 018), the parameter
+    /// settings report and the balance start screen's view model, against the simulated XPR205
+    /// over LAN.
+    /// </summary>
+    public class FirmwareAndReportTests : IAsyncLifetime
+    {
+        private static readonly string[] FirmwareLines = { "S00600004844521B", "S1130000285F245F2212226A000424290008237C2A", "S9030000FC" };
+        private readonly ProgramHarness _h = new ProgramHarness();
+        private SimulatedBalance _balance;
+        private SicsBalanceServer _server;
+
+        public async Task InitializeAsync()
+        {
+            _balance = new SimulatedBalance(new SimulatedBalanceSettings());
+            _server = new SicsBalanceServer(_balance);
+            _server.Start();
+            _h.AddDevice(_balance.Settings.Model, _balance.Settings.SerialNumber, "Balance");
+            await _h.StartAsync();
+        }
+
+        public async Task DisposeAsync()
+        {
+            await _h.Core.Shutdown();
+            _server.Dispose();
+            _h.Dispose();
+        }
+
+        private async Task ConnectAsync()
+        {
+            var connector = _h.Core.Connectors.OfType<LanSicsConnector>().Single();
+            var lan = (LanSicsConfiguration)connector.Configuration;
+            lan.Host = _server.Host;
+            lan.Port = _server.Port;
+            await _h.Core.ConnectAsync(CancellationToken.None, connector);
+            await _h.WaitIdleAsync();
+        }
+
+        /// <summary>One firmware folder (version.xml and a .mot file) in the archive of the balances.</summary>
+        private static void AddFirmwareToArchive()
+        {
+            string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData),
+                @"PelnoTro\DSM\LARS III", "ServiceLibrary", "Firmware", "Balance", "XPR-2.1");
+            Directory.CreateDirectory(folder);
+            File.WriteAllLines(Path.Combine(folder, "xpr.mot"), FirmwareLines);
+            File.WriteAllLines(Path.Combine(folder, "version.xml"), new[] { "<Firmware>", "<Name>XPR firmware</Name>", "<Version>2.1.0</Version>",
+                "<ReleaseDate>2024-03-01T00:00:00</ReleaseDate>", "<Remarks>Test</Remarks>", "<HwId>HW-XPR205</HwId>", "</Firmware>" });
+        }
+
+        [Fact]
+        public async Task FirmwareUpdateSendsTheSelectedFirmwareToTheBootMonitor()
+        {
+            AddFirmwareToArchive();
+            await ConnectAsync();
+            var activity = (FirmwareUpdateActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.FirmwareUpdate.FirmwareUpdateActivity");
+            Assert.Equal(FirmwareUpdaterState.NotStarted, activity.State);
+            Assert.Equal("2.1.0", Assert.Single(activity.Firmwares).Version);
+            Assert.Same(activity.Firmwares[0], activity.SelectedFirmware);
+
+            await activity.UpdateAsync();
+
+            Assert.Equal(FirmwareUpdaterState.UpdateFinished, activity.State);
+            Assert.Equal("HW-XPR205", activity.Identification);
+            Assert.Equal(ExecutorResult.Passed, activity.Result);
+            Assert.Equal(FirmwareLines, _balance.GetSetting("XP3102"));
+            Assert.Equal("0", _balance.GetSetting("XP3100")[0]);
+            Assert.Contains("XPR firmware", _h.LastRecord);
+        }
+
+        [Fact]
+        public async Task SerialFirmwareUpdateOffersOnlyClosingWithoutSerialPortAndFailsWhenTheBalanceRefuses()
+        {
+            AddFirmwareToArchive();
+            await ConnectAsync();
+            _balance.Settings.RefusesUnlock = true;
+            var activity = (FirmwareUpdateSerialActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.FirmwareUpdate.FirmwareUpdateSerialActivity");
+            Assert.Equal(SerialPort.GetPortNames().Any() ? ErrorState.None : ErrorState.NoSerialPorts, activity.ErrorState);
+
+            await activity.UpdateAsync();
+
+            Assert.Equal(FirmwareUpdaterState.UpdateFailed, activity.State);
+            Assert.Equal(ExecutorResult.Failed, activity.Result);
+            Assert.DoesNotContain(_balance.ReceivedCommands, c => c.StartsWith("XP3102"));
+        }
+
+        [Fact]
+        public async Task ParameterSettingsReportIsSuspendedThenResumedAsLeftAndExportedToTheDsm()
+        {
+            _h.User.Grant(ServiceTools.ParameterSettingsReport, "ApplicationSettings/Application/View1/ServiceDocument111");
+            _h.User.SignatureFile = "jd.png";
+            await ConnectAsync();
+            const string report = "PRIRONOR.Lars3.Balance.Report.SettingsReport.WeighingSettingsReportActivity";
+            var first = (WeighingSettingsReportActivity)await _h.RunActivityAsync(report);
+            Assert.Equal(BalanceSettingsReportState.EditModeNew, first.State);
+            first.SaveReport();
+            var end = DateTime.UtcNow.AddSeconds(15);
+            while (first.State != BalanceSettingsReportState.ReportSaved && DateTime.UtcNow < end) await Task.Delay(20);
+            Assert.Equal(ReportMode.SaveDone, first.Mode);
+            first.Finish();
+            await _h.WaitIdleAsync();
+
+            var second = (WeighingSettingsReportActivity)await _h.RunActivityAsync(report);
+            Assert.Equal(BalanceSettingsReportState.EditFinalAsLeft, second.State);
+            Assert.Contains(second.Report.Groups.Single(g => g.Key == "InstrumentSettings").Items, i => i.ValueAsFound != null && i.Value == i.ValueAsFound);
+            second.Remarks = "Checked";
+            await second.ExportReport(true);
+
+            Assert.Equal(BalanceSettingsReportState.ReadyToFinish, second.State);
+            string path = Assert.Single(_h.Dsm.FilePaths, p => p.EndsWith("ParameterSettings/ParameterSettingsReportV2.xml"));
+            string exported = System.Text.Encoding.UTF8.GetString(_h.Dsm.GetFile(path));
+            Assert.Contains("Checked", exported);
+            Assert.Contains("jd.png", exported);
+            Assert.Contains("ParameterSettingsReport", _h.LastRecord);
+        }
+
+        [Fact]
+        public async Task HomeViewModelShowsTheBalanceStateWithItsStatus()
+        {
+            await ConnectAsync();
+            var home = Assert.IsType<HomeActivity>(_h.Executor.CurrentActivity);
+            var end = DateTime.UtcNow.AddSeconds(15);
+            while (!home.IsUpdated && DateTime.UtcNow < end) await Task.Delay(20);
+
+            var viewModel = new HomeActivityViewModel(home, _h.Core);
+
+            Assert.True(viewModel.IsConnected);
+            Assert.Equal("XPR205", viewModel.BalanceModel);
+            Assert.Equal(ItemStatus.Ok, viewModel.BalanceModelStatus);
+            Assert.Equal(ItemStatus.Ok, viewModel.SerialNumberStatus);
+            Assert.NotEqual(ItemStatus.Unknown, viewModel.InstrumentStatus);
+        }
+    }
+}

@@ -1,0 +1,115 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using PRIRONOR.Lars3.Balance.BaseClasses.LoadCellData;
+using PRIRONOR.Lars3.Balance.DropLet.Workflow;
+using PRIRONOR.Lars3.Balance.Properties;
+using PRIRONOR.Lars3.Balance.Workflow.Maintenance;
+using PRIRONOR.Lars3.Balance.DropLet.LoadCellData;
+using PRIRONOR.Lars3.DSM.Arm.V1;
+using PRIRONOR.Lars3.FirmwareUpdate;
+using PRIRONOR.Lars3.Sics;
+using PRIRONOR.Lars3.Tests.Harness;
+using SicsBalance;
+using Xunit;
+
+namespace PRIRONOR.Lars3.Tests.DropLet
+{
+    /// <summary>
+    /// The DropLet jobs that talk to the balance: the core connects over the LAN SICS connector
+    /// to a simulated balance loaded from the DropLet device info.
+    /// </summary>
+    public class DropLetConnectedTests : IAsyncLifetime
+    {
+        private const string Model = "DropLet-Test";
+        private ProgramHarness _h;
+        private SimulatedBalance _balance;
+        private SicsBalanceServer _server;
+
+        public async Task InitializeAsync()
+        {
+            var settings = new SimulatedBalanceSettings { Model = Model };
+            _balance = new SimulatedBalance(settings);
+            _server = new SicsBalanceServer(_balance);
+            _server.Start();
+            var xml = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Extension", "Device", "DropLet.xml"))
+                .Replace("<DeviceInfo Name=\"DropLet\">", "<DeviceInfo Name=\"DropLet\"><Model Name=\"" + Model + "\" />");
+            _h = new ProgramHarness(null, xml);
+            _h.AddDevice(Model, settings.SerialNumber, "Balance");
+            await _h.StartAsync();
+            var connector = _h.Core.Connectors.OfType<LanSicsConnector>().Single();
+            var lan = (LanSicsConfiguration)connector.Configuration;
+            lan.Host = _server.Host;
+            lan.Port = _server.Port;
+            await _h.Core.ConnectAsync(CancellationToken.None, connector);
+            await _h.WaitIdleAsync();
+        }
+
+        public async Task DisposeAsync()
+        {
+            await _h.Core.Shutdown();
+            _server.Dispose();
+            _h.Dispose();
+        }
+
+        [Fact]
+        public async Task LoadCellDataFileIsSentToTheBalanceAndRecorded()
+        {
+            var activity = (LoadCellDataActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.DropLet.LoadCellData.LoadCellDataActivity");
+            await WaitWhileAsync(() => activity.State == LoadCellDataState.Downloading);
+            Assert.Equal(LoadCellDataState.Ready, activity.State);
+            Assert.Equal("LC-778899", activity.ActCellId);
+
+            var file = Path.GetTempFileName();
+            var content = "<data><context>LoadCell</context><key>LC-112233</key><parameters>XP0361 \"LC-112233\"\nM01 1</parameters></data>";
+            File.WriteAllText(file, _h.Resolve<IArmService>().Encrypt(content) + Environment.NewLine);
+            activity.FileName = file;
+            activity.Proceed();
+            Assert.Equal(LoadCellDataState.Loading, activity.State);
+            activity.Proceed();
+            await WaitWhileAsync(() => activity.State == LoadCellDataState.Loading);
+
+            Assert.Equal(LoadCellDataState.Success, activity.State);
+            Assert.Equal(ExecutorResult.Passed, activity.Result);
+            Assert.Equal(new[] { "LC-112233" }, _balance.GetSetting("XP0361"));
+            Assert.Equal(new[] { "1" }, _balance.GetSetting("M01"));
+            Assert.Contains("XP0400", _balance.ReceivedCommands);
+            Assert.Contains("PRIRONOR.Lars3.Balance.DropLet.LoadCellData.LoadCellDataActivity", _h.LastRecord);
+            File.Delete(file);
+        }
+
+        [Fact]
+        public async Task DropLetMaintenanceOpensWithCleaningAndEndsWithTheSmartCheckReport()
+        {
+            var workflow = (MaintenanceDropletExecutable)await _h.RunExecutableAsync("PRIRONOR.Lars3.Balance.DropLet.Workflow.MaintenanceDropletExecutable");
+
+            Assert.IsType<MaintenanceActivity>(_h.Executor.CurrentActivity);
+            Assert.Equal(Text.CleaningAndInspectionWorkflowTitle, Assert.Single(workflow.Chapters).Name);
+            var upcoming = workflow.UpcomingChapters.ToList();
+            // The SmartCheck report is the create-record chapter, after the service data.
+            Assert.Equal(upcoming.IndexOf(Text.ServiceDataWorkflowTitle) + 1, upcoming.IndexOf(_h.Resolve<IActivityFactory>().GetActivityDisplayName(typeof(PRIRONOR.Lars3.Balance.DropLet.CreateSmartCheckReport.CreateSmartCheckReportActivity))));
+        }
+
+        private static async Task WaitWhileAsync(Func<bool> condition)
+        {
+            var end = DateTime.UtcNow.AddSeconds(15);
+            while (condition() && DateTime.UtcNow < end)
+                await Task.Delay(20);
+        }
+
+        [Fact]
+        public async Task DropLetFirmwareUpdaterReadsTheHardwareIdThenWaitsForTheBootMonitor()
+        {
+            var updater = _h.Resolve<IFirmwareUpdater>();
+            Assert.IsType<PRIRONOR.Lars3.Balance.DropLet.FirmwareUpdate.FirmwareUpdater>(updater);
+
+            await updater.ProceedAsync(CancellationToken.None);
+
+            Assert.Equal(FirmwareUpdaterState.IdentificationRequested, updater.State);
+            Assert.False(string.IsNullOrEmpty(updater.Identification));
+            Assert.Contains("XP3101", _balance.ReceivedCommands);
+        }
+    }
+}

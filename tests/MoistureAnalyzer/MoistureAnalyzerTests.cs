@@ -1,0 +1,223 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using PRIRONOR.Lars3.Activity.Checklist;
+using PRIRONOR.Lars3.Balance;
+using PRIRONOR.Lars3.Balance.MoistureAnalyzer;
+using PRIRONOR.Lars3.Balance.MoistureAnalyzer.DryerUnit.FanTest;
+using PRIRONOR.Lars3.Balance.MoistureAnalyzer.DryerUnit.HeaterDiagnose;
+using PRIRONOR.Lars3.Balance.MoistureAnalyzer.DryerUnit.ReferenceResistorAdjustment;
+using PRIRONOR.Lars3.Balance.MoistureAnalyzer.DryerUnit.TemperatureAdjustment;
+using PRIRONOR.Lars3.Balance.MoistureAnalyzer.Inspections.ClearCounter;
+using PRIRONOR.Lars3.Balance.MoistureAnalyzer.Test.DoorTest;
+using PRIRONOR.Lars3.Sics;
+using PRIRONOR.Lars3.Tests.Harness;
+using SicsBalance;
+using Xunit;
+
+namespace PRIRONOR.Lars3.Tests.MoistureAnalyzer
+{
+    /// <summary>
+    /// Connects the program to a simulated moisture analyzer of one model line (the shipped
+    /// MoistureAnalyzer device info, given the test model) over the LAN SICS connector.
+    /// </summary>
+    public abstract class MoistureAnalyzerFixture : IAsyncLifetime
+    {
+        protected const string Ns = "PRIRONOR.Lars3.Balance.MoistureAnalyzer.";
+        private readonly string _line;
+        protected ProgramHarness H;
+        protected SimulatedBalance Analyzer;
+        private SicsBalanceServer _server;
+
+        protected MoistureAnalyzerFixture(string line)
+        {
+            _line = line;
+        }
+
+        protected virtual void Configure(SimulatedBalanceSettings settings)
+        {
+        }
+
+        public async Task InitializeAsync()
+        {
+            var settings = new SimulatedBalanceSettings { Model = _line + "-Test" };
+            Configure(settings);
+            Analyzer = new SimulatedBalance(settings);
+            _server = new SicsBalanceServer(Analyzer);
+            _server.Start();
+            // The shipped device info names no model yet: the test gives its line one.
+            var xml = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Extension", "Device", "MoistureAnalyzer.xml"))
+                .Replace("<DeviceInfo Name=\"" + _line + "\">", "<DeviceInfo Name=\"" + _line + "\"><Model Name=\"" + settings.Model + "\" />");
+            H = new ProgramHarness(null, xml);
+            H.AddDevice(settings.Model, settings.SerialNumber, "Balance");
+            await H.StartAsync();
+            var connector = H.Core.Connectors.OfType<LanSicsConnector>().Single();
+            var lan = (LanSicsConfiguration)connector.Configuration;
+            lan.Host = _server.Host;
+            lan.Port = _server.Port;
+            await H.Core.ConnectAsync(CancellationToken.None, connector);
+            await H.WaitIdleAsync();
+        }
+
+        public async Task DisposeAsync()
+        {
+            await H.Core.Shutdown();
+            _server.Dispose();
+            H.Dispose();
+        }
+
+        protected static async Task WaitForAsync(Func<bool> condition, string what, int seconds = 20)
+        {
+            var end = DateTime.UtcNow.AddSeconds(seconds);
+            while (!condition())
+            {
+                if (DateTime.UtcNow > end) throw new TimeoutException(what);
+                await Task.Delay(20);
+            }
+        }
+
+        protected static void Answer(ChecklistActivity checklist, ExecutorResult result)
+        {
+            foreach (var item in checklist.Checklist.Where(i => i.Options.Any()))
+                item.Options.First(o => o.RelatedResult == result).IsChecked = true;
+        }
+    }
+
+    /// <summary>
+    /// The HX line (with a terminal): home, dryer unit, door, inspection and counter jobs.
+    /// </summary>
+    public class MoistureAnalyzerTests : MoistureAnalyzerFixture
+    {
+        public MoistureAnalyzerTests() : base("HX")
+        {
+        }
+
+        [Fact]
+        public async Task HomeReadsTheAnalyzerStateWithHeaterHoursAndDoorCycles()
+        {
+            Assert.Equal(CoreState.Connected, H.Core.CoreState);
+            var home = (HomeActivity)H.Executor.CurrentActivity;
+            await WaitForAsync(() => home.IsUpdated, "state read");
+            var state = home.MoistureAnalyzerBalanceState;
+            Assert.Equal("HX-Test", state.ModelDesignation);
+            Assert.True(state.HasAutomatedDoor);
+            Assert.Equal(12, state.HeaterOperatingInfo.OperatingTime.Hours);
+            Assert.Equal(321, state.DoorCyclesInfo.Total);
+        }
+
+        [Fact]
+        public async Task FanTestRunsTheFanAtEachSpeedAndRecordsTheResult()
+        {
+            var fan = (FanTestActivity)await H.RunActivityAsync(Ns + "DryerUnit.FanTest.FanTestActivity");
+            await fan.TurnHalfPowerFan();
+            Assert.Equal(500, Analyzer.FanSpeed);
+            Assert.False(Analyzer.ParameterControl);
+            await fan.TurnFullPowerFan();
+            Assert.Equal(1000, Analyzer.FanSpeed);
+            await fan.TurnOffFan();
+            Assert.Equal(0, Analyzer.FanSpeed);
+
+            Answer(fan, ExecutorResult.Passed);
+            Assert.Equal(ChecklistActivityState.ReadyToFinish, fan.State);
+            await fan.Finish();
+            Assert.Equal(ExecutorResult.Passed, fan.Result);
+            Assert.Contains("MoistureAnalyzer:FanTestResult", H.LastRecord);
+        }
+
+        [Fact]
+        public async Task HeaterDiagnoseClosesTheDoorReadsTheHeaterAndHeatsToTheSetTemperature()
+        {
+            var heater = (HeaterDiagnoseActivity)await H.RunActivityAsync(Ns + "DryerUnit.HeaterDiagnose.HeaterDiagnoseActivity");
+            Assert.Contains("WS 0", Analyzer.ReceivedCommands);
+            Assert.Equal(22.5m, heater.CurrentTemperature);
+            Assert.Equal(ErrorState.NoError, heater.ErrorState);
+            Assert.Throws<ArgumentException>(() => heater.HeaterTemperature = 250);
+            Assert.Throws<ArgumentException>(() => heater.HeaterTemperature = 80.25m);
+
+            heater.HeaterTemperature = 80;
+            await heater.SetHeaterTemperature();
+            Assert.Equal(80m, Analyzer.HeaterTarget);
+            await H.Executor.CancelAsync();
+            await WaitForAsync(() => Analyzer.HeaterTarget == null, "heater off");
+        }
+
+        [Fact]
+        public async Task ReferenceResistorAdjustmentMeasuresTheMountedResistorInServiceMode()
+        {
+            // The analyzer is in service mode already, so the mode switch sends nothing.
+            Analyzer.Handle("XP0600 1");
+            Analyzer.ContactsTemperature = 130.5m;
+            var adjustment = (ReferenceResistorAdjustmentActivity)await H.RunActivityAsync(Ns + "DryerUnit.ReferenceResistorAdjustment.ReferenceResistorAdjustmentActivity");
+            var run = adjustment.StartAsync();
+            await WaitForAsync(() => adjustment.State == ResistorAdjustmentState.ReferenceResistorCalibrationDone, "calibration done");
+            Assert.Equal(130.5m, adjustment.Reading);
+            adjustment.Proceed();
+            await run;
+            Assert.Equal(ResistorAdjustmentState.Finished, adjustment.State);
+            Assert.Contains("130", H.LastRecord);
+        }
+
+        [Theory]
+        [InlineData("DryerUnit.TemperatureTest.TemperatureTestActivity")]
+        [InlineData("DryerUnit.TemperatureAdjustmentBasedOnTestResult.TemperatureAdjustmentBasedOnTestResultActivity")]
+        public async Task TemperatureChecklistPassedIsRecorded(string activity)
+        {
+            var checklist = (ChecklistActivity)await H.RunActivityAsync(Ns + activity);
+            Assert.Equal(ChecklistActivityState.Started, checklist.State);
+            Answer(checklist, ExecutorResult.Passed);
+            await checklist.Finish();
+            Assert.Equal(ExecutorResult.Passed, checklist.Result);
+            Assert.Contains("Balance:ChecklistResultPass", H.LastRecord);
+        }
+
+        [Fact]
+        public async Task TemperatureAdjustmentWithTerminalFlagsAFailedAdjustment()
+        {
+            var adjustment = (TemperatureAdjustmentActivity)await H.RunActivityAsync(Ns + "DryerUnit.TemperatureAdjustment.TemperatureAdjustmentActivity");
+            Assert.False(adjustment.IsHcOrHeModel);
+            Assert.Equal(6, adjustment.ChecklistAux.Count());
+            Answer(adjustment, ExecutorResult.Failed);
+            Assert.True(adjustment.FailedOptionSelected);
+            await adjustment.Finish();
+            Assert.Equal(ExecutorResult.Failed, adjustment.Result);
+        }
+
+        [Fact]
+        public async Task DoorTestMovesTheSideDoorAndClosesItOnFinish()
+        {
+            var door = (DoorTestActivity)await H.RunActivityAsync(Ns + "Test.DoorTest.DoorTestActivity");
+            await door.OpenDoor();
+            Assert.NotEqual("0", Analyzer.GetSetting("WS")[0]);
+            Answer(door, ExecutorResult.NotAvailable);
+            await door.Finish();
+            Assert.Equal("0", Analyzer.GetSetting("WS")[0]);
+            Assert.Contains("MoistureAnalyzer:DoorTestResult", H.LastRecord);
+        }
+
+        [Fact]
+        public async Task InspectionListsTheAnalyzerChecks()
+        {
+            var inspection = (ChecklistActivity)await H.RunActivityAsync("PRIRONOR.Lars3.Balance.Checklist.Inspection.InspectionActivity");
+            Assert.Equal(15, inspection.Checklist.Count());
+            Assert.Contains(inspection.Checklist, i => i.TextKey == "MoistureAnalyzer:InspectHalogenRadiator");
+            Answer(inspection, ExecutorResult.Passed);
+            await inspection.Finish();
+            Assert.Equal(ExecutorResult.Passed, inspection.Result);
+        }
+
+        [Fact]
+        public async Task ClearCounterResetsHeaterHoursAndDoorCycles()
+        {
+            var clear = (ClearCounterActivity)await H.RunActivityAsync(Ns + "Inspections.ClearCounter.ClearCounterActivity");
+            Assert.Contains(clear.Counters, c => c.Name == "Heater operating hours");
+            foreach (var counter in clear.Counters)
+                counter.Clear = true;
+            await clear.Download();
+            await H.WaitIdleAsync();
+            Assert.Contains("XM1061 0", Analyzer.ReceivedCommands);
+            Assert.Contains("XM1042 0", Analyzer.ReceivedCommands);
+        }
+    }
+}
