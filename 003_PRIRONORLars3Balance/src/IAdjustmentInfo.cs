@@ -12,5 +12,6 @@ namespace PRIRONOR.Lars3.Balance
         AdjustmentState StandardCalibration { get; }
 
         AdjustmentState UserCalibration { get; }
+        AdjustmentState UserLinearization { get; }
     }
 }

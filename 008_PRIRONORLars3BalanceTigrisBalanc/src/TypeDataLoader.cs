@@ -9,7 +9,7 @@ using PRIRONOR.Lars3.Balance.TypeData;
 
 namespace PRIRONOR.Lars3.Balance.TigrisBalances
 {
-  public class TypeDataLoader : TypeDataBaseLoader, ITypeDataLoader
+  public class TypeDataLoader : TypeDataBaseLoader, ITypeDataLoader, ISharedExtension
   {
     public TypeDataLoader(ISicsClient sicsClient, ITypeDataStore typeDataStore) : base(sicsClient, typeDataStore)
     {

@@ -118,12 +118,12 @@ namespace SicsBalance
             { "XP0333", new[] { "1" } },
             { "XP0336", new[] { "7" } },
             { "XP0330", new[] { "0", "0", "2" } }, // auto zero configuration (2: changeable)
-            { "XP0348", new[] { "31", "0" } }, // weighing modes allowed (bitset), set
+            { "XP0348", new[] { "31" } },
             { "XP0357", new[] { "2" } },
             { "XP0361", new[] { "LC-778899" } },
             { "XP0366", new[] { "0" } },
-            { "XP0371", new[] { "31", "0" } }, // environments allowed (bitset), set
-            { "XP0372", new[] { "31", "0" } }, // value releases allowed (bitset), set
+            { "XP0371", new[] { "31" } },
+            { "XP0372", new[] { "31" } },
             { "XP0393", new[] { "30012345" } },
             { "XP0700", new[] { "0", "0" } },
             { "XP0959", new[] { "1023" } },

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Globalization;
 using System.Linq;
-using System.Threading;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Balance;
 using PRIRONOR.Lars3.Balance.Adjustment.FactoryZero;
@@ -19,7 +18,6 @@ using PRIRONOR.Lars3.Balance.FileDownload;
 using PRIRONOR.Lars3.Balance.LoadData;
 using PRIRONOR.Lars3.Balance.Weighing;
 using PRIRONOR.Lars3.DSM.Arm.V1;
-using PRIRONOR.Lars3.Sics;
 using PRIRONOR.Lars3.Tests.Harness;
 using SicsBalance;
 using Stubs.Dsm;
@@ -32,48 +30,20 @@ namespace PRIRONOR.Lars3.Tests.Balance
     /// balance (parts 003 and 018) through the program, on a simulated XPR205 whose load cell has
     /// a sensitivity error, a zero drift and a linearity error until they are adjusted.
     /// </summary>
-    public class AdjustmentTests : IAsyncLifetime
+    public class AdjustmentTests : SicsBalanceTestBase
     {
-        private readonly ProgramHarness _h = new ProgramHarness();
-        private SimulatedBalance _balance;
-        private SicsBalanceServer _server;
-
-        public async Task InitializeAsync()
+        public override async Task InitializeAsync()
         {
-            _balance = new SimulatedBalance(new SimulatedBalanceSettings { SensitivityErrorPpm = 25m, ZeroDrift = 0.015m, LinearityErrorGram = 0.0003m });
-            _server = new SicsBalanceServer(_balance);
-            _server.Start();
-            var device = _h.AddDevice(_balance.Settings.Model, _balance.Settings.SerialNumber, "Balance");
-            device.WeighingData = new DeviceConfigurationWeighing { Capacity1 = 220m, D1 = 0.0001m, UnitOfMeasure = "g" };
-            _h.Dsm.AddModelWeighingConfiguration(device.ModelName, "", new ConfigurationWeighing
+            var settings = new SimulatedBalanceSettings { SensitivityErrorPpm = 25m, ZeroDrift = 0.015m, LinearityErrorGram = 0.0003m };
+            // A firmware that answers the allowed weighing modes, environments and value releases
+            // with the set one too, as the min weigh settings manager reads them.
+            foreach (var code in new[] { "XP0348", "XP0371", "XP0372" })
+                settings.FactorySettings[code] = new[] { "31", "0" };
+            await StartConnectedAsync(settings, new ConfigurationWeighing
             {
                 Linearity = new ConfigurationLinearity { ReferenceWeight = 100m, Tolerance = 0.0002m, MaxCap = 220m },
                 Sensitivity = new ConfigurationSensitivity { ReferenceWeight = 100m, Tolerance = 0.0005m, WeightClass = "E2" }
             });
-            await _h.StartAsync();
-            var connector = _h.Core.Connectors.OfType<LanSicsConnector>().Single();
-            var lan = (LanSicsConfiguration)connector.Configuration;
-            lan.Host = _server.Host;
-            lan.Port = _server.Port;
-            await _h.Core.ConnectAsync(CancellationToken.None, connector);
-            await _h.WaitIdleAsync();
-        }
-
-        public async Task DisposeAsync()
-        {
-            await _h.Core.Shutdown();
-            _server.Dispose();
-            _h.Dispose();
-        }
-
-        private static async Task WaitForAsync(Func<bool> condition, string what, int seconds = 20)
-        {
-            var end = DateTime.UtcNow.AddSeconds(seconds);
-            while (!condition())
-            {
-                if (DateTime.UtcNow > end) throw new TimeoutException(what);
-                await Task.Delay(20);
-            }
         }
 
         /// <summary>The stable net reading of the load after zeroing the empty pan.</summary>
@@ -246,42 +216,16 @@ namespace PRIRONOR.Lars3.Tests.Balance
     /// <summary>
     /// The load cell data job (003 with the text commands of 018) on the simulated balance.
     /// </summary>
-    public class LoadCellDataTests : IAsyncLifetime
+    public class LoadCellDataTests : SicsBalanceTestBase
     {
-        private readonly ProgramHarness _h = new ProgramHarness();
-        private SimulatedBalance _balance;
-        private SicsBalanceServer _server;
-
-        public async Task InitializeAsync()
-        {
-            _balance = new SimulatedBalance();
-            _server = new SicsBalanceServer(_balance);
-            _server.Start();
-            _h.AddDevice(_balance.Settings.Model, _balance.Settings.SerialNumber, "Balance");
-            await _h.StartAsync();
-            var connector = _h.Core.Connectors.OfType<LanSicsConnector>().Single();
-            var lan = (LanSicsConfiguration)connector.Configuration;
-            lan.Host = _server.Host;
-            lan.Port = _server.Port;
-            await _h.Core.ConnectAsync(CancellationToken.None, connector);
-            await _h.WaitIdleAsync();
-        }
-
-        public async Task DisposeAsync()
-        {
-            await _h.Core.Shutdown();
-            _server.Dispose();
-            _h.Dispose();
-        }
+        public override Task InitializeAsync() => StartConnectedAsync();
 
         [Fact]
         public async Task LoadCellDataActivitySendsTheCommandsOfTheFileAndRestartsTheBalance()
         {
             var activity = (LoadCellDataActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.LoadData.LoadCellDataActivity");
             // The activation switches the balance on and reads the cell id after the executor is idle.
-            var end = DateTime.UtcNow.AddSeconds(15);
-            while (activity.State == LoadCellDataState.AwaitBalanceIsReady && DateTime.UtcNow < end)
-                await Task.Delay(20);
+            await WaitForAsync(() => activity.State != LoadCellDataState.AwaitBalanceIsReady);
             Assert.Equal(LoadCellDataState.AwaitingFileName, activity.State);
             var file = Path.GetTempFileName();
             var content = "<data><context>LoadCell</context><key>LC-778899</key><parameters>XP0361 \"LC-778899\"\nM01 2</parameters></data>";
@@ -293,9 +237,7 @@ namespace PRIRONOR.Lars3.Tests.Balance
             Assert.Equal(LoadCellDataState.AwaitingLoadFileConfirmation, activity.State);
             activity.Proceed();
             activity.Proceed();
-            end = DateTime.UtcNow.AddSeconds(15);
-            while (activity.State == LoadCellDataState.AwaitingFinishLoadFile && DateTime.UtcNow < end)
-                await Task.Delay(20);
+            await WaitForAsync(() => activity.State != LoadCellDataState.AwaitingFinishLoadFile);
 
             Assert.Equal(LoadCellDataState.FileLoadedToDevice, activity.State);
             Assert.Equal(ExecutorResult.Passed, activity.Result);
@@ -307,40 +249,14 @@ namespace PRIRONOR.Lars3.Tests.Balance
 
     /// <summary>
     /// The height stop adjustment of the DaVinci dosing head (IHeightStopAdjustment of part 006)
-    /// on a simulated balance, with the DaVinci device info listing the 003 activity.
+    /// on a simulated balance, through the DaVinci device info, which lists the 003 activity.
     /// </summary>
-    public class HeightStopAdjustmentTests : IAsyncLifetime
+    public class HeightStopAdjustmentTests : SicsBalanceTestBase
     {
         private const string Model = "DaVinci-Test";
-        private ProgramHarness _h;
-        private SimulatedBalance _balance;
-        private SicsBalanceServer _server;
 
-        public async Task InitializeAsync()
-        {
-            _balance = new SimulatedBalance(new SimulatedBalanceSettings { Model = Model, UpperHeightStop = 0.30m, LowerHeightStop = -0.15m });
-            _server = new SicsBalanceServer(_balance);
-            _server.Start();
-            var xml = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Extension", "Device", "DaVinci.xml"))
-                .Replace("<DeviceInfo Name=\"DaVinci\">", "<DeviceInfo Name=\"DaVinci\"><Model Name=\"" + Model + "\" />")
-                .Replace("<Group DisplayName=\"Balance:AdjustmentsMenuGroup\">", "<Group DisplayName=\"Balance:AdjustmentsMenuGroup\"><Item Class=\"Activity\" Type=\"PRIRONOR.Lars3.Balance.Adjustment.HeightStop.HeightStopAdjustmentActivity\" DisplayName=\"Balance:HeightStopAdjustmentTitle\" />");
-            _h = new ProgramHarness(null, xml);
-            _h.AddDevice(Model, _balance.Settings.SerialNumber, "Balance");
-            await _h.StartAsync();
-            var connector = _h.Core.Connectors.OfType<LanSicsConnector>().Single();
-            var lan = (LanSicsConfiguration)connector.Configuration;
-            lan.Host = _server.Host;
-            lan.Port = _server.Port;
-            await _h.Core.ConnectAsync(CancellationToken.None, connector);
-            await _h.WaitIdleAsync();
-        }
-
-        public async Task DisposeAsync()
-        {
-            await _h.Core.Shutdown();
-            _server.Dispose();
-            _h.Dispose();
-        }
+        public override Task InitializeAsync() =>
+            StartConnectedAsync(new SimulatedBalanceSettings { Model = Model, UpperHeightStop = 0.30m, LowerHeightStop = -0.15m }, null, DeviceInfo("DaVinci", Model));
 
         [Fact]
         public async Task HeightStopAdjustmentReadsBothStopsAndProposesTheCorrection()

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Threading;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Balance;
 using PRIRONOR.Lars3.Balance.Adjustment.Standard;
@@ -12,8 +11,6 @@ using PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.Internal;
 using PRIRONOR.Lars3.Balance.Home;
 using PRIRONOR.Lars3.Balance.Inspection;
 using PRIRONOR.Lars3.Balance.Weighing;
-using PRIRONOR.Lars3.DSM.Arm.V1;
-using PRIRONOR.Lars3.Sics;
 using PRIRONOR.Lars3.Tests.Harness;
 using SicsBalance;
 using Xunit;
@@ -24,43 +21,14 @@ namespace PRIRONOR.Lars3.Tests.Balance
     /// The balance jobs (parts 003 and 018) through the program: the core connects over the LAN SICS
     /// connector to a simulated XPR205 balance, then each activity runs through the executor.
     /// </summary>
-    public class BalanceTests : IAsyncLifetime
+    public class BalanceTests : SicsBalanceTestBase
     {
-        private readonly ProgramHarness _h = new ProgramHarness();
-        private SimulatedBalance _balance;
-        private SicsBalanceServer _server;
-
-        public async Task InitializeAsync()
+        public override async Task InitializeAsync()
         {
-            _balance = new SimulatedBalance(new SimulatedBalanceSettings { SensitivityErrorPpm = 25m });
-            _server = new SicsBalanceServer(_balance);
-            _server.Start();
-            var device = _h.AddDevice(_balance.Settings.Model, _balance.Settings.SerialNumber, "Balance");
-            device.WeighingData = new DeviceConfigurationWeighing { Capacity1 = 220m, D1 = 0.0001m, UnitOfMeasure = "g" };
-            _h.Dsm.AddModelWeighingConfiguration(device.ModelName, "", new ConfigurationWeighing
-            {
-                Eccentricity = new ConfigurationEccentricity { ReferenceWeight = 100m, Tolerance = 0.0003m },
-                Repeatability = new ConfigurationRepeatability { ReferenceWeight = 100m, Tolerance = 0.0002m, Points = 3 },
-                Sensitivity = new ConfigurationSensitivity { ReferenceWeight = 100m, Tolerance = 0.0005m, WeightClass = "E2" }
-            });
+            Serve(new SimulatedBalanceSettings { SensitivityErrorPpm = 25m });
+            _h = new ProgramHarness();
+            AddBalance(Specifications());
             await _h.StartAsync();
-        }
-
-        public async Task DisposeAsync()
-        {
-            await _h.Core.Shutdown();
-            _server.Dispose();
-            _h.Dispose();
-        }
-
-        private async Task ConnectAsync()
-        {
-            var connector = _h.Core.Connectors.OfType<LanSicsConnector>().Single();
-            var lan = (LanSicsConfiguration)connector.Configuration;
-            lan.Host = _server.Host;
-            lan.Port = _server.Port;
-            await _h.Core.ConnectAsync(CancellationToken.None, connector);
-            await _h.WaitIdleAsync();
         }
 
         [Fact]
@@ -96,16 +64,6 @@ namespace PRIRONOR.Lars3.Tests.Balance
             Assert.Equal(DateTime.Today, await maintenance.GetLastServiceDate(default));
             Assert.Equal(next, await maintenance.GetNextServiceDate(default));
             Assert.Contains(next.ToShortDateString(), _h.LastRecord);
-        }
-
-        private static async Task WaitForAsync(Func<bool> condition, string what, int seconds = 15)
-        {
-            var end = DateTime.UtcNow.AddSeconds(seconds);
-            while (!condition())
-            {
-                if (DateTime.UtcNow > end) throw new TimeoutException(what);
-                await Task.Delay(20);
-            }
         }
 
         [Fact]

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.IO.Ports;
 using System.Linq;
-using System.Threading;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Balance;
 using PRIRONOR.Lars3.Balance.FirmwareUpdate;
@@ -10,7 +9,6 @@ using PRIRONOR.Lars3.Balance.Home;
 using PRIRONOR.Lars3.Balance.Report.SettingsReport;
 using PRIRONOR.Lars3.DSM.Arm.V1;
 using PRIRONOR.Lars3.FirmwareUpdate;
-using PRIRONOR.Lars3.Sics;
 using PRIRONOR.Lars3.Style.Controls;
 using PRIRONOR.Lars3.Tests.Harness;
 using SicsBalance;
@@ -23,37 +21,15 @@ namespace PRIRONOR.Lars3.Tests.Balance
     /// settings report and the balance start screen's view model, against the simulated XPR205
     /// over LAN.
     /// </summary>
-    public class FirmwareAndReportTests : IAsyncLifetime
+    public class FirmwareAndReportTests : SicsBalanceTestBase
     {
         private static readonly string[] FirmwareLines = { "S00600004844521B", "S1130000285F245F2212226A000424290008237C2A", "S9030000FC" };
-        private readonly ProgramHarness _h = new ProgramHarness();
-        private SimulatedBalance _balance;
-        private SicsBalanceServer _server;
-
-        public async Task InitializeAsync()
+        public override async Task InitializeAsync()
         {
-            _balance = new SimulatedBalance(new SimulatedBalanceSettings());
-            _server = new SicsBalanceServer(_balance);
-            _server.Start();
-            _h.AddDevice(_balance.Settings.Model, _balance.Settings.SerialNumber, "Balance");
+            Serve();
+            _h = new ProgramHarness();
+            AddBalance();
             await _h.StartAsync();
-        }
-
-        public async Task DisposeAsync()
-        {
-            await _h.Core.Shutdown();
-            _server.Dispose();
-            _h.Dispose();
-        }
-
-        private async Task ConnectAsync()
-        {
-            var connector = _h.Core.Connectors.OfType<LanSicsConnector>().Single();
-            var lan = (LanSicsConfiguration)connector.Configuration;
-            lan.Host = _server.Host;
-            lan.Port = _server.Port;
-            await _h.Core.ConnectAsync(CancellationToken.None, connector);
-            await _h.WaitIdleAsync();
         }
 
         /// <summary>One firmware folder (version.xml and a .mot file) in the archive of the balances.</summary>
@@ -113,8 +89,7 @@ namespace PRIRONOR.Lars3.Tests.Balance
             var first = (WeighingSettingsReportActivity)await _h.RunActivityAsync(report);
             Assert.Equal(BalanceSettingsReportState.EditModeNew, first.State);
             first.SaveReport();
-            var end = DateTime.UtcNow.AddSeconds(15);
-            while (first.State != BalanceSettingsReportState.ReportSaved && DateTime.UtcNow < end) await Task.Delay(20);
+            await WaitForAsync(() => first.State == BalanceSettingsReportState.ReportSaved);
             Assert.Equal(ReportMode.SaveDone, first.Mode);
             first.Finish();
             await _h.WaitIdleAsync();
@@ -134,12 +109,21 @@ namespace PRIRONOR.Lars3.Tests.Balance
         }
 
         [Fact]
+        public async Task ParameterSettingsReportStopsWithoutTheTechniciansRight()
+        {
+            await ConnectAsync();
+            var activity = (WeighingSettingsReportActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.Report.SettingsReport.WeighingSettingsReportActivity");
+
+            Assert.Equal(BalanceSettingsReportState.UserHasNoRights, activity.State);
+            Assert.Null(activity.Report);
+        }
+
+        [Fact]
         public async Task HomeViewModelShowsTheBalanceStateWithItsStatus()
         {
             await ConnectAsync();
             var home = Assert.IsType<HomeActivity>(_h.Executor.CurrentActivity);
-            var end = DateTime.UtcNow.AddSeconds(15);
-            while (!home.IsUpdated && DateTime.UtcNow < end) await Task.Delay(20);
+            await WaitForAsync(() => home.IsUpdated);
 
             var viewModel = new HomeActivityViewModel(home, _h.Core);
 

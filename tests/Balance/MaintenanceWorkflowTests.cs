@@ -1,13 +1,10 @@
 using System.Linq;
-using System.Threading;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Activity.Checklist;
 using PRIRONOR.Lars3.Balance.BaseClasses.Workflow.Maintenance;
 using PRIRONOR.Lars3.Balance.Properties;
 using PRIRONOR.Lars3.Balance.Workflow.Maintenance;
-using PRIRONOR.Lars3.Sics;
 using PRIRONOR.Lars3.Tests.Harness;
-using SicsBalance;
 using Xunit;
 
 namespace PRIRONOR.Lars3.Tests.Balance
@@ -16,33 +13,9 @@ namespace PRIRONOR.Lars3.Tests.Balance
     /// The balance maintenance (part 003) through the program, on the simulated XPR205 balance
     /// connected over the LAN SICS connector.
     /// </summary>
-    public class MaintenanceWorkflowTests : IAsyncLifetime
+    public class MaintenanceWorkflowTests : SicsBalanceTestBase
     {
-        private readonly ProgramHarness _h = new ProgramHarness();
-        private SimulatedBalance _balance;
-        private SicsBalanceServer _server;
-
-        public async Task InitializeAsync()
-        {
-            _balance = new SimulatedBalance();
-            _server = new SicsBalanceServer(_balance);
-            _server.Start();
-            _h.AddDevice(_balance.Settings.Model, _balance.Settings.SerialNumber, "Balance");
-            await _h.StartAsync();
-            var connector = _h.Core.Connectors.OfType<LanSicsConnector>().Single();
-            var lan = (LanSicsConfiguration)connector.Configuration;
-            lan.Host = _server.Host;
-            lan.Port = _server.Port;
-            await _h.Core.ConnectAsync(CancellationToken.None, connector);
-            await _h.WaitIdleAsync();
-        }
-
-        public async Task DisposeAsync()
-        {
-            await _h.Core.Shutdown();
-            _server.Dispose();
-            _h.Dispose();
-        }
+        public override Task InitializeAsync() => StartConnectedAsync();
 
         /// <summary>
         /// The maintenance opens with cleaning and inspection; once both checklists passed, the
@@ -57,6 +30,8 @@ namespace PRIRONOR.Lars3.Tests.Balance
             Assert.Equal(Text.CleaningAndInspectionWorkflowTitle, Assert.Single(workflow.Chapters).Name);
             Assert.Equal(new[] { Text.AsFoundTestWorkflowTitle, Text.AsLeftTestWorkflowTitle, Text.ServiceDataWorkflowTitle, Text.FinalStepsTitle }, workflow.UpcomingChapters);
 
+            // The inspection follows the cleaning.
+            Assert.False(workflow.CanStartItem(workflow.Chapters[0].Items[1]));
             foreach (var item in workflow.Chapters[0].Items.ToList())
             {
                 Assert.True(item.IsNext);

@@ -5,6 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Adjustment;
 using PRIRONOR.Lars3.Balance.DaVinci;
+using PRIRONOR.Lars3.Balance.Report.SettingsReport;
 using PRIRONOR.Lars3.Balance.Diagnostics.Hoover;
 using PRIRONOR.Lars3.Balance.DaVinci.Adjustment.Sensitivity.InternalUserSensitivity;
 using PRIRONOR.Lars3.Balance.DaVinci.Quantos;
@@ -20,40 +21,16 @@ namespace PRIRONOR.Lars3.Tests.DaVinci
     /// The DaVinci jobs (part 006) through the program: the core loads the DaVinci device info and
     /// connects over the LAN SICS connector to a simulated balance with a Quantos dosing unit.
     /// </summary>
-    public class DaVinciTests : IAsyncLifetime
+    public class DaVinciTests : SicsBalanceTestBase
     {
         private const string Model = "DaVinci-Test";
-        private ProgramHarness _h;
-        private SimulatedBalance _balance;
-        private SicsBalanceServer _server;
-
-        public async Task InitializeAsync()
+        public override async Task InitializeAsync()
         {
             var settings = new SimulatedBalanceSettings { Model = Model };
             // XM1104: serial number per Quantos device id (6 = dosing unit).
             settings.FactoryTables.Add(new IndexedSetting("XM1104", 1, new[] { "6", "Q3-4711" }));
-            _balance = new SimulatedBalance(settings);
-            _server = new SicsBalanceServer(_balance);
-            _server.Start();
             // The shipped DaVinci device info names no model yet: the test gives it one.
-            var xml = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Extension", "Device", "DaVinci.xml"))
-                .Replace("<DeviceInfo Name=\"DaVinci\">", "<DeviceInfo Name=\"DaVinci\"><Model Name=\"" + Model + "\" />");
-            _h = new ProgramHarness(null, xml);
-            _h.AddDevice(Model, settings.SerialNumber, "Balance");
-            await _h.StartAsync();
-            var connector = _h.Core.Connectors.OfType<LanSicsConnector>().Single();
-            var lan = (LanSicsConfiguration)connector.Configuration;
-            lan.Host = _server.Host;
-            lan.Port = _server.Port;
-            await _h.Core.ConnectAsync(CancellationToken.None, connector);
-            await _h.WaitIdleAsync();
-        }
-
-        public async Task DisposeAsync()
-        {
-            await _h.Core.Shutdown();
-            _server.Dispose();
-            _h.Dispose();
+            await StartConnectedAsync(settings, null, DeviceInfo("DaVinci", Model));
         }
 
         [Fact]
@@ -83,9 +60,7 @@ namespace PRIRONOR.Lars3.Tests.DaVinci
             var activity = (InternalUserSensitivityAdjustmentActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.DaVinci.Adjustment.Sensitivity.InternalUserSensitivity.InternalUserSensitivityAdjustmentActivity");
             Assert.False(activity.IsApproved);
             var run = activity.StartAsync();
-            var end = DateTime.UtcNow.AddSeconds(15);
-            while (activity.State != SensitivityAdjustmentState.ReadyToFinish && DateTime.UtcNow < end)
-                await Task.Delay(20);
+            await WaitForAsync(() => activity.State == SensitivityAdjustmentState.ReadyToFinish);
 
             Assert.Equal(ExecutorResult.Passed, activity.Result);
             var commands = _balance.ReceivedCommands.ToList();
@@ -95,6 +70,9 @@ namespace PRIRONOR.Lars3.Tests.DaVinci
             // The balance may already be adjusting when the view would offer Start; the run that counts is the one seen above.
             await Task.WhenAny(run);
             await _h.WaitIdleAsync();
+            // The record is written after Finish released the run.
+            var records = (PRIRONOR.Lars3.Core.Record.RecordService)_h.Resolve<PRIRONOR.Lars3.Record.IRecordService>();
+            await WaitForAsync(() => records.LastRecordFile != null);
             Assert.Contains("PRIRONOR.Lars3.Balance.DaVinci.Adjustment.Sensitivity.InternalUserSensitivity.InternalUserSensitivityAdjustmentActivity", _h.LastRecord);
         }
 
@@ -123,6 +101,41 @@ namespace PRIRONOR.Lars3.Tests.DaVinci
             // The balance's own connection works again.
             Assert.Equal(_balance.Settings.SerialNumber, await new SingleStringReadCommand(new SicsClient(_h.Core), "I4").ExecuteAsync(CancellationToken.None));
             Directory.Delete(folder, true);
+        }
+
+        [Fact]
+        public async Task HooverRunWithoutConnectionFailsWithConnectionError()
+        {
+            await _h.Core.DisconnectAsync(CancellationToken.None);
+            var folder = Path.Combine(Path.GetTempPath(), "hoover-" + Guid.NewGuid().ToString("N"));
+            var hoover = new HooverCore(new HooverSicsManager(_h.Core));
+
+            await Assert.ThrowsAsync<InvalidOperationException>(() => hoover.ExecuteAsync(new HooverSettings { DataFolder = folder }, CancellationToken.None));
+
+            Assert.Equal(ExecutorResult.Failed, hoover.Result);
+            Assert.Equal(PRIRONOR.Lars3.Balance.EErrorType.ConnectionFailed, hoover.ErrorType());
+            Directory.Delete(folder, true);
+        }
+
+        [Fact]
+        public async Task SettingsReportReadsTheAsFoundValuesFromTheExportedFileOfThisBalance()
+        {
+            _h.User.Grant(DSM.Arm.V1.ServiceTools.DaVinci, "ApplicationSettings/Application/View1/ServiceDocument111");
+            var activity = (PRIRONOR.Lars3.Balance.DaVinci.Report.SettingsReport.WeighingSettingsReportActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.DaVinci.Report.SettingsReport.WeighingSettingsReportActivity");
+            Assert.Equal(BalanceSettingsReportState.Initializing, activity.State);
+
+            // The file the balance exported: its bridge serial number must be the balance's.
+            var header = new SettingsGroup { Key = "BalanceInfoHeader" };
+            header.Items.Add(new SettingsItem { Key = "BridgeSerialNumber", Value = _balance.Settings.SerialNumber });
+            header.Items.Add(new SettingsItem { Key = "BalanceSoftwareVersion", Value = "2.10" });
+            var file = Path.GetTempFileName();
+            using (var stream = File.Create(file))
+                new System.Xml.Serialization.XmlSerializer(typeof(SettingsReport)).Serialize(stream, new SettingsReport { Groups = { header } });
+            activity.AsFoundFileName = file;
+
+            Assert.Equal(BalanceSettingsReportState.AsFoundReportOk, activity.State);
+            Assert.Contains(activity.Report.Groups, g => g.Key == "BalanceInfoHeader");
+            File.Delete(file);
         }
     }
 }

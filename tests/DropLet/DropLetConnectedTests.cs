@@ -10,7 +10,6 @@ using PRIRONOR.Lars3.Balance.Workflow.Maintenance;
 using PRIRONOR.Lars3.Balance.DropLet.LoadCellData;
 using PRIRONOR.Lars3.DSM.Arm.V1;
 using PRIRONOR.Lars3.FirmwareUpdate;
-using PRIRONOR.Lars3.Sics;
 using PRIRONOR.Lars3.Tests.Harness;
 using SicsBalance;
 using Xunit;
@@ -21,44 +20,17 @@ namespace PRIRONOR.Lars3.Tests.DropLet
     /// The DropLet jobs that talk to the balance: the core connects over the LAN SICS connector
     /// to a simulated balance loaded from the DropLet device info.
     /// </summary>
-    public class DropLetConnectedTests : IAsyncLifetime
+    public class DropLetConnectedTests : SicsBalanceTestBase
     {
         private const string Model = "DropLet-Test";
-        private ProgramHarness _h;
-        private SimulatedBalance _balance;
-        private SicsBalanceServer _server;
-
-        public async Task InitializeAsync()
-        {
-            var settings = new SimulatedBalanceSettings { Model = Model };
-            _balance = new SimulatedBalance(settings);
-            _server = new SicsBalanceServer(_balance);
-            _server.Start();
-            var xml = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Extension", "Device", "DropLet.xml"))
-                .Replace("<DeviceInfo Name=\"DropLet\">", "<DeviceInfo Name=\"DropLet\"><Model Name=\"" + Model + "\" />");
-            _h = new ProgramHarness(null, xml);
-            _h.AddDevice(Model, settings.SerialNumber, "Balance");
-            await _h.StartAsync();
-            var connector = _h.Core.Connectors.OfType<LanSicsConnector>().Single();
-            var lan = (LanSicsConfiguration)connector.Configuration;
-            lan.Host = _server.Host;
-            lan.Port = _server.Port;
-            await _h.Core.ConnectAsync(CancellationToken.None, connector);
-            await _h.WaitIdleAsync();
-        }
-
-        public async Task DisposeAsync()
-        {
-            await _h.Core.Shutdown();
-            _server.Dispose();
-            _h.Dispose();
-        }
+        public override Task InitializeAsync() =>
+            StartConnectedAsync(new SimulatedBalanceSettings { Model = Model }, null, DeviceInfo("DropLet", Model));
 
         [Fact]
         public async Task LoadCellDataFileIsSentToTheBalanceAndRecorded()
         {
             var activity = (LoadCellDataActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.DropLet.LoadCellData.LoadCellDataActivity");
-            await WaitWhileAsync(() => activity.State == LoadCellDataState.Downloading);
+            await WaitForAsync(() => activity.State != LoadCellDataState.Downloading);
             Assert.Equal(LoadCellDataState.Ready, activity.State);
             Assert.Equal("LC-778899", activity.ActCellId);
 
@@ -69,7 +41,7 @@ namespace PRIRONOR.Lars3.Tests.DropLet
             activity.Proceed();
             Assert.Equal(LoadCellDataState.Loading, activity.State);
             activity.Proceed();
-            await WaitWhileAsync(() => activity.State == LoadCellDataState.Loading);
+            await WaitForAsync(() => activity.State != LoadCellDataState.Loading);
 
             Assert.Equal(LoadCellDataState.Success, activity.State);
             Assert.Equal(ExecutorResult.Passed, activity.Result);
@@ -90,13 +62,6 @@ namespace PRIRONOR.Lars3.Tests.DropLet
             var upcoming = workflow.UpcomingChapters.ToList();
             // The SmartCheck report is the create-record chapter, after the service data.
             Assert.Equal(upcoming.IndexOf(Text.ServiceDataWorkflowTitle) + 1, upcoming.IndexOf(_h.Resolve<IActivityFactory>().GetActivityDisplayName(typeof(PRIRONOR.Lars3.Balance.DropLet.CreateSmartCheckReport.CreateSmartCheckReportActivity))));
-        }
-
-        private static async Task WaitWhileAsync(Func<bool> condition)
-        {
-            var end = DateTime.UtcNow.AddSeconds(15);
-            while (condition() && DateTime.UtcNow < end)
-                await Task.Delay(20);
         }
 
         [Fact]

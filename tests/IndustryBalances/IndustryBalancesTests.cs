@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Balance;
@@ -20,35 +19,19 @@ namespace PRIRONOR.Lars3.Tests.IndustryBalances
     /// connector to a simulated IB30 balance, loads the IndustryBalances device info and runs its
     /// home activity through the executor.
     /// </summary>
-    public class IndustryBalancesTests : IAsyncLifetime
+    public class IndustryBalancesTests : SicsBalanceTestBase
     {
-        private readonly ProgramHarness _h = new ProgramHarness();
-        private SimulatedBalance _balance;
-        private SicsBalanceServer _server;
-
-        public async Task InitializeAsync()
+        public override async Task InitializeAsync()
         {
-            _balance = new SimulatedBalance(new SimulatedBalanceSettings { Model = "IB30", SerialNumber = "B0300016", Capacity = 30m, Decimals = 3 });
-            _server = new SicsBalanceServer(_balance);
-            _server.Start();
+            Serve(new SimulatedBalanceSettings { Model = "IB30", SerialNumber = "B0300016", Capacity = 30m, Decimals = 3 });
+            _h = new ProgramHarness();
             await _h.StartAsync();
-            var connector = _h.Core.Connectors.OfType<LanSicsConnector>().Single();
-            var lan = (LanSicsConfiguration)connector.Configuration;
-            lan.Host = _server.Host;
-            lan.Port = _server.Port;
             // A balance the DSM does not know yet: the user confirms its new record, then the
             // core is connected and starts the home activity (the default item).
-            await _h.Core.ConnectAsync(CancellationToken.None, connector);
+            await _h.Core.ConnectAsync(CancellationToken.None, LanConnector());
             Assert.Equal(CoreState.IdentifyingDevice, _h.Core.CoreState);
             await _h.Core.ConfirmDeviceIdentification(_h.AddDevice("IB30", "B0300016", "Balance"));
             await _h.WaitIdleAsync();
-        }
-
-        public async Task DisposeAsync()
-        {
-            await _h.Core.Shutdown();
-            _server.Dispose();
-            _h.Dispose();
         }
 
         [Fact]

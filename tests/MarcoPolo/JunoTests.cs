@@ -3,6 +3,8 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using PRIRONOR.Lars3.Balance.Adjustment.Standard;
+using PRIRONOR.Lars3.Balance.Adjustment.Standard.StandardAdjustment;
 using PRIRONOR.Lars3.Balance.Diagnostics.Hoover;
 using PRIRONOR.Lars3.Balance.MarcoPolo;
 using PRIRONOR.Lars3.Balance.MarcoPolo.Juno;
@@ -10,7 +12,8 @@ using PRIRONOR.Lars3.Balance.MarcoPolo.Juno.Diagnostics.Hoover;
 using PRIRONOR.Lars3.Balance.MarcoPolo.Juno.FirmwareUpdate;
 using PRIRONOR.Lars3.Balance.MarcoPolo.Juno.TerminalTest;
 using PRIRONOR.Lars3.Balance.MarcoPolo.LoadMinWeigh;
-using PRIRONOR.Lars3.Sics;
+using PRIRONOR.Lars3.Balance.Report.SettingsReport;
+using PRIRONOR.Lars3.DSM.Arm.V1;
 using PRIRONOR.Lars3.Style.Controls;
 using PRIRONOR.Lars3.Tests.Harness;
 using SicsBalance;
@@ -23,14 +26,10 @@ namespace PRIRONOR.Lars3.Tests.MarcoPolo
     /// The MarcoPolo Juno jobs (part 025) through the program: the core loads the Juno device info
     /// and connects over the LAN SICS connector to a simulated balance with a Juno terminal.
     /// </summary>
-    public class JunoTests : IAsyncLifetime
+    public class JunoTests : SicsBalanceTestBase
     {
         private const string Model = "Juno-Test";
-        private ProgramHarness _h;
-        private SimulatedBalance _balance;
-        private SicsBalanceServer _server;
-
-        public async Task InitializeAsync()
+        public override async Task InitializeAsync()
         {
             var settings = new SimulatedBalanceSettings { Model = Model };
             // XM0071 counters: kind, index, value (1 = load since the last service, 4 = active users).
@@ -39,30 +38,17 @@ namespace PRIRONOR.Lars3.Tests.MarcoPolo
             settings.FactorySettings.Add("XU0016", new string[0]);
             // I26: the operating mode of a MarcoPolo balance (0 = weighing).
             settings.FactorySettings.Add("I26", new[] { "0" });
-            _balance = new SimulatedBalance(settings);
+            Serve(settings);
             _balance.Handle("XM0021 0 \"MT_Classic_Touch\" \"3.30\"");
             _balance.Handle("XM1004 1 \"Method A\" \"1s, 0.5%\"");
-            _server = new SicsBalanceServer(_balance);
-            _server.Start();
             // The shipped Juno device info names no model yet: the test gives it one.
-            var xml = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Extension", "Device", "Juno.xml"))
-                .Replace("<DeviceInfo Name=\"Juno\">", "<DeviceInfo Name=\"Juno\"><Model Name=\"" + Model + "\" />");
-            _h = new ProgramHarness(null, xml);
-            _h.AddDevice(Model, settings.SerialNumber, "Balance");
+            _h = new ProgramHarness(null, DeviceInfo("Juno", Model));
+            AddBalance(new ConfigurationWeighing
+            {
+                Sensitivity = new ConfigurationSensitivity { ReferenceWeight = 100m, Tolerance = 0.0005m, WeightClass = "E2" }
+            });
             await _h.StartAsync();
-            var connector = _h.Core.Connectors.OfType<LanSicsConnector>().Single();
-            var lan = (LanSicsConfiguration)connector.Configuration;
-            lan.Host = _server.Host;
-            lan.Port = _server.Port;
-            await _h.Core.ConnectAsync(CancellationToken.None, connector);
-            await _h.WaitIdleAsync();
-        }
-
-        public async Task DisposeAsync()
-        {
-            await _h.Core.Shutdown();
-            _server.Dispose();
-            _h.Dispose();
+            await ConnectAsync();
         }
 
         [Fact]
@@ -87,6 +73,10 @@ namespace PRIRONOR.Lars3.Tests.MarcoPolo
             await activity.RunTest(activity.Items[1]);
             Assert.Equal(ActivityState.TestNotSupported, activity.State);
             Assert.Equal(ItemStatus.NotStarted, activity.Items[1].Status);
+            // Repeat records the statuses so far, then the tests can run again.
+            activity.Repeat();
+            await _h.WaitIdleAsync();
+            Assert.Contains("PRIRONOR.Lars3.Balance.MarcoPolo.Juno.TerminalTest.TerminalTestActivity", _h.LastRecord);
 
             await activity.RunTest(activity.Items[0]);
             Assert.Equal(ItemStatus.Passed, activity.Items[0].Status);
@@ -109,11 +99,23 @@ namespace PRIRONOR.Lars3.Tests.MarcoPolo
             await activity.Proceed();
             Assert.Equal(LoadMinWeighState.ReadyToFinish, activity.State);
             Assert.Equal(new[] { "1", "1", "0", "0.05" }, _balance.GetTable("XM1005").Single());
-            Assert.Equal("Method A", _balance.GetTable("XM1004").Single()[1]);
+            Assert.Equal(new[] { "1", "Method A", "1sd, 0.5%" }, _balance.GetTable("XM1004").Single());
             await activity.Proceed();
             await _h.WaitIdleAsync();
             Assert.Equal(ExecutorResult.Passed, activity.Result);
             Assert.Contains("Balance:LoadMinWeighData", _h.LastRecord);
+        }
+
+        [Fact]
+        public async Task LoadMinWeighRefusesASoftwareBefore320()
+        {
+            _balance.Handle("XM0021 0 \"MT_Classic_Touch\" \"3.10\"");
+            var activity = (LoadMinWeighActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.MarcoPolo.LoadMinWeigh.LoadMinWeighActivity");
+            Assert.Equal(LoadMinWeighState.HandleWrongSoftwareVersion, activity.State);
+            Assert.DoesNotContain("XM1004", _balance.ReceivedCommands);
+            await activity.Proceed();
+            await _h.WaitIdleAsync();
+            Assert.Equal(LoadMinWeighState.Finished, activity.State);
         }
 
         [Fact]
@@ -168,6 +170,36 @@ namespace PRIRONOR.Lars3.Tests.MarcoPolo
             Assert.Equal(Model, activity.Settings.BalanceName);
             Assert.DoesNotContain(HooverMode.Standard, activity.Settings.HooverModeList);
             Assert.True(_h.Resolve<IHooverCore>().RAndDHooverMode);
+        }
+        [Fact]
+        public async Task StandardAdjustmentRunsTheMarcoPoloAdjustmentInServiceMode()
+        {
+            var adjustment = (StandardAdjustmentActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.Adjustment.Standard.StandardAdjustment.StandardAdjustmentActivity");
+            var run = adjustment.StartAsync();
+            await WaitForAsync(() => adjustment.State == StandardAdjustmentState.ReadyToFinish, null, 30);
+
+            Assert.Equal(ExecutorResult.Passed, adjustment.Result);
+            // A MarcoPolo balance is switched with XP0600 (0 for every mode but calibration).
+            Assert.Contains("XP0600 0", _balance.ReceivedCommands);
+            Assert.Contains("XP0603 100", _balance.ReceivedCommands);
+            adjustment.Finish();
+            await run;
+            Assert.Contains("StandardAdjustmentActivity", _h.LastRecord);
+        }
+        [Fact]
+        public async Task SettingsReportListsTheJunoWeighingProfiles()
+        {
+            _h.User.Grant(ServiceTools.ParameterSettingsReport, "ApplicationSettings/Application/View1/ServiceDocument111");
+            // A Juno balance holds three weighing profiles (XM1110) with their calibration data (XM1111).
+            for (var i = 2; i <= 3; i++)
+            {
+                _balance.Handle("XM1110 " + i + " \"Profile " + i + "\" 0 0 0 2 1 0");
+                _balance.Handle("XM1111 " + i + " \"\" 01.01.2000 01.01.2000 0 0");
+            }
+            var activity = (WeighingSettingsReportActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.Report.SettingsReport.WeighingSettingsReportActivity");
+            Assert.Equal(BalanceSettingsReportState.EditModeNew, activity.State);
+            var profile = activity.Report.Groups.Single(g => g.Key == "WeighingProfile1");
+            Assert.Contains(profile.Items, i => i.Key == "Profiletype");
         }
     }
 }

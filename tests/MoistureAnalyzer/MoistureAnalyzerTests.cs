@@ -5,6 +5,11 @@ using System.Threading;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Activity.Checklist;
 using PRIRONOR.Lars3.Balance;
+using PRIRONOR.Lars3.Balance.Adjustment.Standard;
+using PRIRONOR.Lars3.Balance.Adjustment.Standard.StandardAdjustment;
+using PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Adjustment;
+using ClearCounterState = PRIRONOR.Lars3.Balance.Inspection.ClearCounterState;
+using PRIRONOR.Lars3.DSM.Arm.V1;
 using PRIRONOR.Lars3.Balance.MoistureAnalyzer;
 using PRIRONOR.Lars3.Balance.MoistureAnalyzer.DryerUnit.FanTest;
 using PRIRONOR.Lars3.Balance.MoistureAnalyzer.DryerUnit.HeaterDiagnose;
@@ -51,7 +56,14 @@ namespace PRIRONOR.Lars3.Tests.MoistureAnalyzer
             var xml = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Extension", "Device", "MoistureAnalyzer.xml"))
                 .Replace("<DeviceInfo Name=\"" + _line + "\">", "<DeviceInfo Name=\"" + _line + "\"><Model Name=\"" + settings.Model + "\" />");
             H = new ProgramHarness(null, xml);
-            H.AddDevice(settings.Model, settings.SerialNumber, "Balance");
+            var device = H.AddDevice(settings.Model, settings.SerialNumber, "Balance");
+            device.WeighingData = new DeviceConfigurationWeighing { Capacity1 = 220m, D1 = 0.0001m, UnitOfMeasure = "g" };
+            H.Dsm.AddModelWeighingConfiguration(settings.Model, "", new ConfigurationWeighing
+            {
+                Eccentricity = new ConfigurationEccentricity { ReferenceWeight = 100m, Tolerance = 0.0003m },
+                Sensitivity = new ConfigurationSensitivity { ReferenceWeight = 100m, Tolerance = 0.0005m, WeightClass = "E2" },
+                Linearity = new ConfigurationLinearity { ReferenceWeight = 100m, Tolerance = 0.0005m, MaxCap = 200m }
+            });
             await H.StartAsync();
             var connector = H.Core.Connectors.OfType<LanSicsConnector>().Single();
             var lan = (LanSicsConfiguration)connector.Configuration;
@@ -59,6 +71,9 @@ namespace PRIRONOR.Lars3.Tests.MoistureAnalyzer
             lan.Port = _server.Port;
             await H.Core.ConnectAsync(CancellationToken.None, connector);
             await H.WaitIdleAsync();
+            // The home reads the analyzer state first; the jobs start once it is quiet.
+            var home = (HomeActivity)H.Executor.CurrentActivity;
+            await WaitForAsync(() => home.IsUpdated, "state read");
         }
 
         public async Task DisposeAsync()
@@ -98,9 +113,7 @@ namespace PRIRONOR.Lars3.Tests.MoistureAnalyzer
         public async Task HomeReadsTheAnalyzerStateWithHeaterHoursAndDoorCycles()
         {
             Assert.Equal(CoreState.Connected, H.Core.CoreState);
-            var home = (HomeActivity)H.Executor.CurrentActivity;
-            await WaitForAsync(() => home.IsUpdated, "state read");
-            var state = home.MoistureAnalyzerBalanceState;
+            var state = ((HomeActivity)H.Executor.CurrentActivity).MoistureAnalyzerBalanceState;
             Assert.Equal("HX-Test", state.ModelDesignation);
             Assert.True(state.HasAutomatedDoor);
             Assert.Equal(12, state.HeaterOperatingInfo.OperatingTime.Hours);
@@ -218,6 +231,142 @@ namespace PRIRONOR.Lars3.Tests.MoistureAnalyzer
             await H.WaitIdleAsync();
             Assert.Contains("XM1061 0", Analyzer.ReceivedCommands);
             Assert.Contains("XM1042 0", Analyzer.ReceivedCommands);
+        }
+
+        [Fact]
+        public async Task StandardAdjustmentRunsTheAnalyzerAdjustmentWithTheReferenceWeight()
+        {
+            Analyzer.Handle("XP0600 1");
+            var adjustment = (StandardAdjustmentActivity)await H.RunActivityAsync("PRIRONOR.Lars3.Balance.Adjustment.Standard.StandardAdjustment.StandardAdjustmentActivity");
+            var run = adjustment.StartAsync();
+            await WaitForAsync(() => adjustment.State == StandardAdjustmentState.ReadyToFinish, "adjusted", 30);
+            Assert.Equal(ExecutorResult.Passed, adjustment.Result);
+            Assert.Contains("XP0603 100", Analyzer.ReceivedCommands);
+        }
+
+        [Fact]
+        public async Task InternalUserSensitivityAdjustmentAdjustsWithC3()
+        {
+            var adjustment = (SensitivityAdjustmentActivityBase)await H.RunActivityAsync("PRIRONOR.Lars3.Balance.Adjustment.Sensitivity.InternalUserSensitivity.InternalUserSensitivityAdjustmentActivity");
+            var run = adjustment.StartAsync();
+            await WaitForAsync(() => adjustment.State == SensitivityAdjustmentState.ReadyToFinish, "adjusted");
+            Assert.Equal(ExecutorResult.Passed, adjustment.Result);
+            Assert.Contains(Analyzer.ReceivedCommands, c => c.StartsWith("C3"));
+        }
+
+        [Fact]
+        public async Task ExternalUserSensitivityAdjustmentTakesTheAnalyzerAdjustmentWeight()
+        {
+            await H.RunActivityAsync(Ns + "Adjustment.Sensitivity.ExternalUser.ExternalUserSensitivityAdjustmentActivity");
+            Assert.Contains("M19", Analyzer.ReceivedCommands);
+            Assert.Empty(H.Errors);
+        }
+
+        [Fact]
+        public async Task LinearityDifferentialTestKnowsTheAnalyzerIsNoHe()
+        {
+            var test = (PRIRONOR.Lars3.Balance.MoistureAnalyzer.Test.Linearity.Differential.LinearityDifferentialTestActivity)
+                await H.RunActivityAsync(Ns + "Test.Linearity.Differential.LinearityDifferentialTestActivity");
+            Assert.False(test.isHEDevice());
+            Assert.Empty(H.Errors);
+        }
+    }
+
+    /// <summary>
+    /// The HC line (no terminal, here without an automated door).
+    /// </summary>
+    public class MoistureAnalyzerHcTests : MoistureAnalyzerFixture
+    {
+        public MoistureAnalyzerHcTests() : base("HC")
+        {
+        }
+
+        protected override void Configure(SimulatedBalanceSettings settings)
+        {
+            settings.FactorySettings.Remove("WS");
+        }
+
+        [Fact]
+        public async Task HeaterDiagnoseAsksToCloseTheCoverThenHeatsTenDegreesAboveTheMinimum()
+        {
+            var heater = (HeaterDiagnoseActivity)await H.RunActivityAsync(Ns + "DryerUnit.HeaterDiagnose.HeaterDiagnoseActivity");
+            Assert.Equal(ErrorState.NoErrorWithInstruction, heater.ErrorState);
+            heater.Proceed();
+            await WaitForAsync(() => Analyzer.HeaterTarget == 45m, "heating");
+            // The SICS line runs one command at a time: once this answers, Proceed has its reply too.
+            await H.Resolve<PRIRONOR.Lars3.Balance.IBalance>().GetSerialNumberAsync(CancellationToken.None);
+            Assert.Equal(ClosedManualDoorDetection.Started, heater.ManualDoorMonitoring);
+        }
+
+        [Fact]
+        public async Task TemperatureTestShowsTheStepsWithoutTerminal()
+        {
+            var test = (PRIRONOR.Lars3.Balance.MoistureAnalyzer.DryerUnit.TemperatureTest.TemperatureTestActivity)
+                await H.RunActivityAsync(Ns + "DryerUnit.TemperatureTest.TemperatureTestActivity");
+            Assert.True(test.IsHcOrHeModel);
+        }
+    }
+
+    /// <summary>
+    /// The HE line: its own home, temperature, serial number, clear-counter and weighing tests.
+    /// </summary>
+    public class MoistureAnalyzerHeTests : MoistureAnalyzerFixture
+    {
+        private const string He = Ns + "HE.";
+
+        public MoistureAnalyzerHeTests() : base("HE")
+        {
+        }
+
+        [Fact]
+        public async Task HomeIsTheHeHome()
+        {
+            var home = (PRIRONOR.Lars3.Balance.MoistureAnalyzer.HE.HomeActivity.HomeActivity)H.Executor.CurrentActivity;
+            Assert.IsType<PRIRONOR.Lars3.Balance.MoistureAnalyzer.HE.HEBalanceState>(home.MoistureAnalyzerBalanceState);
+        }
+
+        [Theory]
+        [InlineData("DryerUnit.TemperatureTest.TemperatureTestActivity")]
+        [InlineData("DryerUnit.TemperatureAdjustment.TemperatureAdjustmentActivity")]
+        public async Task TemperatureStepsAreTheInstrumentSteps(string activity)
+        {
+            var checklist = (ChecklistActivity)await H.RunActivityAsync(He + activity);
+            var steps = (System.Collections.Generic.IEnumerable<IChecklistItem>)checklist.GetType().GetProperty("ChecklistAux").GetValue(checklist);
+            Assert.Equal(5, steps.Count());
+            Assert.Contains(steps, i => i.TextKey == "MoistureAnalyzer:FollowInstructionOnInstrument");
+            Answer(checklist, ExecutorResult.Passed);
+            await checklist.Finish();
+            Assert.Equal(ExecutorResult.Passed, checklist.Result);
+        }
+
+        [Fact]
+        public async Task ClearCounterResetsTheTemperatureCalibration()
+        {
+            var clear = (PRIRONOR.Lars3.Balance.MoistureAnalyzer.HE.Inspections.ClearCounter.ClearCounterActivity)
+                await H.RunActivityAsync(He + "Inspections.ClearCounter.ClearCounterActivity");
+            foreach (var counter in clear.Counters)
+                counter.Clear = true;
+            await clear.Download();
+            Assert.Equal(new[] { 0, 1, 2 }, Analyzer.ResetTemperatureCalibrationPoints);
+            Assert.Contains("XA0002", Analyzer.ReceivedCommands);
+            Assert.Equal(ClearCounterState.ReadyToFinish, clear.State);
+        }
+
+        [Fact]
+        public async Task SerialNumberReadsTheAnalyzerSerialNumber()
+        {
+            var serial = (PRIRONOR.Lars3.Balance.MoistureAnalyzer.HE.Inspections.SerialNumber.SerialNumberActivity)
+                await H.RunActivityAsync(He + "Inspections.SerialNumber.SerialNumberActivity");
+            Assert.Equal(Analyzer.Settings.SerialNumber, serial.CurrentMainSerialNumber);
+        }
+
+        [Theory]
+        [InlineData("Test.Eccentricity.ExternalEccentricityTestActivity")]
+        [InlineData("Test.Linearity.Absolute.LinearityAbsoluteTestActivity")]
+        public async Task WeighingTestsOpen(string activity)
+        {
+            Assert.NotNull(await H.RunActivityAsync(He + activity));
+            Assert.Empty(H.Errors);
         }
     }
 }

@@ -1,15 +1,15 @@
 using System;
 using System.Linq;
-using System.Threading;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Balance;
 using PRIRONOR.Lars3.Balance.Adjustment.Standard;
+using PRIRONOR.Lars3.Balance.BaseClasses;
 using PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity;
 using PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity.Test;
 using PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Adjustment;
 using PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Adjustment;
+using PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Test;
 using PRIRONOR.Lars3.DSM.Arm.V1;
-using PRIRONOR.Lars3.Sics;
 using PRIRONOR.Lars3.Tests.Harness;
 using SicsBalance;
 using Xunit;
@@ -23,53 +23,21 @@ namespace PRIRONOR.Lars3.Tests.OemBalances
     /// connector to a simulated balance of the family's model, loads the family's device info and
     /// runs its jobs through the executor.
     /// </summary>
-    public class OemBalancesTests : IAsyncLifetime
+    public class OemBalancesTests : SicsBalanceTestBase
     {
-        private readonly ProgramHarness _h = new ProgramHarness();
-        private SimulatedBalance _balance;
-        private SicsBalanceServer _server;
-
-        public Task InitializeAsync() => _h.StartAsync();
-
-        public async Task DisposeAsync()
-        {
-            await _h.Core.Shutdown();
-            _server?.Dispose();
-            _h.Dispose();
-        }
+        public override Task InitializeAsync() => (_h = new ProgramHarness()).StartAsync();
 
         /// <summary>A balance of the model known to the DSM with its test specifications.</summary>
-        private async Task ConnectAsync(string model)
+        private async Task ConnectAsync(string model, Action<SimulatedBalanceSettings> setUp = null)
         {
-            _balance = new SimulatedBalance(new SimulatedBalanceSettings { Model = model, SerialNumber = "B0200" + model, SensitivityErrorPpm = 25m });
-            _server = new SicsBalanceServer(_balance);
-            _server.Start();
-            var device = _h.AddDevice(model, _balance.Settings.SerialNumber, "Balance");
-            device.WeighingData = new DeviceConfigurationWeighing { Capacity1 = 220m, D1 = 0.0001m, UnitOfMeasure = "g" };
-            _h.Dsm.AddModelWeighingConfiguration(model, "", new ConfigurationWeighing
-            {
-                Eccentricity = new ConfigurationEccentricity { ReferenceWeight = 100m, Tolerance = 0.0003m },
-                Repeatability = new ConfigurationRepeatability { ReferenceWeight = 100m, Tolerance = 0.0002m, Points = 3 },
-                Sensitivity = new ConfigurationSensitivity { ReferenceWeight = 100m, Tolerance = 0.0005m, WeightClass = "E2" },
-                Linearity = new ConfigurationLinearity { ReferenceWeight = 100m, Tolerance = 0.0005m, MaxCap = 200m }
-            });
-            var connector = _h.Core.Connectors.OfType<LanSicsConnector>().Single();
-            var lan = (LanSicsConfiguration)connector.Configuration;
-            lan.Host = _server.Host;
-            lan.Port = _server.Port;
-            await _h.Core.ConnectAsync(CancellationToken.None, connector);
-            await _h.WaitIdleAsync();
+            var settings = new SimulatedBalanceSettings { Model = model, SerialNumber = "B0200" + model, SensitivityErrorPpm = 25m };
+            setUp?.Invoke(settings);
+            Serve(settings);
+            var specifications = Specifications();
+            specifications.Linearity = new ConfigurationLinearity { ReferenceWeight = 100m, Tolerance = 0.0005m, MaxCap = 200m };
+            AddBalance(specifications);
+            await ConnectAsync();
             Assert.True(_h.Core.CoreState == CoreState.Connected, _h.Core.CoreState + " " + string.Join(" | ", _h.Errors.Select(e => e.ToString())));
-        }
-
-        private static async Task WaitForAsync(Func<bool> condition, string what, int seconds = 15)
-        {
-            var end = DateTime.UtcNow.AddSeconds(seconds);
-            while (!condition())
-            {
-                if (DateTime.UtcNow > end) throw new TimeoutException(what);
-                await Task.Delay(20);
-            }
         }
 
         [Fact]
@@ -77,20 +45,28 @@ namespace PRIRONOR.Lars3.Tests.OemBalances
         {
             await ConnectAsync("PFK");
             var adjustment = (Pfk.Standard.StandardAdjustmentActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.OemBalances.PFK.Adjustment.Standard.StandardAdjustmentActivity");
-            var run = adjustment.StartAsync();
-            await WaitForAsync(() => adjustment.IsWaitingToContinue, "step");
-            Assert.Equal(StandardAdjustmentState.WaitingForStandardWeight, adjustment.State);
+            // Proceed as the view offers it: start, continue the waiting step, finish.
+            var viewModel = new Pfk.Standard.StandardAdjustmentActivityViewModel(adjustment, _h.Program.EventNotifier);
+            viewModel.ProceedCommand.Execute();
+            // The balance waits at the step that asks for the weight.
+            await WaitForAsync(() => adjustment.IsWaitingToContinue && adjustment.State == StandardAdjustmentState.WaitingForStandardWeight, "step");
+            Assert.True(viewModel.CanProceed());
 
-            adjustment.Continue();
+            viewModel.ProceedCommand.Execute();
             await WaitForAsync(() => adjustment.State == StandardAdjustmentState.ReadyToFinish, "adjusted");
 
             Assert.Equal(ExecutorResult.Passed, adjustment.Result);
             Assert.Contains("XP0620 1", _balance.ReceivedCommands);
             Assert.Contains("XP0623 2 100", _balance.ReceivedCommands);
             Assert.Contains("XP0623 C", _balance.ReceivedCommands);
-            adjustment.Finish();
-            await run;
-            Assert.Contains("StandardAdjustmentActivity", _h.LastRecord);
+            viewModel.ProceedCommand.Execute();
+            Assert.Equal(StandardAdjustmentState.Finished, adjustment.State);
+            // The run writes the record after the finish.
+            await WaitForAsync(() =>
+            {
+                try { return _h.LastRecord.Contains("StandardAdjustmentActivity"); }
+                catch (Exception) { return false; }
+            }, "record");
         }
 
         [Fact]
@@ -145,8 +121,7 @@ namespace PRIRONOR.Lars3.Tests.OemBalances
             await ConnectAsync("PFK");
             var adjustment = (Pfk.Sensitivity.ExternalUser.ExternalUserSensitivityAdjustmentActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.OemBalances.PFK.Adjustment.Sensitivity.ExternalUser.ExternalUserSensitivityAdjustmentActivity");
             var run = adjustment.StartAsync();
-            await WaitForAsync(() => adjustment.IsWaitingToContinue, "weight step");
-            Assert.Equal(SensitivityAdjustmentState.WaitingForStandardWeight, adjustment.State);
+            await WaitForAsync(() => adjustment.IsWaitingToContinue && adjustment.State == SensitivityAdjustmentState.WaitingForStandardWeight, "weight step");
             await WaitForAsync(() =>
             {
                 if (adjustment.IsWaitingToContinue) adjustment.Continue();
@@ -221,6 +196,101 @@ namespace PRIRONOR.Lars3.Tests.OemBalances
 
             Assert.Equal(0.0004m, test.EccentricityTestResult.EccentricityDeviation.Gram);
             Assert.Equal(ExecutorResult.Failed, test.Result);
+        }
+
+        [Fact]
+        public async Task DravoliaHomeActivityHidesTheFirmwareUpdateForItsLoadCells()
+        {
+            // XP0393: the material number of the load cell.
+            await ConnectAsync("DRAVOLIA", settings => settings.FactorySettings["XP0393"] = new[] { "30301234" });
+            var home = Assert.IsType<PRIRONOR.Lars3.Balance.OemBalances.DRAVOLIA.HomeActivity>(_h.Executor.CurrentActivity);
+            await WaitForAsync(() => home.IsUpdated, "updated");
+
+            Assert.Equal("B0200DRAVOLIA", home.BalanceState.SerialNumber);
+            Assert.True(home.BalanceState.SerialNumberIsOk);
+            Assert.Equal(new[] { PRIRONOR.Lars3.Properties.Text.FirmwareUpdateTitle }, _h.Core.Context.DeviceInfoExclusionList.GetDeviceInfoExclusionList());
+            Assert.IsType<PRIRONOR.Lars3.Balance.OemBalances.DRAVOLIA.SerialComBalance>(_h.Resolve<IBalance>());
+        }
+
+        [Fact]
+        public async Task DravoliaExternalSensitivityTestWeighsTheTestWeight()
+        {
+            await ConnectAsync("DRAVOLIA");
+            var test = (PRIRONOR.Lars3.Balance.OemBalances.DRAVOLIA.Test.Sensitivity.External.ExternalSensitivityTestActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.OemBalances.DRAVOLIA.Test.Sensitivity.External.ExternalSensitivityTestActivity");
+            var run = test.StartAsync();
+            test.ConfirmSettings(true);
+            await WaitForAsync(() =>
+            {
+                if (test.State == SensitivityState.AwaitingLoad) _balance.Load = 100m;
+                if (test.State == SensitivityState.AwaitingEmptyTakeoverRequest || test.State == SensitivityState.AwaitingWeightTakeoverRequest)
+                {
+                    try { test.TakeWeight(); } catch (InvalidOperationException) { }
+                }
+                return test.State == SensitivityState.ReadyToFinish;
+            }, "tested", 30);
+
+            // 100 g is read with the sensitivity error of +25 ppm: 0.0025 g off, over the tolerance.
+            Assert.Equal(0.0025m, test.SensitivityTestResult.Deviation.Gram);
+            Assert.Equal(TestResult.Failed, test.TestResult);
+            test.Finish();
+            await run;
+            Assert.Equal(ExecutorResult.Failed, test.Result);
+            Assert.Contains("ExternalSensitivityTestActivity", _h.LastRecord);
+        }
+
+        [Fact]
+        public async Task TypeDataActivityReadsTheTdnrOfTheBalance()
+        {
+            await ConnectAsync("WKC");
+            var activity = (PRIRONOR.Lars3.Balance.OemBalances.TypeData.TypeDataActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.OemBalances.TypeData.TypeDataActivity");
+            await WaitForAsync(() => activity.MainTdnr != null, "tdnr");
+
+            Assert.Equal("1.2.3.4.5", activity.MainTdnr.ToString());
+        }
+
+        [Fact]
+        public async Task BalanceDisplayShowsTheWeightOfTheBalance()
+        {
+            await ConnectAsync("SPC");
+            _balance.Load = 12.5m;
+            await _h.Core.StartToolAsync("PRIRONOR.Lars3.Balance.OemBalances.BalanceDisplay.BalanceDisplay");
+            var display = _h.Core.RunningTools.OfType<PRIRONOR.Lars3.Balance.OemBalances.BalanceDisplay.BalanceDisplay>().Single();
+            await WaitForAsync(() => display.State == PRIRONOR.Lars3.Balance.OemBalances.BalanceDisplay.BalanceDisplayState.DisplayingWeight, "weight");
+
+            Assert.Equal(ToolState.Started, display.ToolState);
+            Assert.Contains("SI", _balance.ReceivedCommands);
+            _h.Core.StopTool("PRIRONOR.Lars3.Balance.OemBalances.BalanceDisplay.BalanceDisplay");
+            Assert.Equal(ToolState.Stopped, display.ToolState);
+        }
+
+        [Fact]
+        public async Task SpcLoadDataWorkflowShowsItsDashboardAndLoadsTheTypeDataOnly()
+        {
+            await ConnectAsync("SPC");
+            var workflow = (PRIRONOR.Lars3.Balance.OemBalances.SPC.Configuration.LoadDataExecutable)await _h.RunExecutableAsync("PRIRONOR.Lars3.Balance.OemBalances.SPC.Configuration.LoadDataExecutable");
+
+            var dashboard = Assert.IsType<PRIRONOR.Lars3.Balance.OemBalances.SPC.Configuration.LoadDataActivity>(workflow.DashBoard);
+            Assert.True(dashboard.SkipLoadCellData);
+            Assert.Equal(PRIRONOR.Lars3.Balance.Workflow.Configuration.LoadDataState.LoadTypeData, dashboard.State);
+            Assert.Null(workflow.LoadCellDataItem);
+            Assert.True(workflow.CanStartItem(workflow.LoadTypeDataItem));
+            Assert.False(workflow.CanFinish);
+        }
+
+        [Fact]
+        public async Task PfkStandardAdjustmentFailsWhenTheBalanceRejectsTheWeight()
+        {
+            // A balance of 50 g capacity rejects the reference weight of 100 g ("XP0623 L").
+            await ConnectAsync("PFK", settings => settings.Capacity = 50m);
+            var adjustment = (Pfk.Standard.StandardAdjustmentActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.OemBalances.PFK.Adjustment.Standard.StandardAdjustmentActivity");
+            var run = adjustment.StartAsync();
+            await WaitForAsync(() => adjustment.State == StandardAdjustmentState.ReadyToFinish, "ended");
+
+            Assert.Equal(ExecutorResult.Failed, adjustment.Result);
+            Assert.False(adjustment.IsWaitingToContinue);
+            Assert.DoesNotContain("XP0623 C", _balance.ReceivedCommands);
+            adjustment.Finish();
+            await run;
         }
     }
 }

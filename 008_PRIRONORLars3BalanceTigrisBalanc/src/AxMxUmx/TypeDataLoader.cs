@@ -11,7 +11,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx
   /// <summary>
   /// This TypeData loader loads the data for AX, MX and UMX balances.
   /// </summary>
-  public class TypeDataLoader : PRIRONOR.Lars3.Balance.BaseClasses.TypeData.TypeDataBaseLoader, PRIRONOR.Lars3.Balance.TypeData.ITypeDataLoader
+  public class TypeDataLoader : PRIRONOR.Lars3.Balance.BaseClasses.TypeData.TypeDataBaseLoader, PRIRONOR.Lars3.Balance.TypeData.ITypeDataLoader, ISharedExtension
   {
     public TypeDataLoader(ISicsClient sicsClient, ITypeDataStore typeDataStore) : base (sicsClient, typeDataStore)
     {

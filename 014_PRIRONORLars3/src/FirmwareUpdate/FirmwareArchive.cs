@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Xml;
 
 namespace PRIRONOR.Lars3.FirmwareUpdate
 {
@@ -44,6 +45,28 @@ namespace PRIRONOR.Lars3.FirmwareUpdate
             Directory.CreateDirectory(ArchiveDirectory);
 
             return Task.FromResult(0);
+        }
+
+        /// <summary>
+        /// Reads the version.xml of a firmware folder into <paramref name="firmware"/>.
+        /// ReadToFollowing only moves forward, so version.xml must list Name, Version, ReleaseDate,
+        /// Remarks and HwId in that order; ReleaseDate must be an XML date-time. Returns whether the
+        /// firmware fits: when the hardware identification is not set every firmware fits,
+        /// otherwise only one whose HwId matches it exactly.
+        /// </summary>
+        protected static bool ReadVersion(XmlReader reader, Firmware firmware, string identification)
+        {
+            reader.MoveToContent();
+            reader.ReadToFollowing("Name");
+            firmware.Name = reader.ReadElementContentAsString();
+            reader.ReadToFollowing("Version");
+            firmware.Version = reader.ReadElementContentAsString();
+            reader.ReadToFollowing("ReleaseDate");
+            firmware.ReleaseDate = reader.ReadElementContentAsDateTime();
+            reader.ReadToFollowing("Remarks");
+            firmware.Remarks = reader.ReadElementContentAsString();
+            reader.ReadToFollowing("HwId");
+            return string.IsNullOrEmpty(identification) || identification == reader.ReadElementContentAsString();
         }
     }
 }

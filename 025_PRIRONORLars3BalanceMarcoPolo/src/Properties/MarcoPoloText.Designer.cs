@@ -120,5 +120,17 @@ namespace PRIRONOR.Lars3.Balance.MarcoPolo.Properties {
         public static string IdNumber {
             get { return ResourceManager.GetString("IdNumber", resourceCulture); }
         }
+
+        public static string OneSd {
+            get { return ResourceManager.GetString("OneSd", resourceCulture); }
+        }
+
+        public static string TwoSd {
+            get { return ResourceManager.GetString("TwoSd", resourceCulture); }
+        }
+
+        public static string ThreeSd {
+            get { return ResourceManager.GetString("ThreeSd", resourceCulture); }
+        }
     }
 }

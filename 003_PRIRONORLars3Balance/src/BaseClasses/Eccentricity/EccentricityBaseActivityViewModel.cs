@@ -8,6 +8,7 @@ using PRIRONOR.Lars3.Logging;
 using PRIRONOR.Lars3.Style.Controls;
 using Prism.Commands;
 using Prism.Interactivity.InteractionRequest;
+using PRIRONOR.Lars3.Balance.BaseClasses.Test;
 
 namespace PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity
 {
@@ -16,29 +17,20 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity
     /// fields, the instruction for state and error, and the Proceed, Undo, Reset and Repeat
     /// commands.
     /// </summary>
-    public abstract class EccentricityBaseActivityViewModel : ValidatableObservableObject, IViewModel
+    public abstract class EccentricityBaseActivityViewModel : MeasurementTestBaseActivityViewModel
     {
-        protected static readonly ILogger Logger = new Logger();
-
         private readonly EccentricityBaseActivity _activity;
 
         protected EccentricityBaseActivityViewModel(EccentricityBaseActivity activity, IEventNotifier eventNotifier, IMediaManager mediaManager)
+            : base(activity, eventNotifier, mediaManager)
         {
-            if (activity == null)
-            {
-                throw new ArgumentNullException(nameof(activity));
-            }
-
             _activity = activity;
-            EventNotifier = eventNotifier;
-            MediaManager = mediaManager;
 
             ProceedCommand = new DelegateCommand(Proceed, CanProceed);
             UndoCommand = new DelegateCommand(() => _activity.Undo(), () => _activity.CanUndo());
             ResetCommand = new DelegateCommand(Reset, CanReset);
             RepeatCommand = new DelegateCommand(() => _activity.Repeat(), () => _activity.State == EccentricityState.ReadyToFinish);
             OpenSopCommand = new DelegateCommand(OpenSop);
-            CancelConfirmationRequest = new InteractionRequest<IConfirmation>();
 
             if (UnitMethods.IsSupported(DisplayUnit))
             {
@@ -54,12 +46,6 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity
         }
 
         protected EccentricityBaseActivity Activity => _activity;
-
-        protected IEventNotifier EventNotifier { get; }
-
-        protected IMediaManager MediaManager { get; }
-
-        public string Name => _activity.Name;
 
         public EccentricityState State => _activity.State;
 
@@ -78,8 +64,6 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity
         public DelegateCommand RepeatCommand { get; }
 
         public DelegateCommand OpenSopCommand { get; }
-
-        public InteractionRequest<IConfirmation> CancelConfirmationRequest { get; }
 
         public string TestWeight
         {
@@ -212,7 +196,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity
         /// </summary>
         protected virtual async void Proceed()
         {
-            try
+            await RunProceedStepAsync(async () =>
             {
                 switch (_activity.State)
                 {
@@ -231,47 +215,12 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity
                         _activity.TakeWeight();
                         break;
                 }
-            }
-            catch (OperationCanceledException)
-            {
-            }
-            catch (ConnectorException)
-            {
-                EventNotifier?.Publish(new ConnectionRequiredEvent());
-            }
-            catch (Exception exception)
-            {
-                Logger.Error(exception);
-            }
+            });
         }
 
-        /// <summary>
-        /// With unsaved data the user confirms the reset first.
-        /// </summary>
-        protected virtual void Reset()
+        protected override void ResetActivity()
         {
-            if (_activity.HasUnsavedData)
-            {
-                CancelConfirmationRequest.Raise(
-                    new Confirmation(Confirmation.ConfirmationMode.YesNo)
-                    {
-                        Title = PRIRONOR.Lars3.Properties.Text.CancelConfirmationTitle,
-                        Content = PRIRONOR.Lars3.Properties.Text.CancelConfirmationMessage,
-                    },
-                    r =>
-                    {
-                        if (r.Confirmed)
-                        {
-                            _activity.Reset();
-                            ResetToModelValues();
-                        }
-                    });
-            }
-            else
-            {
-                _activity.Reset();
-                ResetToModelValues();
-            }
+            _activity.Reset();
         }
 
         protected virtual void OpenSop()

@@ -110,9 +110,12 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.FirmwareUpdate
 
         public override bool HasUnsavedData => State != FirmwareUpdaterState.NotStarted && State != FirmwareUpdaterState.UpdateFinished && State != FirmwareUpdaterState.UpdateFailed;
 
+        /// <summary>
+        /// The updater (a new one for each activity) has not started yet, so no identification is
+        /// known here and the archive lists all its firmwares.
+        /// </summary>
         protected override async Task OnActivateAsync(CancellationToken cancellationToken)
         {
-            await _firmwareUpdater.Reset(cancellationToken);
             AvailableInterfaceNames = _firmwareUpdater.AvailableInterfaceNames?.ToList();
             InterfaceName = AvailableInterfaceNames?.LastOrDefault();
 
@@ -159,10 +162,10 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.FirmwareUpdate
         {
             _recordService.StartRecord(GetType().FullName);
             var record = new FormattedResult();
-            record.AppendTitle(new Title { Key = "Balance:FirmwareUpdate" });
+            record.AppendTitle(new Title { Key = "Base:FirmwareUpdateTitle" });
             record.AppendParameter(new Parameter { Key = "Balance:Model", Value = _balanceInfo?.ModelName });
-            record.AppendParameter(new Parameter { Key = "Balance:Firmware", Value = SelectedFirmware?.Name });
-            record.AppendParameter(new Parameter { Key = "Balance:FirmwareVersion", Value = SelectedFirmware?.Version });
+            record.AppendParameter(new Parameter { Key = "Balance:Name", Value = SelectedFirmware?.Name });
+            record.AppendParameter(new Parameter { Key = "Balance:SoftwareVersion", Value = SelectedFirmware?.Version });
             record.AppendParameter(new Parameter { Key = "Balance:Result", Value = Result.ToString() });
             _recordService.AppendPart(record);
             _recordService.FinishRecord(null);

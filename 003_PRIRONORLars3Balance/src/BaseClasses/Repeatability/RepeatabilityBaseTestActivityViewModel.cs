@@ -8,6 +8,7 @@ using PRIRONOR.Lars3.Logging;
 using PRIRONOR.Lars3.Style.Controls;
 using Prism.Commands;
 using Prism.Interactivity.InteractionRequest;
+using PRIRONOR.Lars3.Balance.BaseClasses.Test;
 
 namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability
 {
@@ -16,40 +17,25 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability
     /// instruction and the Proceed, Reset and Repeat commands; the derived view models add the
     /// test's own settings fields and states.
     /// </summary>
-    public abstract class RepeatabilityBaseTestActivityViewModel : ValidatableObservableObject, IViewModel
+    public abstract class RepeatabilityBaseTestActivityViewModel : MeasurementTestBaseActivityViewModel
     {
-        protected static readonly ILogger Logger = new Logger();
-
         private readonly RepeatabilityBaseTestActivity _activity;
 
         protected RepeatabilityBaseTestActivityViewModel(RepeatabilityBaseTestActivity activity, IEventNotifier eventNotifier, IMediaManager mediaManager)
+            : base(activity, eventNotifier, mediaManager)
         {
-            if (activity == null)
-            {
-                throw new ArgumentNullException(nameof(activity));
-            }
-
             _activity = activity;
-            EventNotifier = eventNotifier;
-            MediaManager = mediaManager;
 
             ProceedCommand = new DelegateCommand(Proceed, CanProceed);
             ResetCommand = new DelegateCommand(Reset, CanReset);
             RepeatCommand = new DelegateCommand(Repeat, CanRepeat);
             OpenSopCommand = new DelegateCommand(OpenSop);
-            CancelConfirmationRequest = new InteractionRequest<IConfirmation>();
 
             _activity.PropertyChanged += (sender, e) => _activity_PropertyChanged(sender, e);
             _activity.RepeatTestSettings.PropertyChanged += (sender, e) => _settings_PropertyChanged(sender, e);
         }
 
         protected RepeatabilityBaseTestActivity Activity => _activity;
-
-        protected IEventNotifier EventNotifier { get; }
-
-        protected IMediaManager MediaManager { get; }
-
-        public string Name => _activity.Name;
 
         public RepeatabilityState State => _activity.State;
 
@@ -69,8 +55,6 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability
         public DelegateCommand RepeatCommand { get; }
 
         public DelegateCommand OpenSopCommand { get; }
-
-        public InteractionRequest<IConfirmation> CancelConfirmationRequest { get; }
 
         /// <summary>
         /// The settings are shown until they are confirmed.
@@ -189,7 +173,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability
         /// </summary>
         protected virtual async void Proceed()
         {
-            try
+            await RunProceedStepAsync(async () =>
             {
                 switch (_activity.State)
                 {
@@ -205,47 +189,12 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability
                         _activity.Finish();
                         break;
                 }
-            }
-            catch (OperationCanceledException)
-            {
-            }
-            catch (ConnectorException)
-            {
-                EventNotifier?.Publish(new ConnectionRequiredEvent());
-            }
-            catch (Exception exception)
-            {
-                Logger.Error(exception);
-            }
+            });
         }
 
-        /// <summary>
-        /// With unsaved data the user confirms the reset first.
-        /// </summary>
-        protected virtual void Reset()
+        protected override void ResetActivity()
         {
-            if (_activity.HasUnsavedData)
-            {
-                CancelConfirmationRequest.Raise(
-                    new Confirmation(Confirmation.ConfirmationMode.YesNo)
-                    {
-                        Title = PRIRONOR.Lars3.Properties.Text.CancelConfirmationTitle,
-                        Content = PRIRONOR.Lars3.Properties.Text.CancelConfirmationMessage,
-                    },
-                    r =>
-                    {
-                        if (r.Confirmed)
-                        {
-                            _activity.Reset();
-                            ResetToModelValues();
-                        }
-                    });
-            }
-            else
-            {
-                _activity.Reset();
-                ResetToModelValues();
-            }
+            _activity.Reset();
         }
 
         protected virtual void Repeat()

@@ -66,5 +66,14 @@ namespace PRIRONOR.Lars3.Balance.Report.SettingsReport
         public bool ShowAsFound => _activityViewModel != null && _activityViewModel.ShowAsFound;
 
         public bool ShowAsLeft => _activityViewModel != null && _activityViewModel.ShowAsLeft;
+
+        /// <summary>
+        /// Tells the view that everything may have changed, e.g. after the value options of the
+        /// item were replaced.
+        /// </summary>
+        public void Refresh()
+        {
+            RaiseAllPropertiesChanged();
+        }
     }
 }

@@ -235,10 +235,17 @@ namespace PRIRONOR.Lars3.Balance.Report.SettingsReport
         }
 
         /// <summary>
-        /// Reads the report of the mode from the balance.
+        /// Reads the report of the mode from the balance, or from the file chosen for the mode
+        /// where the report creator reads files.
         /// </summary>
         protected Task<SettingsReport> CreateReport(ReportMode mode)
         {
+            var fileReportCreator = ReportCreator as FileReportCreator;
+            if (fileReportCreator != null)
+            {
+                fileReportCreator.FileName = mode == ReportMode.AsLeft || mode == ReportMode.AsLeftOnly ? _asLeftFileName : _asFoundFileName;
+            }
+
             return CreateReport_Actual(mode);
         }
 

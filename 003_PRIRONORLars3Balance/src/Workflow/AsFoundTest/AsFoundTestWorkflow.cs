@@ -1,11 +1,8 @@
-using System;
-using System.Linq;
-using System.Threading.Tasks;
+using PRIRONOR.Lars3.Balance.BaseClasses.Workflow;
 using PRIRONOR.Lars3.Balance.Properties;
 using PRIRONOR.Lars3.Workflow;
 using PRIRONOR.Lars3.WorkflowBase.BaseClasses.Workflow;
 using PRIRONOR.Lars3.WorkflowBase.Workflow;
-using PRIRONOR.Lars3.WorkflowBase.Workflow.AsFoundTest;
 
 namespace PRIRONOR.Lars3.Balance.Workflow.AsFoundTest
 {
@@ -13,40 +10,16 @@ namespace PRIRONOR.Lars3.Balance.Workflow.AsFoundTest
     /// The tests of the balance as found, in the chapter the test chapter factory of the balance
     /// builds for the quick test; it can finish once its mandatory tests have a result.
     /// </summary>
-    public class AsFoundTestWorkflow : AsFoundTestBaseWorkflow, IAsFoundTestWorkflow, IUniqueExtension
+    public class AsFoundTestWorkflow : TestChapterBaseWorkflow, IAsFoundTestWorkflow, IUniqueExtension
     {
         public AsFoundTestWorkflow(ITestChapterBaseFactory testChapterFactory)
-            : base(testChapterFactory)
+            : base(testChapterFactory, TestChapterType.QuickTest)
         {
         }
 
         public override string Name
         {
             get { return Text.AsFoundTestWorkflowTitle; }
-        }
-
-        public override Task InitializeAsync()
-        {
-            if (!Chapters.Any())
-            {
-                var chapter = TestChapterFactory.CreateTestChapter(TestChapterType.QuickTest);
-                chapter.Name = Name;
-                foreach (var item in chapter.Items)
-                {
-                    item.Completed += Item_Completed;
-                }
-                Chapters.Add(chapter);
-            }
-
-            return Task.FromResult(0);
-        }
-
-        private void Item_Completed(object sender, EventArgs e)
-        {
-            CanFinish = Chapters.All(chapter => chapter.MandatoryItems.All(item => item.Result == ExecutorResult.Passed ||
-                item.Result == ExecutorResult.Failed || item.Result == ExecutorResult.Attention || item.Result == ExecutorResult.NotAvailable));
-            RaisePropertyChanged(nameof(HasUnsavedData));
-            RaiseCompleted();
         }
     }
 }

@@ -6,7 +6,6 @@ using PRIRONOR.Lars3.WorkflowBase.Workflow;
 using System;
 using System.Collections.Generic;
 using PRIRONOR.Lars3.Balance.CustomerReportXmlGenerators.MassComparator;
-using PRIRONOR.Lars3.AnaNewDevices.InMotion.Workflow.Maintenance;
 
 namespace PRIRONOR.Lars3.Balance.IndustryBalances.Report.CertificateReport
 {    

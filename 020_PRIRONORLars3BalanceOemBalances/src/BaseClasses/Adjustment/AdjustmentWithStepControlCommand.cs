@@ -166,6 +166,7 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.BaseClasses.Adjustment
                 : base(new StepControlClient(null), command.RequestCode, (string)null)
             {
                 _command = command;
+                TimeoutMs = command.TimeoutMs;
                 AddArgumentNoQuotes(" " + ContinueArgument);
             }
 

@@ -33,16 +33,4 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Workflow.Maintenance
             return base.InitializeAsync();
         }
     }
-
-    /// <summary>
-    /// A step restored from a suspended report: it starts with its saved result.
-    /// </summary>
-    public class CertificateActivityWorkflowItem : ActivityWorkflowItem
-    {
-        public CertificateActivityWorkflowItem(IActivityFactory activityFactory, Type activityType, Chapter chapter, ExecutorResult result)
-            : base(activityFactory, activityType, chapter)
-        {
-            Result = result;
-        }
-    }
 }

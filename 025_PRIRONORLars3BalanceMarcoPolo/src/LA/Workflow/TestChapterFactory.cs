@@ -3,7 +3,7 @@ using PRIRONOR.Lars3.Workflow;
 
 namespace PRIRONOR.Lars3.Balance.MarcoPolo.LA.Workflow
 {
-	public class TestChapterFactory : BaseClasses.Workflow.TestChapterBaseFactory
+	public class TestChapterFactory : BaseClasses.Workflow.TestChapterBaseFactory, IUniqueExtension
 	{
 		public TestChapterFactory(IActivityFactory activityFactory, IBuiltInWeights builtInWeights, ICore core) 
 			: base(activityFactory, builtInWeights, core)

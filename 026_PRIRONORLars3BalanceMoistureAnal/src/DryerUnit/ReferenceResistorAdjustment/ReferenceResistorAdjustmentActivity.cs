@@ -159,8 +159,8 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.DryerUnit.ReferenceResistorAdj
             switch (State)
             {
                 case ResistorAdjustmentState.ReferenceResistorCalibrationStarted:
-                    // Result is not yet Success, so this reading is the heater temperature from
-                    // the cool-down check, not the contact reading. Setting Success marks the
+                    // Result is not yet Passed, so this reading is the heater temperature from
+                    // the cool-down check, not the contact reading. Setting Passed marks the
                     // cool-down check done even when it fails, so the next pass does not repeat
                     // it.
                     if (Result != ExecutorResult.Passed)
@@ -265,8 +265,8 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.DryerUnit.ReferenceResistorAdj
                     {
                         status.ErrorState = ErrorState.NoError;
                     }
-                    // Confirming out of AwaitingReferenceResistorCalibration resets Result to Fail
-                    // so the cool-down check runs again. After a cool-down failure, Success is
+                    // Confirming out of AwaitingReferenceResistorCalibration resets Result to Failed
+                    // so the cool-down check runs again. After a cool-down failure, Passed is
                     // kept, which skips the repeated heater check.
                     if (State == ResistorAdjustmentState.AwaitingReferenceResistorCalibration &&
                         ErrorState != ErrorState.DryerUnitNotAmbientTemperature)
@@ -349,7 +349,7 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.DryerUnit.ReferenceResistorAdj
 
         protected override async Task RunAsync(CancellationToken cancellationToken)
         {
-            // Result starts as Fail so that in ReferenceResistorCalibrationStarted the first
+            // Result starts as Failed so that in ReferenceResistorCalibrationStarted the first
             // reading taken is the heater cool-down check.
             _asyncRequest = AsyncRequest.None;
             Result = ExecutorResult.Failed;

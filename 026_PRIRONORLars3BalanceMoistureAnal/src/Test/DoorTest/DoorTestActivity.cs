@@ -120,7 +120,7 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.Test.DoorTest
             // A failed close must not stop the result, so the base Finish always runs afterwards.
             try
             {
-                CurrentTask = CloseDoor();
+                CloseDoor();
                 await CurrentTask;
             }
             catch (Exception)

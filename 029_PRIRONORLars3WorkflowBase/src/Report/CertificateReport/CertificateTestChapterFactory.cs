@@ -29,22 +29,22 @@ namespace PRIRONOR.Lars3.WorkflowBase.Report.CertificateReport
         public IWorkflowItem GetWorkflowItem(Type activityType, Chapter chapter, bool enabled = true, ExecutorResult? result = null)
         {
             var item = result.HasValue
-                ? new FinishedActivityWorkflowItem(_activityFactory, activityType, chapter, result.Value)
+                ? new CertificateActivityWorkflowItem(_activityFactory, activityType, chapter, result.Value)
                 : new ActivityWorkflowItem(_activityFactory, activityType, chapter);
             item.IsMandatory = enabled;
             return item;
         }
+    }
 
-        /// <summary>
-        /// Item of a step that already has a result; starting it runs the activity again.
-        /// </summary>
-        private class FinishedActivityWorkflowItem : ActivityWorkflowItem
+    /// <summary>
+    /// Item of a step that already has a result (restored from a suspended report); starting it runs the activity again.
+    /// </summary>
+    public class CertificateActivityWorkflowItem : ActivityWorkflowItem
+    {
+        public CertificateActivityWorkflowItem(IActivityFactory activityFactory, Type activityType, Chapter chapter, ExecutorResult result)
+            : base(activityFactory, activityType, chapter)
         {
-            public FinishedActivityWorkflowItem(IActivityFactory activityFactory, Type activityType, Chapter chapter, ExecutorResult result)
-                : base(activityFactory, activityType, chapter)
-            {
-                Result = result;
-            }
+            Result = result;
         }
     }
 }

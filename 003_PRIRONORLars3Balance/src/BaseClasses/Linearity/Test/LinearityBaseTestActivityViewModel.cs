@@ -8,6 +8,7 @@ using PRIRONOR.Lars3.Logging;
 using PRIRONOR.Lars3.Style.Controls;
 using Prism.Commands;
 using Prism.Interactivity.InteractionRequest;
+using PRIRONOR.Lars3.Balance.BaseClasses.Test;
 
 namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Test
 {
@@ -16,28 +17,19 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Test
     /// instruction and the Proceed, Undo, Reset and Repeat commands, and the settings fields to
     /// the activity's settings.
     /// </summary>
-    public abstract class LinearityBaseTestActivityViewModel : ValidatableObservableObject, IViewModel
+    public abstract class LinearityBaseTestActivityViewModel : MeasurementTestBaseActivityViewModel
     {
-        protected static readonly ILogger Logger = new Logger();
-
         private readonly LinearityBaseTestActivity _activity;
 
         protected LinearityBaseTestActivityViewModel(LinearityBaseTestActivity activity, IEventNotifier eventNotifier, IMediaManager mediaManager)
+            : base(activity, eventNotifier, mediaManager)
         {
-            if (activity == null)
-            {
-                throw new ArgumentNullException(nameof(activity));
-            }
-
             _activity = activity;
-            EventNotifier = eventNotifier;
-            MediaManager = mediaManager;
 
             ProceedCommand = new DelegateCommand(Proceed, CanProceed);
             UndoCommand = new DelegateCommand(() => _activity.Undo(), CanUndo);
             ResetCommand = new DelegateCommand(Reset, CanReset);
             RepeatCommand = new DelegateCommand(() => _activity.Repeat(), () => _activity.State == LinearityTestState.ReadyToFinish);
-            CancelConfirmationRequest = new InteractionRequest<IConfirmation>();
 
             if (UnitMethods.IsSupported(DisplayUnit))
             {
@@ -53,12 +45,6 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Test
         }
 
         protected LinearityBaseTestActivity Activity => _activity;
-
-        protected IEventNotifier EventNotifier { get; }
-
-        protected IMediaManager MediaManager { get; }
-
-        public string Name => _activity.Name;
 
         public LinearityTestState State => _activity.State;
 
@@ -80,8 +66,6 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Test
         public DelegateCommand ResetCommand { get; }
 
         public DelegateCommand RepeatCommand { get; }
-
-        public InteractionRequest<IConfirmation> CancelConfirmationRequest { get; }
 
         public string TestWeight
         {
@@ -223,7 +207,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Test
         /// </summary>
         protected virtual async void Proceed()
         {
-            try
+            await RunProceedStepAsync(async () =>
             {
                 switch (_activity.State)
                 {
@@ -244,47 +228,12 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Test
                         _activity.Finish();
                         break;
                 }
-            }
-            catch (OperationCanceledException)
-            {
-            }
-            catch (ConnectorException)
-            {
-                EventNotifier?.Publish(new ConnectionRequiredEvent());
-            }
-            catch (Exception exception)
-            {
-                Logger.Error(exception);
-            }
+            });
         }
 
-        /// <summary>
-        /// With unsaved data the user confirms the reset first.
-        /// </summary>
-        protected virtual void Reset()
+        protected override void ResetActivity()
         {
-            if (_activity.HasUnsavedData)
-            {
-                CancelConfirmationRequest.Raise(
-                    new Confirmation(Confirmation.ConfirmationMode.YesNo)
-                    {
-                        Title = PRIRONOR.Lars3.Properties.Text.CancelConfirmationTitle,
-                        Content = PRIRONOR.Lars3.Properties.Text.CancelConfirmationMessage,
-                    },
-                    r =>
-                    {
-                        if (r.Confirmed)
-                        {
-                            _activity.Reset();
-                            ResetToModelValues();
-                        }
-                    });
-            }
-            else
-            {
-                _activity.Reset();
-                ResetToModelValues();
-            }
+            _activity.Reset();
         }
 
         /// <summary>

@@ -9,6 +9,7 @@ using PRIRONOR.Lars3.Logging;
 using PRIRONOR.Lars3.Style.Controls;
 using Prism.Commands;
 using Prism.Interactivity.InteractionRequest;
+using PRIRONOR.Lars3.Balance.BaseClasses.Test;
 
 namespace PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Test
 {
@@ -16,28 +17,19 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Test
     /// View model of the sensitivity tests: the reference weight fields, the readings and the
     /// Proceed, Undo, Reset and Repeat commands, with the instruction for state and error.
     /// </summary>
-    public class SensitivityTestBaseActivityViewModel : ValidatableObservableObject, IViewModel
+    public class SensitivityTestBaseActivityViewModel : MeasurementTestBaseActivityViewModel
     {
-        protected static readonly ILogger Logger = new Logger();
-
         private readonly SensitivityTestBaseActivity _activity;
 
         public SensitivityTestBaseActivityViewModel(SensitivityTestBaseActivity activity, IEventNotifier eventNotifier, IMediaManager mediaManager)
+            : base(activity, eventNotifier, mediaManager)
         {
-            if (activity == null)
-            {
-                throw new ArgumentNullException(nameof(activity));
-            }
-
             _activity = activity;
-            EventNotifier = eventNotifier;
-            MediaManager = mediaManager;
 
             ProceedCommand = new DelegateCommand(Proceed, CanProceed);
             UndoCommand = new DelegateCommand(() => _activity.Undo(), () => _activity.CanUndo());
             ResetCommand = new DelegateCommand(Reset, CanReset);
             RepeatCommand = new DelegateCommand(() => _activity.Repeat(), () => _activity.State == SensitivityState.ReadyToFinish);
-            CancelConfirmationRequest = new InteractionRequest<IConfirmation>();
 
             if (UnitMethods.IsSupported(DisplayUnit))
             {
@@ -58,12 +50,6 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Test
 
         public SensitivityTestBaseActivity Activity => _activity;
 
-        protected IEventNotifier EventNotifier { get; }
-
-        protected IMediaManager MediaManager { get; }
-
-        public string Name => _activity.Name;
-
         public ErrorState ErrorState => _activity.ErrorState;
 
         public Unit DisplayUnit => _activity.Settings.MeasurementUnit;
@@ -75,8 +61,6 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Test
         public DelegateCommand ResetCommand { get; }
 
         public DelegateCommand RepeatCommand { get; }
-
-        public InteractionRequest<IConfirmation> CancelConfirmationRequest { get; }
 
         public string ReferenceWeight
         {
@@ -235,7 +219,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Test
         /// </summary>
         protected virtual async void Proceed()
         {
-            try
+            await RunProceedStepAsync(async () =>
             {
                 switch (_activity.State)
                 {
@@ -252,47 +236,12 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Test
                         _activity.Finish();
                         break;
                 }
-            }
-            catch (OperationCanceledException)
-            {
-            }
-            catch (ConnectorException)
-            {
-                EventNotifier?.Publish(new ConnectionRequiredEvent());
-            }
-            catch (Exception exception)
-            {
-                Logger.Error(exception);
-            }
+            });
         }
 
-        /// <summary>
-        /// With unsaved data the user confirms the reset first.
-        /// </summary>
-        protected virtual void Reset()
+        protected override void ResetActivity()
         {
-            if (_activity.HasUnsavedData)
-            {
-                CancelConfirmationRequest.Raise(
-                    new Confirmation(Confirmation.ConfirmationMode.YesNo)
-                    {
-                        Title = PRIRONOR.Lars3.Properties.Text.CancelConfirmationTitle,
-                        Content = PRIRONOR.Lars3.Properties.Text.CancelConfirmationMessage,
-                    },
-                    r =>
-                    {
-                        if (r.Confirmed)
-                        {
-                            _activity.Reset();
-                            ResetToModelValues();
-                        }
-                    });
-            }
-            else
-            {
-                _activity.Reset();
-                ResetToModelValues();
-            }
+            _activity.Reset();
         }
 
         /// <summary>

@@ -1,9 +1,5 @@
 using PRIRONOR.Lars3.Balance;
-using PRIRONOR.Lars3.Balance.Environments;
 using PRIRONOR.Lars3.Balance.Report.SettingsReport;
-using PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.Enums;
-using PRIRONOR.Lars3.Balance.TigrisBalances.DoorComponents;
-using PRIRONOR.Lars3.Balance.TigrisBalances.DwServices;
 using PRIRONOR.Lars3.DSM;
 using PRIRONOR.Lars3.DSM.Arm.V1;
 using PRIRONOR.Lars3.Record;

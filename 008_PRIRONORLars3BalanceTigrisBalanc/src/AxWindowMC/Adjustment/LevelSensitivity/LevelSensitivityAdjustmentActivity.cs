@@ -36,7 +36,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxWindowMC.Adjustment.LevelSensi
 
             ISensitivitySpecification specification =
                 (ISensitivitySpecification) await _testSpecificationProvider
-                    .GetTestSpecification(cancellationToken, SpecificationTest.Sensitivity);
+                    .GetTestSpecification(cancellationToken, SpecificationTest.LevelSensitivityAxWindowMC);
 
             // Level sensitivity uses half the specified sensitivity reference weight, e.g. 100 g
             // becomes 50 g.

@@ -45,17 +45,7 @@ namespace PRIRONOR.Lars3.Sics.FirmwareUpdater
 
                     using (XmlReader reader = XmlReader.Create(Path.Combine(directory, "version.xml")))
                     {
-                        reader.MoveToContent();
-                        reader.ReadToFollowing("Name");
-                        firmware.Name = reader.ReadElementContentAsString();
-                        reader.ReadToFollowing("Version");
-                        firmware.Version = reader.ReadElementContentAsString();
-                        reader.ReadToFollowing("ReleaseDate");
-                        firmware.ReleaseDate = reader.ReadElementContentAsDateTime();
-                        reader.ReadToFollowing("Remarks");
-                        firmware.Remarks = reader.ReadElementContentAsString();
-                        reader.ReadToFollowing("HwId");
-                        if (string.IsNullOrEmpty(identification) || identification == reader.ReadElementContentAsString())
+                        if (ReadVersion(reader, firmware, identification))
                         {
                             firmwares.Add(firmware);
                         }

@@ -60,7 +60,7 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.BaseClasses.Adjustment.Linearity
 		/// <inheritdoc />
 		public override async Task Execute(LinearityMethod linearityMethod, CancellationToken cancellationToken)
 		{
-			// Results are reset first, so a run that throws early reports Failure and a zero test
+			// Results are reset first, so a run that throws early reports Failed and a zero test
 			// weight.
 			TestWeight = Weight.Zero;
 			ExecutorResult = ExecutorResult.Failed;
@@ -84,7 +84,7 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.BaseClasses.Adjustment.Linearity
 			}
 			catch (ConnectorException)
 			{
-				// Connector errors pass through with ExecutorResult left at Failure; timeouts and
+				// Connector errors pass through with ExecutorResult left at Failed; timeouts and
 				// all other errors are marked before they are rethrown.
 				throw;
 			}

@@ -79,8 +79,7 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.PFK.Adjustment.Linearity
             }
             catch (CommandFailedException commandFailedException)
             {
-                // Code "0" gives Fail and "1" gives NoSignificantReading; every other code,
-                // including an unknown one, gives Failure rather than throwing.
+                // Every code, "0", "1" or an unknown one, gives Failed rather than throwing.
                 switch (commandFailedException.Message)
                 {
                     case "0":

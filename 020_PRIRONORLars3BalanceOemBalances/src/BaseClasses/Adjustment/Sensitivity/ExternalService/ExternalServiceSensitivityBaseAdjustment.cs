@@ -67,15 +67,15 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.BaseClasses.Adjustment.Sensitivity.
             }
             catch (CommandFailedException e)
             {
-                // Only an "I" status reply to this code sets the error type. Result stays None.
+                // Only an "I" status reply to this code sets the error type. Result stays NotAvailable.
                 if (e.Response.ResponseCode == "XP0624" && e.Response.Data.Count == 1 && e.Response.Data[0] == "I")
                 {
                     TypeOfError = EErrorType.InvalidSicsCommand;
                     return;
                 }
 
-                // The digit codes from the instrument each map to an error type. Only codes 0 and
-                // 1 give a customer script result (ignore or retry).
+                // The digit codes from the instrument each map to an error type and a failed
+                // result.
                 switch (e.Message)
                 {
                     case "0":

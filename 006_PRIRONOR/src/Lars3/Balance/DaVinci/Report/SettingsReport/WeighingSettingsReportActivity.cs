@@ -47,9 +47,9 @@ namespace PRIRONOR.Lars3.Balance.DaVinci.Report.SettingsReport
         protected override async Task OnActivateAsync(CancellationToken cancellationToken)
         {
             string deviceSerialNumber;
-            // Without a DSM context the serial number comes from the context device, and with one
-            // it is read from the connected balance.
-            if (Core.CoreState != CoreState.DsmContextSet)
+            // Unless the balance is connected the serial number comes from the context device;
+            // otherwise it is read from the balance.
+            if (Core.CoreState != CoreState.Connected)
             {
                 deviceSerialNumber = Core.Context.DsmDevice.SerialNumber;
             }

@@ -1,0 +1,76 @@
+using System;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using PRIRONOR.Lars3.Balance;
+using PRIRONOR.Lars3.Balance.Home;
+using PRIRONOR.Lars3.Balance.Inspection;
+using PRIRONOR.Lars3.Tests.Harness;
+using Xunit;
+
+namespace PRIRONOR.Lars3.Tests.Balance.InspectionData
+{
+    /// <summary>
+    /// The home, factory language and service provider jobs of the laboratory balance (part 003)
+    /// through the program, connected over LAN SICS to a simulated XPR205.
+    /// </summary>
+    public class InspectionDataTests : SicsBalanceTestBase
+    {
+        public override Task InitializeAsync() => StartConnectedAsync();
+
+        [Fact]
+        public async Task HomeActivityRecordsTheDisconnectWhenTheDeviceIsUnloaded()
+        {
+            var home = Assert.IsType<HomeActivity>(_h.Executor.CurrentActivity);
+            await WaitForAsync(() => home.IsUpdated);
+            Assert.True(home.IsUpdated);
+
+            await _h.Core.UnloadDeviceAsync(CancellationToken.None);
+
+            Assert.Contains("Base:Disconnect", _h.LastRecord);
+            Assert.Contains(_balance.Settings.SerialNumber, _h.LastRecord);
+        }
+
+        [Fact]
+        public async Task FactoryLanguageActivityWritesTheChosenLanguageIntoTheBalance()
+        {
+            var activity = (FactoryLanguageActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.Inspection.FactoryLanguageActivity");
+            Assert.Equal("English", activity.SelectedLanguage.Name);
+            Assert.False(activity.HasUnsavedData);
+            activity.SelectedLanguage = activity.SupportedLanguages.Single(l => l.Name == "Deutsch");
+
+            await activity.Finish();
+            await _h.WaitIdleAsync();
+
+            Assert.Equal(FactoryLanguageState.Finished, activity.State);
+            Assert.Equal(ExecutorResult.Passed, activity.Result);
+            Assert.Contains("XU1000 1", _balance.ReceivedCommands);
+            Assert.Equal("Deutsch", (await _h.Resolve<IBalance>().GetFactoryLanguageAsync(default)).Name);
+            Assert.Contains("Deutsch", _h.LastRecord);
+        }
+
+        [Fact]
+        public async Task ServiceProviderActivityWritesTheAddressAndTheTechnicianIntoTheBalance()
+        {
+            var activity = (ServiceProviderActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.Inspection.ServiceProviderActivity");
+            Assert.Equal("Service provider", activity.Line1);
+            Assert.Equal(_h.User.DisplayName, activity.ServiceTechnicianName);
+            Assert.Throws<ArgumentException>(() => activity.Line8 = "no mail address");
+            Assert.Throws<ArgumentException>(() => activity.Line2 = new string('x', 41));
+            activity.Line2 = "Main Street 1";
+            activity.Line8 = "service@example.com";
+            Assert.True(activity.HasUnsavedData);
+
+            await activity.Finish();
+            await _h.WaitIdleAsync();
+
+            Assert.Equal(ExecutorResult.Passed, activity.Result);
+            var maintenance = _h.Resolve<IBalanceMaintenanceInfo>();
+            var address = await maintenance.GetServiceProviderAddress(default);
+            Assert.Equal(new[] { "Service provider", "Main Street 1" }, address.Take(2));
+            Assert.Equal("service@example.com", address[7]);
+            Assert.Equal(activity.ServiceTechnicianName, await maintenance.GetServiceTechnicianName(default));
+            Assert.Contains("service@example.com", _h.LastRecord);
+        }
+    }
+}

@@ -1,0 +1,125 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using PRIRONOR.Lars3.DSM.Arm.V1;
+using PRIRONOR.Lars3.Sics;
+using SicsBalance;
+using Stubs.Dsm;
+using Xunit;
+
+namespace PRIRONOR.Lars3.Tests.Harness
+{
+    /// <summary>
+    /// Base of the balance tests: the program (<see cref="ProgramHarness"/>) beside a simulated SICS
+    /// balance served on 127.0.0.1, connected through the LAN SICS connector. Use
+    /// <c>await StartConnectedAsync(settings, specifications, deviceInfoXml)</c>, or the steps
+    /// <c>Serve</c>, <c>AddBalance</c>, <c>_h.StartAsync()</c>, <c>ConnectAsync()</c>; the program and
+    /// the server are shut down after each test.
+    /// </summary>
+    public abstract class SicsBalanceTestBase : IAsyncLifetime
+    {
+        protected ProgramHarness _h;
+        protected SimulatedBalance _balance;
+        protected SicsBalanceServer _server;
+
+        public virtual Task InitializeAsync() => Task.CompletedTask;
+
+        public async Task DisposeAsync()
+        {
+            if (_h == null) return;
+            await _h.Core.Shutdown();
+            _server?.Dispose();
+            _h.Dispose();
+        }
+
+        /// <summary>Serves a simulated balance of the settings (none: an XPR205).</summary>
+        protected void Serve(SimulatedBalanceSettings settings = null)
+        {
+            _balance = new SimulatedBalance(settings);
+            _server = new SicsBalanceServer(_balance);
+            _server.Start();
+        }
+
+        /// <summary>
+        /// The served balance as a device of the DSM; given test specifications, with the weighing
+        /// data of a 220 g / 0.1 mg balance and the specifications for its model.
+        /// </summary>
+        protected DsmDeviceRecord AddBalance(ConfigurationWeighing specifications = null)
+        {
+            var device = _h.AddDevice(_balance.Settings.Model, _balance.Settings.SerialNumber, "Balance");
+            if (specifications == null) return device;
+            device.WeighingData = new DeviceConfigurationWeighing { Capacity1 = 220m, D1 = 0.0001m, UnitOfMeasure = "g" };
+            _h.Dsm.AddModelWeighingConfiguration(device.ModelName, "", specifications);
+            return device;
+        }
+
+        /// <summary>
+        /// Serves the balance, starts the program with the device infos (none: the shipped ones),
+        /// adds the balance to the DSM and connects.
+        /// </summary>
+        protected async Task StartConnectedAsync(SimulatedBalanceSettings settings = null, ConfigurationWeighing specifications = null, params string[] deviceInfoXml)
+        {
+            Serve(settings);
+            _h = new ProgramHarness(null, deviceInfoXml);
+            AddBalance(specifications);
+            await _h.StartAsync();
+            await ConnectAsync();
+        }
+
+        /// <summary>The LAN SICS connector of the core, set to the served balance.</summary>
+        protected LanSicsConnector LanConnector()
+        {
+            var connector = _h.Core.Connectors.OfType<LanSicsConnector>().Single();
+            var lan = (LanSicsConfiguration)connector.Configuration;
+            lan.Host = _server.Host;
+            lan.Port = _server.Port;
+            return connector;
+        }
+
+        /// <summary>Connects the core over the LAN SICS connector to the served balance.</summary>
+        protected async Task ConnectAsync()
+        {
+            await _h.Core.ConnectAsync(CancellationToken.None, LanConnector());
+            await _h.WaitIdleAsync();
+        }
+
+        /// <summary>The shipped device info of the family, with the model added where it names none.</summary>
+        protected static string DeviceInfo(string family, string model)
+        {
+            var xml = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Extension", "Device", family + ".xml"));
+            return xml.Contains("<Model Name=\"" + model + "\"") ? xml
+                : xml.Replace("<DeviceInfo Name=\"" + family + "\">", "<DeviceInfo Name=\"" + family + "\"><Model Name=\"" + model + "\" />");
+        }
+
+        /// <summary>Eccentricity, repeatability and sensitivity specifications of a 100 g weight.</summary>
+        protected static ConfigurationWeighing Specifications()
+        {
+            return new ConfigurationWeighing
+            {
+                Eccentricity = new ConfigurationEccentricity { ReferenceWeight = 100m, Tolerance = 0.0003m },
+                Repeatability = new ConfigurationRepeatability { ReferenceWeight = 100m, Tolerance = 0.0002m, Points = 3 },
+                Sensitivity = new ConfigurationSensitivity { ReferenceWeight = 100m, Tolerance = 0.0005m, WeightClass = "E2" }
+            };
+        }
+
+        /// <summary>
+        /// Waits until the condition holds; at the end of the time it throws a TimeoutException
+        /// naming <paramref name="what"/>, or (none given) returns for the caller's own checks.
+        /// </summary>
+        protected static async Task WaitForAsync(Func<bool> condition, string what = null, int seconds = 20)
+        {
+            var end = DateTime.UtcNow.AddSeconds(seconds);
+            while (!condition())
+            {
+                if (DateTime.UtcNow > end)
+                {
+                    if (what == null) return;
+                    throw new TimeoutException(what);
+                }
+                await Task.Delay(20);
+            }
+        }
+    }
+}
