@@ -316,6 +316,15 @@ namespace SicsBalance
                     // Writes the serial number that I4 reports from now on.
                     Settings.SerialNumber = args[0];
                     return Reply(SicsLine.Format(code, "A"));
+                case "XP0197":
+                    // Block 97: the gross signal and whether it is stable (1) or settling (0).
+                    return Reply(SicsLine.Format(code, "A", new[] { (RawGross - _zeroPoint).ToString(Invariant), NextReadingStable() ? "1" : "0", "g" }));
+                case "XP0339":
+                    // Minimum weigh range: decimals, upper limit (the capacity), lower limit, accuracy and class.
+                    return Reply(SicsLine.Format(code, "A", new[] { Settings.Decimals.ToString(Invariant), Format(Settings.Capacity), Format(0m), "0", "0" }));
+                case "XP0107":
+                    // Block 7: the raw load cell signal.
+                    return Reply(SicsLine.Format(code, "A", new[] { RawGross.ToString(Invariant) }));
                 case "XP0126":
                     return Reply(SicsLine.Format(code, "A", new[] { Settings.Temperature.ToString(Invariant) }));
                 case "XP0327":
@@ -370,10 +379,12 @@ namespace SicsBalance
                 case "XP2301":
                     if (args.Count > 0)
                     {
-                        // Inclinometer operations: 0 restart, 1 and 2 the two adjustment steps, 3
-                        // advance, 4 and 5 light on/off. The status bits answer them: 1 level ok,
-                        // 2 and 4 awaiting the off-centred and centred level indicator, 8 done.
-                        int[] statusAfter = { 1, 2, 4, 8, 1, 1 };
+                        // Inclinometer operations: 0 restart, 1 and 2 the two adjustment steps
+                        // (then awaiting the off-centred level indicator), 3 advance (to the centred
+                        // one, then done), 4 and 5 light on/off (status kept). The status bits: 1
+                        // level ok, 2 and 4 awaiting the off-centred and centred indicator, 8 done.
+                        int current = int.Parse(_settings["XP2301"][0], Invariant);
+                        int[] statusAfter = { 1, 1, 2, current == 2 ? 4 : 8, current, current };
                         int operation = int.Parse(args[0], Invariant);
                         if (operation < 0 || operation >= statusAfter.Length)
                         {

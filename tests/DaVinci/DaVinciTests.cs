@@ -29,6 +29,12 @@ namespace PRIRONOR.Lars3.Tests.DaVinci
             var settings = new SimulatedBalanceSettings { Model = Model };
             // XM1104: serial number per Quantos device id (6 = dosing unit).
             settings.FactoryTables.Add(new IndexedSetting("XM1104", 1, new[] { "6", "Q3-4711" }));
+            // Quantos motors: lift (XM0058), head pin (XM0052), changer (XM0055) moves; XM0041 positions
+            // (device, position) and XM1092 extents (the third value) of lift 5 and changer 8.
+            foreach (var move in new[] { "XM0058", "XM0052", "XM0055" })
+                settings.FactorySettings[move] = new[] { "0" };
+            settings.FactoryTables.Add(new IndexedSetting("XM0041", 1, new[] { "5", "2.0" }));
+            settings.FactoryTables.Add(new IndexedSetting("XM1092", 1, new[] { "5", "0", "50.0", "0", "0" }, new[] { "8", "0", "62", "0", "0" }));
             // The shipped DaVinci device info names no model yet: the test gives it one.
             await StartConnectedAsync(settings, null, DeviceInfo("DaVinci", Model));
         }
@@ -52,6 +58,58 @@ namespace PRIRONOR.Lars3.Tests.DaVinci
             Assert.Equal(QuantosSerialNumberActivity.QuantosSetSerialNumberState.FinishedState, activity.ActQuantosSetSerialNumberState);
             Assert.Equal(new[] { "6", "Q3-0815" }, _balance.GetTable("XM1104").Single());
             Assert.Contains("Q3-0815", _h.LastRecord);
+        }
+
+        [Fact]
+        public async Task DosingLiftTestHomesTheMotorsThenMovesTheLiftToDosePosition()
+        {
+            var activity = (DosingLiftTestActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.DaVinci.Quantos.DosingLiftTestActivity");
+            // The executor homes the motors once the activity is shown: lift to 0, head unlocked.
+            await WaitForAsync(() => _balance.ReceivedCommands.Contains("XM0052 0"), "homed");
+            Assert.Equal(new[] { "XM0058 0", "XM0052 0" }, _balance.ReceivedCommands.Where(c => c.StartsWith("XM005")));
+
+            await activity.MoveLiftToDosePos();
+
+            Assert.Equal(DosingLiftMovingState.Ready, activity.DosingLiftMovingState);
+            Assert.Equal(new[] { "XM0058 2", "XM0058 3" }, _balance.ReceivedCommands.Where(c => c.StartsWith("XM005")).Skip(2));
+            Assert.Equal(new[] { "3" }, _balance.GetSetting("XM0058"));
+        }
+
+        [Fact]
+        public async Task TransportPreparationLocksTheHeadAndLowersTheLift18mmThenRecords()
+        {
+            var activity = (TransportPreparationActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.DaVinci.Quantos.TransportPreparationActivity");
+            await WaitForAsync(() => _balance.ReceivedCommands.Contains("XM0052 0"), "homed");
+            Assert.Equal(DosingLiftState.ReadyState, activity.DosingLiftState);
+
+            await activity.Proceed();
+            Assert.Equal(DosingLiftState.ReadyToFinishState, activity.DosingLiftState);
+            Assert.Equal(new[] { "1" }, _balance.GetSetting("XM0052"));
+            // 2.0 mm now, 18 mm further: 20 mm, within the extent of 50 mm less 0.5.
+            var lift = _balance.GetTable("XM0041").Single(r => r[0] == "5");
+            Assert.Equal(20m, decimal.Parse(lift[1], System.Globalization.CultureInfo.InvariantCulture));
+
+            await activity.Proceed();
+            await _h.WaitIdleAsync();
+            Assert.Equal(DosingLiftState.FinishedState, activity.DosingLiftState);
+            Assert.Contains("PRIRONOR.Lars3.Balance.DaVinci.Quantos.TransportPreparationActivity", _h.LastRecord);
+        }
+
+        [Fact]
+        public async Task SampleChangerMotorTestTurnsToPosition30AndPassesWithin18Seconds()
+        {
+            var activity = (SampleChangerTestActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.DaVinci.Quantos.SampleChangerTestActivity");
+
+            await activity.MotorTest();
+
+            Assert.Equal(MovingState.TestOkay, activity.MovingState);
+            Assert.Equal(new[] { "0" }, _balance.GetSetting("XM0055"));
+            // Extent 62 in 31 steps: position 30 is 30 * 2 - 1 = 59 mm.
+            var changer = _balance.GetTable("XM0041").Single(r => r[0] == "8");
+            Assert.Equal(59m, decimal.Parse(changer[1], System.Globalization.CultureInfo.InvariantCulture));
+            activity.ElapsedMovingTime = 12;
+            var item = activity.Checklist.Single(i => i.Identifier == "PerformTheMotorTest");
+            Assert.Equal(ExecutorResult.Passed, item.Options.Single(o => o.IsChecked).RelatedResult);
         }
 
         [Fact]

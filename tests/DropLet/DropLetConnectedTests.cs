@@ -4,6 +4,12 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Balance.BaseClasses.LoadCellData;
+using PRIRONOR.Lars3.Balance.BaseClasses.Repeatability;
+using PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Adjustment;
+using PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Test;
+using PRIRONOR.Lars3.Balance.DropLet.Adjustment.Sensitivity.ExternalServiceSensitivity;
+using PRIRONOR.Lars3.Balance.DropLet.Test.Repeatability.External;
+using PRIRONOR.Lars3.Balance.DropLet.Test.Sensitivity.External;
 using PRIRONOR.Lars3.Balance.DropLet.Workflow;
 using PRIRONOR.Lars3.Balance.Properties;
 using PRIRONOR.Lars3.Balance.Workflow.Maintenance;
@@ -75,6 +81,47 @@ namespace PRIRONOR.Lars3.Tests.DropLet
             Assert.Equal(FirmwareUpdaterState.IdentificationRequested, updater.State);
             Assert.False(string.IsNullOrEmpty(updater.Identification));
             Assert.Contains("XP3101", _balance.ReceivedCommands);
+        }
+    }
+
+    /// <summary>
+    /// The DropLet adjustment and tests with a 100 g weight: the balance of the DSM weighs in grams.
+    /// </summary>
+    public class DropLetSpecifiedTests : SicsBalanceTestBase
+    {
+        private const string Model = "DropLet-Test";
+        public override Task InitializeAsync() =>
+            StartConnectedAsync(new SimulatedBalanceSettings { Model = Model, SensitivityErrorPpm = 25m }, Specifications(), DeviceInfo("DropLet", Model));
+
+        [Fact]
+        public async Task DropLetSensitivityTestStopsWhenTheBalanceDoesNotWeighInKilograms()
+        {
+            var activity = (ExternalSensitivityDropletTestActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.DropLet.Test.Sensitivity.External.ExternalSensitivityDropletTestActivity");
+            Assert.Equal(PRIRONOR.Lars3.Balance.ErrorState.UnitNotSetToKilogram, activity.ErrorState);
+            Assert.Equal(SensitivityState.Error, activity.State);
+        }
+
+        [Fact]
+        public async Task DropLetRepeatabilityTestStopsWhenTheBalanceDoesNotWeighInKilograms()
+        {
+            var activity = (ExternalRepeatabilityDropletTestActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.DropLet.Test.Repeatability.External.ExternalRepeatabilityDropletTestActivity");
+            Assert.Equal(PRIRONOR.Lars3.Balance.ErrorState.UnitNotSetToKilogram, activity.ErrorState);
+            Assert.Equal(RepeatabilityState.Error, activity.State);
+        }
+
+        [Fact]
+        public async Task DropLetServiceAdjustmentSwitchesToServiceModeAndAdjustsWithTheReferenceWeight()
+        {
+            var activity = (ExternalServiceSensitivityDropletAdjustmentActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.DropLet.Adjustment.Sensitivity.ExternalServiceSensitivity.ExternalServiceSensitivityDropletAdjustmentActivity");
+            var run = activity.StartAsync();
+            await WaitForAsync(() => activity.State == SensitivityAdjustmentState.ReadyToFinish, "adjusted", 30);
+
+            Assert.Equal(ExecutorResult.Passed, activity.Result);
+            Assert.Equal(1, _balance.Mode);
+            Assert.Contains(_balance.ReceivedCommands, c => c.StartsWith("XP0624 100"));
+            activity.Finish();
+            await run;
+            Assert.Contains("ExternalServiceSensitivityDropletAdjustmentActivity", _h.LastRecord);
         }
     }
 }

@@ -7,8 +7,8 @@ namespace PRIRONOR.Lars3.Sics.Balance.Laboratory
 {
     /// <summary>
     /// Switches the laboratory balance between its user (normal) and service mode over XP0600.
-    /// The activities ask for BalanceMode.User or BalanceMode.Service; the balance reports
-    /// NormalMode or ServiceMode.
+    /// The activities ask for BalanceMode.User or BalanceMode.Service (the DropLet service jobs for
+    /// BalanceMode.ExpertUser, the service mode too); the balance reports NormalMode or ServiceMode.
     /// </summary>
     public class BalanceModeManager : IBalanceModeManager, ISharedExtension
     {
@@ -29,7 +29,7 @@ namespace PRIRONOR.Lars3.Sics.Balance.Laboratory
         /// </summary>
         public async Task EnsureModeAsync(BalanceMode mode, Action<BalanceModeManagerState> stateHandler, CancellationToken cancellationToken)
         {
-            var target = mode == BalanceMode.Service || mode == BalanceMode.ServiceMode ? BalanceMode.ServiceMode : BalanceMode.NormalMode;
+            var target = mode == BalanceMode.Service || mode == BalanceMode.ServiceMode || mode == BalanceMode.ExpertUser ? BalanceMode.ServiceMode : BalanceMode.NormalMode;
             if (await _balance.GetBalanceModeAsync(cancellationToken) == target)
             {
                 return;

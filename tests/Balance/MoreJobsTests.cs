@@ -1,0 +1,195 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using PRIRONOR.Lars3.Activity.Checklist;
+using PRIRONOR.Lars3.Balance;
+using PRIRONOR.Lars3.Balance.BaseClasses.LevelSensor;
+using PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Adjustment.LeastSquare;
+using PRIRONOR.Lars3.Balance.ToleranceProfile;
+using PRIRONOR.Lars3.Balance.Weighing;
+using PRIRONOR.Lars3.Balance.Inspection;
+using PRIRONOR.Lars3.Tests.Harness;
+using SicsBalance;
+using Xunit;
+
+namespace PRIRONOR.Lars3.Tests.Balance.MoreJobs
+{
+    /// <summary>
+    /// The checklist, inspection-data, temperature, level sensor, tolerance profile and least-squares
+    /// linearization jobs of the laboratory balance (part 003) through the program, connected over
+    /// LAN SICS to a simulated XPR205.
+    /// </summary>
+    public class MoreJobsTests : SicsBalanceTestBase
+    {
+        private const string Ns = "PRIRONOR.Lars3.Balance.";
+
+        public override Task InitializeAsync()
+        {
+            // A firmware that answers the allowed weighing modes, environments and value releases
+            // with the set one too, as the tolerance profile job reads them.
+            var settings = new SimulatedBalanceSettings();
+            foreach (var code in new[] { "XP0348", "XP0371", "XP0372" })
+                settings.FactorySettings[code] = new[] { "31", "0" };
+            return StartConnectedAsync(settings, Specifications());
+        }
+
+        [Fact]
+        public async Task CleaningWithWeightChamberAnsweredDoneIsRecorded()
+        {
+            var checklist = (ChecklistActivity)await _h.RunActivityAsync(Ns + "Checklist.Cleaning.CleaningWithWeightChamberActivity");
+            Assert.Equal(9, checklist.Checklist.Count());
+            foreach (var item in checklist.Checklist)
+                item.Options.First(o => o.RelatedResult == ExecutorResult.Passed).IsChecked = true;
+            Assert.Equal(ChecklistActivityState.ReadyToFinish, checklist.State);
+
+            await checklist.Finish();
+
+            Assert.Equal(ExecutorResult.Passed, checklist.Result);
+            Assert.Contains("Balance:CleanInternalWeight", _h.LastRecord);
+        }
+
+        [Fact]
+        public async Task FinalStepsSwitchesTheBalanceToUserModeAndDisconnects()
+        {
+            await _h.Resolve<IBalance>().SetBalanceModeAsync(BalanceMode.Service, default, true);
+            await _h.WaitIdleAsync();
+            Assert.Equal(1, _balance.Mode);
+
+            var checklist = (ChecklistActivity)await _h.RunActivityAsync(Ns + "Checklist.FinalSteps.FinalStepsActivity");
+            await WaitForAsync(() => _h.Core.CoreState == CoreState.Disconnected, "disconnected");
+
+            Assert.Equal(0, _balance.Mode);
+            Assert.Equal(8, checklist.Checklist.Count());
+            await checklist.Finish();
+            Assert.Equal(ChecklistActivityState.Finished, checklist.State);
+        }
+
+        [Fact]
+        public async Task ServiceTechnicianActivityWritesTheShortenedNameIntoTheBalance()
+        {
+            var activity = (ServiceTechnicianActivity)await _h.RunActivityAsync(Ns + "Inspection.ServiceTechnicianActivity");
+            Assert.Equal(_h.User.DisplayName, activity.ServiceTechnicianName);
+            Assert.False(activity.HasUnsavedData);
+            activity.ServiceTechnicianName = "Maximilian Alexander Musterfrau";
+
+            await activity.Finish();
+
+            Assert.Equal(ExecutorResult.Passed, activity.Result);
+            Assert.Equal("Maximilian Alexan...", await _h.Resolve<IBalanceMaintenanceInfo>().GetServiceTechnicianName(default));
+            Assert.Contains("Maximilian Alexan...", _h.LastRecord);
+        }
+
+        [Fact]
+        public async Task NextBatteryChangeActivityWritesTheChosenDateIntoTheBalance()
+        {
+            var activity = (NextBatteryChangeActivity)await _h.RunActivityAsync(Ns + "Inspection.NextBatteryChangeActivity");
+            Assert.Equal(DateTime.Today.AddYears(5), activity.NewBatteryChangeDate);
+            Assert.False(activity.HasUnsavedData);
+            Assert.Throws<ArgumentException>(() => activity.NewBatteryChangeDate = DateTime.Today.AddDays(-1));
+            var date = DateTime.Today.AddYears(2);
+            activity.NewBatteryChangeDate = date;
+
+            await activity.Finish();
+
+            Assert.Equal(NextBatteryChangeState.Finished, activity.State);
+            Assert.Equal(ExecutorResult.Passed, activity.Result);
+            Assert.Equal(date, await _h.Resolve<IBalanceMaintenanceInfo>().GetNextBatteryChangeDate(default));
+            Assert.Contains(date.ToShortDateString(), _h.LastRecord);
+        }
+
+        [Fact]
+        public async Task TemperatureActivityReadsTheLoadCellTemperature()
+        {
+            _balance.Settings.Temperature = 23.25m;
+            var activity = (TemperatureActivity)await _h.RunActivityAsync(Ns + "Inspection.TemperatureActivity");
+
+            Assert.Equal(23.25m, activity.TemperatureOne);
+            Assert.Null(activity.Drift);
+            Assert.Contains("XP0126", _balance.ReceivedCommands);
+            activity.Finish();
+            await _h.WaitIdleAsync();
+        }
+
+        /// <summary>
+        /// Runs the level sensor adjustment through its steps to the leveled instrument, answers
+        /// the checklist and finishes.
+        /// </summary>
+        private async Task AdjustLevelSensorAsync(LevelSensorAdjustmentBaseActivity activity)
+        {
+            await WaitForAsync(() => activity.State == LevelSensorAdjustmentState.AwaitingStart, "service mode");
+            Assert.Equal(1, _balance.Mode);
+            await activity.Proceed();
+            Assert.Equal(LevelSensorAdjustmentState.AwaitingInclineInstrument, activity.State);
+            await activity.Proceed();
+            Assert.Equal(LevelSensorAdjustmentState.AwaitingLevelInstrument, activity.State);
+            await activity.Proceed();
+            Assert.Equal(LevelSensorAdjustmentState.InstrumentInclinationAdjusted, activity.State);
+
+            var reading = activity.StartPostAdjustmentAsync();
+            await WaitForAsync(() => activity.State == LevelSensorAdjustmentState.InstrumentLeveled, "leveled");
+            activity.Checklist.Single().Options.First(o => o.RelatedResult == ExecutorResult.Passed).IsChecked = true;
+            while (activity.State != LevelSensorAdjustmentState.Finished)
+                await activity.Proceed();
+            await reading;
+
+            Assert.Contains("XP2301 1", _balance.ReceivedCommands);
+            Assert.Contains("XP2301 3", _balance.ReceivedCommands);
+            Assert.Contains("Balance:LevelSensorAdjustmentResult", _h.LastRecord);
+        }
+
+        [Fact]
+        public async Task LevelSensorAdjustmentRunsTheInclinometerSteps()
+        {
+            var activity = (LevelSensorAdjustmentBaseActivity)await _h.RunActivityAsync(Ns + "Adjustment.LevelSensor.LevelSensorAdjustmentActivity");
+            await AdjustLevelSensorAsync(activity);
+        }
+
+        [Fact]
+        public async Task LevelSensorAdjustmentWithDraftShieldOpensTheDoors()
+        {
+            var activity = (LevelSensorAdjustmentBaseActivity)await _h.RunActivityAsync(Ns + "Adjustment.LevelSensor.WithDraftShield.LevelSensorAdjustmentWithDraftShieldActivity");
+            await WaitForAsync(() => _balance.GetSetting("WS")[0] != "0", "doors open");
+            await AdjustLevelSensorAsync(activity);
+        }
+
+        [Fact]
+        public async Task ToleranceProfileActivitySavesANewProfileIntoTheBalance()
+        {
+            var activity = (ToleranceProfileActivity)await _h.RunActivityAsync(Ns + "ToleranceProfile.ToleranceProfileActivity");
+            await WaitForAsync(() => activity.State == ToleranceProfileState.AwaitingToleranceProfileSelectionConfirmation, "profiles read");
+            var before = _balance.ToleranceProfiles.Count;
+            Assert.Equal(before, activity.ToleranceProfiles.Count);
+            var profile = activity.CreateNewToleranceProfileExtended();
+            profile.NewToleranceProfileName = "Quality";
+
+            Assert.True(await activity.SaveToleranceProfileAsync(profile, null, new WeighingSetting(), new List<Unit> { Unit.Gram }, new List<GuiMinWeighData>(), 0, false, true));
+
+            Assert.Equal(ToleranceProfileState.WaitForFinish, activity.State);
+            Assert.Equal(before + 1, _balance.ToleranceProfiles.Count);
+            var row = _balance.ToleranceProfiles.Single(p => p[1] == "Quality");
+            Assert.Equal(new[] { "Quality", "0", "1" }, row.Skip(1).Take(3));
+            activity.Finish();
+            await _h.WaitIdleAsync();
+            Assert.Contains("Quality", _h.LastRecord);
+        }
+
+        [Fact]
+        public async Task LeastSquareLinearizationReadsBlockSevenOfTheStableEmptyPanInServiceMode()
+        {
+            var activity = (LeastSquareActivity)await _h.RunActivityAsync(Ns + "BaseClasses.Linearity.Adjustment.LeastSquare.LeastSquareActivity");
+            await WaitForAsync(() => activity.ActLeastSquareLinState == LeastSquareLinState.Ready, "service mode");
+            Assert.Equal(1, _balance.Mode);
+            Assert.Equal(22, activity.JobCollection.Count);
+
+            await activity.Proceed();
+
+            Assert.Equal(LeastSquareLinState.LsLinStarted, activity.ActLeastSquareLinState);
+            Assert.Equal(1, activity.ActJobPos);
+            Assert.Contains("XP0107", _balance.ReceivedCommands);
+            await activity.Finish();
+            await _h.WaitIdleAsync();
+            Assert.Contains(Ns + "BaseClasses.Linearity.Adjustment.LeastSquare.LeastSquareActivity", _h.LastRecord);
+        }
+    }
+}
