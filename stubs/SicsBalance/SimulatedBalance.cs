@@ -261,6 +261,8 @@ namespace SicsBalance
                     return Reply(Identification());
                 case "I11":
                     return Reply(SicsLine.Format("I11", "A", new[] { Settings.Model }));
+                case "I14" when _tables.ContainsKey("I14"):
+                    return Indexed(_tables["I14"], args);
                 case "I14":
                     return ComponentList(args);
                 case "I85":
@@ -275,12 +277,18 @@ namespace SicsBalance
                     return FactoryZeroAdjustment();
                 case "XP0622":
                     return LinearityAdjustment(args);
+                case "XP0624" when Settings.ServiceCommandsInSicsMode && _mode == 0:
+                    return InSicsMode(() => ServiceSensitivityAdjustment(args));
                 case "XP0624":
                     return ServiceSensitivityAdjustment(args);
                 case "XP2404":
                     return MoveHeightStop(args);
                 case "XP2401":
                     return ReadHeightStop(args);
+                case "XM0041" when args.Count == 2 && args[0] == QuantosPinDevice && _tables.ContainsKey("XM0041"):
+                    return MoveQuantosPin(args);
+                case "XM0059":
+                    return DosePowder(args);
                 case "XM1073":
                     return Calibration(args);
                 case "XM1074":
@@ -413,6 +421,15 @@ namespace SicsBalance
                 case "XP0163":
                 case "XP0243":
                     return DryerUnit(code, args);
+                case "XU0004":
+                    return ListReply(code, _changes);
+                case "XU0005":
+                    return FirmwareHistory(code);
+                case "XP0307":
+                    return LastServiceDateAxMxUmx(code, args);
+                // Keep this case last: a write of a plain setting joins the change history.
+                case var setting when args.Count > 0 && _settings.ContainsKey(setting) && !_tables.ContainsKey(setting):
+                    return ChangeSetting(setting, args);
             }
 
             SicsReply counter;
@@ -880,6 +897,23 @@ namespace SicsBalance
         }
 
         /// <summary>
+        /// A service command in the SICS mode (XP0600 0) of a balance that takes it there as in
+        /// service mode; the mode stays as it is.
+        /// </summary>
+        private SicsReply InSicsMode(Func<SicsReply> serviceCommand)
+        {
+            _mode = 1;
+            try
+            {
+                return serviceCommand();
+            }
+            finally
+            {
+                _mode = 0;
+            }
+        }
+
+        /// <summary>
         /// XP2404 11 0 direction drives the dosing head against the upper (1) or lower (-1) height
         /// stop, or back to neutral (0).
         /// </summary>
@@ -907,6 +941,73 @@ namespace SicsBalance
 
             var position = _heightStopPosition > 0 ? Settings.UpperHeightStop : _heightStopPosition < 0 ? Settings.LowerHeightStop : 0m;
             return Reply(SicsLine.Format("XP2401", "A", new[] { "1", position.ToString("0.000", Invariant) }));
+        }
+
+        // The Quantos dosing unit: the pin of its head is device 6 of the position table XM0041
+        // (its extent is in XM1092); the tag of the dosing head is the table XM0057 (reader 0,
+        // parameter, type, value), parameter 3 its dose counter.
+        private const string QuantosPinDevice = "6";
+        private const string QuantosDoseCounter = "3";
+
+        /// <summary>The test weight of the minimum weigh head (1000 mg), set down by its pin.</summary>
+        private const decimal QuantosTestWeightGram = 1m;
+
+        /// <summary>The dose of the powder test head (50 mg).</summary>
+        private const decimal QuantosDoseGram = 0.05m;
+
+        /// <summary>
+        /// XM0041 6 with a position moves the pin of the Quantos head. At the end of its travel
+        /// (its extent in XM1092) the pin sets the test weight down on the pan; moved back, it
+        /// lifts the weight off again.
+        /// </summary>
+        private SicsReply MoveQuantosPin(List<string> args)
+        {
+            var target = decimal.Parse(args[1], NumberStyles.Float, Invariant);
+            IndexedSetting extents;
+            var extent = _tables.TryGetValue("XM1092", out extents) ? extents.Rows.FirstOrDefault(r => r[0] == args[0]) : null;
+            var current = _tables["XM0041"].Rows.FirstOrDefault(r => r[0] == args[0]);
+            if (extent != null && current != null)
+            {
+                var lowest = decimal.Parse(extent[2], NumberStyles.Float, Invariant);
+                var wasDown = decimal.Parse(current[1], NumberStyles.Float, Invariant) >= lowest;
+                if (wasDown != target >= lowest)
+                {
+                    _load += wasDown ? -QuantosTestWeightGram : QuantosTestWeightGram;
+                    _settlingLeft = Settings.SettlingReadings;
+                }
+            }
+
+            return Indexed(_tables["XM0041"], args);
+        }
+
+        /// <summary>
+        /// XM0059 doses powder into the vial on the pan, as often as its last argument says: each
+        /// dose of the head adds its 50 mg to the load, counts up the dose counter of the head's
+        /// tag and answers a "B" line with the weight the balance measured for it (net reading
+        /// after less before), its unit and the dosing time in seconds (a simulated dose takes
+        /// none); "A" closes.
+        /// </summary>
+        private SicsReply DosePowder(List<string> args)
+        {
+            int doses = args.Count > 0 ? int.Parse(args[args.Count - 1], Invariant) : 1;
+            IndexedSetting tag;
+            var counter = _tables.TryGetValue("XM0057", out tag) ? tag.Rows.FirstOrDefault(r => r[0] == "0" && r[1] == QuantosDoseCounter) : null;
+            var lines = new List<string>();
+            for (int i = 0; i < doses; i++)
+            {
+                var before = Math.Round(RawGross - _zeroPoint - _tare, Settings.Decimals);
+                _load += QuantosDoseGram;
+                var after = Math.Round(RawGross - _zeroPoint - _tare, Settings.Decimals);
+                if (counter != null)
+                {
+                    counter[counter.Length - 1] = (int.Parse(counter[counter.Length - 1], Invariant) + 1).ToString(Invariant);
+                }
+
+                lines.Add(SicsLine.Format("XM0059", "B", new[] { Format(after - before), "g", "0" }));
+            }
+
+            lines.Add(SicsLine.Format("XM0059", "A"));
+            return new SicsReply(lines);
         }
 
         /// <summary>
@@ -972,6 +1073,22 @@ namespace SicsBalance
 
             _appliedWeights = count;
             return Reply("XP0328 A");
+        }
+
+        /// <summary>
+        /// The last service date of the AX/MX/UMX balances (day, month, year; 0 0 0 until one is
+        /// written), read and written like a setting.
+        /// </summary>
+        private SicsReply LastServiceDateAxMxUmx(string code, List<string> args)
+        {
+            if (args.Count > 0)
+            {
+                _settings[code] = args.ToArray();
+                return Reply(SicsLine.Format(code, "A"));
+            }
+
+            string[] date;
+            return Reply(SicsLine.Format(code, "A", _settings.TryGetValue(code, out date) ? date : new[] { "0", "0", "0" }));
         }
 
         private SicsReply Power(List<string> args)
@@ -1503,6 +1620,40 @@ namespace SicsBalance
                     _settings["XP3100"] = new[] { "0" };
                     return Reply(SicsLine.Format(code, "A"));
             }
+        }
+
+        // The change history (XU0004): every write of a plain setting, with the change number, the
+        // date and time, the setting and the user (the service technician of XM1013; id "SICS",
+        // the interface the change came over).
+        private readonly List<string[]> _changes = new List<string[]>();
+
+        // The factory firmware was installed when the balance went into operation.
+        private readonly DateTime _firmwareInstalledAt = DateTime.Now.AddHours(-1000);
+
+        private SicsReply ChangeSetting(string code, List<string> args)
+        {
+            var now = DateTime.Now;
+            _settings[code] = args.ToArray();
+            _changes.Add(new[]
+            {
+                (_changes.Count + 1).ToString(Invariant), now.ToString("dd.MM.yyyy", Invariant), now.ToString("HH:mm:ss", Invariant),
+                code, GetSetting("XM1013")?[0] ?? string.Empty, "SICS"
+            });
+            return Reply(SicsLine.Format(code, "A"));
+        }
+
+        /// <summary>
+        /// XU0005: the firmware of each component (I14) with the date and time it was installed,
+        /// as "XU0005 B number date time component model version".
+        /// </summary>
+        private SicsReply FirmwareHistory(string code)
+        {
+            var rows = Components().Select((c, i) => new[]
+            {
+                (i + 1).ToString(Invariant), _firmwareInstalledAt.ToString("dd.MM.yyyy", Invariant), _firmwareInstalledAt.ToString("HH:mm:ss", Invariant),
+                c.Name, c.Model, c.SoftwareVersion
+            }).ToList();
+            return ListReply(code, rows);
         }
 
         private static SicsReply Reply(params string[] lines)

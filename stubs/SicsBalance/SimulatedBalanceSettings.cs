@@ -46,6 +46,12 @@ namespace SicsBalance
         /// <summary>Whether the balance refuses to unlock command sets (it must be switched manually).</summary>
         public bool RefusesUnlock { get; set; }
 
+        /// <summary>
+        /// Whether the balance takes the service commands (XP0624) in its SICS mode (XP0600 0) as
+        /// in service mode, as the AX, MX and UMX balances do.
+        /// </summary>
+        public bool ServiceCommandsInSicsMode { get; set; }
+
         /// <summary>Load cell temperature in °C.</summary>
         public decimal Temperature { get; set; } = 22.5m;
 

@@ -233,6 +233,10 @@ namespace PRIRONOR.Lars3.Balance.Properties {
             get { return ResourceManager.GetString("BalanceIsReadyForCalibration", resourceCulture); }
         }
 
+        public static string BalanceMode {
+            get { return ResourceManager.GetString("BalanceMode", resourceCulture); }
+        }
+
         public static string Bothfieldsemptyorbothfieldsfilled {
             get { return ResourceManager.GetString("Bothfieldsemptyorbothfieldsfilled", resourceCulture); }
         }
@@ -247,6 +251,10 @@ namespace PRIRONOR.Lars3.Balance.Properties {
 
         public static string Busy {
             get { return ResourceManager.GetString("Busy", resourceCulture); }
+        }
+
+        public static string Calibration {
+            get { return ResourceManager.GetString("Calibration", resourceCulture); }
         }
 
         public static string CalibrationAdjustmentLoadError {
@@ -493,6 +501,10 @@ namespace PRIRONOR.Lars3.Balance.Properties {
             get { return ResourceManager.GetString("DateMustNotExceed", resourceCulture); }
         }
 
+        public static string DefineWeighingSetting {
+            get { return ResourceManager.GetString("DefineWeighingSetting", resourceCulture); }
+        }
+
         public static string Delete {
             get { return ResourceManager.GetString("Delete", resourceCulture); }
         }
@@ -531,6 +543,10 @@ namespace PRIRONOR.Lars3.Balance.Properties {
 
         public static string Difference {
             get { return ResourceManager.GetString("Difference", resourceCulture); }
+        }
+
+        public static string DigitalFilter {
+            get { return ResourceManager.GetString("DigitalFilter", resourceCulture); }
         }
 
         public static string DigitalVoltMeter {
@@ -609,8 +625,16 @@ namespace PRIRONOR.Lars3.Balance.Properties {
             get { return ResourceManager.GetString("Environment", resourceCulture); }
         }
 
+        public static string EnvironmentMode {
+            get { return ResourceManager.GetString("EnvironmentMode", resourceCulture); }
+        }
+
         public static string EnvironmentalConditions {
             get { return ResourceManager.GetString("EnvironmentalConditions", resourceCulture); }
+        }
+
+        public static string ExpansionFactor {
+            get { return ResourceManager.GetString("ExpansionFactor", resourceCulture); }
         }
 
         public static string ExportingReportInstruction {
@@ -711,6 +735,14 @@ namespace PRIRONOR.Lars3.Balance.Properties {
 
         public static string FirmwareUpdateTitle {
             get { return ResourceManager.GetString("FirmwareUpdateTitle", resourceCulture); }
+        }
+
+        public static string FlickIgnore {
+            get { return ResourceManager.GetString("FlickIgnore", resourceCulture); }
+        }
+
+        public static string FromValue {
+            get { return ResourceManager.GetString("FromValue", resourceCulture); }
         }
 
         public static string Front {
@@ -841,6 +873,10 @@ namespace PRIRONOR.Lars3.Balance.Properties {
             get { return ResourceManager.GetString("InThreeMonths", resourceCulture); }
         }
 
+        public static string InUnit {
+            get { return ResourceManager.GetString("InUnit", resourceCulture); }
+        }
+
         public static string Inactive {
             get { return ResourceManager.GetString("Inactive", resourceCulture); }
         }
@@ -851,6 +887,10 @@ namespace PRIRONOR.Lars3.Balance.Properties {
 
         public static string InputLengthMustBeSmaller {
             get { return ResourceManager.GetString("InputLengthMustBeSmaller", resourceCulture); }
+        }
+
+        public static string InputMinWeighData {
+            get { return ResourceManager.GetString("InputMinWeighData", resourceCulture); }
         }
 
         public static string InputValueMustBeGreater {
@@ -1081,8 +1121,16 @@ namespace PRIRONOR.Lars3.Balance.Properties {
             get { return ResourceManager.GetString("MeterCalibrationKit", resourceCulture); }
         }
 
+        public static string MethodName {
+            get { return ResourceManager.GetString("MethodName", resourceCulture); }
+        }
+
         public static string Min {
             get { return ResourceManager.GetString("Min", resourceCulture); }
+        }
+
+        public static string MinTareDisplay {
+            get { return ResourceManager.GetString("MinTareDisplay", resourceCulture); }
         }
 
         public static string MinWeighRangeProblem {
@@ -1179,6 +1227,10 @@ namespace PRIRONOR.Lars3.Balance.Properties {
 
         public static string NotAvailableForLft {
             get { return ResourceManager.GetString("NotAvailableForLft", resourceCulture); }
+        }
+
+        public static string NumberOfRanges {
+            get { return ResourceManager.GetString("NumberOfRanges", resourceCulture); }
         }
 
         public static string NumberOfSeries {
@@ -1533,6 +1585,14 @@ namespace PRIRONOR.Lars3.Balance.Properties {
             get { return ResourceManager.GetString("SelectLoadCellDataFileInstruction", resourceCulture); }
         }
 
+        public static string SelectMinWeigh {
+            get { return ResourceManager.GetString("SelectMinWeigh", resourceCulture); }
+        }
+
+        public static string SelectMinWeighMethod {
+            get { return ResourceManager.GetString("SelectMinWeighMethod", resourceCulture); }
+        }
+
         public static string SelectOrType {
             get { return ResourceManager.GetString("SelectOrType", resourceCulture); }
         }
@@ -1689,12 +1749,24 @@ namespace PRIRONOR.Lars3.Balance.Properties {
             get { return ResourceManager.GetString("StartAdjustmentInstruction", resourceCulture); }
         }
 
+        public static string StartCalibrationOnCorners {
+            get { return ResourceManager.GetString("StartCalibrationOnCorners", resourceCulture); }
+        }
+
         public static string StartFirmwareUpdate {
             get { return ResourceManager.GetString("StartFirmwareUpdate", resourceCulture); }
         }
 
         public static string StartFirmwareUpdateInstruction {
             get { return ResourceManager.GetString("StartFirmwareUpdateInstruction", resourceCulture); }
+        }
+
+        public static string StartInternalCalibration {
+            get { return ResourceManager.GetString("StartInternalCalibration", resourceCulture); }
+        }
+
+        public static string StartRepeatability {
+            get { return ResourceManager.GetString("StartRepeatability", resourceCulture); }
         }
 
         public static string Status {
@@ -1813,6 +1885,10 @@ namespace PRIRONOR.Lars3.Balance.Properties {
             get { return ResourceManager.GetString("Timeout", resourceCulture); }
         }
 
+        public static string ToValue {
+            get { return ResourceManager.GetString("ToValue", resourceCulture); }
+        }
+
         public static string Tolerance {
             get { return ResourceManager.GetString("Tolerance", resourceCulture); }
         }
@@ -1923,6 +1999,10 @@ namespace PRIRONOR.Lars3.Balance.Properties {
 
         public static string WeighingPanType {
             get { return ResourceManager.GetString("WeighingPanType", resourceCulture); }
+        }
+
+        public static string WeighingTolerance {
+            get { return ResourceManager.GetString("WeighingTolerance", resourceCulture); }
         }
 
         public static string WeightClass {

@@ -3,7 +3,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.DSM.Arm.V1;
 using PRIRONOR.Lars3.Balance.BaseClasses.LoadCellData;
-using PRIRONOR.Lars3.Balance.TigrisBalances.Instrument;
 using PRIRONOR.Lars3.Record;
 using PRIRONOR.Lars3.Sics;
 

@@ -7,9 +7,10 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.Workflow
 
   /// <summary>
   /// Analytical variant: after cleaning and inspection adds a mandatory door test and an internal
-  /// weight test, both in the first chapter.
+  /// weight test, both in the first chapter. The Tigris balances (their device info lists this
+  /// namespace) take it as their cleaning and inspection.
   /// </summary>
-  public class CleaningAndInspectionAnalyticalWorkflow : CleaningAndInspectionWorkflow
+  public class CleaningAndInspectionAnalyticalWorkflow : CleaningAndInspectionWorkflow, IUniqueExtension
   {
     public CleaningAndInspectionAnalyticalWorkflow(IActivityFactory activityFactory, IBalanceInfo balanceInfo) : base(activityFactory)
     {

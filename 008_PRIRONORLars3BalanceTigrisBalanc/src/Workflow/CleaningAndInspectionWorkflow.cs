@@ -7,7 +7,6 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.Workflow
   using PRIRONOR.Lars3.Balance.Checklist.Inspection;
   using PRIRONOR.Lars3.Balance.Properties;
   using PRIRONOR.Lars3.Balance.Workflow.CleaningAndInspection;
-  using PRIRONOR.Lars3.ObjectModel;
   using PRIRONOR.Lars3.Workflow;
 
   /// <summary>

@@ -2,11 +2,9 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.Workflow
 {
   using System;
   using System.Collections.ObjectModel;
-  using PRIRONOR.Lars3.Balance.Checklist.Maintenance;
   using PRIRONOR.Lars3.Balance.TigrisBalances.LoadCellData;
   using PRIRONOR.Lars3.Balance.TigrisBalances.TypeData;
   using PRIRONOR.Lars3.Balance.Workflow.Configuration;
-  using PRIRONOR.Lars3.Balance.ShippingLock;
   using PRIRONOR.Lars3.Balance.Workflow;
   using PRIRONOR.Lars3.Record;
   using PRIRONOR.Lars3.Workflow;

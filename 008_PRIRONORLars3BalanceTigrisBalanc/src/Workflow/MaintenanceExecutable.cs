@@ -4,8 +4,8 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.Workflow
   using System.Linq;
   using PRIRONOR.Lars3.Balance.TigrisBalances.LoadMinWeigh;
   using PRIRONOR.Lars3.Balance.BaseClasses.Workflow.Maintenance;
-  using PRIRONOR.Lars3.Balance.ShippingLock;
   using PRIRONOR.Lars3.Balance.Workflow;
+  using PRIRONOR.Lars3.Balance.Workflow.CleaningAndInspection;
   using PRIRONOR.Lars3.Balance.Workflow.Maintenance;
   using PRIRONOR.Lars3.DSM;
   using PRIRONOR.Lars3.Record;

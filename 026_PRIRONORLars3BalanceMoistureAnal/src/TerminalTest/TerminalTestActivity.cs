@@ -59,9 +59,9 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.TerminalTest
 
         protected override Task OnInitializeAsync(System.Threading.CancellationToken cancellationToken)
         {
-            // Initialization only proceeds in the ConnectionNotVerified core state; every other
+            // Initialization only proceeds in the Connected core state; every other
             // state throws ConnectionRequiredException.
-            if (_core.CoreState != CoreState.ConnectionNotVerified)
+            if (_core.CoreState != CoreState.Connected)
             {
                 throw new ConnectionRequiredException();
             }
@@ -113,7 +113,7 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.TerminalTest
             }
             else if (Items.Any(item => item.Status == ItemStatus.NotRun))
             {
-                Result = ExecutorResult.Incomplete;
+                Result = ExecutorResult.NotAvailable;
             }
             else
             {
@@ -257,13 +257,13 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.TerminalTest
             switch (itemStatus)
             {
                 case ItemStatus.Pass:
-                    return Balance.Properties.Text.ChecklistResultPass;
+                    return PRIRONOR.Lars3.Balance.Properties.Text.ChecklistResultPass;
 
                 case ItemStatus.Fail:
-                    return Balance.Properties.Text.ChecklistResultFail;
+                    return PRIRONOR.Lars3.Balance.Properties.Text.ChecklistResultFail;
 
                 case ItemStatus.NotRun:
-                    return Balance.Properties.Text.NA;
+                    return PRIRONOR.Lars3.Balance.Properties.Text.NA;
 
                 default:
                     throw new ArgumentOutOfRangeException(nameof(itemStatus), itemStatus, null);

@@ -1,7 +1,6 @@
-using PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.Checklist.DoorTest;
+using PRIRONOR.Lars3.Balance.Checklist.DoorTest;
 using PRIRONOR.Lars3.Balance.TigrisBalances.Workflow;
 using PRIRONOR.Lars3.Balance.Test.InternalWeightTest;
-using PRIRONOR.Lars3.ExecutorApplications;
 using PRIRONOR.Lars3.Workflow;
 using System.Linq;
 
@@ -11,7 +10,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.Workflow
     /// Adds a door operation test and an internal weight test to the first checklist chapter, run
     /// after the inspection.
     /// </summary>
-    public class CleaningAndInspectionAnalyticalWorkflow : CleaningAndInspectionWorkflow
+    public class CleaningAndInspectionAnalyticalWorkflow : CleaningAndInspectionWorkflow, IUniqueExtension
     {
         private readonly ActivityWorkflowItem _doorOperationTestWorkflowItem;
         private readonly ActivityWorkflowItem _internalWeightTestWorkflowItem;
@@ -49,14 +48,13 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.Workflow
                 if (base.CanFinish)
                 {
                     if (this._doorOperationTestWorkflowItem.Result == ExecutorResult.Passed ||
-                       this._doorOperationTestWorkflowItem.Result == ExecutorResult.NotNecessary ||
-                       this._doorOperationTestWorkflowItem.Result == ExecutorResult.Skipped)
+                       this._doorOperationTestWorkflowItem.Result == ExecutorResult.NotAvailable)
                     {
                         // A mandatory internal weight test cannot be skipped, unlike the door
                         // test.
                         return !this._internalWeightTestWorkflowItem.IsMandatory ||
                             this._internalWeightTestWorkflowItem.Result == ExecutorResult.Passed ||
-                            this._internalWeightTestWorkflowItem.Result == ExecutorResult.NotNecessary;
+                            this._internalWeightTestWorkflowItem.Result == ExecutorResult.NotAvailable;
                     }
                 }
 
@@ -73,15 +71,13 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.Workflow
             if (item == this._doorOperationTestWorkflowItem)
             {
                 return this.InspectionWorkflowItem.Result == ExecutorResult.Passed ||
-                       this.InspectionWorkflowItem.Result == ExecutorResult.NotNecessary ||
-                       this.InspectionWorkflowItem.Result == ExecutorResult.Skipped;
+                       this.InspectionWorkflowItem.Result == ExecutorResult.NotAvailable;
             }
 
             if (item == this._internalWeightTestWorkflowItem)
             {
                 return this._doorOperationTestWorkflowItem.Result == ExecutorResult.Passed ||
-                        this._doorOperationTestWorkflowItem.Result == ExecutorResult.NotNecessary ||
-                        this._doorOperationTestWorkflowItem.Result == ExecutorResult.Skipped;
+                        this._doorOperationTestWorkflowItem.Result == ExecutorResult.NotAvailable;
             }
 
             return base.CanStartItem(item);

@@ -1,9 +1,7 @@
-using PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.LoadCellData;
-using PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.TypeData;
-using PRIRONOR.Lars3.Balance.TigrisBalances.Workflow;
+using PRIRONOR.Lars3.Balance.TigrisBalances.LoadCellData;
+using PRIRONOR.Lars3.Balance.TigrisBalances.TypeData;
 using PRIRONOR.Lars3.Balance.Workflow;
 using PRIRONOR.Lars3.Balance.Workflow.Configuration;
-using PRIRONOR.Lars3.ExecutorApplications;
 using PRIRONOR.Lars3.Record;
 using PRIRONOR.Lars3.Workflow;
 using System;

@@ -4,11 +4,8 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Activity;
-using PRIRONOR.Lars3.Balance.BaseClasses.Workflow.AsLeftTest;
 using PRIRONOR.Lars3.Balance.BaseClasses.Workflow.Maintenance;
-using PRIRONOR.Lars3.Balance.Devices;
-using PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.Checklist.FinalSteps;
-using PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.Inspection.ServiceDate;
+using PRIRONOR.Lars3.Balance.Checklist.FinalSteps;
 using PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.LoadMinWeigh;
 using PRIRONOR.Lars3.Balance.Workflow.AsFoundTest;
 using PRIRONOR.Lars3.Balance.Workflow.AsLeftTest;
@@ -53,7 +50,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.Workflow
                 Name = activityFactory.GetActivityDisplayName(typeof(LoadMinWeighActivity))
             };
 
-            // Optional item: the step can also be finished as Skipped (see CanStartItem).
+            // Optional item: the step can also be finished as not available, i.e. skipped (see CanStartItem).
             _loadMinWeighWorkflowItem = new ActivityWorkflowItem(activityFactory, typeof(LoadMinWeighActivity), _loadMinWeighChapter)
             {
                 IsMandatory = false
@@ -229,7 +226,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.Workflow
         private void LoadMinWeighWorkflowItem_Completed(object sender, EventArgs e)
         {
             // Close chapters of LoadMinWeigh
-            if (_loadMinWeighWorkflowItem != null && _loadMinWeighWorkflowItem.Result == ExecutorResult.Ok)
+            if (_loadMinWeighWorkflowItem != null && _loadMinWeighWorkflowItem.Result == ExecutorResult.Passed)
             {
                 // Found by name. First throws if the load-min-weigh chapter is not in Chapters.
                 Chapters.First(X => X?.Name == _loadMinWeighWorkflowItem.Name).IsOpen = false;
@@ -298,7 +295,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.Workflow
         {
             base._finalStepsActivity_Completed(sender, e);
 
-            if (_finalStepsItem.Result == ExecutorResult.Ok)
+            if (_finalStepsItem.Result == ExecutorResult.Passed)
             {
                 // Relies on the load-min-weigh chapter being present. Every shown path adds it
                 // before or with final steps.
@@ -308,12 +305,12 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.Workflow
 
         public override bool CanStartItem(IWorkflowItem item)
         {
-            // While load-min-weigh is neither Ok nor Skipped, it can start only as long as the
+            // While load-min-weigh is neither passed nor skipped (not available), it can start only as long as the
             // whole maintenance cannot finish yet. After that the base rules apply.
             if ((_loadMinWeighWorkflowItem != null) &&
                 (_loadMinWeighWorkflowItem.Name == item.Name) &&
-                (_loadMinWeighWorkflowItem.Result != ExecutorResult.Ok) &&
-                (_loadMinWeighWorkflowItem.Result != ExecutorResult.Skipped))
+                (_loadMinWeighWorkflowItem.Result != ExecutorResult.Passed) &&
+                (_loadMinWeighWorkflowItem.Result != ExecutorResult.NotAvailable))
             {
                 if (CanFinish)
                 {

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Activity;
 using PRIRONOR.Lars3.Balance.Properties;
-using PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.Inspection.ServiceDate;
+using PRIRONOR.Lars3.Balance.Inspection;
 using PRIRONOR.Lars3.Balance.Workflow.ServiceData;
 using PRIRONOR.Lars3.Workflow;
 using PRIRONOR.Lars3;
@@ -14,7 +14,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.Workflow
     /// <summary>
     /// Single-chapter sub-workflow holding only the service-date activity.
     /// </summary>
-    public class ServiceDataWorkflow : ObservableObject, IServiceDataWorkflow
+    public class ServiceDataWorkflow : ObservableObject, IServiceDataWorkflow, IUniqueExtension
     {
         public event EventHandler Completed;
         private readonly ActivityWorkflowItem _serviceDateWorkflowItem;
@@ -41,7 +41,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.Workflow
         private void ServiceDateActivityCompleted(object sender, EventArgs e)
         {
             // CanFinish only ever becomes true here and is never reset by this class.
-            if (_serviceDateWorkflowItem.Result == ExecutorResult.Ok)
+            if (_serviceDateWorkflowItem.Result == ExecutorResult.Passed)
             {
                 CanFinish = true;
             }
@@ -75,10 +75,10 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.Workflow
 
         public bool CanStartItem(IWorkflowItem item)
         {
-            // Compared by reference. Service date can be rerun until it ends Ok.
+            // Compared by reference. Service date can be rerun until it passed.
             if (item == _serviceDateWorkflowItem)
             {
-                return _serviceDateWorkflowItem.Result != ExecutorResult.Ok;
+                return _serviceDateWorkflowItem.Result != ExecutorResult.Passed;
             }
 
             // Any item not owned by this workflow is rejected.

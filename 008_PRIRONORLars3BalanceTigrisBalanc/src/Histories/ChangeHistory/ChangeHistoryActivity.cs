@@ -36,7 +36,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.Histories.ChangeHistory
 			}
 			catch (Exception e)
 			{
-				throw new Exception(Balance.Properties.Text.InstrumentBusyInstruction, e);
+				throw new Exception(PRIRONOR.Lars3.Balance.Properties.Text.InstrumentBusyInstruction, e);
 			}
 		}
 	}

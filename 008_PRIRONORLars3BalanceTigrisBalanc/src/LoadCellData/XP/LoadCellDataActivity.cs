@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using PRIRONOR.Lars3.DSM.Arm.V1;
 using PRIRONOR.Lars3.Record;
 using PRIRONOR.Lars3.Sics;
-using PRIRONOR.Lars3.Balance.TigrisBalances.Instrument;
 
 namespace PRIRONOR.Lars3.Balance.TigrisBalances.LoadCellData.XP
 {

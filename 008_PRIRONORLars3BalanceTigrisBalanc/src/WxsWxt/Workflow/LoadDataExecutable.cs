@@ -3,9 +3,7 @@ using System.Collections.ObjectModel;
 
 using PRIRONOR.Lars3.Activity;
 using PRIRONOR.Lars3.Balance.TigrisBalances.LoadCellData;
-using PRIRONOR.Lars3.Balance.TigrisBalances.TypeData;
 using PRIRONOR.Lars3.Balance.Workflow.Configuration;
-using PRIRONOR.Lars3.ErrorListModel;
 using PRIRONOR.Lars3.Workflow;
 
 using PRIRONOR.Lars3.Record;
@@ -57,12 +55,12 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.WxsWxt.Workflow
         }
 
         /// <summary>
-        /// Only a Finished result completes the step. Any other result leaves the state unchanged
+        /// Only a Passed result completes the step. Any other result leaves the state unchanged
         /// and CanFinish untouched.
         /// </summary>
         protected override void _loadTypeDataItem_Completed(object sender, EventArgs e)
         {
-            if (LoadTypeDataItem.Result == ExecutorResult.Finished)
+            if (LoadTypeDataItem.Result == ExecutorResult.Passed)
             {
                 State = LoadDataState.Completed;
                 CanFinish = true;

@@ -1,26 +1,16 @@
 using System;
 using PRIRONOR.Lars3.Activity;
 using PRIRONOR.Lars3.Balance.Workflow.AsFoundTest;
-using PRIRONOR.Lars3.Balance.Workflow.AsFoundTest.Configuration;
 using PRIRONOR.Lars3.Balance.Workflow.AsLeftTest;
-using PRIRONOR.Lars3.Balance.Workflow.AsLeftTest.Configuration;
 using PRIRONOR.Lars3.Balance.Workflow.CleaningAndInspection;
-using PRIRONOR.Lars3.Balance.Workflow.CleaningAndInspection.Configuration;
 using PRIRONOR.Lars3.Balance.Workflow.ServiceData;
-using PRIRONOR.Lars3.Balance.Workflow.ServiceData.Configuration;
 using PRIRONOR.Lars3.Localization;
 using PRIRONOR.Lars3.Record;
 using PRIRONOR.Lars3.Workflow;
 using PRIRONOR.Lars3.Balance.Properties;
-using PRIRONOR.Lars3.Balance.TigrisBalances.Adjustment.Sensitivity.Internal.Service.Configuration;
-using PRIRONOR.Lars3.Balance.TigrisBalances.Adjustment.Sensitivity.Internal.User.Configuration;
-using PRIRONOR.Lars3.Balance.TigrisBalances.Adjustment.Standard.Configuration;
-using PRIRONOR.Lars3.Balance.TigrisBalances.LoadCellData;
 using PRIRONOR.Lars3.Balance.TigrisBalances.Workflow;
 using PRIRONOR.Lars3.WorkflowBase.Workflow;
 using PRIRONOR.Lars3.Balance.TigrisBalances.WxsWxt.Adjustment.Eccentricity;
-using PRIRONOR.Lars3.Balance.TigrisBalances.WxsWxt.Adjustment.Linearity;
-using PRIRONOR.Lars3.Balance.TigrisBalances.WxsWxt.Adjustment.MinLoad.Configuration;
 
 namespace PRIRONOR.Lars3.Balance.TigrisBalances.WxsWxt.Workflow
 {
@@ -55,7 +45,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.WxsWxt.Workflow
         /// </summary>
         protected override async void InitializeLoadMinWeighDataState()
         {
-            _hasTerminal = await ((Balance)Balance).HasTerminal();
+            _hasTerminal = await ((Balance)Balance).HasTerminal(System.Threading.CancellationToken.None);
         }
         /// <summary>
         /// The chapter operations below are passed to the base only when a terminal was detected.

@@ -2,25 +2,17 @@ using System.Linq;
 using System.Collections.Generic;
 
 using PRIRONOR.Lars3.Activity;
-using PRIRONOR.Lars3.ErrorListModel;
 using PRIRONOR.Lars3.WorkflowBase.Workflow;
-using PRIRONOR.Lars3.Licensing.Services;
 using PRIRONOR.Lars3.Workflow;
 
 using PRIRONOR.Lars3.Balance.Weighing;
 using PRIRONOR.Lars3.Balance.Properties;
 
-using PRIRONOR.Lars3.Balance.TigrisBalances.Adjustment.Linearity.Configuration;
-using PRIRONOR.Lars3.Balance.TigrisBalances.Adjustment.Sensitivity.Internal.Service.Configuration;
-using PRIRONOR.Lars3.Balance.TigrisBalances.Adjustment.Sensitivity.Internal.User.Configuration;
-using PRIRONOR.Lars3.Balance.TigrisBalances.Adjustment.Standard.Configuration;
 using PRIRONOR.Lars3.Balance.TigrisBalances.Workflow;
-using PRIRONOR.Lars3.Balance.TigrisBalances.Test.MaximumLoad.Configuration;
 using PRIRONOR.Lars3.Balance.TigrisBalances.WxsWxt.Test.Repeatability.External;
-using PRIRONOR.Lars3.Balance.TigrisBalances.WxsWxt.Test.Eccentricity;
-using PRIRONOR.Lars3.Balance.TigrisBalances.WxsWxt.Test.Linearity.Differential;
+using PRIRONOR.Lars3.Balance.Test.Eccentricity;
+using PRIRONOR.Lars3.Balance.Test.Linearity.Differential;
 using PRIRONOR.Lars3.Balance.TigrisBalances.WxsWxt.Test.Sensitivity;
-using PRIRONOR.Lars3.Balance.TigrisBalances.WxrHybrid.Test.BasicIndication.Configuration;
 using PRIRONOR.Lars3.Balance.TigrisBalances.WxsWxt.Adjustment.Eccentricity;
 
 namespace PRIRONOR.Lars3.Balance.TigrisBalances.WxsWxt.Workflow
@@ -63,10 +55,10 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.WxsWxt.Workflow
         }
 
         /// <summary>
-        /// Adjustments cascade from the first invalid test in the test set, repeatability excluded.
+        /// Adjustments cascade from the first failed test in the test set, repeatability excluded.
         /// Eccentricity brings in linearity and all sensitivity adjustments. Linearity brings in
         /// the sensitivity ones. Sensitivity brings in only its own. For example, if eccentricity
-        /// is valid and linearity is invalid, the chapter holds linearity, standard, internal
+        /// passed and linearity failed, the chapter holds linearity, standard, internal
         /// service and internal user adjustments.
         /// </summary>
         public override Chapter CreateAdjustmentChapter(IReadOnlyList<IWorkflowItem> testSet)
@@ -78,12 +70,12 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.WxsWxt.Workflow
             // Items are matched by display name, so renaming an activity's display name changes
             // which adjustments are offered. A failed repeatability test on its own yields an
             // empty chapter.
-            var adjustableItems = testSet.Where(x => x.Result == ExecutorResult.Invalid && x.Name != GetActivityDisplayName(typeof(ExternalRepeatabilityTestActivity))).ToList();
+            var adjustableItems = testSet.Where(x => x.Result == ExecutorResult.Failed && x.Name != GetActivityDisplayName(typeof(ExternalRepeatabilityTestActivity))).ToList();
 
             if(!adjustableItems.Any())
                 return adjustmentChapter;
 
-            // Only the earliest invalid item counts, because the later adjustments are added by
+            // Only the earliest failed item counts, because the later adjustments are added by
             // the cascade anyway.
             var first = adjustableItems.First();
 

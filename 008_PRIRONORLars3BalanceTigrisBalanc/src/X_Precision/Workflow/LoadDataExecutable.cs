@@ -51,12 +51,12 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.X_Precision.Workflow
     }
 
     /// <summary>
-    /// Only a Finished type data result ends the workflow; any other result leaves State and
+    /// Only a Passed type data result ends the workflow; any other result leaves State and
     /// CanFinish unchanged.
     /// </summary>
     protected override void _loadTypeDataItem_Completed(object sender, EventArgs e)
     {
-      if (LoadTypeDataItem.Result == ExecutorResult.Finished)
+      if (LoadTypeDataItem.Result == ExecutorResult.Passed)
       {
         State = LoadDataState.Result;
         CanFinish = true;

@@ -9,7 +9,7 @@ using PRIRONOR.Lars3.Balance.Properties;
 using PRIRONOR.Lars3.DSM;
 using PRIRONOR.Lars3.Balance.BaseClasses.Workflow.Maintenance;
 using PRIRONOR.Lars3.Balance.Workflow.ServiceData;
-using PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.Checklist.FinalSteps;
+using PRIRONOR.Lars3.Balance.Checklist.FinalSteps;
 using PRIRONOR.Lars3.Balance.Workflow.CleaningAndInspection;
 using PRIRONOR.Lars3.Balance.Workflow.AsLeftTest.Mc;
 using PRIRONOR.Lars3.Record;
@@ -144,13 +144,13 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.Workflow.MC
                     // Certificate items are ignored. Any other item still incomplete blocks every
                     // next mark in this chapter, so one test is finished before another is
                     // suggested.
-                    var anyIncomplete = chapter.MandatoryItems.Any(x => x.GetType() != typeof(CertificateWorkflowItem) && x.Result == ExecutorResult.Incomplete);
+                    var anyIncomplete = chapter.MandatoryItems.Any(x => x.GetType() != typeof(CertificateWorkflowItem) && x.Result == ExecutorResult.Canceled);
 
                     foreach (var item in chapter.MandatoryItems)
                     {
                         // Failed and skipped items may be marked next again, which offers them for
                         // a retest.
-                        if (CanStartItem(item) && (item.Result == ExecutorResult.NotStarted || item.Result == ExecutorResult.NotProcessed || item.Result == ExecutorResult.Failed || item.Result == ExecutorResult.Skipped))
+                        if (CanStartItem(item) && (item.Result == ExecutorResult.NoInfo || item.Result == ExecutorResult.Canceled || item.Result == ExecutorResult.Failed || item.Result == ExecutorResult.NotAvailable))
                         {
                             if (!anyIncomplete)
                             {
@@ -166,11 +166,11 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.Workflow.MC
                 {
                     // Once any non-certificate item here has started, no item is marked next.
                     // Before that, every startable untouched item is.
-                    var anyStarted = chapter.MandatoryItems.Any(x => x.GetType() != typeof(CertificateWorkflowItem) && x.Result != ExecutorResult.NotStarted && x.Result != ExecutorResult.Skipped && x.Result != ExecutorResult.NotProcessed);
+                    var anyStarted = chapter.MandatoryItems.Any(x => x.GetType() != typeof(CertificateWorkflowItem) && x.Result != ExecutorResult.NoInfo && x.Result != ExecutorResult.NotAvailable && x.Result != ExecutorResult.Canceled);
 
                     foreach (var item in chapter.MandatoryItems)
                     {
-                        if (item.Result == ExecutorResult.NotStarted || item.Result == ExecutorResult.Skipped || item.Result == ExecutorResult.NotProcessed)
+                        if (item.Result == ExecutorResult.NoInfo || item.Result == ExecutorResult.NotAvailable || item.Result == ExecutorResult.Canceled)
                         {
                             if (CanStartItem(item) && !anyStarted)
                             {

@@ -8,18 +8,13 @@ using System.Threading;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Activity;
 using PRIRONOR.Lars3.Balance.BaseClasses;
-using PRIRONOR.Lars3.Balance.DaVinci.Exceptions;
-using PRIRONOR.Lars3.Balance.Directives;
-using PRIRONOR.Lars3.Balance.DaVinci.Modularity;
 using PRIRONOR.Lars3.Balance.DaVinci.Properties;
 using PRIRONOR.Lars3.Balance.Properties;
 using PRIRONOR.Lars3.Balance.Record;
 using PRIRONOR.Lars3.Balance.Specification;
 using PRIRONOR.Lars3.Balance.Weighing;
-using PRIRONOR.Lars3.ExtensionMethods;
 using PRIRONOR.Lars3.Localization;
 using PRIRONOR.Lars3.Logging;
-using PRIRONOR.Lars3.DateTimeExtensions;
 using PRIRONOR.Lars3.Record;
 using PRIRONOR.Lars3.Sics;
 using DaVinciText = PRIRONOR.Lars3.Balance.DaVinci.Properties.DaVinciText;
@@ -856,9 +851,9 @@ namespace PRIRONOR.Lars3.Balance.DaVinci.Quantos
             }
 
             // Test finished. Set final state.
-            IsTestPassed = SmallestNetWeight.RoundedValue <= MinimumWeight.RoundedValue;
+            IsTestPassed = SmallestNetWeight.RoundedValue >= MinimumWeight.RoundedValue;
             // This must match IsTestPassed. CreateRecord reads State and not IsTestPassed.
-            State = SmallestNetWeight.RoundedValue <= MinimumWeight.RoundedValue
+            State = SmallestNetWeight.RoundedValue >= MinimumWeight.RoundedValue
                 ? MinWeighTestState.ReadyToFinish
                 : MinWeighTestState.ReadyToFinishWithError;
         }
@@ -1250,7 +1245,7 @@ namespace PRIRONOR.Lars3.Balance.DaVinci.Quantos
            await CloseMwWindow();
 
             // Cancel is always reported as aborted, whatever result the base class set.
-            Result = ExecutorResult.Aborted; // Overwrite the result to be aborted
+            Result = ExecutorResult.Canceled; // Overwrite the result to be aborted
 
             // Always move the device back to home. Note that a vial might be still locked then!
             _motorDevicesCtrl.MotorStateChanged -= OnMotorStateChanged;

@@ -11,7 +11,6 @@ using PRIRONOR.Lars3.Balance.Properties;
 using PRIRONOR.Lars3.Balance.Record;
 using PRIRONOR.Lars3.Balance.Specification;
 using PRIRONOR.Lars3.Balance.Weighing;
-using PRIRONOR.Lars3.Balance.WeighingDispersion;
 using PRIRONOR.Lars3.Localization;
 using PRIRONOR.Lars3.Record;
 using PRIRONOR.Lars3.Sics;
@@ -587,7 +586,7 @@ public class PowderTestActivity : Activity.BaseActivity
 
 		PowderTestDosages  = new ReadOnlyObservableCollection<IPowderTestDosage>(_powderTestDosages);
 		PowderTestResults    = new ReadOnlyObservableCollection<IPowderTestResults>(_powderTestResults);
-		Result               = ExecutorResult.Successful;
+		Result               = ExecutorResult.Passed;
 
 		_motorDevicesCtrl = new MotorDevicesCtrl(sicsClient, modularBalance, CancellationTokenSource);
 		_motorDevicesCtrl.MotorStateChanged += OnMotorStateChanged;
@@ -731,13 +730,13 @@ public class PowderTestActivity : Activity.BaseActivity
 		                                                             RfIdParameters.NumberOfDosages);
 		// A head counts as unused when no doses have been taken from its limit. For example, a
 		// limit of 250 with 0 taken gives 250 remaining and marks the head unused.
-		_isUnusedHead  = dosingLimit == numberOfDosages;
+		_isUnusedHead  = numberOfDosages == 0;
 		RemainingDosages = dosingLimit - numberOfDosages;
 	}
 
 	protected override async Task OnCancelAsync()
 	{
-		Result = ExecutorResult.Aborted;
+		Result = ExecutorResult.Canceled;
 
 		_motorDevicesCtrl.MotorStateChanged -= OnMotorStateChanged;
 		_rfIdCtrl.RfIdStateChanged          -= OnRfIdStateChanged;
@@ -910,7 +909,7 @@ public class PowderTestActivity : Activity.BaseActivity
 
 	private async Task DoDose(CancellationToken cancellationToken)
 	{
-		Result = ExecutorResult.Successful;
+		Result = ExecutorResult.Passed;
 
 		_actDosageCounter = 0;
 		_powderTestDosages.Clear();
@@ -926,7 +925,7 @@ public class PowderTestActivity : Activity.BaseActivity
 		if (_core.CoreState != CoreState.Connected)
 		{
 			State  = PowderTestState.ErrorState;
-			Result = ExecutorResult.Faulted;
+			Result = ExecutorResult.Failed;
 			return;
 		}
 
@@ -982,7 +981,7 @@ public class PowderTestActivity : Activity.BaseActivity
 			{
 				DeviceMessage = ex.Message;
 				State         = PowderTestState.ErrorState;
-				Result        = ExecutorResult.Faulted;
+				Result        = ExecutorResult.Failed;
 				return;
 			}
 			_dataChanged = true;
@@ -1004,18 +1003,18 @@ public class PowderTestActivity : Activity.BaseActivity
 			{
 				DeviceMessage = ex.Message;
 				State         = PowderTestState.ErrorState;
-				Result        = ExecutorResult.Faulted;
+				Result        = ExecutorResult.Failed;
 			}
 
 			// The limit is the tolerance percentage of 0.05 g without the target added. For
 			// example, a tolerance of 1.0 gives 0.0005 g. A standard deviation above this only
 			// downgrades Result to a warning.
 			var maxErrorLimit = new Weighing.Weight(0.05m * PowderTestTolerance * 0.01m, Unit.Gram);
-			// Result is decided again after the homing failure above, so a Faulted result set
+			// Result is decided again after the homing failure above, so a Failed result set
 			// there is replaced.
 			Result = StandardDeviation > maxErrorLimit
-						 ? ExecutorResult.WarningDetected
-				         : ExecutorResult.Successful;
+						 ? ExecutorResult.Attention
+				         : ExecutorResult.Passed;
 
 			CreatePowderTestResults();
 			State = PowderTestState.ReadyToFinish;

@@ -353,9 +353,9 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxWindowMC.Test.Eccentricity.MC
             this.State = EccentricityState.Starting;
             try
             {
-                // Cancel and Finish requests are handled outside the state machine; Complete is
+                // Reset and Finish requests are handled outside the state machine; Complete is
                 // handled inside it through Finishing.
-                while (this.State != EccentricityState.Finished && this.AsyncRequest != AsyncRequest.Cancel && this.AsyncRequest != AsyncRequest.Finish)
+                while (this.State != EccentricityState.Finished && this.AsyncRequest != AsyncRequest.Reset && this.AsyncRequest != AsyncRequest.Finish)
                 {
                     await this.RunStateMachine(cancellationToken);
 
@@ -371,9 +371,9 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxWindowMC.Test.Eccentricity.MC
                     return;
                 }
 
-                if (this.AsyncRequest == AsyncRequest.Cancel)
+                if (this.AsyncRequest == AsyncRequest.Reset)
                 {
-                    // Cancel discards changed settings; Finish keeps them and writes a record of
+                    // Reset discards changed settings; Finish keeps them and writes a record of
                     // the partial test first.
                     this.ResetSettingsToDefault();
                 }
@@ -627,7 +627,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxWindowMC.Test.Eccentricity.MC
                 {
                     this.ErrorState = ErrorState.NoUnitEccentricity;
                 }
-                else if ((currentWeightSample.Reading == null || currentWeightSample.LoadRange != LoadRange.InRange) && this.State != EccentricityState.AwaitingPanRemoval)
+                else if ((currentWeightSample.Reading == null || currentWeightSample.LoadRange != LoadRange.Normal) && this.State != EccentricityState.AwaitingPanRemoval)
                 {
                     this.ErrorState = ErrorState.Overload;
                 }
@@ -654,7 +654,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxWindowMC.Test.Eccentricity.MC
             switch (this.State)
             {
                 case EccentricityState.Starting:
-                    if (request == AsyncRequest.Start)
+                    if (request == AsyncRequest.ConfirmSettings)
                     {
                         this.BaseResult.Reset(this.McEccTestSettings.Tolerance, this.McEccTestSettings.NumberOfTestsRequested);
 
@@ -690,7 +690,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxWindowMC.Test.Eccentricity.MC
                     break;
 
                 case EccentricityState.AwaitingZeroing:
-                    if (request == AsyncRequest.Zero)
+                    if (request == AsyncRequest.ConfirmEmptyPan)
                     {
                         try
                         {
@@ -974,8 +974,9 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxWindowMC.Test.Eccentricity.MC
         /// <inheritdoc />
         public override void Finish()
         {
-            base.Finish();
-            // The timer is cleaned up after the base finish so no tick arrives for a finished
+            // In Finishing the test is complete and Finish confirms it; before, it ends the test early.
+            this.AsyncRequest = this.State == EccentricityState.Finishing ? AsyncRequest.Complete : AsyncRequest.Finish;
+            // The timer is cleaned up after the request so no tick arrives for a finished
             // activity.
             this._stabilizationTimer.Cleanup();
         }
@@ -1233,8 +1234,11 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxWindowMC.Test.Eccentricity.MC
             }
 
             // Console.Beep blocks for the 500 ms of the tone, holding up that poll of the state
-            // machine.
-            Console.Beep(frequency, 500);
+            // machine; the tone plays on Windows only.
+            if (OperatingSystem.IsWindows())
+            {
+                Console.Beep(frequency, 500);
+            }
         }
 
         protected override Task OnCancelAsync()

@@ -4,17 +4,11 @@ using System.Threading;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Activity.Checklist;
 using PRIRONOR.Lars3.Balance.DaVinci.Properties;
-using PRIRONOR.Lars3.Balance.Exceptions;
 using PRIRONOR.Lars3.Balance.Properties;
 using PRIRONOR.Lars3.Record;
-using PRIRONOR.Lars3.Record.ViewModel;
-using PRIRONOR.Lars3.Remote;
-using PRIRONOR.Lars3.Speak;
-using PRIRONOR.Lars3.Sprae.TreatmentLevel;
 using Prism.Events;
 using Prism.Ioc;
 using System.Windows.Threading;
-using PRIRONOR.Lars3.Remote.Model;
 
 namespace PRIRONOR.Lars3.Balance.DaVinci.MCP.Test.LiftingLever {
     /// <summary>
@@ -37,7 +31,7 @@ namespace PRIRONOR.Lars3.Balance.DaVinci.MCP.Test.LiftingLever {
         public override string Name => DaVinciText.PositioningTestTitle;
 
         private static IChecklistItemOption[] CreateOptions() => new IChecklistItemOption[] {
-                                                                    new ChecklistItemOption { Name = Text.ChecklistResultPass, RelatedResult = ExecutorResult.Completed },
+                                                                    new ChecklistItemOption { Name = Text.ChecklistResultPass, RelatedResult = ExecutorResult.Passed },
                                                                     new ChecklistItemOption { Name = Text.ChecklistResultFail, RelatedResult = ExecutorResult.Failed }
                                                                 };
 
@@ -132,7 +126,7 @@ namespace PRIRONOR.Lars3.Balance.DaVinci.MCP.Test.LiftingLever {
             base.OnReset();
         }
 
-        public LiftingLeverTestActivity(IRecordService recordService,ICore core,  McpDeviceCtrl mcpDeviceCtrl) : base(ChecklistActivityState.Running, recordService) {
+        public LiftingLeverTestActivity(IRecordService recordService,ICore core,  McpDeviceCtrl mcpDeviceCtrl) : base(ChecklistActivityState.Started, recordService) {
             _core = core;
             _mcpDeviceCtrl = mcpDeviceCtrl;
             // The controller shares the activity's cancellation source, so cancelling the activity
@@ -192,7 +186,7 @@ namespace PRIRONOR.Lars3.Balance.DaVinci.MCP.Test.LiftingLever {
         /// the return move.
         /// </summary>
         protected override async Task OnCancelAsync() {
-            Result = ExecutorResult.Cancelled;
+            Result = ExecutorResult.Canceled;
             _mcpDeviceCtrl.McpDeviceStateChanged -= OnMcpDeviceStateChanged;
             _mcpDeviceCtrl.McpDeviceCtrlCancellationTokenSource = new CancellationTokenSource();
             await CleanUpMcp();
@@ -201,7 +195,7 @@ namespace PRIRONOR.Lars3.Balance.DaVinci.MCP.Test.LiftingLever {
 
         protected override async Task OnActivatedAsync(CancellationToken cancellationToken) {
             await CleanUpMcp();
-            State = ChecklistActivityState.Running;
+            State = ChecklistActivityState.Started;
             await base.OnActivatedAsync(cancellationToken);
         }
 

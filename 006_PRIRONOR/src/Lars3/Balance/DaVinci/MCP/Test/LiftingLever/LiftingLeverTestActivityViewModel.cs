@@ -2,7 +2,6 @@ using System;
 using System.Windows.Data;
 using PRIRONOR.Lars3.Activity.Checklist;
 using PRIRONOR.Lars3.Properties;
-using PRIRONOR.Lars3.Speak;
 using PRIRONOR.Lars3.Style.Controls;
 using System.Windows;
 using PRIRONOR.Lars3.Balance.DaVinci.Properties;

@@ -1,0 +1,146 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using PRIRONOR.Lars3.Balance.DaVinci.Quantos;
+using PRIRONOR.Lars3.Balance.Weighing;
+using PRIRONOR.Lars3.Tests.Harness;
+using SicsBalance;
+using Xunit;
+
+namespace PRIRONOR.Lars3.Tests.DaVinci
+{
+    /// <summary>
+    /// The Quantos minimum weigh and powder dosing tests (part 006) through the program, on a
+    /// simulated DaVinci balance with a sample changer: the pin of the head sets the 1 g test weight
+    /// down, the powder head doses 50 mg per XM0059; the balance reads 0.2 % high.
+    /// </summary>
+    public class QuantosTestJobTests : SicsBalanceTestBase
+    {
+        private const string Model = "DaVinci-Test";
+
+        public override async Task InitializeAsync()
+        {
+            var settings = new SimulatedBalanceSettings { Model = Model, SensitivityErrorPpm = 2000m };
+            // I14: the balance and a sample changer (then no draft shield door is moved).
+            settings.FactoryTables.Add(new IndexedSetting("I14", 1,
+                new[] { "0", "1", "Balance" }, new[] { "0", "2", "SampleChanger" }, new[] { "1", "1", Model }, new[] { "1", "2", "SC" },
+                new[] { "2", "1", Model }, new[] { "2", "2", "SC" }, new[] { "3", "1", "2.10" }, new[] { "3", "2", "1.0" },
+                new[] { "4", "1", settings.SerialNumber }, new[] { "4", "2", "SC1" }, new[] { "5", "1", settings.Tdnr }, new[] { "5", "2", "1" }));
+            foreach (var code in new[] { "XM0058", "XM0052", "XM0055", "RM49" })
+                settings.FactorySettings[code] = new[] { "0" };
+            // Positions (XM0041) and extents (XM1092, third value) of lift 5, pin 6 and changer 8.
+            settings.FactoryTables.Add(new IndexedSetting("XM0041", 1, new[] { "5", "2.0" }, new[] { "6", "1.0" }));
+            settings.FactoryTables.Add(new IndexedSetting("XM1092", 1, new[] { "5", "0", "50.0", "0", "0" }, new[] { "6", "0", "5.8", "0", "0" }, new[] { "8", "0", "62", "0", "0" }));
+            // The head's tag (XM0057 reader 0): type, dose limit and doses made.
+            settings.FactoryTables.Add(new IndexedSetting("XM0057", 2, new[] { "0", "1", "S", "QA000-W" }, new[] { "0", "2", "I", "250" }, new[] { "0", "3", "I", "0" }));
+            await StartConnectedAsync(settings, Specifications(), DeviceInfo("DaVinci", Model));
+        }
+
+        [Fact]
+        public async Task MinWeighTestWeighsTheTestWeightTenTimesAndComputesTheMinimumWeight()
+        {
+            var activity = (MinWeighTestActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.DaVinci.Quantos.MinWeighTestActivity");
+            await WaitForAsync(() => activity.State == MinWeighTestState.EnterMinWeighData, "data entry");
+            Assert.Throws<ArgumentException>(() => activity.SmallestNetWeight = new Weight(0m, Unit.Gram));
+            Assert.Throws<ArgumentException>(() => activity.ProcessTolerance = 1.005m);
+            activity.SelectedNumberOfTareWeights = NumberOfTareWeights.Two;
+            Assert.Equal(32.5m, activity.OverallTareWeight.Gram);
+            activity.SmallestNetWeight = new Weight(0.01m, Unit.Gram);
+            Assert.True(activity.HasUnsavedData);
+
+            await activity.Proceed();
+            Assert.Equal(MinWeighTestState.PutSupportOnPanState, activity.State);
+            await activity.Proceed();
+            Assert.Equal(MinWeighTestState.AdjustMwCarrierState, activity.State);
+            Assert.Contains("RM49 1 1 \"Tareholder positioning screen\"", _balance.ReceivedCommands);
+
+            await activity.Proceed();
+
+            // 1 g read 0.2 % high ten times: no spread, so 0.41 d (0.041 mg) stands for it:
+            // 0.041 mg * k 2 / 1 % = 8.2 mg, below the smallest net weight of 10 mg.
+            Assert.Equal(10, activity.MinWeighMeasurements.Count);
+            Assert.All(activity.MinWeighMeasurements, m => Assert.Equal(1.002m, m.SampleWeight.Reading.Gram - m.ZeroLoad.Reading.Gram));
+            Assert.Equal(1.002m, activity.Average.Gram);
+            Assert.Equal(0m, activity.StandardDeviation.Gram);
+            Assert.Equal(0.0082m, activity.MinimumWeight.Gram);
+            Assert.True(activity.IsTestPassed);
+            Assert.Equal(MinWeighTestState.ReadyToFinish, activity.State);
+            Assert.Equal(0m, _balance.Load);
+            Assert.Equal(new[] { "0" }, _balance.GetSetting("XM0052"));
+
+            await activity.Proceed();
+            await _h.WaitIdleAsync();
+            Assert.Contains("PRIRONOR.Lars3.Balance.DaVinci.Quantos.MinWeighTestActivity", _h.LastRecord);
+        }
+
+        [Fact]
+        public async Task MinWeighTestRefusesAnotherHeadAndUnlocksItThenGoesOnWithTheRightOne()
+        {
+            _balance.Handle("XM0057 0 1 S QA075-P");
+            var activity = (MinWeighTestActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.DaVinci.Quantos.MinWeighTestActivity");
+            await WaitForAsync(() => activity.State == MinWeighTestState.EnterMinWeighData, "data entry");
+            activity.SmallestNetWeight = new Weight(0.01m, Unit.Gram);
+            await activity.Proceed();
+            await activity.Proceed();
+
+            Assert.Equal(MinWeighTestState.InWrongHeadTypeState, activity.State);
+            Assert.Equal("XM0052 0", _balance.ReceivedCommands.Last(c => c.StartsWith("XM0052")));
+            Assert.DoesNotContain(_balance.ReceivedCommands, c => c.StartsWith("RM49 1"));
+
+            _balance.Handle("XM0057 0 1 S QA000-W");
+            await activity.Proceed();
+            Assert.Equal(MinWeighTestState.AdjustMwCarrierState, activity.State);
+            Assert.Equal(new[] { "1" }, _balance.GetSetting("XM0052"));
+        }
+
+        [Fact]
+        public async Task PowderTestPrimesTheNewHeadThenDosesTenTimesAndPassesEveryCheck()
+        {
+            _balance.Handle("XM0057 0 1 S QA075-P");
+            var activity = (PowderTestActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.DaVinci.Quantos.PowderTestActivity");
+            await WaitForAsync(() => activity.State == PowderTestState.InPreparationState, "preparation");
+
+            await activity.Proceed();
+            Assert.Equal(PowderTestState.EnterPowderTestData, activity.State);
+            Assert.Equal(250, activity.RemainingDosages);
+            Assert.Equal(10, activity.PowderTestRepeats);
+
+            await activity.Proceed();
+
+            // A new head's first dose primes it ("P 1") and is not counted; 50 mg read 0.2 % high.
+            Assert.Equal(PowderTestState.ReadyToFinish, activity.State);
+            Assert.Equal(11, _balance.ReceivedCommands.Count(c => c.StartsWith("XM0059")));
+            Assert.Equal("P 1", activity.PowderTestDosages[0].DosageIndexString);
+            Assert.Equal("10", activity.PowderTestDosages[10].DosageIndexString);
+            Assert.All(activity.PowderTestDosages, d => Assert.Equal(0.0001m, d.Deviation.Gram));
+            Assert.Equal(0.0501m, activity.Average.Gram);
+            Assert.Equal(new[] { "0", "3", "I", "11" }, _balance.GetTable("XM0057").Single(r => r[1] == "3"));
+            Assert.Equal(6, activity.PowderTestResults.Count);
+            Assert.DoesNotContain(activity.PowderTestResults, r => r.HasError);
+            Assert.Equal(ExecutorResult.Passed, activity.Result);
+
+            await activity.Proceed();
+            await _h.WaitIdleAsync();
+            Assert.Equal(PowderTestState.Finished, activity.State);
+            Assert.Contains("PRIRONOR.Lars3.Balance.DaVinci.Quantos.PowderTestActivity", _h.LastRecord);
+        }
+
+        [Fact]
+        public async Task PowderTestWithFewerThanTenDosesLeftLimitsTheRepeatsToThem()
+        {
+            _balance.Handle("XM0057 0 1 S QA075-P");
+            _balance.Handle("XM0057 0 3 I 245");
+            var activity = (PowderTestActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.DaVinci.Quantos.PowderTestActivity");
+            await WaitForAsync(() => activity.State == PowderTestState.InPreparationState, "preparation");
+
+            await activity.Proceed();
+
+            Assert.Equal(PowderTestState.InDosagesLess10State, activity.State);
+            Assert.Equal(5, activity.PowderTestRepeats);
+            Assert.Equal("XM0052 0", _balance.ReceivedCommands.Last(c => c.StartsWith("XM0052")));
+            Assert.Throws<ArgumentException>(() => activity.PowderTestRepeats = 6);
+            await activity.Proceed();
+            Assert.Equal(PowderTestState.EnterPowderTestData, activity.State);
+        }
+    }
+}

@@ -1,0 +1,61 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using PRIRONOR.Lars3.Balance.MoistureAnalyzer.TerminalTest;
+using PRIRONOR.Lars3.Style.Controls;
+using SicsBalance;
+using Xunit;
+
+namespace PRIRONOR.Lars3.Tests.MoistureAnalyzer
+{
+    /// <summary>
+    /// The terminal test of the HX line (part 026): one XU command per test on the simulated
+    /// analyzer, which knows the backlight test (XU0016) and not the touch adjustment (XU0018).
+    /// </summary>
+    public class TerminalTestTests : MoistureAnalyzerFixture
+    {
+        private const string Activity = Ns + "TerminalTest.TerminalTestActivity";
+
+        public TerminalTestTests() : base("HX")
+        {
+        }
+
+        protected override void Configure(SimulatedBalanceSettings settings)
+        {
+            settings.FactorySettings["XU0016"] = new string[0];
+        }
+
+        [Fact]
+        public async Task BacklightTestPassesOnTheTerminal()
+        {
+            var activity = (TerminalTestActivity)await H.RunActivityAsync(Activity);
+            Assert.Equal(new[] { TestType.TouchAdjustment, TestType.BuzzerTest, TestType.ScreenTest, TestType.BacklightTest, TestType.MassStorageDevice }, activity.Items.Select(i => i.Type));
+            Assert.Equal(ActivityState.Initialized, activity.State);
+
+            await activity.RunTest(activity.Items[3]);
+
+            Assert.Equal(ItemStatus.Pass, activity.Items[3].Status);
+            Assert.Contains("XU0016", Analyzer.ReceivedCommands);
+            Assert.Equal(ActivityState.ReadyToFinish, activity.State);
+            Assert.True(activity.HasUnsavedData);
+            // The first commit's state guard: after a passed test the activity cannot finish.
+            Assert.Throws<InvalidOperationException>(() => activity.Finish());
+        }
+
+        [Fact]
+        public async Task UnsupportedTestLeavesTheItemNotRunAndFinishRecordsNoResult()
+        {
+            var activity = (TerminalTestActivity)await H.RunActivityAsync(Activity);
+
+            await activity.RunTest(activity.Items[0]);
+            Assert.Equal(ActivityState.TestNotSupported, activity.State);
+            Assert.Equal(ItemStatus.NotRun, activity.Items[0].Status);
+            Assert.Contains("XU0018", Analyzer.ReceivedCommands);
+
+            activity.Finish();
+            await H.WaitIdleAsync();
+            Assert.Equal(ExecutorResult.NotAvailable, activity.Result);
+            Assert.Contains("MoistureAnalyzer:MassStorageDevice", H.LastRecord);
+        }
+    }
+}

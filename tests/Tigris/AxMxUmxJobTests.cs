@@ -1,0 +1,301 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Threading.Tasks;
+using PRIRONOR.Lars3.Balance;
+using PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity;
+using PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Adjustment;
+using PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Adjustment.ExternalSensitivity;
+using PRIRONOR.Lars3.Balance.Report.SettingsReport;
+using PRIRONOR.Lars3.Balance.Weighing;
+using PRIRONOR.Lars3.DSM.Arm.V1;
+using PRIRONOR.Lars3.Tests.Harness;
+using SicsBalance;
+using Xunit;
+using AxMxUmx = PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx;
+using AxWindowMC = PRIRONOR.Lars3.Balance.TigrisBalances.AxWindowMC;
+
+namespace PRIRONOR.Lars3.Tests.Tigris
+{
+    /// <summary>
+    /// The AX/MX/UMX and window mass comparator jobs (part 008) run to their result through the
+    /// program on a simulated modular balance: the executor starts each activity, the test answers
+    /// its prompts as the operator would and checks what the job computes.
+    /// </summary>
+    public class AxMxUmxJobTests : SicsBalanceTestBase
+    {
+        private const string T = "PRIRONOR.Lars3.Balance.TigrisBalances.";
+
+        /// <summary>Starts the program with the family's device info (a model added where it names none) and connects.</summary>
+        private async Task ConnectAsync(string family, Action<SimulatedBalanceSettings> setUp = null, Action<ConfigurationWeighing> specify = null)
+        {
+            var settings = new SimulatedBalanceSettings { Model = "AX205", Modular = true };
+            setUp?.Invoke(settings);
+            Serve(settings);
+            _h = new ProgramHarness(null, DeviceInfo(family, "AX205"));
+            var specifications = Specifications();
+            specify?.Invoke(specifications);
+            var device = AddBalance(specifications);
+            // The window balances (mass comparators) check their weights against the second range.
+            if (family == "AxWindowMC")
+                device.WeighingData.Capacity2 = 220m;
+            await _h.StartAsync();
+            await ConnectAsync();
+        }
+
+        /// <summary>The stable net reading of the load after zeroing the empty pan.</summary>
+        private async Task<decimal> WeighAsync(decimal load)
+        {
+            var weights = _h.Resolve<IWeightProvider>();
+            _balance.Load = 0m;
+            await _h.Resolve<IBalance>().ZeroAsync(default);
+            _balance.Load = load;
+            await WaitForAsync(() => weights.GetCurrentWeight(default).Result.IsStable, "stable");
+            return (await weights.GetCurrentWeight(default)).Reading.Gram;
+        }
+
+        [Theory]
+        [InlineData("AxMxUmx", "AxMxUmx.Adjustment.Sensitivity.ExternalService.ExternalServiceSensitivityAdjustmentActivity")]
+        [InlineData("AxWindowMC", "AxWindowMC.Adjustment.Sensitivity.ExternalService.ExternalServiceSensitivityAdjustmentActivity")]
+        public async Task ExternalServiceAdjustmentRunsInTheSicsModeUntilReset(string family, string job)
+        {
+            await ConnectAsync(family);
+            var activity = (ExternalSensitivityAdjustmentActivityBase)await _h.RunActivityAsync(T + job);
+            Assert.Equal(SensitivityAdjustmentState.AwaitingSettingsConfirmation, activity.State);
+            var run = activity.StartAsync();
+            await WaitForAsync(() => activity.State == SensitivityAdjustmentState.Completed, "adjusted", 30);
+
+            // The AX balances take service adjustments in their SICS mode (XP0600 0).
+            Assert.Contains("XP0600 0", _balance.ReceivedCommands);
+            Assert.Equal(0, _balance.Mode);
+            Assert.Contains("M12", _balance.ReceivedCommands);
+            Assert.Equal(100m, _h.Resolve<AxMxUmx.Adjustment.Sensitivity.ExternalService.ExternalServiceSensitivityAdjustment>().ReferenceWeight.Gram);
+            activity.Reset();
+            await run;
+            Assert.Equal(SensitivityAdjustmentState.CompletedWithException, activity.State);
+        }
+
+        [Theory]
+        [InlineData("AxMxUmx", "AxMxUmx.Adjustment.Sensitivity.ExternalUser.ExternalUserSensitivityAdjustmentActivity", SensitivityAdjustmentState.Completed)]
+        [InlineData("AxWindowMC", "AxWindowMC.Adjustment.Sensitivity.ExternalUser.ExternalUserSensitivityAdjustmentActivity", SensitivityAdjustmentState.WaitConfirmation)]
+        public async Task ExternalUserAdjustmentCorrectsTheSensitivityWithTheExternalWeight(string family, string job, SensitivityAdjustmentState done)
+        {
+            await ConnectAsync(family, s => s.SensitivityErrorPpm = 25m);
+            var activity = (ExternalSensitivityAdjustmentActivityBase)await _h.RunActivityAsync(T + job);
+            var run = activity.StartAsync();
+            await WaitForAsync(() => activity.State == done, "adjusted", 30);
+
+            Assert.Equal(ExecutorResult.Passed, activity.Result);
+            activity.Reset();
+            await run;
+            Assert.Equal(100.0000m, await WeighAsync(100m));
+        }
+
+        [Fact]
+        public async Task InternalServiceAdjustmentCorrectsTheSensitivityWithTheBuiltInWeights()
+        {
+            // The AX balance takes the service adjustment in its SICS mode, the only one the job sets.
+            await ConnectAsync("AxMxUmx", s => { s.SensitivityErrorPpm = 25m; s.ServiceCommandsInSicsMode = true; });
+            var activity = (AxMxUmx.Adjustment.Sensitivity.InternalService.InternalServiceSensitivityAdjustmentActivity)await _h.RunActivityAsync(T + "AxMxUmx.Adjustment.Sensitivity.InternalService.InternalServiceSensitivityAdjustmentActivity");
+            var run = activity.StartAsync();
+            await WaitForAsync(() => activity.State == SensitivityAdjustmentState.Completed, "adjusted", 30);
+
+            Assert.Equal(ExecutorResult.Passed, activity.Result);
+            Assert.Equal(2, activity.NumberOfInternalWeights);
+            Assert.Equal(0, _balance.Mode);
+            // 25 ppm of the built-in 200 g: 0.0025 %.
+            Assert.Equal(0.002500m.ToString(CultureInfo.CurrentCulture) + " %", activity.ResultString);
+            activity.Reset();
+            await run;
+            Assert.Equal(100.0000m, await WeighAsync(100m));
+        }
+
+        [Fact]
+        public async Task LoadMinWeighWritesTheMethodAndItsRangesIntoTheBalance()
+        {
+            await ConnectAsync("AxMxUmx", s =>
+            {
+                s.FactorySettings["XP0351"] = new[] { "2s, 0.10%" };
+                s.FactorySettings["XP0350"] = new[] { "31", "12", "2027" };
+                s.FactorySettings["I17"] = new[] { "31", "12", "2027" };
+                s.FactoryTables.Add(new IndexedSetting("XP0349", 1, new[] { "0", "0.0", "0.0" }, new[] { "1", "0.0", "0.0" }, new[] { "2", "0.0", "0.0" }));
+                s.FactoryTables.Add(new IndexedSetting("XP0353", 1, new[] { "0", "0" }, new[] { "1", "2" }, new[] { "2", "1" }));
+            });
+            var activity = (AxMxUmx.LoadMinWeigh.LoadMinWeighActivity)await _h.RunActivityAsync(T + "AxMxUmx.LoadMinWeigh.LoadMinWeighActivity");
+            // The executor activates it once shown: the balance is set to its SICS mode and the method is read.
+            await WaitForAsync(() => activity.State == AxMxUmx.LoadMinWeigh.LoadMinWeighState.InInitState, "read");
+
+            var method = activity.LoadMinWeighDataSettings.SelectedMinWeighData;
+            method.MethodName = "USP";
+            method.Tare1 = "10.0";
+            method.SmallestNetWeight1 = "0.0820";
+            method.WeighingTolerance = "0.10";
+            await activity.Proceed();
+            await activity.Proceed();
+            await activity.Proceed();
+            await _h.WaitIdleAsync();
+
+            Assert.Equal(AxMxUmx.LoadMinWeigh.LoadMinWeighState.Finished, activity.State);
+            Assert.Equal(ExecutorResult.Passed, activity.Result);
+            Assert.Equal(new[] { "2s, 0.10%" }, _balance.GetSetting("XP0351"));
+            Assert.Equal(new[] { "0", "10.0", "0.0820" }, _balance.GetTable("XP0349").First());
+            // The min weigh application (bit 0x100) is switched on.
+            Assert.Equal("256", _balance.GetSetting("XP0322")[0]);
+            Assert.Contains("USP", _h.LastRecord);
+        }
+
+        [Fact]
+        public async Task SettingsReportStopsWithoutTheTechniciansRight()
+        {
+            // With the right the job reads the version of an AX compact balance (AxMxUmx.CompactBalance),
+            // which the family's device info does not register; its rights check comes first.
+            await ConnectAsync("AxMxUmx");
+            var activity = (WeighingSettingsReportBaseActivity)await _h.RunActivityAsync(T + "AxMxUmx.Report.SettingsReport.WeighingSettingsReportActivity");
+
+            Assert.Equal(BalanceSettingsReportState.UserHasNoRights, activity.State);
+            Assert.Equal(_balance.Settings.SerialNumber, activity.DeviceSerialNumber);
+            Assert.Null(activity.Report);
+        }
+
+        [Fact]
+        public async Task WindowEccentricityAdjustmentWeighsTheFivePositions()
+        {
+            await ConnectAsync("AxWindowMC");
+            var activity = (EccentricityBaseActivity)await _h.RunActivityAsync(T + "AxWindowMC.Adjustment.Eccentricity.EccentricityAdjustmentActivity");
+            var run = activity.StartAsync();
+            activity.ConfirmSettings();
+            // Centre, left, rear, right, front, centre: 0.2 mg off at most, within 0.3 mg.
+            var loads = new[] { 100.0000m, 100.0002m, 99.9999m, 100.0001m, 99.9998m, 100.0000m }.GetEnumerator();
+            string answered = null;
+            await WaitForAsync(() =>
+            {
+                var now = activity.State.ToString();
+                if (now == answered) return activity.State == EccentricityState.ReadyToFinish;
+                answered = now;
+                if (now == "AwaitingPanEmptyConfirmation") activity.ConfirmEmptyPan();
+                else if (now.Contains("Unload")) _balance.Load = 0m;
+                else if (now.StartsWith("AwaitingLoad") && !now.Contains("Stability")) { loads.MoveNext(); _balance.Load = (decimal)loads.Current; }
+                else if (now.Contains("TakeoverRequest"))
+                {
+                    try { activity.TakeWeight(); } catch (InvalidOperationException) { answered = null; }
+                }
+                return activity.State == EccentricityState.ReadyToFinish;
+            }, "measured", 60);
+
+            Assert.Equal(6, activity.EccentricityResult.NumberOfTestMeasurementsFinished);
+            Assert.Equal(ExecutorResult.Passed, activity.Result);
+            activity.Finish();
+            await run;
+            Assert.Contains(T + "AxWindowMC.Adjustment.Eccentricity.EccentricityAdjustmentActivity", _h.LastRecord);
+        }
+
+        [Fact]
+        public async Task WindowLevelSensitivityAdjustmentTakesHalfTheSecondRangeAsTestLoad()
+        {
+            await ConnectAsync("AxWindowMC", null, w => w.Capacity2 = 220m);
+            var activity = (PRIRONOR.Lars3.Balance.Adjustment.LevelSensitivity.LevelSensitivityAdjustmentActivity)await _h.RunActivityAsync(T + "AxWindowMC.Adjustment.LevelSensitivity.LevelSensitivityAdjustmentActivity");
+
+            Assert.Equal(110m, activity.ReferenceWeight.Gram);
+            Assert.Equal(Unit.Gram, activity.DisplayUnit);
+        }
+
+        [Fact]
+        public async Task WindowMcEccentricityTestWeighsCentreAndCornersAndPasses()
+        {
+            // One second of stabilization before each reading.
+            await ConnectAsync("AxWindowMC", null, w => w.Repeatability.McStabilisationTimeValue = 1m);
+            var activity = (AxWindowMC.Test.Eccentricity.MC.McEccentricityTestActivity)await _h.RunActivityAsync(T + "AxWindowMC.Test.Eccentricity.MC.McEccentricityTestActivity");
+            await WaitForAsync(() => activity.State == EccentricityState.Initialized, "activated");
+            var run = activity.StartAsync();
+            activity.ConfirmSettings();
+            await WaitForAsync(() => activity.State == EccentricityState.AwaitingZeroing, "started");
+            activity.ConfirmEmptyPan();
+            // Centre and corner loads alternate; the corners read at most 0.2 mg off the centre.
+            var loads = new[] { 100.0000m, 100.0002m, 100.0000m, 99.9999m, 100.0000m, 100.0001m, 100.0000m, 99.9998m, 100.0000m }.GetEnumerator();
+            string answered = null;
+            await WaitForAsync(() =>
+            {
+                var now = activity.State.ToString();
+                if (now == answered) return activity.State == EccentricityState.Finishing;
+                answered = now;
+                if (now.StartsWith("RemovingLoad")) _balance.Load = 0m;
+                else if (now.StartsWith("AwaitingLoad") && !now.Contains("Stability")) { loads.MoveNext(); _balance.Load = (decimal)loads.Current; }
+                return activity.State == EccentricityState.Finishing;
+            }, "measured", 120);
+
+            Assert.Equal(9, activity.EccentricityResult.NumberOfTestMeasurementsFinished);
+            Assert.Equal(ExecutorResult.Passed, activity.Result);
+            activity.Finish();
+            await run;
+            await _h.WaitIdleAsync();
+            Assert.Equal(ExecutorResult.Passed, activity.Result);
+            Assert.Contains(T + "AxWindowMC.Test.Eccentricity.MC.McEccentricityTestActivity", _h.LastRecord);
+        }
+
+        [Fact]
+        public async Task WindowAdjustmentWeightsMustLieBetween30And100PercentOfTheSecondRange()
+        {
+            await ConnectAsync("AxWindowMC");
+            var adjustment = (ExternalSensitivityAdjustmentActivityBase)await _h.RunActivityAsync(T + "AxWindowMC.Adjustment.Sensitivity.ExternalService.ExternalServiceSensitivityAdjustmentActivity");
+            Assert.Throws<BalanceCapacityException>(() => adjustment.Settings.ConventionalWeight = new Weight(221m));
+            Assert.Throws<BalanceCapacityException>(() => adjustment.Settings.ReferenceWeight = new Weight(65m));
+            Assert.Throws<ArgumentException>(() => adjustment.Settings.ReferenceWeight = Weight.Zero);
+            adjustment.Settings.ReferenceWeight = new Weight(66m);
+            Assert.Equal(66m, adjustment.Settings.ReferenceWeight.Gram);
+
+            var eccentricity = (EccentricityBaseActivity)await _h.RunActivityAsync(T + "AxWindowMC.Adjustment.Eccentricity.EccentricityAdjustmentActivity");
+            Assert.Throws<BalanceCapacityException>(() => eccentricity.Settings.TestWeight = new Weight(221m));
+            eccentricity.Settings.TestWeight = new Weight(220m);
+            Assert.Equal(220m, eccentricity.Settings.TestWeight.Gram);
+        }
+
+        [Fact]
+        public async Task ServiceAdjustmentFailsOnABalanceThatTakesItInServiceModeOnly()
+        {
+            await ConnectAsync("AxMxUmx", s => s.SensitivityErrorPpm = 25m);
+            var activity = (AxMxUmx.Adjustment.Sensitivity.InternalService.InternalServiceSensitivityAdjustmentActivity)await _h.RunActivityAsync(T + "AxMxUmx.Adjustment.Sensitivity.InternalService.InternalServiceSensitivityAdjustmentActivity");
+            var run = activity.StartAsync();
+            await WaitForAsync(() => activity.State == SensitivityAdjustmentState.Completed, "refused", 30);
+
+            Assert.Equal(ExecutorResult.Failed, activity.Result);
+            Assert.Equal(0, _balance.Mode);
+            Assert.Empty(activity.ResultString);
+            activity.Reset();
+            await run;
+            Assert.Equal(100.0025m, await WeighAsync(100m));
+        }
+
+        [Fact]
+        public async Task McEccentricityTestResetDuringTheRunStartsOverWithoutRecord()
+        {
+            await ConnectAsync("AxWindowMC", null, w => w.Repeatability.McStabilisationTimeValue = 1m);
+            var activity = (AxWindowMC.Test.Eccentricity.MC.McEccentricityTestActivity)await _h.RunActivityAsync(T + "AxWindowMC.Test.Eccentricity.MC.McEccentricityTestActivity");
+            await WaitForAsync(() => activity.State == EccentricityState.Initialized, "activated");
+            var run = activity.StartAsync();
+            activity.ConfirmSettings();
+            await WaitForAsync(() => activity.State == EccentricityState.AwaitingZeroing, "started");
+
+            activity.Reset();
+            await run;
+
+            Assert.Equal(EccentricityState.Initialized, activity.State);
+            Assert.Equal(ExecutorResult.NotAvailable, activity.Result);
+            Assert.Equal(0, activity.EccentricityResult.NumberOfTestMeasurementsFinished);
+            Assert.DoesNotContain("Z", _balance.ReceivedCommands);
+        }
+
+        [Fact]
+        public async Task LoadMinWeighAsksForTheConnectionWhenNoBalanceIsConnected()
+        {
+            await ConnectAsync("AxMxUmx");
+            await _h.Core.DisconnectAsync(default);
+            await _h.WaitIdleAsync();
+
+            var requests = _h.ConnectionRequests;
+            try { await _h.RunActivityAsync(T + "AxMxUmx.LoadMinWeigh.LoadMinWeighActivity"); } catch (Exception) { }
+
+            Assert.Equal(requests + 1, _h.ConnectionRequests);
+            Assert.IsNotType<AxMxUmx.LoadMinWeigh.LoadMinWeighActivity>(_h.Executor.CurrentActivity);
+        }
+    }
+}

@@ -1,0 +1,159 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using PRIRONOR.Lars3.Activity.Checklist;
+using PRIRONOR.Lars3.Balance;
+using PRIRONOR.Lars3.Balance.Inspection;
+using PRIRONOR.Lars3.Balance.Properties;
+using PRIRONOR.Lars3.Balance.Workflow.CleaningAndInspection;
+using PRIRONOR.Lars3.Balance.Workflow.Configuration;
+using PRIRONOR.Lars3.Balance.Workflow.ServiceData;
+using PRIRONOR.Lars3.Tests.Harness;
+using PRIRONOR.Lars3.Workflow;
+using SicsBalance;
+using Xunit;
+using AxMxUmx = PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx;
+
+namespace PRIRONOR.Lars3.Tests.Tigris
+{
+    /// <summary>
+    /// The AX/MX/UMX maintenance and load data executables (part 008) through the program, on a
+    /// simulated modular balance connected over the LAN SICS connector with the family's device info.
+    /// </summary>
+    public class AxMxUmxWorkflowTests : SicsBalanceTestBase
+    {
+        private const string W = "PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.Workflow.";
+
+        private async Task ConnectAsync(string model)
+        {
+            Serve(new SimulatedBalanceSettings { Model = model, Modular = true });
+            _h = new ProgramHarness(null, DeviceInfo("AxMxUmx", model));
+            AddBalance(Specifications());
+            await _h.StartAsync();
+            await ConnectAsync();
+        }
+
+        private static string[] ItemNames(Chapter chapter) => chapter.Items.Select(i => i.Name).ToArray();
+
+        /// <summary>
+        /// A model that is not approved: cleaning and inspection hold the door and internal weight
+        /// tests (the latter mandatory); load min-weigh is announced right after service data.
+        /// </summary>
+        [Fact]
+        public async Task MaintenanceQueuesLoadMinWeighAfterServiceData()
+        {
+            await ConnectAsync("AX205");
+            var workflow = (AxMxUmx.Workflow.MaintenanceExecutable)await _h.RunExecutableAsync(W + "MaintenanceExecutable");
+
+            Assert.IsType<PRIRONOR.Lars3.Balance.Workflow.Maintenance.MaintenanceActivity>(_h.Executor.CurrentActivity);
+            var checklist = Assert.Single(workflow.Chapters);
+            Assert.Equal(Text.CleaningAndInspectionWorkflowTitle, checklist.Name);
+            Assert.Equal(4, checklist.Items.Count);
+            Assert.Equal(Text.DoorTestTitle, checklist.Items[2].Name);
+            Assert.True(checklist.Items[3].IsMandatory);
+            Assert.Equal(new[] { Text.AsFoundTestWorkflowTitle, Text.AsLeftTestWorkflowTitle, Text.ServiceDataWorkflowTitle, Text.LoadMinWeighData, Text.FinalStepsTitle },
+                workflow.UpcomingChapters);
+            // The door test waits on the inspection.
+            Assert.False(workflow.CanStartItem(checklist.Items[2]));
+            Assert.Empty(_h.Errors);
+        }
+
+        /// <summary>An approved model has no service data: load min-weigh follows the as-left tests.</summary>
+        [Fact]
+        public async Task ApprovedModelMaintenanceDropsServiceData()
+        {
+            await ConnectAsync("AX205/A");
+            var workflow = (AxMxUmx.Workflow.MaintenanceExecutable)await _h.RunExecutableAsync(W + "MaintenanceExecutable");
+
+            Assert.Equal(new[] { Text.AsFoundTestWorkflowTitle, Text.AsLeftTestWorkflowTitle, Text.LoadMinWeighData, Text.FinalStepsTitle },
+                workflow.UpcomingChapters);
+            Assert.False(workflow.Chapters[0].Items[3].IsMandatory);
+        }
+
+        /// <summary>
+        /// The mass comparator maintenance of an approved model (no service data): once cleaning,
+        /// inspection and door test passed (the internal weight test is optional), the mass
+        /// comparator as-found tests follow.
+        /// </summary>
+        [Fact]
+        public async Task McMaintenanceShowsTheMassComparatorTestsAfterCleaningAndInspection()
+        {
+            await ConnectAsync("AX205/A");
+            var workflow = (AxMxUmx.Workflow.MC.McMaintenanceExecutable)await _h.RunExecutableAsync(W + "MC.McMaintenanceExecutable");
+
+            Assert.Equal(Text.MaintenanceMcWorkflowTitle, workflow.Name);
+            Assert.IsType<PRIRONOR.Lars3.Balance.BaseClasses.Workflow.Maintenance.McMaintenanceActivity>(_h.Executor.CurrentActivity);
+            Assert.Equal(new[] { Text.AsFoundTestMCWorkflowTitle, Text.AsLeftTestMCWorkflowTitle, Text.FinalStepsTitle }, workflow.UpcomingChapters);
+            foreach (var item in workflow.Chapters[0].Items.Take(3).ToList())
+            {
+                Assert.True(workflow.CanStartItem(item));
+                workflow.StartItem(item);
+                await _h.WaitIdleAsync();
+                var checklist = (ChecklistActivity)_h.Executor.CurrentActivity;
+                foreach (var point in checklist.Checklist)
+                    point.Options.First().IsChecked = true;
+                await checklist.Finish();
+                await _h.WaitIdleAsync();
+                Assert.Equal(ExecutorResult.Passed, item.Result);
+            }
+
+            Assert.Equal(2, workflow.Chapters.Count);
+            Assert.Equal(Text.AsFoundTestMCWorkflowTitle, workflow.Chapters[1].Name);
+            Assert.Equal(new[] { Text.RepeatabilityABAextMCTestTitle, Text.ExternalEccentricityTestTitle, Text.LinearityDifferentialTestTitle, Text.ExternalSensitivityTestTitle },
+                ItemNames(workflow.Chapters[1]));
+            Assert.Equal(new[] { Text.AsLeftTestMCWorkflowTitle, Text.FinalStepsTitle }, workflow.UpcomingChapters);
+        }
+
+        /// <summary>Load data: load cell data first, then type data; it cannot finish before type data passed.</summary>
+        [Fact]
+        public async Task LoadDataStartsWithTheLoadCellData()
+        {
+            await ConnectAsync("AX205");
+            var workflow = (AxMxUmx.Workflow.LoadDataExecutable)await _h.RunExecutableAsync(W + "LoadDataExecutable");
+
+            Assert.IsType<LoadDataActivity>(_h.Executor.CurrentActivity);
+            Assert.Equal(LoadDataState.LoadCellData, workflow.State);
+            Assert.Equal(new[] { Text.LoadCellData, Text.TypeDataTitle }, ItemNames(Assert.Single(workflow.Chapters)));
+            Assert.False(workflow.CanFinish);
+
+            // The load cell data step reads the load cell of the balance once the balance let its
+            // data be modified.
+            workflow.StartItem(workflow.LoadCellDataItem);
+            await _h.WaitIdleAsync();
+            var loadCellData = Assert.IsType<PRIRONOR.Lars3.Balance.TigrisBalances.LoadCellData.LoadCellDataActivity>(_h.Executor.CurrentActivity);
+            await WaitForAsync(() => loadCellData.State == PRIRONOR.Lars3.Balance.BaseClasses.LoadCellData.LoadCellDataState.Ready, "load cell data ready");
+            Assert.True(loadCellData.IsDataModificationAllowed);
+            Assert.Equal(await _h.Resolve<IBalance>().GetCellIdAsync(default), loadCellData.ActCellId);
+        }
+
+        /// <summary>
+        /// The family's service data sub-workflow: only the service date, which can be rerun until it
+        /// passed; writing the dates lets the workflow finish.
+        /// </summary>
+        [Fact]
+        public async Task ServiceDataFinishesOnceTheServiceDateIsWritten()
+        {
+            await ConnectAsync("AX205");
+            var serviceData = Assert.IsType<AxMxUmx.Workflow.ServiceDataWorkflow>(_h.Resolve<IServiceDataWorkflow>());
+            Assert.IsType<AxMxUmx.Workflow.CleaningAndInspectionAnalyticalWorkflow>(_h.Resolve<ICleaningAndInspectionWorkflow>());
+            await serviceData.InitializeAsync();
+            var item = Assert.Single(Assert.Single(serviceData.Chapters).Items);
+            Assert.True(serviceData.CanStartItem(item));
+            Assert.Throws<InvalidOperationException>(() => serviceData.CanStartItem(new ActivityWorkflowItem(_h.Resolve<IActivityFactory>(), typeof(ServiceDateActivity), new Chapter())));
+
+            var completed = 0;
+            serviceData.Completed += (s, e) => completed++;
+            var activity = (ServiceDateActivity)item.Start();
+            await activity.InitializeAsync();
+            await activity.ActivateAsync();
+            await activity.ActivatedAsync();
+            await activity.Finish();
+
+            Assert.Equal(ExecutorResult.Passed, item.Result);
+            Assert.Equal(1, completed);
+            Assert.True(serviceData.CanFinish);
+            Assert.False(serviceData.CanStartItem(item));
+            Assert.Equal(DateTime.Today, await _h.Resolve<IBalanceMaintenanceInfo>().GetLastServiceDate(default));
+        }
+    }
+}
