@@ -172,7 +172,8 @@ namespace PRIRONOR.Lars3.Tests.Tigris
         {
             await ConnectTigrisAsync(s => s.FactoryTables.Add(new IndexedSetting("XP0345", 1, new[] { "1", "SE-0001" }, new[] { "2", "BR-0002" })));
             var activity = (SystemNumberActivity)await _h.RunActivityAsync(T + "Data.SystemNumber.SystemNumberActivity");
-            await WaitForAsync(() => activity.ActSystemNumberActivityState == SystemNumberActivityState.EditState, "read");
+            // The activation copies the numbers read into the new ones last (the electronics' number).
+            await WaitForAsync(() => activity.NewSeparateElectronicSystemNumber == "SE-0001", "read");
             Assert.Equal("SE-0001", activity.CurrentSeparateElectronicSystemNumber);
             Assert.Equal("BR-0002", activity.CurrentBridgeSystemNumber);
 
@@ -368,7 +369,8 @@ namespace PRIRONOR.Lars3.Tests.Tigris
         {
             await ConnectTigrisAsync(s => s.FactoryTables.Add(new IndexedSetting("XP0345", 1, new[] { "1", "SE-0001" }, new[] { "2", "BR-0002" })));
             var activity = (SystemNumberActivity)await _h.RunActivityAsync(T + "Data.SystemNumber.SystemNumberActivity");
-            await WaitForAsync(() => activity.ActSystemNumberActivityState == SystemNumberActivityState.EditState, "read");
+            // The activation copies the numbers read into the new ones last (the electronics' number).
+            await WaitForAsync(() => activity.NewSeparateElectronicSystemNumber == "SE-0001", "read");
 
             Assert.Throws<ArgumentException>(() => activity.NewBridgeSystemNumber = "BR-0123456789");
             Assert.Throws<ArgumentException>(() => activity.NewSeparateElectronicSystemNumber = "SE 0001");

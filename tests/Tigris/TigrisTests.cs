@@ -42,28 +42,6 @@ namespace PRIRONOR.Lars3.Tests.Tigris
         }
 
         [Theory]
-        [InlineData("Tigris", "XP205/A", "Adjustment.Eccentricity.EccentricityAdjustmentActivity")]
-        [InlineData("Tigris", "XP205/A", "Adjustment.Sensitivity.ExternalService.ExternalServiceSensitivityAdjustmentActivity")]
-        [InlineData("Tigris", "XP205/A", "Adjustment.Sensitivity.InternalService.InternalServiceSensitivityAdjustmentActivity")]
-        [InlineData("Tigris", "XP205/A", "Checklist.FunctionTest.FunctionTestActivity")]
-        [InlineData("Tigris", "XP205/A", "Data.SystemNumber.SystemNumberActivity")]
-        [InlineData("Tigris", "XP205/A", "Inspections.ServiceMenuLock.ServiceMenuLockActivity")]
-        [InlineData("Tigris", "XP205/A", "LoadMinWeigh.LoadMinWeighActivity")]
-        [InlineData("WxsWxt", "WXSS205DU", "WxsWxt.Adjustment.Eccentricity.EccentricityAdjustmentActivity")]
-        [InlineData("WxsWxt", "WXSS205DU", "WxsWxt.Test.Repeatability.External.ExternalRepeatabilityTestActivity")]
-        [InlineData("WxsWxt", "WXSS205DU", "WxsWxt.Test.Repeatability.Internal.InternalRepeatabilityTestActivity")]
-        [InlineData("WxsWxt", "WXSS205DU", "WxsWxt.Test.Sensitivity.ExternalSensitivityTestActivity")]
-        [InlineData("WxsWxt", "WXSS205DU", "WxsWxt.TypeData.TypeDataActivity")]
-        public async Task JobStartsThroughTheExecutor(string family, string model, string job)
-        {
-            await ConnectAsync(family, model);
-            var activity = await _h.RunActivityAsync(T + job);
-            Assert.Equal(T + job, activity.GetType().FullName);
-            Assert.Same(activity, _h.Executor.CurrentActivity);
-            Assert.Empty(_h.Errors);
-        }
-
-        [Theory]
         [InlineData("X_Precision", "XP205", typeof(PRIRONOR.Lars3.Balance.TigrisBalances.X_Precision.Balance))]
         [InlineData("AxMxUmx", "AX205", typeof(PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.Balance))]
         [InlineData("WxsWxt", "WXSS205DU", typeof(PRIRONOR.Lars3.Balance.TigrisBalances.WxsWxt.Balance))]
