@@ -324,6 +324,10 @@ namespace SicsBalance
                     // Writes the serial number that I4 reports from now on.
                     Settings.SerialNumber = args[0];
                     return Reply(SicsLine.Format(code, "A"));
+                case "XA1004" when args.Count == 1:
+                    // Writes the terminal's serial number that I14 reports from now on.
+                    Settings.TerminalSerialNumber = args[0];
+                    return Reply(SicsLine.Format(code, "A"));
                 case "XP0197":
                     // Block 97: the gross signal and whether it is stable (1) or settling (0).
                     return Reply(SicsLine.Format(code, "A", new[] { (RawGross - _zeroPoint).ToString(Invariant), NextReadingStable() ? "1" : "0", "g" }));
@@ -1177,7 +1181,7 @@ namespace SicsBalance
             return new List<Component>
             {
                 new Component("Bridge", Settings.Model + "-B", Settings.SoftwareVersion, Settings.SerialNumber, Settings.Tdnr),
-                new Component("Terminal", Settings.Model + "-T", Settings.SoftwareVersion, "T" + Settings.SerialNumber, Settings.Tdnr + ".1")
+                new Component("Terminal", Settings.Model + "-T", Settings.SoftwareVersion, Settings.TerminalSerialNumber ?? "T" + Settings.SerialNumber, Settings.Tdnr + ".1")
             };
         }
 

@@ -40,6 +40,9 @@ namespace SicsBalance
         /// <summary>A modular balance reports a weighing bridge and a terminal in I14.</summary>
         public bool Modular { get; set; }
 
+        /// <summary>The terminal's serial number (written by XA1004); none: "T" and the bridge's.</summary>
+        public string TerminalSerialNumber { get; set; }
+
         /// <summary>Number of SI readings that are still dynamic after the load changed.</summary>
         public int SettlingReadings { get; set; } = 2;
 

@@ -84,6 +84,31 @@ namespace PRIRONOR.Lars3.Tests.DropLet
         }
     }
 
+    /// <summary>The DropLet balance as a bridge with a terminal.</summary>
+    public class DropLetModularTests : SicsBalanceTestBase
+    {
+        private const string Model = "DropLet-Test";
+        public override Task InitializeAsync() =>
+            StartConnectedAsync(new SimulatedBalanceSettings { Model = Model, Modular = true }, null, DeviceInfo("DropLet", Model));
+
+        [Fact]
+        public async Task SerialNumberIsWrittenInServiceModeAndTheBalanceRestarted()
+        {
+            var activity = (PRIRONOR.Lars3.Balance.DropLet.Inspection.SerialNumberActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.DropLet.Inspection.SerialNumberActivity");
+            Assert.Throws<ArgumentException>(() => activity.MainSerialNumber = "B 123");
+            activity.MainSerialNumber = "B987654321";
+            activity.TerminalSerialNumber = "T987654321";
+            activity.State = PRIRONOR.Lars3.Balance.BaseClasses.Inspection.SerialNumberState.Editing;
+            await activity.Proceed();
+
+            Assert.Equal(ExecutorResult.Passed, activity.Result);
+            Assert.Equal("B987654321", _balance.Settings.SerialNumber);
+            Assert.Equal("T987654321", _balance.Settings.TerminalSerialNumber);
+            Assert.Contains("XP0600 1", _balance.ReceivedCommands);
+            Assert.Contains("XP0400", _balance.ReceivedCommands);
+        }
+    }
+
     /// <summary>
     /// The DropLet adjustment and tests with a 100 g weight: the balance of the DSM weighs in grams.
     /// </summary>

@@ -362,13 +362,85 @@ namespace PRIRONOR.Lars3.Tests.MoistureAnalyzer
             Assert.Equal(Analyzer.Settings.SerialNumber, serial.CurrentMainSerialNumber);
         }
 
-        [Theory]
-        [InlineData("Test.Eccentricity.ExternalEccentricityTestActivity")]
-        [InlineData("Test.Linearity.Absolute.LinearityAbsoluteTestActivity")]
-        public async Task WeighingTestsOpen(string activity)
+        [Fact]
+        public async Task EccentricityTestPassesWhenTheCornersStayWithinTolerance()
         {
-            Assert.NotNull(await H.RunActivityAsync(He + activity));
-            Assert.Empty(H.Errors);
+            var test = (PRIRONOR.Lars3.Balance.MoistureAnalyzer.HE.Test.Eccentricity.ExternalEccentricityTestActivity)
+                await H.RunActivityAsync(He + "Test.Eccentricity.ExternalEccentricityTestActivity");
+            var run = test.StartAsync();
+            test.ConfirmSettings();
+            await WaitForAsync(() => test.State == PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity.EccentricityState.AwaitingPanEmptyConfirmation, "empty pan");
+            test.ConfirmEmptyPan();
+            // Centre, left front, left rear, right rear, right front, centre.
+            foreach (var load in new[] { 100.0000m, 100.0001m, 99.9999m, 100.0002m, 100.0000m, 100.0000m })
+            {
+                await WaitForAsync(() => test.State.ToString().StartsWith("AwaitingLoad") && !test.State.ToString().Contains("Stability"), "load " + load);
+                Analyzer.Load = load;
+                await WaitForAsync(() => test.State.ToString().StartsWith("AwaitingWeightTakeover"), "takeover " + load);
+                test.TakeWeight();
+                await WaitForAsync(() => test.State.ToString().StartsWith("AwaitingUnload") || test.State == PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity.EccentricityState.ReadyToFinish, "taken " + load);
+                Analyzer.Load = 0m;
+            }
+
+            Assert.Equal(0.0002m, test.EccentricityTestResult.EccentricityDeviation.Gram);
+            Assert.Equal(ExecutorResult.Passed, test.Result);
+            test.Finish();
+            await run;
+            Assert.Contains("ExternalEccentricityTestActivity", H.LastRecord);
+        }
+
+        [Fact]
+        public async Task LinearityAbsoluteTestFailsWhenTheSecondStepDeviatesBeyondTolerance()
+        {
+            var test = (PRIRONOR.Lars3.Balance.MoistureAnalyzer.HE.Test.Linearity.Absolute.LinearityAbsoluteTestActivity)
+                await H.RunActivityAsync(He + "Test.Linearity.Absolute.LinearityAbsoluteTestActivity");
+            var run = test.StartAsync();
+            test.ConfirmSettings();
+            await WaitForAsync(() => test.State == PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Test.LinearityTestState.AwaitingPanEmptyConfirmation, "empty pan");
+            test.ConfirmPanEmpty();
+            // 200 g capacity in 100 g steps: the zero step, then 100 g and 200 g stacked.
+            foreach (var load in new[] { 100.0000m, 200.0016m })
+            {
+                await WaitForAsync(() => test.State == PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Test.LinearityTestState.AwaitingTestWeightLoad, "load " + load);
+                Analyzer.Load = load;
+                await WaitForAsync(() => test.State == PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Test.LinearityTestState.AwaitingTestWeightTakeoverRequest, "takeover " + load);
+                test.TakeWeight();
+                await WaitForAsync(() => test.State == PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Test.LinearityTestState.AwaitingTestWeightLoad || test.State == PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Test.LinearityTestState.ReadyToFinish, "taken " + load);
+            }
+
+            // Step differences 100.0000 g and 100.0016 g around their mean leave 0.8 mg at 100 g.
+            Assert.Equal(PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Test.LinearityTestState.ReadyToFinish, test.State);
+            Assert.Equal(0.0008m, test.LinTestResult.LinearityDeviation.Gram);
+            Assert.Equal(ExecutorResult.Failed, test.Result);
+            test.Finish();
+            await run;
+            Assert.Contains("LinearityAbsoluteTestActivity", H.LastRecord);
+            Assert.Contains("0.0008", H.LastRecord);
+        }
+
+        [Fact]
+        public async Task LinearityAbsoluteUndoTakesBackTheLastStepToWeighItAgain()
+        {
+            var test = (PRIRONOR.Lars3.Balance.MoistureAnalyzer.HE.Test.Linearity.Absolute.LinearityAbsoluteTestActivity)
+                await H.RunActivityAsync(He + "Test.Linearity.Absolute.LinearityAbsoluteTestActivity");
+            var run = test.StartAsync();
+            test.ConfirmSettings();
+            await WaitForAsync(() => test.State == PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Test.LinearityTestState.AwaitingPanEmptyConfirmation, "empty pan");
+            test.ConfirmPanEmpty();
+            await WaitForAsync(() => test.State == PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Test.LinearityTestState.AwaitingTestWeightLoad, "zero step");
+            Analyzer.Load = 100.0030m;
+            await WaitForAsync(() => test.State == PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Test.LinearityTestState.AwaitingTestWeightTakeoverRequest, "takeover");
+            test.TakeWeight();
+            await WaitForAsync(() => test.State == PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Test.LinearityTestState.AwaitingTestWeightLoad, "taken");
+            Assert.Equal(200m, test.TestWeightStepLoad.Gram);
+
+            // The 100 g step is cleared and, its weight still on the pan, offered for takeover again.
+            test.Undo();
+            await WaitForAsync(() => test.State == PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Test.LinearityTestState.AwaitingTestWeightTakeoverRequest, "undone");
+            Assert.Equal(100m, test.TestWeightStepLoad.Gram);
+            Assert.Null(test.LinTestResult.TestMeasurements[1].TestWeight);
+            await H.Executor.CancelAsync();
+            await Assert.ThrowsAnyAsync<OperationCanceledException>(() => run);
         }
     }
 }
