@@ -22,26 +22,9 @@ namespace PRIRONOR.Lars3.Tests.Tigris
     /// program on a simulated modular balance: the executor starts each activity, the test answers
     /// its prompts as the operator would and checks what the job computes.
     /// </summary>
-    public class AxMxUmxJobTests : SicsBalanceTestBase
+    public class AxMxUmxJobTests : TigrisTestBase
     {
         private const string T = "PRIRONOR.Lars3.Balance.TigrisBalances.";
-
-        /// <summary>Starts the program with the family's device info (a model added where it names none) and connects.</summary>
-        private async Task ConnectAsync(string family, Action<SimulatedBalanceSettings> setUp = null, Action<ConfigurationWeighing> specify = null)
-        {
-            var settings = new SimulatedBalanceSettings { Model = "AX205", Modular = true };
-            setUp?.Invoke(settings);
-            Serve(settings);
-            _h = new ProgramHarness(null, DeviceInfo(family, "AX205"));
-            var specifications = Specifications();
-            specify?.Invoke(specifications);
-            var device = AddBalance(specifications);
-            // The window balances (mass comparators) check their weights against the second range.
-            if (family == "AxWindowMC")
-                device.WeighingData.Capacity2 = 220m;
-            await _h.StartAsync();
-            await ConnectAsync();
-        }
 
         /// <summary>The stable net reading of the load after zeroing the empty pan.</summary>
         private async Task<decimal> WeighAsync(decimal load)
@@ -59,7 +42,7 @@ namespace PRIRONOR.Lars3.Tests.Tigris
         [InlineData("AxWindowMC", "AxWindowMC.Adjustment.Sensitivity.ExternalService.ExternalServiceSensitivityAdjustmentActivity")]
         public async Task ExternalServiceAdjustmentRunsInTheSicsModeUntilReset(string family, string job)
         {
-            await ConnectAsync(family);
+            await ConnectAsync(family, "AX205");
             var activity = (ExternalSensitivityAdjustmentActivityBase)await _h.RunActivityAsync(T + job);
             Assert.Equal(SensitivityAdjustmentState.AwaitingSettingsConfirmation, activity.State);
             var run = activity.StartAsync();
@@ -80,7 +63,7 @@ namespace PRIRONOR.Lars3.Tests.Tigris
         [InlineData("AxWindowMC", "AxWindowMC.Adjustment.Sensitivity.ExternalUser.ExternalUserSensitivityAdjustmentActivity", SensitivityAdjustmentState.WaitConfirmation)]
         public async Task ExternalUserAdjustmentCorrectsTheSensitivityWithTheExternalWeight(string family, string job, SensitivityAdjustmentState done)
         {
-            await ConnectAsync(family, s => s.SensitivityErrorPpm = 25m);
+            await ConnectAsync(family, "AX205", s => s.SensitivityErrorPpm = 25m);
             var activity = (ExternalSensitivityAdjustmentActivityBase)await _h.RunActivityAsync(T + job);
             var run = activity.StartAsync();
             await WaitForAsync(() => activity.State == done, "adjusted", 30);
@@ -95,7 +78,7 @@ namespace PRIRONOR.Lars3.Tests.Tigris
         public async Task InternalServiceAdjustmentCorrectsTheSensitivityWithTheBuiltInWeights()
         {
             // The AX balance takes the service adjustment in its SICS mode, the only one the job sets.
-            await ConnectAsync("AxMxUmx", s => { s.SensitivityErrorPpm = 25m; s.ServiceCommandsInSicsMode = true; });
+            await ConnectAsync("AxMxUmx", "AX205", s => { s.SensitivityErrorPpm = 25m; s.ServiceCommandsInSicsMode = true; });
             var activity = (AxMxUmx.Adjustment.Sensitivity.InternalService.InternalServiceSensitivityAdjustmentActivity)await _h.RunActivityAsync(T + "AxMxUmx.Adjustment.Sensitivity.InternalService.InternalServiceSensitivityAdjustmentActivity");
             var run = activity.StartAsync();
             await WaitForAsync(() => activity.State == SensitivityAdjustmentState.Completed, "adjusted", 30);
@@ -113,7 +96,7 @@ namespace PRIRONOR.Lars3.Tests.Tigris
         [Fact]
         public async Task LoadMinWeighWritesTheMethodAndItsRangesIntoTheBalance()
         {
-            await ConnectAsync("AxMxUmx", s =>
+            await ConnectAsync("AxMxUmx", "AX205", s =>
             {
                 s.FactorySettings["XP0351"] = new[] { "2s, 0.10%" };
                 s.FactorySettings["XP0350"] = new[] { "31", "12", "2027" };
@@ -149,7 +132,7 @@ namespace PRIRONOR.Lars3.Tests.Tigris
         {
             // With the right the job reads the version of an AX compact balance (AxMxUmx.CompactBalance),
             // which the family's device info does not register; its rights check comes first.
-            await ConnectAsync("AxMxUmx");
+            await ConnectAsync("AxMxUmx", "AX205");
             var activity = (WeighingSettingsReportBaseActivity)await _h.RunActivityAsync(T + "AxMxUmx.Report.SettingsReport.WeighingSettingsReportActivity");
 
             Assert.Equal(BalanceSettingsReportState.UserHasNoRights, activity.State);
@@ -160,7 +143,7 @@ namespace PRIRONOR.Lars3.Tests.Tigris
         [Fact]
         public async Task WindowEccentricityAdjustmentWeighsTheFivePositions()
         {
-            await ConnectAsync("AxWindowMC");
+            await ConnectAsync("AxWindowMC", "AX205");
             var activity = (EccentricityBaseActivity)await _h.RunActivityAsync(T + "AxWindowMC.Adjustment.Eccentricity.EccentricityAdjustmentActivity");
             var run = activity.StartAsync();
             activity.ConfirmSettings();
@@ -192,7 +175,7 @@ namespace PRIRONOR.Lars3.Tests.Tigris
         [Fact]
         public async Task WindowLevelSensitivityAdjustmentTakesHalfTheSecondRangeAsTestLoad()
         {
-            await ConnectAsync("AxWindowMC", null, w => w.Capacity2 = 220m);
+            await ConnectAsync("AxWindowMC", "AX205", specify: w => w.Capacity2 = 220m);
             var activity = (PRIRONOR.Lars3.Balance.Adjustment.LevelSensitivity.LevelSensitivityAdjustmentActivity)await _h.RunActivityAsync(T + "AxWindowMC.Adjustment.LevelSensitivity.LevelSensitivityAdjustmentActivity");
 
             Assert.Equal(110m, activity.ReferenceWeight.Gram);
@@ -203,7 +186,7 @@ namespace PRIRONOR.Lars3.Tests.Tigris
         public async Task WindowMcEccentricityTestWeighsCentreAndCornersAndPasses()
         {
             // One second of stabilization before each reading.
-            await ConnectAsync("AxWindowMC", null, w => w.Repeatability.McStabilisationTimeValue = 1m);
+            await ConnectAsync("AxWindowMC", "AX205", specify: w => w.Repeatability.McStabilisationTimeValue = 1m);
             var activity = (AxWindowMC.Test.Eccentricity.MC.McEccentricityTestActivity)await _h.RunActivityAsync(T + "AxWindowMC.Test.Eccentricity.MC.McEccentricityTestActivity");
             await WaitForAsync(() => activity.State == EccentricityState.Initialized, "activated");
             var run = activity.StartAsync();
@@ -235,7 +218,7 @@ namespace PRIRONOR.Lars3.Tests.Tigris
         [Fact]
         public async Task WindowAdjustmentWeightsMustLieBetween30And100PercentOfTheSecondRange()
         {
-            await ConnectAsync("AxWindowMC");
+            await ConnectAsync("AxWindowMC", "AX205");
             var adjustment = (ExternalSensitivityAdjustmentActivityBase)await _h.RunActivityAsync(T + "AxWindowMC.Adjustment.Sensitivity.ExternalService.ExternalServiceSensitivityAdjustmentActivity");
             Assert.Throws<BalanceCapacityException>(() => adjustment.Settings.ConventionalWeight = new Weight(221m));
             Assert.Throws<BalanceCapacityException>(() => adjustment.Settings.ReferenceWeight = new Weight(65m));
@@ -252,7 +235,7 @@ namespace PRIRONOR.Lars3.Tests.Tigris
         [Fact]
         public async Task ServiceAdjustmentFailsOnABalanceThatTakesItInServiceModeOnly()
         {
-            await ConnectAsync("AxMxUmx", s => s.SensitivityErrorPpm = 25m);
+            await ConnectAsync("AxMxUmx", "AX205", s => s.SensitivityErrorPpm = 25m);
             var activity = (AxMxUmx.Adjustment.Sensitivity.InternalService.InternalServiceSensitivityAdjustmentActivity)await _h.RunActivityAsync(T + "AxMxUmx.Adjustment.Sensitivity.InternalService.InternalServiceSensitivityAdjustmentActivity");
             var run = activity.StartAsync();
             await WaitForAsync(() => activity.State == SensitivityAdjustmentState.Completed, "refused", 30);
@@ -268,7 +251,7 @@ namespace PRIRONOR.Lars3.Tests.Tigris
         [Fact]
         public async Task McEccentricityTestResetDuringTheRunStartsOverWithoutRecord()
         {
-            await ConnectAsync("AxWindowMC", null, w => w.Repeatability.McStabilisationTimeValue = 1m);
+            await ConnectAsync("AxWindowMC", "AX205", specify: w => w.Repeatability.McStabilisationTimeValue = 1m);
             var activity = (AxWindowMC.Test.Eccentricity.MC.McEccentricityTestActivity)await _h.RunActivityAsync(T + "AxWindowMC.Test.Eccentricity.MC.McEccentricityTestActivity");
             await WaitForAsync(() => activity.State == EccentricityState.Initialized, "activated");
             var run = activity.StartAsync();
@@ -287,7 +270,7 @@ namespace PRIRONOR.Lars3.Tests.Tigris
         [Fact]
         public async Task LoadMinWeighAsksForTheConnectionWhenNoBalanceIsConnected()
         {
-            await ConnectAsync("AxMxUmx");
+            await ConnectAsync("AxMxUmx", "AX205");
             await _h.Core.DisconnectAsync(default);
             await _h.WaitIdleAsync();
 

@@ -20,18 +20,9 @@ namespace PRIRONOR.Lars3.Tests.Tigris
     /// The AX/MX/UMX maintenance and load data executables (part 008) through the program, on a
     /// simulated modular balance connected over the LAN SICS connector with the family's device info.
     /// </summary>
-    public class AxMxUmxWorkflowTests : SicsBalanceTestBase
+    public class AxMxUmxWorkflowTests : TigrisTestBase
     {
         private const string W = "PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.Workflow.";
-
-        private async Task ConnectAsync(string model)
-        {
-            Serve(new SimulatedBalanceSettings { Model = model, Modular = true });
-            _h = new ProgramHarness(null, DeviceInfo("AxMxUmx", model));
-            AddBalance(Specifications());
-            await _h.StartAsync();
-            await ConnectAsync();
-        }
 
         private static string[] ItemNames(Chapter chapter) => chapter.Items.Select(i => i.Name).ToArray();
 
@@ -42,7 +33,7 @@ namespace PRIRONOR.Lars3.Tests.Tigris
         [Fact]
         public async Task MaintenanceQueuesLoadMinWeighAfterServiceData()
         {
-            await ConnectAsync("AX205");
+            await ConnectAsync("AxMxUmx", "AX205");
             var workflow = (AxMxUmx.Workflow.MaintenanceExecutable)await _h.RunExecutableAsync(W + "MaintenanceExecutable");
 
             Assert.IsType<PRIRONOR.Lars3.Balance.Workflow.Maintenance.MaintenanceActivity>(_h.Executor.CurrentActivity);
@@ -62,7 +53,7 @@ namespace PRIRONOR.Lars3.Tests.Tigris
         [Fact]
         public async Task ApprovedModelMaintenanceDropsServiceData()
         {
-            await ConnectAsync("AX205/A");
+            await ConnectAsync("AxMxUmx", "AX205/A");
             var workflow = (AxMxUmx.Workflow.MaintenanceExecutable)await _h.RunExecutableAsync(W + "MaintenanceExecutable");
 
             Assert.Equal(new[] { Text.AsFoundTestWorkflowTitle, Text.AsLeftTestWorkflowTitle, Text.LoadMinWeighData, Text.FinalStepsTitle },
@@ -78,7 +69,7 @@ namespace PRIRONOR.Lars3.Tests.Tigris
         [Fact]
         public async Task McMaintenanceShowsTheMassComparatorTestsAfterCleaningAndInspection()
         {
-            await ConnectAsync("AX205/A");
+            await ConnectAsync("AxMxUmx", "AX205/A");
             var workflow = (AxMxUmx.Workflow.MC.McMaintenanceExecutable)await _h.RunExecutableAsync(W + "MC.McMaintenanceExecutable");
 
             Assert.Equal(Text.MaintenanceMcWorkflowTitle, workflow.Name);
@@ -108,7 +99,7 @@ namespace PRIRONOR.Lars3.Tests.Tigris
         [Fact]
         public async Task LoadDataStartsWithTheLoadCellData()
         {
-            await ConnectAsync("AX205");
+            await ConnectAsync("AxMxUmx", "AX205");
             var workflow = (AxMxUmx.Workflow.LoadDataExecutable)await _h.RunExecutableAsync(W + "LoadDataExecutable");
 
             Assert.IsType<LoadDataActivity>(_h.Executor.CurrentActivity);
@@ -133,7 +124,7 @@ namespace PRIRONOR.Lars3.Tests.Tigris
         [Fact]
         public async Task ServiceDataFinishesOnceTheServiceDateIsWritten()
         {
-            await ConnectAsync("AX205");
+            await ConnectAsync("AxMxUmx", "AX205");
             var serviceData = Assert.IsType<AxMxUmx.Workflow.ServiceDataWorkflow>(_h.Resolve<IServiceDataWorkflow>());
             Assert.IsType<AxMxUmx.Workflow.CleaningAndInspectionAnalyticalWorkflow>(_h.Resolve<ICleaningAndInspectionWorkflow>());
             await serviceData.InitializeAsync();

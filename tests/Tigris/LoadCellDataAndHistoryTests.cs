@@ -20,20 +20,9 @@ namespace PRIRONOR.Lars3.Tests.Tigris
     /// The Tigris load cell data and history jobs (part 008) through the program, connected over
     /// the LAN SICS connector to a simulated modular balance.
     /// </summary>
-    public class LoadCellDataAndHistoryTests : SicsBalanceTestBase
+    public class LoadCellDataAndHistoryTests : TigrisTestBase
     {
         private const string T = "PRIRONOR.Lars3.Balance.TigrisBalances.";
-
-        /// <summary>Starts the program with the family's device info (a model added where it names none) and connects.</summary>
-        private async Task ConnectAsync(string family, string model, bool refusesUnlock = false)
-        {
-            var settings = new SimulatedBalanceSettings { Model = model, Modular = true, RefusesUnlock = refusesUnlock };
-            Serve(settings);
-            _h = new ProgramHarness(null, DeviceInfo(family, model));
-            AddBalance(Specifications());
-            await _h.StartAsync();
-            await ConnectAsync();
-        }
 
         [Theory]
         [InlineData("Tigris", "XP205/A", "LoadCellData.LoadCellDataActivity")]
@@ -99,7 +88,7 @@ namespace PRIRONOR.Lars3.Tests.Tigris
         public async Task LoadCellDataOfABalanceThatKeepsItsDataLockedDoesNotStart()
         {
             // A balance that is not approved is checked on opening.
-            await ConnectAsync("Tigris", "XP205", refusesUnlock: true);
+            await ConnectAsync("Tigris", "XP205", s => s.RefusesUnlock = true);
             var e = await Assert.ThrowsAsync<InvalidOperationException>(() => _h.Executor.ActivateActivityAsync(T + "LoadCellData.LoadCellDataActivity"));
             await _h.WaitIdleAsync();
 

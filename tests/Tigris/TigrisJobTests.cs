@@ -27,23 +27,9 @@ namespace PRIRONOR.Lars3.Tests.Tigris
     /// answered as the operator would (weights put on and taken off, readings taken, values
     /// entered) and the result it computes is checked.
     /// </summary>
-    public class TigrisJobTests : SicsBalanceTestBase
+    public class TigrisJobTests : TigrisTestBase
     {
         private const string T = "PRIRONOR.Lars3.Balance.TigrisBalances.";
-
-        /// <summary>Starts the program with the family's device info (a model added where it names none) and connects.</summary>
-        private async Task ConnectAsync(string family, string model, Action<SimulatedBalanceSettings> setUp = null, string typeDataXml = null)
-        {
-            var settings = new SimulatedBalanceSettings { Model = model, Modular = true };
-            setUp?.Invoke(settings);
-            Serve(settings);
-            _h = new ProgramHarness(null, DeviceInfo(family, model));
-            if (typeDataXml != null)
-                File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(_h.Program.DeploymentInfo.SharedPath, "TypeData")).FullName, "Test.xml"), typeDataXml);
-            AddBalance(Specifications());
-            await _h.StartAsync();
-            await ConnectAsync();
-        }
 
         private Task ConnectTigrisAsync(Action<SimulatedBalanceSettings> setUp = null) => ConnectAsync("Tigris", "XP205/A", setUp);
 

@@ -14,23 +14,9 @@ namespace PRIRONOR.Lars3.Tests.Tigris
     /// The Tigris balance jobs (part 008) through the program: the core loads the family's device
     /// info and connects over the LAN SICS connector to a simulated modular balance.
     /// </summary>
-    public class TigrisTests : SicsBalanceTestBase
+    public class TigrisTests : TigrisTestBase
     {
         private const string T = "PRIRONOR.Lars3.Balance.TigrisBalances.";
-
-        /// <summary>Starts the program with the family's device info (a model added where it names none) and connects.</summary>
-        private async Task ConnectAsync(string family, string model)
-        {
-            var settings = new SimulatedBalanceSettings { Model = model, Modular = true };
-            Serve(settings);
-            _h = new ProgramHarness(null, DeviceInfo(family, model));
-            var device = AddBalance(Specifications());
-            // The window balances (mass comparators) check their weights against the second range.
-            if (family == "AxWindowMC")
-                device.WeighingData.Capacity2 = 220m;
-            await _h.StartAsync();
-            await ConnectAsync();
-        }
 
         [Fact]
         public async Task TigrisBalanceConnectsAndShowsItsHome()

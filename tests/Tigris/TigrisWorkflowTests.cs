@@ -25,22 +25,9 @@ namespace PRIRONOR.Lars3.Tests.Tigris
     /// The maintenance and load data executables of the Tigris balances (part 008) through the
     /// program, connected over the LAN SICS connector to a simulated modular balance.
     /// </summary>
-    public class TigrisWorkflowTests : SicsBalanceTestBase
+    public class TigrisWorkflowTests : TigrisTestBase
     {
         private const string T = "PRIRONOR.Lars3.Balance.TigrisBalances.";
-
-        private async Task ConnectAsync(string family, string model, Action<SimulatedBalanceSettings> setUp = null, string typeDataXml = null)
-        {
-            var settings = new SimulatedBalanceSettings { Model = model, Modular = true };
-            setUp?.Invoke(settings);
-            Serve(settings);
-            _h = new ProgramHarness(null, DeviceInfo(family, model));
-            if (typeDataXml != null)
-                File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(_h.Program.DeploymentInfo.SharedPath, "TypeData")).FullName, "Test.xml"), typeDataXml);
-            AddBalance(Specifications());
-            await _h.StartAsync();
-            await ConnectAsync();
-        }
 
         /// <summary>Runs the item of the workflow and answers every point of its checklist with the option of the result.</summary>
         private async Task PassChecklistAsync(WorkflowExecutable workflow, IWorkflowItem item, ExecutorResult result = ExecutorResult.Passed)

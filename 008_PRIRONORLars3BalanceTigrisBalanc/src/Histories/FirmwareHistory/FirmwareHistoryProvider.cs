@@ -1,79 +1,32 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Globalization;
-using System.Threading;
-using System.Threading.Tasks;
 using PRIRONOR.Lars3.History;
-using PRIRONOR.Lars3.Logging;
 using PRIRONOR.Lars3.Sics;
 using PRIRONOR.Lars3.Sics.Balance;
 
 namespace PRIRONOR.Lars3.Balance.TigrisBalances.Histories.FirmwareHistory
 {
 	/// <summary>
-	/// Reads the balance's firmware history rows (XU0005) and turns each well-formed row into a
-	/// FirmwareHistoryItem. Rows that fail a check are logged and dropped.
+	/// Reads the balance's firmware history rows (XU0005) into FirmwareHistoryItems: the component
+	/// the firmware runs on (4), its software id (5) and version (6); the timestamp is when it was
+	/// installed.
 	/// </summary>
-	public class FirmwareHistoryProvider : IHistoryProvider
+	public class FirmwareHistoryProvider : ListHistoryProvider
 	{
-		private static readonly ILogger Logger = new Logger();
-
-		private readonly ISicsClient _sicsClient;
-		private readonly ObservableCollection<IHistoryItem> _historyItems = new ObservableCollection<IHistoryItem>();
-
 		public FirmwareHistoryProvider(ISicsClient sicsClient)
+			: base(sicsClient, "XU0005")
 		{
-			if (sicsClient == null) throw new ArgumentNullException(nameof(sicsClient));
-
-			_sicsClient = sicsClient;
 		}
 
-		public ObservableCollection<IHistoryItem> HistoryItems => _historyItems;
-
-		/// <summary>
-		/// Cleared first so a repeated read replaces the list; items are added as the rows arrive.
-		/// </summary>
-		public async Task ReadHistoryAsync(CancellationToken cancellationToken)
+		protected override IHistoryItem CreateItem(IReadOnlyList<string> data, DateTime timestamp)
 		{
-			_historyItems.Clear();
-
-			await new ListReadCommand(_sicsClient, ProcessNewItem, "XU0005").ExecuteAsync(cancellationToken);
-		}
-
-		/// <summary>
-		/// A row holds the entry number (1), the date as day.month.year (2), the 24-hour time (3)
-		/// the firmware was installed, the component it runs on (4), its software id (5) and
-		/// version (6). The closing "A" line holds no row.
-		/// </summary>
-		private void ProcessNewItem(IReadOnlyList<string> data)
-		{
-			if (data.Count == 1 && data[0] == "A")
-			{
-				return;
-			}
-
-			if (data.Count != 7)
-			{
-				Logger.Error("Wrong data count:" + data.Count);
-				Logger.Error(String.Join(",", data));
-				return;
-			}
-
-			DateTime timestamp;
-			if (!DateTime.TryParseExact(data[2] + " " + data[3], "dd.MM.yyyy HH:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.None, out timestamp))
-			{
-				Logger.Error("Parse Error (Timestamp):" + data[2] + " " + data[3]);
-				return;
-			}
-
-			_historyItems.Add(new FirmwareHistoryItem
+			return new FirmwareHistoryItem
 			{
 				Name = data[4],
 				Timestamp = timestamp,
 				SoftwareId = data[5],
 				Version = data[6]
-			});
+			};
 		}
 	}
 }
