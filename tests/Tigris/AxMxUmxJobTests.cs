@@ -180,6 +180,31 @@ namespace PRIRONOR.Lars3.Tests.Tigris
 
             Assert.Equal(110m, activity.ReferenceWeight.Gram);
             Assert.Equal(Unit.Gram, activity.DisplayUnit);
+
+            var run = activity.StartAsync();
+            await WaitForAsync(() => activity.State.ToString() == "EmptyThePan", "started");
+            activity.Proceed();
+            // Centre, left rear, left front, right rear, right front: no corner heavier than the centre.
+            var loads = new[] { 110.0000m, 109.9998m, 110.0000m, 109.9999m, 109.9997m }.GetEnumerator();
+            string answered = null;
+            await WaitForAsync(() =>
+            {
+                var now = activity.State.ToString();
+                if (now == answered) return now == "BalanceLeveled";
+                answered = now;
+                // The activity leaves the Load and Unload steps itself once the pan holds the load or is empty.
+                if (now.EndsWith("_Load")) { loads.MoveNext(); _balance.Load = (decimal)loads.Current; }
+                else if (now.EndsWith("_Unload")) _balance.Load = 0m;
+                else if (now.EndsWith("Read") || now.StartsWith("TurnLeft") || now.StartsWith("TurnRight")) activity.Proceed();
+                return now == "BalanceLeveled";
+            }, "leveled", 60);
+
+            Assert.Equal(110m, activity.WeightCenter.Gram);
+            Assert.Equal(109.9997m, activity.WeightRightFront.Gram);
+            activity.Finish();
+            await run;
+            Assert.Equal("Finished", activity.State.ToString());
+            Assert.Contains(activity.WeightRightFrontStr, _h.LastRecord);
         }
 
         [Fact]

@@ -315,7 +315,11 @@ namespace PRIRONOR.Lars3.Balance.Adjustment.LevelSensitivity
                         if (weightSample.IsStable)
                         {
                             SetWeightValue(State, weightSample.Reading);
-                            Console.Beep(1000, 500);
+                            // The tone plays on Windows only.
+                            if (OperatingSystem.IsWindows())
+                            {
+                                Console.Beep(1000, 500);
+                            }
                             State = GetNextStep(State);
                         }
                         else
@@ -357,7 +361,11 @@ namespace PRIRONOR.Lars3.Balance.Adjustment.LevelSensitivity
                         weightSample = await GetCurrentWeight(cancellationToken);
                         if (weightSample.IsStable)
                         {
-                            Console.Beep(1000, 500);
+                            // The tone plays on Windows only.
+                            if (OperatingSystem.IsWindows())
+                            {
+                                Console.Beep(1000, 500);
+                            }
                             State = GetNextStep(State);
                         }
                         else
