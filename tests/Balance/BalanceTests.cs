@@ -99,8 +99,7 @@ namespace PRIRONOR.Lars3.Tests.Balance
             await ConnectAsync();
             var test = (InternalRepeatabilityBaseTestActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.Internal.InternalRepeatabilityBaseTestActivity");
             // Its activation reads the built-in weights after the executor is idle.
-            await WaitForAsync(() => test.State == RepeatabilityState.AwaitingSettingsConfirmation, "activated");
-            await Task.Delay(100);
+            await ProgramHarness.ActivatedAsync(test);
             var run = test.StartAsync();
             test.ConfirmSettings();
             await WaitForAsync(() => test.State == RepeatabilityState.AwaitingPanEmptyConfirmation, "empty pan");

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
@@ -158,6 +159,16 @@ namespace PRIRONOR.Lars3.Tests.Harness
                 await Task.Delay(10);
             }
             await Task.WhenAll(_answers);
+        }
+
+        /// <summary>
+        /// The step the executor starts once it is idle (the activity's ActivatedAsync, already
+        /// begun when RunActivityAsync returns); await it before StartAsync, which may not overlap it.
+        /// </summary>
+        public static Task ActivatedAsync(IActivity activity)
+        {
+            var currentTask = typeof(BaseActivity).GetProperty("CurrentTask", BindingFlags.NonPublic | BindingFlags.Instance);
+            return (Task)currentTask.GetValue(activity) ?? Task.CompletedTask;
         }
 
         /// <summary>From the loaded device's container, else the core container.</summary>

@@ -164,7 +164,7 @@ namespace PRIRONOR.Lars3.Tests.MoistureAnalyzer
             Analyzer.ContactsTemperature = 130.5m;
             var adjustment = (ReferenceResistorAdjustmentActivity)await H.RunActivityAsync(Ns + "DryerUnit.ReferenceResistorAdjustment.ReferenceResistorAdjustmentActivity");
             // The executor runs the activated step (the mode check) after it is idle.
-            await WaitForAsync(() => adjustment.State == ResistorAdjustmentState.Start, "mode checked");
+            await ProgramHarness.ActivatedAsync(adjustment);
             var run = adjustment.StartAsync();
             await WaitForAsync(() => adjustment.State == ResistorAdjustmentState.ReferenceResistorCalibrationDone, "calibration done");
             Assert.Equal(130.5m, adjustment.Reading);

@@ -75,8 +75,7 @@ namespace PRIRONOR.Lars3.Tests.OemBalances
             await ConnectAsync("PFK");
             var adjustment = (Pfk.Linearity.LinearityAdjustmentActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.OemBalances.PFK.Adjustment.Linearity.LinearityAdjustmentActivity");
             // Its activation reads the built-in weights after the executor is idle.
-            await WaitForAsync(() => adjustment.State == LinearityState.AwaitingStart, "activated");
-            await Task.Delay(100);
+            await ProgramHarness.ActivatedAsync(adjustment);
             var run = adjustment.StartAsync();
             var continues = 0;
             await WaitForAsync(() =>

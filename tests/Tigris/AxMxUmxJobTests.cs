@@ -106,7 +106,7 @@ namespace PRIRONOR.Lars3.Tests.Tigris
             });
             var activity = (AxMxUmx.LoadMinWeigh.LoadMinWeighActivity)await _h.RunActivityAsync(T + "AxMxUmx.LoadMinWeigh.LoadMinWeighActivity");
             // The executor activates it once shown: the balance is set to its SICS mode and the method is read.
-            await WaitForAsync(() => activity.State == AxMxUmx.LoadMinWeigh.LoadMinWeighState.InInitState, "read");
+            await ProgramHarness.ActivatedAsync(activity);
 
             var method = activity.LoadMinWeighDataSettings.SelectedMinWeighData;
             method.MethodName = "USP";
@@ -213,7 +213,7 @@ namespace PRIRONOR.Lars3.Tests.Tigris
             // One second of stabilization before each reading.
             await ConnectAsync("AxWindowMC", "AX205", specify: w => w.Repeatability.McStabilisationTimeValue = 1m);
             var activity = (AxWindowMC.Test.Eccentricity.MC.McEccentricityTestActivity)await _h.RunActivityAsync(T + "AxWindowMC.Test.Eccentricity.MC.McEccentricityTestActivity");
-            await WaitForAsync(() => activity.State == EccentricityState.Initialized, "activated");
+            await ProgramHarness.ActivatedAsync(activity);
             var run = activity.StartAsync();
             activity.ConfirmSettings();
             await WaitForAsync(() => activity.State == EccentricityState.AwaitingZeroing, "started");
@@ -278,7 +278,7 @@ namespace PRIRONOR.Lars3.Tests.Tigris
         {
             await ConnectAsync("AxWindowMC", "AX205", specify: w => w.Repeatability.McStabilisationTimeValue = 1m);
             var activity = (AxWindowMC.Test.Eccentricity.MC.McEccentricityTestActivity)await _h.RunActivityAsync(T + "AxWindowMC.Test.Eccentricity.MC.McEccentricityTestActivity");
-            await WaitForAsync(() => activity.State == EccentricityState.Initialized, "activated");
+            await ProgramHarness.ActivatedAsync(activity);
             var run = activity.StartAsync();
             activity.ConfirmSettings();
             await WaitForAsync(() => activity.State == EccentricityState.AwaitingZeroing, "started");

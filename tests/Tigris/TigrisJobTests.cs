@@ -265,8 +265,7 @@ namespace PRIRONOR.Lars3.Tests.Tigris
         {
             await ConnectWxsWxtAsync();
             var test = (InternalRepeatabilityBaseTestActivity)await _h.RunActivityAsync(T + "WxsWxt.Test.Repeatability.Internal.InternalRepeatabilityTestActivity");
-            await WaitForAsync(() => test.State == RepeatabilityState.AwaitingSettingsConfirmation, "activated");
-            await Task.Delay(100);
+            await ProgramHarness.ActivatedAsync(test);
             var run = test.StartAsync();
             test.ConfirmSettings();
             await WaitForAsync(() => test.State == RepeatabilityState.AwaitingPanEmptyConfirmation, "empty pan");
