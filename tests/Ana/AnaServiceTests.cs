@@ -37,6 +37,7 @@ namespace PRIRONOR.Lars3.Tests.Ana
                     var service = (ServiceActivity)await program.RunActivityAsync(typeof(ServiceActivity).FullName);
                     Assert.Equal("Export/AnaService", service.OutputPath);
                     service.OutputPath = output;
+                    await ProgramHarness.ActivatedAsync(service);
                     var run = service.StartAsync();
 
                     await Until(() => service.ServiceState == ServiceState.ReadyForService);

@@ -61,6 +61,7 @@ namespace PRIRONOR.Lars3.Tests.Balance
         public async Task FactoryZeroAdjustmentTakesTheEmptyPanAsFactoryZeroInServiceMode()
         {
             var activity = (FactoryZeroAdjustmentActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.Adjustment.FactoryZero.FactoryZeroAdjustmentActivity");
+            await ProgramHarness.ActivatedAsync(activity);
             var run = activity.StartAsync();
             await WaitForAsync(() => activity.State == FactoryZeroAdjustmentState.ReadyToFinish, "adjusted");
 
@@ -77,6 +78,7 @@ namespace PRIRONOR.Lars3.Tests.Balance
         {
             _balance.Load = 50m;
             var activity = (FactoryZeroAdjustmentActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.Adjustment.FactoryZero.FactoryZeroAdjustmentActivity");
+            await ProgramHarness.ActivatedAsync(activity);
             var run = activity.StartAsync();
             await WaitForAsync(() => activity.State == FactoryZeroAdjustmentState.ReadyToFinish, "refused");
 
@@ -92,6 +94,7 @@ namespace PRIRONOR.Lars3.Tests.Balance
         {
             var activity = (GeneralLinearityAdjustmentActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.Adjustment.Linearity.General.GeneralLinearityAdjustmentActivity");
             Assert.Equal(LinearityState.AwaitingStart, activity.State);
+            await ProgramHarness.ActivatedAsync(activity);
             var run = activity.StartAsync();
             await WaitForAsync(() => activity.State == LinearityState.ReadyToFinish, "adjusted", 30);
 
@@ -110,6 +113,7 @@ namespace PRIRONOR.Lars3.Tests.Balance
         {
             var activity = (ExternalUserSensitivityAdjustmentActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.Adjustment.Sensitivity.ExternalUserSensitivity.ExternalUserSensitivityAdjustmentActivity");
             Assert.Equal(200m, activity.Settings.ReferenceWeight.Gram);
+            await ProgramHarness.ActivatedAsync(activity);
             var run = activity.StartAsync();
             await WaitForAsync(() => activity.State == SensitivityAdjustmentState.ReadyToFinish, "adjusted", 30);
 
@@ -126,6 +130,7 @@ namespace PRIRONOR.Lars3.Tests.Balance
         public async Task ExternalServiceSensitivityAdjustmentReportsTheCorrectionOfTheReferenceWeight()
         {
             var activity = (ExternalServiceSensitivityAdjustmentActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.Adjustment.Sensitivity.ExternalServiceSensitivity.ExternalServiceSensitivityAdjustmentActivity");
+            await ProgramHarness.ActivatedAsync(activity);
             var run = activity.StartAsync();
             await WaitForAsync(() => activity.State == SensitivityAdjustmentState.ReadyToFinish, "adjusted", 30);
 
@@ -143,6 +148,7 @@ namespace PRIRONOR.Lars3.Tests.Balance
         public async Task InternalServiceSensitivityAdjustmentAdjustsWithTheBuiltInWeights()
         {
             var activity = (InternalServiceSensitivityAdjustmentActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.Adjustment.Sensitivity.InternalServiceSensitivity.InternalServiceSensitivityAdjustmentActivity");
+            await ProgramHarness.ActivatedAsync(activity);
             var run = activity.StartAsync();
             await WaitForAsync(() => activity.State == SensitivityAdjustmentState.ReadyToFinish, "adjusted", 30);
 

@@ -71,6 +71,7 @@ namespace PRIRONOR.Lars3.Tests.Balance
         {
             await ConnectAsync();
             var test = (EccentricityBaseTestActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity.Test.EccentricityBaseTestActivity");
+            await ProgramHarness.ActivatedAsync(test);
             var run = test.StartAsync();
             test.ConfirmSettings();
             await WaitForAsync(() => test.State == EccentricityState.AwaitingPanEmptyConfirmation, "empty pan");
@@ -126,6 +127,7 @@ namespace PRIRONOR.Lars3.Tests.Balance
             _balance.Load = 0m;
 
             var adjustment = (StandardAdjustmentActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.Adjustment.Standard.StandardAdjustment.StandardAdjustmentActivity");
+            await ProgramHarness.ActivatedAsync(adjustment);
             var run = adjustment.StartAsync();
             await WaitForAsync(() => adjustment.State == StandardAdjustmentState.ReadyToFinish, "adjusted", 30);
 

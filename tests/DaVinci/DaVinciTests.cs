@@ -117,6 +117,7 @@ namespace PRIRONOR.Lars3.Tests.DaVinci
         {
             var activity = (InternalUserSensitivityAdjustmentActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.DaVinci.Adjustment.Sensitivity.InternalUserSensitivity.InternalUserSensitivityAdjustmentActivity");
             Assert.False(activity.IsApproved);
+            await ProgramHarness.ActivatedAsync(activity);
             var run = activity.StartAsync();
             await WaitForAsync(() => activity.State == SensitivityAdjustmentState.ReadyToFinish);
 

@@ -138,6 +138,7 @@ namespace PRIRONOR.Lars3.Tests.DropLet
         public async Task DropLetServiceAdjustmentSwitchesToServiceModeAndAdjustsWithTheReferenceWeight()
         {
             var activity = (ExternalServiceSensitivityDropletAdjustmentActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.DropLet.Adjustment.Sensitivity.ExternalServiceSensitivity.ExternalServiceSensitivityDropletAdjustmentActivity");
+            await ProgramHarness.ActivatedAsync(activity);
             var run = activity.StartAsync();
             await WaitForAsync(() => activity.State == SensitivityAdjustmentState.ReadyToFinish, "adjusted", 30);
 

@@ -175,6 +175,7 @@ namespace PRIRONOR.Lars3.Tests.MarcoPolo
         public async Task StandardAdjustmentRunsTheMarcoPoloAdjustmentInServiceMode()
         {
             var adjustment = (StandardAdjustmentActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.Adjustment.Standard.StandardAdjustment.StandardAdjustmentActivity");
+            await ProgramHarness.ActivatedAsync(adjustment);
             var run = adjustment.StartAsync();
             await WaitForAsync(() => adjustment.State == StandardAdjustmentState.ReadyToFinish, null, 30);
 

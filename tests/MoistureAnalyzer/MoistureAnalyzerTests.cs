@@ -240,6 +240,7 @@ namespace PRIRONOR.Lars3.Tests.MoistureAnalyzer
         {
             Analyzer.Handle("XP0600 1");
             var adjustment = (StandardAdjustmentActivity)await H.RunActivityAsync("PRIRONOR.Lars3.Balance.Adjustment.Standard.StandardAdjustment.StandardAdjustmentActivity");
+            await ProgramHarness.ActivatedAsync(adjustment);
             var run = adjustment.StartAsync();
             await WaitForAsync(() => adjustment.State == StandardAdjustmentState.ReadyToFinish, "adjusted", 30);
             Assert.Equal(ExecutorResult.Passed, adjustment.Result);
@@ -250,6 +251,7 @@ namespace PRIRONOR.Lars3.Tests.MoistureAnalyzer
         public async Task InternalUserSensitivityAdjustmentAdjustsWithC3()
         {
             var adjustment = (SensitivityAdjustmentActivityBase)await H.RunActivityAsync("PRIRONOR.Lars3.Balance.Adjustment.Sensitivity.InternalUserSensitivity.InternalUserSensitivityAdjustmentActivity");
+            await ProgramHarness.ActivatedAsync(adjustment);
             var run = adjustment.StartAsync();
             await WaitForAsync(() => adjustment.State == SensitivityAdjustmentState.ReadyToFinish, "adjusted");
             Assert.Equal(ExecutorResult.Passed, adjustment.Result);
@@ -367,6 +369,7 @@ namespace PRIRONOR.Lars3.Tests.MoistureAnalyzer
         {
             var test = (PRIRONOR.Lars3.Balance.MoistureAnalyzer.HE.Test.Eccentricity.ExternalEccentricityTestActivity)
                 await H.RunActivityAsync(He + "Test.Eccentricity.ExternalEccentricityTestActivity");
+            await ProgramHarness.ActivatedAsync(test);
             var run = test.StartAsync();
             test.ConfirmSettings();
             await WaitForAsync(() => test.State == PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity.EccentricityState.AwaitingPanEmptyConfirmation, "empty pan");
@@ -394,6 +397,7 @@ namespace PRIRONOR.Lars3.Tests.MoistureAnalyzer
         {
             var test = (PRIRONOR.Lars3.Balance.MoistureAnalyzer.HE.Test.Linearity.Absolute.LinearityAbsoluteTestActivity)
                 await H.RunActivityAsync(He + "Test.Linearity.Absolute.LinearityAbsoluteTestActivity");
+            await ProgramHarness.ActivatedAsync(test);
             var run = test.StartAsync();
             test.ConfirmSettings();
             await WaitForAsync(() => test.State == PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Test.LinearityTestState.AwaitingPanEmptyConfirmation, "empty pan");
@@ -423,6 +427,7 @@ namespace PRIRONOR.Lars3.Tests.MoistureAnalyzer
         {
             var test = (PRIRONOR.Lars3.Balance.MoistureAnalyzer.HE.Test.Linearity.Absolute.LinearityAbsoluteTestActivity)
                 await H.RunActivityAsync(He + "Test.Linearity.Absolute.LinearityAbsoluteTestActivity");
+            await ProgramHarness.ActivatedAsync(test);
             var run = test.StartAsync();
             test.ConfirmSettings();
             await WaitForAsync(() => test.State == PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Test.LinearityTestState.AwaitingPanEmptyConfirmation, "empty pan");

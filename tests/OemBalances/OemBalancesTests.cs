@@ -98,6 +98,7 @@ namespace PRIRONOR.Lars3.Tests.OemBalances
         {
             await ConnectAsync("PFK");
             var adjustment = (Pfk.Sensitivity.ExternalService.ExternalServiceSensitivityAdjustmentActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.OemBalances.PFK.Adjustment.Sensitivity.ExternalService.ExternalServiceSensitivityAdjustmentActivity");
+            await ProgramHarness.ActivatedAsync(adjustment);
             var run = adjustment.StartAsync();
             await WaitForAsync(() =>
             {
@@ -119,6 +120,7 @@ namespace PRIRONOR.Lars3.Tests.OemBalances
         {
             await ConnectAsync("PFK");
             var adjustment = (Pfk.Sensitivity.ExternalUser.ExternalUserSensitivityAdjustmentActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.OemBalances.PFK.Adjustment.Sensitivity.ExternalUser.ExternalUserSensitivityAdjustmentActivity");
+            await ProgramHarness.ActivatedAsync(adjustment);
             var run = adjustment.StartAsync();
             await WaitForAsync(() => adjustment.IsWaitingToContinue && adjustment.State == SensitivityAdjustmentState.WaitingForStandardWeight, "weight step");
             await WaitForAsync(() =>
@@ -141,6 +143,7 @@ namespace PRIRONOR.Lars3.Tests.OemBalances
             await ConnectAsync("SELDEVEX");
             var adjustment = (Seldevex.Adjustment.Standard.StandardAdjustmentActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.OemBalances.SELDEVEX.Adjustment.Standard.StandardAdjustmentActivity");
             Assert.False(adjustment.CanChangeReferenceWeight);
+            await ProgramHarness.ActivatedAsync(adjustment);
             var run = adjustment.StartAsync();
             await WaitForAsync(() => adjustment.State == StandardAdjustmentState.ReadyToFinish, "adjusted");
 
@@ -155,6 +158,7 @@ namespace PRIRONOR.Lars3.Tests.OemBalances
         private async Task<EccentricityBaseTestActivity> RunEccentricityTestAsync(string activity, decimal[] loads)
         {
             var test = (EccentricityBaseTestActivity)await _h.RunActivityAsync(activity);
+            await ProgramHarness.ActivatedAsync(test);
             var run = test.StartAsync();
             test.ConfirmSettings();
             await WaitForAsync(() => test.State == EccentricityState.AwaitingPanEmptyConfirmation, "empty pan");
@@ -216,6 +220,7 @@ namespace PRIRONOR.Lars3.Tests.OemBalances
         {
             await ConnectAsync("DRAVOLIA");
             var test = (PRIRONOR.Lars3.Balance.OemBalances.DRAVOLIA.Test.Sensitivity.External.ExternalSensitivityTestActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.OemBalances.DRAVOLIA.Test.Sensitivity.External.ExternalSensitivityTestActivity");
+            await ProgramHarness.ActivatedAsync(test);
             var run = test.StartAsync();
             test.ConfirmSettings(true);
             await WaitForAsync(() =>
@@ -282,6 +287,7 @@ namespace PRIRONOR.Lars3.Tests.OemBalances
             // A balance of 50 g capacity rejects the reference weight of 100 g ("XP0623 L").
             await ConnectAsync("PFK", settings => settings.Capacity = 50m);
             var adjustment = (Pfk.Standard.StandardAdjustmentActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.OemBalances.PFK.Adjustment.Standard.StandardAdjustmentActivity");
+            await ProgramHarness.ActivatedAsync(adjustment);
             var run = adjustment.StartAsync();
             await WaitForAsync(() => adjustment.State == StandardAdjustmentState.ReadyToFinish, "ended");
 

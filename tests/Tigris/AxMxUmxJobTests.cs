@@ -45,6 +45,7 @@ namespace PRIRONOR.Lars3.Tests.Tigris
             await ConnectAsync(family, "AX205");
             var activity = (ExternalSensitivityAdjustmentActivityBase)await _h.RunActivityAsync(T + job);
             Assert.Equal(SensitivityAdjustmentState.AwaitingSettingsConfirmation, activity.State);
+            await ProgramHarness.ActivatedAsync(activity);
             var run = activity.StartAsync();
             await WaitForAsync(() => activity.State == SensitivityAdjustmentState.Completed, "adjusted", 30);
 
@@ -65,6 +66,7 @@ namespace PRIRONOR.Lars3.Tests.Tigris
         {
             await ConnectAsync(family, "AX205", s => s.SensitivityErrorPpm = 25m);
             var activity = (ExternalSensitivityAdjustmentActivityBase)await _h.RunActivityAsync(T + job);
+            await ProgramHarness.ActivatedAsync(activity);
             var run = activity.StartAsync();
             await WaitForAsync(() => activity.State == done, "adjusted", 30);
 
@@ -80,6 +82,7 @@ namespace PRIRONOR.Lars3.Tests.Tigris
             // The AX balance takes the service adjustment in its SICS mode, the only one the job sets.
             await ConnectAsync("AxMxUmx", "AX205", s => { s.SensitivityErrorPpm = 25m; s.ServiceCommandsInSicsMode = true; });
             var activity = (AxMxUmx.Adjustment.Sensitivity.InternalService.InternalServiceSensitivityAdjustmentActivity)await _h.RunActivityAsync(T + "AxMxUmx.Adjustment.Sensitivity.InternalService.InternalServiceSensitivityAdjustmentActivity");
+            await ProgramHarness.ActivatedAsync(activity);
             var run = activity.StartAsync();
             await WaitForAsync(() => activity.State == SensitivityAdjustmentState.Completed, "adjusted", 30);
 
@@ -145,6 +148,7 @@ namespace PRIRONOR.Lars3.Tests.Tigris
         {
             await ConnectAsync("AxWindowMC", "AX205");
             var activity = (EccentricityBaseActivity)await _h.RunActivityAsync(T + "AxWindowMC.Adjustment.Eccentricity.EccentricityAdjustmentActivity");
+            await ProgramHarness.ActivatedAsync(activity);
             var run = activity.StartAsync();
             activity.ConfirmSettings();
             // Centre, left, rear, right, front, centre: 0.2 mg off at most, within 0.3 mg.
@@ -181,6 +185,7 @@ namespace PRIRONOR.Lars3.Tests.Tigris
             Assert.Equal(110m, activity.ReferenceWeight.Gram);
             Assert.Equal(Unit.Gram, activity.DisplayUnit);
 
+            await ProgramHarness.ActivatedAsync(activity);
             var run = activity.StartAsync();
             await WaitForAsync(() => activity.State.ToString() == "EmptyThePan", "started");
             activity.Proceed();
@@ -262,6 +267,7 @@ namespace PRIRONOR.Lars3.Tests.Tigris
         {
             await ConnectAsync("AxMxUmx", "AX205", s => s.SensitivityErrorPpm = 25m);
             var activity = (AxMxUmx.Adjustment.Sensitivity.InternalService.InternalServiceSensitivityAdjustmentActivity)await _h.RunActivityAsync(T + "AxMxUmx.Adjustment.Sensitivity.InternalService.InternalServiceSensitivityAdjustmentActivity");
+            await ProgramHarness.ActivatedAsync(activity);
             var run = activity.StartAsync();
             await WaitForAsync(() => activity.State == SensitivityAdjustmentState.Completed, "refused", 30);
 

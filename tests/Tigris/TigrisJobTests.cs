@@ -86,6 +86,7 @@ namespace PRIRONOR.Lars3.Tests.Tigris
         {
             await (family == "Tigris" ? ConnectTigrisAsync() : ConnectWxsWxtAsync());
             var activity = (EccentricityBaseActivity)await _h.RunActivityAsync(T + job);
+            await ProgramHarness.ActivatedAsync(activity);
             var run = activity.StartAsync();
             activity.ConfirmSettings();
             // Centre, left, rear, right, front, centre: 0.2 mg off at most, within 0.3 mg.
@@ -106,6 +107,7 @@ namespace PRIRONOR.Lars3.Tests.Tigris
         {
             await ConnectTigrisAsync(s => s.SensitivityErrorPpm = 25m);
             var activity = (TB.Adjustment.Sensitivity.InternalService.InternalServiceSensitivityAdjustmentActivity)await _h.RunActivityAsync(T + "Adjustment.Sensitivity.InternalService.InternalServiceSensitivityAdjustmentActivity");
+            await ProgramHarness.ActivatedAsync(activity);
             var run = activity.StartAsync();
             await WaitForAsync(() => activity.State == SensitivityAdjustmentState.ReadyToFinish, "adjusted", 30);
 
@@ -125,6 +127,7 @@ namespace PRIRONOR.Lars3.Tests.Tigris
             await ConnectTigrisAsync();
             var activity = (TB.Adjustment.Sensitivity.ExternalService.ExternalServiceSensitivityAdjustmentActivity)await _h.RunActivityAsync(T + "Adjustment.Sensitivity.ExternalService.ExternalServiceSensitivityAdjustmentActivity");
             Assert.True(activity.UsingConventional);
+            await ProgramHarness.ActivatedAsync(activity);
             var run = activity.StartAsync();
             await WaitForAsync(() => activity.State == SensitivityAdjustmentState.ReadyToFinish, "signalled", 30);
 
@@ -246,6 +249,7 @@ namespace PRIRONOR.Lars3.Tests.Tigris
         {
             await ConnectWxsWxtAsync();
             var test = (RepeatabilityBaseTestActivity)await _h.RunActivityAsync(T + "WxsWxt.Test.Repeatability.External.ExternalRepeatabilityTestActivity");
+            await ProgramHarness.ActivatedAsync(test);
             var run = test.StartAsync();
             // Three readings of the 100 g weight spread by 0.5 mg: beyond the 0.2 mg tolerance.
             var loads = new[] { 100.0000m, 100.0005m, 99.9995m, 100m, 100m }.GetEnumerator();
@@ -286,6 +290,7 @@ namespace PRIRONOR.Lars3.Tests.Tigris
         {
             await ConnectWxsWxtAsync(s => s.SensitivityErrorPpm = 25m);
             var test = (SensitivityTestBaseActivity)await _h.RunActivityAsync(T + "WxsWxt.Test.Sensitivity.ExternalSensitivityTestActivity");
+            await ProgramHarness.ActivatedAsync(test);
             var run = test.StartAsync();
             test.ConfirmSettings(true);
             await OperateAsync(() => test.State.ToString(), () => { }, test.TakeWeight, () => 100m, () => test.State == SensitivityState.ReadyToFinish, "tested");
@@ -338,6 +343,7 @@ namespace PRIRONOR.Lars3.Tests.Tigris
         {
             await ConnectTigrisAsync(s => s.BuiltInWeights = 0);
             var activity = (TB.Adjustment.Sensitivity.InternalService.InternalServiceSensitivityAdjustmentActivity)await _h.RunActivityAsync(T + "Adjustment.Sensitivity.InternalService.InternalServiceSensitivityAdjustmentActivity");
+            await ProgramHarness.ActivatedAsync(activity);
             var run = activity.StartAsync();
             await WaitForAsync(() => activity.State == SensitivityAdjustmentState.ReadyToFinish, "refused", 30);
 
