@@ -105,9 +105,10 @@ namespace PRIRONOR.Lars3.Core.DependencyInjection
             }
             else
             {
+                // A new instance wherever it is injected, also within one build.
                 foreach (var pluginType in pluginTypes)
                 {
-                    For(pluginType).Use(type);
+                    For(pluginType).Use(type).AlwaysUnique();
                 }
             }
         }
