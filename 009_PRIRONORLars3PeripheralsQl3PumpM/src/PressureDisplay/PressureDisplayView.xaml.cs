@@ -19,7 +19,7 @@ namespace PRIRONOR.Lars3.Peripherals.Ql3PumpModule.PressureDisplay {
             if (_contentLoaded)
                 return;
             _contentLoaded = true;
-            Application.LoadComponent(this, new System.Uri("/Peripherals;component/ql3pumpmodule/pressuredisplay/pressuredisplayview.xaml", System.UriKind.Relative));
+            Application.LoadComponent(this, new System.Uri("/PRIRONOR.Lars3;component/009_prironorlars3peripheralsql3pumpm/src/pressuredisplay/pressuredisplayview.xaml", System.UriKind.Relative));
         }
 
         [DebuggerNonUserCode]

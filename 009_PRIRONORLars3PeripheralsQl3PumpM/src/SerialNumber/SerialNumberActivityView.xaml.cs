@@ -19,7 +19,7 @@ namespace PRIRONOR.Lars3.Peripherals.Ql3PumpModule.SerialNumber {
             if (_contentLoaded)
                 return;
             _contentLoaded = true;
-            Application.LoadComponent(this, new System.Uri("/Peripherals;component/ql3pumpmodule/serialnumber/serialnumberactivityview.xaml", System.UriKind.Relative));
+            Application.LoadComponent(this, new System.Uri("/PRIRONOR.Lars3;component/009_prironorlars3peripheralsql3pumpm/src/serialnumber/serialnumberactivityview.xaml", System.UriKind.Relative));
         }
 
         [DebuggerNonUserCode]
