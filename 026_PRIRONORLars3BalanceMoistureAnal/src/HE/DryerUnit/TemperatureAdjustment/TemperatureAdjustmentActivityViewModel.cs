@@ -9,8 +9,24 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.HE.DryerUnit.TemperatureAdjust
         public TemperatureAdjustmentActivityViewModel(global::PRIRONOR.Lars3.Balance.MoistureAnalyzer.DryerUnit.TemperatureAdjustment.TemperatureAdjustmentActivity activity, IMediaManager mediaManager)
             : base(activity, mediaManager)
         {
-
+            activity.PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName == nameof(State))
+                {
+                    RaisePropertyChanged(nameof(State));
+                }
+            };
         }
+
+        /// <summary>
+        /// The activity's state; the view shows it in its upper part.
+        /// </summary>
+        public ChecklistActivityState State => _activity.State;
+
+        /// <summary>
+        /// The checklist the view shows in its lower part: this view model's own.
+        /// </summary>
+        public ChecklistActivityViewModel ChecklistViewModel => this;
 
         /// <summary>
         /// Overrides the base text only after a failed adjustment, with a separate end text; every
