@@ -33,6 +33,8 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.LoadMinWeigh
             }
 
             _activity = activity;
+            MethodNameCercaTrova = new MethodNameValue(this);
+            WeighingSettings = new MethodWeighingSettings(this);
             _activity.PropertyChanged += Activity_PropertyChanged;
             Settings.PropertyChanged += Settings_PropertyChanged;
             ObserveSelectedMinWeighData();
@@ -110,7 +112,10 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.LoadMinWeigh
 
         public bool WeighingSettingsActive => _activity.State == LoadMinWeighState.EnterWeighingSettings;
 
-        public WeighingSetting WeighingSettings => Settings.WeighingSettings;
+        /// <summary>
+        /// The weighing settings of the selected method, which the activity writes to the balance.
+        /// </summary>
+        public MethodWeighingSettings WeighingSettings { get; }
 
         public IList<WeighingMode> WeighingModeList => Settings.WeighingModeList;
 
@@ -138,6 +143,11 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.LoadMinWeigh
         public Visibility MinWeighDataVisibility => IsIn(LoadMinWeighState.EnterMinWeighValues, LoadMinWeighState.LoadingMinWeighValues);
 
         public Visibility MinWeighTitlesVisibility => MinWeighDataVisibility;
+
+        /// <summary>
+        /// The name of the selected method, edited through its Value.
+        /// </summary>
+        public MethodNameValue MethodNameCercaTrova { get; }
 
         public bool RangeCountButtonEnabled => _activity.State == LoadMinWeighState.EnterMinWeighValues;
 
@@ -180,6 +190,27 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.LoadMinWeigh
             set => Edit(data => data.WeighingTolerance = ToText(value));
         }
 
+        /// <summary>
+        /// The (hidden) tolerance of a range is the method's one weighing tolerance.
+        /// </summary>
+        public decimal Tolerance1
+        {
+            get => SharedTolerance;
+            set => SharedTolerance = value;
+        }
+
+        public decimal Tolerance2
+        {
+            get => SharedTolerance;
+            set => SharedTolerance = value;
+        }
+
+        public decimal Tolerance3
+        {
+            get => SharedTolerance;
+            set => SharedTolerance = value;
+        }
+
         public Visibility ExpansionFactorDataVisibility => Visibility.Visible;
 
         public bool IsOneSelected
@@ -200,11 +231,27 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.LoadMinWeigh
             set => SelectExpansionFactor(value, ExpansionFactor.ThreeS);
         }
 
-        public string FromValue1 => SelectedMinWeighData?.FromValue1;
+        /// <summary>
+        /// The first range starts at zero, so its (disabled) box changes nothing; a further range
+        /// starts where the range before ends, so its start is that range's tare limit.
+        /// </summary>
+        public string FromValue1
+        {
+            get => SelectedMinWeighData?.FromValue1;
+            set { }
+        }
 
-        public string FromValue2 => SelectedMinWeighData?.FromValue2;
+        public string FromValue2
+        {
+            get => SelectedMinWeighData?.FromValue2;
+            set => Edit(data => data.Tare1 = value);
+        }
 
-        public string FromValue3 => SelectedMinWeighData?.FromValue3;
+        public string FromValue3
+        {
+            get => SelectedMinWeighData?.FromValue3;
+            set => Edit(data => data.Tare2 = value);
+        }
 
         /// <summary>Each range ends at most at the capacity and starts where the range before ends.</summary>
         public decimal RangeOneEnd => SelectedMinWeighData?.MaxCapacity ?? 0m;
@@ -326,23 +373,100 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.LoadMinWeigh
             }
         }
 
+        private void RaiseAllChanged()
+        {
+            RaiseAllPropertiesChanged();
+            MethodNameCercaTrova.RaiseAllPropertiesChanged();
+            WeighingSettings.RaiseAllPropertiesChanged();
+        }
+
         private void Settings_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             ObserveSelectedMinWeighData();
-            RaiseAllPropertiesChanged();
+            RaiseAllChanged();
         }
 
         private void SelectedMinWeighData_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            RaiseAllPropertiesChanged();
+            RaiseAllChanged();
         }
 
         private void Activity_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             if (e.PropertyName == nameof(LoadMinWeighActivity.State))
             {
-                RaiseAllPropertiesChanged();
+                RaiseAllChanged();
             }
+        }
+
+        /// <summary>
+        /// The method name box's value: the name of the selected method.
+        /// </summary>
+        public class MethodNameValue : ObservableObject
+        {
+            private readonly LoadMinWeighActivityViewModel _viewModel;
+
+            public MethodNameValue(LoadMinWeighActivityViewModel viewModel)
+            {
+                _viewModel = viewModel;
+            }
+
+            public string Value
+            {
+                get => _viewModel.SelectedMinWeighData?.MethodName;
+                set => _viewModel.Edit(data => data.MethodName = value);
+            }
+        }
+
+        /// <summary>
+        /// The weighing settings of the selected method as the view edits them: weighing mode,
+        /// environment and value release are the method's own, which the activity writes to the
+        /// balance (XP0353, XP0357). The calibration and repeatability switches, flick ignore, digital
+        /// filter, range start and minimum tare are kept here only: the balance takes none of them with
+        /// a method.
+        /// </summary>
+        public class MethodWeighingSettings : ObservableObject
+        {
+            private readonly LoadMinWeighActivityViewModel _viewModel;
+
+            public MethodWeighingSettings(LoadMinWeighActivityViewModel viewModel)
+            {
+                _viewModel = viewModel;
+            }
+
+            private WeighingSetting Setting => _viewModel.SelectedMinWeighData?.WeighingSettings;
+
+            public WeighingMode SelectedWeighingMode
+            {
+                get => Setting?.WeighingMode ?? default(WeighingMode);
+                set => _viewModel.Edit(data => data.WeighingSettings.WeighingMode = value);
+            }
+
+            public EnvironmentMode SelectedEnvironmentMode
+            {
+                get => Setting?.EnvironmentMode ?? default(EnvironmentMode);
+                set => _viewModel.Edit(data => data.WeighingSettings.EnvironmentMode = value);
+            }
+
+            public ValueRelease SelectedValueRelease
+            {
+                get => Setting?.ValueRelease ?? default(ValueRelease);
+                set => _viewModel.Edit(data => data.WeighingSettings.ValueRelease = value);
+            }
+
+            public bool StartInternalCalibration { get; set; }
+
+            public bool StartCalibrationOnCorners { get; set; }
+
+            public bool StartRepeatability { get; set; }
+
+            public decimal FlickIgnoreWidthAfterZero { get; set; }
+
+            public decimal DigitalFilter { get; set; }
+
+            public decimal RangeStart { get; set; }
+
+            public decimal MinimumMethodTare { get; set; }
         }
     }
 }
