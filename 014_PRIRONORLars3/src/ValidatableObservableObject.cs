@@ -63,9 +63,13 @@ namespace PRIRONOR.Lars3
       RaisePropertyChanged(propertyName);
     }
 
+    /// <summary>
+    /// The value is passed on as the model holds it: callers name T = string also for a model property of
+    /// another type (003 TypeDataBaseActivityViewModel: SelectedSearchType, SelectedBalanceModel).
+    /// </summary>
     protected void RegisterProperty<T>(object model, string propertyName)
     {
-      RegisterProperty<T, T>(model, propertyName, value => value, value => value);
+      RegisterProperty<object, object>(model, propertyName, value => value, value => value);
     }
 
     protected void RegisterProperty<TModel, TProperty>(TModel model, Expression<Func<TModel, TProperty>> property)
