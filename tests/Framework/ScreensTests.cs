@@ -1,0 +1,137 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using System.Reflection.Metadata;
+using System.Reflection.Metadata.Ecma335;
+using System.Reflection.PortableExecutable;
+using System.Resources;
+using System.Threading.Tasks;
+using PRIRONOR.Lars3.Activity;
+using PRIRONOR.Lars3.Balance.Weighing;
+using PRIRONOR.Lars3.Shell;
+using PRIRONOR.Lars3.Tests.Harness;
+using PRIRONOR.Lars3.Workflow;
+using Xunit;
+using AxLoadMinWeigh = PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.LoadMinWeigh;
+
+namespace PRIRONOR.Lars3.Tests.Framework
+{
+    /// <summary>
+    /// The screens of the jobs as the shell shows them (021): ViewModelLocator finds and builds the
+    /// job's view model, and ShellView shows the class named like it less "Model". WPF types do not
+    /// load here, so the view is read from the program's metadata: it is in the program, and the
+    /// markup its InitializeComponent loads is compiled into the program.
+    /// </summary>
+    public class ScreensTests
+    {
+        private const string Tigris = "PRIRONOR.Lars3.Balance.TigrisBalances.";
+        private const string Oem = "PRIRONOR.Lars3.Balance.OemBalances.";
+        private const string Analyzer = "PRIRONOR.Lars3.Balance.MoistureAnalyzer.";
+
+        /// <summary>
+        /// Per device info (file, DeviceInfo name, model: added where the file names none) the jobs
+        /// whose screens are checked; an executable stands for its dashboard.
+        /// </summary>
+        private static readonly (string File, string DeviceInfo, string Model, string[] Jobs)[] Screens =
+        {
+            ("WxsWxt", "WxsWxt", "WXSS205DU", new[]
+            {
+                Tigris + "WxsWxt.TypeData.TypeDataActivity",
+                Tigris + "WxsWxt.Test.Sensitivity.ExternalSensitivityTestActivity",
+                Tigris + "WxsWxt.Test.Repeatability.Internal.InternalRepeatabilityTestActivity",
+                Tigris + "Adjustment.Sensitivity.InternalService.InternalServiceSensitivityAdjustmentActivity"
+            }),
+            ("Tigris", "Tigris", "XP205/A", new[] { Tigris + "Adjustment.Sensitivity.ExternalService.ExternalServiceSensitivityAdjustmentActivity" }),
+            ("AxMxUmx", "AxMxUmx", "AX205", new[] { Tigris + "AxMxUmx.LoadMinWeigh.LoadMinWeighActivity" }),
+            ("SPC", "SPC", "SPC", new[] { Oem + "SPC.Configuration.LoadDataExecutable", Oem + "TypeData.TypeDataActivity" }),
+            ("WKC", "WKC", "WKC", new[] { Oem + "WKC.Test.Eccentricity.ExternalEccentricityTestActivity" }),
+            ("Juno", "Juno", "Juno-Test", new[] { "PRIRONOR.Lars3.Balance.MarcoPolo.Juno.HomeActivity", "PRIRONOR.Lars3.Balance.MarcoPolo.LoadMinWeigh.LoadMinWeighActivity" }),
+            ("MoistureAnalyzer", "HE", "HE-Test", new[]
+            {
+                Analyzer + "Adjustment.Sensitivity.ExternalUser.ExternalUserSensitivityAdjustmentActivity",
+                Analyzer + "DryerUnit.ReferenceResistorAdjustment.ReferenceResistorAdjustmentActivity",
+                Analyzer + "HE.DryerUnit.TemperatureTest.TemperatureTestActivity",
+                Analyzer + "HE.DryerUnit.TemperatureAdjustment.TemperatureAdjustmentActivity"
+            }),
+            ("Ql3PumpModule", "Ql3PumpModule", "QL3 Pump Module", new[] { "PRIRONOR.Lars3.Peripherals.Ql3PumpModule.SerialNumber.SerialNumberActivity" })
+        };
+
+        [Fact]
+        public async Task TheShellFindsTheViewModelAndTheViewOfEachJob()
+        {
+            foreach (var screen in Screens)
+            {
+                using var harness = new ProgramHarness(null, DeviceInfo(screen.File, screen.DeviceInfo, screen.Model));
+                await harness.StartAsync();
+                await harness.LoadOfflineAsync(screen.Model);
+                var locator = new ViewModelLocator(harness.Core);
+
+                foreach (var job in screen.Jobs)
+                {
+                    var activity = job.EndsWith("Executable")
+                        ? ((WorkflowExecutable)harness.Core.RetrieveInstance<IExecutable>(job)).DashBoard
+                        : harness.Core.RetrieveInstance<IActivity>(job);
+                    var viewModel = locator.ResolveViewModel(activity);
+
+                    Assert.Equal(activity.GetType().FullName + "ViewModel", viewModel?.GetType().FullName);
+                    AssertViewInProgram(activity.GetType().FullName + "View");
+
+                    // The AX/MX/UMX min-weigh screen edits the method the activity writes to the balance.
+                    if (viewModel is AxLoadMinWeigh.LoadMinWeighActivityViewModel minWeigh)
+                    {
+                        var method = ((AxLoadMinWeigh.LoadMinWeighActivity)activity).LoadMinWeighDataSettings.SelectedMinWeighData;
+                        minWeigh.MethodNameCercaTrova.Value = "USP";
+                        minWeigh.Tolerance2 = 0.3m;
+                        minWeigh.WeighingSettings.SelectedWeighingMode = WeighingMode.Dosing;
+                        minWeigh.WeighingSettings.SelectedValueRelease = ValueRelease.VeryReliably;
+                        minWeigh.FromValue2 = "20";
+                        Assert.Equal(("USP", "0.3", WeighingMode.Dosing, ValueRelease.VeryReliably, "20"),
+                            (method.MethodName, method.WeighingTolerance, method.WeighingSettings.WeighingMode, method.WeighingSettings.ValueRelease, method.Tare1));
+                    }
+                }
+                await harness.Core.Shutdown();
+            }
+
+            // The pump's pressure display tool has a view of its own (PressureDisplay + "View").
+            AssertViewInProgram("PRIRONOR.Lars3.Peripherals.Ql3PumpModule.PressureDisplay.PressureDisplayView");
+        }
+
+        /// <summary>The shipped device info file, with the model added to the named DeviceInfo where it names none.</summary>
+        private static string DeviceInfo(string file, string deviceInfo, string model)
+        {
+            var xml = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Extension", "Device", file + ".xml"));
+            return xml.Contains("<Model Name=\"" + model + "\"") ? xml
+                : xml.Replace("<DeviceInfo Name=\"" + deviceInfo + "\">", "<DeviceInfo Name=\"" + deviceInfo + "\"><Model Name=\"" + model + "\" />");
+        }
+
+        /// <summary>
+        /// The view class is in the program, and the markup URI its InitializeComponent loads (its one
+        /// string, an ldstr) names a markup compiled into the program's resources.
+        /// </summary>
+        private static void AssertViewInProgram(string viewName)
+        {
+            var program = typeof(PRIRONOR.Lars3.Core.Core).Assembly;
+            using var pe = new PEReader(File.OpenRead(program.Location));
+            var metadata = pe.GetMetadataReader();
+            var view = metadata.TypeDefinitions.Select(metadata.GetTypeDefinition)
+                .Where(t => metadata.GetString(t.Namespace) + "." + metadata.GetString(t.Name) == viewName).ToList();
+            Assert.True(view.Count == 1, viewName + " is not in the program");
+
+            var initialize = view[0].GetMethods().Select(metadata.GetMethodDefinition).Single(m => metadata.GetString(m.Name) == "InitializeComponent");
+            var il = pe.GetMethodBody(initialize.RelativeVirtualAddress).GetILBytes();
+            var uri = Enumerable.Range(0, il.Length - 4).Where(i => il[i] == 0x72 && il[i + 4] == 0x70)
+                .Select(i => metadata.GetUserString(MetadataTokens.UserStringHandle(BitConverter.ToInt32(il, i + 1) & 0xFFFFFF))).First();
+            const string component = "/PRIRONOR.Lars3;component/";
+            Assert.StartsWith(component, uri);
+
+            using var resources = new ResourceReader(program.GetManifestResourceStream("PRIRONOR.Lars3.g.resources"));
+            var markup = Path.ChangeExtension(uri.Substring(component.Length), ".baml");
+            var compiled = resources.GetEnumerator();
+            var found = false;
+            while (!found && compiled.MoveNext())
+                found = (string)compiled.Key == markup;
+            Assert.True(found, uri + " is not compiled into the program");
+        }
+    }
+}
