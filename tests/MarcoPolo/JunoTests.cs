@@ -28,7 +28,7 @@ namespace PRIRONOR.Lars3.Tests.MarcoPolo
     /// </summary>
     public class JunoTests : SicsBalanceTestBase
     {
-        private const string Model = "Juno-Test";
+        private const string Model = "JMX204";
         public override async Task InitializeAsync()
         {
             var settings = new SimulatedBalanceSettings { Model = Model };
@@ -41,8 +41,7 @@ namespace PRIRONOR.Lars3.Tests.MarcoPolo
             Serve(settings);
             _balance.Handle("XM0021 0 \"MT_Classic_Touch\" \"3.30\"");
             _balance.Handle("XM1004 1 \"Method A\" \"1s, 0.5%\"");
-            // The shipped Juno device info names no model yet: the test gives it one.
-            _h = new ProgramHarness(null, DeviceInfo("Juno", Model));
+            _h = new ProgramHarness();
             AddBalance(new ConfigurationWeighing
             {
                 Sensitivity = new ConfigurationSensitivity { ReferenceWeight = 100m, Tolerance = 0.0005m, WeightClass = "E2" }
@@ -68,7 +67,8 @@ namespace PRIRONOR.Lars3.Tests.MarcoPolo
         public async Task TerminalTestPassesTheBrightnessTestAndRecordsIt()
         {
             var activity = (TerminalTestActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.MarcoPolo.Juno.TerminalTest.TerminalTestActivity");
-            Assert.Equal(new[] { TestType.BrightnessTest, TestType.TouchAndDisplayTest, TestType.SoundTest }, activity.Items.Select(i => i.Type));
+            // An MX balance has the status light test.
+            Assert.Equal(new[] { TestType.BrightnessTest, TestType.TouchAndDisplayTest, TestType.SoundTest, TestType.StatusLightTest }, activity.Items.Select(i => i.Type));
 
             await activity.RunTest(activity.Items[1]);
             Assert.Equal(ActivityState.TestNotSupported, activity.State);

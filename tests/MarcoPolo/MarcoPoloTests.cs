@@ -20,8 +20,7 @@ namespace PRIRONOR.Lars3.Tests.MarcoPolo
     {
         public override async Task InitializeAsync()
         {
-            // The shipped device infos name no model yet: the test gives each one.
-            _h = new ProgramHarness(null, DeviceInfo("MarcoPolo", "LA-Test"), DeviceInfo("MarcoPoloLE", "LE-Test"));
+            _h = new ProgramHarness();
             await _h.StartAsync();
         }
 
@@ -38,7 +37,7 @@ namespace PRIRONOR.Lars3.Tests.MarcoPolo
         [Fact]
         public async Task LaMaintenanceOffersTheExternalUserAdjustmentOfTheBalanceProcedures()
         {
-            await ConnectAsync("LA-Test");
+            await ConnectAsync("LA204");
             var factory = Assert.IsType<PRIRONOR.Lars3.Balance.MarcoPolo.LA.Workflow.TestChapterFactory>(_h.Resolve<ITestChapterBaseFactory>());
             var chapter = new Chapter();
             var item = Assert.IsType<ActivityWorkflowItem>(factory.GetExternalUserSensitivityAdjustmentWorkflowItem(chapter, true));
@@ -53,10 +52,10 @@ namespace PRIRONOR.Lars3.Tests.MarcoPolo
         [Fact]
         public async Task LeHomeReadsTheBalanceState()
         {
-            await ConnectAsync("LE-Test");
+            await ConnectAsync("LE204");
             var home = Assert.IsType<PRIRONOR.Lars3.Balance.MarcoPolo.LE.HomeActivity>(await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.MarcoPolo.LE.HomeActivity"));
             await home.MarcoPoloBalanceState.UpdateState(CancellationToken.None);
-            Assert.Equal("LE-Test", home.MarcoPoloBalanceState.ModelDesignation);
+            Assert.Equal("LE204", home.MarcoPoloBalanceState.ModelDesignation);
             Assert.Equal(_balance.Settings.SerialNumber, home.MarcoPoloBalanceState.SerialNumber);
             Assert.Contains("I26", _balance.ReceivedCommands);
         }

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -25,20 +24,20 @@ using Xunit;
 namespace PRIRONOR.Lars3.Tests.MoistureAnalyzer
 {
     /// <summary>
-    /// Connects the program to a simulated moisture analyzer of one model line (the shipped
-    /// MoistureAnalyzer device info, given the test model) over the LAN SICS connector.
+    /// Connects the program to a simulated moisture analyzer of one model of the shipped
+    /// MoistureAnalyzer device info over the LAN SICS connector.
     /// </summary>
     public abstract class MoistureAnalyzerFixture : IAsyncLifetime
     {
         protected const string Ns = "PRIRONOR.Lars3.Balance.MoistureAnalyzer.";
-        private readonly string _line;
+        private readonly string _model;
         protected ProgramHarness H;
         protected SimulatedBalance Analyzer;
         private SicsBalanceServer _server;
 
-        protected MoistureAnalyzerFixture(string line)
+        protected MoistureAnalyzerFixture(string model)
         {
-            _line = line;
+            _model = model;
         }
 
         protected virtual void Configure(SimulatedBalanceSettings settings)
@@ -47,15 +46,12 @@ namespace PRIRONOR.Lars3.Tests.MoistureAnalyzer
 
         public async Task InitializeAsync()
         {
-            var settings = new SimulatedBalanceSettings { Model = _line + "-Test" };
+            var settings = new SimulatedBalanceSettings { Model = _model };
             Configure(settings);
             Analyzer = new SimulatedBalance(settings);
             _server = new SicsBalanceServer(Analyzer);
             _server.Start();
-            // The shipped device info names no model yet: the test gives its line one.
-            var xml = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Extension", "Device", "MoistureAnalyzer.xml"))
-                .Replace("<DeviceInfo Name=\"" + _line + "\">", "<DeviceInfo Name=\"" + _line + "\"><Model Name=\"" + settings.Model + "\" />");
-            H = new ProgramHarness(null, xml);
+            H = new ProgramHarness();
             var device = H.AddDevice(settings.Model, settings.SerialNumber, "Balance");
             device.WeighingData = new DeviceConfigurationWeighing { Capacity1 = 220m, D1 = 0.0001m, UnitOfMeasure = "g" };
             H.Dsm.AddModelWeighingConfiguration(settings.Model, "", new ConfigurationWeighing
@@ -105,7 +101,7 @@ namespace PRIRONOR.Lars3.Tests.MoistureAnalyzer
     /// </summary>
     public class MoistureAnalyzerTests : MoistureAnalyzerFixture
     {
-        public MoistureAnalyzerTests() : base("HX")
+        public MoistureAnalyzerTests() : base("HX204")
         {
         }
 
@@ -114,7 +110,7 @@ namespace PRIRONOR.Lars3.Tests.MoistureAnalyzer
         {
             Assert.Equal(CoreState.Connected, H.Core.CoreState);
             var state = ((HomeActivity)H.Executor.CurrentActivity).MoistureAnalyzerBalanceState;
-            Assert.Equal("HX-Test", state.ModelDesignation);
+            Assert.Equal("HX204", state.ModelDesignation);
             Assert.True(state.HasAutomatedDoor);
             Assert.Equal(12, state.HeaterOperatingInfo.OperatingTime.Hours);
             Assert.Equal(321, state.DoorCyclesInfo.Total);
@@ -281,7 +277,7 @@ namespace PRIRONOR.Lars3.Tests.MoistureAnalyzer
     /// </summary>
     public class MoistureAnalyzerHcTests : MoistureAnalyzerFixture
     {
-        public MoistureAnalyzerHcTests() : base("HC")
+        public MoistureAnalyzerHcTests() : base("HC103")
         {
         }
 
@@ -318,7 +314,7 @@ namespace PRIRONOR.Lars3.Tests.MoistureAnalyzer
     {
         private const string He = Ns + "HE.";
 
-        public MoistureAnalyzerHeTests() : base("HE")
+        public MoistureAnalyzerHeTests() : base("HE73")
         {
         }
 

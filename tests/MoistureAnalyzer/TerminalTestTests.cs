@@ -16,7 +16,7 @@ namespace PRIRONOR.Lars3.Tests.MoistureAnalyzer
     {
         private const string Activity = Ns + "TerminalTest.TerminalTestActivity";
 
-        public TerminalTestTests() : base("HX")
+        public TerminalTestTests() : base("HX204")
         {
         }
 
