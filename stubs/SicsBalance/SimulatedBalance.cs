@@ -5,8 +5,8 @@
 // (C3), mode switch (XP0600), restart (XP0400), command-set unlock (XU0000, XP0000, XM0000), serial
 // number write (XP0304), tolerance profiles, min weigh data, histories and settings reads and writes,
 // the external (C1), service (XP0624), factory zero (XP0605) and linearity (XP0622) adjustments,
-// calibrations (XM1073, XM1074) and the height stops of a dosing head (XP2404, XP2401).
-// Unknown commands get "ES".
+// calibrations (XM1073, XM1074) and the height stops of a dosing head (XP2404, XP2401); the
+// terminal tests of faulty terminal parts. Unknown commands get "ES".
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -427,6 +427,10 @@ namespace SicsBalance
                     return DryerUnit(code, args);
                 case "XU0004":
                     return ListReply(code, _changes);
+                case var test when Settings.TerminalFaults.Contains(test):
+                    // The terminal test of a faulty part: "I" with the outcome 2, failed (1 would
+                    // be a test the operator did not complete).
+                    return Reply(SicsLine.Format(test, "I", new[] { "2" }));
                 case "XU0005":
                     return FirmwareHistory(code);
                 case "XP0307":

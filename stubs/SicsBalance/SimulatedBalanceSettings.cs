@@ -43,6 +43,12 @@ namespace SicsBalance
         /// <summary>The terminal's serial number (written by XA1004); none: "T" and the bridge's.</summary>
         public string TerminalSerialNumber { get; set; }
 
+        /// <summary>
+        /// The terminal parts that are faulty, by the XU command of their test (e.g. "XU0017" the
+        /// buzzer): the operator sees such a test fail.
+        /// </summary>
+        public HashSet<string> TerminalFaults { get; } = new HashSet<string>();
+
         /// <summary>Number of SI readings that are still dynamic after the load changed.</summary>
         public int SettlingReadings { get; set; } = 2;
 

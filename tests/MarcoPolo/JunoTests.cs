@@ -34,8 +34,11 @@ namespace PRIRONOR.Lars3.Tests.MarcoPolo
             var settings = new SimulatedBalanceSettings { Model = Model };
             // XM0071 counters: kind, index, value (1 = load since the last service, 4 = active users).
             settings.FactoryTables.Add(new IndexedSetting("XM0071", 2, new[] { "1", "0", "1234" }, new[] { "4", "0", "3" }));
-            // The terminal's brightness test (XU0016) passes; the others are not known to this balance.
+            // The terminal knows the brightness (XU0016) and status light (XU0014) tests, the status
+            // light is faulty; the others are not known to this balance.
             settings.FactorySettings.Add("XU0016", new string[0]);
+            settings.FactorySettings.Add("XU0014", new string[0]);
+            settings.TerminalFaults.Add("XU0014");
             // I26: the operating mode of a MarcoPolo balance (0 = weighing).
             settings.FactorySettings.Add("I26", new[] { "0" });
             Serve(settings);
@@ -64,7 +67,7 @@ namespace PRIRONOR.Lars3.Tests.MarcoPolo
         }
 
         [Fact]
-        public async Task TerminalTestPassesTheBrightnessTestAndRecordsIt()
+        public async Task TerminalTestPassesTheBrightnessTestAndFinishesFailedByTheStatusLight()
         {
             var activity = (TerminalTestActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.MarcoPolo.Juno.TerminalTest.TerminalTestActivity");
             // An MX balance has the status light test.
@@ -73,15 +76,22 @@ namespace PRIRONOR.Lars3.Tests.MarcoPolo
             await activity.RunTest(activity.Items[1]);
             Assert.Equal(ActivityState.TestNotSupported, activity.State);
             Assert.Equal(ItemStatus.NotStarted, activity.Items[1].Status);
-            // Repeat records the statuses so far, then the tests can run again.
-            activity.Repeat();
-            await _h.WaitIdleAsync();
-            Assert.Contains("PRIRONOR.Lars3.Balance.MarcoPolo.Juno.TerminalTest.TerminalTestActivity", _h.LastRecord);
-
             await activity.RunTest(activity.Items[0]);
             Assert.Equal(ItemStatus.Passed, activity.Items[0].Status);
-            Assert.Contains("XU0016", _balance.ReceivedCommands);
-            Assert.True(activity.HasUnsavedData);
+            Assert.Equal(ActivityState.ReadyToFinish, activity.State);
+            // Repeat records the statuses so far, then the tests can run again.
+            activity.Repeat();
+            Assert.Contains(PRIRONOR.Lars3.Balance.Properties.Text.ChecklistResultPass, _h.LastRecord);
+            Assert.False(activity.HasUnsavedData);
+
+            await activity.RunTest(activity.Items[0]);
+            await activity.RunTest(activity.Items[3]);
+            Assert.Equal(ItemStatus.Failed, activity.Items[3].Status);
+            Assert.Contains("XU0014", _balance.ReceivedCommands);
+            activity.Finish();
+            await _h.WaitIdleAsync();
+            Assert.Equal(ExecutorResult.Failed, activity.Result);
+            Assert.Contains(PRIRONOR.Lars3.Balance.Properties.Text.ChecklistResultFail, _h.LastRecord);
         }
 
         [Fact]

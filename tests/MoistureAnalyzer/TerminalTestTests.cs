@@ -1,16 +1,17 @@
-using System;
 using System.Linq;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Balance.MoistureAnalyzer.TerminalTest;
 using PRIRONOR.Lars3.Style.Controls;
 using SicsBalance;
 using Xunit;
+using Text = PRIRONOR.Lars3.Balance.Properties.Text;
 
 namespace PRIRONOR.Lars3.Tests.MoistureAnalyzer
 {
     /// <summary>
     /// The terminal test of the HX line (part 026): one XU command per test on the simulated
-    /// analyzer, which knows the backlight test (XU0016) and not the touch adjustment (XU0018).
+    /// analyzer, which knows the backlight (XU0016) and buzzer (XU0017) tests and not the touch
+    /// adjustment (XU0018).
     /// </summary>
     public class TerminalTestTests : MoistureAnalyzerFixture
     {
@@ -23,23 +24,30 @@ namespace PRIRONOR.Lars3.Tests.MoistureAnalyzer
         protected override void Configure(SimulatedBalanceSettings settings)
         {
             settings.FactorySettings["XU0016"] = new string[0];
+            settings.FactorySettings["XU0017"] = new string[0];
         }
 
         [Fact]
-        public async Task BacklightTestPassesOnTheTerminal()
+        public async Task PassedBacklightAndFailedBuzzerFinishAsFailedWithTheirRecord()
         {
+            Analyzer.Settings.TerminalFaults.Add("XU0017");
             var activity = (TerminalTestActivity)await H.RunActivityAsync(Activity);
             Assert.Equal(new[] { TestType.TouchAdjustment, TestType.BuzzerTest, TestType.ScreenTest, TestType.BacklightTest, TestType.MassStorageDevice }, activity.Items.Select(i => i.Type));
             Assert.Equal(ActivityState.Initialized, activity.State);
 
             await activity.RunTest(activity.Items[3]);
-
             Assert.Equal(ItemStatus.Pass, activity.Items[3].Status);
-            Assert.Contains("XU0016", Analyzer.ReceivedCommands);
             Assert.Equal(ActivityState.ReadyToFinish, activity.State);
-            Assert.True(activity.HasUnsavedData);
-            // The first commit's state guard: after a passed test the activity cannot finish.
-            Assert.Throws<InvalidOperationException>(() => activity.Finish());
+            // A completed test leaves the next one, and the finish, to the user.
+            await activity.RunTest(activity.Items[1]);
+            Assert.Equal(ItemStatus.Fail, activity.Items[1].Status);
+            Assert.Contains("XU0017", Analyzer.ReceivedCommands);
+
+            activity.Finish();
+            await H.WaitIdleAsync();
+            Assert.Equal(ExecutorResult.Failed, activity.Result);
+            Assert.Contains(Text.ChecklistResultPass, H.LastRecord);
+            Assert.Contains(Text.ChecklistResultFail, H.LastRecord);
         }
 
         [Fact]

@@ -71,7 +71,7 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.TerminalTest
 
         public void Reset()
         {
-            if (State != ActivityState.Initialized && State != ActivityState.TestNotSupported)
+            if (State != ActivityState.Initialized && State != ActivityState.TestNotSupported && State != ActivityState.ReadyToFinish)
                 throw new InvalidOperationException();
 
             foreach (var item in Items)
@@ -86,7 +86,7 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.TerminalTest
         /// </summary>
         public void Repeat()
         {
-            if (State != ActivityState.Initialized && State != ActivityState.TestNotSupported)
+            if (State != ActivityState.Initialized && State != ActivityState.TestNotSupported && State != ActivityState.ReadyToFinish)
             {
                 throw new InvalidOperationException();
             }
@@ -102,7 +102,7 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.TerminalTest
 
         public void Finish()
         {
-            if (State != ActivityState.Initialized && State != ActivityState.TestNotSupported)
+            if (State != ActivityState.Initialized && State != ActivityState.TestNotSupported && State != ActivityState.ReadyToFinish)
                 throw new InvalidOperationException();
 
             // Fail takes precedence over NotRun, so one failed item makes the result Failed even
@@ -137,9 +137,9 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.TerminalTest
         /// <param name="item">The item.</param>
         public async Task RunTest(TestItem item)
         {
-            // Only Initialized and TestNotSupported allow a run. Because the state becomes
-            // RunningTest below, a second call while a test is running throws.
-            if (State != ActivityState.Initialized && State != ActivityState.TestNotSupported)
+            // Only Initialized, TestNotSupported and ReadyToFinish allow a run. Because the state
+            // becomes RunningTest below, a second call while a test is running throws.
+            if (State != ActivityState.Initialized && State != ActivityState.TestNotSupported && State != ActivityState.ReadyToFinish)
             {
                 throw new InvalidOperationException();
             }

@@ -15,7 +15,7 @@ namespace PRIRONOR.Lars3.Balance.MarcoPolo.Juno.TerminalTest
 
     /// <summary>
     /// Offers the terminal tests the balance supports, runs one at a time and records the results.
-    /// The public actions are allowed only in WaitingForStart or TestNotSupported.
+    /// The public actions are allowed only in WaitingForStart, TestNotSupported or ReadyToFinish.
     /// </summary>
     public class TerminalTestActivity : BaseActivity
     {
@@ -114,7 +114,7 @@ namespace PRIRONOR.Lars3.Balance.MarcoPolo.Juno.TerminalTest
         /// </summary>
         public void Reset()
         {
-            if (State != ActivityState.WaitingForStart && State != ActivityState.TestNotSupported)
+            if (State != ActivityState.WaitingForStart && State != ActivityState.TestNotSupported && State != ActivityState.ReadyToFinish)
             {
                 throw new InvalidOperationException();
             }
@@ -126,7 +126,7 @@ namespace PRIRONOR.Lars3.Balance.MarcoPolo.Juno.TerminalTest
         }
         public void Repeat()
         {
-            if (State != ActivityState.WaitingForStart && State != ActivityState.TestNotSupported)
+            if (State != ActivityState.WaitingForStart && State != ActivityState.TestNotSupported && State != ActivityState.ReadyToFinish)
             {
                 throw new InvalidOperationException();
             }
@@ -141,7 +141,7 @@ namespace PRIRONOR.Lars3.Balance.MarcoPolo.Juno.TerminalTest
 
         public void Finish()
         {
-            if (State != ActivityState.WaitingForStart && State != ActivityState.TestNotSupported)
+            if (State != ActivityState.WaitingForStart && State != ActivityState.TestNotSupported && State != ActivityState.ReadyToFinish)
             {
                 throw new InvalidOperationException();
             }
@@ -179,7 +179,7 @@ namespace PRIRONOR.Lars3.Balance.MarcoPolo.Juno.TerminalTest
 
         public async Task RunTest(TestItem item)
         {
-            if (State != ActivityState.WaitingForStart && State != ActivityState.TestNotSupported)
+            if (State != ActivityState.WaitingForStart && State != ActivityState.TestNotSupported && State != ActivityState.ReadyToFinish)
             {
                 throw new InvalidOperationException();
             }
@@ -264,8 +264,6 @@ namespace PRIRONOR.Lars3.Balance.MarcoPolo.Juno.TerminalTest
                 throw;
             }
 
-            // ReadyToFinish is not accepted by the guards, so later calls throw until State is set
-            // back.
             State = ActivityState.ReadyToFinish;
         }
         /// <summary>
