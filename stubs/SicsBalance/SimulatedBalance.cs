@@ -5,8 +5,9 @@
 // (C3), mode switch (XP0600), restart (XP0400), command-set unlock (XU0000, XP0000, XM0000), serial
 // number write (XP0304), tolerance profiles, min weigh data, histories and settings reads and writes,
 // the external (C1), service (XP0624), factory zero (XP0605) and linearity (XP0622) adjustments,
-// calibrations (XM1073, XM1074) and the height stops of a dosing head (XP2404, XP2401); the
-// terminal tests of faulty terminal parts. Unknown commands get "ES".
+// calibrations (XM1073, XM1074) and the height stops of a dosing head (XP2404, XP2401); of a
+// moisture analyzer the user (XP0603 1) and built-in weight (MANSAV) adjustments and the terminal
+// tests of faulty terminal parts. Unknown commands get "ES".
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -269,8 +270,12 @@ namespace SicsBalance
                     return ListReply("I85", _serviceRecords);
                 case "C3":
                     return InternalAdjustment();
+                case "XP0603" when args.Count == 2:
+                    return ExternalUserAdjustment(args);
                 case "XP0603":
                     return StandardAdjustment(args);
+                case "MANSAV":
+                    return BuiltInWeightServiceAdjustment(args);
                 case "C1":
                     return ExternalAdjustment();
                 case "XP0605":
@@ -535,12 +540,12 @@ namespace SicsBalance
         private SicsReply Zero()
         {
             var raw = RawGross;
-            if (raw > Settings.Capacity * 0.02m)
+            if (raw > Settings.Capacity * Settings.ZeroRangePercent / 100)
             {
                 return Reply("Z +");
             }
 
-            if (raw < -Settings.Capacity * 0.02m)
+            if (raw < -Settings.Capacity * Settings.ZeroRangePercent / 100)
             {
                 return Reply("Z -");
             }
@@ -761,6 +766,60 @@ namespace SicsBalance
                 SicsLine.Format("XP0603", "B", new[] { "3", Format(measured) }),
                 SicsLine.Format("XP0603", "B", new[] { "4", Format(deviation) }),
                 "XP0603 A");
+        }
+
+        /// <summary>
+        /// XP0603 1 with the weight in gram: the moisture analyzer's user adjustment with the
+        /// externally defined weight. The analyzer asks for the weight, then for the empty pan
+        /// (each a "B" line without values), and corrects the sensitivity to the weight.
+        /// </summary>
+        private SicsReply ExternalUserAdjustment(List<string> args)
+        {
+            decimal weight;
+            if (args[0] != "1" || !decimal.TryParse(args[1], NumberStyles.Number, Invariant, out weight)
+                || weight <= 0 || weight > Settings.Capacity)
+            {
+                return Reply("XP0603 L");
+            }
+
+            _zeroPoint = RawGross;
+            _tare = 0;
+            _sensitivityErrorPpm = 0;
+            _weightMovements += 2;
+            return Reply("XP0603 B", "XP0603 B", "XP0603 A");
+        }
+
+        /// <summary>
+        /// MANSAV B with the weight in gram (service mode): the moisture analyzer's adjustment with
+        /// its built-in weight of that mass. Each step as "MANSAV B step value": 0 finding the
+        /// sensitivity (the weight), 1 the zero point measured, 2 the weight measured (the reading
+        /// before the correction), 3 the scale adjusted (the deviation corrected).
+        /// </summary>
+        private SicsReply BuiltInWeightServiceAdjustment(List<string> args)
+        {
+            if (_mode != 1 || Settings.BuiltInWeights == 0)
+            {
+                return Reply("MANSAV I");
+            }
+
+            decimal weight;
+            if (args.Count != 2 || args[0] != "B" || !decimal.TryParse(args[1], NumberStyles.Number, Invariant, out weight)
+                || weight <= 0 || weight > Settings.Capacity)
+            {
+                return Reply("MANSAV L");
+            }
+
+            _zeroPoint = RawGross;
+            _tare = 0;
+            var measured = Math.Round(weight * (1 + _sensitivityErrorPpm / 1000000m), Settings.Decimals);
+            _sensitivityErrorPpm = 0;
+            _weightMovements += 2;
+            return Reply(
+                SicsLine.Format("MANSAV", "B", new[] { "0", Format(weight) }),
+                SicsLine.Format("MANSAV", "B", new[] { "1", Format(0m) }),
+                SicsLine.Format("MANSAV", "B", new[] { "2", Format(measured) }),
+                SicsLine.Format("MANSAV", "B", new[] { "3", Format(measured - weight) }),
+                "MANSAV A");
         }
 
         /// <summary>

@@ -44,6 +44,12 @@ namespace SicsBalance
         public string TerminalSerialNumber { get; set; }
 
         /// <summary>
+        /// Range around the factory zero in percent of the capacity within which Z zeroes the
+        /// balance; a moisture analyzer zeroes under any load on its pan (100).
+        /// </summary>
+        public decimal ZeroRangePercent { get; set; } = 2m;
+
+        /// <summary>
         /// The terminal parts that are faulty, by the XU command of their test (e.g. "XU0017" the
         /// buzzer): the operator sees such a test fail.
         /// </summary>

@@ -1,4 +1,5 @@
 using System;
+using PRIRONOR.Lars3.Shell;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -6,8 +7,10 @@ using PRIRONOR.Lars3.Activity.Checklist;
 using PRIRONOR.Lars3.Balance;
 using PRIRONOR.Lars3.Balance.Adjustment.Standard;
 using PRIRONOR.Lars3.Balance.Adjustment.Standard.StandardAdjustment;
+using PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Test.Differential;
 using PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Adjustment;
 using ClearCounterState = PRIRONOR.Lars3.Balance.Inspection.ClearCounterState;
+using LinearityTestState = PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Test.LinearityTestState;
 using PRIRONOR.Lars3.DSM.Arm.V1;
 using PRIRONOR.Lars3.Balance.MoistureAnalyzer;
 using PRIRONOR.Lars3.Balance.MoistureAnalyzer.DryerUnit.FanTest;
@@ -46,7 +49,8 @@ namespace PRIRONOR.Lars3.Tests.MoistureAnalyzer
 
         public async Task InitializeAsync()
         {
-            var settings = new SimulatedBalanceSettings { Model = _model };
+            // An analyzer zeroes under any load on its pan.
+            var settings = new SimulatedBalanceSettings { Model = _model, ZeroRangePercent = 100m };
             Configure(settings);
             Analyzer = new SimulatedBalance(settings);
             _server = new SicsBalanceServer(Analyzer);
@@ -89,6 +93,12 @@ namespace PRIRONOR.Lars3.Tests.MoistureAnalyzer
             }
         }
 
+        /// <summary>The view model of the activity as the shell builds it.</summary>
+        protected T ViewModel<T>(IModel activity)
+        {
+            return (T)new ViewModelLocator(H.Core).ResolveViewModel(activity);
+        }
+
         protected static void Answer(ChecklistActivity checklist, ExecutorResult result)
         {
             foreach (var item in checklist.Checklist.Where(i => i.Options.Any()))
@@ -97,12 +107,26 @@ namespace PRIRONOR.Lars3.Tests.MoistureAnalyzer
     }
 
     /// <summary>
-    /// The HX line (with a terminal): home, dryer unit, door, inspection and counter jobs.
+    /// The HX line (with a terminal): home, dryer unit, door, inspection, counter, adjustment and
+    /// weighing test jobs.
     /// </summary>
     public class MoistureAnalyzerTests : MoistureAnalyzerFixture
     {
         public MoistureAnalyzerTests() : base("HX204")
         {
+        }
+
+        protected override void Configure(SimulatedBalanceSettings settings)
+        {
+            // Its load cell reads 25 ppm high until an adjustment corrects it.
+            settings.SensitivityErrorPpm = 25m;
+        }
+
+        /// <summary>The analyzer's stable reading in gram of a load on its pan.</summary>
+        private decimal Weigh(decimal load)
+        {
+            Analyzer.Load = load;
+            return decimal.Parse(SicsLine.Tokenize(Analyzer.Handle("S").Lines.Single())[2], System.Globalization.CultureInfo.InvariantCulture);
         }
 
         [Fact]
@@ -255,20 +279,77 @@ namespace PRIRONOR.Lars3.Tests.MoistureAnalyzer
         }
 
         [Fact]
-        public async Task ExternalUserSensitivityAdjustmentTakesTheAnalyzerAdjustmentWeight()
+        public async Task ExternalUserSensitivityAdjustmentAdjustsWithTheAnalyzerAdjustmentWeight()
         {
-            await H.RunActivityAsync(Ns + "Adjustment.Sensitivity.ExternalUser.ExternalUserSensitivityAdjustmentActivity");
-            Assert.Contains("M19", Analyzer.ReceivedCommands);
-            Assert.Empty(H.Errors);
+            var adjustment = (PRIRONOR.Lars3.Balance.MoistureAnalyzer.Adjustment.Sensitivity.ExternalUser.ExternalUserSensitivityAdjustmentActivity)
+                await H.RunActivityAsync(Ns + "Adjustment.Sensitivity.ExternalUser.ExternalUserSensitivityAdjustmentActivity");
+            await ProgramHarness.ActivatedAsync(adjustment);
+            // The adjustment weight of the analyzer (M19).
+            Assert.Equal(200m, adjustment.Settings.ReferenceWeight.Gram);
+            var run = adjustment.StartAsync();
+            await WaitForAsync(() => adjustment.State == SensitivityAdjustmentState.ReadyToFinish, "adjusted", 30);
+            adjustment.Finish();
+            await run;
+
+            Assert.Contains("XP0603 1 200.0000", Analyzer.ReceivedCommands);
+            Assert.Equal(100.0000m, Weigh(100m));
+            Assert.Contains("ExternalUserSensitivityAdjustmentActivity", H.LastRecord);
         }
 
         [Fact]
-        public async Task LinearityDifferentialTestKnowsTheAnalyzerIsNoHe()
+        public async Task InternalServiceSensitivityAdjustmentAdjustsToTheCalibrationWeightInServiceMode()
+        {
+            Assert.Equal(100.0025m, Weigh(100m));
+            Analyzer.Load = 0m;
+            var adjustment = (SensitivityAdjustmentActivityBase)await H.RunActivityAsync("PRIRONOR.Lars3.Balance.Adjustment.Sensitivity.InternalServiceSensitivity.InternalServiceSensitivityAdjustmentActivity");
+            await ProgramHarness.ActivatedAsync(adjustment);
+            var run = adjustment.StartAsync();
+            await WaitForAsync(() => adjustment.State == SensitivityAdjustmentState.ReadyToFinish, "adjusted", 30);
+            Assert.Equal(1, Analyzer.Mode);
+            adjustment.Finish();
+            await run;
+
+            // The standard calibration weight of the analyzer (XP0324).
+            Assert.Contains("MANSAV \"B\" 200.0000", Analyzer.ReceivedCommands);
+            Assert.Equal(100.0000m, Weigh(100m));
+            Assert.Contains("InternalServiceSensitivityAdjustmentActivity", H.LastRecord);
+        }
+
+        [Fact]
+        public async Task LinearityDifferentialTestTaresThePreloadAndPassesWithEqualTestWeightReadings()
         {
             var test = (PRIRONOR.Lars3.Balance.MoistureAnalyzer.Test.Linearity.Differential.LinearityDifferentialTestActivity)
                 await H.RunActivityAsync(Ns + "Test.Linearity.Differential.LinearityDifferentialTestActivity");
             Assert.False(test.isHEDevice());
-            Assert.Empty(H.Errors);
+            await ProgramHarness.ActivatedAsync(test);
+            var viewModel = ViewModel<LinearityDifferentialBaseTestActivityViewModel>(test);
+            test.ConfirmSettings();
+            viewModel.ProceedCommand.Execute();
+            await WaitForAsync(() => test.State == LinearityTestState.AwaitingPanEmptyConfirmation, "empty pan");
+            viewModel.ProceedCommand.Execute();
+            // 200 g capacity in 100 g steps: the test weight on the empty pan, then on the 100 g preload.
+            await WaitForAsync(() => test.State == LinearityTestState.AwaitingTestWeightLoad, "test weight");
+            Analyzer.Load = 100m;
+            await WaitForAsync(() => test.State == LinearityTestState.AwaitingTestWeightTakeoverRequest, "takeover");
+            viewModel.ProceedCommand.Execute();
+            await WaitForAsync(() => test.State == LinearityTestState.AwaitingPreloadMove, "preload move");
+            Analyzer.Load = 0m;
+            await WaitForAsync(() => test.State == LinearityTestState.AwaitingPreload, "preload");
+            Analyzer.Load = 100m;
+            await WaitForAsync(() => test.State == LinearityTestState.AwaitingPreloadWeightTakeoverRequest, "preload takeover");
+            viewModel.ProceedCommand.Execute();
+            // The analyzer zeroes under the preload.
+            await WaitForAsync(() => test.State == LinearityTestState.AwaitingTestWeightLoad, "test weight on the preload");
+            Analyzer.Load = 200m;
+            await WaitForAsync(() => test.State == LinearityTestState.AwaitingTestWeightTakeoverRequest, "takeover on the preload");
+            viewModel.ProceedCommand.Execute();
+            await WaitForAsync(() => test.State == LinearityTestState.ReadyToFinish, "tested");
+
+            Assert.Equal(ExecutorResult.Passed, test.Result);
+            Assert.Equal(0m, test.LinTestResult.LinearityDeviation.Gram);
+            viewModel.ProceedCommand.Execute();
+            await WaitForAsync(() => test.State == LinearityTestState.Finished, "finished");
+            Assert.Contains("LinearityDifferentialTestActivity", H.LastRecord);
         }
     }
 

@@ -28,12 +28,19 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.Adjustment.Sensitivity.Interna
             _sicsClient = sicsClient;
         }
 
+        /// <summary>
+        /// The weight the analyzer adjusts to: its standard calibration weight (XP0324), read when
+        /// the adjustment runs.
+        /// </summary>
+        public Weight SensitivityAdjustmentWeight { get; private set; }
+
         public override async Task Execute(CancellationToken cancellationToken)
         {
+            SensitivityAdjustmentWeight = await Balance.GetStandardCalibrationWeightAsync(cancellationToken);
             // Timeout is 60000 ms, one minute.
             await new ListReadCommand(_sicsClient, OnNewResponse,"MANSAV") { TimeoutMs = 60000 }
                 .AddArgument("B")
-                .AddArgument(ReferenceWeight.Gram) 
+                .AddArgument(SensitivityAdjustmentWeight.Gram) 
                 .ExecuteAsync(cancellationToken);
         }
 
