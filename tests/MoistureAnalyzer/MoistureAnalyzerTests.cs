@@ -223,11 +223,14 @@ namespace PRIRONOR.Lars3.Tests.MoistureAnalyzer
         public async Task DoorTestMovesTheSideDoorAndClosesItOnFinish()
         {
             var door = (DoorTestActivity)await H.RunActivityAsync(Ns + "Test.DoorTest.DoorTestActivity");
-            await door.OpenDoor();
-            Assert.NotEqual("0", Analyzer.GetSetting("WS")[0]);
-            Answer(door, ExecutorResult.NotAvailable);
-            await door.Finish();
+            var viewModel = ViewModel<DoorTestActivityViewModel>(door);
+            viewModel.OpenDoorCommand.Execute();
+            await WaitForAsync(() => Analyzer.GetSetting("WS")[0] != "0", "door open");
+            Answer(door, ExecutorResult.Passed);
+            viewModel.ProceedCommand.Execute();
+            await WaitForAsync(() => door.State == ChecklistActivityState.Finished, "finished");
             Assert.Equal("0", Analyzer.GetSetting("WS")[0]);
+            Assert.Equal(ExecutorResult.Passed, door.Result);
             Assert.Contains("MoistureAnalyzer:DoorTestResult", H.LastRecord);
         }
 

@@ -94,7 +94,7 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.Test.DoorTest
         /// </summary>
         public Task OpenDoor()
         {
-            CurrentTask = _draftShieldDoors.Open(DraftShieldDoor.Default, CancellationTokenSource.Token);
+            CurrentTask = _draftShieldDoors.Open(DraftShieldDoor.Side, CancellationTokenSource.Token);
             return CurrentTask;
         }
 
