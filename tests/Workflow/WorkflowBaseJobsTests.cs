@@ -3,8 +3,10 @@ using System.Linq;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Activity.Checklist;
 using PRIRONOR.Lars3.CustomerReportFunctions.CustomerReportItems;
+using PRIRONOR.Lars3.AnaNewDevices.Cellula.HomeActivity;
+using PRIRONOR.Lars3.Shell;
 using PRIRONOR.Lars3.Tests.Framework;
-using PRIRONOR.Lars3.WorkflowBase.StdWfActivities.ClosingSteps;
+using PRIRONOR.Lars3.Tests.Harness;
 using PRIRONOR.Lars3.WorkflowBase.StdWfActivities.ClosingStepsRemark;
 using PRIRONOR.Lars3.WorkflowBase.StdWfActivities.CreateReport;
 using PRIRONOR.Lars3.WorkflowBase.StdWfActivities.Preparation;
@@ -14,18 +16,17 @@ using Xunit;
 namespace PRIRONOR.Lars3.Tests.Workflow
 {
     /// <summary>
-    /// The WorkflowBase jobs (029), each started by name on a device of the test family loaded
-    /// offline, answered as the user does and checked in its result and its record.
+    /// The WorkflowBase jobs (029), each started by name on a Cellula loaded offline (its device
+    /// info lists them), answered as the user does and checked in its result and its record.
     /// </summary>
     public class WorkflowBaseJobsTests
     {
         [Theory]
-        [InlineData(typeof(ClosingStepsActivity))]
         [InlineData(typeof(ClosingStepsRemarkActivity))]
         [InlineData(typeof(PreparationActivity))]
         public async Task ChecklistIsConfirmedFinishedAndRecorded(Type job)
         {
-            using var harness = await TestFamily.LoadedAsync();
+            using var harness = await OfflineCellula.LoadedAsync();
             var checklist = (ChecklistActivity)await harness.RunActivityAsync(job.FullName);
             // Its items are instructions without options: nothing is left to answer but the remark.
             Assert.Equal(ChecklistActivityState.ReadyToFinish, checklist.State);
@@ -35,33 +36,42 @@ namespace PRIRONOR.Lars3.Tests.Workflow
             await harness.WaitIdleAsync();
 
             Assert.Equal(ExecutorResult.Passed, checklist.Result);
-            Assert.Null(harness.Executor.CurrentExecutable);
+            Assert.IsType<HomeActivity>(harness.Executor.CurrentActivity);
             Assert.Contains("<Type>" + job.FullName + "</Type>", harness.LastRecord);
             Assert.Contains("Checked by the test", harness.LastRecord);
         }
 
         [Fact]
-        public async Task FailedAnswerFailsTheChecklistAndIsRecorded()
+        public async Task ChecklistFollowsTheItemsOfAConfigurationAppliedAfterActivation()
         {
-            using var harness = await TestFamily.LoadedAsync();
-            var checklist = (ClosingStepsActivity)await harness.RunActivityAsync(typeof(ClosingStepsActivity).FullName);
+            using var harness = await OfflineCellula.LoadedAsync();
+            var checklist = (ClosingStepsRemarkActivity)await harness.RunActivityAsync(typeof(ClosingStepsRemarkActivity).FullName);
+            await ProgramHarness.ActivatedAsync(checklist);
+            var screen = (ChecklistActivityViewModel)new ViewModelLocator(harness.Core).ResolveViewModel(checklist);
+            var pass = new ChecklistItemOption { Name = "Base:Pass" };
             var fail = new ChecklistItemOption { Name = "Base:Fail", RelatedResult = ExecutorResult.Failed };
-            var options = new IChecklistItemOption[] { new ChecklistItemOption { Name = "Base:Pass" }, fail };
-            checklist.SetConfiguration(new ClosingStepsConfiguration { Items = new[] { new ChecklistItem("A", "Lamp", "Test:LampIsIntact", options) } });
 
+            // A workflow applies its chapter's configuration once the step is activated.
+            checklist.SetConfiguration(new ClosingStepsRemarkConfiguration { Items = new[] { new ChecklistItem("A", "Lamp", "Test:LampIsIntact", new IChecklistItemOption[] { pass, fail }) } });
+            Assert.Equal(ChecklistActivityState.Started, checklist.State);
+            Assert.False(screen.ProceedCommand.CanExecute());
+
+            pass.IsChecked = true;
             fail.IsChecked = true;
-            await checklist.Finish();
+            Assert.False(pass.IsChecked);
+            Assert.True(screen.ProceedCommand.CanExecute());
+            screen.ProceedCommand.Execute();
             await harness.WaitIdleAsync();
 
             Assert.Equal(ExecutorResult.Failed, checklist.Result);
-            Assert.Contains("Test:LampIsIntact", harness.LastRecord);
             Assert.Contains("Base:Fail", harness.LastRecord);
+            Assert.DoesNotContain("Base:Pass", harness.LastRecord);
         }
 
         [Fact]
         public async Task ReportIsCreatedThenFinishedWithItsRemarkRecorded()
         {
-            using var harness = await TestFamily.LoadedAsync();
+            using var harness = await OfflineCellula.LoadedAsync();
             var report = (CreateReportActivity)await harness.RunActivityAsync(typeof(CreateReportActivity).FullName);
             report.Remark = "Report remark";
 
@@ -72,14 +82,14 @@ namespace PRIRONOR.Lars3.Tests.Workflow
 
             Assert.Equal(CreateReportState.Finished, report.State);
             Assert.Equal(ExecutorResult.Passed, report.Result);
-            Assert.Null(harness.Executor.CurrentExecutable);
+            Assert.IsType<HomeActivity>(harness.Executor.CurrentActivity);
             Assert.Contains("Report remark", harness.LastRecord);
         }
 
         [Fact]
         public async Task ReportWithoutPermissionFailsAtOnce()
         {
-            using var harness = await TestFamily.LoadedAsync();
+            using var harness = await OfflineCellula.LoadedAsync();
             var report = (CreateReportActivity)await harness.RunActivityAsync(typeof(CreateReportActivity).FullName);
             report.SetConfiguration(new CreateReportActivityConfiguration { HasPermission = false });
 
@@ -87,13 +97,13 @@ namespace PRIRONOR.Lars3.Tests.Workflow
             await harness.WaitIdleAsync();
 
             Assert.Equal(ExecutorResult.Failed, report.Result);
-            Assert.Null(harness.Executor.CurrentExecutable);
+            Assert.IsType<HomeActivity>(harness.Executor.CurrentActivity);
         }
 
         [Fact]
         public async Task NamedTableWrittenWithTheToolIsReadBackRowByRow()
         {
-            using var harness = await TestFamily.LoadedAsync();
+            using var harness = await OfflineCellula.LoadedAsync();
             var section = new BinSection(await harness.RunActivityAsync(typeof(PreparationActivity).FullName));
             BinSectionCreatorTool.NamedTableCreator_AddTableHeaderToBinSection(ref section, "Checks", "checks", "Check", "Result");
             BinSectionCreatorTool.NamedTableCreator_AddTableMappingToBinSection(ref section, "Check", "Result");

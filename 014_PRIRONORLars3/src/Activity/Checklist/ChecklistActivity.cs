@@ -34,6 +34,7 @@ namespace PRIRONOR.Lars3.Activity.Checklist
       _recordService = recordService;
       _initialState = initialState;
       _state = initialState;
+      PropertyChanged += ChecklistActivity_PropertyChanged;
     }
 
     public ChecklistActivityState State
@@ -295,6 +296,19 @@ namespace PRIRONOR.Lars3.Activity.Checklist
     private void Option_PropertyChanged(object sender, PropertyChangedEventArgs e)
     {
       Item_PropertyChanged(sender, e);
+    }
+
+    /// <summary>
+    /// Whoever replaces the items (a reset, a configuration) raises Checklist: the options of the
+    /// items shown are followed and the state follows their answers.
+    /// </summary>
+    private void ChecklistActivity_PropertyChanged(object sender, PropertyChangedEventArgs e)
+    {
+      if (e.PropertyName == nameof(Checklist))
+      {
+        SubscribeOptions();
+        UpdateState();
+      }
     }
   }
 }

@@ -42,6 +42,7 @@ namespace PRIRONOR.Lars3.WorkflowBase.StdWfActivities.ClosingSteps
             if (configuration is ClosingStepsConfiguration workflowConfiguration)
             {
                 _configuration = workflowConfiguration;
+                RaisePropertyChanged(nameof(Checklist));
                 // Unload is started but not awaited; the method returns true before the device has
                 // disconnected.
                 if(_configuration.diconnectDeviceWhenStartActivity)

@@ -68,6 +68,7 @@ namespace PRIRONOR.Lars3.WorkflowBase.StdWfActivities.ClosingStepsRemark
             if (conf != null)
             {
                 _configuration = conf;
+                RaisePropertyChanged(nameof(Checklist));
                 // The device unload is started without being awaited, so SetConfiguration returns
                 // before the device is disconnected.
                 if (_configuration.diconnectDeviceWhenStartActivity)

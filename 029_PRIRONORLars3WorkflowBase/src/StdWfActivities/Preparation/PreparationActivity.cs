@@ -41,6 +41,7 @@ namespace PRIRONOR.Lars3.WorkflowBase.StdWfActivities.Preparation {
         public override bool SetConfiguration(object configuration) {
             if (configuration is PreparationConfiguration preparationConfiguration) {
                 _configuration = preparationConfiguration;
+                RaisePropertyChanged(nameof(Checklist));
                 return true;
             }
 
