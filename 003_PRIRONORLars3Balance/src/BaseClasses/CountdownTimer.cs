@@ -57,14 +57,16 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses
         }
 
         /// <summary>
-        /// Goes on counting down from the current count.
+        /// Goes on counting down from the current count; a running countdown goes on undisturbed.
         /// </summary>
         public void Start()
         {
             lock (_lock)
             {
-                StopTimer();
-                StartTimer();
+                if (_timer == null)
+                {
+                    StartTimer();
+                }
             }
         }
 

@@ -1,0 +1,37 @@
+using System.Threading.Tasks;
+using PRIRONOR.Lars3.Balance.BaseClasses.Repeatability;
+using PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.Internal;
+using PRIRONOR.Lars3.Tests.Harness;
+using SicsBalance;
+using Xunit;
+
+namespace PRIRONOR.Lars3.Tests.Framework
+{
+    /// <summary>
+    /// Framework classes under balance jobs (003 countdown): a simulated balance connected over the
+    /// LAN SICS connector, each job started by name.
+    /// </summary>
+    public class BalanceScreenTests : SicsBalanceTestBase
+    {
+        [Fact]
+        public async Task RepeatabilitySeriesTakesEachWeightWhenItsStabilizationTimeIsUp()
+        {
+            await StartConnectedAsync(new SimulatedBalanceSettings(), Specifications());
+            var test = (InternalRepeatabilitySeriesBaseTestActivity)await _h.RunActivityAsync(typeof(InternalRepeatabilitySeriesBaseTestActivity).FullName);
+            await ProgramHarness.ActivatedAsync(test);
+            var run = test.StartAsync();
+            // Fixed value release: each weight is taken once its stabilization time (1 s) has counted down.
+            test.InternalRepeatabilitySeriesBaseTestSettings.ValueRelease = EValueRelease.Fixed;
+            test.InternalRepeatabilitySeriesBaseTestSettings.StabilizationTime = 1;
+            test.ConfirmSettings();
+            await WaitForAsync(() => test.State == RepeatabilityState.AwaitingPanEmptyConfirmation, "empty pan");
+            test.ConfirmPanEmpty();
+            await WaitForAsync(() => test.State == RepeatabilityState.ReadyToFinish, "series", 60);
+
+            Assert.Equal(3, test.RepeatTestResult.NumberOfTestMeasurementsFinished);
+            Assert.Equal(ExecutorResult.Passed, test.Result);
+            test.Finish();
+            await run;
+        }
+    }
+}
