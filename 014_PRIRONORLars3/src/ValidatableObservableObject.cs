@@ -63,9 +63,13 @@ namespace PRIRONOR.Lars3
       RaisePropertyChanged(propertyName);
     }
 
+    /// <summary>
+    /// Links the view model's property to the model's property of the same name. The values pass as they are, so
+    /// the type named need not be the model property's own (callers register e.g. an enum as string).
+    /// </summary>
     protected void RegisterProperty<T>(object model, string propertyName)
     {
-      RegisterProperty<T, T>(model, propertyName, value => value, value => value);
+      RegisterProperty<object, object>(model, propertyName, value => value, value => value);
     }
 
     protected void RegisterProperty<TModel, TProperty>(TModel model, Expression<Func<TModel, TProperty>> property)

@@ -1,6 +1,8 @@
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Balance.BaseClasses.Repeatability;
 using PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.Internal;
+using PRIRONOR.Lars3.Balance.BaseClasses.TypeData;
+using PRIRONOR.Lars3.Shell;
 using PRIRONOR.Lars3.Tests.Harness;
 using SicsBalance;
 using Xunit;
@@ -8,8 +10,9 @@ using Xunit;
 namespace PRIRONOR.Lars3.Tests.Framework
 {
     /// <summary>
-    /// Framework classes under balance jobs (003 countdown): a simulated balance connected over the
-    /// LAN SICS connector, each job started by name.
+    /// Framework classes under balance jobs (003 countdown, 014 view model base): a simulated
+    /// balance connected over the LAN SICS connector, each job started by name and its screen
+    /// found as the shell finds it.
     /// </summary>
     public class BalanceScreenTests : SicsBalanceTestBase
     {
@@ -32,6 +35,22 @@ namespace PRIRONOR.Lars3.Tests.Framework
             Assert.Equal(ExecutorResult.Passed, test.Result);
             test.Finish();
             await run;
+        }
+
+        [Fact]
+        public async Task TypeDataScreenSearchesByTheTypeDataNumberChosen()
+        {
+            await StartConnectedAsync(new SimulatedBalanceSettings { Model = "WKC", SerialNumber = "B0200WKC" }, Specifications());
+            var typeData = (TypeDataBaseActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.OemBalances.TypeData.TypeDataActivity");
+            var screen = Assert.IsAssignableFrom<TypeDataBaseActivityViewModel>(new ViewModelLocator(_h.Core).ResolveViewModel(typeData));
+            Assert.Equal(SearchType.SearchByTypeName, screen.SelectedSearchType);
+
+            screen.SelectedSearchType = SearchType.SearchByTDNR;
+            screen.SearchText = "1.2.3.4.5";
+
+            Assert.Equal(SearchType.SearchByTDNR, typeData.SelectedSearchType);
+            Assert.Equal("1.2.3.4.5", typeData.SearchText);
+            Assert.False(screen.HasErrors);
         }
     }
 }
