@@ -7,7 +7,7 @@ namespace PRIRONOR.Lars3.Shell
     /// <summary>
     /// Finds the view model of a model: the class named like the model's class (or a base class
     /// of it) with "ViewModel" appended, built by the core with the model passed to the
-    /// constructor parameter that takes it.
+    /// constructor parameter that takes it. Abstract view models cannot be built and are skipped.
     /// </summary>
     public class ViewModelLocator
     {
@@ -29,7 +29,7 @@ namespace PRIRONOR.Lars3.Shell
             for (var type = model.GetType(); type != null && type != typeof(object); type = type.BaseType)
             {
                 var viewModelType = type.Assembly.GetType(type.FullName + "ViewModel");
-                if (viewModelType == null || !typeof(IViewModel).IsAssignableFrom(viewModelType))
+                if (viewModelType == null || viewModelType.IsAbstract || !typeof(IViewModel).IsAssignableFrom(viewModelType))
                     continue;
 
                 var parameter = viewModelType.GetConstructors()
