@@ -32,5 +32,13 @@ namespace PRIRONOR.Lars3.Shell
                 ? _core.ConnectAsync(CancellationTokenSource.Token)
                 : _core.ConnectAsync(CancellationTokenSource.Token, connector);
         }
+
+        /// <summary>
+        /// Loads a device without hardware: the shell then asks which DSM record to load.
+        /// </summary>
+        public void LoadOffline()
+        {
+            _core.LoadDeviceOffline();
+        }
     }
 }

@@ -27,9 +27,12 @@ namespace Stubs.Dsm
       return Task.FromResult<IDsmSession>(new DsmSession(user, _database.Version));
     }
 
+    /// <summary>
+    /// The records of the serial number; an empty serial number lists every record.
+    /// </summary>
     public Task<IDsmDevice[]> GetDsmDevices(string serialNumber)
     {
-      return Task.FromResult(_database.Devices.Where(d => d.SerialNumber == serialNumber).Cast<IDsmDevice>().ToArray());
+      return Task.FromResult(_database.Devices.Where(d => string.IsNullOrEmpty(serialNumber) || d.SerialNumber == serialNumber).Cast<IDsmDevice>().ToArray());
     }
 
     private class DsmSession : IDsmSession

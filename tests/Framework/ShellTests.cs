@@ -1,15 +1,72 @@
+using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
+using PRIRONOR.Lars3.Core;
 using PRIRONOR.Lars3.Shell;
+using PRIRONOR.Lars3.Sics;
 using PRIRONOR.Lars3.Tests.Harness;
 using Xunit;
 
 namespace PRIRONOR.Lars3.Tests.Framework
 {
     /// <summary>
-    /// The shell's jobs at the view-model level (021): the view model the shell finds for a job.
+    /// The shell's jobs at the view-model level (021): the connect screen the shell starts first,
+    /// built as the shell builds it, loading a device offline or connecting through a connector it
+    /// configured, and the view model the shell finds for a job.
     /// </summary>
     public class ShellTests : SicsBalanceTestBase
     {
+        /// <summary>The connect screen, started by name and its view model found as the shell does.</summary>
+        private async Task<ConnectActivityViewModel> ConnectScreenAsync()
+        {
+            var connect = await _h.RunActivityAsync(typeof(ConnectActivity).FullName);
+            return (ConnectActivityViewModel)new ViewModelLocator(_h.Core).ResolveViewModel(connect);
+        }
+
+        [Fact]
+        public async Task ConnectScreenLoadsAnInstrumentOfTheDsmWithoutHardware()
+        {
+            _h = new ProgramHarness();
+            var cellula = _h.AddDevice("Cellula");
+            var photometer = _h.AddDevice("EasyUV");
+            await _h.StartAsync();
+            var screen = await ConnectScreenAsync();
+
+            screen.LoadOfflineCommand.Execute();
+            Assert.Equal(CoreState.IdentifyingDevice, _h.Core.CoreState);
+            // The shell asks which record to load: with no connection, every instrument of the DSM.
+            var request = new IdentificationRequestViewModel(_h.Core, _h.Program.DsmService);
+            await request.Initialize();
+            Assert.Equal(new[] { cellula, photometer }.Select(d => d.SerialNumber).OrderBy(s => s), request.Devices.Select(d => d.SerialNumber).OrderBy(s => s));
+
+            await _h.Core.ConfirmDeviceIdentification(request.Devices.Single(d => d.SerialNumber == cellula.SerialNumber));
+            await _h.WaitIdleAsync();
+            Assert.Equal(CoreState.Disconnected, _h.Core.CoreState);
+            Assert.Equal("Cellula", _h.Core.Context.DeviceInfo.Name);
+            Assert.Same(cellula, _h.Core.Context.DsmDevice);
+        }
+
+        [Fact]
+        public async Task ConnectScreenConnectsThroughTheLanConnectorWithTheHostAndPortEntered()
+        {
+            Serve();
+            _h = new ProgramHarness();
+            AddBalance();
+            await _h.StartAsync();
+            var screen = await ConnectScreenAsync();
+
+            screen.SelectedConnector = screen.Connectors.OfType<LanSicsConnector>().Single();
+            var lan = Assert.IsType<LanSicsConfiguration>(screen.Configuration);
+            lan.Host = _server.Host;
+            lan.Port = _server.Port;
+            screen.ConnectCommand.Execute(screen.SelectedConnector);
+            await WaitForAsync(() => !screen.IsConnecting, "connected");
+
+            Assert.Null(screen.ErrorMessage);
+            Assert.Equal(CoreState.Connected, _h.Core.CoreState);
+            Assert.Equal(_balance.Settings.SerialNumber, _h.Core.Context.DsmDevice.SerialNumber);
+        }
+
         [Fact]
         public async Task ScreenOfAJobWhoseOnlyViewModelIsAbstractIsLeftEmpty()
         {
