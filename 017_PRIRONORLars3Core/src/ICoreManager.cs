@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using StructureMap;
 using PRIRONOR.Lars3.DSM;
@@ -23,6 +24,11 @@ namespace PRIRONOR.Lars3.Core
         Task BindToDsm();
 
         Task ConfirmDeviceIdentification(IDsmDevice device);
+
+        /// <summary>
+        /// The tools started (StartToolAsync) and not yet stopped; the shell shows their views.
+        /// </summary>
+        ObservableCollection<ITool> RunningTools { get; }
 
         Task Shutdown();
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Windows;
@@ -9,7 +10,9 @@ namespace PRIRONOR.Lars3.Shell
 {
     /// <summary>
     /// The main window. It shows the view of the current activity (the class named like its view
-    /// model without "Model") and answers the view model's interaction requests with dialogs.
+    /// model without "Model"), the views of the running tools (found the same way; a tool without a
+    /// view model is its view's data context) and answers the view model's interaction requests
+    /// with dialogs.
     /// </summary>
     public partial class ShellView : Window
     {
@@ -30,6 +33,8 @@ namespace PRIRONOR.Lars3.Shell
                 if (a.PropertyName == nameof(ShellViewModel.CurrentActivityViewModel))
                     ShowActivity(viewModel.CurrentActivityViewModel);
             };
+            // Jobs start and stop tools too, not always on the window's thread.
+            viewModel.RunningTools.CollectionChanged += (s, a) => Dispatcher.Invoke(() => ShowTools(viewModel.RunningTools));
             viewModel.NotificationRequest.Raised += AnswerNotification;
             viewModel.CancelConfirmationRequest.Raised += AnswerNotification;
             viewModel.UserInteractionRequest.Raised += AnswerNotification;
@@ -41,27 +46,37 @@ namespace PRIRONOR.Lars3.Shell
 
         private void ShowActivity(IViewModel viewModel)
         {
-            if (viewModel == null)
-            {
-                ActivityHost.Content = null;
-                return;
-            }
+            ActivityHost.Content = viewModel == null ? null : CreateView(viewModel, viewModel.Name);
+        }
 
+        private void ShowTools(IEnumerable<ITool> tools)
+        {
+            ToolHost.Children.Clear();
+            foreach (var tool in tools)
+                ToolHost.Children.Add(CreateView(tool, tool.DisplayName));
+        }
+
+        /// <summary>
+        /// The view of a view model (its class, or a base class, named without "Model") or of a
+        /// tool (its class named with "View" appended), bound to it; else its name.
+        /// </summary>
+        private static FrameworkElement CreateView(object viewModel, string name)
+        {
             for (var type = viewModel.GetType(); type != null; type = type.BaseType)
             {
-                if (type.FullName == null || !type.FullName.EndsWith("ViewModel"))
+                if (type.FullName == null)
                     continue;
 
-                var viewType = type.Assembly.GetType(type.FullName.Substring(0, type.FullName.Length - "Model".Length));
+                var viewName = type.FullName.EndsWith("ViewModel") ? type.FullName.Substring(0, type.FullName.Length - "Model".Length) : type.FullName + "View";
+                var viewType = type.Assembly.GetType(viewName);
                 if (viewType != null && typeof(FrameworkElement).IsAssignableFrom(viewType))
                 {
                     var view = (FrameworkElement)Activator.CreateInstance(viewType);
                     view.DataContext = viewModel;
-                    ActivityHost.Content = view;
-                    return;
+                    return view;
                 }
             }
-            ActivityHost.Content = new TextBlock { Text = viewModel.Name };
+            return new TextBlock { Text = name };
         }
 
         /// <summary>

@@ -510,6 +510,14 @@ namespace PRIRONOR.Lars3.Shell
             }
         }
 
+        /// <summary>
+        /// The running tools; the view shows each one's view beside the current activity.
+        /// </summary>
+        public ObservableCollection<ITool> RunningTools
+        {
+            get { return _core.RunningTools; }
+        }
+
         public IViewModel CurrentActivityViewModel
         {
             get { return _currentActivityViewModel; }

@@ -1,10 +1,13 @@
+using System.Globalization;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Core;
+using PRIRONOR.Lars3.Peripherals.Ql3PumpModule.PressureDisplay;
 using PRIRONOR.Lars3.Shell;
 using PRIRONOR.Lars3.Sics;
 using PRIRONOR.Lars3.Tests.Harness;
+using Ql3Pump;
 using Xunit;
 
 namespace PRIRONOR.Lars3.Tests.Framework
@@ -12,7 +15,7 @@ namespace PRIRONOR.Lars3.Tests.Framework
     /// <summary>
     /// The shell's jobs at the view-model level (021): the connect screen the shell starts first,
     /// built as the shell builds it, loading a device offline or connecting through a connector it
-    /// configured, and the view model the shell finds for a job.
+    /// configured, the view model the shell finds for a job, and the running tools it shows.
     /// </summary>
     public class ShellTests : SicsBalanceTestBase
     {
@@ -77,6 +80,35 @@ namespace PRIRONOR.Lars3.Tests.Framework
 
             // Its class has no view model of its own; the checklist one it derives from is abstract.
             Assert.Null(new ViewModelLocator(_h.Core).ResolveViewModel(cleaning));
+        }
+
+        [Fact]
+        public async Task ToolStartedFromTheMenuRunsForTheShellToShowAndShowsThePumpPressure()
+        {
+            var pump = new SimulatedQl3Pump();
+            using var server = new Ql3PumpServer(pump);
+            server.Start();
+            _h = new ProgramHarness();
+            _h.AddDevice(pump.Settings.Model, pump.Settings.SerialNumber, "Pump");
+            await _h.StartAsync();
+            var lan = (LanSicsConfiguration)_h.Core.Connectors.OfType<LanSicsConnector>().Single().Configuration;
+            lan.Host = server.Host;
+            lan.Port = server.Port;
+            await _h.Core.ConnectAsync(CancellationToken.None, _h.Core.Connectors.OfType<LanSicsConnector>().Single());
+            await _h.WaitIdleAsync();
+            // The pump holds 0.3 bar (set point and start, as its pump test sets them).
+            pump.Handle("XM0045 0 10 0.3");
+            pump.Handle("XM0046 0 1");
+
+            // The shell lists the device's tools in its miscellaneous menu group and starts one by its type.
+            ICoreManager shell = _h.Core;
+            await shell.StartToolAsync(Assert.Single(shell.Context.DeviceInfo.ToolInfos).Type);
+
+            var display = Assert.IsType<PressureDisplay>(Assert.Single(shell.RunningTools));
+            await WaitForAsync(() => display.State == PressureDisplayState.DisplayingPressure
+                && decimal.TryParse(display.CurrentPressure, NumberStyles.Any, CultureInfo.CurrentCulture, out var bar) && bar == 0.3m, "pressure");
+            shell.StopTool(display.GetType().FullName);
+            Assert.Empty(shell.RunningTools);
         }
     }
 }
