@@ -19,9 +19,9 @@ namespace PRIRONOR.Lars3.Tests.Framework
     public class ProgramTests
     {
         private const string Jobs = "PRIRONOR.Lars3.WorkflowBase.StdWfActivities.";
-        private const string ClosingSteps = Jobs + "ClosingSteps.ClosingStepsActivity";
         private const string ClosingRemark = Jobs + "ClosingStepsRemark.ClosingStepsRemarkActivity";
         private const string Preparation = Jobs + "Preparation.PreparationActivity";
+        private const string Cellula = "PRIRONOR.Lars3.AnaNewDevices.Cellula.";
 
         [Fact]
         public async Task StartBindsTheCoreToTheDsmStandIn()
@@ -38,8 +38,8 @@ namespace PRIRONOR.Lars3.Tests.Framework
         [Fact]
         public async Task ActivityRunsWrappedAndTheExecutorPopsBackWhenItCompletes()
         {
-            using var harness = await TestFamily.LoadedAsync();
-            var first = await harness.RunActivityAsync(ClosingSteps);
+            using var harness = await OfflineCellula.LoadedAsync();
+            var first = await harness.RunActivityAsync(Preparation);
             var second = (ChecklistActivity)await harness.RunActivityAsync(ClosingRemark);
 
             var wrapper = Assert.IsType<ActivityExecutable>(harness.Executor.CurrentExecutable);
@@ -57,8 +57,9 @@ namespace PRIRONOR.Lars3.Tests.Framework
         [Fact]
         public async Task CancelReturnsToThePredecessorButNeverCancelsTheRoot()
         {
-            using var harness = await TestFamily.LoadedAsync();
-            var root = await harness.RunActivityAsync(ClosingSteps);
+            using var harness = await OfflineCellula.LoadedAsync();
+            // The root: the home activity the core starts when it loads the device.
+            var root = harness.Executor.CurrentActivity;
             var top = await harness.RunActivityAsync(ClosingRemark);
 
             await harness.Executor.CancelAsync();
@@ -67,28 +68,25 @@ namespace PRIRONOR.Lars3.Tests.Framework
 
             await harness.Executor.CancelAsync();
             Assert.Same(root, harness.Executor.CurrentActivity);
-            Assert.Equal(ExecutorResult.NoInfo, root.Result);
+            Assert.NotEqual(ExecutorResult.Canceled, root.Result);
         }
 
         [Fact]
         public async Task ActivityNeedingAConnectionIsDroppedWhenTheRequestIsCanceled()
         {
-            var family = @"<DeviceInfo Name=""Offline""><Model Name=""Offline Model"" /><Group DisplayName=""Online"">
-  <Item Class=""Activity"" Type=""" + typeof(OnlineActivity).FullName + @""" /></Group></DeviceInfo>";
-            using var harness = new ProgramHarness(new[] { typeof(TestFamily), typeof(OnlineActivity) }, family);
-            await harness.StartAsync();
-            await harness.LoadOfflineAsync("Offline Model");
+            using var harness = await OfflineCellula.LoadedAsync();
+            var home = harness.Executor.CurrentActivity;
 
-            await Assert.ThrowsAsync<ConnectionRequiredException>(() => harness.RunActivityAsync(typeof(OnlineActivity).FullName));
+            await Assert.ThrowsAsync<ConnectionRequiredException>(() => harness.RunActivityAsync(Cellula + "FunctionalTests.InterfaceTests.InterfaceTestsActivity"));
             Assert.Equal(1, harness.ConnectionRequests);
             Assert.Equal(ExecutorState.Idle, harness.Executor.State);
-            Assert.Null(harness.Executor.CurrentExecutable);
+            Assert.Same(home, harness.Executor.CurrentActivity);
         }
 
         [Fact]
         public void InitializeWithoutDefaultDeviceInfoFailsAndLeavesTheCoreUninitialized()
         {
-            var installation = ProgramHarness.CreateInstallation(false, TestFamily.DeviceInfo);
+            var installation = ProgramHarness.CreateInstallation(false, ShippedDeviceInfo("Cellula"));
             try
             {
                 var program = new Bootstrapper(installation, Bootstrapper.CreateDsm());
@@ -106,41 +104,43 @@ namespace PRIRONOR.Lars3.Tests.Framework
         [Fact]
         public async Task SkillsTheUserLacksDropGroupsAndItemsAndLockAFamilyWithoutAny()
         {
-            var families = @"<DeviceInfos>
-  <DeviceInfo Name=""Skilled""><Model Name=""Skilled Model"" />
-    <Group DisplayName=""Expert"" Skills=""Expert""><Item Class=""Activity"" Type=""" + ClosingSteps + @""" /></Group>
-    <Group DisplayName=""Basic"">
-      <Item Class=""Activity"" Type=""" + Preparation + @""" />
-      <Item Class=""Activity"" Type=""" + ClosingRemark + @""" Skills=""Expert"" />
-    </Group>
-  </DeviceInfo>
-  <DeviceInfo Name=""Locked""><Model Name=""Locked Model"" />
-    <Group DisplayName=""Expert"" Skills=""Expert""><Item Class=""Activity"" Type=""" + ClosingSteps + @""" /></Group>
-  </DeviceInfo>
-</DeviceInfos>";
-            using var harness = new ProgramHarness(new[] { typeof(TestFamily) }, families);
-            await harness.StartAsync();
-            await harness.LoadOfflineAsync("Skilled Model");
+            // The shipped Cellula with its tests group and its visual checks for experts, and the
+            // shipped Osmanthus with every group for experts; the user has no skill.
+            var skilled = ShippedDeviceInfo("Cellula")
+                .Replace("<Group DisplayName=\"Cellula:Tests\">", "<Group DisplayName=\"Cellula:Tests\" Skills=\"Expert\">")
+                .Replace("VisualChecksActivity\"", "VisualChecksActivity\" Skills=\"Expert\"");
+            var locked = ShippedDeviceInfo("Osmanthus").Replace("<Group ", "<Group Skills=\"Expert\" ");
+            var installation = ProgramHarness.CreateInstallation(false, ShippedDeviceInfo("Default"), skilled, locked);
+            try
+            {
+                var dsm = Bootstrapper.CreateDsm();
+                var customer = dsm.AddCustomer("C-1", "Test laboratory");
+                var program = new Bootstrapper(installation, dsm);
+                await program.StartAsync();
+                program.Core.LoadDeviceOffline();
+                await program.Core.ConfirmDeviceIdentification(dsm.AddDevice(customer, "CE1", "", "Cellula"));
 
-            var group = Assert.Single(harness.Core.Context.DeviceInfo.Groups);
-            Assert.Equal(Preparation, Assert.Single(group.Items).Type);
-            await Assert.ThrowsAsync<ConfigurationException>(() => harness.Core.ActivateActivityAsync(ClosingSteps));
+                var groups = program.Core.Context.DeviceInfo.Groups.ToList();
+                Assert.DoesNotContain(groups, g => g.DisplayName == "Cellula:Tests");
+                var checklists = groups.Single(g => g.DisplayName == "Cellula:Checklists").Items.Select(i => i.Type).ToList();
+                Assert.Equal(2, checklists.Count);
+                Assert.DoesNotContain(checklists, t => t.EndsWith("VisualChecksActivity"));
+                await Assert.ThrowsAsync<ConfigurationException>(() => program.Core.ActivateActivityAsync(Cellula + "FunctionalTests.InterfaceTests.InterfaceTestsActivity"));
 
-            await harness.Core.UnloadDeviceAsync(CancellationToken.None);
-            harness.Core.LoadDeviceOffline();
-            await Assert.ThrowsAsync<Exception>(() => harness.Core.ConfirmDeviceIdentification(harness.AddDevice("Locked Model")));
-            Assert.Equal(CoreState.Ready, harness.Core.CoreState);
+                await program.Core.UnloadDeviceAsync(CancellationToken.None);
+                program.Core.LoadDeviceOffline();
+                await Assert.ThrowsAsync<Exception>(() => program.Core.ConfirmDeviceIdentification(dsm.AddDevice(customer, "UV1", "", "EasyUV")));
+                Assert.Equal(CoreState.Ready, program.Core.CoreState);
+            }
+            finally
+            {
+                Directory.Delete(installation, true);
+            }
         }
 
-        /// <summary>An activity that needs the device online, as device activities do.</summary>
-        public class OnlineActivity : BaseActivity
+        private static string ShippedDeviceInfo(string family)
         {
-            public override string Name => "Online";
-
-            protected override Task OnActivateAsync(CancellationToken cancellationToken)
-            {
-                throw new ConnectionRequiredException();
-            }
+            return File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Extension", "Device", family + ".xml"));
         }
     }
 }

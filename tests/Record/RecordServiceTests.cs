@@ -21,7 +21,7 @@ namespace PRIRONOR.Lars3.Tests.Record
         [Fact]
         public async Task FinishedActivityIsListedInTheDeviceHistoryWithItsRecord()
         {
-            using var harness = await TestFamily.LoadedAsync();
+            using var harness = await OfflineCellula.LoadedAsync();
             var checklist = (ChecklistActivity)await harness.RunActivityAsync(typeof(ClosingStepsRemarkActivity).FullName);
             checklist.Remark = "History remark";
             await checklist.Finish();
@@ -33,8 +33,8 @@ namespace PRIRONOR.Lars3.Tests.Record
 
             var item = Assert.IsType<DeviceHistoryItem>(Assert.Single(history.HistoryItems));
             Assert.True(item.HasDetails);
-            Assert.Equal("Closing remark", item.Activity);
-            Assert.Equal(TestFamily.Model, item.Model);
+            Assert.Equal(harness.Core.GetActivityDisplayName(typeof(ClosingStepsRemarkActivity)), item.Activity);
+            Assert.Equal(OfflineCellula.Model, item.Model);
             Assert.Equal(harness.Core.Context.DsmDevice.SerialNumber, item.SerialNumber);
             Assert.Contains(item.FormattedResult.Items.OfType<Parameter>(), p => p.Value == "History remark");
 
