@@ -279,11 +279,14 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.ArmRack
 				case InMotionMethods.StartXyAdjustment:
 				case InMotionMethods.SaveXyAdjustment:
 				case InMotionMethods.ResetXyAdjustment:
+                case InMotionMethods.CheckOppositeBeakerPosition:
+				case InMotionMethods.CheckLastBeakerPosition:
 				{
 					try
 					{
-						// Start, save and reset return an InMotionError directly. The cast would
-						// throw for any other result type, and that exception ends the call.
+						// Start, save, reset and the beaker checks return an InMotionError
+						// directly. The cast would throw for any other result type, and that
+						// exception ends the call.
 						var obj = await ExecuteMethod(method);
 						methodResult = (InMotionError)obj;
 						if (method == InMotionMethods.SaveXyAdjustment)
@@ -298,8 +301,6 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.ArmRack
 					}
 				}
                     break;
-                case InMotionMethods.CheckOppositeBeakerPosition:
-				case InMotionMethods.CheckLastBeakerPosition:
                 case InMotionMethods.ArmAAdjustmentStepIn:
                 case InMotionMethods.ArmAAdjustmentStepOut:
                 case InMotionMethods.ArmBAdjustmentStepIn:
@@ -310,9 +311,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.ArmRack
 						try
 						{
 							var obj = await ExecuteMethod(method);
-							// Arm steps, rack turns and beaker checks return
-							// FinalInspectionMotorAdjustmentResults, and only its error field is
-							// used here.
+							// Arm steps and rack turns return FinalInspectionMotorAdjustmentResults,
+							// and only its error field is used here.
 							var detailResult = (FinalInspectionMotorAdjustmentResults)obj;
 							methodResult = detailResult.error;
 						}
