@@ -1255,7 +1255,7 @@ namespace CInMotionServiceDLL
                     case ArmHome:
                     case ArmPXHome: target = 0; break;
                     case ArmMaxOut: target = armMax(); break;
-                    case ArmRinsingStation: target = 150 + adjustmentOf(AdjRinsingStation); break;
+                    case ArmRinsingStation: target = rinsingStation(); break;
                     default:
                         int row, place;
                         beakerPlace(beaker, out row, out place);
@@ -1276,12 +1276,15 @@ namespace CInMotionServiceDLL
             }
         }
 
-        // the arm of a Pro or Max parks over the outer row, a PX arm at home
+        // the arm of a Pro or Max parks over the outer row, a PX arm at the rinsing station
         private int armRest(uint motor)
         {
-            if (!motorPresent[motor] || PXBoard) return 0;
+            if (!motorPresent[motor]) return 0;
+            if (PXBoard) return rinsingStation();
             return (DeviceType == 4 ? 2400 : 2000) + adjustmentOf(motor);
         }
+
+        private int rinsingStation() { return 150 + adjustmentOf(AdjRinsingStation); }
 
         private int armMax() { return PXBoard ? (DeviceType == 12 ? 800 : 660) : 10500; }
 
@@ -1312,13 +1315,18 @@ namespace CInMotionServiceDLL
                     {
                         case MotorTowerA:
                         case MotorTowerB:
-                            reached = lift[motorId] = Math.Max(0, Math.Min(liftBottom(), target));
+                            reached = Math.Max(0, Math.Min(liftBottom(), target));
+                            if (reached > RotationWindowBottom && lift[motorId] <= RotationWindowBottom) liftCycles++;
+                            lift[motorId] = reached;
                             break;
                         case MotorArmA:
                         case MotorArmB:
-                            reached = arm[motorId - MotorArmA] = Math.Max(0, Math.Min(armMax(), target));
+                            reached = Math.Max(0, Math.Min(armMax(), target));
+                            if (reached > arm[motorId - MotorArmA]) armCycles++;
+                            arm[motorId - MotorArmA] = reached;
                             break;
                         default:
+                            if (target != rackSteps) rackMovements++;
                             reached = rackSteps = target;
                             break;
                     }
