@@ -240,8 +240,9 @@ namespace CInMotionServiceDLL
         public string SerialNumber { get; set; } = "B123456789";
         public string HardwareVersion { get; set; } = "1.2";
         public string ProductionDate { get; set; } = "14.03.2019";
-        public string LastServiceDate { get; set; } = "00.00.0000";
-        public string NextServiceDate { get; set; } = "00.00.0000";
+        /// <summary>Service dates of an instrument in service: serviced half a year ago, due in half a year.</summary>
+        public string LastServiceDate { get; set; } = DateTime.Today.AddMonths(-6).ToString("dd.MM.yyyy", CultureInfo.InvariantCulture);
+        public string NextServiceDate { get; set; } = DateTime.Today.AddMonths(6).ToString("dd.MM.yyyy", CultureInfo.InvariantCulture);
         public uint FirmwareMajor { get; set; } = 2;
         public uint FirmwareMinor { get; set; } = 15;
         public int TitrationHead { get; set; }
