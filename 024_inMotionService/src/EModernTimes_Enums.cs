@@ -184,6 +184,7 @@ public enum EModernTimes_ChannelType
     EModernTimesChannelType_HeatingTubeDC1 = 4,
     EModernTimesChannelType_Stirrer = 5,
     EModernTimesChannelType_CoverUp = 6,
+    EModernTimesChannelType_PeristalticConstSpeed = 7,
 }
 
 /// <summary>

@@ -76,7 +76,7 @@ namespace CInMotionServiceDLL
             ChPressureNotif = 200, ChLeakTest = 201;
 
         // accessory types
-        private const uint TypeNone = 0, TypeDC1 = 1, TypeSPR200 = 2, TypeStopValve = 3, TypeHeatingTube = 4;
+        private const uint TypeNone = 0, TypeDC1 = 1, TypeSPR200 = 2, TypeStopValve = 3, TypeHeatingTube = 4, TypePump = 7;
 
         // lift position ids
         private const uint LiftHome = 0, LiftRotate = 1, LiftRotationCheck = 2, LiftDownTest = 3, LiftKFVial = 4, LiftPXVial = 5,
@@ -272,7 +272,7 @@ namespace CInMotionServiceDLL
         /// <summary>Rack positions without a beaker; on a PX by default position 2, the empty position of the vial checks.</summary>
         public HashSet<uint> EmptyPositions { get; } = new HashSet<uint>();
 
-        /// <summary>Accessory type on pump outputs 1 to 6 (0 none, 1 DC1 pump, 2 SPR200 pump, 3 stop valve, 4 heating tube).</summary>
+        /// <summary>Accessory type on pump outputs 1 to 6 (0 none, 1 DC1 air pump of a KF, 2 SPR200 pump, 3 stop valve, 4 heating tube, 7 ordinary pump).</summary>
         public uint[] PumpOutputs { get; } = new uint[6];
         public bool[] Stirrers { get; } = new bool[6];
         public bool[] CoverUps { get; } = new bool[4];
@@ -324,13 +324,13 @@ namespace CInMotionServiceDLL
             {
                 case InMotionModel.Flex:
                     DeviceType = 2; TowerType[0] = 1; RackType = 1; BoardInSlot0 = 1;
-                    PumpOutputs[0] = TypeDC1; PumpOutputs[1] = TypeDC1; Stirrers[0] = true; Stirrers[1] = true;
+                    PumpOutputs[0] = TypePump; PumpOutputs[1] = TypePump; Stirrers[0] = true; Stirrers[1] = true;
                     break;
                 case InMotionModel.Pro:
                 case InMotionModel.Max:
                     DeviceType = model == InMotionModel.Pro ? 3u : 4u; TowerType[0] = 2; RackType = model == InMotionModel.Pro ? 6u : 10u;
                     motorPresent[MotorArmA] = true; BoardInSlot0 = 1; BoardInSlot1 = 2;
-                    PumpOutputs[0] = TypeDC1; PumpOutputs[1] = TypeSPR200; Stirrers[0] = true; Stirrers[1] = true;
+                    PumpOutputs[0] = TypePump; PumpOutputs[1] = TypeSPR200; Stirrers[0] = true; Stirrers[1] = true;
                     CoverUps[0] = true; CoverUps[1] = true; BarcodeReaders[0] = true; RfidReaders[0] = true;
                     if (model == InMotionModel.Max)
                     {
