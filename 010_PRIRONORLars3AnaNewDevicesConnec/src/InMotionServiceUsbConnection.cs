@@ -668,13 +668,13 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Connectors.InMotionServiceUsbConnector
             try
             {
                 if (_inMotionService.getOptionBoardSlot0() ==
-                    EModernTimes_BoardInSlot.eModernTimes_ReflowDataOptionBoard)
+                    EModernTimes_BoardInSlot.EModernTimesBoardInSlotParallelOption)
                 {
                     boardCounter++;
                 }
 
                 if (_inMotionService.getOptionBoardSlot1() ==
-                    EModernTimes_BoardInSlot.eModernTimes_ReflowDataOptionBoard)
+                    EModernTimes_BoardInSlot.EModernTimesBoardInSlotParallelOption)
                 {
                     boardCounter++;
                 }

@@ -106,12 +106,12 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Connectors.InMotionServiceUsbConnector
                                 }
 
                                 var instrumentInfo = _InMotionService.getInstrumentInfo();
-                                if (_InMotionService.getRackType() == EModernTimes_RackType.eModernTimes_KF_Rack_Compact_10mL_6pos)
+                                if (_InMotionService.getRackType() == EModernTimes_RackType.IM7_Rack)
                                 {
                                     // On this rack type the two listed device types get no model
                                     // name and keep the default from DeviceIdentification.
-                                    if (instrumentInfo.deviceType != EModernTimes_DeviceType.Untypified &&
-                                        instrumentInfo.deviceType != EModernTimes_DeviceType.Test)
+                                    if (instrumentInfo.deviceType != EModernTimes_DeviceType.IM7_7866_DCP_MetaboQC_Mass_Flow_Transmitter &&
+                                        instrumentInfo.deviceType != EModernTimes_DeviceType.IM7_7863_DCP_Mass_Flow_Controller)
                                         deviceIdentification.ModelName = instrumentInfo.devicePlatform.ToString() +
                                         " KF Six";
                                 }

@@ -79,7 +79,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Connectors.InMotionServiceRs232Connector
                         var testInstrument=   _inMotionService .getInstrumentInfo();
                         // The rack type overrides the model name. Any other rack gets the platform
                         // and the described device type.
-                        if (_inMotionService.getRackType() == EModernTimes_RackType.eModernTimes_KF_Rack_Compact_10mL_6pos)
+                        if (_inMotionService.getRackType() == EModernTimes_RackType.emt_RackType_KnifeSix)
                         {
                             deviceIdentification.ModelName = testInstrument.devicePlatform + " KF Six";
                         }

@@ -23,6 +23,8 @@ public enum EModernTimes_DeviceType
     PX_250H = 11,
     PX_420 = 12,
     NOF_TYPES = 13,
+    IM7_7866_DCP_MetaboQC_Mass_Flow_Transmitter = 14,
+    IM7_7863_DCP_Mass_Flow_Controller = 15,
 }
 
 /// <summary>
@@ -72,6 +74,8 @@ public enum EModernTimes_RackType
     eModernTimes_PX_Rack_Single = 28,
     eModernTimes_PX_Rack_420_60 = 29,
     eModernTimes_PX_Rack_420_32 = 30,
+    IM7_Rack = 31,
+    emt_RackType_KnifeSix = 32,
 }
 
 public enum EModernTimes_RackFamily
@@ -145,6 +149,7 @@ public enum EModernTimes_BoardInSlot
     NotAvailable = 0,
     eModernTimes_FunctionOptionBoard = 1,
     eModernTimes_ReflowDataOptionBoard = 2,
+    EModernTimesBoardInSlotParallelOption = 3,
 }
 
 /// <summary>

@@ -253,6 +253,7 @@ namespace CInMotionServiceDLL
         public bool PXBoard { get; set; }
         public bool RfidRackManager { get; set; }
         public bool RackSensorDriverBoard { get; set; }
+        /// <summary>Option boards in slots 0 and 1 (0 none, 1 function board, 2 reflow data board, 3 parallel option board).</summary>
         public int BoardInSlot0 { get; set; }
         public int BoardInSlot1 { get; set; }
 
@@ -329,7 +330,7 @@ namespace CInMotionServiceDLL
                 case InMotionModel.Pro:
                 case InMotionModel.Max:
                     DeviceType = model == InMotionModel.Pro ? 3u : 4u; TowerType[0] = 2; RackType = model == InMotionModel.Pro ? 6u : 10u;
-                    motorPresent[MotorArmA] = true; BoardInSlot0 = 1; BoardInSlot1 = 2;
+                    motorPresent[MotorArmA] = true; BoardInSlot0 = 1; BoardInSlot1 = 3;
                     PumpOutputs[0] = TypePump; PumpOutputs[1] = TypeSPR200; Stirrers[0] = true; Stirrers[1] = true;
                     CoverUps[0] = true; CoverUps[1] = true; BarcodeReaders[0] = true; RfidReaders[0] = true;
                     if (model == InMotionModel.Max)
