@@ -490,11 +490,13 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Workflow.Maintenance
             _closingStepsWorkflow.Completed -= _closingStepsWorkflow_Completed;
         }
         /// <summary>
-        /// A passed report closes the job and clears IsSuspended.
+        /// A failed report (written as suspended) and a passed one both close the job. Only a
+        /// passed report clears IsSuspended, so a failed one leaves the job resumable while still
+        /// letting it finish.
         /// </summary>
         private void _createReportActivity_Completed(object sender, EventArgs e)
         {
-            if ((_createReportItem.Result == ExecutorResult.Passed))
+            if ((_createReportItem.Result == ExecutorResult.Failed || _createReportItem.Result == ExecutorResult.Passed))
             {
                 CloseChaptersForWorkflow(_closingStepsWorkflow);
                 ActiveSubWorkflows.Remove(_closingStepsWorkflow);
