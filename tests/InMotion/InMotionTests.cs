@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Globalization;
 using System.Threading.Tasks;
 using System.Threading;
 using System;
@@ -33,6 +34,7 @@ using PRIRONOR.Lars3.AnaNewDevices.InMotion.Report.CreateReport;
 using PRIRONOR.Lars3.AnaNewDevices.InMotion.Workflow.Maintenance;
 using PRIRONOR.Lars3.DSM.Arm.V1;
 using PRIRONOR.Lars3.Localization;
+using PRIRONOR.Lars3.Shell;
 using PRIRONOR.Lars3.Tests.Harness;
 using PRIRONOR.Lars3.WorkflowBase.CreateRecord;
 using Usb;
@@ -41,6 +43,7 @@ using BaseTest = PRIRONOR.Lars3.AnaNewDevices.InMotion.BaseTestActivity.BaseTest
 using Home = PRIRONOR.Lars3.AnaNewDevices.InMotion.HomeActivity.HomeActivity;
 using ManualMechanics = PRIRONOR.Lars3.AnaNewDevices.InMotion.MechanicsTestActivity.MechanicsTestActivity;
 using ManualPumps = PRIRONOR.Lars3.AnaNewDevices.InMotion.PumpStirrerManTest.Pumps.PumpsTestManualActivity;
+using ManualPumpsViewModel = PRIRONOR.Lars3.AnaNewDevices.InMotion.PumpStirrerManTest.Pumps.PumpsTestManualActivityViewModel;
 using ManualStirrers = PRIRONOR.Lars3.AnaNewDevices.InMotion.PumpStirrerManTest.Stirrers.StirrersTestManualActivity;
 using PxPumps = PRIRONOR.Lars3.AnaNewDevices.InMotion.PxManTests.PxManPumpTest.PumpsTestManualActivity;
 
@@ -84,6 +87,31 @@ namespace PRIRONOR.Lars3.Tests.InMotion
         private async Task<T> RunAsync<T>(string name)
         {
             return (T)await _program.RunActivityAsync(Ns + name);
+        }
+
+        /// <summary>The view model of the activity, found and built as the shell does.</summary>
+        private T ViewModelOf<T>(IModel activity)
+        {
+            return Assert.IsAssignableFrom<T>(new ViewModelLocator(_program.Core).ResolveViewModel(activity));
+        }
+
+        /// <summary>Waits for what a command (which returns at once) brings about.</summary>
+        private static async Task Until(Func<bool> condition, int timeoutMilliseconds = 15000)
+        {
+            var end = DateTime.UtcNow.AddMilliseconds(timeoutMilliseconds);
+            while (!condition())
+            {
+                if (DateTime.UtcNow > end)
+                    throw new TimeoutException();
+                await Task.Delay(20);
+            }
+        }
+
+        /// <summary>Clicks the command's button: it must be enabled.</summary>
+        private static void Press(Prism.Commands.DelegateCommand command)
+        {
+            Assert.True(command.CanExecute());
+            command.Execute();
         }
 
         /// <summary>The result of the checklist item: the related result of its checked option.</summary>
@@ -195,16 +223,21 @@ namespace PRIRONOR.Lars3.Tests.InMotion
             await test.StopRackAsync();
         }
 
+        /// <summary>
+        /// The ordinary pump on output 1 and the SPR200 pump on output 2 of a Max are both listed.
+        /// </summary>
         [Fact]
-        public async Task ManualPumpTestRunsAndStopsAPump()
+        public async Task ManualPumpTestListsTheOrdinaryPumpAndRunsAndStopsIt()
         {
-            await ConnectAsync(InMotionModel.Pro, "InMotion Pro");
+            await ConnectAsync(InMotionModel.Max, "InMotion Max");
             var test = await RunAsync<ManualPumps>("PumpStirrerManTest.Pumps.PumpsTestManualActivity");
+            var viewModel = ViewModelOf<ManualPumpsViewModel>(test);
+            Assert.Equal(new[] { "Pump1Test", "Pump2Test" }, test.Checklist.Select(i => i.Identifier));
             Assert.True(test.HasSpr200Pump2);
-            await test.StartPump1CwTestAsync();
-            Assert.True(_sim.IsChannelOn(0));
-            await test.StopPump1Async();
-            Assert.False(_sim.IsChannelOn(0));
+            viewModel.StartPump1CwTestAsyncCommand.Execute();
+            await Until(() => _sim.IsChannelOn(0));
+            viewModel.StopPump1AsyncCommand.Execute();
+            await Until(() => !_sim.IsChannelOn(0));
         }
 
         [Fact]
@@ -245,21 +278,43 @@ namespace PRIRONOR.Lars3.Tests.InMotion
             Assert.NotEqual(before, _sim.GetAdjustment(0));
         }
 
+        /// <summary>
+        /// The saved adjustment is checked at the beaker opposite beaker 1 and at the last beaker of
+        /// the Pro rack (17, 11 and 6 beakers); each check waits for the technician's verdict.
+        /// </summary>
         [Fact]
-        public async Task ArmRackAdjustmentStepsTheArmAndRackAndSavesTheXyAdjustment()
+        public async Task ArmRackAdjustmentStepsTheArmAndRackSavesAndChecksTheXyAdjustment()
         {
             await ConnectAsync(InMotionModel.Pro, "InMotion Pro");
             var test = await RunAsync<ArmRackAdjustmentActivity>("Adjustments.ArmRack.ArmRackAdjustmentActivity");
+            var viewModel = ViewModelOf<ArmRackAdjustmentActivityViewModel>(test);
             var arm = _sim.GetAdjustment(2);
             var rack = _sim.GetAdjustment(4);
-            await test.Proceed();
-            Assert.Equal(ArmRackAdjustmentState.DoAdjustStepState, test.ActArmRackAdjustmentState);
-            await test.ArmAAdjustmentStepIn();
-            await test.ArmAAdjustmentStepIn();
-            await test.RotateRackCw();
-            await test.Proceed();
+            Press(viewModel.ProceedCommand);
+            await Until(() => test.ActArmRackAdjustmentState == ArmRackAdjustmentState.DoAdjustStepState);
+            for (var i = 0; i < 2; i++)
+            {
+                Press(viewModel.MoveArmAInAsyncCommand);
+                await Until(() => test.ActArmRackAdjustmentState == ArmRackAdjustmentState.DoAdjustStepState);
+            }
+            Press(viewModel.RotateRackCwAsyncCommand);
+            await Until(() => test.ActArmRackAdjustmentState == ArmRackAdjustmentState.DoAdjustStepState);
+            Press(viewModel.ProceedCommand);
+            await Until(() => test.ActArmRackAdjustmentState == ArmRackAdjustmentState.TestAdjustmentState);
             Assert.Equal(arm + 20, _sim.GetAdjustment(2));
             Assert.Equal(rack + 10, _sim.GetAdjustment(4));
+
+            Press(viewModel.CheckOppositeBeakerPositionAsyncCommand);
+            await Until(() => test.ActArmRackAdjustmentState == ArmRackAdjustmentState.CheckOppositeBeakerPositionWaitResultState);
+            Assert.Equal(9u, _sim.ActualBeaker);
+            test.Checklist.Single(i => i.Identifier == "OppositePosTest").Options.First().IsChecked = true;
+            Assert.Equal(ArmRackAdjustmentState.TestAdjustmentState, test.ActArmRackAdjustmentState);
+            Press(viewModel.CheckLastBeakerPositionAsyncCommand);
+            await Until(() => test.ActArmRackAdjustmentState == ArmRackAdjustmentState.CheckLastBeakerPositionWaitResultState);
+            Assert.Equal(33u, _sim.ActualBeaker);
+            test.Checklist.Single(i => i.Identifier == "LastPosTest").Options.First().IsChecked = true;
+            Assert.Equal(ExecutorResult.Passed, ResultOf(test, "OppositePosTest"));
+            Assert.Equal(ExecutorResult.Passed, ResultOf(test, "LastPosTest"));
         }
 
         [Fact]
@@ -292,17 +347,30 @@ namespace PRIRONOR.Lars3.Tests.InMotion
             Assert.Equal(ExecutorResult.Passed, test.Result);
         }
 
+        /// <summary>
+        /// The PX arm rests at the rinsing station: steps of 10 out, in, in save the adjustment 10.
+        /// </summary>
         [Fact]
         public async Task RinsingStationAdjustmentStepsTheArmAndSavesIt()
         {
             await ConnectAsync(InMotionModel.PXPro, "InMotion PX Pro");
             var test = await RunAsync<RinsingStationAdjustmentActivity>("Adjustments.RinsingStation.RinsingStationAdjustmentActivity");
-            var before = _sim.GetAdjustment(211);
-            await test.Proceed();
-            await test.RinsingStationAdjustmentStepIn();
-            Assert.Equal(RinsingStationAdjustmentState.DoAdjustStepState, test.ActRinsingStationAdjustmentState);
-            await test.Proceed();
-            Assert.NotEqual(before, _sim.GetAdjustment(211));
+            var viewModel = ViewModelOf<RinsingStationAdjustmentActivityViewModel>(test);
+            Assert.Equal(0, _sim.GetAdjustment(211));
+            Press(viewModel.ProceedCommand);
+            await Until(() => test.ActRinsingStationAdjustmentState == RinsingStationAdjustmentState.DoAdjustStepState);
+            var station = _sim.GetArmPosition(0);
+            foreach (var command in new[] { viewModel.MoveArmOutAsyncCommand, viewModel.MoveArmInAsyncCommand, viewModel.MoveArmInAsyncCommand })
+            {
+                Press(command);
+                await Until(() => test.ActRinsingStationAdjustmentState != RinsingStationAdjustmentState.MoveDeviceState);
+                Assert.Equal(RinsingStationAdjustmentState.DoAdjustStepState, test.ActRinsingStationAdjustmentState);
+            }
+            Assert.Equal(station + 10, _sim.GetArmPosition(0));
+            Press(viewModel.ProceedCommand);
+            await Until(() => test.ActRinsingStationAdjustmentState == RinsingStationAdjustmentState.ReadyToFinishState);
+            Assert.Equal(10, _sim.GetAdjustment(211));
+            Assert.Equal(station + 10, _sim.GetArmPosition(0));
         }
 
         [Fact]
@@ -357,15 +425,25 @@ namespace PRIRONOR.Lars3.Tests.InMotion
             }
         }
 
+        /// <summary>
+        /// A Max carries a function and a parallel option board, an ordinary pump and an SPR200
+        /// pump, no KF board and no KF air pump.
+        /// </summary>
         [Fact]
         public async Task HomeShowsTheInstrumentAndHidesTheMenusOfMissingBoards()
         {
-            await ConnectAsync(InMotionModel.Pro, "InMotion Pro");
+            await ConnectAsync(InMotionModel.Max, "InMotion Max");
             var home = Assert.IsType<Home>(_program.Executor.CurrentActivity);
             Assert.Equal("B123456789", home.InstrumentInfo.serialNumber);
             var hidden = _program.Core.Context.DeviceInfoExclusionList.GetDeviceInfoExclusionList();
             Assert.Contains(LocalizationManager.Translate("InMotion:KfSpecificTestsManualTitle"), hidden);
             Assert.DoesNotContain(LocalizationManager.Translate("InMotion:ArmRackAdjustmentTitle"), hidden);
+            Assert.DoesNotContain(LocalizationManager.Translate("InMotion:OptionsTestsTitle"), hidden);
+            Assert.DoesNotContain(LocalizationManager.Translate("InMotion:PumpTestTitleManual"), hidden);
+            var optional = home.OptionalDeviceStatusList.Select(d => d.DeviceStatusStrings.Key.Trim()).ToList();
+            Assert.Contains("Pump 1", optional);
+            Assert.Contains("Pump 2", optional);
+            Assert.DoesNotContain("Air pump", optional);
         }
 
         [Fact]
@@ -405,19 +483,33 @@ namespace PRIRONOR.Lars3.Tests.InMotion
             Assert.Equal(DateTime.Today.ToString("dd.MM.yyyy"), _sim.LastServiceDate);
         }
 
+        /// <summary>
+        /// The arm and rack tests of the mechanics test move the motors through the motor test
+        /// interface; the PX statistics count these moves, and a ticked counter is reset.
+        /// </summary>
         [Fact]
-        public async Task PxStatisticsAreResetForTheTickedCounters()
+        public async Task PxStatisticsCountTheMechanicsTestAndAreResetForTheTickedCounters()
         {
             await ConnectAsync(InMotionModel.PXPro, "InMotion PX Pro");
-            var connection = (InMotionServiceUsbConnection)_program.Core.Connection;
-            await connection.MoveTowerToPosition(EInMotionTowerPositionLARS.towerPos_Down, EInMotionTower.eInMotionTower_TowerA, CancellationToken.None);
+            var mechanics = await RunAsync<AutoMechanicsTestActivity>("AutoTests.Mechanics.AutoMechanicsTestActivity");
+            await mechanics.AutoOpArmAAsync();
+            await mechanics.AutoOpRackAsync();
+            Assert.Equal(ExecutorResult.Passed, ResultOf(mechanics, "ArmATest"));
+            Assert.Equal(ExecutorResult.Passed, ResultOf(mechanics, "RackTest"));
+            await _program.Executor.CancelAsync();
+
             var test = await RunAsync<ResetPxStatisticsActivity>("Data.ResetPxStatistics.ResetPxStatisticsActivity");
-            var lift = test.PxDeviceStatistics.Single(s => s.DeviceId == EInMotionErrorSource.eInMotionErrorSource_TowerA);
-            Assert.NotEqual("0", lift.OperatingCycles);
-            lift.Clear = true;
-            await test.ResetStatisticAsync();
-            Assert.Equal("0", test.PxDeviceStatistics.Single(s => s.DeviceId == EInMotionErrorSource.eInMotionErrorSource_TowerA).OperatingCycles);
-            Assert.Equal(ResetPxStatisticsState.ResetDoneState, test.ActResetPxStatisticsState);
+            var viewModel = ViewModelOf<ResetPxStatisticsActivityViewModel>(test);
+            _program.Answer(viewModel.ResetConfirmationRequest);
+            string CyclesOf(EInMotionErrorSource device) => viewModel.PxDeviceStatistics.Single(s => s.DeviceId == device).OperatingCycles;
+            Assert.NotEqual("0", CyclesOf(EInMotionErrorSource.eInMotionErrorSource_ArmA));
+            Assert.NotEqual("0", CyclesOf(EInMotionErrorSource.eInMotionErrorSource_Rack));
+            var rack = CyclesOf(EInMotionErrorSource.eInMotionErrorSource_Rack);
+            viewModel.PxDeviceStatistics.Single(s => s.DeviceId == EInMotionErrorSource.eInMotionErrorSource_ArmA).Clear = true;
+            Press(viewModel.ResetStatisticAsyncCommand);
+            await Until(() => test.ActResetPxStatisticsState == ResetPxStatisticsState.ResetDoneState);
+            Assert.Equal("0", CyclesOf(EInMotionErrorSource.eInMotionErrorSource_ArmA));
+            Assert.Equal(rack, CyclesOf(EInMotionErrorSource.eInMotionErrorSource_Rack));
         }
 
         [Fact]
@@ -492,18 +584,18 @@ namespace PRIRONOR.Lars3.Tests.InMotion
         public async Task CreateReportWritesTheInstrumentDataIntoTheReport(string activity)
         {
             await ConnectAsync(InMotionModel.Pro, "InMotion Pro");
-            _sim.LastServiceDate = "15.01.2024";
-            _sim.NextServiceDate = "31.01.2025";
             _program.User.SignatureFile = "Signature.png";
             var handler = _program.Resolve<ICustomerReportFileHandler>();
             handler.CreateFile(TypeOfReport.FunctionalTestsReport);
             var test = await RunAsync<CreateReportActivity>(activity);
-            test.Settings.Remarks = "Rack cleaned";
-            await test.ProceedAsync();
-            Assert.Equal(CreateRecordState.Created, test.State);
+            var viewModel = ViewModelOf<CreateReportActivityViewModel>(test);
+            viewModel.Remarks = "Rack cleaned";
+            Press(viewModel.ProceedCommand);
+            await Until(() => test.State == CreateRecordState.Created);
             var report = System.IO.File.ReadAllText(System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "PelnoTro", "LARS III", "Export", "FunctionalTestsReport.xml"));
             Assert.Contains("Rack cleaned", report);
-            Assert.Contains("15-01-2024", report);
+            // the instrument's last service date, as an instrument in service has one
+            Assert.Contains(DateTime.ParseExact(_sim.LastServiceDate, "dd.MM.yyyy", CultureInfo.InvariantCulture).ToString("dd-MM-yyyy"), report);
         }
 
         [Fact]
