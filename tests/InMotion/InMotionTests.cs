@@ -331,20 +331,36 @@ namespace PRIRONOR.Lars3.Tests.InMotion
             Assert.NotEqual(before, _sim.GetAdjustment(5));
         }
 
+        /// <summary>
+        /// The technician enters the flow an external meter shows at the two set points (50 and 200
+        /// mL/min; the instrument's sensor reads 5 % high plus 1 mL/min): after saving, the instrument
+        /// reads the true flow.
+        /// </summary>
         [Fact]
         public async Task GasFlowAdjustmentTakesTwoSetPointsAndSavesThem()
         {
             await ConnectAsync(InMotionModel.KFPro, "InMotion KF Pro");
             var test = await RunAsync<GasFlowAdjustmentActivity>("Adjustments.GasFlow.GasFlowAdjustmentActivity");
-            await test.Proceed();
-            Assert.Equal(GasFlowAdjustmentState.GasFlowAdjustmentStabilisationState, test.ActGasFlowAdjustmentState);
-            test.TargetFlowRate = 48;
-            await test.Proceed();
-            Assert.Equal(GasFlowAdjustmentState.GasFlowAdjustmentStabilisationTwoState, test.ActGasFlowAdjustmentState);
-            test.TargetFlowRate = 200;
-            await test.Proceed();
-            Assert.Equal(GasFlowAdjustmentState.GasFlowAdjustmentSavedState, test.ActGasFlowAdjustmentState);
+            var viewModel = ViewModelOf<GasFlowAdjustmentActivityViewModel>(test);
+            Press(viewModel.ProceedCommand);
+            await Until(() => test.ActGasFlowAdjustmentState == GasFlowAdjustmentState.GasFlowAdjustmentStabilisationState);
+            Assert.False(viewModel.ProceedCommand.CanExecute());
+            viewModel.TargetFlowRate = "80";
+            Assert.True(viewModel.HasErrors);
+            viewModel.TargetFlowRate = "50";
+            Press(viewModel.ProceedCommand);
+            await Until(() => test.ActGasFlowAdjustmentState == GasFlowAdjustmentState.GasFlowAdjustmentStabilisationTwoState);
+            Assert.Equal("", viewModel.TargetFlowRate);
+            viewModel.TargetFlowRate = "200";
+            Press(viewModel.ProceedCommand);
+            await Until(() => test.ActGasFlowAdjustmentState == GasFlowAdjustmentState.GasFlowAdjustmentSavedState);
             Assert.Equal(ExecutorResult.Passed, test.Result);
+            // the instrument's own reading of a flow of 120 (before the adjustment 127)
+            _sim.setGasFlowRate(120);
+            Assert.Equal(120, _sim.getGasFlowRate(), 3);
+            Press(viewModel.ProceedCommand);
+            await _program.WaitIdleAsync();
+            Assert.Equal(GasFlowAdjustmentState.FinishedState, test.ActGasFlowAdjustmentState);
         }
 
         /// <summary>
@@ -564,10 +580,13 @@ namespace PRIRONOR.Lars3.Tests.InMotion
             await ConnectAsync(InMotionModel.Pro, "InMotion Pro");
             _program.User.Grant(ServiceTools.BalanceFunctions, "ApplicationSettings/Application/View1/ServiceDocument115");
             var workflow = (MaintenanceExecutable)await _program.RunExecutableAsync(Ns + "Workflow.Maintenance.MaintenanceExecutable");
-            Assert.IsType<MaintenanceActivity>(_program.Executor.CurrentActivity);
-            Assert.Equal(8, workflow.UpcomingChapters.Count);
+            var dashboard = ViewModelOf<MaintenanceActivityViewModel>(Assert.IsType<MaintenanceActivity>(_program.Executor.CurrentActivity));
+            Assert.Equal(8, dashboard.UpcomingChapters.Count);
+            Assert.False(dashboard.ProceedCommand.CanExecute());
 
-            workflow.StartItem(workflow.Chapters[0].Items[0]);
+            var item = dashboard.Chapters[0].Items[0];
+            Assert.True(dashboard.StartItemCommand.CanExecute(item));
+            dashboard.StartItemCommand.Execute(item);
             await _program.WaitIdleAsync();
             var preparation = (PreparationActivity)_program.Executor.CurrentActivity;
             await preparation.Finish();
