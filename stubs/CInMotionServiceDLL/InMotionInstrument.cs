@@ -76,7 +76,7 @@ namespace CInMotionServiceDLL
             ChPressureNotif = 200, ChLeakTest = 201;
 
         // accessory types
-        private const uint TypeNone = 0, TypeDC1 = 1, TypeSPR200 = 2, TypeStopValve = 3, TypeHeatingTube = 4;
+        private const uint TypeNone = 0, TypeDC1 = 1, TypeSPR200 = 2, TypeStopValve = 3, TypeHeatingTube = 4, TypePump = 7;
 
         // lift position ids
         private const uint LiftHome = 0, LiftRotate = 1, LiftRotationCheck = 2, LiftDownTest = 3, LiftKFVial = 4, LiftPXVial = 5,
@@ -240,8 +240,9 @@ namespace CInMotionServiceDLL
         public string SerialNumber { get; set; } = "B123456789";
         public string HardwareVersion { get; set; } = "1.2";
         public string ProductionDate { get; set; } = "14.03.2019";
-        public string LastServiceDate { get; set; } = "00.00.0000";
-        public string NextServiceDate { get; set; } = "00.00.0000";
+        /// <summary>Service dates of an instrument in service: serviced half a year ago, due in half a year.</summary>
+        public string LastServiceDate { get; set; } = DateTime.Today.AddMonths(-6).ToString("dd.MM.yyyy", CultureInfo.InvariantCulture);
+        public string NextServiceDate { get; set; } = DateTime.Today.AddMonths(6).ToString("dd.MM.yyyy", CultureInfo.InvariantCulture);
         public uint FirmwareMajor { get; set; } = 2;
         public uint FirmwareMinor { get; set; } = 15;
         public int TitrationHead { get; set; }
@@ -252,6 +253,7 @@ namespace CInMotionServiceDLL
         public bool PXBoard { get; set; }
         public bool RfidRackManager { get; set; }
         public bool RackSensorDriverBoard { get; set; }
+        /// <summary>Option boards in slots 0 and 1 (0 none, 1 function board, 2 reflow data board, 3 parallel option board).</summary>
         public int BoardInSlot0 { get; set; }
         public int BoardInSlot1 { get; set; }
 
@@ -271,7 +273,7 @@ namespace CInMotionServiceDLL
         /// <summary>Rack positions without a beaker; on a PX by default position 2, the empty position of the vial checks.</summary>
         public HashSet<uint> EmptyPositions { get; } = new HashSet<uint>();
 
-        /// <summary>Accessory type on pump outputs 1 to 6 (0 none, 1 DC1 pump, 2 SPR200 pump, 3 stop valve, 4 heating tube).</summary>
+        /// <summary>Accessory type on pump outputs 1 to 6 (0 none, 1 DC1 air pump of a KF, 2 SPR200 pump, 3 stop valve, 4 heating tube, 7 ordinary pump).</summary>
         public uint[] PumpOutputs { get; } = new uint[6];
         public bool[] Stirrers { get; } = new bool[6];
         public bool[] CoverUps { get; } = new bool[4];
@@ -323,13 +325,13 @@ namespace CInMotionServiceDLL
             {
                 case InMotionModel.Flex:
                     DeviceType = 2; TowerType[0] = 1; RackType = 1; BoardInSlot0 = 1;
-                    PumpOutputs[0] = TypeDC1; PumpOutputs[1] = TypeDC1; Stirrers[0] = true; Stirrers[1] = true;
+                    PumpOutputs[0] = TypePump; PumpOutputs[1] = TypePump; Stirrers[0] = true; Stirrers[1] = true;
                     break;
                 case InMotionModel.Pro:
                 case InMotionModel.Max:
                     DeviceType = model == InMotionModel.Pro ? 3u : 4u; TowerType[0] = 2; RackType = model == InMotionModel.Pro ? 6u : 10u;
-                    motorPresent[MotorArmA] = true; BoardInSlot0 = 1; BoardInSlot1 = 2;
-                    PumpOutputs[0] = TypeDC1; PumpOutputs[1] = TypeSPR200; Stirrers[0] = true; Stirrers[1] = true;
+                    motorPresent[MotorArmA] = true; BoardInSlot0 = 1; BoardInSlot1 = 3;
+                    PumpOutputs[0] = TypePump; PumpOutputs[1] = TypeSPR200; Stirrers[0] = true; Stirrers[1] = true;
                     CoverUps[0] = true; CoverUps[1] = true; BarcodeReaders[0] = true; RfidReaders[0] = true;
                     if (model == InMotionModel.Max)
                     {
@@ -1255,7 +1257,7 @@ namespace CInMotionServiceDLL
                     case ArmHome:
                     case ArmPXHome: target = 0; break;
                     case ArmMaxOut: target = armMax(); break;
-                    case ArmRinsingStation: target = 150 + adjustmentOf(AdjRinsingStation); break;
+                    case ArmRinsingStation: target = rinsingStation(); break;
                     default:
                         int row, place;
                         beakerPlace(beaker, out row, out place);
@@ -1276,12 +1278,15 @@ namespace CInMotionServiceDLL
             }
         }
 
-        // the arm of a Pro or Max parks over the outer row, a PX arm at home
+        // the arm of a Pro or Max parks over the outer row, a PX arm at the rinsing station
         private int armRest(uint motor)
         {
-            if (!motorPresent[motor] || PXBoard) return 0;
+            if (!motorPresent[motor]) return 0;
+            if (PXBoard) return rinsingStation();
             return (DeviceType == 4 ? 2400 : 2000) + adjustmentOf(motor);
         }
+
+        private int rinsingStation() { return 150 + adjustmentOf(AdjRinsingStation); }
 
         private int armMax() { return PXBoard ? (DeviceType == 12 ? 800 : 660) : 10500; }
 
@@ -1312,13 +1317,18 @@ namespace CInMotionServiceDLL
                     {
                         case MotorTowerA:
                         case MotorTowerB:
-                            reached = lift[motorId] = Math.Max(0, Math.Min(liftBottom(), target));
+                            reached = Math.Max(0, Math.Min(liftBottom(), target));
+                            if (reached > RotationWindowBottom && lift[motorId] <= RotationWindowBottom) liftCycles++;
+                            lift[motorId] = reached;
                             break;
                         case MotorArmA:
                         case MotorArmB:
-                            reached = arm[motorId - MotorArmA] = Math.Max(0, Math.Min(armMax(), target));
+                            reached = Math.Max(0, Math.Min(armMax(), target));
+                            if (reached > arm[motorId - MotorArmA]) armCycles++;
+                            arm[motorId - MotorArmA] = reached;
                             break;
                         default:
+                            if (target != rackSteps) rackMovements++;
                             reached = rackSteps = target;
                             break;
                     }
