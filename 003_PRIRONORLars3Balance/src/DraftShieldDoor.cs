@@ -10,10 +10,11 @@ namespace PRIRONOR.Lars3.Balance
         Door1,
         Door2,
         Door3,
-        Left,
         Middle,
-        Right,
         Side,
-        Top
+        /// <summary>The left door is Door1 of the SICS draft shield (WS 2), the right one Door2 (WS 1), the top one Door3 (WS 3).</summary>
+        Left = Door1,
+        Right = Door2,
+        Top = Door3
     }
 }

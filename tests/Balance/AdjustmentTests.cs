@@ -18,6 +18,7 @@ using PRIRONOR.Lars3.Balance.FileDownload;
 using PRIRONOR.Lars3.Balance.LoadData;
 using PRIRONOR.Lars3.Balance.Weighing;
 using PRIRONOR.Lars3.DSM.Arm.V1;
+using PRIRONOR.Lars3.Shell;
 using PRIRONOR.Lars3.Tests.Harness;
 using SicsBalance;
 using Stubs.Dsm;
@@ -182,19 +183,19 @@ namespace PRIRONOR.Lars3.Tests.Balance
         }
 
         [Fact]
-        public async Task DoorTestOpensTheLeftRightAndTopDoorAndClosesThemOnFinish()
+        public async Task DoorTestOpensTheLeftRightTopAndAllDoorsAndClosesThemOnFinish()
         {
             var activity = (DoorTestActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.Checklist.DoorTest.DoorTestActivity");
-            Assert.True(activity.HasTopDoor);
+            var viewModel = (DoorTestActivityViewModel)new ViewModelLocator(_h.Core).ResolveViewModel(activity);
+            Assert.True(viewModel.HasTopDoor);
             Assert.Equal(100, activity.DoorOpeningWidthPercent);
 
-            await activity.OpenLeft();
-            Assert.Equal(new[] { "2" }, _balance.GetSetting("WS"));
-            await activity.OpenRight();
-            Assert.Equal(new[] { "1" }, _balance.GetSetting("WS"));
-            await activity.OpenTop();
-            Assert.Equal(new[] { "3" }, _balance.GetSetting("WS"));
-            activity.DoorOpeningWidthPercent = 50;
+            foreach (var (command, code) in new[] { (viewModel.OpenLeftCommand, "2"), (viewModel.OpenRightCommand, "1"), (viewModel.OpenTopCommand, "3"), (viewModel.OpenAllCommand, "4") })
+            {
+                command.Execute();
+                await WaitForAsync(() => _balance.GetSetting("WS")[0] == code, "WS " + code);
+            }
+            viewModel.SelectedOpeningWidthOption = 2;
             await WaitForAsync(() => _balance.GetSetting("M37")[0] == "50", "width");
 
             await activity.Finish();

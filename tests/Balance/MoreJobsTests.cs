@@ -149,7 +149,7 @@ namespace PRIRONOR.Lars3.Tests.Balance.MoreJobs
         public async Task LevelSensorAdjustmentWithDraftShieldOpensTheDoors()
         {
             var activity = (LevelSensorAdjustmentBaseActivity)await _h.RunActivityAsync(Ns + "Adjustment.LevelSensor.WithDraftShield.LevelSensorAdjustmentWithDraftShieldActivity");
-            await WaitForAsync(() => _balance.GetSetting("WS")[0] != "0", "doors open");
+            await WaitForAsync(() => _balance.GetSetting("WS")[0] == "4", "both side doors open");
             await AdjustLevelSensorAsync(activity);
         }
 

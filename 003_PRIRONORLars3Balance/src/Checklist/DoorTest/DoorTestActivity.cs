@@ -90,22 +90,22 @@ namespace PRIRONOR.Lars3.Balance.Checklist.DoorTest
 
 		public Task OpenLeft()
 		{
-			return CurrentTask = _doors.Open(DraftShieldDoor.Door1, CancellationTokenSource.Token);
+			return CurrentTask = _doors.Open(DraftShieldDoor.Left, CancellationTokenSource.Token);
 		}
 
 		public Task OpenRight()
 		{
-			return CurrentTask = _doors.Open(DraftShieldDoor.Door2, CancellationTokenSource.Token);
+			return CurrentTask = _doors.Open(DraftShieldDoor.Right, CancellationTokenSource.Token);
 		}
 
 		public Task OpenTop()
 		{
-			return CurrentTask = _doors.Open(DraftShieldDoor.Door3, CancellationTokenSource.Token);
+			return CurrentTask = _doors.Open(DraftShieldDoor.Top, CancellationTokenSource.Token);
 		}
 
 		public virtual Task OpenAll()
 		{
-			return CurrentTask = _doors.Open(DraftShieldDoor.Default, CancellationTokenSource.Token);
+			return CurrentTask = _doors.Open(DraftShieldDoor.All, CancellationTokenSource.Token);
 		}
 
 		public Task CloseAll()

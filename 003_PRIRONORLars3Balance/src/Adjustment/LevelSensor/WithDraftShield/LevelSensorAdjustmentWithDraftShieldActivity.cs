@@ -41,7 +41,7 @@ namespace PRIRONOR.Lars3.Balance.Adjustment.LevelSensor.WithDraftShield
             {
                 // Runs after the base activation, so the doors open only once the base setup has
                 // finished.
-                await _draftShieldDoors.Open( DraftShieldDoor.Default, cancellationToken );
+                await _draftShieldDoors.Open( DraftShieldDoor.All, cancellationToken );
             }
             catch ( ConnectorException )
             {

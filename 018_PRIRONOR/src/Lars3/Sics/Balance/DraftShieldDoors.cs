@@ -105,6 +105,10 @@ namespace PRIRONOR.Lars3.Sics.Balance
 					case DraftShieldDoor.Door3:
 						mode = 3;
 						break;
+					// All opens both side doors (read back as code 4, Door1 and Door2 open).
+					case DraftShieldDoor.All:
+						mode = 4;
+						break;
 					default:
 						throw new ArgumentOutOfRangeException(nameof(door), door, null);
 				}
