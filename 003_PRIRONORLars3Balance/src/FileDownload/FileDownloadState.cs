@@ -5,10 +5,10 @@ namespace PRIRONOR.Lars3.Balance.FileDownload
     /// </summary>
     public enum FileDownloadState
     {
+        SelectFile,
         DownloadCompleted,
         DownloadFailed,
         Downloading,
-        NoFileFound,
-        SelectFile
+        NoFileFound
     }
 }

@@ -10,16 +10,17 @@ using Prism.Commands;
 namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Adjustment
 {
     /// <summary>
-    /// Base of the linearity adjustment view models: the steps the balance went through and the
-    /// Proceed (start, finish), Reset and Repeat commands.
+    /// View model of the linearity adjustment (the listed base activity's and the base of the
+    /// others): the steps the balance went through and the Proceed (start, finish), Reset and
+    /// Repeat commands.
     /// </summary>
-    public abstract class LinearityBaseAdjustmentActivityViewModel : ObservableObject, IViewModel
+    public class LinearityBaseAdjustmentActivityViewModel : ObservableObject, IViewModel
     {
         protected static readonly ILogger Logger = new Logger();
 
         private readonly LinearityBaseAdjustmentActivity _activity;
 
-        protected LinearityBaseAdjustmentActivityViewModel(LinearityBaseAdjustmentActivity activity, IEventNotifier eventNotifier)
+        public LinearityBaseAdjustmentActivityViewModel(LinearityBaseAdjustmentActivity activity, IEventNotifier eventNotifier)
         {
             if (activity == null)
             {

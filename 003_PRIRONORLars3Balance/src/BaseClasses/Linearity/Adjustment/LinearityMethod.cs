@@ -5,12 +5,12 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Adjustment
     /// </summary>
     public enum LinearityMethod
     {
+        ThreePointExternal,
         AdjustCommand,
         FivePointExternal,
         Full,
         Semi,
         TaskSingleTestIterative,
-        ThreePointExternal,
         ThreePointInternal
     }
 }
