@@ -23,7 +23,6 @@ namespace PRIRONOR.Lars3.Balance
         Tolerance,
         Unavailable,
         Unlevel,
-        WithinLimits,
         XP7NotSupported,
         Yes
     }

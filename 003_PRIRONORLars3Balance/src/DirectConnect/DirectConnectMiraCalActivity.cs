@@ -468,9 +468,9 @@ namespace PRIRONOR.Lars3.Balance.DirectConnect
             _measurementUnitStatus = VerifyStatus.NotDone;
 
             InclinationState inclinationState = await _balance.GetInclinationState(cancellationToken);
-            // Only WithinLimits passes; NotAvailable means no level sensor and is reported, not
+            // Only Level passes; NotAvailable means no level sensor and is reported, not
             // failed. Any other inclination state fails.
-            VerifyStatus levelStatus = inclinationState != InclinationState.WithinLimits && inclinationState != InclinationState.NotAvailable ? VerifyStatus.Fail : (inclinationState == InclinationState.NotAvailable ? VerifyStatus.NotAvailable : VerifyStatus.Pass);
+            VerifyStatus levelStatus = inclinationState != InclinationState.Level && inclinationState != InclinationState.NotAvailable ? VerifyStatus.Fail : (inclinationState == InclinationState.NotAvailable ? VerifyStatus.NotAvailable : VerifyStatus.Pass);
            
             VerifyStatus measurementUnitStatus;
 
@@ -517,9 +517,9 @@ namespace PRIRONOR.Lars3.Balance.DirectConnect
                     try
                     {
                         ReadabilityBal = await _balance.GetReadability(cancellationToken);
-                        // Only readability R1D passes; a read error gives NotAvailable instead of
+                        // Only readability P1 (one digit) passes; a read error gives NotAvailable instead of
                         // failing validation.
-                        readabilityStatus = ReadabilityBal == Readability.R1D ? VerifyStatus.Pass : VerifyStatus.Fail;
+                        readabilityStatus = ReadabilityBal == Readability.P1 ? VerifyStatus.Pass : VerifyStatus.Fail;
 
                     }
                     catch (Exception)

@@ -28,6 +28,6 @@ namespace PRIRONOR.Lars3.Balance.Weighing
     /// <summary>
     /// Gets or sets <see cref="Weighing.Readability"/>
     /// </summary>
-    public Readability Readability { get; set; } = Readability.R1D;
+    public Readability Readability { get; set; } = Readability.P1;
   }
 }

@@ -30,7 +30,6 @@ namespace PRIRONOR.Lars3.Balance.Weighing
         P5,
         P50,
         PicoMicro,
-        R1D,
         Readability_0123,
         Readability_0226,
         Readability_0228,

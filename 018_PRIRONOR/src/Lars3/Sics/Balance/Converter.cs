@@ -76,8 +76,7 @@ namespace PRIRONOR.Lars3.Sics.Balance
 
         public static int IdFromReadability(Readability readability)
         {
-            // R1D (one digit) is the default of a new weighing setting: full readability.
-            return readability == Readability.R1D ? 0 : IdOf(Readabilities, readability);
+            return IdOf(Readabilities, readability);
         }
 
         public static AutoZero AutoZeroStateFromId(int id)
