@@ -436,8 +436,11 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA
                 case RepeatabilityState.TakingMeasurement:
                     StabilizationTimer.End();
                     RepAbaTestResult.SetMeasurement(currentWeightSample, currentWeightTemperature);
-                    // Beep signal for user
-                    Console.Beep(1000, 500);
+                    // Beep signal for user (the tone plays on Windows only)
+                    if (OperatingSystem.IsWindows())
+                    {
+                        Console.Beep(1000, 500);
+                    }
                     // The test moves to ReadyToFinish only when all pre-tests and tests have been
                     // recorded. Otherwise the weight must be taken off before the next load.
                     State = RepAbaTestResult.IsMeasurementFinished() ? RepeatabilityState.ReadyToFinish : RepeatabilityState.AwaitingTestWeightUnload;
