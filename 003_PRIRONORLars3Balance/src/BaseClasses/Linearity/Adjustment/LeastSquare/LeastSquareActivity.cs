@@ -172,10 +172,10 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Adjustment.LeastSquare
                             await DoActJob();
                             break;
                         case LeastSquareLinState.LsLinStarted:
-                            // Guards ActJobPos++ so DoActJob never indexes past the last job. The
-                            // comparison is against Count - 1 because DoActJob reads the previous
-                            // position.
-                            if (ActJobPos < JobCollection.Count - 1)
+                            // Guards ActJobPos++ so DoActJob never indexes past the last job:
+                            // DoActJob reads the previous position, so the last job is read at
+                            // ActJobPos == Count.
+                            if (ActJobPos < JobCollection.Count)
                             {
                                 ActJobPos++;
                                 await DoActJob();
@@ -250,8 +250,8 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Adjustment.LeastSquare
             ActLeastSquareLinState = LeastSquareLinState.LsLinStarted;
             _logger.Debug("Block sieben gelesen");
 
-            // The solver runs only after the final job's reading. With 21 jobs that happens when
-            // ActJobPos reaches 21.
+            // The solver runs only after the final job's reading. With 22 jobs that happens when
+            // ActJobPos reaches 22.
             if (ActJobPos == JobCollection.Count)
             {
                 _logger.Debug("Starte Berechnungen");

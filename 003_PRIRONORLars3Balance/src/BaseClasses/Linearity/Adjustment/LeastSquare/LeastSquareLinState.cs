@@ -6,7 +6,6 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Adjustment.LeastSquare
     public enum LeastSquareLinState
     {
         AwaitingApprovedModeSwitch,
-        BalanceModeState,
         Error,
         LsLinError,
         LsLinFinished,
@@ -17,6 +16,8 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Adjustment.LeastSquare
         ReadyToWriteLsLinToDevice,
         SwitchingMode,
         WriteLsLinToDevice,
-        WrongUnitState
+        WrongUnitState,
+        /// <summary>The balance is in service mode and the run can start: the activity's Ready.</summary>
+        BalanceModeState = Ready
     }
 }
