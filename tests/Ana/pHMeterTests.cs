@@ -4,6 +4,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Ana.pHMeter.Home;
 using PRIRONOR.Lars3.Ana.pHMeter.Inspection;
+using PRIRONOR.Lars3.Shell;
 using PRIRONOR.Lars3.Sics;
 using PRIRONOR.Lars3.Tests.Harness;
 using SicsBalance;
@@ -65,10 +66,16 @@ namespace PRIRONOR.Lars3.Tests.Ana
         public async Task SerialNumberIsWrittenToTheInstrument()
         {
             var step = (SerialNumberActivity)await _program.RunActivityAsync(typeof(SerialNumberActivity).FullName);
-            Assert.Equal(Serial, step.CurrentMainSerialNumber);
-            step.MainSerialNumber = "PH00000043";
+            var viewModel = (SerialNumberActivityViewModel)new ViewModelLocator(_program.Core).ResolveViewModel(step);
+            Assert.Equal(Serial, viewModel.CurrentMainSerialNumber);
+            Assert.NotNull(viewModel.Instruction);
+            viewModel.MainSerialNumber = "PH00000043";
 
-            await step.Finish();
+            Assert.True(viewModel.ProceedCommand.CanExecute());
+            viewModel.ProceedCommand.Execute();
+            for (var i = 0; i < 500 && step.Result == ExecutorResult.NotAvailable; i++)
+                await Task.Delay(20);
+            await _program.WaitIdleAsync();
 
             Assert.Equal(ExecutorResult.Passed, step.Result);
             Assert.Equal("PH00000043", Meter.Settings.SerialNumber);

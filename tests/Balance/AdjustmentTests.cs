@@ -18,7 +18,6 @@ using PRIRONOR.Lars3.Balance.FileDownload;
 using PRIRONOR.Lars3.Balance.LoadData;
 using PRIRONOR.Lars3.Balance.Weighing;
 using PRIRONOR.Lars3.DSM.Arm.V1;
-using PRIRONOR.Lars3.Shell;
 using PRIRONOR.Lars3.Tests.Harness;
 using SicsBalance;
 using Stubs.Dsm;
@@ -35,7 +34,7 @@ namespace PRIRONOR.Lars3.Tests.Balance
     {
         public override async Task InitializeAsync()
         {
-            var settings = new SimulatedBalanceSettings { SensitivityErrorPpm = 25m, ZeroDrift = 0.015m, LinearityErrorGram = 0.0003m };
+            var settings = new SimulatedBalanceSettings { Modular = true, SensitivityErrorPpm = 25m, ZeroDrift = 0.015m, LinearityErrorGram = 0.0003m };
             // A firmware that answers the allowed weighing modes, environments and value releases
             // with the set one too, as the min weigh settings manager reads them.
             foreach (var code in new[] { "XP0348", "XP0371", "XP0372" })
@@ -107,6 +106,26 @@ namespace PRIRONOR.Lars3.Tests.Balance
             activity.Finish();
             await run;
             Assert.Contains("GeneralLinearityAdjustmentActivity", _h.LastRecord);
+        }
+
+        /// <summary>The listed linearity adjustment starts with three points and external weights.</summary>
+        [Fact]
+        public async Task LinearityAdjustmentRunsThreePointsWithExternalWeightsByDefault()
+        {
+            var activity = (LinearityBaseAdjustmentActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Adjustment.LinearityBaseAdjustmentActivity");
+            var viewModel = ViewModel<LinearityBaseAdjustmentActivityViewModel>(activity);
+            await ProgramHarness.ActivatedAsync(activity);
+            Assert.Equal(LinearityMethod.ThreePointExternal, viewModel.SelectedMethod);
+
+            viewModel.ProceedCommand.Execute();
+            await WaitForAsync(() => activity.State == LinearityState.ReadyToFinish, "adjusted", 30);
+
+            Assert.Equal(ExecutorResult.Passed, activity.Result);
+            Assert.Contains("XP0622 2", _balance.ReceivedCommands);
+            Assert.Equal(0m, _balance.LinearityError);
+            viewModel.ProceedCommand.Execute();
+            await CompletedAsync(activity);
+            Assert.Contains("LinearityBaseAdjustmentActivity", _h.LastRecord);
         }
 
         [Fact]
@@ -186,7 +205,7 @@ namespace PRIRONOR.Lars3.Tests.Balance
         public async Task DoorTestOpensTheLeftRightTopAndAllDoorsAndClosesThemOnFinish()
         {
             var activity = (DoorTestActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.Checklist.DoorTest.DoorTestActivity");
-            var viewModel = (DoorTestActivityViewModel)new ViewModelLocator(_h.Core).ResolveViewModel(activity);
+            var viewModel = ViewModel<DoorTestActivityViewModel>(activity);
             Assert.True(viewModel.HasTopDoor);
             Assert.Equal(100, activity.DoorOpeningWidthPercent);
 
@@ -209,14 +228,17 @@ namespace PRIRONOR.Lars3.Tests.Balance
             var serialNumber = _balance.Settings.SerialNumber;
             _h.Dsm.StoreFile(PsdFileServiceStandIn.FolderOf(2, 2) + serialNumber + "_v1.xml", System.Text.Encoding.UTF8.GetBytes("<Configuration />"));
             var activity = (FileDownloadActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.FileDownload.FileDownloadActivity");
-            Assert.Equal(FileType.DeviceConfigurationFile, activity.SelectedFileType);
-            Assert.Equal(serialNumber, activity.SerialNumber);
+            var viewModel = ViewModel<FileDownloadActivityViewModel>(activity);
+            Assert.Equal(FileDownloadState.SelectFile, activity.State);
+            Assert.Equal(FileType.DeviceConfigurationFile, viewModel.SelectedFileType);
+            Assert.Equal(serialNumber, viewModel.SerialNumber);
 
-            await activity.DownloadAsync();
-
-            Assert.Equal(FileDownloadState.DownloadCompleted, activity.State);
+            viewModel.ProceedCommand.Execute();
+            await WaitForAsync(() => activity.State == FileDownloadState.DownloadCompleted, "downloaded");
             var downloader = _h.Resolve<FileDownloader>();
             Assert.NotNull(downloader.GetDownloadedFile(FileType.DeviceConfigurationFile, serialNumber));
+            viewModel.ProceedCommand.Execute();
+            await CompletedAsync(activity);
         }
     }
 

@@ -25,7 +25,7 @@ namespace PRIRONOR.Lars3.Tests.Balance
     {
         public override async Task InitializeAsync()
         {
-            Serve(new SimulatedBalanceSettings { SensitivityErrorPpm = 25m });
+            Serve(new SimulatedBalanceSettings { Modular = true, SensitivityErrorPpm = 25m });
             _h = new ProgramHarness();
             AddBalance(Specifications());
             await _h.StartAsync();

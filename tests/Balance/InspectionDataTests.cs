@@ -3,6 +3,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Balance;
+using PRIRONOR.Lars3.Balance.BaseClasses.Inspection;
 using PRIRONOR.Lars3.Balance.Home;
 using PRIRONOR.Lars3.Balance.Inspection;
 using PRIRONOR.Lars3.Tests.Harness;
@@ -29,6 +30,33 @@ namespace PRIRONOR.Lars3.Tests.Balance.InspectionData
 
             Assert.Contains("Base:Disconnect", _h.LastRecord);
             Assert.Contains(_balance.Settings.SerialNumber, _h.LastRecord);
+        }
+
+        /// <summary>
+        /// The serial number screen of the XPR205 (a weighing bridge with its terminal) writes
+        /// both numbers in service mode from its Proceed, restarts the balance and records them.
+        /// </summary>
+        [Fact]
+        public async Task SerialNumberActivityWritesTheBridgeAndTerminalNumbersFromItsProceed()
+        {
+            var activity = (SerialNumberActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.Inspection.SerialNumberActivity");
+            var viewModel = ViewModel<SerialNumberActivityViewModel>(activity);
+            Assert.True(viewModel.IsModularBalance);
+            Assert.Equal(_balance.Settings.SerialNumber, viewModel.CurrentMainSerialNumber);
+            Assert.Equal("T" + _balance.Settings.SerialNumber, viewModel.CurrentTerminalSerialNumber);
+            Assert.True(viewModel.CanEdit);
+            Assert.NotNull(viewModel.Instruction);
+            viewModel.MainSerialNumber = "B987654321";
+            viewModel.TerminalSerialNumber = "T987654321";
+
+            Assert.True(viewModel.ProceedCommand.CanExecute());
+            viewModel.ProceedCommand.Execute();
+            await CompletedAsync(activity);
+
+            Assert.Equal(ExecutorResult.Passed, activity.Result);
+            Assert.Equal("B987654321", _balance.Settings.SerialNumber);
+            Assert.Equal("T987654321", _balance.Settings.TerminalSerialNumber);
+            Assert.Contains("Balance:TerminalSerialNumber", _h.LastRecord);
         }
 
         [Fact]

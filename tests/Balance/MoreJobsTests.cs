@@ -5,6 +5,8 @@ using System.Threading.Tasks;
 using PRIRONOR.Lars3.Activity.Checklist;
 using PRIRONOR.Lars3.Balance;
 using PRIRONOR.Lars3.Balance.BaseClasses.LevelSensor;
+using PRIRONOR.Lars3.Balance.BaseClasses.Repeatability;
+using PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA;
 using PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Adjustment.LeastSquare;
 using PRIRONOR.Lars3.Balance.ToleranceProfile;
 using PRIRONOR.Lars3.Balance.Weighing;
@@ -28,7 +30,7 @@ namespace PRIRONOR.Lars3.Tests.Balance.MoreJobs
         {
             // A firmware that answers the allowed weighing modes, environments and value releases
             // with the set one too, as the tolerance profile job reads them.
-            var settings = new SimulatedBalanceSettings();
+            var settings = new SimulatedBalanceSettings { Modular = true };
             foreach (var code in new[] { "XP0348", "XP0371", "XP0372" })
                 settings.FactorySettings[code] = new[] { "31", "0" };
             return StartConnectedAsync(settings, Specifications());
@@ -69,11 +71,13 @@ namespace PRIRONOR.Lars3.Tests.Balance.MoreJobs
         public async Task ServiceTechnicianActivityWritesTheShortenedNameIntoTheBalance()
         {
             var activity = (ServiceTechnicianActivity)await _h.RunActivityAsync(Ns + "Inspection.ServiceTechnicianActivity");
-            Assert.Equal(_h.User.DisplayName, activity.ServiceTechnicianName);
+            var viewModel = ViewModel<ServiceTechnicianActivityViewModel>(activity);
+            Assert.Equal(_h.User.DisplayName, viewModel.ServiceTechnicianName);
             Assert.False(activity.HasUnsavedData);
-            activity.ServiceTechnicianName = "Maximilian Alexander Musterfrau";
+            viewModel.ServiceTechnicianName = "Maximilian Alexander Musterfrau";
 
-            await activity.Finish();
+            viewModel.ProceedCommand.Execute();
+            await CompletedAsync(activity);
 
             Assert.Equal(ExecutorResult.Passed, activity.Result);
             Assert.Equal("Maximilian Alexan...", await _h.Resolve<IBalanceMaintenanceInfo>().GetServiceTechnicianName(default));
@@ -103,12 +107,14 @@ namespace PRIRONOR.Lars3.Tests.Balance.MoreJobs
         {
             _balance.Settings.Temperature = 23.25m;
             var activity = (TemperatureActivity)await _h.RunActivityAsync(Ns + "Inspection.TemperatureActivity");
+            var viewModel = ViewModel<TemperatureActivityViewModel>(activity);
 
             Assert.Equal(23.25m, activity.TemperatureOne);
+            Assert.Equal($"{23.25m:0.00} °C", viewModel.Temperature);
             Assert.Null(activity.Drift);
             Assert.Contains("XP0126", _balance.ReceivedCommands);
-            activity.Finish();
-            await _h.WaitIdleAsync();
+            viewModel.FinishCommand.Execute();
+            await CompletedAsync(activity);
         }
 
         /// <summary>
@@ -174,22 +180,82 @@ namespace PRIRONOR.Lars3.Tests.Balance.MoreJobs
             Assert.Contains("Quality", _h.LastRecord);
         }
 
+        /// <summary>
+        /// The least-squares linearization reads block 7 of every job of its list (the four test
+        /// weights between zero readings, the weight combinations left out, then the last zero),
+        /// computes the eight values and writes them with XP0207.
+        /// </summary>
         [Fact]
-        public async Task LeastSquareLinearizationReadsBlockSevenOfTheStableEmptyPanInServiceMode()
+        public async Task LeastSquareLinearizationReadsItsJobsAndWritesTheComputedValues()
         {
             var activity = (LeastSquareActivity)await _h.RunActivityAsync(Ns + "BaseClasses.Linearity.Adjustment.LeastSquare.LeastSquareActivity");
+            var viewModel = ViewModel<LeastSquareActivityViewModel>(activity);
             await WaitForAsync(() => activity.ActLeastSquareLinState == LeastSquareLinState.Ready, "service mode");
             Assert.Equal(1, _balance.Mode);
-            Assert.Equal(22, activity.JobCollection.Count);
+            var weights = new Dictionary<LeastSquareLinMeasurementState, decimal>
+            {
+                { LeastSquareLinMeasurementState.InitWeight_1, 20m }, { LeastSquareLinMeasurementState.InitWeight_2, 100m },
+                { LeastSquareLinMeasurementState.InitWeight_3, 20m }, { LeastSquareLinMeasurementState.InitWeight_4, 50m }
+            };
 
-            await activity.Proceed();
+            while (activity.ActLeastSquareLinState != LeastSquareLinState.ReadyToWriteLsLinToDevice)
+            {
+                Assert.True(viewModel.ProceedCommand.CanExecute());
+                var position = activity.ActJobPos;
+                _balance.Load = weights.TryGetValue(activity.JobCollection[position], out var load) ? load : 0m;
+                viewModel.ProceedCommand.Execute();
+                await WaitForAsync(() => activity.ActJobPos > position && activity.ActLeastSquareLinState != LeastSquareLinState.LsLinRunning, "job " + (position + 1), 30);
+            }
+            Assert.Equal(activity.JobCollection.Count, activity.ActJobPos);
+            Assert.Equal(14, _balance.ReceivedCommands.Count(c => c == "XP0107"));
 
-            Assert.Equal(LeastSquareLinState.LsLinStarted, activity.ActLeastSquareLinState);
-            Assert.Equal(1, activity.ActJobPos);
-            Assert.Contains("XP0107", _balance.ReceivedCommands);
-            await activity.Finish();
-            await _h.WaitIdleAsync();
-            Assert.Contains(Ns + "BaseClasses.Linearity.Adjustment.LeastSquare.LeastSquareActivity", _h.LastRecord);
+            viewModel.ProceedCommand.Execute();
+            await WaitForAsync(() => activity.State == ChecklistActivityState.ReadyToFinish, "written", 30);
+            // The cubic through the net readings of the four weights relative to their mean, at 1/4 .. 4/4.
+            var values = _balance.GetTable("XP0207").Select(r => double.Parse(r[1], System.Globalization.CultureInfo.InvariantCulture)).ToList();
+            Assert.Equal(8, values.Count);
+            var loads = new[] { 20.0, 100.0, 20.0, 50.0 };
+            for (var k = 0; k < 4; k++)
+            {
+                var x = (k + 1) / 4.0;
+                Assert.Equal(loads[k] / loads.Average(), values[0] + values[1] * x + values[2] * x * x + values[3] * x * x * x, 6);
+            }
+            Assert.All(values.Skip(4), v => Assert.Equal(0.0, v));
+
+            viewModel.ProceedCommand.Execute();
+            await CompletedAsync(activity);
+            Assert.Contains("Balance:CalculatedXpCommandValues", _h.LastRecord);
+        }
+
+        /// <summary>
+        /// The ABA repeatability test reads the reference weight after its stabilization time in
+        /// A-B-A cycles, with the pan unloaded in between, to its result and record.
+        /// </summary>
+        [Fact]
+        public async Task RepeatabilityAbaTestReadsTheCyclesOfTheReferenceWeightToItsResult()
+        {
+            var activity = (RepeatabilityAbaBaseTestActivity)await _h.RunActivityAsync(Ns + "BaseClasses.Repeatability.ABA.RepeatabilityAbaBaseTestActivity");
+            await ProgramHarness.ActivatedAsync(activity);
+            var viewModel = ViewModel<RepeatabilityAbaBaseTestActivityViewModel>(activity);
+            Assert.Equal(RepeatabilityState.AwaitingSettingsConfirmation, activity.State);
+            viewModel.StabilizationTime = "1";
+
+            viewModel.ProceedCommand.Execute();
+            await WaitForAsync(() => activity.State == RepeatabilityState.AwaitingPanEmptyConfirmation, "settings confirmed");
+            viewModel.ProceedCommand.Execute();
+            await WaitForAsync(() =>
+            {
+                if (activity.State == RepeatabilityState.AwaitingTestWeightLoad) _balance.Load = 100m;
+                else if (activity.State == RepeatabilityState.AwaitingTestWeightUnload) _balance.Load = 0m;
+                return activity.State == RepeatabilityState.ReadyToFinish;
+            }, "cycles", 60);
+
+            Assert.True(activity.RepAbaTestResult.IsMeasurementFinished());
+            Assert.Equal(0m, activity.RepAbaTestResult.StandardDeviation.Gram);
+            Assert.Equal(ExecutorResult.Passed, activity.Result);
+            viewModel.ProceedCommand.Execute();
+            await CompletedAsync(activity);
+            Assert.Contains("RepeatabilityAbaBaseTestActivity", _h.LastRecord);
         }
     }
 }

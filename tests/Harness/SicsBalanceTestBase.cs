@@ -5,6 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.DSM.Arm.V1;
 using PRIRONOR.Lars3.Sics;
+using PRIRONOR.Lars3.Shell;
 using SicsBalance;
 using Stubs.Dsm;
 using Xunit;
@@ -34,10 +35,10 @@ namespace PRIRONOR.Lars3.Tests.Harness
             _h.Dispose();
         }
 
-        /// <summary>Serves a simulated balance of the settings (none: an XPR205).</summary>
+        /// <summary>Serves a simulated balance of the settings (none: an XPR205, a weighing bridge with its terminal).</summary>
         protected void Serve(SimulatedBalanceSettings settings = null)
         {
-            _balance = new SimulatedBalance(settings);
+            _balance = new SimulatedBalance(settings ?? new SimulatedBalanceSettings { Modular = true });
             _server = new SicsBalanceServer(_balance);
             _server.Start();
         }
@@ -82,6 +83,19 @@ namespace PRIRONOR.Lars3.Tests.Harness
         protected async Task ConnectAsync()
         {
             await _h.Core.ConnectAsync(CancellationToken.None, LanConnector());
+            await _h.WaitIdleAsync();
+        }
+
+        /// <summary>The view model of the activity as the shell finds and builds it (ViewModelLocator).</summary>
+        protected T ViewModel<T>(IModel activity)
+        {
+            return (T)new ViewModelLocator(_h.Core).ResolveViewModel(activity);
+        }
+
+        /// <summary>Waits until the executor has left the completed activity and is idle again.</summary>
+        protected async Task CompletedAsync(PRIRONOR.Lars3.Activity.IActivity activity)
+        {
+            await WaitForAsync(() => !ReferenceEquals(_h.Executor.CurrentActivity, activity), "completed");
             await _h.WaitIdleAsync();
         }
 

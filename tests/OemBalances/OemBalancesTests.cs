@@ -76,6 +76,8 @@ namespace PRIRONOR.Lars3.Tests.OemBalances
             var adjustment = (Pfk.Linearity.LinearityAdjustmentActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.OemBalances.PFK.Adjustment.Linearity.LinearityAdjustmentActivity");
             // Its activation reads the built-in weights after the executor is idle.
             await ProgramHarness.ActivatedAsync(adjustment);
+            // The method the user picks from the methods the screen offers.
+            adjustment.SelectedMethod = adjustment.AvailableMethods[0];
             var run = adjustment.StartAsync();
             var continues = 0;
             await WaitForAsync(() =>
