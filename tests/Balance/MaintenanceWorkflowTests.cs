@@ -1,10 +1,15 @@
+using System;
 using System.Linq;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Activity.Checklist;
+using PRIRONOR.Lars3.Balance;
+using PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Test;
+using PRIRONOR.Lars3.Balance.Inspection;
 using PRIRONOR.Lars3.Balance.BaseClasses.Workflow.Maintenance;
 using PRIRONOR.Lars3.Balance.Properties;
 using PRIRONOR.Lars3.Balance.Workflow.Maintenance;
 using PRIRONOR.Lars3.Tests.Harness;
+using PRIRONOR.Lars3.Workflow;
 using Xunit;
 
 namespace PRIRONOR.Lars3.Tests.Balance
@@ -15,35 +20,67 @@ namespace PRIRONOR.Lars3.Tests.Balance
     /// </summary>
     public class MaintenanceWorkflowTests : SicsBalanceTestBase
     {
-        public override Task InitializeAsync() => StartConnectedAsync();
+        public override Task InitializeAsync() => StartConnectedAsync(null, Specifications());
+
+        /// <summary>Starts the item and passes its checklist (the points that offer an answer).</summary>
+        private async Task PassChecklistAsync(MaintenanceExecutable workflow, IWorkflowItem item)
+        {
+            Assert.True(item.IsNext);
+            workflow.StartItem(item);
+            await _h.WaitIdleAsync();
+            var checklist = (ChecklistActivity)_h.Executor.CurrentActivity;
+            foreach (var point in checklist.Checklist.Where(p => p.Options.Any()))
+                point.Options.First().IsChecked = true;
+            await checklist.Finish();
+            await _h.WaitIdleAsync();
+            Assert.Equal(ExecutorResult.Passed, item.Result);
+        }
+
+        /// <summary>Starts the sensitivity test item and weighs the 100 g test weight.</summary>
+        private async Task PassSensitivityTestAsync(MaintenanceExecutable workflow, IWorkflowItem item)
+        {
+            Assert.True(item.IsNext);
+            workflow.StartItem(item);
+            await _h.WaitIdleAsync();
+            var test = (SensitivityTestBaseActivity)_h.Executor.CurrentActivity;
+            await ProgramHarness.ActivatedAsync(test);
+            var run = test.StartAsync();
+            test.ConfirmSettings(true);
+            await WaitForAsync(() =>
+            {
+                if (test.State == SensitivityState.AwaitingLoad) _balance.Load = 100m;
+                if (test.State == SensitivityState.AwaitingUnload) _balance.Load = 0m;
+                if (test.State == SensitivityState.AwaitingEmptyTakeoverRequest || test.State == SensitivityState.AwaitingWeightTakeoverRequest)
+                {
+                    try { test.TakeWeight(); } catch (InvalidOperationException) { }
+                }
+                return test.State == SensitivityState.ReadyToFinish;
+            }, "tested", 30);
+            _balance.Load = 0m;
+            test.Finish();
+            await run;
+            await CompletedAsync(test);
+            Assert.Equal(ExecutorResult.Passed, item.Result);
+        }
 
         /// <summary>
-        /// The maintenance opens with cleaning and inspection; once both checklists passed, the
-        /// as-found tests of the balance's test chapter factory follow, and the name of that chapter
-        /// leaves the upcoming chapters.
+        /// The maintenance on the shipped device info opens with cleaning and inspection; once both
+        /// checklists passed, the as-found tests of the balance's test chapter factory follow (the
+        /// name of that chapter leaves the upcoming chapters), then the as-left tests, the service
+        /// date and the final steps, after which it finishes.
         /// </summary>
         [Fact]
-        public async Task MaintenanceShowsTheAsFoundTestsAfterCleaningAndInspection()
+        public async Task MaintenanceRunsFromCleaningThroughTheTestsToItsFinish()
         {
             var workflow = (MaintenanceExecutable)await _h.RunExecutableAsync("PRIRONOR.Lars3.Balance.BaseClasses.Workflow.Maintenance.MaintenanceExecutable");
-            Assert.IsType<MaintenanceActivity>(_h.Executor.CurrentActivity);
+            var dashboard = Assert.IsType<MaintenanceActivity>(_h.Executor.CurrentActivity);
             Assert.Equal(Text.CleaningAndInspectionWorkflowTitle, Assert.Single(workflow.Chapters).Name);
             Assert.Equal(new[] { Text.AsFoundTestWorkflowTitle, Text.AsLeftTestWorkflowTitle, Text.ServiceDataWorkflowTitle, Text.FinalStepsTitle }, workflow.UpcomingChapters);
 
             // The inspection follows the cleaning.
             Assert.False(workflow.CanStartItem(workflow.Chapters[0].Items[1]));
             foreach (var item in workflow.Chapters[0].Items.ToList())
-            {
-                Assert.True(item.IsNext);
-                workflow.StartItem(item);
-                await _h.WaitIdleAsync();
-                var checklist = (ChecklistActivity)_h.Executor.CurrentActivity;
-                foreach (var point in checklist.Checklist)
-                    point.Options.First().IsChecked = true;
-                await checklist.Finish();
-                await _h.WaitIdleAsync();
-                Assert.Equal(ExecutorResult.Passed, item.Result);
-            }
+                await PassChecklistAsync(workflow, item);
 
             Assert.Equal(2, workflow.Chapters.Count);
             Assert.Equal(Text.AsFoundTestWorkflowTitle, workflow.Chapters[1].Name);
@@ -51,8 +88,29 @@ namespace PRIRONOR.Lars3.Tests.Balance
                 workflow.Chapters[1].Items.Select(i => i.Name));
             Assert.Equal(Text.AsLeftTestWorkflowTitle, workflow.UpcomingChapters.First());
             // Only the sensitivity test is mandatory in the quick test; it is the next one.
-            Assert.True(workflow.Chapters[1].Items.Last().IsNext);
             Assert.False(workflow.CanFinish);
+            await PassSensitivityTestAsync(workflow, workflow.Chapters[1].Items.Last());
+
+            Assert.Equal(Text.AsLeftTestWorkflowTitle, workflow.Chapters[2].Name);
+            await PassSensitivityTestAsync(workflow, workflow.Chapters[2].Items.Last());
+
+            Assert.Equal(Text.ServiceDataWorkflowTitle, workflow.Chapters[3].Name);
+            var serviceDate = workflow.Chapters[3].Items.Single();
+            workflow.StartItem(serviceDate);
+            await _h.WaitIdleAsync();
+            await ((ServiceDateActivity)_h.Executor.CurrentActivity).Finish();
+            await _h.WaitIdleAsync();
+            Assert.Equal(ExecutorResult.Passed, serviceDate.Result);
+            Assert.NotNull(await _h.Resolve<IBalanceMaintenanceInfo>().GetNextServiceDate(default));
+
+            Assert.Equal(Text.FinalStepsTitle, workflow.Chapters.Last().Name);
+            await PassChecklistAsync(workflow, workflow.Chapters.Last().Items.Single());
+            Assert.True(workflow.CanFinish);
+
+            dashboard.Finish();
+            await _h.WaitIdleAsync();
+            Assert.Equal(ExecutorResult.Passed, dashboard.Result);
+            Assert.NotSame(dashboard, _h.Executor.CurrentActivity);
         }
     }
 }
