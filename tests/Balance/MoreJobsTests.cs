@@ -1,16 +1,23 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.ServiceModel;
+using System.Text;
 using System.Threading.Tasks;
+using System.Xml.Linq;
 using PRIRONOR.Lars3.Activity.Checklist;
 using PRIRONOR.Lars3.Balance;
 using PRIRONOR.Lars3.Balance.BaseClasses.LevelSensor;
+using PRIRONOR.Lars3.Balance.DirectConnect;
 using PRIRONOR.Lars3.Balance.BaseClasses.Repeatability;
 using PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA;
 using PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Adjustment.LeastSquare;
 using PRIRONOR.Lars3.Balance.ToleranceProfile;
 using PRIRONOR.Lars3.Balance.Weighing;
 using PRIRONOR.Lars3.Balance.Inspection;
+using PRIRONOR.Lars3.DirectConnect.v1;
+using PRIRONOR.Lars3.DirectConnect.v2;
 using PRIRONOR.Lars3.Tests.Harness;
 using SicsBalance;
 using Xunit;
@@ -178,6 +185,52 @@ namespace PRIRONOR.Lars3.Tests.Balance.MoreJobs
             activity.Finish();
             await _h.WaitIdleAsync();
             Assert.Contains("Quality", _h.LastRecord);
+        }
+
+        /// <summary>
+        /// DirectConnect on the levelled XPR205 of full readability (P1): its checks pass, the
+        /// service starts and answers the calibration program (device, test load and electrical
+        /// configuration, a test order whose results are the weights read for it, a refused second
+        /// order, a discarded order), and the record lists the requests.
+        /// </summary>
+        [Fact]
+        public async Task DirectConnectVerifiesTheLevelledBalanceAndAnswersTheCalibrationProgram()
+        {
+            var activity = (DirectConnectMiraCalActivity)await _h.RunActivityAsync(Ns + "DirectConnect.DirectConnectMiraCalActivity");
+            var viewModel = ViewModel<DirectConnectMiraCalActivityViewModel>(activity);
+            await WaitForAsync(() => activity.State == DirectConnectMiraCalState.AwaitingServiceStart, "verified");
+            Assert.Equal(VerifyStatus.Pass, viewModel.LevelStatus);
+            Assert.Equal(VerifyStatus.Pass, viewModel.ReadabilityStatus);
+            viewModel.ProceedCommand.Execute();
+            var server = (DirectConnectServerV2)_h.Resolve<IDirectConnectServerV2>();
+            await WaitForAsync(() => server.Service != null, "service started");
+            Assert.Equal(DirectConnectMiraCalState.ServiceStarted, activity.State);
+            var device = await server.CallAsync(s => s.GetConnectedDeviceObject());
+            Assert.Equal(_balance.Settings.SerialNumber, device.SerialNumber);
+            var loads = await server.CallAsync(s => s.GetTestLoadConfiguration(new MiracalConfigParam { DeviceHashcode = device.DeviceHashcode }));
+            Assert.Equal(device.DeviceHashcode, loads.Header.DeviceHashcode);
+            var configuration = XElement.Load(loads.DataStream);
+            Assert.Equal(220m, (decimal)configuration.Element("MaxCapacity"));
+            Assert.Equal("g", (string)configuration.Element("MaxCapacity").Attribute("Unit"));
+            Assert.Equal("P1", (string)configuration.Element("Readability"));
+            Assert.Equal(0, (await server.CallAsync(s => s.GetElectricalConfiguration(new MiracalConfigParam()))).DataStream.Length);
+
+            Func<TestOrderMessage> order = () => new TestOrderMessage { TestOrderStream = new MemoryStream(Encoding.UTF8.GetBytes(
+                "<TestOrder><AWITestOrderResponse><CertificateID>C-17</CertificateID></AWITestOrderResponse></TestOrder>")) };
+            Assert.Equal("1351", (await server.CallAsync(s => s.SendTestOrder(order()))).replyObject.StatusCode);
+            Assert.Equal("1350", (await Assert.ThrowsAsync<FaultException>(() => server.CallAsync(s => s.SendTestOrder(order())))).Message);
+            _balance.Load = 100m;
+            var reading = await server.CallAsync(s => s.Ping());
+            var results = await server.CallAsync(s => s.GetTestResults(new MiracalTestResultMessageInput { TestOrderID = "C-17" }));
+            Assert.Equal(reading.Answer, new StreamReader(results.DataStream).ReadToEnd());
+            await server.CallAsync(s => s.SendTestOrder(order()));
+            await server.CallAsync(s => s.DiscardTestOrder(new SingleStringParam()));
+            await Assert.ThrowsAsync<FaultException>(() => server.CallAsync(s => s.GetTestResults(new MiracalTestResultMessageInput { TestOrderID = "C-17" })));
+
+            viewModel.ProceedCommand.Execute();
+            await CompletedAsync(activity);
+            foreach (var service in new[] { "Test load configuration", "Electrical configuration", "Order download", "Test results", "Test order cancel" })
+                Assert.Contains(service, _h.LastRecord);
         }
 
         /// <summary>
