@@ -32,15 +32,21 @@ namespace PRIRONOR.Lars3.Tests.Balance
             await _h.StartAsync();
         }
 
-        /// <summary>One firmware folder (version.xml and a .mot file) in the archive of the balances.</summary>
+        /// <summary>
+        /// Firmware folders (version.xml and a .mot file) in the archive of the balances: one for
+        /// the hardware of the XPR205 and one for another hardware.
+        /// </summary>
         private static void AddFirmwareToArchive()
         {
-            string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData),
-                @"PelnoTro\DSM\LARS III", "ServiceLibrary", "Firmware", "Balance", "XPR-2.1");
-            Directory.CreateDirectory(folder);
-            File.WriteAllLines(Path.Combine(folder, "xpr.mot"), FirmwareLines);
-            File.WriteAllLines(Path.Combine(folder, "version.xml"), new[] { "<Firmware>", "<Name>XPR firmware</Name>", "<Version>2.1.0</Version>",
-                "<ReleaseDate>2024-03-01T00:00:00</ReleaseDate>", "<Remarks>Test</Remarks>", "<HwId>HW-XPR205</HwId>", "</Firmware>" });
+            foreach (var (name, hardware) in new[] { ("XPR-2.1", "HW-XPR205"), ("XSR-3.0", "HW-XSR105") })
+            {
+                string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData),
+                    @"PelnoTro\DSM\LARS III", "ServiceLibrary", "Firmware", "Balance", name);
+                Directory.CreateDirectory(folder);
+                File.WriteAllLines(Path.Combine(folder, "xpr.mot"), FirmwareLines);
+                File.WriteAllLines(Path.Combine(folder, "version.xml"), new[] { "<Firmware>", "<Name>" + name + " firmware</Name>", "<Version>2.1.0</Version>",
+                    "<ReleaseDate>2024-03-01T00:00:00</ReleaseDate>", "<Remarks>Test</Remarks>", "<HwId>" + hardware + "</HwId>", "</Firmware>" });
+            }
         }
 
         [Fact]
@@ -49,18 +55,50 @@ namespace PRIRONOR.Lars3.Tests.Balance
             AddFirmwareToArchive();
             await ConnectAsync();
             var activity = (FirmwareUpdateActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.FirmwareUpdate.FirmwareUpdateActivity");
+            var viewModel = ViewModel<FirmwareUpdateActivityViewModel>(activity);
             Assert.Equal(FirmwareUpdaterState.NotStarted, activity.State);
-            Assert.Equal("2.1.0", Assert.Single(activity.Firmwares).Version);
-            Assert.Same(activity.Firmwares[0], activity.SelectedFirmware);
+            // Only the firmware of the balance's hardware is offered.
+            Assert.Equal("HW-XPR205", activity.Identification);
+            Assert.Equal("XPR-2.1 firmware", Assert.Single(viewModel.Firmwares).Name);
+            Assert.Same(viewModel.Firmwares[0], viewModel.SelectedFirmware);
+
+            Assert.True(viewModel.ProceedCommand.CanExecute());
+            viewModel.ProceedCommand.Execute();
+            await WaitForAsync(() => activity.State == FirmwareUpdaterState.UpdateFinished, "updated");
+
+            Assert.Equal(ExecutorResult.Passed, activity.Result);
+            Assert.Equal(FirmwareLines, _balance.GetSetting("XP3102"));
+            Assert.Equal("0", _balance.GetSetting("XP3100")[0]);
+            Assert.Contains("XPR-2.1 firmware", _h.LastRecord);
+            viewModel.ProceedCommand.Execute();
+            await CompletedAsync(activity);
+        }
+
+        /// <summary>
+        /// The serial update switches the balance to its boot monitor on the connection of the core
+        /// and sends the firmware over the serial port the user chose. The screen lists the serial
+        /// ports of the machine; the port of the stand-in is none of them, so it is chosen as the
+        /// user would, and the update started as the screen's Proceed does with a port.
+        /// </summary>
+        [Fact]
+        public async Task SerialFirmwareUpdateSendsTheFirmwareOverTheChosenSerialPort()
+        {
+            AddFirmwareToArchive();
+            await ConnectAsync();
+            using var line = new SicsSerialLine(_balance);
+            var activity = (FirmwareUpdateSerialActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.FirmwareUpdate.FirmwareUpdateSerialActivity");
+            var viewModel = ViewModel<FirmwareUpdateSerialActivityViewModel>(activity);
+            Assert.Equal(SerialPort.GetPortNames(), viewModel.AvailableInterfaceNames);
+            viewModel.InterfaceName = line.PortName;
 
             await activity.UpdateAsync();
 
             Assert.Equal(FirmwareUpdaterState.UpdateFinished, activity.State);
-            Assert.Equal("HW-XPR205", activity.Identification);
-            Assert.Equal(ExecutorResult.Passed, activity.Result);
             Assert.Equal(FirmwareLines, _balance.GetSetting("XP3102"));
-            Assert.Equal("0", _balance.GetSetting("XP3100")[0]);
-            Assert.Contains("XPR firmware", _h.LastRecord);
+            // Every firmware line came over the serial port, none over the LAN connection.
+            Assert.Equal(FirmwareLines.Length, line.ReceivedLines.Count(l => l.StartsWith("XP3102")));
+            Assert.Equal(FirmwareLines.Length, _balance.ReceivedCommands.Count(c => c.StartsWith("XP3102")));
+            Assert.Contains("XP3103", line.ReceivedLines);
         }
 
         [Fact]

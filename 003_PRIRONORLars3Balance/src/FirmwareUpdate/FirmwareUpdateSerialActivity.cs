@@ -33,6 +33,8 @@ namespace PRIRONOR.Lars3.Balance.FirmwareUpdate
             // A null list counts as no ports, the same as an empty one.
             if (AvailableInterfaceNames == null || !AvailableInterfaceNames.Any())
                 ErrorState = ErrorState.NoSerialPorts;
+            else
+                InterfaceName = AvailableInterfaceNames.Last();
         }
     }
 }

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Activity;
+using PRIRONOR.Lars3.Connector;
 using PRIRONOR.Lars3.FirmwareUpdate;
 using PRIRONOR.Lars3.Logging;
 using PRIRONOR.Lars3.Record;
@@ -14,9 +15,10 @@ using Text = PRIRONOR.Lars3.Balance.Properties.Text;
 namespace PRIRONOR.Lars3.Balance.BaseClasses.FirmwareUpdate
 {
     /// <summary>
-    /// Firmware update of a balance: activation lists the firmwares of the archive and the
-    /// interfaces; <see cref="UpdateAsync"/> hands the selected firmware to the updater and runs
-    /// its steps until the update has finished or failed, then writes the record.
+    /// Firmware update of a balance: activation reads the hardware identification (the updater's
+    /// first step) and lists the firmwares of the archive that fit it and the interfaces;
+    /// <see cref="UpdateAsync"/> hands the selected firmware to the updater and runs its steps
+    /// until the update has finished or failed, then writes the record.
     /// </summary>
     public class FirmwareUpdateBaseActivity : BaseActivity
     {
@@ -29,6 +31,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.FirmwareUpdate
         private ObservableCollection<IFirmware> _firmwares = new ObservableCollection<IFirmware>();
         private IFirmware _selectedFirmware;
         private IEnumerable<string> _availableInterfaceNames;
+        private bool _updateStarted;
 
         public FirmwareUpdateBaseActivity(IFirmwareUpdater firmwareUpdater, IFirmwareArchive firmwareArchive, IRecordService recordService, IBalanceInfo balanceInfo)
         {
@@ -56,7 +59,11 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.FirmwareUpdate
 
         public override string Name => PRIRONOR.Lars3.Properties.Text.FirmwareUpdateTitle;
 
-        public FirmwareUpdaterState State => _firmwareUpdater.State;
+        /// <summary>
+        /// NotStarted until <see cref="UpdateAsync"/> runs (the identification read on activation
+        /// does not count), then the updater's state.
+        /// </summary>
+        public FirmwareUpdaterState State => _updateStarted ? _firmwareUpdater.State : FirmwareUpdaterState.NotStarted;
 
         public int Progress => _firmwareUpdater.Progress;
 
@@ -111,13 +118,21 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.FirmwareUpdate
         public override bool HasUnsavedData => State != FirmwareUpdaterState.NotStarted && State != FirmwareUpdaterState.UpdateFinished && State != FirmwareUpdaterState.UpdateFailed;
 
         /// <summary>
-        /// The updater (a new one for each activity) has not started yet, so no identification is
-        /// known here and the archive lists all its firmwares.
+        /// The updater (a new one for each activity) reads the identification in its first step, so
+        /// that the archive lists the firmwares of this hardware only.
         /// </summary>
         protected override async Task OnActivateAsync(CancellationToken cancellationToken)
         {
             AvailableInterfaceNames = _firmwareUpdater.AvailableInterfaceNames?.ToList();
-            InterfaceName = AvailableInterfaceNames?.LastOrDefault();
+
+            try
+            {
+                await _firmwareUpdater.ProceedAsync(cancellationToken);
+            }
+            catch (ConnectorException)
+            {
+                throw new ConnectionRequiredException();
+            }
 
             await _firmwareArchive.InitializeAsync(_firmwareUpdater.Identification, cancellationToken);
             Firmwares = new ObservableCollection<IFirmware>(_firmwareArchive.Firmwares ?? Enumerable.Empty<IFirmware>());
@@ -131,6 +146,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.FirmwareUpdate
         public async Task UpdateAsync()
         {
             _firmwareUpdater.Firmware = SelectedFirmware;
+            _updateStarted = true;
             try
             {
                 while (State != FirmwareUpdaterState.UpdateFinished && State != FirmwareUpdaterState.UpdateFailed)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using Prism.Commands;
@@ -57,6 +58,17 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.FirmwareUpdate
         }
 
         public int Progress => _activity.Progress;
+
+        public IEnumerable<string> AvailableInterfaceNames => _activity.AvailableInterfaceNames;
+
+        /// <summary>
+        /// The serial port the update uses (the serial update); none: the connection of the core.
+        /// </summary>
+        public string InterfaceName
+        {
+            get { return _activity.InterfaceName; }
+            set { _activity.InterfaceName = value; }
+        }
 
         public bool IsUpdating => _activity.State != FirmwareUpdaterState.NotStarted && _activity.State != FirmwareUpdaterState.UpdateFinished && _activity.State != FirmwareUpdaterState.UpdateFailed;
 

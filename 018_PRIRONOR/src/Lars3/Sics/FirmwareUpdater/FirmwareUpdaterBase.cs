@@ -13,9 +13,10 @@ namespace PRIRONOR.Lars3.Sics.FirmwareUpdater
     /// <summary>
     /// Firmware update of a SICS balance: reads the hardware identification, switches the balance
     /// to its boot monitor (XP3100, after unlocking the XP command set) and sends the firmware file
-    /// line by line (XP3102 "line"), then starts the new firmware (XP3103). Derived updaters that
-    /// reach the boot monitor over another link set <see cref="InternalSicsProcessor"/>; the
-    /// transfer then goes over it.
+    /// line by line (XP3102 "line"), then starts the new firmware (XP3103). With an
+    /// <see cref="InterfaceName"/> the boot monitor is reached on that serial port (115200 baud,
+    /// XON/XOFF, as the DropLet updater reconnects); derived updaters that reach it over another
+    /// link set <see cref="InternalSicsProcessor"/> themselves. The transfer goes over that link.
     /// </summary>
     public class FirmwareUpdaterBase : ObservableObject, IFirmwareUpdater, IUniqueExtension
     {
@@ -157,7 +158,8 @@ namespace PRIRONOR.Lars3.Sics.FirmwareUpdater
         }
 
         /// <summary>
-        /// Switches the balance on the connection of the core to its boot monitor.
+        /// Switches the balance on the connection of the core to its boot monitor, then connects to
+        /// it on the serial port of <see cref="InterfaceName"/>, if one is chosen.
         /// </summary>
         public virtual async Task EnterUpdateModeAsync(CancellationToken cancellationToken)
         {
@@ -166,6 +168,14 @@ namespace PRIRONOR.Lars3.Sics.FirmwareUpdater
                 State = FirmwareUpdaterState.BootMonitorModeRequested;
                 await ((ISicsProcessor)SicsClient).UnlockCommandSet(cancellationToken, CommandSet.Xp);
                 await new StatusCommand(SicsClient, BootMonitorCommandCode).ExecuteAsync(cancellationToken);
+                if (!string.IsNullOrEmpty(InterfaceName))
+                {
+                    State = FirmwareUpdaterState.ConnectingInBootMonitorMode;
+                    ComPortInterface = new ComPortInterface(InterfaceName, Handshake.XOnXOff) { Baudrate = 115200 };
+                    InternalSicsProcessor = new SicsProcessor(ComPortInterface, SicsProcessor.Mode.SirabLight);
+                    await InternalSicsProcessor.Connect(cancellationToken);
+                }
+
                 State = FirmwareUpdaterState.InBootMonitorMode;
             }
             catch (Exception e)
