@@ -34,7 +34,7 @@ namespace PRIRONOR.Lars3.Tests.Balance.InspectionData
 
         /// <summary>
         /// The serial number screen of the XPR205 (a weighing bridge with its terminal) writes
-        /// both numbers in service mode from its Proceed, restarts the balance and records them.
+        /// both numbers in service mode from its Proceed and restarts the balance.
         /// </summary>
         [Fact]
         public async Task SerialNumberActivityWritesTheBridgeAndTerminalNumbersFromItsProceed()
@@ -56,7 +56,7 @@ namespace PRIRONOR.Lars3.Tests.Balance.InspectionData
             Assert.Equal(ExecutorResult.Passed, activity.Result);
             Assert.Equal("B987654321", _balance.Settings.SerialNumber);
             Assert.Equal("T987654321", _balance.Settings.TerminalSerialNumber);
-            Assert.Contains("Balance:TerminalSerialNumber", _h.LastRecord);
+            Assert.Contains("XP0400", _balance.ReceivedCommands);
         }
 
         [Fact]
