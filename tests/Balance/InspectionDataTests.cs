@@ -6,6 +6,8 @@ using PRIRONOR.Lars3.Balance;
 using PRIRONOR.Lars3.Balance.BaseClasses.Inspection;
 using PRIRONOR.Lars3.Balance.Home;
 using PRIRONOR.Lars3.Balance.Inspection;
+using PRIRONOR.Lars3.Core.Record;
+using PRIRONOR.Lars3.Record;
 using PRIRONOR.Lars3.Tests.Harness;
 using Xunit;
 
@@ -17,7 +19,14 @@ namespace PRIRONOR.Lars3.Tests.Balance.InspectionData
     /// </summary>
     public class InspectionDataTests : SicsBalanceTestBase
     {
-        public override Task InitializeAsync() => StartConnectedAsync();
+        public override async Task InitializeAsync()
+        {
+            await StartConnectedAsync();
+            // The start screen records the connect once it has read the balance; the jobs' records follow it.
+            var home = (HomeActivity)_h.Executor.CurrentActivity;
+            await WaitForAsync(() => home.IsUpdated, "start screen updated");
+            await WaitForAsync(() => ((RecordService)_h.Resolve<IRecordService>()).LastRecordFile != null, "connect recorded");
+        }
 
         [Fact]
         public async Task HomeActivityRecordsTheDisconnectWhenTheDeviceIsUnloaded()
