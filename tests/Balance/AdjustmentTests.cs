@@ -34,7 +34,7 @@ namespace PRIRONOR.Lars3.Tests.Balance
     {
         public override async Task InitializeAsync()
         {
-            var settings = new SimulatedBalanceSettings { SensitivityErrorPpm = 25m, ZeroDrift = 0.015m, LinearityErrorGram = 0.0003m };
+            var settings = new SimulatedBalanceSettings { Modular = true, SensitivityErrorPpm = 25m, ZeroDrift = 0.015m, LinearityErrorGram = 0.0003m };
             // A firmware that answers the allowed weighing modes, environments and value releases
             // with the set one too, as the min weigh settings manager reads them.
             foreach (var code in new[] { "XP0348", "XP0371", "XP0372" })
@@ -106,6 +106,26 @@ namespace PRIRONOR.Lars3.Tests.Balance
             activity.Finish();
             await run;
             Assert.Contains("GeneralLinearityAdjustmentActivity", _h.LastRecord);
+        }
+
+        /// <summary>The listed linearity adjustment starts with three points and external weights.</summary>
+        [Fact]
+        public async Task LinearityAdjustmentRunsThreePointsWithExternalWeightsByDefault()
+        {
+            var activity = (LinearityBaseAdjustmentActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Adjustment.LinearityBaseAdjustmentActivity");
+            var viewModel = ViewModel<LinearityBaseAdjustmentActivityViewModel>(activity);
+            await ProgramHarness.ActivatedAsync(activity);
+            Assert.Equal(LinearityMethod.ThreePointExternal, viewModel.SelectedMethod);
+
+            viewModel.ProceedCommand.Execute();
+            await WaitForAsync(() => activity.State == LinearityState.ReadyToFinish, "adjusted", 30);
+
+            Assert.Equal(ExecutorResult.Passed, activity.Result);
+            Assert.Contains("XP0622 2", _balance.ReceivedCommands);
+            Assert.Equal(0m, _balance.LinearityError);
+            viewModel.ProceedCommand.Execute();
+            await CompletedAsync(activity);
+            Assert.Contains("LinearityBaseAdjustmentActivity", _h.LastRecord);
         }
 
         [Fact]
@@ -182,19 +202,19 @@ namespace PRIRONOR.Lars3.Tests.Balance
         }
 
         [Fact]
-        public async Task DoorTestOpensTheLeftRightAndTopDoorAndClosesThemOnFinish()
+        public async Task DoorTestOpensTheLeftRightTopAndAllDoorsAndClosesThemOnFinish()
         {
             var activity = (DoorTestActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.Checklist.DoorTest.DoorTestActivity");
-            Assert.True(activity.HasTopDoor);
+            var viewModel = ViewModel<DoorTestActivityViewModel>(activity);
+            Assert.True(viewModel.HasTopDoor);
             Assert.Equal(100, activity.DoorOpeningWidthPercent);
 
-            await activity.OpenLeft();
-            Assert.Equal(new[] { "2" }, _balance.GetSetting("WS"));
-            await activity.OpenRight();
-            Assert.Equal(new[] { "1" }, _balance.GetSetting("WS"));
-            await activity.OpenTop();
-            Assert.Equal(new[] { "3" }, _balance.GetSetting("WS"));
-            activity.DoorOpeningWidthPercent = 50;
+            foreach (var (command, code) in new[] { (viewModel.OpenLeftCommand, "2"), (viewModel.OpenRightCommand, "1"), (viewModel.OpenTopCommand, "3"), (viewModel.OpenAllCommand, "4") })
+            {
+                command.Execute();
+                await WaitForAsync(() => _balance.GetSetting("WS")[0] == code, "WS " + code);
+            }
+            viewModel.SelectedOpeningWidthOption = 2;
             await WaitForAsync(() => _balance.GetSetting("M37")[0] == "50", "width");
 
             await activity.Finish();
@@ -208,14 +228,17 @@ namespace PRIRONOR.Lars3.Tests.Balance
             var serialNumber = _balance.Settings.SerialNumber;
             _h.Dsm.StoreFile(PsdFileServiceStandIn.FolderOf(2, 2) + serialNumber + "_v1.xml", System.Text.Encoding.UTF8.GetBytes("<Configuration />"));
             var activity = (FileDownloadActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.FileDownload.FileDownloadActivity");
-            Assert.Equal(FileType.DeviceConfigurationFile, activity.SelectedFileType);
-            Assert.Equal(serialNumber, activity.SerialNumber);
+            var viewModel = ViewModel<FileDownloadActivityViewModel>(activity);
+            Assert.Equal(FileDownloadState.SelectFile, activity.State);
+            Assert.Equal(FileType.DeviceConfigurationFile, viewModel.SelectedFileType);
+            Assert.Equal(serialNumber, viewModel.SerialNumber);
 
-            await activity.DownloadAsync();
-
-            Assert.Equal(FileDownloadState.DownloadCompleted, activity.State);
+            viewModel.ProceedCommand.Execute();
+            await WaitForAsync(() => activity.State == FileDownloadState.DownloadCompleted, "downloaded");
             var downloader = _h.Resolve<FileDownloader>();
             Assert.NotNull(downloader.GetDownloadedFile(FileType.DeviceConfigurationFile, serialNumber));
+            viewModel.ProceedCommand.Execute();
+            await CompletedAsync(activity);
         }
     }
 

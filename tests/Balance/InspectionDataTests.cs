@@ -3,8 +3,11 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Balance;
+using PRIRONOR.Lars3.Balance.BaseClasses.Inspection;
 using PRIRONOR.Lars3.Balance.Home;
 using PRIRONOR.Lars3.Balance.Inspection;
+using PRIRONOR.Lars3.Core.Record;
+using PRIRONOR.Lars3.Record;
 using PRIRONOR.Lars3.Tests.Harness;
 using Xunit;
 
@@ -16,7 +19,14 @@ namespace PRIRONOR.Lars3.Tests.Balance.InspectionData
     /// </summary>
     public class InspectionDataTests : SicsBalanceTestBase
     {
-        public override Task InitializeAsync() => StartConnectedAsync();
+        public override async Task InitializeAsync()
+        {
+            await StartConnectedAsync();
+            // The start screen records the connect once it has read the balance; the jobs' records follow it.
+            var home = (HomeActivity)_h.Executor.CurrentActivity;
+            await WaitForAsync(() => home.IsUpdated, "start screen updated");
+            await WaitForAsync(() => ((RecordService)_h.Resolve<IRecordService>()).LastRecordFile != null, "connect recorded");
+        }
 
         [Fact]
         public async Task HomeActivityRecordsTheDisconnectWhenTheDeviceIsUnloaded()
@@ -29,6 +39,33 @@ namespace PRIRONOR.Lars3.Tests.Balance.InspectionData
 
             Assert.Contains("Base:Disconnect", _h.LastRecord);
             Assert.Contains(_balance.Settings.SerialNumber, _h.LastRecord);
+        }
+
+        /// <summary>
+        /// The serial number screen of the XPR205 (a weighing bridge with its terminal) writes
+        /// both numbers in service mode from its Proceed and restarts the balance.
+        /// </summary>
+        [Fact]
+        public async Task SerialNumberActivityWritesTheBridgeAndTerminalNumbersFromItsProceed()
+        {
+            var activity = (SerialNumberActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.Inspection.SerialNumberActivity");
+            var viewModel = ViewModel<SerialNumberActivityViewModel>(activity);
+            Assert.True(viewModel.IsModularBalance);
+            Assert.Equal(_balance.Settings.SerialNumber, viewModel.CurrentMainSerialNumber);
+            Assert.Equal("T" + _balance.Settings.SerialNumber, viewModel.CurrentTerminalSerialNumber);
+            Assert.True(viewModel.CanEdit);
+            Assert.NotNull(viewModel.Instruction);
+            viewModel.MainSerialNumber = "B987654321";
+            viewModel.TerminalSerialNumber = "T987654321";
+
+            Assert.True(viewModel.ProceedCommand.CanExecute());
+            viewModel.ProceedCommand.Execute();
+            await CompletedAsync(activity);
+
+            Assert.Equal(ExecutorResult.Passed, activity.Result);
+            Assert.Equal("B987654321", _balance.Settings.SerialNumber);
+            Assert.Equal("T987654321", _balance.Settings.TerminalSerialNumber);
+            Assert.Contains("XP0400", _balance.ReceivedCommands);
         }
 
         [Fact]
