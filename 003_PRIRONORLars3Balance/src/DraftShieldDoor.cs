@@ -11,10 +11,11 @@ namespace PRIRONOR.Lars3.Balance
         Door2,
         Door3,
         Middle,
-        Side,
         /// <summary>The left door is Door1 of the SICS draft shield (WS 2), the right one Door2 (WS 1), the top one Door3 (WS 3).</summary>
         Left = Door1,
         Right = Door2,
-        Top = Door3
+        Top = Door3,
+        /// <summary>The one door of a moisture analyzer, opened to the side: its default door.</summary>
+        Side = Default
     }
 }
