@@ -16,22 +16,16 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Test.Burette
         public bool ShowTitle => false;
 
         /// <summary>
-        /// The glass cylinder, piston, valve head and tubes of the burette; a new set of items is
-        /// built on every read, so no answer is shared between modules.
+        /// The glass cylinder, piston, valve head and tubes of the burette; built once, so the
+        /// answers given stay with the items.
         /// </summary>
-        public IEnumerable<IChecklistItem> Checklist
+        public IEnumerable<IChecklistItem> Checklist { get; } = new IChecklistItem[]
         {
-            get
-            {
-                return new IChecklistItem[]
-                {
-                    new ChecklistItem("A)", "", "Aquarius:GlassCylinderHasNoDamage", CreateOptions()),
-                    new ChecklistItem("B)", "", "Aquarius:PistonHasNoDamage", CreateOptions()),
-                    new ChecklistItem("C)", "", "Aquarius:ValueHeadHasNoDamage", CreateOptions()),
-                    new ChecklistItem("D)", "", "Aquarius:TubesHaveNoDamage", CreateOptions())
-                };
-            }
-        }
+            new ChecklistItem("A)", "", "Aquarius:GlassCylinderHasNoDamage", CreateOptions()),
+            new ChecklistItem("B)", "", "Aquarius:PistonHasNoDamage", CreateOptions()),
+            new ChecklistItem("C)", "", "Aquarius:ValueHeadHasNoDamage", CreateOptions()),
+            new ChecklistItem("D)", "", "Aquarius:TubesHaveNoDamage", CreateOptions())
+        };
 
         /// <summary>
         /// A new array is built on every read, so callers never share or change one common set of

@@ -17,20 +17,14 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Test.DDrive
         public bool ShowTitle => false;
 
         /// <summary>
-        /// A new set of items is built on every read, so no answer is shared between modules.
+        /// Built once, so the answers given stay with the items.
         /// </summary>
-        public IEnumerable<IChecklistItem> Checklist
+        public IEnumerable<IChecklistItem> Checklist { get; } = new IChecklistItem[]
         {
-            get
-            {
-                return new IChecklistItem[]
-                {
-                    new ChecklistItem("A)", "", "Aquarius:BuretteLockHasNoDamage", CreateOptions()),
-                    new ChecklistItem("B)", "", "Aquarius:BuretteLockMechanismWorks", CreateOptions()),
-                    new ChecklistItem("C)", "", "Aquarius:BuretteParkingStationHasNoDamage", CreateOptions())
-                };
-            }
-        }
+            new ChecklistItem("A)", "", "Aquarius:BuretteLockHasNoDamage", CreateOptions()),
+            new ChecklistItem("B)", "", "Aquarius:BuretteLockMechanismWorks", CreateOptions()),
+            new ChecklistItem("C)", "", "Aquarius:BuretteParkingStationHasNoDamage", CreateOptions())
+        };
 
         /// <inheritdoc/>
         public IChecklistItemOption[] Options => CreateOptions();
