@@ -29,7 +29,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data
         }
 
         /// <summary>
-        /// Gets or sets the selected member.
+        /// Gets or sets the selected member; the new value becomes the one the selection entered.
         /// </summary>
         public Enum NewSelectedValue
         {
@@ -38,6 +38,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data
             {
                 SetProperty(nameof(NewSelectedValue), value);
                 RaisePropertyChanged();
+                NewValue = DeviceProperty.NewValue;
             }
         }
 

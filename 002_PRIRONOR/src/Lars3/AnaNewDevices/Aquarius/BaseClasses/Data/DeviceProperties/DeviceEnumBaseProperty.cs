@@ -8,7 +8,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.DevicePropertie
 {
     /// <summary>
     /// A device property whose values are chosen from an enum. The chosen member is
-    /// <see cref="NewSelectedValue"/>; its name becomes the string new value.
+    /// <see cref="NewSelectedValue"/>; its name (its number, where the device stores an int) becomes
+    /// the string new value.
     /// </summary>
     public abstract class DeviceEnumBaseProperty : DeviceBaseProperty
     {
@@ -35,7 +36,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.DevicePropertie
         /// <summary>
         /// Gets or sets the selected member. The member is checked by <see cref="CheckEnumValue"/>
         /// (which throws <see cref="ArgumentException"/> for a member that may not be chosen) and
-        /// its name is entered as new value.
+        /// its name (its number, where the device stores an int) is entered as new value.
         /// </summary>
         public Enum NewSelectedValue
         {
@@ -50,7 +51,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.DevicePropertie
                 RaisePropertyChanged();
                 if (value != null)
                 {
-                    NewValue = value.ToString();
+                    NewValue = PropertyType == typeof(int) ? Convert.ToInt32(value).ToString() : value.ToString();
                 }
             }
         }
