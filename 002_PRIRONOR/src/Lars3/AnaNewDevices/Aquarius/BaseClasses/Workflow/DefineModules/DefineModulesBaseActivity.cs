@@ -69,7 +69,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow.DefineModul
         protected ICore Core => _core;
 
         /// <summary>
-        /// The selected modules, with their type, in the order of the lists.
+        /// The selected modules of the lists shown, with their type, in the order of the lists.
         /// </summary>
         protected IEnumerable<Tuple<ModuleType, IAquariusModule>> SelectedModules
         {
@@ -79,7 +79,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow.DefineModul
                 {
                     return Enumerable.Empty<Tuple<ModuleType, IAquariusModule>>();
                 }
-                return AquariusDevices.Modules
+                return AquariusDevices.Modules.Where(list => list.IsVisible)
                     .SelectMany(list => list.Items.Where(item => item.IsSelected).Select(item => Tuple.Create(list.ModuleType, item)))
                     .ToList();
             }
