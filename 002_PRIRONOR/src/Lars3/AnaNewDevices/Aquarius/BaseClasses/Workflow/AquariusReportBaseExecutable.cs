@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Activity;
@@ -8,6 +9,7 @@ using PRIRONOR.Lars3.CustomerReportFunctions.Interfaces;
 using PRIRONOR.Lars3.Record;
 using PRIRONOR.Lars3.Workflow;
 using PRIRONOR.Lars3.WorkflowBase.Report;
+using PRIRONOR.Lars3.WorkflowBase.Report.CertificateReport;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow
 {
@@ -80,6 +82,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow
             }
             DashBoard = dashBoard;
             DashBoard.Completed += DashBoard_Completed;
+            ((INotifyPropertyChanged)DashBoard).PropertyChanged += Dashboard_PropertyChanged;
 
             CustomerReportFileHandler.SetActTypeOfCustomerReport(TypeOfReport);
             var wasSuspended = CustomerReportFileHandler.WasSuspended();
@@ -93,6 +96,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow
             {
                 workflow.Completed += Workflow_Completed;
                 workflow.PropertyChanged += Workflow_PropertyChanged;
+                // A chapter a sub-workflow opens once its steps are done shows on the dashboard.
+                ((IWorkflow)workflow).Chapters.CollectionChanged += (sender, e) => RefreshInactiveChapters();
             }
 
             if (!wasSuspended && _workflowCollection.List.Count > 0)
@@ -106,6 +111,21 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow
 
             UpdateUpcomingChapters();
             await base.InitializeAsync();
+        }
+
+        /// <summary>
+        /// A device missing in DSM or missing user rights allow no report: the chapters are taken off
+        /// and the report may only be finished.
+        /// </summary>
+        private void Dashboard_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            var dashboard = sender as CertificateReportBaseActivity;
+            if (dashboard != null && (e.PropertyName == nameof(CertificateReportBaseActivity.DeviceNotInDsm) || e.PropertyName == nameof(CertificateReportBaseActivity.HasNoUserRights))
+                && (dashboard.DeviceNotInDsm || dashboard.HasNoUserRights))
+            {
+                CanFinish = true;
+                Chapters.Clear();
+            }
         }
 
         /// <summary>
