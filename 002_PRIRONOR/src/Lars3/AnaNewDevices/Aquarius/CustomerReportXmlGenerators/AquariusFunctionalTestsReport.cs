@@ -45,12 +45,13 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.CustomerReportXmlGenerators
     }
 
     /// <summary>
-    /// Sections, tables and the signature of the titrator reports; other items are not written.
+    /// Sections, tables and the signature of the titrator reports; the report parts holding them and
+    /// the other items are written as plain XML.
     /// </summary>
     public class AquariusFunctionalTestsReportXmlSerializer : SerializerDelegator
     {
         public AquariusFunctionalTestsReportXmlSerializer()
-            : base(StdSerializer.StdSerializerProvider.getNullSerializer())
+            : base(new StdSerializer.XMLSerializer())
         {
             addSerializer("Section", new AquariusFunctionalTestsSectionSerializer());
             addSerializer("Table", new AquariusFunctionalTestsTableSerializer());
