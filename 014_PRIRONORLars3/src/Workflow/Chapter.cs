@@ -66,7 +66,7 @@ namespace PRIRONOR.Lars3.Workflow
         /// The worst result of the mandatory items: Failed before Attention before NotAvailable;
         /// Passed only when every mandatory item passed or was not available.
         /// </summary>
-        public ExecutorResult Result
+        public virtual ExecutorResult Result
         {
             get
             {

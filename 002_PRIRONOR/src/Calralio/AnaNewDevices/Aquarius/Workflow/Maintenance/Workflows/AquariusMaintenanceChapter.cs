@@ -1,16 +1,37 @@
+using System.Linq;
 using PRIRONOR.Lars3.Workflow;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.Workflows
 {
     /// <summary>
     /// 定义维护流程Chapter类型
-    /// The chapter type of the maintenance workflow's chapters. Its result is the chapter's own
-    /// (Chapter.Result: the worst result of the mandatory steps, Failed before Attention, and a
-    /// step not run yet keeps the chapter from counting as passed); Chapter.Result is not
-    /// overridable and the framework's results have no "prepared"/"working" states, so the
-    /// former override that ranked those is not kept.
     /// </summary>
     public class AquariusMaintenanceChapter : Chapter
     {
+        /// <summary>
+        /// 执行结果
+        /// </summary>
+        public override ExecutorResult Result
+        {
+            // Precedence is Failed, then NoInfo (a step not yet run or still running). So one failed
+            // step of any kind fails the chapter, and a chapter with a step not yet run is never
+            // reported as passed.
+            get
+            {
+                if (Items.Any(item => item.Result == ExecutorResult.Failed))
+                {
+                    return ExecutorResult.Failed;
+                }
+
+                if (Items.Any(item => item.Result == ExecutorResult.NoInfo))
+                {
+                    return ExecutorResult.NoInfo;
+                }
+
+                // Also reached when Items is empty, so a chapter with no steps counts as
+                // passed.
+                return ExecutorResult.Passed;
+            }
+        }
     }
 }
