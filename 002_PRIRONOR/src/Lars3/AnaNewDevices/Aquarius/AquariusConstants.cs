@@ -170,16 +170,17 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius
         #endregion
 
         /// <summary>
-        /// This is rebuilt on every access and reads EvaV1 and EvaV3 at that moment, because those
-        /// are writable static fields. None maps to an empty string. EvaC1 and EvaC3 have no entry,
-        /// so indexing with a model that is not listed throws KeyNotFoundException.
+        /// This is rebuilt on every access and reads EvaV1 to EvaC3 at that moment, because those
+        /// are writable static fields. None maps to an empty string.
         /// </summary>
         public static Dictionary<AquariusModel, string> AquariusModelType =>
             new Dictionary<AquariusModel, string>
             {
                 { AquariusModel.None, "" },
                 { AquariusModel.EvaV1, EvaV1},
-                { AquariusModel.EvaV3, EvaV3 }
+                { AquariusModel.EvaV3, EvaV3 },
+                { AquariusModel.EvaC1, EvaC1 },
+                { AquariusModel.EvaC3, EvaC3 }
             };
 
         /// <summary>
