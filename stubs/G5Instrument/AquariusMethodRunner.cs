@@ -315,6 +315,18 @@ namespace G5Instrument
                     paramList.Add(param);
                 }
 
+                if (type == "LarsCoulGeneratorAdjustmentResults")
+                {
+                    // The generator current the titrator delivers may be off its target by the adjustment tolerance
+                    // of the limits at most.
+                    var target = Value(values, "generator_target_current");
+                    var off = target > 0 ? Math.Abs(Value(values, "generator_current") - target) / target : 0;
+                    var limit = Param(_limits, "max_adjustment_tolerance");
+                    double tolerance;
+                    var within = limit == null || !double.TryParse(limit.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out tolerance) || off <= tolerance;
+                    values["status"].ReplaceWith(Status("status", !_failing && within));
+                }
+
                 var overall = values.ContainsKey("overall_status") ? values["overall_status"] : null;
                 if (overall != null)
                 {
@@ -368,10 +380,22 @@ namespace G5Instrument
             {
                 var param = new XElement("param", new XAttribute("name", name), new XAttribute("type", "sequence"));
                 var entries = given?.Elements("record").ToList() ?? new List<XElement>();
+                if (entries.Count == 0 && itemType == "LarsCoulGeneratorAdjustmentResults")
+                    // One adjustment per generator current the import asks for.
+                    entries = Param(_import, "adjustment_parameters")?.Elements("record").ToList() ?? entries;
+                if (entries.Count == 0 && itemType == "LarsMainResultDDrivePistonStrokeTest")
+                    // The micrometer reads the piston at the top and at the bottom of its stroke.
+                    entries = new[] { "Position 100%", "Position 0%" }.Select(title => new XElement("record", new XElement("param-list", Text("title", title)))).ToList();
                 if (entries.Count > 0)
                 {
                     foreach (var entry in entries)
-                        param.Add(Build(itemType, entry, record));
+                    {
+                        var built = Build(itemType, entry, record);
+                        var index = Param(built, "index");
+                        if (index != null)
+                            index.Value = (param.Elements().Count() + 1).ToString(CultureInfo.InvariantCulture);
+                        param.Add(built);
+                    }
                     return param;
                 }
                 if (!Records.ContainsKey(itemType))
@@ -379,8 +403,6 @@ namespace G5Instrument
                 var count = 1;
                 if (values.ContainsKey("number_of_replicates"))
                     int.TryParse(values["number_of_replicates"].Value, NumberStyles.Integer, CultureInfo.InvariantCulture, out count);
-                else if (itemType == "LarsMainResultDDrivePistonStrokeTest" || itemType == "LarsCoulGeneratorAdjustmentResults")
-                    count = 3;
                 for (var i = 0; i < Math.Max(count, 0); i++)
                 {
                     var entry = Build(itemType, null, record);
@@ -450,7 +472,16 @@ namespace G5Instrument
                 double value;
                 if (param != null && double.TryParse(param.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out value))
                     return value;
-                return name == "upper_limit" ? 110.0 : 90.0;
+                // Without limits given, a value may lie 10 off its nominal value.
+                return name == "upper_limit" ? Nominal(record) + 10 : Nominal(record) - 10;
+            }
+
+            /// <summary>The nominal value of a record: the position a piston stroke entry names (in percent), else 100.</summary>
+            private static double Nominal(XElement record)
+            {
+                var title = (string)Param(record, "title") ?? string.Empty;
+                double position;
+                return title.StartsWith("Position ") && double.TryParse(title.Substring(9).TrimEnd('%'), NumberStyles.Float, CultureInfo.InvariantCulture, out position) ? position : 100.0;
             }
 
             private static double CurrentOf(IDictionary<string, XElement> values)
