@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -7,25 +8,34 @@ using System.Threading;
 using System.Threading.Tasks;
 using G5Instrument;
 using PRIRONOR.Lars3.Activity;
+using PRIRONOR.Lars3.Activity.Checklist;
 using PRIRONOR.Lars3.Activity.MultipleChecklist;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Calibration;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ChecklistTest;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.ModifyMultipleData;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.SwUpdate;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.HomeActivity;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow.ClosingSteps;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow.DefineModules;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow.SingleModule.DefineModules;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Data.MainDevice.DataExport;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Data.ServiceTools.CalibrationTestTools;
 using PRIRONOR.Lars3.AnaNewDevices.Aquarius.DirectConnect;
+using PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.Workflows;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses;
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Certification.CertificateReport.CreateCertificate;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data.ServiceDate;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.PdkDb.Data.Aquarius;
 using PRIRONOR.Lars3.AnaNewDevices.Connectors.G5EthernetConnector;
 using PRIRONOR.Lars3.DirectConnect.v2;
+using PRIRONOR.Lars3.DSM.Arm.V1;
+using PRIRONOR.Lars3.Shell;
 using PRIRONOR.Lars3.Tests.Harness;
 using PRIRONOR.Lars3.Workflow;
+using PRIRONOR.Lars3.WorkflowBase.Report.CertificateReport;
+using PRIRONOR.Lars3.WorkflowBase.Report.DefineNextSteps;
 using ServiceInterface;
 using Xunit;
 
@@ -69,6 +79,7 @@ namespace PRIRONOR.Lars3.Tests.Aquarius
             Instrument.SetProperty("Service.LastDate", DateTime.Today.AddYears(-1));
             Instrument.SetProperty("Service.NextDate", DateTime.Today.AddMonths(1));
             Instrument.SetProperty("Service.Contact", "");
+            Instrument.SetProperty("Service.ServiceLife", 30);
             foreach (var (name, serial, stem) in Modules)
             {
                 info.Modules.Add(new ModuleInfo { Id = info.Modules.Count + 1, Name = name, SerialNumber = serial, SoftwareVersion = "2.0.1" });
@@ -125,7 +136,7 @@ namespace PRIRONOR.Lars3.Tests.Aquarius
 
         protected async Task<ChecklistTestBaseActivity> RunTests(ChecklistTestBaseActivity step)
         {
-            foreach (var item in step.ChecklistTests.First().Checklist)
+            foreach (var item in step.ChecklistTests.SelectMany(test => test.Checklist).ToList())
             {
                 await step.ExecuteTest(item);
                 for (var i = 0; i < 600 && !IsEnd(step.ChecklistTestState); i++)
@@ -140,26 +151,146 @@ namespace PRIRONOR.Lars3.Tests.Aquarius
             || state == ChecklistTestState.MethodCancelledState || state == ChecklistTestState.ExecuteMethodErrorState || state == ChecklistTestState.StartMethodErrorState;
 
         /// <summary>
-        /// Runs a define-modules step: selects the modules of the type (with the view model, as the view does, when the
-        /// step first asks for the type) and proceeds.
+        /// Runs a define-modules step with its view model, as the screen does: picks the first type (where the step
+        /// asks for one), selects the modules of the types and proceeds.
         /// </summary>
         protected async Task<DefineModulesBaseActivity> DefineModules(string activity, ModuleType type)
         {
             return DefineModules((DefineModulesBaseActivity)await Program.RunActivityAsync(Ns + activity), type);
         }
 
-        protected static DefineModulesBaseActivity DefineModules(DefineModulesBaseActivity step, ModuleType type)
+        protected DefineModulesBaseActivity DefineModules(DefineModulesBaseActivity step, params ModuleType[] types)
         {
-            if (step is SingleModuleDefineModulesBaseActivity singleModule)
+            var viewModel = ViewModel<DefineModulesBaseActivityViewModel>(step);
+            if (viewModel is SingleModuleDefineModulesBaseActivityViewModel singleModule)
             {
-                var viewModel = (SingleModuleDefineModulesBaseActivityViewModel)Activator.CreateInstance(step.GetType().Assembly.GetType(step.GetType().FullName + "ViewModel"), step);
-                viewModel.SelectedModuleType = type;
-                singleModule.Proceed();
+                singleModule.SelectedModuleType = types[0];
+                singleModule.ProceedCommand.Execute();
             }
-            foreach (var module in step.AquariusDevices.Modules.Where(list => list.ModuleType == type).SelectMany(list => list.Items))
+            foreach (var module in step.AquariusDevices.Modules.Where(list => types.Contains(list.ModuleType)).SelectMany(list => list.Items))
                 module.IsSelected = true;
-            step.Proceed();
+            Assert.True(viewModel.ProceedCommand.CanExecute());
+            viewModel.ProceedCommand.Execute();
             return step;
+        }
+
+        /// <summary>The view model of a step, built as the shell builds it.</summary>
+        protected T ViewModel<T>(IActivity activity) where T : class
+        {
+            return (T)new ViewModelLocator(Program.Core).ResolveViewModel(activity);
+        }
+
+        protected static async Task Until(Func<bool> condition, int timeoutMilliseconds = 30000)
+        {
+            var end = DateTime.UtcNow.AddMilliseconds(timeoutMilliseconds);
+            while (!condition())
+            {
+                if (DateTime.UtcNow > end)
+                    throw new TimeoutException();
+                await Task.Delay(20);
+            }
+        }
+
+        /// <summary>
+        /// Runs a maintenance through its dashboard's view model as its user does: starts each step the dashboard
+        /// offers, in turn, answers it (the given modules, a pass, the first option, continue) and finishes the report
+        /// once it can.
+        /// </summary>
+        protected async Task RunMaintenance(WorkflowExecutable workflow, params ModuleType[] modules)
+        {
+            var dashboard = ViewModel<CertificateReportBaseActivityViewModel>(workflow.DashBoard);
+            var started = new HashSet<IWorkflowItem>();
+            for (var steps = 0; steps < 100; steps++)
+            {
+                IWorkflowItem item = null;
+                await Until(() => workflow.CanFinish || (item = workflow.Chapters.ToList().Where(chapter => chapter.IsOpen).SelectMany(chapter => chapter.Items)
+                    .FirstOrDefault(next => !started.Contains(next) && dashboard.StartItemCommand.CanExecute(next))) != null);
+                if (item == null)
+                    break;
+                started.Add(item);
+                dashboard.StartItemCommand.Execute(item);
+                await Program.WaitIdleAsync();
+                var step = Program.Executor.CurrentActivity;
+                await ProgramHarness.ActivatedAsync(step);
+                await Answer(step, modules);
+                await Program.WaitIdleAsync();
+            }
+            Assert.True(dashboard.ProceedCommand.CanExecute());
+            dashboard.ProceedCommand.Execute();
+            await Program.WaitIdleAsync();
+        }
+
+        private async Task Answer(IActivity step, ModuleType[] modules)
+        {
+            switch (step)
+            {
+                case DefineModulesBaseActivity defineModules:
+                    DefineModules(defineModules, modules);
+                    break;
+                case AnaNewDevices.Aquarius.Data.MainDevice.DataExport.DataExportActivity export:
+                    // The spreadsheet is sized by EPPlus through GDI+, which the Linux test machine lacks (see
+                    // DataExportReadsCountersAndServiceDates): the export is finished without it.
+                    export.Finish();
+                    break;
+                case ChecklistTestBaseActivity test:
+                    await RunTests(test);
+                    foreach (var manual in test.ChecklistTests.Where(t => t.HasManualChecklist).SelectMany(t => t.ManualChecklist.Checklist))
+                        manual.Options.First().IsChecked = true;
+                    Assert.True(test.CanFinish, test.Name + ": " + string.Join("; ", States));
+                    await test.Finish();
+                    break;
+                case MultipleChecklistBaseActivity checklist:
+                    foreach (var item in checklist.ChecklistList.SelectMany(c => c.Checklist))
+                        item.Options.First().IsChecked = true;
+                    await checklist.Finish();
+                    break;
+                case DefineNextStepsBaseActivity nextSteps:
+                    nextSteps.Checklist.Single(item => ((DefineNextStepsItem)item).RelatedEnumResult == NextStepResult.Continue).Options.First().IsChecked = true;
+                    await nextSteps.Finish();
+                    break;
+                case ChecklistActivity checklist:
+                    foreach (var item in checklist.Checklist)
+                        item.Options.First().IsChecked = true;
+                    await checklist.Finish();
+                    break;
+                case ServiceDateBaseActivity serviceDate:
+                    serviceDate.SelectedFrequency = ServiceDateFrequency.InSixMonths;
+                    await serviceDate.Finish();
+                    break;
+                case ModifyMultipleDataActivity data:
+                    await data.Execute();
+                    break;
+                case ClosingStepsBaseActivity closingSteps:
+                    closingSteps.Proceed();
+                    await Until(() => closingSteps.State == ClosingStepsActivityState.Started);
+                    closingSteps.Proceed();
+                    break;
+                case AnaNewDevicesCreateCertificateBaseActivity createReport:
+                    await createReport.ProceedAsync();
+                    await createReport.ProceedAsync();
+                    break;
+                default:
+                    throw new InvalidOperationException("No answer for " + step.GetType().FullName);
+            }
+        }
+
+        /// <summary>The report the program filed in DSM for the titrator, under the document type.</summary>
+        protected string FiledReport(string documentType)
+        {
+            var filed = Program.Dsm.GetServiceEvents(Program.Customer.Id, Serial).SingleOrDefault(e => e.EventName == documentType);
+            return filed == null ? null : System.Text.Encoding.UTF8.GetString(Program.Dsm.GetFile(filed.File));
+        }
+
+        [Fact]
+        public async Task LoadModelTypeWritesTheModelOfTheDsmRecord()
+        {
+            Instrument.SetProperty("Setup.Device.InstrumentType", "");
+            var step = (ModifyDataActivity)await Program.RunActivityAsync(Ns + "Data.ModelType.LoadModelTypeActivity");
+
+            await step.Execute();
+
+            Assert.Equal(ExecutorResult.Passed, step.Result);
+            Assert.Equal(Model, Instrument.GetProperty("Setup.Device.InstrumentType"));
         }
 
         /// <summary>A multimeter and a resistor adapter box in the calibration tool files.</summary>
@@ -255,7 +386,6 @@ namespace PRIRONOR.Lars3.Tests.Aquarius
         [Theory]
         [InlineData("Data.Burette.SerialNumber.SerialNumberActivity", "Device.Burette1.SerialNumber", "BU000002")]
         [InlineData("Data.DDrive.SerialNumber.SerialNumberActivity", "Device.DDrive1.SerialNumber", "DD000002")]
-        [InlineData("Data.Burette.SetVolume.SetVolumeActivity", "Device.Burette1.Volume", "20")]
         [InlineData("Data.Burette.SetCounters.SetCountersActivity", "Device.Burette1.ValveMoveCounter", "0")]
         [InlineData("Workflow.Maintenance.SetCounters.DDrive.WorkflowSetCountersActivity", "Device.DDrive1.PistonStrokeCounter", "0")]
         [InlineData("Workflow.Maintenance.SetCounters.DPump.WorkflowSetCountersActivity", "Device.Pump1.PumpCounter", "0")]
@@ -268,6 +398,46 @@ namespace PRIRONOR.Lars3.Tests.Aquarius
 
             Assert.Equal(ExecutorResult.Passed, step.Result);
             Assert.Equal(value, Convert.ToString(Instrument.GetProperty(property), System.Globalization.CultureInfo.InvariantCulture));
+        }
+
+        /// <summary>The volume is picked from the list the screen offers; the titrator stores its number of mL.</summary>
+        [Fact]
+        public async Task SetVolumeWritesThePickedVolume()
+        {
+            var step = (ModifyMultipleDataActivity)await Program.RunActivityAsync(Ns + "Data.Burette.SetVolume.SetVolumeActivity");
+            var viewModel = ViewModel<ModifyMultipleDataActivityViewModel>(step);
+            var volume = (SingleEnumDeviceProperty)viewModel.PropertiesToModify.Single().List.Single();
+            volume.NewSelectedValue = volume.EnumList.Single(item => item.Equals(BuretteVolume.FiveML));
+
+            Assert.True(viewModel.ProceedCommand.CanExecute());
+            viewModel.ProceedCommand.Execute();
+            await Until(() => step.State == ModifyMultipleDataState.ReadyToFinish || step.State == ModifyMultipleDataState.Error);
+
+            Assert.Equal(ExecutorResult.Passed, step.Result);
+            Assert.Equal("5", Convert.ToString(Instrument.GetProperty("Device.Burette1.Volume"), System.Globalization.CultureInfo.InvariantCulture));
+        }
+
+        /// <summary>
+        /// The burette and dDrive tests end with items the technician checks by hand: the answers are kept, so the test
+        /// can be finished, and a failed item fails it.
+        /// </summary>
+        [Theory]
+        [InlineData("Test.Burette.BuretteTestActivity")]
+        [InlineData("Test.DDriveV2.DDriveV2TestActivity")]
+        public async Task ManualChecklistAnswersCountInTheResult(string activity)
+        {
+            var step = await RunTests(activity);
+            var viewModel = ViewModel<ChecklistTestBaseActivityViewModel>(step);
+            var manual = step.ChecklistTests.Single().ManualChecklist.Checklist;
+            foreach (var item in manual)
+                item.Options.First().IsChecked = true;
+            manual.Last().Options.Single(option => option.RelatedResult == ExecutorResult.Failed).IsChecked = true;
+
+            Assert.True(viewModel.ProceedCommand.CanExecute());
+            viewModel.ProceedCommand.Execute();
+            await Program.WaitIdleAsync();
+
+            Assert.Equal(ExecutorResult.Failed, step.Result);
         }
 
         [Theory]
@@ -286,22 +456,16 @@ namespace PRIRONOR.Lars3.Tests.Aquarius
         public async Task ServiceDateWritesTheNextServiceDate()
         {
             var step = (ServiceDateBaseActivity)await Program.RunActivityAsync(Ns + "Data.ServiceDate.ServiceDateActivity");
-            step.SelectedFrequency = ServiceDateFrequency.InSixMonths;
+            await ProgramHarness.ActivatedAsync(step);
+            var viewModel = ViewModel<ServiceDateBaseActivityViewModel>(step);
+            viewModel.SelectedFrequency = ServiceDateFrequency.InSixMonths;
 
-            await step.Finish();
+            viewModel.ProceedCommand.Execute();
+            await Until(() => step.State == ServiceDateActivityState.Finished || step.State == ServiceDateActivityState.ErrorState);
 
+            Assert.Equal(ExecutorResult.Passed, step.Result);
             Assert.Equal(DateTime.Today.AddMonths(6), ((DateTime)Instrument.GetProperty("Service.NextDate")).Date);
-        }
-
-        [Fact]
-        public async Task LoadModelTypeWritesTheModelOfTheDsmRecord()
-        {
-            Instrument.SetProperty("Setup.Device.InstrumentType", "");
-            var step = (ModifyDataActivity)await Program.RunActivityAsync(Ns + "Data.ModelType.LoadModelTypeActivity");
-
-            await step.Execute();
-
-            Assert.Equal(Model, Instrument.GetProperty("Setup.Device.InstrumentType"));
+            Assert.Equal((DateTime.Today.AddMonths(6) - DateTime.Today).Days, Instrument.GetProperty("Service.ServiceLife"));
         }
 
         /// <summary>
@@ -343,26 +507,75 @@ namespace PRIRONOR.Lars3.Tests.Aquarius
         }
 
         /// <summary>
-        /// A maintenance starts with defining the modules; once they are defined, the maintenance builds its
-        /// chapters for them and opens the preparation.
+        /// The preventive maintenance of the titrator with its dDrive and dPump runs through all its chapters (tests as
+        /// found, visual checks, cleaning, tests as left, adjustments, counters, service date) to its report, which the
+        /// program files in DSM.
         /// </summary>
-        [Theory]
-        [InlineData("Workflow.Maintenance.MaintenanceReport.MaintenanceReportExecutable", "Workflow.Maintenance.DefineModules.DefineModulesActivity")]
-        [InlineData("Workflow.SingleModule.Maintenance.Report.MaintenanceReport.MaintenanceReportExecutable", "Workflow.SingleModule.Maintenance.Report.DefineModules.DefineModulesActivity")]
-        public async Task MaintenanceOpensThePreparationOnceTheModulesAreDefined(string executable, string defineModules)
+        [Fact]
+        public async Task PreventiveMaintenanceRunsToItsReport()
         {
-            var workflow = (WorkflowExecutable)await Program.RunExecutableAsync(Ns + executable);
-            Assert.Equal(Program.Core.GetActivityDisplayName(Ns + defineModules), workflow.Chapters[0].Items.Single().Name);
+            Program.User.Grant(ServiceTools.LarsGerMaintenanceII, "ApplicationSettings/Application/View1/ServiceDocument113");
+            Program.User.SignatureFile = "Signature.png";
+            Instrument.SetProperty("Device.DDrive1.PistonForceAdjustment", 0.0);
+            Instrument.SetProperty("Device.DDrive1.SpindleCompensationAdjustment", 0.0);
+            var workflow = (WorkflowExecutable)await Program.RunExecutableAsync(Ns + "Workflow.Maintenance.MaintenanceReport.MaintenanceReportExecutable");
 
-            workflow.StartItem(workflow.Chapters[0].Items[0]);
-            await Program.WaitIdleAsync();
-            DefineModules((DefineModulesBaseActivity)Program.Executor.CurrentActivity, ModuleType.DDrive);
-            await Program.WaitIdleAsync();
-            for (var i = 0; i < 200 && workflow.Chapters.Count < 2; i++)
-                await Task.Delay(50);
+            await RunMaintenance(workflow, ModuleType.Eva, ModuleType.DDrive, ModuleType.DPump);
 
-            Assert.Equal(ExecutorResult.Passed, workflow.Chapters[0].Items[0].Result);
-            Assert.Equal(Program.Core.GetActivityDisplayName(Ns + "Workflow.Maintenance.Preparation.PreparationActivity"), workflow.Chapters[1].Items[0].Name);
+            Assert.Equal(ExecutorResult.Passed, workflow.Result);
+            Assert.Contains("SANTidDrFTPS", Runner.MethodsRun);
+            Assert.All(States, state => Assert.Contains(": " + ChecklistTestState.MethodFinishedState + " ", state));
+            Assert.Equal("0", Convert.ToString(Instrument.GetProperty("Device.DDrive1.PistonStrokeCounter")));
+            Assert.Equal("0", Convert.ToString(Instrument.GetProperty("Device.Pump1.PumpCounter")));
+            Assert.Equal((DateTime.Today.AddMonths(6) - DateTime.Today).Days, Instrument.GetProperty("Service.ServiceLife"));
+            var report = FiledReport("Maintenance");
+            Assert.Contains("DD000001", report);
+            Assert.Contains("DP000001", report);
+        }
+
+        /// <summary>
+        /// A single-module maintenance runs on the module of the chosen type only: the titrator's other modules, which
+        /// DSM lists in its system (so that the overview selects them), are left out.
+        /// </summary>
+        [Fact]
+        public async Task SingleModuleMaintenanceRunsOnTheChosenModuleOnly()
+        {
+            Program.User.Grant(ServiceTools.LarsGerMaintenanceII, "ApplicationSettings/Application/View1/ServiceDocument113");
+            Program.User.SignatureFile = "Signature.png";
+            Program.Dsm.Devices.Single(device => device.SerialNumber == Serial).SystemName = Serial;
+            foreach (var (name, serial, _) in Modules)
+                Program.Dsm.AddDevice(Program.Customer, serial, "Accessories", name, systemName: Serial);
+            var workflow = (WorkflowExecutable)await Program.RunExecutableAsync(Ns + "Workflow.SingleModule.Maintenance.Report.MaintenanceReport.MaintenanceReportExecutable");
+
+            await RunMaintenance(workflow, ModuleType.DPump);
+
+            Assert.Equal(ExecutorResult.Passed, workflow.Result);
+            Assert.Equal(new[] { "SANTidPKFTpd" }, Runner.MethodsRun.Distinct());
+            Assert.Equal("0", Convert.ToString(Instrument.GetProperty("Device.Pump1.PumpCounter")));
+            Assert.Equal("7", Convert.ToString(Instrument.GetProperty("Device.DDrive1.PistonStrokeCounter")));
+        }
+
+        /// <summary>Without the user right for maintenance reports, a maintenance offers no step and can only be finished.</summary>
+        [Fact]
+        public async Task MaintenanceWithoutUserRightsOffersNoStep()
+        {
+            var workflow = (WorkflowExecutable)await Program.RunExecutableAsync(Ns + "Workflow.SingleModule.Maintenance.Report.MaintenanceReport.MaintenanceReportExecutable");
+            var dashboard = ViewModel<CertificateReportBaseActivityViewModel>(workflow.DashBoard);
+            await Until(() => ((CertificateReportBaseActivity)workflow.DashBoard).HasNoUserRights);
+
+            Assert.Empty(workflow.Chapters);
+            Assert.True(dashboard.ProceedCommand.CanExecute());
+        }
+
+        /// <summary>A failed step fails its maintenance chapter, also a step that is not mandatory.</summary>
+        [Fact]
+        public void AFailedStepFailsTheMaintenanceChapter()
+        {
+            var chapter = new AquariusMaintenanceChapter();
+            chapter.AddItem(new CertificateActivityWorkflowItem(Program.Core, typeof(AnaNewDevices.Aquarius.Data.ServiceDate.ServiceDateActivity), chapter, ExecutorResult.Passed));
+            chapter.AddItem(new CertificateActivityWorkflowItem(Program.Core, typeof(AnaNewDevices.Aquarius.Workflow.Maintenance.WearAndSpareParts.WearAndSparePartsActivity), chapter, ExecutorResult.Failed) { IsMandatory = false });
+
+            Assert.Equal(ExecutorResult.Failed, chapter.Result);
         }
 
         [Theory]
@@ -414,6 +627,21 @@ namespace PRIRONOR.Lars3.Tests.Aquarius
 
             Assert.Equal(methods.Split(' '), Runner.MethodsRun);
             Assert.True(step.ChecklistTests.First().Checklist.All(item => item.Result == ExecutorResult.Passed), string.Join("; ", States));
+        }
+
+        /// <summary>
+        /// The generator interface is adjusted at each generator current the program asks for; a titrator whose current is
+        /// off by more than the adjustment tolerance fails the adjustment.
+        /// </summary>
+        [Fact]
+        public async Task GeneratorInterfaceOffItsToleranceFailsTheAdjustment()
+        {
+            Runner.Deviation = 0.5;
+
+            var step = await RunTests("Coulometric.Adjustment.GeneratorInterface.GeneratorInterfaceAdjustmentActivity");
+
+            Assert.Equal(ExecutorResult.Failed, step.ChecklistTests.First().Checklist.Single().Result);
+            Assert.Equal(5, Runner.Imports["SANTiCouAdjGen"].Descendants("param").Count(p => (string)p.Attribute("name") == "generator_current_mode"));
         }
 
         /// <summary>The electrode check has no limits: a failed communication or signal check fails it.</summary>
