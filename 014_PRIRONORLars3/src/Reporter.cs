@@ -23,7 +23,8 @@ namespace PRIRONOR.Lars3
     CytoDirectPerformanceVerification,
     CytoDirectFunctionalTest,
     pHLabFunctionalTest,
-    // Report types of the device workflows
+    // Report types of the device workflows; the maintenance report is Maintenance (MaintenanceReport and
+    // MainteinanceReport are other names of it that no caller uses)
     Maintenance,
     MaintenanceReport,
     MainteinanceReport,

@@ -48,7 +48,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.CustomerReportFileHandler
                         break;
                     }
 
-                case TypeOfReport.MaintenanceReport:
+                case TypeOfReport.Maintenance:
                     {
                         // Follows the same order as the functional test case.
                         var maintenanceReport = new InMotionMaintenanceReport(this.GetActCustomerReport());
@@ -56,7 +56,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.CustomerReportFileHandler
                         maintenanceReport.UpdateDeviceInformation(await this.GetDeviceInformation());
                         maintenanceReport.GenerateReport(this.GetFinalizedReportPath());
                         await this.ExportReportAsync();
-                        this.DeleteFile(TypeOfReport.MaintenanceReport);
+                        this.DeleteFile(TypeOfReport.Maintenance);
                         break;
                     }
             }

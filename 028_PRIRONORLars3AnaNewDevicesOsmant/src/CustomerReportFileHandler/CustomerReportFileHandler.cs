@@ -55,13 +55,13 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Osmanthus.CustomerReportFileHandler
 					break;
 				// Maintenance reports are exported but not stored; any other report type falls
 				// through the switch and does nothing.
-				case TypeOfReport.MaintenanceReport:
+				case TypeOfReport.Maintenance:
 					var report1 = new OsmanthusMaintenanceReport(GetActCustomerReport(), _activityFactory,modelName);
 					report1.UpdateSignatureFile(await GetSignatureFile());
 					report1.UpdateDeviceInformation(await GetDeviceInformation());
 					report1.GenerateReport(GetFinalizedReportPath());
 					await ExportReportAsync();
-					DeleteFile(TypeOfReport.MaintenanceReport);
+					DeleteFile(TypeOfReport.Maintenance);
 					break;
 			}
 		}

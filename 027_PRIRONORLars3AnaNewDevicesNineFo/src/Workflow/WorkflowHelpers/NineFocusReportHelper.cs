@@ -679,7 +679,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
         {
             // Only maintenance reports map to an activity; every other report type returns null
             // and its module results are skipped.
-            if (TypeOfReport.MainteinanceReport == reportType || TypeOfReport.MainteinanceReportLite == reportType)
+            if (TypeOfReport.Maintenance == reportType || TypeOfReport.MainteinanceReportLite == reportType)
             {
                 switch (moduleType)
                 {
@@ -688,10 +688,10 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
                     case ModuleType.AmmPhRedoxIon:
                         // AmmPhRedoxIon and AmmCond use a workflow activity in the Lite report and
                         // a maintenance activity in the full one.
-                        return TypeOfReport.MainteinanceReport == reportType ? "ChecklistReportActivity::PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmPhRedoxIon.AmmPhRedoxIonMaintenanceActivity"
+                        return TypeOfReport.Maintenance == reportType ? "ChecklistReportActivity::PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmPhRedoxIon.AmmPhRedoxIonMaintenanceActivity"
                         : "ChecklistReportActivity::PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.FunctionalTest.AmmPhRedoxIon.AmmPhRedoxIonFtWorkflowActivity";
                     case ModuleType.AmmCond:
-                        return TypeOfReport.MainteinanceReport == reportType ? "ChecklistReportActivity::PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmCond.AmmCondMaintenanceActivity"
+                        return TypeOfReport.Maintenance == reportType ? "ChecklistReportActivity::PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmCond.AmmCondMaintenanceActivity"
                              : "ChecklistReportActivity::PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.FunctionalTest.AmmCond.AmmCondFtWorkflowActivity";
                     case ModuleType.SbDesPhRedox:
                         return "ChecklistReportActivity::PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.SbDesPhRedox.SbDesPhRedoxMaintenanceActivity";
