@@ -31,7 +31,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Data.StartNineFocusSwUpdate
             // ShowDialog returns bool?; only an explicit confirmation sets the file name.
             if (result == true)
             {
-                ((StartG5SwUpdateActivityViewModel) DataContext).FileName = dialog.FileName;
+                ((StartNineFocusSwUpdateActivityViewModel) DataContext).FileName = dialog.FileName;
             }
         }
     }

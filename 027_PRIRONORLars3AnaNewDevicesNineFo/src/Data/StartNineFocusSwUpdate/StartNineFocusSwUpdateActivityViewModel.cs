@@ -15,7 +15,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Data.StartNineFocusSwUpdate
     /// View model for the software update activity; it mirrors the activity's State into the
     /// instruction text, the proceed label and which controls are enabled.
     /// </summary>
-    public class StartG5SwUpdateActivityViewModel : ValidatableObservableObject, IViewModel
+    public class StartNineFocusSwUpdateActivityViewModel : ValidatableObservableObject, IViewModel
     {
         #region Private fields
 
@@ -29,11 +29,11 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Data.StartNineFocusSwUpdate
         #region Constructors
 
         /// <summary>
-        /// Base constructor for StartG5SwUpdateActivityViewModel.
+        /// Base constructor for StartNineFocusSwUpdateActivityViewModel.
         /// </summary>
         /// <param name="activity">The G5 update activity.</param>
         /// <param name="mediaManager">The IMediaManager.</param>
-        public StartG5SwUpdateActivityViewModel(StartNineFocusSwUpdateActivity activity, IMediaManager mediaManager)
+        public StartNineFocusSwUpdateActivityViewModel(StartNineFocusSwUpdateActivity activity, IMediaManager mediaManager)
         {
             if (activity == null)
             {
