@@ -110,8 +110,7 @@ namespace G5Instrument
                     var pointPassed = relative ? Math.Abs(reading - reference) <= 0.005 * Math.Abs(reference) : Math.Abs(reading - reference) <= 0.1;
                     passed &= pointPassed;
                     SetStatus(Param(point, "test"), pointPassed);
-                    var measured = Param(point, "measured_values");
-                    measured?.Add(new XElement("param", new XAttribute("type", "decfloat"), Text(reading)));
+                    Param(point, "measured_values")?.Add(TestPoint(result, point, reference, reading));
                 }
             }
             else
@@ -123,6 +122,39 @@ namespace G5Instrument
             SetStatus(Param(record, "overall_status"), passed);
             SetValue(record, "finished_date_time", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fff", CultureInfo.InvariantCulture));
             return result;
+        }
+
+        /// <summary>
+        /// The test point the instrument writes into a point's measured values: a record named after the point's
+        /// parameters record (LarsCondFunctionalTestParameters gives LarsFunctionalTestCondTestPoint,
+        /// LarsCalibrationResParameters gives LarsCalibrationResTestPoint) with the reference it measured (the
+        /// voltmeter reading of a mV point; of a temperature point also the kit resistor it measured) and its
+        /// reading, both in the point's unit.
+        /// </summary>
+        private static XElement TestPoint(XDocument result, XElement point, double reference, double reading)
+        {
+            var middle = ((string)point.Attribute("type")).Substring(4);
+            middle = middle.Substring(0, middle.Length - "Parameters".Length);
+            var type = middle.Contains("FunctionalTest") ? "LarsFunctionalTest" + middle.Replace("FunctionalTest", "") + "TestPoint" : "Lars" + middle + "TestPoint";
+            var unit = Param(point, "nominal_value_unit");
+            XElement Value(string name, double value) => new XElement("param", new XAttribute("name", name), new XAttribute("type", "decfloat"), Text(value));
+            XElement Unit(string name) => unit == null ? null : new XElement("param", new XAttribute("name", name), unit.Attributes().Where(a => a.Name != "name"), unit.Value);
+            object[] certified;
+            if (type == "LarsFunctionalTestTempTestPoint")
+            {
+                // The kit resistor of this temperature, e.g. "NTC 30 kΩ, 25 °C" for 25.0 °C.
+                var temperature = ", " + Param(point, "nominal_value")?.Value.Split('.')[0] + " °C";
+                var resistor = result.Descendants("record").FirstOrDefault(r => (string)r.Attribute("type") == "ToolBoxValues"
+                                                                                && (Param(r, "resistor_designation")?.Value ?? "").EndsWith(temperature, StringComparison.Ordinal));
+                certified = new object[] { Value("certified_value_in_centidegree", reference), Unit("certified_value_unit_centidegree"),
+                    new XElement("param", new XAttribute("name", "certified_value_in_resistance"), new XAttribute("type", "decfloat"), resistor == null ? "" : Param(resistor, "certified_value")?.Value) };
+            }
+            else if (type == "LarsFunctionalTestmVTestPoint")
+                certified = new object[] { Value("dmm_value", reference), Unit("dmm_value_unit") };
+            else
+                certified = new object[] { Value("certified_value", reference), Unit("certified_value_unit") };
+            return new XElement("item", new XElement("record", new XAttribute("type", type),
+                new XElement("param-list", certified, Value("measured_value", reading), Unit("measured_value_unit"))));
         }
 
         /// <summary>

@@ -20,8 +20,13 @@ using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Data.StoreResultsOnOff;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.HomeActivity;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.ModuleSelection;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Properties;
+using PRIRONOR.Lars3.DSM.Arm.V1;
+using PRIRONOR.Lars3.Shell;
 using PRIRONOR.Lars3.Tests.Harness;
+using PRIRONOR.Lars3.WorkflowBase.StdWfActivities.CreateReport;
 using PRIRONOR.Lars3.WorkflowBase.WorkflowPro;
+using PRIRONOR.Lars3.WorkflowBase.WorkflowPro.StdDashboard;
+using Prism.Commands;
 using ServiceInterface;
 using Xunit;
 
@@ -51,13 +56,14 @@ namespace PRIRONOR.Lars3.Tests.NineFocus
             foreach (var kit in new[] { "K1_calibkit_meter.xml", "K2_calibkit_cond_ISFET.xml", "K3_voltmeter.xml" })
                 ToolFile().Save(Path.Combine(CommonBaseConstants.ConfigDataPath, kit));
 
-            var modules = new[] { ("NineFocus", Serial), ("AMM Cond", "AC01"), ("AMM pH Redox Ion", "AP01"), ("SB DES Cond", "SC01"),
-                ("SB DES pH Redox", "SP01"), ("DO Sensor DES", "DO01"), ("DMM", "DM01"), ("Barometric Pressure Sensor USB", "PS01") };
+            // The base unit is channel 0, the modules channels 1 to 6, the USB pressure sensor channel 19.
+            var modules = new[] { (0, "NineFocus", Serial), (1, "AMM Cond", "AC01"), (2, "AMM pH Redox Ion", "AP01"), (3, "SB DES Cond", "SC01"),
+                (4, "SB DES pH Redox", "SP01"), (5, "DO Sensor DES", "DO01"), (6, "DMM", "DM01"), (19, "Barometric Pressure Sensor USB", "PS01") };
             var info = new InstrumentInfo { Name = "NineFocus", Type = "NineFocus", Family = "G5", Interface = "Ethernet" };
-            for (var i = 0; i < modules.Length; i++)
-                info.Modules.Add(new ModuleInfo { Id = i + 1, Name = modules[i].Item1, SerialNumber = modules[i].Item2, SoftwareVersion = "2.1." + i });
+            foreach (var (channel, name, serialNumber) in modules)
+                info.Modules.Add(new ModuleInfo { Id = channel, Name = name, SerialNumber = serialNumber, SoftwareVersion = "2.1." + channel });
             // An EasyMix stirrer on each AMM module and on the DMM (it shares its module's channel).
-            foreach (var channel in new[] { 2, 3, 7 })
+            foreach (var channel in new[] { 1, 2, 6 })
                 info.Modules.Add(new ModuleInfo { Id = channel, Name = "EasyMix", SerialNumber = "EM0" + channel, SoftwareVersion = "1.0" });
             _instrument = new G5InstrumentSimulator(info);
             _instrument.SetProperty("Setup.Device.InstrumentSNR", Serial);
@@ -98,6 +104,7 @@ namespace PRIRONOR.Lars3.Tests.NineFocus
         [InlineData("Adjustments.AmmCond.AmmCondAdjustmentActivity", "StartAdjustmentJob", NineFocusTest.InclNtc30kAdjustment, "InclNtc30k")]
         [InlineData("Adjustments.AmmPhRedoxIon.AmmPhRedoxIonAdjustmentActivity", "StartAdjustmentJob", NineFocusTest.PhNtc30kAdjustment, "Ntc30k")]
         [InlineData("Adjustments.SbDesCond.SbDesCondAdjustmentActivity", "StartAdjustmentJob", NineFocusTest.SbDesCondNtc30kAdjustment, "Ntc30k")]
+        [InlineData("Adjustments.SbDesPhRedox.SbDesPhRedoxAdjustmentActivity", "StartAdjustmentJob", NineFocusTest.SbDesPhRedoxNtc30kAdjustment, "Ntc30k")]
         [InlineData("Calibrations.AmmCond.AmmCondCalibrationActivity", "StartJob", NineFocusTest.AmmCondConductivityCalibration, "Conductivity")]
         [InlineData("Calibrations.AmmPhRedoxIon.AmmPhRedoxIonCalibrationActivity", "StartAdjustmentJob", NineFocusTest.AmmPhRedoxIonNtc30kCalibration, "Ntc30k")]
         [InlineData("Calibrations.SbDesPhRedox.SbDesPhRedoxCalibrationActivity", "StartAdjustmentJob", NineFocusTest.SbDesPhRedoxNtc30kCalibration, "Ntc30k")]
@@ -171,25 +178,43 @@ namespace PRIRONOR.Lars3.Tests.NineFocus
         [Fact]
         public async Task ServiceDateWritesTheNextServiceDateToTheInstrument()
         {
-            var step = (ServiceDateBaseActivity)await _program.Executor.ActivateActivityAsync(Ns + "Data.ServiceDate.ServiceDateActivity");
-            step.SelectedFrequency = ServiceDateFrequency.InSixMonths;
+            var step = (ServiceDateBaseActivity)await _program.RunActivityAsync(Ns + "Data.ServiceDate.ServiceDateActivity");
+            await ProgramHarness.ActivatedAsync(step);
+            var viewModel = (ServiceDateBaseActivityViewModel)ViewModelOf(step);
+            viewModel.SelectedFrequency = ServiceDateFrequency.InSixMonths;
 
-            await step.Finish();
+            await Press(viewModel.ProceedCommand, step);
 
             Assert.Equal(ExecutorResult.Passed, step.Result);
             Assert.Equal(DateTime.Today.AddMonths(6), ((DateTime)_instrument.GetProperty("Service.NextServiceDate")).Date);
             Assert.Equal((DateTime.Today.AddMonths(6) - DateTime.Today).Days, _instrument.GetProperty("Service.ServiceLife"));
         }
 
-        [Fact]
-        public async Task ModuleSelectionListsTheConnectedModules()
+        /// <summary>
+        /// The module selection lists the connected modules; a tool file that a selected module needs and the
+        /// technician lacks fails it, unless the user unticks the modules that need it.
+        /// </summary>
+        [Theory]
+        [InlineData(new string[0], ExecutorResult.Failed)]
+        [InlineData(new[] { "AMM Cond", "SB DES Cond" }, ExecutorResult.Passed)]
+        public async Task ModuleSelectionNeedsTheToolFilesOfTheSelectedModules(string[] unticked, ExecutorResult expected)
         {
-            var step = (ModuleSelectionActivity)await _program.Executor.ActivateActivityAsync(Ns + "Maintenance.ModuleSelection.ModuleSelectionActivity");
+            File.Delete(Path.Combine(CommonBaseConstants.ConfigDataPath, "K2_calibkit_cond_ISFET.xml"));
+            var step = (ModuleSelectionActivity)await _program.RunActivityAsync(Ns + "Maintenance.ModuleSelection.ModuleSelectionActivity");
+            await ProgramHarness.ActivatedAsync(step);
+            var viewModel = (ModuleSelectionActivityViewModel)ViewModelOf(step);
+            // The pressure sensor is an accessory of the base unit, not a module.
+            Assert.Equal(7, viewModel.SystemOverview.Count);
+            Assert.Equal(Serial, viewModel.SystemOverview[0].ModuleSerialNumber);
 
-            await step.Proceed();
+            foreach (var module in viewModel.SystemOverview.Where(m => unticked.Contains(m.ModuleName)))
+            {
+                module.IsSelected = false;
+                viewModel.CheckClick();
+            }
+            await Press(viewModel.ProceedCommand, step);
 
-            Assert.Equal(ExecutorResult.Passed, step.Result);
-            Assert.Equal(8, step.SystemOverview.Count);
+            Assert.Equal(expected, step.Result);
         }
 
         [Fact]
@@ -197,36 +222,163 @@ namespace PRIRONOR.Lars3.Tests.NineFocus
         {
             var package = Path.Combine(_root, "NineFocus_2.3.1.bin");
             File.WriteAllBytes(package, new byte[] { 1, 2, 3 });
-            var step = (StartNineFocusSwUpdateActivity)await _program.Executor.ActivateActivityAsync(Ns + "Data.StartNineFocusSwUpdate.StartNineFocusSwUpdateActivity");
-            step.FileName = package;
-            step.OpenFile(package);
+            var step = (StartNineFocusSwUpdateActivity)await _program.RunActivityAsync(Ns + "Data.StartNineFocusSwUpdate.StartNineFocusSwUpdateActivity");
+            await ProgramHarness.ActivatedAsync(step);
+            var viewModel = (StartNineFocusSwUpdateActivityViewModel)ViewModelOf(step);
 
-            step.Proceed();
-            step.Proceed();
-            for (var i = 0; i < 100 && step.State != LoadSoftwareState.AwaitingFinishLoadFile; i++)
-                await Task.Delay(50);
+            // The file the user picks is opened, and the step waits for the user to load it.
+            viewModel.FileName = package;
+            Assert.Equal(LoadSoftwareState.AwaitingLoadFileConfirmation, step.State);
+            viewModel.ProceedCommand.Execute();
+            await Until(() => step.State == LoadSoftwareState.AwaitingFinishLoadFile);
 
             Assert.Equal("2.3.1", _instrument.Info.Modules[0].SoftwareVersion);
         }
 
+        /// <summary>
+        /// Each workflow runs from its dashboard as the technician drives it: the modules are picked on the module
+        /// selection screen (the DMM left out), every step's test buttons are pressed and the step finished, and
+        /// the report holds the results of the modules the instrument tested.
+        /// </summary>
         [Theory]
-        [InlineData("Workflow.Maintenance.MaintenanceExecutable")]
-        [InlineData("Workflow.FunctionalTest.FunctionalTestExecutable")]
-        public async Task WorkflowStartsWithTheModuleSelection(string executable)
+        [InlineData("Workflow.Maintenance.MaintenanceExecutable", "ServiceDocument103", "Maintenance.xml", "SensorInputs", "(Sn: AC01)", "(Sn: AP01)", "(Sn: SC01)", "(Sn: SP01)", "oDO sensor cap")]
+        [InlineData("Workflow.FunctionalTest.FunctionalTestExecutable", "ServiceDocument126", "FunctionalTest.xml", "VerificationAndFunctionalChecks", "BaseUnitTitle")]
+        public async Task WorkflowRunsFromTheModuleSelectionToItsReport(string executable, string reportRight, string reportFile, params string[] reported)
         {
-            var workflow = (WorkflowBaseProExecutable)await _program.Executor.ActivateExecutableAsync(Ns + executable);
+            _program.User.Grant(ServiceTools.WorkFlowPro, "ApplicationSettings/Application/View1/" + reportRight);
+            _program.User.SignatureFile = "Signature.png";
+            var report = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "PelnoTro", "LARS III", "Export", reportFile);
+            if (File.Exists(report))
+                File.Delete(report);
+            var workflow = (WorkflowBaseProExecutable)await _program.RunExecutableAsync(Ns + executable);
+            var dashboard = (StdWorkflowDashboardActivity)_program.Executor.CurrentActivity;
+            Assert.Equal(NineFocusText.DefineModules, Assert.Single(workflow.Chapters).Name);
 
-            Assert.Equal(NineFocusText.DefineModules, workflow.Chapters[0].Name);
+            // The chapters after the module selection are added once the modules are selected.
+            for (var chapter = 0; chapter < workflow.Chapters.Count; chapter++)
+                foreach (var item in workflow.Chapters[chapter].Items.ToList())
+                {
+                    dashboard.StartItem(item);
+                    await _program.WaitIdleAsync();
+                    await RunWorkflowStep(_program.Executor.CurrentActivity);
+                    Assert.Same(dashboard, _program.Executor.CurrentActivity);
+                    Assert.NotEqual(ExecutorResult.NotAvailable, item.Result);
+                }
+            dashboard.Finish();
+            await _program.WaitIdleAsync();
+
+            Assert.Equal(ExecutorResult.Passed, workflow.Result);
+            var text = File.ReadAllText(report);
+            foreach (var result in reported)
+                Assert.Contains(typeof(NineFocusText).GetProperty(result)?.GetValue(null) as string ?? result, text);
+            Assert.DoesNotContain(NineFocusText.DmmOptionalTitle, text);
+        }
+
+        /// <summary>
+        /// A step of a NineFocus workflow driven as on its screen: the modules but the DMM are selected, each test
+        /// button of a test step is pressed and its test awaited, checklists are answered, then the step finishes.
+        /// </summary>
+        private async Task RunWorkflowStep(IActivity step)
+        {
+            await ProgramHarness.ActivatedAsync(step);
+            // The report step's view model cannot be built yet (RegisterProperty casts its dates, issue 16.4): its
+            // activity is driven as its view model does.
+            var viewModel = step is CreateReportActivity ? null : ViewModelOf(step);
+            switch (step)
+            {
+                case ModuleSelectionActivity:
+                    var selection = (ModuleSelectionActivityViewModel)viewModel;
+                    // The user unticks the DMM's box; each click has the step check the tool files again.
+                    selection.SystemOverview.Single(m => m.ModuleName == "DMM").IsSelected = false;
+                    selection.CheckClick();
+                    await Press(selection.ProceedCommand, step);
+                    return;
+                case CreateReportActivity createReport:
+                    await createReport.ProceedAsync();
+                    Assert.Equal(CreateReportState.Created, createReport.State);
+                    await createReport.ProceedAsync();
+                    break;
+                case ServiceDateBaseActivity:
+                    var serviceDate = (ServiceDateBaseActivityViewModel)viewModel;
+                    serviceDate.SelectedFrequency = ServiceDateFrequency.InOneYear;
+                    Assert.True(serviceDate.ProceedCommand.CanExecute());
+                    // What the button runs; its write to the instrument is awaited, so the workflow has recorded the
+                    // step before the next one starts (as the window's dispatcher orders it).
+                    await ((ServiceDateBaseActivity)step).Finish();
+                    break;
+                case MultipleChecklistBaseActivity checklists:
+                    foreach (var checklistItem in checklists.ChecklistList.SelectMany(c => c.Checklist))
+                        checklistItem.Options.First().IsChecked = true;
+                    await checklists.Finish();
+                    break;
+                case ChecklistActivity checklist when step.GetType().GetProperty("TestIsRunning") == null:
+                    foreach (var checklistItem in checklist.Checklist.Where(i => i.Options.Any() && !i.Options.Any(o => o.IsChecked)))
+                        checklistItem.Options.First().IsChecked = true;
+                    await checklist.Finish();
+                    break;
+                default:
+                    // A test step: its buttons run the module's tests (a functional test workflow shows the stirrer test only).
+                    var onlyOptional = viewModel.GetType().GetProperty("ShowMandatoryTest")?.GetValue(viewModel) is false;
+                    var running = step.GetType().GetProperty("TestIsRunning");
+                    foreach (var button in viewModel.GetType().GetProperties().Where(p => p.PropertyType == typeof(DelegateCommand) && p.Name.StartsWith("Run")))
+                    {
+                        if (onlyOptional && button.Name != "RunStirrerTestAsyncCommand")
+                            continue;
+                        ((DelegateCommand)button.GetValue(viewModel)).Execute();
+                        await Until(() => !(bool)running.GetValue(step));
+                    }
+                    // Inside a workflow the step awaits its start: the button starts it once the tests are done, then finishes it.
+                    var proceed = ((ChecklistActivityViewModel)viewModel).ProceedCommand;
+                    var test = (ChecklistActivity)step;
+                    if (test.State == ChecklistActivityState.AwaitingStart)
+                    {
+                        Assert.True(proceed.CanExecute());
+                        proceed.Execute();
+                        await Until(() => test.State != ChecklistActivityState.AwaitingStart);
+                    }
+                    await Press(proceed, step);
+                    return;
+            }
+            await _program.WaitIdleAsync();
+        }
+
+        /// <summary>The view model the shell builds for the activity.</summary>
+        private IViewModel ViewModelOf(IActivity activity)
+        {
+            var viewModel = new ViewModelLocator(_program.Core).ResolveViewModel(activity);
+            Assert.NotNull(viewModel);
+            return viewModel;
+        }
+
+        /// <summary>Presses the button of a step that ends the step, and waits until the executor left the step.</summary>
+        private async Task Press(DelegateCommand command, IActivity step)
+        {
+            Assert.True(command.CanExecute());
+            command.Execute();
+            await Until(() => _program.Executor.CurrentActivity != step);
+            await _program.WaitIdleAsync();
+        }
+
+        private static async Task Until(Func<bool> condition, int timeoutMilliseconds = 15000)
+        {
+            var end = DateTime.UtcNow.AddMilliseconds(timeoutMilliseconds);
+            while (!condition())
+            {
+                if (DateTime.UtcNow > end)
+                    throw new TimeoutException();
+                await Task.Delay(20);
+            }
         }
 
         private async Task<ChecklistActivity> RunStep(string activity, string start, NineFocusTest test)
         {
-            var step = (ChecklistActivity)await _program.Executor.ActivateActivityAsync(Ns + activity);
+            var step = (ChecklistActivity)await _program.RunActivityAsync(Ns + activity);
+            await ProgramHarness.ActivatedAsync(step);
+            // The shell finds the step's screen.
+            ViewModelOf(step);
             await (Task)step.GetType().GetMethod(start).Invoke(step, new object[] { test });
             var running = step.GetType().GetProperty("TestIsRunning");
-            for (var i = 0; i < 200 && (bool)running.GetValue(step); i++)
-                await Task.Delay(50);
-            Assert.False((bool)running.GetValue(step));
+            await Until(() => !(bool)running.GetValue(step));
             return step;
         }
 
