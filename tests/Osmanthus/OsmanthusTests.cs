@@ -9,9 +9,11 @@ using G5Instrument;
 using PRIRONOR.Lars3.Activity.Checklist;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data;
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.PdkDb.Data;
 using PRIRONOR.Lars3.AnaNewDevices.Connectors.G5EthernetConnector;
 using PRIRONOR.Lars3.AnaNewDevices.Osmanthus.BaseClasses.Executor;
 using PRIRONOR.Lars3.AnaNewDevices.Osmanthus.Data.HistoryExport;
+using PRIRONOR.Lars3.AnaNewDevices.Osmanthus.HomeActivity;
 using PRIRONOR.Lars3.Tests.Harness;
 using ServiceInterface;
 using Xunit;
@@ -45,6 +47,21 @@ namespace PRIRONOR.Lars3.Tests.Osmanthus
             _instrument.SetProperty("Setup.Device.Serialnumber", Serial);
             _instrument.SetProperty("Setup.Device.OpticalUnitId", "OU00000001");
             _instrument.SetProperty("Statistics.Lamp.Usage", 1250);
+            _instrument.SetProperty("Setup.Device.ModelType", "");
+            _instrument.SetProperty("Service.LastDate", "2024-03-01 10:00:00");
+            _instrument.SetProperty("Service.NextDate", "2025-03-01 10:00:00");
+            // Status of the initializations (0 failed, 1 passed, else a warning), of the lid, the barcode reader and the optics.
+            _instrument.SetProperty("Status.FilterInitialization", 1);
+            _instrument.SetProperty("Status.GratingInitialization", 1);
+            _instrument.SetProperty("Status.WavelengthCalibration", 0);
+            _instrument.SetProperty("Status.LightSourceInitialization", 2);
+            _instrument.SetProperty("Status.Lid", 1);
+            _instrument.SetProperty("Status.Barcode", 0);
+            _instrument.SetProperty("Status.SampleHolderPosition", "Cell 1");
+            _instrument.SetProperty("Status.FilterPosition", 3);
+            _instrument.SetProperty("Status.CurrentWavelength", "546.1 nm");
+            _instrument.SetProperty("Status.CurrentSampleEnergy", 41250);
+            _instrument.SetProperty("Status.CurrentReferenceEnergy", 43010);
             new OsmanthusMethodRunner(_instrument).Attach();
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
@@ -70,12 +87,29 @@ namespace PRIRONOR.Lars3.Tests.Osmanthus
                 Directory.Delete(_root, true);
         }
 
+        [Fact]
+        public async Task HomeActivityShowsTheInstrumentsStatusOnConnectAndRecordsIt()
+        {
+            var home = Assert.IsType<HomeActivity>(_program.Executor.CurrentActivity);
+
+            Assert.True(home.IsUpdated);
+            Assert.Equal(new DateTime(2025, 3, 1, 10, 0, 0), home.NextServiceDate);
+            Assert.Equal(ELidStatus.eLidStatus_Open, home.LidStatus);
+            var record = _program.LastRecord;
+            Assert.Contains("Base:Connect", record);
+            Assert.Contains("Value=\"EasyUV (Status Pass)\"", record);
+            Assert.Contains("Key=\"Osmanthus:WavelengthCalibration\" Value=\" (Status Fail)\"", record);
+            Assert.Contains("Key=\"Osmanthus:LightSourceInitialization\" Value=\" (Status Warning)\"", record);
+            Assert.Contains("Value=\"546.1 nm\"", record);
+        }
+
         [Theory]
         [InlineData("Data.SerialNumberActivity", "Setup.Device.Serialnumber", "B987654321", "B987654321")]
         [InlineData("Data.SetOpticalUnitIdActivity", "Setup.Device.OpticalUnitId", "OU-2024_07", "OU-2024_07")]
         [InlineData("Data.SetUvLampUsageActivity", "Statistics.Lamp.Usage", "1500", 1500)]
         [InlineData("Data.SetVisLampUsageActivity", "Statistics.Lamp.Usage", "320", 320)]
         [InlineData("Data.ResetLampUsageActivity", "Statistics.Lamp.Usage", null, 0)]
+        [InlineData("Data.LoadModelTypeActivity", "Setup.Device.ModelType", null, "EasyUV")]
         public async Task DataActivityWritesTheNewValueToTheInstrumentAndRecordsIt(string activity, string property, string newValue, object expected)
         {
             var step = (ModifyDataActivity)await _program.RunActivityAsync(Ns + activity);

@@ -52,9 +52,14 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Osmanthus.Data
 			}
 		}
 
+		/// <summary>
+		/// The proposed model is entered through NewValue, so that it is held as the instrument
+		/// names it ("EasyVIS", not the enum name "EasyVis").
+		/// </summary>
 		public override void Reset()
 		{
 			SingleStringProperty.Reset();
+			SingleStringProperty.Property.NewValue = SingleStringProperty.Property.DefaultValue;
 			State = ModifyDataState.EditingMainContentRunning;
 		}
 	}
