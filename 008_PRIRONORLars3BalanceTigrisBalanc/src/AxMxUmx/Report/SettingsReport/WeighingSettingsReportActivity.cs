@@ -17,9 +17,9 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.Report.SettingsReport
 
         protected override async Task<Tuple<string, string, string>[]> GetSoftwareVersion(CancellationToken cancellationToken)
         {
-            // The cast throws InvalidCastException unless Balance is a CompactBalance, so this
-            // step suits only such balances.
-            var softwareVersion = await ((CompactBalance)Balance).GetSoftwareVersionAsync(cancellationToken);
+            // The balance of this family is modular (AxMxUmx.Balance): its software version is the
+            // one of its weighing bridge.
+            var softwareVersion = await ((IModularBalance)Balance).GetBridgeSoftwareVersionAsync(cancellationToken);
 
             // Only one entry is returned: a fixed identifier, the text resource label and the
             // version read from the balance.
