@@ -233,6 +233,21 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.Adjustment.Sensitivity.E
             LastState = State;
         }
 
+        /// <summary>
+        /// The adjustment ends in Completed: finishing it from there requests its record, which the
+        /// run writes once the wait is released.
+        /// </summary>
+        public override void Finish()
+        {
+            if(State == SensitivityAdjustmentState.Completed)
+            {
+                _asyncRequest = AsyncRequest.CreateRecord;
+                State = SensitivityAdjustmentState.ReadyToFinish;
+            }
+
+            base.Finish();
+        }
+
         public override bool UsingConventional => true;
     }
 }

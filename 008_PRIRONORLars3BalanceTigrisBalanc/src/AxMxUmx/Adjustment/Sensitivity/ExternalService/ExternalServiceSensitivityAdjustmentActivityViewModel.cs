@@ -29,5 +29,27 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.Adjustment.Sensitivity.E
             : base(activity, eventNotifier, mediaManager)
         {
         }
+
+        /// <summary>
+        /// The adjustment ends in Completed, from where Proceed finishes it (with its record).
+        /// </summary>
+        public override bool CanProceed()
+        {
+            return Activity.State == SensitivityAdjustmentState.Completed || base.CanProceed();
+        }
+
+        public override string ProceedLabel =>
+            Activity.State == SensitivityAdjustmentState.Completed ? PRIRONOR.Lars3.Balance.Properties.Text.Finish : base.ProceedLabel;
+
+        protected override void Proceed()
+        {
+            if (Activity.State == SensitivityAdjustmentState.Completed)
+            {
+                Activity.Finish();
+                return;
+            }
+
+            base.Proceed();
+        }
     }
 }

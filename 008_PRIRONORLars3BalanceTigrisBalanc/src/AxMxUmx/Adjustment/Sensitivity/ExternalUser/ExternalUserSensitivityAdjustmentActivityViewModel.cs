@@ -1,4 +1,5 @@
 using PRIRONOR.Lars3.Balance.Adjustment.Sensitivity.ExternalUserSensitivity;
+using PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Adjustment;
 
 namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.Adjustment.Sensitivity.ExternalUser
 {
@@ -17,5 +18,27 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.Adjustment.Sensitivity.E
 		{
 
         }
+
+		/// <summary>
+		/// The adjustment ends in Completed, from where Proceed finishes it (with its record).
+		/// </summary>
+		public override bool CanProceed()
+		{
+			return Activity.State == SensitivityAdjustmentState.Completed || base.CanProceed();
+		}
+
+		public override string ProceedLabel =>
+			Activity.State == SensitivityAdjustmentState.Completed ? PRIRONOR.Lars3.Balance.Properties.Text.Finish : base.ProceedLabel;
+
+		protected override void Proceed()
+		{
+			if (Activity.State == SensitivityAdjustmentState.Completed)
+			{
+				Activity.Finish();
+				return;
+			}
+
+			base.Proceed();
+		}
 	}
 }

@@ -228,5 +228,20 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxWindowMC.Adjustment.Sensitivit
                 Settings.ResetToDefaults();
             }
         }
+
+        /// <summary>
+        /// The adjustment ends in WaitConfirmation: finishing it from there requests its record, which the
+        /// run writes once the wait is released.
+        /// </summary>
+        public override void Finish()
+        {
+            if (State == SensitivityAdjustmentState.WaitConfirmation)
+            {
+                _asyncRequest = AsyncRequest.CreateRecord;
+                State = SensitivityAdjustmentState.ReadyToFinish;
+            }
+
+            base.Finish();
+        }
     }
 }

@@ -177,9 +177,10 @@ namespace PRIRONOR.Lars3.Balance.DaVinci.Adjustment.Standard
                 _semaphore = null;
             }
 
-            // A failed run writes its record and completes at once; otherwise a record is written
-            // only when CreateRecord was requested while waiting.
-            if (State == StandardAdjustmentState.Failed)
+            // A failed run, and one the user finished (Finish sets Finished), writes its record and
+            // completes; otherwise a record is written only when CreateRecord was requested while
+            // waiting.
+            if (State == StandardAdjustmentState.Failed || State == StandardAdjustmentState.Finished)
             {
                 await CreateRecord(cancellationToken);
                 RaiseCompleted();

@@ -141,13 +141,15 @@ namespace PRIRONOR.Lars3.Balance.DropLet.Adjustment.Sensitivity.ExternalUserSens
 		public override void Finish()
 		{
 			// In the approved-model case the activity completes first, then moves to WrongModel
-			// with no result so the view model can no longer treat it as Finished.
+			// with no result so the view model can no longer treat it as Finished. No adjustment
+			// ran, so the finish of a run (base) does not apply.
 			if (State == SensitivityAdjustmentState.Finished)
 			{
 				// Completed is raised before the state change, so handlers still see Finished.
 				RaiseCompleted();
 				State = SensitivityAdjustmentState.WrongModel;
 				Result = ExecutorResult.NotAvailable;
+				return;
 			}
 			base.Finish();
 		}
