@@ -1,7 +1,8 @@
 // Stand-in for a laboratory balance with the SICS text interface (the balances the SICS client of
 // part 018 talks to). It answers the SICS commands the program sends from its own simulated load,
 // zero point, tare, built-in weights, adjustment history, counters and stored settings: weight (S,
-// SI, SIU), zero (Z), tare (T, TA, TAC), identification (I2, I3, I4, I11, I14), internal adjustment
+// SI in the host unit, SIU in the display unit of M21), zero (Z), tare (T, TA, TAC), identification
+// (I2, I3, I4, I11, I14; the bridge's model and TDNR as XP0301, XP0303 hold them), internal adjustment
 // (C3), mode switch (XP0600), restart (XP0400), command-set unlock (XU0000, XP0000, XM0000), serial
 // number write (XP0304), tolerance profiles, min weigh data, histories and settings reads and writes,
 // the external (C1), service (XP0624), factory zero (XP0605) and linearity (XP0622) adjustments,
@@ -78,6 +79,17 @@ namespace SicsBalance
         {
             Settings = settings ?? new SimulatedBalanceSettings();
             _settings = Settings.FactorySettings.ToDictionary(s => s.Key, s => s.Value.ToArray());
+            // The model designation and TDNR of the weighing bridge, as a type data load writes them.
+            if (!_settings.ContainsKey("XP0301"))
+            {
+                _settings["XP0301"] = new[] { Settings.BridgeModel ?? Settings.Model };
+            }
+
+            if (!_settings.ContainsKey("XP0303"))
+            {
+                _settings["XP0303"] = new[] { Settings.Tdnr };
+            }
+
             _tables = Settings.FactoryTables.ToDictionary(t => t.Code, t => new IndexedSetting(t.Code, t.KeyCount, t.Rows.Select(r => r.ToArray()).ToArray()));
             _tables["XM0021"] = new IndexedSetting("XM0021", 1, Components().Select((c, i) => new[] { i.ToString(Invariant), c.Name, c.SoftwareVersion }).ToArray());
             _sensitivityErrorPpm = Settings.SensitivityErrorPpm;
@@ -237,11 +249,11 @@ namespace SicsBalance
                     return Reply(Identification());
                 case "S":
                     _settlingLeft = 0;
-                    return Reply(WeightLine("S", true));
+                    return Reply(WeightLine("S", true, HostUnit));
                 case "SI":
-                    return Reply(WeightLine("S", NextReadingStable()));
+                    return Reply(WeightLine("S", NextReadingStable(), HostUnit));
                 case "SIU":
-                    return Reply(WeightLine("SIU", NextReadingStable()));
+                    return Reply(WeightLine("SIU", NextReadingStable(), "1"));
                 case "SXI":
                     return Reply(WeightRecord(NextReadingStable()));
                 case "Z":
@@ -357,6 +369,8 @@ namespace SicsBalance
                     return Restarted(code);
                 case "XM0014":
                 case "XA0002":
+                case "XP0701":
+                    // Restarts (XP0701 ends a type data load of the AX/MX/UMX balances).
                     return Restarted(code);
                 case "XP0700":
                     if (args.Count == 0)
@@ -489,7 +503,14 @@ namespace SicsBalance
             return load * (1 + _sensitivityErrorPpm / 1000000m) + 4 * _linearityError * fraction * (1 - fraction) + _zeroDrift;
         }
 
-        private string WeightLine(string code, bool stable)
+        /// <summary>The host unit of M21 (index 0), in which S and SI answer.</summary>
+        private const string HostUnit = "0";
+
+        /// <summary>
+        /// The weight line in the unit M21 holds at the index (0 host, 1 display; unit ids 0 g, 1 kg,
+        /// 3 mg), with the decimals of the readability in that unit.
+        /// </summary>
+        private string WeightLine(string code, bool stable, string unitIndex)
         {
             _weighings++;
             var gross = RawGross - _zeroPoint;
@@ -509,7 +530,12 @@ namespace SicsBalance
                 _loadWeighed += Math.Max(net, 0);
             }
 
-            return code + (stable ? " S " : " D ") + Format(net).PadLeft(10) + " g";
+            IndexedSetting units;
+            var unit = _tables.TryGetValue("M21", out units) ? units.Rows.Where(r => r[0] == unitIndex).Select(r => r[1]).FirstOrDefault() : null;
+            var value = unit == "1" ? (net / 1000).ToString("F" + (Settings.Decimals + 3), Invariant)
+                : unit == "3" ? (net * 1000).ToString("F" + Math.Max(Settings.Decimals - 3, 0), Invariant)
+                : Format(net);
+            return code + (stable ? " S " : " D ") + value.PadLeft(10) + (unit == "1" ? " kg" : unit == "3" ? " mg" : " g");
         }
 
         /// <summary>
@@ -1180,8 +1206,8 @@ namespace SicsBalance
 
             return new List<Component>
             {
-                new Component("Bridge", Settings.Model + "-B", Settings.SoftwareVersion, Settings.SerialNumber, Settings.Tdnr),
-                new Component("Terminal", Settings.Model + "-T", Settings.SoftwareVersion, Settings.TerminalSerialNumber ?? "T" + Settings.SerialNumber, Settings.Tdnr + ".1")
+                new Component("Bridge", _settings["XP0301"][0], Settings.SoftwareVersion, Settings.SerialNumber, _settings["XP0303"][0]),
+                new Component("Terminal", Settings.TerminalModel ?? Settings.Model, Settings.SoftwareVersion, Settings.TerminalSerialNumber ?? "T" + Settings.SerialNumber, Settings.Tdnr + ".1")
             };
         }
 

@@ -40,6 +40,14 @@ namespace SicsBalance
         /// <summary>A modular balance reports a weighing bridge and a terminal in I14.</summary>
         public bool Modular { get; set; }
 
+        /// <summary>
+        /// The model designations a modular balance reports for its weighing bridge (kept as XP0301,
+        /// which a type data load writes) and its terminal; none: the model.
+        /// </summary>
+        public string BridgeModel { get; set; }
+
+        public string TerminalModel { get; set; }
+
         /// <summary>The terminal's serial number (written by XA1004); none: "T" and the bridge's.</summary>
         public string TerminalSerialNumber { get; set; }
 
