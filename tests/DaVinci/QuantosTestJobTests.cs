@@ -16,7 +16,7 @@ namespace PRIRONOR.Lars3.Tests.DaVinci
     /// </summary>
     public class QuantosTestJobTests : SicsBalanceTestBase
     {
-        private const string Model = "DaVinci-Test";
+        private const string Model = "DaVinci";
 
         public override async Task InitializeAsync()
         {
@@ -33,11 +33,17 @@ namespace PRIRONOR.Lars3.Tests.DaVinci
             settings.FactoryTables.Add(new IndexedSetting("XM1092", 1, new[] { "5", "0", "50.0", "0", "0" }, new[] { "6", "0", "5.8", "0", "0" }, new[] { "8", "0", "62", "0", "0" }));
             // The head's tag (XM0057 reader 0): type, dose limit and doses made.
             settings.FactoryTables.Add(new IndexedSetting("XM0057", 2, new[] { "0", "1", "S", "QA000-W" }, new[] { "0", "2", "I", "250" }, new[] { "0", "3", "I", "0" }));
-            await StartConnectedAsync(settings, Specifications(), DeviceInfo("DaVinci", Model));
+            await StartConnectedAsync(settings, Specifications());
         }
 
-        [Fact]
-        public async Task MinWeighTestWeighsTheTestWeightTenTimesAndComputesTheMinimumWeight()
+        /// <summary>
+        /// The balance's minimum weight (8.2 mg here) must not exceed the smallest net weight the
+        /// customer weighs: 10 mg passes, 5 mg fails.
+        /// </summary>
+        [Theory]
+        [InlineData(10, true)]
+        [InlineData(5, false)]
+        public async Task MinWeighTestWeighsTheTestWeightTenTimesAndComputesTheMinimumWeight(int smallestNetWeightMilligram, bool passed)
         {
             var activity = (MinWeighTestActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.DaVinci.Quantos.MinWeighTestActivity");
             await WaitForAsync(() => activity.State == MinWeighTestState.EnterMinWeighData, "data entry");
@@ -45,7 +51,7 @@ namespace PRIRONOR.Lars3.Tests.DaVinci
             Assert.Throws<ArgumentException>(() => activity.ProcessTolerance = 1.005m);
             activity.SelectedNumberOfTareWeights = NumberOfTareWeights.Two;
             Assert.Equal(32.5m, activity.OverallTareWeight.Gram);
-            activity.SmallestNetWeight = new Weight(0.01m, Unit.Gram);
+            activity.SmallestNetWeight = new Weight(smallestNetWeightMilligram, Unit.Milligram);
             Assert.True(activity.HasUnsavedData);
 
             await activity.Proceed();
@@ -57,14 +63,14 @@ namespace PRIRONOR.Lars3.Tests.DaVinci
             await activity.Proceed();
 
             // 1 g read 0.2 % high ten times: no spread, so 0.41 d (0.041 mg) stands for it:
-            // 0.041 mg * k 2 / 1 % = 8.2 mg, below the smallest net weight of 10 mg.
+            // 0.041 mg * k 2 / 1 % = 8.2 mg.
             Assert.Equal(10, activity.MinWeighMeasurements.Count);
             Assert.All(activity.MinWeighMeasurements, m => Assert.Equal(1.002m, m.SampleWeight.Reading.Gram - m.ZeroLoad.Reading.Gram));
             Assert.Equal(1.002m, activity.Average.Gram);
             Assert.Equal(0m, activity.StandardDeviation.Gram);
             Assert.Equal(0.0082m, activity.MinimumWeight.Gram);
-            Assert.True(activity.IsTestPassed);
-            Assert.Equal(MinWeighTestState.ReadyToFinish, activity.State);
+            Assert.Equal(passed, activity.IsTestPassed);
+            Assert.Equal(passed ? MinWeighTestState.ReadyToFinish : MinWeighTestState.ReadyToFinishWithError, activity.State);
             Assert.Equal(0m, _balance.Load);
             Assert.Equal(new[] { "0" }, _balance.GetSetting("XM0052"));
 
@@ -94,7 +100,7 @@ namespace PRIRONOR.Lars3.Tests.DaVinci
         }
 
         [Fact]
-        public async Task PowderTestPrimesTheNewHeadThenDosesTenTimesAndPassesEveryCheck()
+        public async Task PowderTestDosesTenTimesAndPassesEveryCheck()
         {
             _balance.Handle("XM0057 0 1 S QA075-P");
             var activity = (PowderTestActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.DaVinci.Quantos.PowderTestActivity");
@@ -107,14 +113,13 @@ namespace PRIRONOR.Lars3.Tests.DaVinci
 
             await activity.Proceed();
 
-            // A new head's first dose primes it ("P 1") and is not counted; 50 mg read 0.2 % high.
+            // The head has doses left (none taken of 250), so no dose primes it; 50 mg read 0.2 % high.
             Assert.Equal(PowderTestState.ReadyToFinish, activity.State);
-            Assert.Equal(11, _balance.ReceivedCommands.Count(c => c.StartsWith("XM0059")));
-            Assert.Equal("P 1", activity.PowderTestDosages[0].DosageIndexString);
-            Assert.Equal("10", activity.PowderTestDosages[10].DosageIndexString);
+            Assert.Equal(10, _balance.ReceivedCommands.Count(c => c.StartsWith("XM0059")));
+            Assert.Equal(Enumerable.Range(1, 10).Select(i => i.ToString()), activity.PowderTestDosages.Select(d => d.DosageIndexString));
             Assert.All(activity.PowderTestDosages, d => Assert.Equal(0.0001m, d.Deviation.Gram));
             Assert.Equal(0.0501m, activity.Average.Gram);
-            Assert.Equal(new[] { "0", "3", "I", "11" }, _balance.GetTable("XM0057").Single(r => r[1] == "3"));
+            Assert.Equal(new[] { "0", "3", "I", "10" }, _balance.GetTable("XM0057").Single(r => r[1] == "3"));
             Assert.Equal(6, activity.PowderTestResults.Count);
             Assert.DoesNotContain(activity.PowderTestResults, r => r.HasError);
             Assert.Equal(ExecutorResult.Passed, activity.Result);
