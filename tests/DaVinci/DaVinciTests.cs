@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using PRIRONOR.Lars3.Balance.Adjustment.Standard;
 using PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Adjustment;
 using PRIRONOR.Lars3.Balance.DaVinci;
 using PRIRONOR.Lars3.Balance.Report.SettingsReport;
@@ -23,7 +24,7 @@ namespace PRIRONOR.Lars3.Tests.DaVinci
     /// </summary>
     public class DaVinciTests : SicsBalanceTestBase
     {
-        private const string Model = "DaVinci-Test";
+        private const string Model = "DaVinci";
         public override async Task InitializeAsync()
         {
             var settings = new SimulatedBalanceSettings { Model = Model };
@@ -35,8 +36,7 @@ namespace PRIRONOR.Lars3.Tests.DaVinci
                 settings.FactorySettings[move] = new[] { "0" };
             settings.FactoryTables.Add(new IndexedSetting("XM0041", 1, new[] { "5", "2.0" }));
             settings.FactoryTables.Add(new IndexedSetting("XM1092", 1, new[] { "5", "0", "50.0", "0", "0" }, new[] { "8", "0", "62", "0", "0" }));
-            // The shipped DaVinci device info names no model yet: the test gives it one.
-            await StartConnectedAsync(settings, null, DeviceInfo("DaVinci", Model));
+            await StartConnectedAsync(settings, Specifications());
         }
 
         [Fact]
@@ -79,7 +79,8 @@ namespace PRIRONOR.Lars3.Tests.DaVinci
         public async Task TransportPreparationLocksTheHeadAndLowersTheLift18mmThenRecords()
         {
             var activity = (TransportPreparationActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.DaVinci.Quantos.TransportPreparationActivity");
-            await WaitForAsync(() => _balance.ReceivedCommands.Contains("XM0052 0"), "homed");
+            // The executor homes the motors once the activity is shown.
+            await ProgramHarness.ActivatedAsync(activity);
             Assert.Equal(DosingLiftState.ReadyState, activity.DosingLiftState);
 
             await activity.Proceed();
@@ -133,6 +134,26 @@ namespace PRIRONOR.Lars3.Tests.DaVinci
             var records = (PRIRONOR.Lars3.Core.Record.RecordService)_h.Resolve<PRIRONOR.Lars3.Record.IRecordService>();
             await WaitForAsync(() => records.LastRecordFile != null);
             Assert.Contains("PRIRONOR.Lars3.Balance.DaVinci.Adjustment.Sensitivity.InternalUserSensitivity.InternalUserSensitivityAdjustmentActivity", _h.LastRecord);
+        }
+
+        [Fact]
+        public async Task StandardAdjustmentAdjustsWithTheReferenceWeightAndFinishesWithItsRecord()
+        {
+            const string job = "PRIRONOR.Lars3.Balance.DaVinci.Adjustment.Standard.StandardAdjustmentActivity";
+            var activity = (PRIRONOR.Lars3.Balance.DaVinci.Adjustment.Standard.StandardAdjustmentActivity)await _h.RunActivityAsync(job);
+            var completed = 0;
+            activity.Completed += (s, e) => completed++;
+            await ProgramHarness.ActivatedAsync(activity);
+            var run = activity.StartAsync();
+            await WaitForAsync(() => activity.State == StandardAdjustmentState.ReadyToFinish, "adjusted", 30);
+
+            Assert.Equal(ExecutorResult.Passed, activity.Result);
+            Assert.Contains(_balance.ReceivedCommands, c => c.StartsWith("XP0603 "));
+            activity.Finish();
+            await run;
+            Assert.Equal(StandardAdjustmentState.Finished, activity.State);
+            Assert.Equal(1, completed);
+            Assert.Contains(job, _h.LastRecord);
         }
 
         [Fact]

@@ -16,7 +16,7 @@ namespace PRIRONOR.Lars3.Tests.DaVinci
     /// </summary>
     public class LiftingLeverTests : SicsBalanceTestBase
     {
-        private const string Model = "DaVinci-Mcp";
+        private const string Model = "DaVinci";
         private const string Activity = "PRIRONOR.Lars3.Balance.DaVinci.MCP.Test.LiftingLever.LiftingLeverTestActivity";
 
         /// <summary>A balance with a sample changer at position 5, or (false) one that knows no XM0055.</summary>
@@ -25,7 +25,7 @@ namespace PRIRONOR.Lars3.Tests.DaVinci
             var settings = new SimulatedBalanceSettings { Model = Model };
             if (withChanger)
                 settings.FactorySettings["XM0055"] = new[] { "5" };
-            return StartConnectedAsync(settings, null, DeviceInfo("DaVinci", Model));
+            return StartConnectedAsync(settings);
         }
 
         [Fact]

@@ -16,7 +16,9 @@ using PRIRONOR.Lars3.Balance.Workflow.Maintenance;
 using PRIRONOR.Lars3.Balance.DropLet.LoadCellData;
 using PRIRONOR.Lars3.DSM.Arm.V1;
 using PRIRONOR.Lars3.FirmwareUpdate;
+using PRIRONOR.Lars3.Shell;
 using PRIRONOR.Lars3.Tests.Harness;
+using Prism.Commands;
 using SicsBalance;
 using Xunit;
 
@@ -28,9 +30,9 @@ namespace PRIRONOR.Lars3.Tests.DropLet
     /// </summary>
     public class DropLetConnectedTests : SicsBalanceTestBase
     {
-        private const string Model = "DropLet-Test";
+        private const string Model = "DropLet";
         public override Task InitializeAsync() =>
-            StartConnectedAsync(new SimulatedBalanceSettings { Model = Model }, null, DeviceInfo("DropLet", Model));
+            StartConnectedAsync(new SimulatedBalanceSettings { Model = Model });
 
         [Fact]
         public async Task LoadCellDataFileIsSentToTheBalanceAndRecorded()
@@ -85,11 +87,12 @@ namespace PRIRONOR.Lars3.Tests.DropLet
     }
 
     /// <summary>The DropLet balance as a bridge with a terminal.</summary>
+    [Collection(PRIRONOR.Lars3.Tests.Tigris.I14ReaderCollection.Name)]
     public class DropLetModularTests : SicsBalanceTestBase
     {
-        private const string Model = "DropLet-Test";
+        private const string Model = "DropLet";
         public override Task InitializeAsync() =>
-            StartConnectedAsync(new SimulatedBalanceSettings { Model = Model, Modular = true }, null, DeviceInfo("DropLet", Model));
+            StartConnectedAsync(new SimulatedBalanceSettings { Model = Model, Modular = true });
 
         [Fact]
         public async Task SerialNumberIsWrittenInServiceModeAndTheBalanceRestarted()
@@ -114,9 +117,9 @@ namespace PRIRONOR.Lars3.Tests.DropLet
     /// </summary>
     public class DropLetSpecifiedTests : SicsBalanceTestBase
     {
-        private const string Model = "DropLet-Test";
+        private const string Model = "DropLet";
         public override Task InitializeAsync() =>
-            StartConnectedAsync(new SimulatedBalanceSettings { Model = Model, SensitivityErrorPpm = 25m }, Specifications(), DeviceInfo("DropLet", Model));
+            StartConnectedAsync(new SimulatedBalanceSettings { Model = Model, SensitivityErrorPpm = 25m }, Specifications());
 
         [Fact]
         public async Task DropLetSensitivityTestStopsWhenTheBalanceDoesNotWeighInKilograms()
@@ -148,6 +151,126 @@ namespace PRIRONOR.Lars3.Tests.DropLet
             activity.Finish();
             await run;
             Assert.Contains("ExternalServiceSensitivityDropletAdjustmentActivity", _h.LastRecord);
+        }
+    }
+
+    /// <summary>
+    /// The DropLet tests with a 100 g weight on a balance the DSM lists in kilograms, as these tests
+    /// require; the balance reports its weights in kilograms (M21).
+    /// </summary>
+    public class DropLetKilogramTests : SicsBalanceTestBase
+    {
+        public override async Task InitializeAsync()
+        {
+            var settings = new SimulatedBalanceSettings { Model = "DropLet", SensitivityErrorPpm = 25m };
+            settings.FactoryTables.RemoveAll(t => t.Code == "M21");
+            settings.FactoryTables.Add(new IndexedSetting("M21", 1, new[] { "0", "1" }, new[] { "1", "1" }));
+            Serve(settings);
+            _h = new ProgramHarness();
+            AddBalance(Specifications()).WeighingData = new DeviceConfigurationWeighing { Capacity1 = 0.22m, D1 = 0.0000001m, UnitOfMeasure = "kg" };
+            await _h.StartAsync();
+            await ConnectAsync();
+        }
+
+        /// <summary>
+        /// Proceeds through the view model as the operator does, once per state that offers it: the
+        /// 100 g weight goes on when the test asks for it and off when it asks to unload.
+        /// </summary>
+        private async Task OperateAsync(Func<string> state, DelegateCommand proceed, string done)
+        {
+            string answered = null;
+            await WaitForAsync(() =>
+            {
+                var now = state();
+                if (now == answered) return now == done;
+                answered = now;
+                if (now.Contains("Unload")) _balance.Load = 0m;
+                else if (now.StartsWith("AwaitingLoad") && !now.Contains("Stability") || now == "AwaitingTestWeightLoad") _balance.Load = 100m;
+                if (now != done && proceed.CanExecute()) proceed.Execute();
+                else if (now != done) answered = null;
+                return now == done;
+            }, done, 60);
+        }
+
+        /// <summary>Waits until the finished test wrote its record.</summary>
+        private Task WaitForRecordAsync(string job)
+        {
+            var records = (PRIRONOR.Lars3.Core.Record.RecordService)_h.Resolve<PRIRONOR.Lars3.Record.IRecordService>();
+            return WaitForAsync(() => records.LastRecordFile != null && _h.LastRecord.Contains(job), "recorded");
+        }
+
+        [Fact]
+        public async Task DropLetSensitivityTestWeighsTheWeightInKilogramsAndFindsTheSensitivityError()
+        {
+            var activity = (ExternalSensitivityDropletTestActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.DropLet.Test.Sensitivity.External.ExternalSensitivityDropletTestActivity");
+            var viewModel = (ExternalSensitivityDropletTestActivityViewModel)new ViewModelLocator(_h.Core).ResolveViewModel(activity);
+            await ProgramHarness.ActivatedAsync(activity);
+            Assert.Equal(PRIRONOR.Lars3.Balance.ErrorState.NoError, activity.ErrorState);
+            await OperateAsync(() => activity.State.ToString(), viewModel.ProceedCommand, "ReadyToFinish");
+
+            // 100 g read with the sensitivity error of +25 ppm: 2.5 mg off, over the 0.5 mg tolerance.
+            Assert.Equal(0.0025m, activity.SensitivityTestResult.Deviation.Gram);
+            viewModel.ProceedCommand.Execute();
+            await WaitForAsync(() => activity.State == SensitivityState.Finished, "finished");
+            await WaitForRecordAsync("ExternalSensitivityDropletTestActivity");
+            Assert.Equal(ExecutorResult.Failed, activity.Result);
+        }
+
+        [Fact]
+        public async Task DropLetRepeatabilityTestWeighsTheSeriesInKilograms()
+        {
+            var activity = (ExternalRepeatabilityDropletTestActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.DropLet.Test.Repeatability.External.ExternalRepeatabilityDropletTestActivity");
+            var viewModel = (ExternalRepeatabilityDropletTestActivityViewModel)new ViewModelLocator(_h.Core).ResolveViewModel(activity);
+            await ProgramHarness.ActivatedAsync(activity);
+            Assert.Equal(PRIRONOR.Lars3.Balance.ErrorState.NoError, activity.ErrorState);
+            await OperateAsync(() => activity.State.ToString(), viewModel.ProceedCommand, "ReadyToFinish");
+
+            Assert.Equal(3, activity.RepeatTestResult.NumberOfTestMeasurementsFinished);
+            Assert.Equal(0m, activity.RepeatTestResult.StandardDeviation.Gram);
+            Assert.Equal(ExecutorResult.Passed, activity.Result);
+            viewModel.ProceedCommand.Execute();
+            await WaitForRecordAsync("ExternalRepeatabilityDropletTestActivity");
+        }
+    }
+
+    /// <summary>
+    /// An approved DropLet: the DSM lists the model, the balance reports it as approved (/A), so the
+    /// user adjustment is not offered.
+    /// </summary>
+    public class DropLetApprovedTests : SicsBalanceTestBase
+    {
+        public override async Task InitializeAsync()
+        {
+            Serve(new SimulatedBalanceSettings { Model = "DropLet/A" });
+            _h = new ProgramHarness();
+            var device = _h.AddDevice("DropLet", _balance.Settings.SerialNumber, "Balance");
+            device.WeighingData = new DeviceConfigurationWeighing { Capacity1 = 220m, D1 = 0.0001m, UnitOfMeasure = "g" };
+            _h.Dsm.AddModelWeighingConfiguration("DropLet", "", Specifications());
+            await _h.StartAsync();
+            await ConnectAsync();
+            // The model the balance reports differs from the DSM's: the technician confirms the device.
+            await _h.Core.ConfirmDeviceIdentification(device);
+            await _h.WaitIdleAsync();
+        }
+
+        [Fact]
+        public async Task ExternalUserAdjustmentOfTheApprovedModelFinishesWithoutAdjusting()
+        {
+            var activity = (PRIRONOR.Lars3.Balance.DropLet.Adjustment.Sensitivity.ExternalUserSensitivity.ExternalUserSensitivityAdjustmentActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.DropLet.Adjustment.Sensitivity.ExternalUserSensitivity.ExternalUserSensitivityAdjustmentActivity");
+            var viewModel = (PRIRONOR.Lars3.Balance.DropLet.Adjustment.Sensitivity.ExternalUserSensitivity.ExternalUserSensitivityAdjustmentActivityViewModel)new ViewModelLocator(_h.Core).ResolveViewModel(activity);
+            await ProgramHarness.ActivatedAsync(activity);
+            Assert.Equal(SensitivityAdjustmentState.Finished, activity.State);
+            var completed = 0;
+            activity.Completed += (s, e) => completed++;
+
+            Assert.True(viewModel.ProceedCommand.CanExecute());
+            viewModel.ProceedCommand.Execute();
+
+            Assert.Equal(1, completed);
+            Assert.Equal(SensitivityAdjustmentState.WrongModel, activity.State);
+            Assert.Equal(ExecutorResult.NotAvailable, activity.Result);
+            Assert.False(viewModel.ProceedCommand.CanExecute());
+            Assert.DoesNotContain(_balance.ReceivedCommands, c => c.StartsWith("C"));
         }
     }
 }

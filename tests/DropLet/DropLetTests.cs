@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Activity.Checklist;
@@ -14,18 +12,16 @@ namespace PRIRONOR.Lars3.Tests.DropLet
     /// </summary>
     public class DropLetTests : IAsyncLifetime
     {
-        private const string Model = "DropLet-Test";
+        private const string Model = "DropLet";
         private const string Ns = "PRIRONOR.Lars3.Balance.DropLet.Checklist.";
         private ProgramHarness _h;
 
         public async Task InitializeAsync()
         {
-            // The shipped DropLet device info names no model yet: the test gives it one.
-            var xml = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Extension", "Device", "DropLet.xml"))
-                .Replace("<DeviceInfo Name=\"DropLet\">", "<DeviceInfo Name=\"DropLet\"><Model Name=\"" + Model + "\" />");
-            _h = new ProgramHarness(null, xml);
+            _h = new ProgramHarness();
             await _h.StartAsync();
             await _h.LoadOfflineAsync(Model);
+            Assert.Equal("DropLet", _h.Core.Context.DeviceInfo.Name);
         }
 
         public async Task DisposeAsync()

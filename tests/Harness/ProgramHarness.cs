@@ -51,14 +51,27 @@ namespace PRIRONOR.Lars3.Tests.Harness
         /// <param name="auxiliaryTypes">Types joining every device container (e.g. a test IDevice).</param>
         /// <param name="deviceInfoXml">Extra device-info files; given any, the installation is a temp copy.</param>
         public ProgramHarness(IEnumerable<Type> auxiliaryTypes = null, params string[] deviceInfoXml)
+            : this(deviceInfoXml.Length > 0 ? CreateInstallation(true, deviceInfoXml) : null, auxiliaryTypes)
+        {
+        }
+
+        /// <param name="temporaryInstallation">A temp installation folder (deleted on Dispose); none: the test output.</param>
+        private ProgramHarness(string temporaryInstallation, IEnumerable<Type> auxiliaryTypes)
         {
             _auxiliaryTypes = (auxiliaryTypes ?? Type.EmptyTypes).ToArray();
-            var installation = AppContext.BaseDirectory;
-            if (deviceInfoXml.Length > 0)
-                installation = _temporaryInstallation = CreateInstallation(true, deviceInfoXml);
+            _temporaryInstallation = temporaryInstallation;
             Dsm = Bootstrapper.CreateDsm();
             Customer = Dsm.AddCustomer("C-1", "Test laboratory");
-            Program = new Bootstrapper(installation, Dsm);
+            Program = new Bootstrapper(temporaryInstallation ?? AppContext.BaseDirectory, Dsm);
+        }
+
+        /// <summary>
+        /// The program on a temp copy of the installation with the shipped device infos only, whose
+        /// shared folder a test may fill (e.g. with type data).
+        /// </summary>
+        public static ProgramHarness OnOwnInstallation()
+        {
+            return new ProgramHarness(CreateInstallation(true), null);
         }
 
         public Bootstrapper Program { get; }

@@ -14,6 +14,7 @@ using SicsBalance;
 using Xunit;
 using AxMxUmx = PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx;
 using AxWindowMC = PRIRONOR.Lars3.Balance.TigrisBalances.AxWindowMC;
+using PRIRONOR.Lars3.Shell;
 
 namespace PRIRONOR.Lars3.Tests.Tigris
 {
@@ -37,13 +38,28 @@ namespace PRIRONOR.Lars3.Tests.Tigris
             return (await weights.GetCurrentWeight(default)).Reading.Gram;
         }
 
-        [Theory]
-        [InlineData("AxMxUmx", "AxMxUmx.Adjustment.Sensitivity.ExternalService.ExternalServiceSensitivityAdjustmentActivity")]
-        [InlineData("AxWindowMC", "AxWindowMC.Adjustment.Sensitivity.ExternalService.ExternalServiceSensitivityAdjustmentActivity")]
-        public async Task ExternalServiceAdjustmentRunsInTheSicsModeUntilReset(string family, string job)
+        /// <summary>The view model of the activity, as the shell builds it.</summary>
+        private SensitivityAdjustmentActivityViewModelBase ViewModelOf(SensitivityAdjustmentActivityBase activity)
         {
-            await ConnectAsync(family, "AX205");
+            return (SensitivityAdjustmentActivityViewModelBase)new ViewModelLocator(_h.Core).ResolveViewModel(activity);
+        }
+
+        /// <summary>Finishes the completed adjustment through its view model (Proceed).</summary>
+        private static void FinishThroughViewModel(SensitivityAdjustmentActivityViewModelBase viewModel)
+        {
+            Assert.Equal(PRIRONOR.Lars3.Balance.Properties.Text.Finish, viewModel.ProceedLabel);
+            Assert.True(viewModel.ProceedCommand.CanExecute());
+            viewModel.ProceedCommand.Execute();
+        }
+
+        [Theory]
+        [InlineData("AxMxUmx", "AX205", "AxMxUmx.Adjustment.Sensitivity.ExternalService.ExternalServiceSensitivityAdjustmentActivity")]
+        [InlineData("AxWindowMC", "AX106", "AxWindowMC.Adjustment.Sensitivity.ExternalService.ExternalServiceSensitivityAdjustmentActivity")]
+        public async Task ExternalServiceAdjustmentRunsInTheSicsModeAndFinishesWithItsRecord(string family, string model, string job)
+        {
+            await ConnectAsync(family, model);
             var activity = (ExternalSensitivityAdjustmentActivityBase)await _h.RunActivityAsync(T + job);
+            var viewModel = ViewModelOf(activity);
             Assert.Equal(SensitivityAdjustmentState.AwaitingSettingsConfirmation, activity.State);
             await ProgramHarness.ActivatedAsync(activity);
             var run = activity.StartAsync();
@@ -54,25 +70,43 @@ namespace PRIRONOR.Lars3.Tests.Tigris
             Assert.Equal(0, _balance.Mode);
             Assert.Contains("M12", _balance.ReceivedCommands);
             Assert.Equal(100m, _h.Resolve<AxMxUmx.Adjustment.Sensitivity.ExternalService.ExternalServiceSensitivityAdjustment>().ReferenceWeight.Gram);
-            activity.Reset();
+            FinishThroughViewModel(viewModel);
             await run;
-            Assert.Equal(SensitivityAdjustmentState.CompletedWithException, activity.State);
+            Assert.Equal(SensitivityAdjustmentState.Finished, activity.State);
+            Assert.Contains(T + job, _h.LastRecord);
         }
 
-        [Theory]
-        [InlineData("AxMxUmx", "AxMxUmx.Adjustment.Sensitivity.ExternalUser.ExternalUserSensitivityAdjustmentActivity", SensitivityAdjustmentState.Completed)]
-        [InlineData("AxWindowMC", "AxWindowMC.Adjustment.Sensitivity.ExternalUser.ExternalUserSensitivityAdjustmentActivity", SensitivityAdjustmentState.WaitConfirmation)]
-        public async Task ExternalUserAdjustmentCorrectsTheSensitivityWithTheExternalWeight(string family, string job, SensitivityAdjustmentState done)
+        [Fact]
+        public async Task ExternalUserAdjustmentCorrectsTheSensitivityWithTheExternalWeightAndFinishesWithItsRecord()
         {
-            await ConnectAsync(family, "AX205", s => s.SensitivityErrorPpm = 25m);
-            var activity = (ExternalSensitivityAdjustmentActivityBase)await _h.RunActivityAsync(T + job);
+            await ConnectAsync("AxMxUmx", "AX205", s => s.SensitivityErrorPpm = 25m);
+            var activity = (ExternalSensitivityAdjustmentActivityBase)await _h.RunActivityAsync(T + "AxMxUmx.Adjustment.Sensitivity.ExternalUser.ExternalUserSensitivityAdjustmentActivity");
+            var viewModel = ViewModelOf(activity);
             await ProgramHarness.ActivatedAsync(activity);
             var run = activity.StartAsync();
-            await WaitForAsync(() => activity.State == done, "adjusted", 30);
+            await WaitForAsync(() => activity.State == SensitivityAdjustmentState.Completed, "adjusted", 30);
 
             Assert.Equal(ExecutorResult.Passed, activity.Result);
-            activity.Reset();
+            FinishThroughViewModel(viewModel);
             await run;
+            Assert.Contains("ExternalUserSensitivityAdjustmentActivity", _h.LastRecord);
+            Assert.Equal(100.0000m, await WeighAsync(100m));
+        }
+
+        [Fact]
+        public async Task WindowExternalUserAdjustmentAwaitsConfirmationThenFinishesWithItsRecord()
+        {
+            await ConnectAsync("AxWindowMC", "AX106", s => s.SensitivityErrorPpm = 25m);
+            var activity = (ExternalSensitivityAdjustmentActivityBase)await _h.RunActivityAsync(T + "AxWindowMC.Adjustment.Sensitivity.ExternalUser.ExternalUserSensitivityAdjustmentActivity");
+            await ProgramHarness.ActivatedAsync(activity);
+            var run = activity.StartAsync();
+            await WaitForAsync(() => activity.State == SensitivityAdjustmentState.WaitConfirmation, "adjusted", 30);
+
+            Assert.Equal(ExecutorResult.Passed, activity.Result);
+            activity.Finish();
+            await run;
+            Assert.Equal(SensitivityAdjustmentState.Finished, activity.State);
+            Assert.Contains(T + "AxWindowMC.Adjustment.Sensitivity.ExternalUser.ExternalUserSensitivityAdjustmentActivity", _h.LastRecord);
             Assert.Equal(100.0000m, await WeighAsync(100m));
         }
 
@@ -82,6 +116,7 @@ namespace PRIRONOR.Lars3.Tests.Tigris
             // The AX balance takes the service adjustment in its SICS mode, the only one the job sets.
             await ConnectAsync("AxMxUmx", "AX205", s => { s.SensitivityErrorPpm = 25m; s.ServiceCommandsInSicsMode = true; });
             var activity = (AxMxUmx.Adjustment.Sensitivity.InternalService.InternalServiceSensitivityAdjustmentActivity)await _h.RunActivityAsync(T + "AxMxUmx.Adjustment.Sensitivity.InternalService.InternalServiceSensitivityAdjustmentActivity");
+            var viewModel = ViewModelOf(activity);
             await ProgramHarness.ActivatedAsync(activity);
             var run = activity.StartAsync();
             await WaitForAsync(() => activity.State == SensitivityAdjustmentState.Completed, "adjusted", 30);
@@ -91,8 +126,9 @@ namespace PRIRONOR.Lars3.Tests.Tigris
             Assert.Equal(0, _balance.Mode);
             // 25 ppm of the built-in 200 g: 0.0025 %.
             Assert.Equal(0.002500m.ToString(CultureInfo.CurrentCulture) + " %", activity.ResultString);
-            activity.Reset();
+            FinishThroughViewModel(viewModel);
             await run;
+            Assert.Contains(activity.ResultString, _h.LastRecord);
             Assert.Equal(100.0000m, await WeighAsync(100m));
         }
 
@@ -131,22 +167,21 @@ namespace PRIRONOR.Lars3.Tests.Tigris
         }
 
         [Fact]
-        public async Task SettingsReportStopsWithoutTheTechniciansRight()
+        public async Task SettingsReportReadsTheSoftwareVersionOfTheBridge()
         {
-            // With the right the job reads the version of an AX compact balance (AxMxUmx.CompactBalance),
-            // which the family's device info does not register; its rights check comes first.
-            await ConnectAsync("AxMxUmx", "AX205");
+            await ConnectAsync("AxMxUmx", "AX205", s => s.SoftwareVersion = "3.42");
+            _h.User.Grant(ServiceTools.ParameterSettingsReport, "ApplicationSettings/Application/View1/ServiceDocument111");
             var activity = (WeighingSettingsReportBaseActivity)await _h.RunActivityAsync(T + "AxMxUmx.Report.SettingsReport.WeighingSettingsReportActivity");
 
-            Assert.Equal(BalanceSettingsReportState.UserHasNoRights, activity.State);
+            Assert.Equal(BalanceSettingsReportState.EditModeNew, activity.State);
             Assert.Equal(_balance.Settings.SerialNumber, activity.DeviceSerialNumber);
-            Assert.Null(activity.Report);
+            Assert.Equal("3.42", Assert.Single(activity.InstrumentConfigurationGroup.Items, i => i.Key == "SoftwareVersion").Value);
         }
 
         [Fact]
         public async Task WindowEccentricityAdjustmentWeighsTheFivePositions()
         {
-            await ConnectAsync("AxWindowMC", "AX205");
+            await ConnectAsync("AxWindowMC", "AX106");
             var activity = (EccentricityBaseActivity)await _h.RunActivityAsync(T + "AxWindowMC.Adjustment.Eccentricity.EccentricityAdjustmentActivity");
             await ProgramHarness.ActivatedAsync(activity);
             var run = activity.StartAsync();
@@ -179,7 +214,7 @@ namespace PRIRONOR.Lars3.Tests.Tigris
         [Fact]
         public async Task WindowLevelSensitivityAdjustmentTakesHalfTheSecondRangeAsTestLoad()
         {
-            await ConnectAsync("AxWindowMC", "AX205", specify: w => w.Capacity2 = 220m);
+            await ConnectAsync("AxWindowMC", "AX106", specify: w => w.Capacity2 = 220m);
             var activity = (PRIRONOR.Lars3.Balance.Adjustment.LevelSensitivity.LevelSensitivityAdjustmentActivity)await _h.RunActivityAsync(T + "AxWindowMC.Adjustment.LevelSensitivity.LevelSensitivityAdjustmentActivity");
 
             Assert.Equal(110m, activity.ReferenceWeight.Gram);
@@ -216,7 +251,7 @@ namespace PRIRONOR.Lars3.Tests.Tigris
         public async Task WindowMcEccentricityTestWeighsCentreAndCornersAndPasses()
         {
             // One second of stabilization before each reading.
-            await ConnectAsync("AxWindowMC", "AX205", specify: w => w.Repeatability.McStabilisationTimeValue = 1m);
+            await ConnectAsync("AxWindowMC", "AX106", specify: w => w.Repeatability.McStabilisationTimeValue = 1m);
             var activity = (AxWindowMC.Test.Eccentricity.MC.McEccentricityTestActivity)await _h.RunActivityAsync(T + "AxWindowMC.Test.Eccentricity.MC.McEccentricityTestActivity");
             await ProgramHarness.ActivatedAsync(activity);
             var run = activity.StartAsync();
@@ -248,7 +283,7 @@ namespace PRIRONOR.Lars3.Tests.Tigris
         [Fact]
         public async Task WindowAdjustmentWeightsMustLieBetween30And100PercentOfTheSecondRange()
         {
-            await ConnectAsync("AxWindowMC", "AX205");
+            await ConnectAsync("AxWindowMC", "AX106");
             var adjustment = (ExternalSensitivityAdjustmentActivityBase)await _h.RunActivityAsync(T + "AxWindowMC.Adjustment.Sensitivity.ExternalService.ExternalServiceSensitivityAdjustmentActivity");
             Assert.Throws<BalanceCapacityException>(() => adjustment.Settings.ConventionalWeight = new Weight(221m));
             Assert.Throws<BalanceCapacityException>(() => adjustment.Settings.ReferenceWeight = new Weight(65m));
@@ -282,7 +317,7 @@ namespace PRIRONOR.Lars3.Tests.Tigris
         [Fact]
         public async Task McEccentricityTestResetDuringTheRunStartsOverWithoutRecord()
         {
-            await ConnectAsync("AxWindowMC", "AX205", specify: w => w.Repeatability.McStabilisationTimeValue = 1m);
+            await ConnectAsync("AxWindowMC", "AX106", specify: w => w.Repeatability.McStabilisationTimeValue = 1m);
             var activity = (AxWindowMC.Test.Eccentricity.MC.McEccentricityTestActivity)await _h.RunActivityAsync(T + "AxWindowMC.Test.Eccentricity.MC.McEccentricityTestActivity");
             await ProgramHarness.ActivatedAsync(activity);
             var run = activity.StartAsync();

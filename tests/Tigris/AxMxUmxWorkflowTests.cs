@@ -1,9 +1,11 @@
 using System;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Activity.Checklist;
 using PRIRONOR.Lars3.Balance;
 using PRIRONOR.Lars3.Balance.Inspection;
+using PRIRONOR.Lars3.Balance.BaseClasses.TypeData;
 using PRIRONOR.Lars3.Balance.Properties;
 using PRIRONOR.Lars3.Balance.Workflow.CleaningAndInspection;
 using PRIRONOR.Lars3.Balance.Workflow.Configuration;
@@ -20,6 +22,7 @@ namespace PRIRONOR.Lars3.Tests.Tigris
     /// The AX/MX/UMX maintenance and load data executables (part 008) through the program, on a
     /// simulated modular balance connected over the LAN SICS connector with the family's device info.
     /// </summary>
+    [Collection(PRIRONOR.Lars3.Tests.Tigris.I14ReaderCollection.Name)]
     public class AxMxUmxWorkflowTests : TigrisTestBase
     {
         private const string W = "PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.Workflow.";
@@ -95,26 +98,46 @@ namespace PRIRONOR.Lars3.Tests.Tigris
             Assert.Equal(new[] { Text.AsLeftTestMCWorkflowTitle, Text.FinalStepsTitle }, workflow.UpcomingChapters);
         }
 
-        /// <summary>Load data: load cell data first, then type data; it cannot finish before type data passed.</summary>
+        /// <summary>
+        /// Load data: load cell data first, then the type data of the AX model (its bridge and
+        /// terminal carry the model designation); it can finish once the type data passed.
+        /// </summary>
         [Fact]
-        public async Task LoadDataStartsWithTheLoadCellData()
+        public async Task LoadDataLoadsTheLoadCellDataThenTheTypeDataOfTheModel()
         {
-            await ConnectAsync("AxMxUmx", "AX205");
+            const string typeData = "<TypeData><Model Designation=\"AX205\" PartNumber=\"1\"><TypeDataSet Key=\"KD\" Tdnr=\"1.2.3.4.6\" /></Model>"
+                + "<Element Type=\"HW\" Number=\"1\"><Command>M11 60</Command></Element><Element Type=\"ZL\" Number=\"2\"><Command>XP0325 1.0001</Command></Element>"
+                + "<Element Type=\"QL\" Number=\"3\"><Command>XP0357 3</Command></Element><Element Type=\"ST\" Number=\"4\"><Command>XM1030 730</Command></Element>"
+                + "<Element Type=\"KD\" Number=\"6\"><Command>M37 90</Command></Element></TypeData>";
+            await ConnectAsync("AxMxUmx", "AX205", typeDataXml: typeData);
             var workflow = (AxMxUmx.Workflow.LoadDataExecutable)await _h.RunExecutableAsync(W + "LoadDataExecutable");
 
             Assert.IsType<LoadDataActivity>(_h.Executor.CurrentActivity);
             Assert.Equal(LoadDataState.LoadCellData, workflow.State);
             Assert.Equal(new[] { Text.LoadCellData, Text.TypeDataTitle }, ItemNames(Assert.Single(workflow.Chapters)));
-            Assert.False(workflow.CanFinish);
-
-            // The load cell data step reads the load cell of the balance once the balance let its
-            // data be modified.
-            workflow.StartItem(workflow.LoadCellDataItem);
+            Assert.False(workflow.CanStartItem(workflow.LoadTypeDataItem));
+            await LoadCellDataAsync(workflow);
+            // The balance restarted with its new load cell data: the technician connects again.
+            Assert.Equal(CoreState.Disconnected, _h.Core.CoreState);
+            await _h.Core.ReconnectAsync(CancellationToken.None);
             await _h.WaitIdleAsync();
-            var loadCellData = Assert.IsType<PRIRONOR.Lars3.Balance.TigrisBalances.LoadCellData.LoadCellDataActivity>(_h.Executor.CurrentActivity);
-            await WaitForAsync(() => loadCellData.State == PRIRONOR.Lars3.Balance.BaseClasses.LoadCellData.LoadCellDataState.Ready, "load cell data ready");
-            Assert.True(loadCellData.IsDataModificationAllowed);
-            Assert.Equal(await _h.Resolve<IBalance>().GetCellIdAsync(default), loadCellData.ActCellId);
+
+            workflow.StartItem(workflow.LoadTypeDataItem);
+            await _h.WaitIdleAsync();
+            var activity = Assert.IsType<PRIRONOR.Lars3.Balance.TigrisBalances.TypeData.TypeDataActivity>(_h.Executor.CurrentActivity);
+            await WaitForAsync(() => activity.State == TypeDataActivityState.AwaitingSelection, "read");
+            Assert.Equal("AX205", activity.MainModel.Designation);
+            activity.SelectedTypeDataSet = activity.MainTypeDataSets.Single();
+            await activity.DownloadSelectedTypeSet();
+            activity.Finish();
+            await _h.WaitIdleAsync();
+
+            Assert.Equal(new[] { "90" }, _balance.GetSetting("M37"));
+            Assert.Equal(new[] { "AX205" }, _balance.GetSetting("XP0301"));
+            Assert.Equal(new[] { "1.2.3.4.6" }, _balance.GetSetting("XP0303"));
+            Assert.Equal(ExecutorResult.Passed, workflow.LoadTypeDataItem.Result);
+            Assert.Equal(LoadDataState.Completed, workflow.State);
+            Assert.True(workflow.CanFinish);
         }
 
         /// <summary>

@@ -26,7 +26,7 @@ namespace PRIRONOR.Lars3.Tests.Tigris
 
         [Theory]
         [InlineData("Tigris", "XP205/A", "LoadCellData.LoadCellDataActivity")]
-        [InlineData("X_Precision", "XP205", "LoadCellData.XP.LoadCellDataActivity")]
+        [InlineData("X_Precision", "XP203S", "LoadCellData.XP.LoadCellDataActivity")]
         public async Task LoadCellDataChecksTheBalanceReadsItsCellIdAndLoadsTheFile(string family, string model, string job)
         {
             await ConnectAsync(family, model);
@@ -74,26 +74,28 @@ namespace PRIRONOR.Lars3.Tests.Tigris
         [Fact]
         public async Task FirmwareHistoryListsTheFirmwareOfEachComponent()
         {
-            await ConnectAsync("Tigris", "XP205/A");
+            await ConnectAsync("Tigris", "XP205/A", Xp205Parts);
             var activity = (PRIRONOR.Lars3.Balance.TigrisBalances.Histories.FirmwareHistory.FirmwareHistoryActivity)await _h.RunActivityAsync(T + "Histories.FirmwareHistory.FirmwareHistoryActivity");
 
             var items = activity.HistoryItems.Cast<IFirmwareHistoryItem>().ToList();
             Assert.Equal(new[] { "Bridge", "Terminal" }, items.Select(i => i.Name));
-            Assert.Equal(new[] { "XP205/A-B", "XP205/A-T" }, items.Select(i => i.SoftwareId));
+            Assert.Equal(new[] { "X205T/A", "PEAT" }, items.Select(i => i.SoftwareId));
             Assert.All(items, i => Assert.Equal(_balance.Settings.SoftwareVersion, i.Version));
             Assert.Empty(_h.Errors);
         }
 
         [Fact]
-        public async Task LoadCellDataOfABalanceThatKeepsItsDataLockedDoesNotStart()
+        public async Task LoadCellDataOfABalanceThatKeepsItsDataLockedStopsInItsErrorState()
         {
-            // A balance that is not approved is checked on opening.
-            await ConnectAsync("Tigris", "XP205", s => s.RefusesUnlock = true);
-            var e = await Assert.ThrowsAsync<InvalidOperationException>(() => _h.Executor.ActivateActivityAsync(T + "LoadCellData.LoadCellDataActivity"));
-            await _h.WaitIdleAsync();
+            // The approved balance is checked once the step is shown: it keeps its data locked.
+            await ConnectAsync("Tigris", "XP205/A", s => s.RefusesUnlock = true);
+            var activity = (LoadCellDataActivity)await _h.RunActivityAsync(T + "LoadCellData.LoadCellDataActivity");
+            var e = await Assert.ThrowsAsync<InvalidOperationException>(() => ProgramHarness.ActivatedAsync(activity));
 
             Assert.IsType<PRIRONOR.Lars3.Sics.CommandFailedException>(e.InnerException);
-            Assert.IsNotType<LoadCellDataActivity>(_h.Executor.CurrentActivity);
+            Assert.Equal(LoadCellDataState.Error, activity.State);
+            Assert.False(activity.IsDataModificationAllowed);
+            Assert.Null(activity.ActCellId);
             Assert.Contains("XU0000 2", _balance.ReceivedCommands);
         }
     }

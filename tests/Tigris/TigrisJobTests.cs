@@ -230,21 +230,6 @@ namespace PRIRONOR.Lars3.Tests.Tigris
         }
 
         [Fact]
-        public async Task HomeActivityReadsTheBridgeAndTerminalOfTheModularBalance()
-        {
-            await ConnectTigrisAsync();
-            var home = Assert.IsType<HomeActivity>(_h.Executor.CurrentActivity);
-            await WaitForAsync(() => home.IsUpdated, "updated");
-
-            var state = home.TigrisBalanceState;
-            Assert.Equal("XP205/A-B", state.BridgeModelDesignation);
-            Assert.Equal("XP205/A-T", state.TerminalModelDesignation);
-            Assert.Equal(_balance.Settings.SerialNumber, state.BridgeSerialNumber);
-            Assert.True(state.BridgeSerialNumberIsOk);
-            Assert.Contains(_balance.Settings.SerialNumber, _h.LastRecord);
-        }
-
-        [Fact]
         public async Task WxsWxtExternalRepeatabilityTestWeighsTheSeriesAndFailsOverTheTolerance()
         {
             await ConnectWxsWxtAsync();
@@ -301,41 +286,6 @@ namespace PRIRONOR.Lars3.Tests.Tigris
             await run;
             Assert.Equal(ExecutorResult.Failed, test.Result);
             Assert.Contains("ExternalSensitivityTestActivity", _h.LastRecord);
-        }
-
-        [Fact]
-        public async Task WxsWxtTypeDataActivityLoadsTheSelectedSetOfTheBridgeIntoTheBalance()
-        {
-            // One type data set of the bridge (its five elements each set one value of the balance)
-            // and one of the terminal; the balance keeps the model and number loaded (XP0301, XP0303).
-            const string typeData = "<TypeData><Model Designation=\"WXS205SDU\" PartNumber=\"1\"><TypeDataSet Key=\"KD\" Tdnr=\"1.2.3.4.6\" /></Model>"
-                + "<Model Designation=\"SWT\" PartNumber=\"2\"><TypeDataSet Key=\"TT\" Tdnr=\"1.2.3.4.5.1\" /></Model>"
-                + "<Element Type=\"HW\" Number=\"1\"><Command>M11 60</Command></Element><Element Type=\"ZL\" Number=\"2\"><Command>XP0325 1.0001</Command></Element>"
-                + "<Element Type=\"QL\" Number=\"3\"><Command>XP0357 3</Command></Element><Element Type=\"ST\" Number=\"4\"><Command>XM1030 730</Command></Element>"
-                + "<Element Type=\"KD\" Number=\"6\"><Command>M37 90</Command></Element></TypeData>";
-            await ConnectAsync("WxsWxt", "WXSS205DU", s =>
-            {
-                s.FactorySettings["XP0301"] = new[] { "WXSS205DU" };
-                s.FactorySettings["XP0303"] = new[] { s.Tdnr };
-            }, typeData);
-            var activity = (TB.WxsWxt.TypeData.TypeDataActivity)await _h.RunActivityAsync(T + "WxsWxt.TypeData.TypeDataActivity");
-            await WaitForAsync(() => activity.State == TypeDataActivityState.AwaitingSelection, "read");
-            Assert.True(activity.HasTerminal);
-            Assert.Equal("1.2.3.4.5", activity.MainTdnr.ToString());
-            Assert.Equal("SWT", activity.TerminalModel.Designation);
-
-            activity.SelectedTypeDataSet = activity.MainTypeDataSets.Single();
-            await activity.DownloadSelectedTypeSet();
-
-            Assert.Equal(TypeDataActivityState.ReadyToFinish, activity.State);
-            Assert.Equal(ExecutorResult.Passed, activity.Result);
-            Assert.Equal(new[] { "60" }, _balance.GetSetting("M11"));
-            Assert.Equal(new[] { "90" }, _balance.GetSetting("M37"));
-            Assert.Equal(new[] { "WXS205SDU" }, _balance.GetSetting("XP0301"));
-            Assert.Equal(new[] { "1.2.3.4.6" }, _balance.GetSetting("XP0303"));
-            Assert.Contains("XA0002", _balance.ReceivedCommands);
-            activity.Finish();
-            Assert.Contains("1.2.3.4.6", _h.LastRecord);
         }
 
         [Fact]
@@ -398,6 +348,65 @@ namespace PRIRONOR.Lars3.Tests.Tigris
             Assert.False(method.ShowData);
             activity.CreateNewMinWeigh();
             Assert.Equal(1, activity.LoadMinWeighDataSettings.SelectedMinWeighData.Id);
+        }
+    }
+
+    /// <summary>
+    /// The Tigris jobs that read the weighing bridge and terminal of the balance (I14): the home and
+    /// the type data.
+    /// </summary>
+    [Collection(I14ReaderCollection.Name)]
+    public class TigrisPartsTests : TigrisTestBase
+    {
+        private const string T = "PRIRONOR.Lars3.Balance.TigrisBalances.";
+
+        [Fact]
+        public async Task HomeActivityReadsTheBridgeAndTerminalOfTheModularBalance()
+        {
+            await ConnectAsync("Tigris", "XP205/A", Xp205Parts);
+            var home = Assert.IsType<HomeActivity>(_h.Executor.CurrentActivity);
+            await WaitForAsync(() => home.IsUpdated, "updated");
+
+            var state = home.TigrisBalanceState;
+            Assert.Equal("X205T/A", state.BridgeModelDesignation);
+            Assert.Equal("PEAT", state.TerminalModelDesignation);
+            // The DSM model XP205/A has the bridge X205T/A and the terminal PEAT.
+            Assert.True(state.BridgeModelIsOk);
+            Assert.True(state.TerminalModelIsOk);
+            Assert.Equal(_balance.Settings.SerialNumber, state.BridgeSerialNumber);
+            Assert.True(state.BridgeSerialNumberIsOk);
+            Assert.Contains(_balance.Settings.SerialNumber, _h.LastRecord);
+        }
+
+        [Fact]
+        public async Task WxsWxtTypeDataActivityLoadsTheSelectedSetOfTheBridgeIntoTheBalance()
+        {
+            // One type data set of the bridge (its five elements each set one value of the balance)
+            // and one of the terminal; the balance keeps the model and number loaded (XP0301, XP0303).
+            const string typeData = "<TypeData><Model Designation=\"WXS205SDU\" PartNumber=\"1\"><TypeDataSet Key=\"KD\" Tdnr=\"1.2.3.4.6\" /></Model>"
+                + "<Model Designation=\"SWT\" PartNumber=\"2\"><TypeDataSet Key=\"TT\" Tdnr=\"1.2.3.4.5.1\" /></Model>"
+                + "<Element Type=\"HW\" Number=\"1\"><Command>M11 60</Command></Element><Element Type=\"ZL\" Number=\"2\"><Command>XP0325 1.0001</Command></Element>"
+                + "<Element Type=\"QL\" Number=\"3\"><Command>XP0357 3</Command></Element><Element Type=\"ST\" Number=\"4\"><Command>XM1030 730</Command></Element>"
+                + "<Element Type=\"KD\" Number=\"6\"><Command>M37 90</Command></Element></TypeData>";
+            await ConnectAsync("WxsWxt", "WXSS205DU", typeDataXml: typeData);
+            var activity = (TB.WxsWxt.TypeData.TypeDataActivity)await _h.RunActivityAsync(T + "WxsWxt.TypeData.TypeDataActivity");
+            await WaitForAsync(() => activity.State == TypeDataActivityState.AwaitingSelection, "read");
+            Assert.True(activity.HasTerminal);
+            Assert.Equal("1.2.3.4.5", activity.MainTdnr.ToString());
+            Assert.Equal("SWT", activity.TerminalModel.Designation);
+
+            activity.SelectedTypeDataSet = activity.MainTypeDataSets.Single();
+            await activity.DownloadSelectedTypeSet();
+
+            Assert.Equal(TypeDataActivityState.ReadyToFinish, activity.State);
+            Assert.Equal(ExecutorResult.Passed, activity.Result);
+            Assert.Equal(new[] { "60" }, _balance.GetSetting("M11"));
+            Assert.Equal(new[] { "90" }, _balance.GetSetting("M37"));
+            Assert.Equal(new[] { "WXS205SDU" }, _balance.GetSetting("XP0301"));
+            Assert.Equal(new[] { "1.2.3.4.6" }, _balance.GetSetting("XP0303"));
+            Assert.Contains("XA0002", _balance.ReceivedCommands);
+            activity.Finish();
+            Assert.Contains("1.2.3.4.6", _h.LastRecord);
         }
 
         [Fact]

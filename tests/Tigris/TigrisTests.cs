@@ -28,7 +28,7 @@ namespace PRIRONOR.Lars3.Tests.Tigris
         }
 
         [Theory]
-        [InlineData("X_Precision", "XP205", typeof(PRIRONOR.Lars3.Balance.TigrisBalances.X_Precision.Balance))]
+        [InlineData("X_Precision", "XP203S", typeof(PRIRONOR.Lars3.Balance.TigrisBalances.X_Precision.Balance))]
         [InlineData("AxMxUmx", "AX205", typeof(PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.Balance))]
         [InlineData("WxsWxt", "WXSS205DU", typeof(PRIRONOR.Lars3.Balance.TigrisBalances.WxsWxt.Balance))]
         public async Task EachFamilyDrivesTheBalanceWithItsOwnClasses(string family, string model, Type balanceType)

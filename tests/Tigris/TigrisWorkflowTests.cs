@@ -25,6 +25,7 @@ namespace PRIRONOR.Lars3.Tests.Tigris
     /// The maintenance and load data executables of the Tigris balances (part 008) through the
     /// program, connected over the LAN SICS connector to a simulated modular balance.
     /// </summary>
+    [Collection(PRIRONOR.Lars3.Tests.Tigris.I14ReaderCollection.Name)]
     public class TigrisWorkflowTests : TigrisTestBase
     {
         private const string T = "PRIRONOR.Lars3.Balance.TigrisBalances.";
@@ -76,7 +77,7 @@ namespace PRIRONOR.Lars3.Tests.Tigris
         [Fact]
         public async Task XPrecisionMaintenanceStartsTheWeightTestAfterAFailedInspection()
         {
-            await ConnectAsync("X_Precision", "XP205");
+            await ConnectAsync("X_Precision", "XP203S");
             var workflow = (PRIRONOR.Lars3.Balance.TigrisBalances.Workflow.MaintenanceExecutable)await _h.RunExecutableAsync(T + "Workflow.MaintenanceExecutable");
 
             var chapter = Assert.Single(workflow.Chapters);
@@ -125,7 +126,7 @@ namespace PRIRONOR.Lars3.Tests.Tigris
         [Theory]
         [InlineData("Tigris", "XP205/A", "Workflow.LoadDataExecutable", LoadDataState.LoadCellData, "TypeData.TypeDataActivity")]
         [InlineData("WxsWxt", "WXSS205DU", "WxsWxt.Workflow.LoadDataExecutable", LoadDataState.LoadCellOnIdle, "WxsWxt.TypeData.TypeDataActivity")]
-        [InlineData("X_Precision", "XP205", "X_Precision.Workflow.LoadDataExecutable", LoadDataState.LoadCellData, "X_Precision.TypeData.TypeDataActivity")]
+        [InlineData("X_Precision", "XP203S", "X_Precision.Workflow.LoadDataExecutable", LoadDataState.LoadCellData, "X_Precision.TypeData.TypeDataActivity")]
         public async Task LoadDataLoadsTheLoadCellDataThenOffersTheTypeData(string family, string model, string job, LoadDataState firstState, string typeData)
         {
             await ConnectAsync(family, model);
@@ -155,11 +156,7 @@ namespace PRIRONOR.Lars3.Tests.Tigris
                 + "<Element Type=\"HW\" Number=\"1\"><Command>M11 60</Command></Element><Element Type=\"ZL\" Number=\"2\"><Command>XP0325 1.0001</Command></Element>"
                 + "<Element Type=\"QL\" Number=\"3\"><Command>XP0357 3</Command></Element><Element Type=\"ST\" Number=\"4\"><Command>XM1030 730</Command></Element>"
                 + "<Element Type=\"KD\" Number=\"6\"><Command>M37 90</Command></Element></TypeData>";
-            await ConnectAsync("WxsWxt", "WXSS205DU", s =>
-            {
-                s.FactorySettings["XP0301"] = new[] { "WXSS205DU" };
-                s.FactorySettings["XP0303"] = new[] { s.Tdnr };
-            }, typeData);
+            await ConnectAsync("WxsWxt", "WXSS205DU", typeDataXml: typeData);
             var workflow = (PRIRONOR.Lars3.Balance.TigrisBalances.WxsWxt.Workflow.LoadDataExecutable)await _h.RunExecutableAsync(T + "WxsWxt.Workflow.LoadDataExecutable");
             await LoadCellDataAsync(workflow);
             // The balance restarted with its new load cell data: the technician connects again.
@@ -181,27 +178,6 @@ namespace PRIRONOR.Lars3.Tests.Tigris
             Assert.Equal(LoadDataState.Completed, workflow.State);
             Assert.True(workflow.CanFinish);
             Assert.False(workflow.CanStartItem(workflow.LoadTypeDataItem));
-        }
-
-        /// <summary>Runs the load cell data item: loads a load cell data file into the balance.</summary>
-        private async Task LoadCellDataAsync(PRIRONOR.Lars3.Balance.Workflow.Configuration.LoadDataExecutable workflow)
-        {
-            workflow.StartItem(workflow.LoadCellDataItem);
-            await _h.WaitIdleAsync();
-            var activity = (PRIRONOR.Lars3.Balance.TigrisBalances.LoadCellData.LoadCellDataBaseTigrisActivity)_h.Executor.CurrentActivity;
-            await WaitForAsync(() => activity.State == LoadCellDataState.Ready && activity.IsDataModificationAllowed, "ready");
-            var file = Path.GetTempFileName();
-            File.WriteAllText(file, _h.Resolve<IArmService>().Encrypt("<data><context>LoadCell</context><key>LC-445566</key><parameters>XP0361 \"LC-445566\"\nM01 1</parameters></data>") + Environment.NewLine);
-            activity.FileName = file;
-            activity.Proceed();
-            activity.Proceed();
-            await WaitForAsync(() => activity.State == LoadCellDataState.Success, "loaded");
-            activity.Proceed();
-            // The workflow leaves the item and shows its dashboard again.
-            await WaitForAsync(() => _h.Executor.CurrentActivity is LoadDataActivity, "dashboard");
-            await _h.WaitIdleAsync();
-            File.Delete(file);
-            Assert.Equal(new[] { "LC-445566" }, _balance.GetSetting("XP0361"));
         }
 
         /// <summary>
