@@ -31,6 +31,8 @@ namespace PRIRONOR.Lars3.Tests.Tigris
         {
             await ConnectAsync(family, model);
             var activity = (LoadCellDataBaseTigrisActivity)await _h.RunActivityAsync(T + job);
+            // The data menu titles the job as the load cell data.
+            Assert.Equal(PRIRONOR.Lars3.Balance.Properties.Text.LoadCellData, _h.Resolve<IActivityFactory>().GetActivityDisplayName(activity.GetType()));
             await WaitForAsync(() => activity.State != LoadCellDataState.Downloading && activity.IsDataModificationAllowed);
             Assert.Equal(LoadCellDataState.Ready, activity.State);
             Assert.True(activity.IsDataModificationAllowed);
