@@ -282,10 +282,10 @@ namespace PRIRONOR.Lars3.Tests.Balance
     /// </summary>
     public class HeightStopAdjustmentTests : SicsBalanceTestBase
     {
-        private const string Model = "DaVinci-Test";
+        private const string Model = "DaVinci";
 
         public override Task InitializeAsync() =>
-            StartConnectedAsync(new SimulatedBalanceSettings { Model = Model, UpperHeightStop = 0.30m, LowerHeightStop = -0.15m }, null, DeviceInfo("DaVinci", Model));
+            StartConnectedAsync(new SimulatedBalanceSettings { Model = Model, UpperHeightStop = 0.30m, LowerHeightStop = -0.15m });
 
         [Fact]
         public async Task HeightStopAdjustmentReadsBothStopsAndProposesTheCorrection()

@@ -30,31 +30,31 @@ namespace PRIRONOR.Lars3.Tests.Framework
         private const string Analyzer = "PRIRONOR.Lars3.Balance.MoistureAnalyzer.";
 
         /// <summary>
-        /// Per device info (file, DeviceInfo name, model: added where the file names none) the jobs
-        /// whose screens are checked; an executable stands for its dashboard.
+        /// Per model of a shipped device info the jobs whose screens are checked; an executable stands
+        /// for its dashboard.
         /// </summary>
-        private static readonly (string File, string DeviceInfo, string Model, string[] Jobs)[] Screens =
+        private static readonly (string Model, string[] Jobs)[] Screens =
         {
-            ("WxsWxt", "WxsWxt", "WXSS205DU", new[]
+            ("WXSS205DU", new[]
             {
                 Tigris + "WxsWxt.TypeData.TypeDataActivity",
                 Tigris + "WxsWxt.Test.Sensitivity.ExternalSensitivityTestActivity",
                 Tigris + "WxsWxt.Test.Repeatability.Internal.InternalRepeatabilityTestActivity",
                 Tigris + "Adjustment.Sensitivity.InternalService.InternalServiceSensitivityAdjustmentActivity"
             }),
-            ("Tigris", "Tigris", "XP205/A", new[] { Tigris + "Adjustment.Sensitivity.ExternalService.ExternalServiceSensitivityAdjustmentActivity" }),
-            ("AxMxUmx", "AxMxUmx", "AX205", new[] { Tigris + "AxMxUmx.LoadMinWeigh.LoadMinWeighActivity" }),
-            ("SPC", "SPC", "SPC", new[] { Oem + "SPC.Configuration.LoadDataExecutable", Oem + "TypeData.TypeDataActivity" }),
-            ("WKC", "WKC", "WKC", new[] { Oem + "WKC.Test.Eccentricity.ExternalEccentricityTestActivity" }),
-            ("Juno", "Juno", "Juno-Test", new[] { "PRIRONOR.Lars3.Balance.MarcoPolo.Juno.HomeActivity", "PRIRONOR.Lars3.Balance.MarcoPolo.LoadMinWeigh.LoadMinWeighActivity" }),
-            ("MoistureAnalyzer", "HE", "HE-Test", new[]
+            ("XP205/A", new[] { Tigris + "Adjustment.Sensitivity.ExternalService.ExternalServiceSensitivityAdjustmentActivity" }),
+            ("AX205", new[] { Tigris + "AxMxUmx.LoadMinWeigh.LoadMinWeighActivity" }),
+            ("SPC", new[] { Oem + "SPC.Configuration.LoadDataExecutable", Oem + "TypeData.TypeDataActivity" }),
+            ("WKC", new[] { Oem + "WKC.Test.Eccentricity.ExternalEccentricityTestActivity" }),
+            ("JMX204", new[] { "PRIRONOR.Lars3.Balance.MarcoPolo.Juno.HomeActivity", "PRIRONOR.Lars3.Balance.MarcoPolo.LoadMinWeigh.LoadMinWeighActivity" }),
+            ("HE73", new[]
             {
                 Analyzer + "Adjustment.Sensitivity.ExternalUser.ExternalUserSensitivityAdjustmentActivity",
                 Analyzer + "DryerUnit.ReferenceResistorAdjustment.ReferenceResistorAdjustmentActivity",
                 Analyzer + "HE.DryerUnit.TemperatureTest.TemperatureTestActivity",
                 Analyzer + "HE.DryerUnit.TemperatureAdjustment.TemperatureAdjustmentActivity"
             }),
-            ("Ql3PumpModule", "Ql3PumpModule", "QL3 Pump Module", new[] { "PRIRONOR.Lars3.Peripherals.Ql3PumpModule.SerialNumber.SerialNumberActivity" })
+            ("QL3 Pump Module", new[] { "PRIRONOR.Lars3.Peripherals.Ql3PumpModule.SerialNumber.SerialNumberActivity" })
         };
 
         [Fact]
@@ -62,7 +62,7 @@ namespace PRIRONOR.Lars3.Tests.Framework
         {
             foreach (var screen in Screens)
             {
-                using var harness = new ProgramHarness(null, DeviceInfo(screen.File, screen.DeviceInfo, screen.Model));
+                using var harness = new ProgramHarness();
                 await harness.StartAsync();
                 await harness.LoadOfflineAsync(screen.Model);
                 var locator = new ViewModelLocator(harness.Core);
@@ -95,14 +95,6 @@ namespace PRIRONOR.Lars3.Tests.Framework
 
             // The pump's pressure display tool has a view of its own (PressureDisplay + "View").
             AssertViewInProgram("PRIRONOR.Lars3.Peripherals.Ql3PumpModule.PressureDisplay.PressureDisplayView");
-        }
-
-        /// <summary>The shipped device info file, with the model added to the named DeviceInfo where it names none.</summary>
-        private static string DeviceInfo(string file, string deviceInfo, string model)
-        {
-            var xml = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Extension", "Device", file + ".xml"));
-            return xml.Contains("<Model Name=\"" + model + "\"") ? xml
-                : xml.Replace("<DeviceInfo Name=\"" + deviceInfo + "\">", "<DeviceInfo Name=\"" + deviceInfo + "\"><Model Name=\"" + model + "\" />");
         }
 
         /// <summary>

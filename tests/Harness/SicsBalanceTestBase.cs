@@ -15,7 +15,7 @@ namespace PRIRONOR.Lars3.Tests.Harness
     /// <summary>
     /// Base of the balance tests: the program (<see cref="ProgramHarness"/>) beside a simulated SICS
     /// balance served on 127.0.0.1, connected through the LAN SICS connector. Use
-    /// <c>await StartConnectedAsync(settings, specifications, deviceInfoXml)</c>, or the steps
+    /// <c>await StartConnectedAsync(settings, specifications)</c>, or the steps
     /// <c>Serve</c>, <c>AddBalance</c>, <c>_h.StartAsync()</c>, <c>ConnectAsync()</c>; the program and
     /// the server are shut down after each test.
     /// </summary>
@@ -57,13 +57,13 @@ namespace PRIRONOR.Lars3.Tests.Harness
         }
 
         /// <summary>
-        /// Serves the balance, starts the program with the device infos (none: the shipped ones),
+        /// Serves the balance, starts the program with the shipped device infos,
         /// adds the balance to the DSM and connects.
         /// </summary>
-        protected async Task StartConnectedAsync(SimulatedBalanceSettings settings = null, ConfigurationWeighing specifications = null, params string[] deviceInfoXml)
+        protected async Task StartConnectedAsync(SimulatedBalanceSettings settings = null, ConfigurationWeighing specifications = null)
         {
             Serve(settings);
-            _h = new ProgramHarness(null, deviceInfoXml);
+            _h = new ProgramHarness();
             AddBalance(specifications);
             await _h.StartAsync();
             await ConnectAsync();
@@ -97,14 +97,6 @@ namespace PRIRONOR.Lars3.Tests.Harness
         {
             await WaitForAsync(() => !ReferenceEquals(_h.Executor.CurrentActivity, activity), "completed");
             await _h.WaitIdleAsync();
-        }
-
-        /// <summary>The shipped device info of the family, with the model added where it names none.</summary>
-        protected static string DeviceInfo(string family, string model)
-        {
-            var xml = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Extension", "Device", family + ".xml"));
-            return xml.Contains("<Model Name=\"" + model + "\"") ? xml
-                : xml.Replace("<DeviceInfo Name=\"" + family + "\">", "<DeviceInfo Name=\"" + family + "\"><Model Name=\"" + model + "\" />");
         }
 
         /// <summary>Eccentricity, repeatability and sensitivity specifications of a 100 g weight.</summary>

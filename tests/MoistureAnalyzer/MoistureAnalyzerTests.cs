@@ -226,6 +226,8 @@ namespace PRIRONOR.Lars3.Tests.MoistureAnalyzer
             var viewModel = ViewModel<DoorTestActivityViewModel>(door);
             viewModel.OpenDoorCommand.Execute();
             await WaitForAsync(() => Analyzer.GetSetting("WS")[0] != "0", "door open");
+            // The open is the activity's current task until the balance has answered it.
+            await ProgramHarness.ActivatedAsync(door);
             Answer(door, ExecutorResult.Passed);
             viewModel.ProceedCommand.Execute();
             await WaitForAsync(() => door.State == ChecklistActivityState.Finished, "finished");
