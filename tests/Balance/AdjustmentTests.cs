@@ -30,6 +30,7 @@ namespace PRIRONOR.Lars3.Tests.Balance
     /// balance (parts 003 and 018) through the program, on a simulated XPR205 whose load cell has
     /// a sensitivity error, a zero drift and a linearity error until they are adjusted.
     /// </summary>
+    [Collection(SicsBalanceCollection.Name)]
     public class AdjustmentTests : SicsBalanceTestBase
     {
         public override async Task InitializeAsync()
@@ -245,6 +246,7 @@ namespace PRIRONOR.Lars3.Tests.Balance
     /// <summary>
     /// The load cell data job (003 with the text commands of 018) on the simulated balance.
     /// </summary>
+    [Collection(SicsBalanceCollection.Name)]
     public class LoadCellDataTests : SicsBalanceTestBase
     {
         public override Task InitializeAsync() => StartConnectedAsync();
@@ -280,6 +282,7 @@ namespace PRIRONOR.Lars3.Tests.Balance
     /// The height stop adjustment of the DaVinci dosing head (IHeightStopAdjustment of part 006)
     /// on a simulated balance, through the DaVinci device info, which lists the 003 activity.
     /// </summary>
+    [Collection(SicsBalanceCollection.Name)]
     public class HeightStopAdjustmentTests : SicsBalanceTestBase
     {
         private const string Model = "DaVinci";

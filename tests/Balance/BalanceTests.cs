@@ -21,6 +21,7 @@ namespace PRIRONOR.Lars3.Tests.Balance
     /// The balance jobs (parts 003 and 018) through the program: the core connects over the LAN SICS
     /// connector to a simulated XPR205 balance, then each activity runs through the executor.
     /// </summary>
+    [Collection(SicsBalanceCollection.Name)]
     public class BalanceTests : SicsBalanceTestBase
     {
         public override async Task InitializeAsync()

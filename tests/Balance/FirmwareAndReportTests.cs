@@ -21,6 +21,7 @@ namespace PRIRONOR.Lars3.Tests.Balance
     /// settings report and the balance start screen's view model, against the simulated XPR205
     /// over LAN.
     /// </summary>
+    [Collection(SicsBalanceCollection.Name)]
     public class FirmwareAndReportTests : SicsBalanceTestBase
     {
         private static readonly string[] FirmwareLines = { "S00600004844521B", "S1130000285F245F2212226A000424290008237C2A", "S9030000FC" };

@@ -17,6 +17,7 @@ namespace PRIRONOR.Lars3.Tests.Balance.InspectionData
     /// The home, factory language and service provider jobs of the laboratory balance (part 003)
     /// through the program, connected over LAN SICS to a simulated XPR205.
     /// </summary>
+    [Collection(SicsBalanceCollection.Name)]
     public class InspectionDataTests : SicsBalanceTestBase
     {
         public override async Task InitializeAsync()

@@ -18,6 +18,7 @@ namespace PRIRONOR.Lars3.Tests.Balance
     /// The balance maintenance (part 003) through the program, on the simulated XPR205 balance
     /// connected over the LAN SICS connector.
     /// </summary>
+    [Collection(SicsBalanceCollection.Name)]
     public class MaintenanceWorkflowTests : SicsBalanceTestBase
     {
         public override Task InitializeAsync() => StartConnectedAsync(null, Specifications());

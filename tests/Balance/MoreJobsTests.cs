@@ -29,6 +29,7 @@ namespace PRIRONOR.Lars3.Tests.Balance.MoreJobs
     /// linearization jobs of the laboratory balance (part 003) through the program, connected over
     /// LAN SICS to a simulated XPR205.
     /// </summary>
+    [Collection(SicsBalanceCollection.Name)]
     public class MoreJobsTests : SicsBalanceTestBase
     {
         private const string Ns = "PRIRONOR.Lars3.Balance.";

@@ -22,6 +22,7 @@ namespace PRIRONOR.Lars3.Tests.DaVinci
     /// The DaVinci jobs (part 006) through the program: the core loads the DaVinci device info and
     /// connects over the LAN SICS connector to a simulated balance with a Quantos dosing unit.
     /// </summary>
+    [Collection(SicsBalanceCollection.Name)]
     public class DaVinciTests : SicsBalanceTestBase
     {
         private const string Model = "DaVinci";

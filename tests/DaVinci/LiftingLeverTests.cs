@@ -14,6 +14,7 @@ namespace PRIRONOR.Lars3.Tests.DaVinci
     /// The MCP lifting lever test (part 006) through the program: the core loads the DaVinci device
     /// info and connects to a simulated balance whose sample changer (XM0055) the test moves.
     /// </summary>
+    [Collection(SicsBalanceCollection.Name)]
     public class LiftingLeverTests : SicsBalanceTestBase
     {
         private const string Model = "DaVinci";

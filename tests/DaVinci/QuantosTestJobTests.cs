@@ -14,6 +14,7 @@ namespace PRIRONOR.Lars3.Tests.DaVinci
     /// simulated DaVinci balance with a sample changer: the pin of the head sets the 1 g test weight
     /// down, the powder head doses 50 mg per XM0059; the balance reads 0.2 % high.
     /// </summary>
+    [Collection(SicsBalanceCollection.Name)]
     public class QuantosTestJobTests : SicsBalanceTestBase
     {
         private const string Model = "DaVinci";

@@ -28,6 +28,7 @@ namespace PRIRONOR.Lars3.Tests.DropLet
     /// The DropLet jobs that talk to the balance: the core connects over the LAN SICS connector
     /// to a simulated balance loaded from the DropLet device info.
     /// </summary>
+    [Collection(SicsBalanceCollection.Name)]
     public class DropLetConnectedTests : SicsBalanceTestBase
     {
         private const string Model = "DropLet";
@@ -87,7 +88,7 @@ namespace PRIRONOR.Lars3.Tests.DropLet
     }
 
     /// <summary>The DropLet balance as a bridge with a terminal.</summary>
-    [Collection(PRIRONOR.Lars3.Tests.Tigris.I14ReaderCollection.Name)]
+    [Collection(SicsBalanceCollection.Name)]
     public class DropLetModularTests : SicsBalanceTestBase
     {
         private const string Model = "DropLet";
@@ -115,6 +116,7 @@ namespace PRIRONOR.Lars3.Tests.DropLet
     /// <summary>
     /// The DropLet adjustment and tests with a 100 g weight: the balance of the DSM weighs in grams.
     /// </summary>
+    [Collection(SicsBalanceCollection.Name)]
     public class DropLetSpecifiedTests : SicsBalanceTestBase
     {
         private const string Model = "DropLet";
@@ -158,6 +160,7 @@ namespace PRIRONOR.Lars3.Tests.DropLet
     /// The DropLet tests with a 100 g weight on a balance the DSM lists in kilograms, as these tests
     /// require; the balance reports its weights in kilograms (M21).
     /// </summary>
+    [Collection(SicsBalanceCollection.Name)]
     public class DropLetKilogramTests : SicsBalanceTestBase
     {
         public override async Task InitializeAsync()
@@ -237,6 +240,7 @@ namespace PRIRONOR.Lars3.Tests.DropLet
     /// An approved DropLet: the DSM lists the model, the balance reports it as approved (/A), so the
     /// user adjustment is not offered.
     /// </summary>
+    [Collection(SicsBalanceCollection.Name)]
     public class DropLetApprovedTests : SicsBalanceTestBase
     {
         public override async Task InitializeAsync()

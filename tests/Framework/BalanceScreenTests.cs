@@ -14,6 +14,7 @@ namespace PRIRONOR.Lars3.Tests.Framework
     /// balance connected over the LAN SICS connector, each job started by name and its screen
     /// found as the shell finds it.
     /// </summary>
+    [Collection(SicsBalanceCollection.Name)]
     public class BalanceScreenTests : SicsBalanceTestBase
     {
         [Fact]

@@ -17,6 +17,7 @@ namespace PRIRONOR.Lars3.Tests.Framework
     /// built as the shell builds it, loading a device offline or connecting through a connector it
     /// configured, the view model the shell finds for a job, and the running tools it shows.
     /// </summary>
+    [Collection(SicsBalanceCollection.Name)]
     public class ShellTests : SicsBalanceTestBase
     {
         /// <summary>The connect screen, started by name and its view model found as the shell does.</summary>

@@ -128,4 +128,15 @@ namespace PRIRONOR.Lars3.Tests.Harness
             }
         }
     }
+
+    /// <summary>
+    /// The tests of a simulated SICS balance run one after another (beside the other families' tests): the I14
+    /// reader of part 018 keeps the I14 data of the balance it read last in a static list, shared by all its
+    /// instances, which the balances of tests running at the same time would overwrite in between.
+    /// </summary>
+    [CollectionDefinition(Name)]
+    public class SicsBalanceCollection
+    {
+        public const string Name = "SICS balance";
+    }
 }

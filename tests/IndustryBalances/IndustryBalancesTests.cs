@@ -19,6 +19,7 @@ namespace PRIRONOR.Lars3.Tests.IndustryBalances
     /// connector to a simulated IB30 balance, loads the IndustryBalances device info and runs its
     /// home activity through the executor.
     /// </summary>
+    [Collection(SicsBalanceCollection.Name)]
     public class IndustryBalancesTests : SicsBalanceTestBase
     {
         public override async Task InitializeAsync()

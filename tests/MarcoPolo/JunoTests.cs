@@ -26,6 +26,7 @@ namespace PRIRONOR.Lars3.Tests.MarcoPolo
     /// The MarcoPolo Juno jobs (part 025) through the program: the core loads the Juno device info
     /// and connects over the LAN SICS connector to a simulated balance with a Juno terminal.
     /// </summary>
+    [Collection(SicsBalanceCollection.Name)]
     public class JunoTests : SicsBalanceTestBase
     {
         private const string Model = "JMX204";

@@ -16,6 +16,7 @@ namespace PRIRONOR.Lars3.Tests.MarcoPolo
     /// The MarcoPolo LA and LE balances (part 025) through the program: the core loads their device
     /// infos and connects over the LAN SICS connector to a simulated balance of the model.
     /// </summary>
+    [Collection(SicsBalanceCollection.Name)]
     public class MarcoPoloTests : SicsBalanceTestBase
     {
         public override async Task InitializeAsync()

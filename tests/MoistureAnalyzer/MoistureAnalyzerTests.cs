@@ -110,6 +110,7 @@ namespace PRIRONOR.Lars3.Tests.MoistureAnalyzer
     /// The HX line (with a terminal): home, dryer unit, door, inspection, counter, adjustment and
     /// weighing test jobs.
     /// </summary>
+    [Collection(SicsBalanceCollection.Name)]
     public class MoistureAnalyzerTests : MoistureAnalyzerFixture
     {
         public MoistureAnalyzerTests() : base("HX204")
@@ -361,6 +362,7 @@ namespace PRIRONOR.Lars3.Tests.MoistureAnalyzer
     /// <summary>
     /// The HC line (no terminal, here without an automated door).
     /// </summary>
+    [Collection(SicsBalanceCollection.Name)]
     public class MoistureAnalyzerHcTests : MoistureAnalyzerFixture
     {
         public MoistureAnalyzerHcTests() : base("HC103")
@@ -396,6 +398,7 @@ namespace PRIRONOR.Lars3.Tests.MoistureAnalyzer
     /// <summary>
     /// The HE line: its own home, temperature, serial number, clear-counter and weighing tests.
     /// </summary>
+    [Collection(SicsBalanceCollection.Name)]
     public class MoistureAnalyzerHeTests : MoistureAnalyzerFixture
     {
         private const string He = Ns + "HE.";

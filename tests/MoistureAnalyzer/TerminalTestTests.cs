@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using PRIRONOR.Lars3.Balance.MoistureAnalyzer.TerminalTest;
 using PRIRONOR.Lars3.Style.Controls;
 using SicsBalance;
+using PRIRONOR.Lars3.Tests.Harness;
 using Xunit;
 using Text = PRIRONOR.Lars3.Balance.Properties.Text;
 
@@ -13,6 +14,7 @@ namespace PRIRONOR.Lars3.Tests.MoistureAnalyzer
     /// analyzer, which knows the backlight (XU0016) and buzzer (XU0017) tests and not the touch
     /// adjustment (XU0018).
     /// </summary>
+    [Collection(SicsBalanceCollection.Name)]
     public class TerminalTestTests : MoistureAnalyzerFixture
     {
         private const string Activity = Ns + "TerminalTest.TerminalTestActivity";

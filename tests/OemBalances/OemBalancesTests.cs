@@ -23,6 +23,7 @@ namespace PRIRONOR.Lars3.Tests.OemBalances
     /// connector to a simulated balance of the family's model, loads the family's device info and
     /// runs its jobs through the executor.
     /// </summary>
+    [Collection(SicsBalanceCollection.Name)]
     public class OemBalancesTests : SicsBalanceTestBase
     {
         public override Task InitializeAsync() => (_h = new ProgramHarness()).StartAsync();

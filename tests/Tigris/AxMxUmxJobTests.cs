@@ -23,6 +23,7 @@ namespace PRIRONOR.Lars3.Tests.Tigris
     /// program on a simulated modular balance: the executor starts each activity, the test answers
     /// its prompts as the operator would and checks what the job computes.
     /// </summary>
+    [Collection(SicsBalanceCollection.Name)]
     public class AxMxUmxJobTests : TigrisTestBase
     {
         private const string T = "PRIRONOR.Lars3.Balance.TigrisBalances.";

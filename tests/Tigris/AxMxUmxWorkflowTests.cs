@@ -22,7 +22,7 @@ namespace PRIRONOR.Lars3.Tests.Tigris
     /// The AX/MX/UMX maintenance and load data executables (part 008) through the program, on a
     /// simulated modular balance connected over the LAN SICS connector with the family's device info.
     /// </summary>
-    [Collection(PRIRONOR.Lars3.Tests.Tigris.I14ReaderCollection.Name)]
+    [Collection(SicsBalanceCollection.Name)]
     public class AxMxUmxWorkflowTests : TigrisTestBase
     {
         private const string W = "PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.Workflow.";

@@ -20,6 +20,7 @@ namespace PRIRONOR.Lars3.Tests.Tigris
     /// The Tigris load cell data and history jobs (part 008) through the program, connected over
     /// the LAN SICS connector to a simulated modular balance.
     /// </summary>
+    [Collection(SicsBalanceCollection.Name)]
     public class LoadCellDataAndHistoryTests : TigrisTestBase
     {
         private const string T = "PRIRONOR.Lars3.Balance.TigrisBalances.";

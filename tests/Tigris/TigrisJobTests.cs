@@ -27,6 +27,7 @@ namespace PRIRONOR.Lars3.Tests.Tigris
     /// answered as the operator would (weights put on and taken off, readings taken, values
     /// entered) and the result it computes is checked.
     /// </summary>
+    [Collection(SicsBalanceCollection.Name)]
     public class TigrisJobTests : TigrisTestBase
     {
         private const string T = "PRIRONOR.Lars3.Balance.TigrisBalances.";
@@ -355,7 +356,7 @@ namespace PRIRONOR.Lars3.Tests.Tigris
     /// The Tigris jobs that read the weighing bridge and terminal of the balance (I14): the home and
     /// the type data.
     /// </summary>
-    [Collection(I14ReaderCollection.Name)]
+    [Collection(SicsBalanceCollection.Name)]
     public class TigrisPartsTests : TigrisTestBase
     {
         private const string T = "PRIRONOR.Lars3.Balance.TigrisBalances.";

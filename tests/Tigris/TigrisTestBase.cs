@@ -69,15 +69,4 @@ namespace PRIRONOR.Lars3.Tests.Tigris
             Assert.Equal(new[] { "LC-445566" }, _balance.GetSetting("XP0361"));
         }
     }
-
-    /// <summary>
-    /// The tests that read the parts of a modular balance (I14): the I14 reader of part 018 keeps the
-    /// I14 data of the balance it read last in a static list, shared by all its instances, which the
-    /// balances of tests running at the same time would overwrite in between. These tests run alone.
-    /// </summary>
-    [CollectionDefinition(Name, DisableParallelization = true)]
-    public class I14ReaderCollection
-    {
-        public const string Name = "I14 reader";
-    }
 }

@@ -14,6 +14,7 @@ namespace PRIRONOR.Lars3.Tests.Tigris
     /// The Tigris balance jobs (part 008) through the program: the core loads the family's device
     /// info and connects over the LAN SICS connector to a simulated modular balance.
     /// </summary>
+    [Collection(SicsBalanceCollection.Name)]
     public class TigrisTests : TigrisTestBase
     {
         private const string T = "PRIRONOR.Lars3.Balance.TigrisBalances.";

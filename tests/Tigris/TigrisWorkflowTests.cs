@@ -25,7 +25,7 @@ namespace PRIRONOR.Lars3.Tests.Tigris
     /// The maintenance and load data executables of the Tigris balances (part 008) through the
     /// program, connected over the LAN SICS connector to a simulated modular balance.
     /// </summary>
-    [Collection(PRIRONOR.Lars3.Tests.Tigris.I14ReaderCollection.Name)]
+    [Collection(SicsBalanceCollection.Name)]
     public class TigrisWorkflowTests : TigrisTestBase
     {
         private const string T = "PRIRONOR.Lars3.Balance.TigrisBalances.";
