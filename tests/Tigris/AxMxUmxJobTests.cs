@@ -99,12 +99,13 @@ namespace PRIRONOR.Lars3.Tests.Tigris
         {
             await ConnectAsync("AxWindowMC", "AX106", s => s.SensitivityErrorPpm = 25m);
             var activity = (ExternalSensitivityAdjustmentActivityBase)await _h.RunActivityAsync(T + "AxWindowMC.Adjustment.Sensitivity.ExternalUser.ExternalUserSensitivityAdjustmentActivity");
+            var viewModel = ViewModelOf(activity);
             await ProgramHarness.ActivatedAsync(activity);
             var run = activity.StartAsync();
             await WaitForAsync(() => activity.State == SensitivityAdjustmentState.WaitConfirmation, "adjusted", 30);
 
             Assert.Equal(ExecutorResult.Passed, activity.Result);
-            activity.Finish();
+            FinishThroughViewModel(viewModel);
             await run;
             Assert.Equal(SensitivityAdjustmentState.Finished, activity.State);
             Assert.Contains(T + "AxWindowMC.Adjustment.Sensitivity.ExternalUser.ExternalUserSensitivityAdjustmentActivity", _h.LastRecord);

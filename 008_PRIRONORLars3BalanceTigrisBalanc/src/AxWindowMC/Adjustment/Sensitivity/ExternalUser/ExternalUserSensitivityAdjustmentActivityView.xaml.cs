@@ -32,6 +32,28 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxWindowMC.Adjustment.Sensitivit
 
   
 
+        /// <summary>
+        /// The adjustment ends in WaitConfirmation, from where Proceed finishes it (with its record).
+        /// </summary>
+        public override bool CanProceed()
+        {
+            return Activity.State == SensitivityAdjustmentState.WaitConfirmation || base.CanProceed();
+        }
+
+        public override string ProceedLabel =>
+            Activity.State == SensitivityAdjustmentState.WaitConfirmation ? Text.Finish : base.ProceedLabel;
+
+        protected override void Proceed()
+        {
+            if (Activity.State == SensitivityAdjustmentState.WaitConfirmation)
+            {
+                Activity.Finish();
+                return;
+            }
+
+            base.Proceed();
+        }
+
         public override Instruction Instruction
         {
             get
