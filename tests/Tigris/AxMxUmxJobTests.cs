@@ -146,18 +146,30 @@ namespace PRIRONOR.Lars3.Tests.Tigris
                 s.FactoryTables.Add(new IndexedSetting("XP0353", 1, new[] { "0", "0" }, new[] { "1", "2" }, new[] { "2", "1" }));
             });
             var activity = (AxMxUmx.LoadMinWeigh.LoadMinWeighActivity)await _h.RunActivityAsync(T + "AxMxUmx.LoadMinWeigh.LoadMinWeighActivity");
+            var viewModel = ViewModel<AxMxUmx.LoadMinWeigh.LoadMinWeighActivityViewModel>(activity);
             // The executor activates it once shown: the balance is set to its SICS mode and the method is read.
             await ProgramHarness.ActivatedAsync(activity);
 
-            var method = activity.LoadMinWeighDataSettings.SelectedMinWeighData;
-            method.MethodName = "USP";
-            method.Tare1 = "10.0";
-            method.SmallestNetWeight1 = "0.0820";
-            method.WeighingTolerance = "0.10";
-            await activity.Proceed();
-            await activity.Proceed();
-            await activity.Proceed();
-            await _h.WaitIdleAsync();
+            // The balance holds one method, picked in the list.
+            var method = Assert.Single(viewModel.MinWeighDataList);
+            Assert.True(method.IsSelected);
+            Assert.Same(method, activity.LoadMinWeighDataSettings.SelectedMinWeighData);
+            async Task ProceedTo(AxMxUmx.LoadMinWeigh.LoadMinWeighState next)
+            {
+                Assert.True(viewModel.ProceedCommand.CanExecute());
+                viewModel.ProceedCommand.Execute();
+                await WaitForAsync(() => activity.State == next, next.ToString());
+            }
+            await ProceedTo(AxMxUmx.LoadMinWeigh.LoadMinWeighState.EnterWeighingSettings);
+            // The weighing settings of the method are written, then its values are entered.
+            await ProceedTo(AxMxUmx.LoadMinWeigh.LoadMinWeighState.EnterMinWeighValues);
+            viewModel.MethodNameCercaTrova.Value = "USP";
+            viewModel.TareEdited1 = 10.0m;
+            viewModel.MinNetWeightEdited1 = 0.0820m;
+            viewModel.SharedTolerance = 0.10m;
+            Assert.True(viewModel.ProceedCommand.CanExecute());
+            viewModel.ProceedCommand.Execute();
+            await CompletedAsync(activity);
 
             Assert.Equal(AxMxUmx.LoadMinWeigh.LoadMinWeighState.Finished, activity.State);
             Assert.Equal(ExecutorResult.Passed, activity.Result);

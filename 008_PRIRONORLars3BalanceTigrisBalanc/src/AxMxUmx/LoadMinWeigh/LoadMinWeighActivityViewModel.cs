@@ -5,6 +5,7 @@ using System.ComponentModel;
 using System.Globalization;
 using System.Linq;
 using System.Windows;
+using Prism.Commands;
 using PRIRONOR.Lars3.Balance.Weighing;
 using PRIRONOR.Lars3.Logging;
 using Readability = PRIRONOR.Lars3.Balance.Weighing.Readability;
@@ -15,7 +16,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.LoadMinWeigh
     /// View model of <see cref="LoadMinWeighActivity"/>: the method slots read from the balance, the
     /// weighing settings and the ranges of the selected method; which part shows follows the state of
     /// the activity (select a method, enter the weighing settings, enter the min-weigh values). The view
-    /// picks a slot and marks one for deletion.
+    /// picks a slot and marks one for deletion; Proceed takes the activity to its next step.
     /// </summary>
     public class LoadMinWeighActivityViewModel : ObservableObject, IViewModel
     {
@@ -35,6 +36,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.LoadMinWeigh
             _activity = activity;
             MethodNameCercaTrova = new MethodNameValue(this);
             WeighingSettings = new MethodWeighingSettings(this);
+            ProceedCommand = new DelegateCommand(Proceed, CanProceed);
             _activity.PropertyChanged += Activity_PropertyChanged;
             Settings.PropertyChanged += Settings_PropertyChanged;
             ObserveSelectedMinWeighData();
@@ -43,6 +45,8 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.LoadMinWeigh
         private LoadMinWeighDataSettings Settings => _activity.LoadMinWeighDataSettings;
 
         public string Name => _activity.Name;
+
+        public DelegateCommand ProceedCommand { get; }
 
         #region Method selection
 
@@ -343,6 +347,30 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.LoadMinWeigh
             return value.ToString(CultureInfo.InvariantCulture);
         }
 
+        /// <summary>
+        /// The activity proceeds from the method selection and from the two input steps.
+        /// </summary>
+        private bool CanProceed()
+        {
+            return new[]
+            {
+                LoadMinWeighState.InInitState, LoadMinWeighState.CreateMinWeighSelected, LoadMinWeighState.ExistingMinWeighSelected,
+                LoadMinWeighState.EnterWeighingSettings, LoadMinWeighState.EnterMinWeighValues
+            }.Contains(_activity.State);
+        }
+
+        private async void Proceed()
+        {
+            try
+            {
+                await _activity.Proceed();
+            }
+            catch (Exception e)
+            {
+                Logger.Error(e);
+            }
+        }
+
         private async void DeleteMinWeighAsync(int? id)
         {
             try
@@ -357,7 +385,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.LoadMinWeigh
 
         /// <summary>
         /// A new selection, a new list or a change of the selected method or of the state may change
-        /// every member, so all of them are announced.
+        /// every member, so all of them are announced. The list marks the selected slot (IsSelected).
         /// </summary>
         private void ObserveSelectedMinWeighData()
         {
@@ -370,6 +398,25 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.LoadMinWeigh
             if (_observedMinWeighData != null)
             {
                 _observedMinWeighData.PropertyChanged += SelectedMinWeighData_PropertyChanged;
+            }
+
+            foreach (var data in MinWeighDataList ?? Enumerable.Empty<MinWeighData>())
+            {
+                data.PropertyChanged -= MinWeighData_PropertyChanged;
+                data.PropertyChanged += MinWeighData_PropertyChanged;
+                data.IsSelected = ReferenceEquals(data, SelectedMinWeighData);
+            }
+        }
+
+        /// <summary>
+        /// A slot picked in the list becomes the activity's selected method.
+        /// </summary>
+        private void MinWeighData_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            var data = (MinWeighData)sender;
+            if (e.PropertyName == nameof(MinWeighData.IsSelected) && data.IsSelected && !ReferenceEquals(data, SelectedMinWeighData))
+            {
+                SelectedMinWeighData = data;
             }
         }
 
@@ -396,6 +443,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.LoadMinWeigh
             if (e.PropertyName == nameof(LoadMinWeighActivity.State))
             {
                 RaiseAllChanged();
+                ProceedCommand.RaiseCanExecuteChanged();
             }
         }
 

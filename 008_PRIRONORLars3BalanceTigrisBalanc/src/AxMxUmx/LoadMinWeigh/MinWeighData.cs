@@ -5,8 +5,28 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.LoadMinWeigh
     /// </summary>
     public class MinWeighData : TigrisBalances.LoadMinWeigh.MinWeighData<ExpansionFactor>
     {
+        private bool _isSelected;
+
         public MinWeighData()
         {
+        }
+
+        /// <summary>
+        /// Whether the slot is the one picked in the screen's method list (its radio button).
+        /// </summary>
+        public bool IsSelected
+        {
+            get => _isSelected;
+            set
+            {
+                if (value == _isSelected)
+                {
+                    return;
+                }
+
+                _isSelected = value;
+                RaisePropertyChanged();
+            }
         }
 
         public MinWeighData(string methodName, string tare1, string smallestNetWeight1, string tare2, string smallestNetWeight2,
