@@ -258,7 +258,10 @@ namespace PRIRONOR.Lars3.Tests.Balance.MoreJobs
                 var position = activity.ActJobPos;
                 _balance.Load = weights.TryGetValue(activity.JobCollection[position], out var load) ? load : 0m;
                 viewModel.ProceedCommand.Execute();
-                await WaitForAsync(() => activity.ActJobPos > position && activity.ActLeastSquareLinState != LeastSquareLinState.LsLinRunning, "job " + (position + 1), 30);
+                // A job is read when the state is back to LsLinStarted; after the last one the values are computed first.
+                await WaitForAsync(() => activity.ActJobPos > position
+                    && (activity.ActLeastSquareLinState == LeastSquareLinState.LsLinStarted && activity.ActJobPos < activity.JobCollection.Count
+                        || activity.ActLeastSquareLinState == LeastSquareLinState.ReadyToWriteLsLinToDevice), "job " + (position + 1), 30);
             }
             Assert.Equal(activity.JobCollection.Count, activity.ActJobPos);
             Assert.Equal(14, _balance.ReceivedCommands.Count(c => c == "XP0107"));
