@@ -33,6 +33,20 @@ namespace PRIRONOR.Lars3.Tests.Harness
         private readonly Type[] _auxiliaryTypes;
 
         /// <summary>
+        /// The program keeps the type and the device of the customer report it writes in static fields (029
+        /// CustomerReportBaseFileHandler: one program a process), which the programs of tests running at the same
+        /// time would change in between. A started program runs beside the others; a test that runs a report
+        /// workflow or writes a report (RunAloneAsync) waits until they have ended and keeps new ones from
+        /// starting until it is disposed.
+        /// </summary>
+        private static readonly SemaphoreSlim Turnstile = new SemaphoreSlim(1, 1);
+        private static readonly SemaphoreSlim Room = new SemaphoreSlim(1, 1);
+        private static readonly SemaphoreSlim Programs = new SemaphoreSlim(1, 1);
+        private static int _programsBeside;
+        private bool _beside;
+        private bool _alone;
+
+        /// <summary>
         /// Records, exports and downloads go to a folder of this test run (the application data
         /// folder is read from XDG_CONFIG_HOME on Linux).
         /// </summary>
@@ -109,6 +123,17 @@ namespace PRIRONOR.Lars3.Tests.Harness
         /// <summary>Bootstrapper.StartAsync: core Ready and bound to the DSM stand-in.</summary>
         public async Task StartAsync()
         {
+            if (!_beside && !_alone)
+            {
+                if (!await Turnstile.WaitAsync(TimeSpan.FromMinutes(10)))
+                    throw new TimeoutException("The program of a test that ran alone was not disposed");
+                Turnstile.Release();
+                await Programs.WaitAsync();
+                if (++_programsBeside == 1)
+                    await Room.WaitAsync();
+                Programs.Release();
+                _beside = true;
+            }
             await Program.StartAsync(_auxiliaryTypes);
             Program.EventNotifier.Subscribe<ConnectionRequiredEvent>(e =>
             {
@@ -152,9 +177,39 @@ namespace PRIRONOR.Lars3.Tests.Harness
 
         public async Task<IExecutable> RunExecutableAsync(string fullTypeName)
         {
+            await RunAloneAsync();
             var executable = await Executor.ActivateExecutableAsync(fullTypeName);
             await WaitIdleAsync();
             return executable;
+        }
+
+        /// <summary>
+        /// Waits until the programs of the other tests have ended; until this one is disposed no other starts.
+        /// </summary>
+        public async Task RunAloneAsync()
+        {
+            if (_alone)
+                return;
+            LeaveTheOthers();
+            if (!await Turnstile.WaitAsync(TimeSpan.FromMinutes(10)))
+                throw new TimeoutException("The program of a test that ran alone was not disposed");
+            if (!await Room.WaitAsync(TimeSpan.FromMinutes(10)))
+            {
+                Turnstile.Release();
+                throw new TimeoutException("The program of another test was not disposed");
+            }
+            _alone = true;
+        }
+
+        private void LeaveTheOthers()
+        {
+            if (!_beside)
+                return;
+            _beside = false;
+            Programs.Wait();
+            if (--_programsBeside == 0)
+                Room.Release();
+            Programs.Release();
         }
 
         /// <summary>
@@ -211,6 +266,13 @@ namespace PRIRONOR.Lars3.Tests.Harness
 
         public void Dispose()
         {
+            LeaveTheOthers();
+            if (_alone)
+            {
+                _alone = false;
+                Room.Release();
+                Turnstile.Release();
+            }
             if (_temporaryInstallation != null)
                 Directory.Delete(_temporaryInstallation, true);
         }
