@@ -37,6 +37,8 @@ using PRIRONOR.Lars3.Localization;
 using PRIRONOR.Lars3.Shell;
 using PRIRONOR.Lars3.Tests.Harness;
 using PRIRONOR.Lars3.WorkflowBase.CreateRecord;
+using PRIRONOR.Lars3.WorkflowBase.Report.DefineNextSteps;
+using PRIRONOR.Lars3.Workflow;
 using Usb;
 using Xunit;
 using BaseTest = PRIRONOR.Lars3.AnaNewDevices.InMotion.BaseTestActivity.BaseTestActivity;
@@ -571,11 +573,14 @@ namespace PRIRONOR.Lars3.Tests.InMotion
         }
 
         /// <summary>
-        /// The preventive maintenance opens with its preparation; the passed preparation opens the
-        /// inspection, the next of the upcoming chapters.
+        /// The preventive maintenance runs from its dashboard as the technician drives it: the preparation opens the
+        /// inspection, the next of the upcoming chapters; the mandatory steps are answered or their tests run (the
+        /// optional adjustments are left out). A report that cannot be written (the technician has no signature in DSM)
+        /// fails and the technician suspends: the maintenance started again resumes at its report, which the program
+        /// then files in DSM with the results of the steps.
         /// </summary>
         [Fact]
-        public async Task PreventiveMaintenanceOpensTheInspectionAfterThePreparation()
+        public async Task PreventiveMaintenanceRunsThroughItsChaptersToItsReport()
         {
             await ConnectAsync(InMotionModel.Pro, "InMotion Pro");
             _program.User.Grant(ServiceTools.BalanceFunctions, "ApplicationSettings/Application/View1/ServiceDocument115");
@@ -584,17 +589,103 @@ namespace PRIRONOR.Lars3.Tests.InMotion
             Assert.Equal(8, dashboard.UpcomingChapters.Count);
             Assert.False(dashboard.ProceedCommand.CanExecute());
 
-            var item = dashboard.Chapters[0].Items[0];
-            Assert.True(dashboard.StartItemCommand.CanExecute(item));
-            dashboard.StartItemCommand.Execute(item);
-            await _program.WaitIdleAsync();
-            var preparation = (PreparationActivity)_program.Executor.CurrentActivity;
-            await preparation.Finish();
-            await _program.WaitIdleAsync();
-
+            await RunMaintenanceStep(dashboard, workflow.Chapters[0].Items[0]);
             Assert.Equal(ExecutorResult.Passed, workflow.Chapters[0].Items[0].Result);
             Assert.Equal(InMotionText.InspectionCleaningAndPartsTitle, workflow.Chapters[1].Name);
             Assert.Equal(7, workflow.UpcomingChapters.Count);
+            await RunMaintenanceSteps(workflow, dashboard);
+            Assert.Equal(ExecutorResult.Failed, workflow.Chapters.Last().Items.Single().Result);
+            Assert.True(workflow.IsSuspended);
+            Press(dashboard.ProceedCommand);
+            await _program.WaitIdleAsync();
+
+            _program.User.SignatureFile = "Signature.png";
+            workflow = (MaintenanceExecutable)await _program.RunExecutableAsync(Ns + "Workflow.Maintenance.MaintenanceExecutable");
+            dashboard = ViewModelOf<MaintenanceActivityViewModel>(Assert.IsType<MaintenanceActivity>(_program.Executor.CurrentActivity));
+            var report = workflow.Chapters.Last().Items.Single();
+            Assert.All(workflow.Chapters.SelectMany(chapter => chapter.Items).Where(item => item.IsMandatory && item != report), item => Assert.Equal(ExecutorResult.Passed, item.Result));
+            await RunMaintenanceSteps(workflow, dashboard);
+            Assert.Equal(ExecutorResult.Passed, report.Result);
+            Press(dashboard.ProceedCommand);
+            await _program.WaitIdleAsync();
+
+            Assert.Equal(ExecutorResult.Passed, workflow.Result);
+            var filed = Assert.Single(_program.Dsm.GetServiceEvents(_program.Customer.Id, _sim.SerialNumber), e => e.EventName == "Maintenance");
+            var text = System.Text.Encoding.UTF8.GetString(_program.Dsm.GetFile(filed.File));
+            foreach (var step in new[] { "VisualChecks", "Cleaning", "MechanicsTests", "SensorsTests", "OptionsTests", "NextServiceDate" })
+                Assert.Contains("<Section Id=\"" + step + "\" Value=\"Passed\">", text);
+            Assert.Contains("Rack cleaned", text);
+        }
+
+        /// <summary>Runs the mandatory steps the dashboard offers, in turn, until the maintenance can be finished.</summary>
+        private async Task RunMaintenanceSteps(MaintenanceExecutable workflow, MaintenanceActivityViewModel dashboard)
+        {
+            var started = new System.Collections.Generic.HashSet<IWorkflowItem>();
+            IWorkflowItem next;
+            while ((next = workflow.Chapters.Where(chapter => chapter.IsOpen).SelectMany(chapter => chapter.Items).FirstOrDefault(item =>
+                       item.IsMandatory && item.Result != ExecutorResult.Passed && !started.Contains(item) && dashboard.StartItemCommand.CanExecute(item))) != null)
+            {
+                started.Add(next);
+                await RunMaintenanceStep(dashboard, next);
+            }
+            Assert.True(dashboard.ProceedCommand.CanExecute());
+        }
+
+        /// <summary>
+        /// Runs a step of the preventive maintenance from its dashboard as its screen does, and waits until the
+        /// dashboard shows again.
+        /// </summary>
+        private async Task RunMaintenanceStep(MaintenanceActivityViewModel dashboard, IWorkflowItem item)
+        {
+            dashboard.StartItemCommand.Execute(item);
+            await _program.WaitIdleAsync();
+            var step = _program.Executor.CurrentActivity;
+            await ProgramHarness.ActivatedAsync(step);
+            switch (step)
+            {
+                case PmCreateReportActivity createReport:
+                    var viewModel = ViewModelOf<CreateReportActivityViewModel>(createReport);
+                    viewModel.Remarks = "Rack cleaned";
+                    Press(viewModel.ProceedCommand);
+                    await Until(() => createReport.State == CreateRecordState.Created || createReport.State == CreateRecordState.CreatingFailed);
+                    Press(viewModel.ProceedCommand);
+                    break;
+                case ServiceDateActivity serviceDate:
+                    serviceDate.NextServiceDate = DateTime.Today.AddYears(1);
+                    await serviceDate.Finish();
+                    break;
+                case AutoMechanicsTestActivity mechanics:
+                    await mechanics.AutoOpTowerAAsync();
+                    _sim.RackPresent = false;
+                    await mechanics.AutoOpTowerAAsync();
+                    await mechanics.AutoOpArmAAsync();
+                    await mechanics.AutoOpRackAsync();
+                    _sim.RackPresent = true;
+                    await mechanics.Finish();
+                    break;
+                case AutoSensorsTestActivity sensors:
+                    await sensors.RackDetectionTestAsync();
+                    await sensors.Finish();
+                    break;
+                case BarcodeRfIdTestActivity options:
+                    await options.StartBarcodeOuterTestAsync();
+                    await options.Proceed();
+                    await options.Finish();
+                    break;
+                case DefineNextStepsBaseActivity nextSteps:
+                    nextSteps.Checklist.Single(i => ((DefineNextStepsItem)i).RelatedEnumResult == NextStepResult.Continue).Options.First().IsChecked = true;
+                    await nextSteps.Finish();
+                    break;
+                case ChecklistActivity checklist:
+                    foreach (var checklistItem in checklist.Checklist.Where(i => i.Options.Any()))
+                        checklistItem.Options.First().IsChecked = true;
+                    await checklist.Finish();
+                    break;
+                default:
+                    throw new InvalidOperationException("No answer for " + step.GetType().FullName);
+            }
+            await Until(() => _program.Executor.CurrentActivity != step);
+            await _program.WaitIdleAsync();
         }
 
         [Theory]
@@ -603,6 +694,7 @@ namespace PRIRONOR.Lars3.Tests.InMotion
         public async Task CreateReportWritesTheInstrumentDataIntoTheReport(string activity)
         {
             await ConnectAsync(InMotionModel.Pro, "InMotion Pro");
+            await _program.RunAloneAsync();
             _program.User.SignatureFile = "Signature.png";
             var handler = _program.Resolve<ICustomerReportFileHandler>();
             handler.CreateFile(TypeOfReport.FunctionalTestsReport);

@@ -45,7 +45,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Workflow.Maintenance
 
         public override string Name => InMotionText.PreventiveMaintenanceTitle;
 
-        protected override TypeOfReport TypeOfReport => TypeOfReport.PreventiveMaintenance;
+        protected override TypeOfReport TypeOfReport => TypeOfReport.Maintenance;
 
         public MaintenanceExecutable(IRecordService recordService, ICore core, IActivityFactory activityFactory,
             IInMotionCommunication inMotionCommunication, IDsmService dsmService, IArmService armService,
@@ -490,9 +490,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Workflow.Maintenance
             _closingStepsWorkflow.Completed -= _closingStepsWorkflow_Completed;
         }
         /// <summary>
-        /// A failed report (written as suspended) and a passed one both close the job. Only a
-        /// passed report clears IsSuspended, so a failed one leaves the job resumable while still
-        /// letting it finish.
+        /// A failed report (written as suspended) and a passed one both close the job. A passed
+        /// report clears IsSuspended; a failed one sets it, so its report file is kept and the job
+        /// resumes at its report while still letting it finish.
         /// </summary>
         private void _createReportActivity_Completed(object sender, EventArgs e)
         {
@@ -505,8 +505,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Workflow.Maintenance
 
                 _createReportItem.Completed -= _createReportActivity_Completed;
 
-                if (_createReportItem.Result == ExecutorResult.Passed)
-                    IsSuspended = false;
+                IsSuspended = _createReportItem.Result != ExecutorResult.Passed;
 
                 CanFinish = true;
             }
