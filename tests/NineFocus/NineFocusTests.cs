@@ -242,12 +242,13 @@ namespace PRIRONOR.Lars3.Tests.NineFocus
         /// </summary>
         [Theory]
         [InlineData("Workflow.Maintenance.MaintenanceExecutable", "ServiceDocument103", "Maintenance.xml", "SensorInputs", "(Sn: AC01)", "(Sn: AP01)", "(Sn: SC01)", "(Sn: SP01)", "oDO sensor cap")]
-        [InlineData("Workflow.FunctionalTest.FunctionalTestExecutable", "ServiceDocument126", "FunctionalTest.xml", "VerificationAndFunctionalChecks", "BaseUnitTitle")]
+        [InlineData("Workflow.FunctionalTest.FunctionalTestExecutable", "ServiceDocument126", "FunctionalTest.xml", "VerificationAndFunctionalChecks", "BaseUnitTitle", "SensorInputs", "(Sn: AC01)", "(Sn: AP01)", "StirrerTestIsSuccessful", "oDO sensor cap")]
         public async Task WorkflowRunsFromTheModuleSelectionToItsReport(string executable, string reportRight, string reportFile, params string[] reported)
         {
             _program.User.Grant(ServiceTools.WorkFlowPro, "ApplicationSettings/Application/View1/" + reportRight);
             _program.User.SignatureFile = "Signature.png";
             var report = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "PelnoTro", "LARS III", "Export", reportFile);
+            await _program.RunAloneAsync();
             if (File.Exists(report))
                 File.Delete(report);
             var workflow = (WorkflowBaseProExecutable)await _program.RunExecutableAsync(Ns + executable);
@@ -327,7 +328,8 @@ namespace PRIRONOR.Lars3.Tests.NineFocus
                         ((DelegateCommand)button.GetValue(viewModel)).Execute();
                         await Until(() => !(bool)running.GetValue(step));
                     }
-                    // Inside a workflow the step awaits its start: the button starts it once the tests are done, then finishes it.
+                    // Inside a workflow the step awaits its start: the button starts it once the tests are done, then finishes
+                    // it (the step of a functional test workflow finishes on the first press).
                     var proceed = ((ChecklistActivityViewModel)viewModel).ProceedCommand;
                     var test = (ChecklistActivity)step;
                     if (test.State == ChecklistActivityState.AwaitingStart)
@@ -336,8 +338,10 @@ namespace PRIRONOR.Lars3.Tests.NineFocus
                         proceed.Execute();
                         await Until(() => test.State != ChecklistActivityState.AwaitingStart);
                     }
-                    await Press(proceed, step);
-                    return;
+                    if (test.State != ChecklistActivityState.Finished)
+                        await Press(proceed, step);
+                    await Until(() => _program.Executor.CurrentActivity != step);
+                    break;
             }
             await _program.WaitIdleAsync();
         }

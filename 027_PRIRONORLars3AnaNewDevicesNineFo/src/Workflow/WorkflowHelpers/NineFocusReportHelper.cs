@@ -541,9 +541,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
                 }
                 lastBinSelection = activityResultBinSection;
                 string defaultTableLabel = GetResultTableTitleFromBinSection(activityResultBinSection, sensorType);
-                // The Lite maintenance report shows no measured sensor tables, only the stirrer
+                // The functional test report shows no measured sensor tables, only the stirrer
                 // interface table.
-                if (reportType != TypeOfReport.MainteinanceReportLite)
+                if (reportType != TypeOfReport.FunctionalTest)
                 {
                     bool isResultFound = AddOneSensorResultTablesToSection(reportType, sensorType, activityResultBinSection, ref sensorInputSection, defaultTableLabel);
                     if (isResultFound)
@@ -677,17 +677,17 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
         /// <returns>acitivity ID (incl. postfix)</returns>
         public static string GetActivityBinSelectionID(TypeOfReport reportType, ModuleType moduleType)
         {
-            // Only maintenance reports map to an activity; every other report type returns null
-            // and its module results are skipped.
-            if (TypeOfReport.Maintenance == reportType || TypeOfReport.MainteinanceReportLite == reportType)
+            // Only maintenance and functional test reports map to an activity; every other report
+            // type returns null and its module results are skipped.
+            if (TypeOfReport.Maintenance == reportType || TypeOfReport.FunctionalTest == reportType)
             {
                 switch (moduleType)
                 {
                     case ModuleType.NineFocus:
                         return "ChecklistReportActivity::PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.FunctionTestsActivity";
                     case ModuleType.AmmPhRedoxIon:
-                        // AmmPhRedoxIon and AmmCond use a workflow activity in the Lite report and
-                        // a maintenance activity in the full one.
+                        // AmmPhRedoxIon and AmmCond use a workflow activity in the functional test
+                        // report and a maintenance activity in the maintenance report.
                         return TypeOfReport.Maintenance == reportType ? "ChecklistReportActivity::PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmPhRedoxIon.AmmPhRedoxIonMaintenanceActivity"
                         : "ChecklistReportActivity::PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.FunctionalTest.AmmPhRedoxIon.AmmPhRedoxIonFtWorkflowActivity";
                     case ModuleType.AmmCond:
