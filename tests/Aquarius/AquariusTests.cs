@@ -535,7 +535,8 @@ namespace PRIRONOR.Lars3.Tests.Aquarius
 
         /// <summary>
         /// A single-module maintenance runs on the module of the chosen type only: the titrator's other modules, which
-        /// DSM lists in its system (so that the overview selects them), are left out.
+        /// DSM lists in its system (so that the overview selects them), are left out. Its report, filed in DSM, holds the
+        /// results of the module's test.
         /// </summary>
         [Fact]
         public async Task SingleModuleMaintenanceRunsOnTheChosenModuleOnly()
@@ -553,6 +554,9 @@ namespace PRIRONOR.Lars3.Tests.Aquarius
             Assert.Equal(new[] { "SANTidPKFTpd" }, Runner.MethodsRun.Distinct());
             Assert.Equal("0", Convert.ToString(Instrument.GetProperty("Device.Pump1.PumpCounter")));
             Assert.Equal("7", Convert.ToString(Instrument.GetProperty("Device.DDrive1.PistonStrokeCounter")));
+            var report = FiledReport("Maintenance");
+            Assert.Contains("Column1=\"Fill and drain test successful\" Column2=\"Passed\"", report);
+            Assert.DoesNotContain("DD000001", report);
         }
 
         /// <summary>Without the user right for maintenance reports, a maintenance offers no step and can only be finished.</summary>

@@ -21,5 +21,19 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.CustomerReportXmlGenerators
         {
             return new SingleModuleFunctionalTestModule(moduleType, modelName, serialNumber, softwareVersion);
         }
+
+        /// <summary>
+        /// The module is tested once (no next steps split the tests as found and as left): its test
+        /// tables keep the rows of that test.
+        /// </summary>
+        protected override bool HasAsFoundFunctionalTestsColumn(string tableId)
+        {
+            return false;
+        }
+
+        protected override bool HasAsFoundFunctionalTests(string tableId)
+        {
+            return false;
+        }
     }
 }

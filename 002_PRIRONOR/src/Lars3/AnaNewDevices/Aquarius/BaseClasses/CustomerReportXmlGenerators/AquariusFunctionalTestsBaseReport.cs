@@ -124,8 +124,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReportXmlGen
 			groupTestTableIdList.Add(ModuleType.Burette, new List<string> {"DBuretteCheck"});
 			groupTestTableIdList.Add(ModuleType.DPump, new List<string> {"DPumpCheck"});
 			// "EvaTerminalTests" is also listed under mainPcb. Both types being defined with the
-			// same serial number, or both undefined, gives the same key twice, and Dictionary.Add
-			// then throws.
+			// same serial number, or both undefined, gives the same key twice: it is listed once.
 			groupTestTableIdList.Add(ModuleType.Terminal, new List<string> { "EvaTerminalTests" });
 
 			//Puts all report tables in a dictionary based on module type and serial number. 
@@ -139,16 +138,14 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReportXmlGen
 					foreach (var name in GetTableIdsWithSerialNumbers(groupTestTableIds.Value,
 						GetSerialNumbersOfModules(definedModules[groupTestTableIds.Key])))
 					{
-						// Add throws on duplicate keys. Two instances of one module type with the
-						// same serial number make this fail.
-						groupTestReportItemList.Add(name, new List<ICustomerReportItem>());
+						groupTestReportItemList[name] = new List<ICustomerReportItem>();
 					}
 					continue;
 				}
 
 				foreach (var moduleType in groupTestTableIds.Value)
 				{
-					groupTestReportItemList.Add(moduleType, new List<ICustomerReportItem>());
+					groupTestReportItemList[moduleType] = new List<ICustomerReportItem>();
 				}
 			}
 

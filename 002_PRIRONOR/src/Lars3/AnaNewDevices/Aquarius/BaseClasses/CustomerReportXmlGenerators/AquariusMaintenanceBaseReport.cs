@@ -223,14 +223,14 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReportXmlGen
                     // the second word back to a serial number.
                     foreach (var table in GetTableIdsWithSerialNumbers(moduleTables.Value, GetSerialNumbersOfModules(modules[moduleTables.Key])))
                     {
-                        tables.Add(table, new List<ICustomerReportItem>());
+                        tables[table] = new List<ICustomerReportItem>();
                     }
                 }
                 else
                 {
                     foreach (var table in moduleTables.Value)
                     {
-                        tables.Add(table, new List<ICustomerReportItem>());
+                        tables[table] = new List<ICustomerReportItem>();
                     }
                 }
             }

@@ -49,8 +49,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.SingleModule.Maintenanc
         /// <inheritdoc />
         protected override TypeOfReport TypeOfReport
         {
-            // Marks the generated customer report as a module maintenance report.
-            get { return TypeOfReport.ModuleMaintenance; }
+            // The maintenance report, which the single-module report file handler writes.
+            get { return TypeOfReport.Maintenance; }
         }
 
         /// <inheritdoc />
