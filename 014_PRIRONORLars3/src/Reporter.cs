@@ -23,8 +23,9 @@ namespace PRIRONOR.Lars3
     CytoDirectPerformanceVerification,
     CytoDirectFunctionalTest,
     pHLabFunctionalTest,
-    // Report types of the device workflows; the maintenance report is Maintenance (MaintenanceReport and
-    // MainteinanceReport are other names of it that no caller uses)
+    // Report types of the device workflows; the maintenance report is Maintenance (MaintenanceReport,
+    // MainteinanceReport, PreventiveMaintenance and ModuleMaintenance are other names of it that no caller
+    // uses), the functional test report is FunctionalTest (MainteinanceReportLite is another name of it)
     Maintenance,
     MaintenanceReport,
     MainteinanceReport,
