@@ -1,12 +1,13 @@
 namespace PRIRONOR.Lars3.Balance
 {
     /// <summary>
-    /// The error an adjustment or test shows to the user; NoError when there is none.
+    /// The error an adjustment or test shows to the user; NoError when there is none (None is
+    /// its other name).
     /// </summary>
     public enum ErrorState
     {
-        None,
         NoError,
+        None = NoError,
         Rejected,
         ConnectionProblem,
         BalanceError,

@@ -61,9 +61,11 @@ namespace PRIRONOR.Lars3.Tests.Tigris
             await ConnectAsync(family, model);
             var activity = (ExternalSensitivityAdjustmentActivityBase)await _h.RunActivityAsync(T + job);
             var viewModel = ViewModelOf(activity);
-            Assert.Equal(SensitivityAdjustmentState.AwaitingSettingsConfirmation, activity.State);
             await ProgramHarness.ActivatedAsync(activity);
-            var run = activity.StartAsync();
+            // The screen's Start confirms the settings and runs the adjustment.
+            Assert.Equal(PRIRONOR.Lars3.Balance.Properties.Text.Start, viewModel.ProceedLabel);
+            Assert.True(viewModel.ProceedCommand.CanExecute());
+            viewModel.ProceedCommand.Execute();
             await WaitForAsync(() => activity.State == SensitivityAdjustmentState.Completed, "adjusted", 30);
 
             // The AX balances take service adjustments in their SICS mode (XP0600 0).
@@ -72,7 +74,7 @@ namespace PRIRONOR.Lars3.Tests.Tigris
             Assert.Contains("M12", _balance.ReceivedCommands);
             Assert.Equal(100m, _h.Resolve<AxMxUmx.Adjustment.Sensitivity.ExternalService.ExternalServiceSensitivityAdjustment>().ReferenceWeight.Gram);
             FinishThroughViewModel(viewModel);
-            await run;
+            await ProgramHarness.ActivatedAsync(activity); // the run the screen started
             Assert.Equal(SensitivityAdjustmentState.Finished, activity.State);
             Assert.Contains(T + job, _h.LastRecord);
         }

@@ -68,7 +68,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Adjustment.ExternalSens
             }
 
             Settings.ResetToDefaults();
-            State = SensitivityAdjustmentState.AwaitingSettingsConfirmation;
+            State = SensitivityAdjustmentState.Activated;
             await base.OnInitializeAsync(cancellationToken);
         }
 
