@@ -290,11 +290,13 @@ namespace PRIRONOR.Lars3.Tests.MoistureAnalyzer
             var adjustment = (PRIRONOR.Lars3.Balance.MoistureAnalyzer.Adjustment.Sensitivity.ExternalUser.ExternalUserSensitivityAdjustmentActivity)
                 await H.RunActivityAsync(Ns + "Adjustment.Sensitivity.ExternalUser.ExternalUserSensitivityAdjustmentActivity");
             await ProgramHarness.ActivatedAsync(adjustment);
+            var viewModel = ViewModel<PRIRONOR.Lars3.Balance.MoistureAnalyzer.Adjustment.Sensitivity.ExternalUser.ExternalUserSensitivityAdjustmentActivityViewModel>(adjustment);
             // The adjustment weight of the analyzer (M19).
             Assert.Equal(200m, adjustment.Settings.ReferenceWeight.Gram);
             var run = adjustment.StartAsync();
             await WaitForAsync(() => adjustment.State == SensitivityAdjustmentState.ReadyToFinish, "adjusted", 30);
-            adjustment.Finish();
+            Assert.True(viewModel.ProceedCommand.CanExecute());
+            viewModel.ProceedCommand.Execute();
             await run;
 
             Assert.Contains("XP0603 1 200.0000", Analyzer.ReceivedCommands);
