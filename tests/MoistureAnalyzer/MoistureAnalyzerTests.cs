@@ -441,12 +441,26 @@ namespace PRIRONOR.Lars3.Tests.MoistureAnalyzer
             Assert.Equal(ClearCounterState.ReadyToFinish, clear.State);
         }
 
+        /// <summary>
+        /// The serial number screen reads the analyzer's number and writes the edited one from its
+        /// Proceed, then restarts the analyzer.
+        /// </summary>
         [Fact]
-        public async Task SerialNumberReadsTheAnalyzerSerialNumber()
+        public async Task SerialNumberReadsTheAnalyzerSerialNumberAndWritesTheEditedOneFromItsProceed()
         {
             var serial = (PRIRONOR.Lars3.Balance.MoistureAnalyzer.HE.Inspections.SerialNumber.SerialNumberActivity)
                 await H.RunActivityAsync(He + "Inspections.SerialNumber.SerialNumberActivity");
-            Assert.Equal(Analyzer.Settings.SerialNumber, serial.CurrentMainSerialNumber);
+            var viewModel = ViewModel<PRIRONOR.Lars3.Balance.MoistureAnalyzer.HE.Inspections.SerialNumber.SerialNumberActivityViewModel>(serial);
+            Assert.Equal(Analyzer.Settings.SerialNumber, viewModel.CurrentMainSerialNumber);
+            viewModel.MainSerialNumber = "HE987654";
+
+            Assert.True(viewModel.ProceedCommand.CanExecute());
+            viewModel.ProceedCommand.Execute();
+            await WaitForAsync(() => serial.Result != ExecutorResult.NotAvailable, "written");
+
+            Assert.Equal(ExecutorResult.Passed, serial.Result);
+            Assert.Equal("HE987654", Analyzer.Settings.SerialNumber);
+            Assert.Contains("XP0400", Analyzer.ReceivedCommands);
         }
 
         [Fact]
