@@ -8,6 +8,7 @@ using PRIRONOR.Lance.Platform.Services;
 using PRIRONOR.Lars3.Ana.Connector;
 using PRIRONOR.Lars3.Ana.Test;
 using PRIRONOR.Lars3.Tests.Harness;
+using static PRIRONOR.Lars3.Tests.Harness.ProgramHarness;
 using Xunit;
 using ServiceState = PRIRONOR.Lars3.Ana.Test.ServiceState;
 
@@ -64,13 +65,6 @@ namespace PRIRONOR.Lars3.Tests.Ana
                         Directory.Delete(output, true);
                 }
             }
-        }
-
-        private static async Task Until(Func<bool> condition)
-        {
-            for (var i = 0; i < 200 && !condition(); i++)
-                await Task.Delay(50);
-            Assert.True(condition());
         }
     }
 }

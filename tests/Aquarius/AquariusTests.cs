@@ -33,6 +33,7 @@ using PRIRONOR.Lars3.DirectConnect.v2;
 using PRIRONOR.Lars3.DSM.Arm.V1;
 using PRIRONOR.Lars3.Shell;
 using PRIRONOR.Lars3.Tests.Harness;
+using static PRIRONOR.Lars3.Tests.Harness.ProgramHarness;
 using PRIRONOR.Lars3.Workflow;
 using PRIRONOR.Lars3.WorkflowBase.Report.CertificateReport;
 using PRIRONOR.Lars3.WorkflowBase.Report.DefineNextSteps;
@@ -178,17 +179,6 @@ namespace PRIRONOR.Lars3.Tests.Aquarius
         protected T ViewModel<T>(IActivity activity) where T : class
         {
             return (T)new ViewModelLocator(Program.Core).ResolveViewModel(activity);
-        }
-
-        protected static async Task Until(Func<bool> condition, int timeoutMilliseconds = 30000)
-        {
-            var end = DateTime.UtcNow.AddMilliseconds(timeoutMilliseconds);
-            while (!condition())
-            {
-                if (DateTime.UtcNow > end)
-                    throw new TimeoutException();
-                await Task.Delay(20);
-            }
         }
 
         /// <summary>

@@ -19,6 +19,7 @@ using PRIRONOR.Lars3.AnaNewDevices.Cellula.Tools.PasswordReset;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses;
 using PRIRONOR.Lars3.AnaNewDevices.Connectors.G5EthernetConnector;
 using PRIRONOR.Lars3.Tests.Harness;
+using static PRIRONOR.Lars3.Tests.Harness.ProgramHarness;
 using PRIRONOR.Lars3.WorkflowBase.StdWfActivities.CreateReport;
 using PRIRONOR.Lars3.WorkflowBase.WorkflowPro;
 using PRIRONOR.Lars3.WorkflowBase.WorkflowPro.StdDashboard;
@@ -262,17 +263,6 @@ namespace PRIRONOR.Lars3.Tests.Cellula
             activity.ShippingMode = SetToShippingModeActivity.ActivateDeactivateModes.Activate;
             await activity.Proceed();
             return activity;
-        }
-
-        private static async Task Until(Func<bool> condition, int timeoutMilliseconds = 15000)
-        {
-            var end = DateTime.UtcNow.AddMilliseconds(timeoutMilliseconds);
-            while (!condition())
-            {
-                if (DateTime.UtcNow > end)
-                    throw new TimeoutException();
-                await Task.Delay(20);
-            }
         }
     }
 }

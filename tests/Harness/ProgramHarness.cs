@@ -229,6 +229,18 @@ namespace PRIRONOR.Lars3.Tests.Harness
             await Task.WhenAll(_answers);
         }
 
+        /// <summary>Waits for what a command (which returns at once) brings about.</summary>
+        public static async Task Until(Func<bool> condition, int timeoutMilliseconds = 30000)
+        {
+            var end = DateTime.UtcNow.AddMilliseconds(timeoutMilliseconds);
+            while (!condition())
+            {
+                if (DateTime.UtcNow > end)
+                    throw new TimeoutException();
+                await Task.Delay(20);
+            }
+        }
+
         /// <summary>
         /// The step the executor starts once it is idle (the activity's ActivatedAsync, already
         /// begun when RunActivityAsync returns); await it before StartAsync, which may not overlap it.

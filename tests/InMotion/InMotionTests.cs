@@ -36,6 +36,7 @@ using PRIRONOR.Lars3.DSM.Arm.V1;
 using PRIRONOR.Lars3.Localization;
 using PRIRONOR.Lars3.Shell;
 using PRIRONOR.Lars3.Tests.Harness;
+using static PRIRONOR.Lars3.Tests.Harness.ProgramHarness;
 using PRIRONOR.Lars3.WorkflowBase.CreateRecord;
 using PRIRONOR.Lars3.WorkflowBase.Report.DefineNextSteps;
 using PRIRONOR.Lars3.Workflow;
@@ -95,18 +96,6 @@ namespace PRIRONOR.Lars3.Tests.InMotion
         private T ViewModelOf<T>(IModel activity)
         {
             return Assert.IsAssignableFrom<T>(new ViewModelLocator(_program.Core).ResolveViewModel(activity));
-        }
-
-        /// <summary>Waits for what a command (which returns at once) brings about.</summary>
-        private static async Task Until(Func<bool> condition, int timeoutMilliseconds = 15000)
-        {
-            var end = DateTime.UtcNow.AddMilliseconds(timeoutMilliseconds);
-            while (!condition())
-            {
-                if (DateTime.UtcNow > end)
-                    throw new TimeoutException();
-                await Task.Delay(20);
-            }
         }
 
         /// <summary>Clicks the command's button: it must be enabled.</summary>

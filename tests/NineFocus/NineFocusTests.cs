@@ -23,6 +23,7 @@ using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Properties;
 using PRIRONOR.Lars3.DSM.Arm.V1;
 using PRIRONOR.Lars3.Shell;
 using PRIRONOR.Lars3.Tests.Harness;
+using static PRIRONOR.Lars3.Tests.Harness.ProgramHarness;
 using PRIRONOR.Lars3.WorkflowBase.StdWfActivities.CreateReport;
 using PRIRONOR.Lars3.WorkflowBase.WorkflowPro;
 using PRIRONOR.Lars3.WorkflowBase.WorkflowPro.StdDashboard;
@@ -361,17 +362,6 @@ namespace PRIRONOR.Lars3.Tests.NineFocus
             command.Execute();
             await Until(() => _program.Executor.CurrentActivity != step);
             await _program.WaitIdleAsync();
-        }
-
-        private static async Task Until(Func<bool> condition, int timeoutMilliseconds = 15000)
-        {
-            var end = DateTime.UtcNow.AddMilliseconds(timeoutMilliseconds);
-            while (!condition())
-            {
-                if (DateTime.UtcNow > end)
-                    throw new TimeoutException();
-                await Task.Delay(20);
-            }
         }
 
         private async Task<ChecklistActivity> RunStep(string activity, string start, NineFocusTest test)
