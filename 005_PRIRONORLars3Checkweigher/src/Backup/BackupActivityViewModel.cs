@@ -13,7 +13,7 @@ namespace PRIRONOR.Lars3.Checkweigher.Backup
     /// <summary>
     /// The view model of the <see cref="BackupActivityView"/>.
     /// </summary>
-    public class BackupActivityViewModel : ObservableObject, ISortableViewModel
+    public class BackupActivityViewModel : ObservableObject, IViewModel, ISortableViewModel
     {
         /// <summary>
         /// The activity owns the backup list; this view model only subscribes to its change events
