@@ -146,7 +146,7 @@ namespace PRIRONOR.Lars3.Shell
             var viewModel = (IdentificationRequestViewModel)e.Context;
             var list = new ListBox
             {
-                ItemsSource = viewModel.Devices.Select(d => d.ModelName + "  " + d.SerialNumber).ToList(),
+                ItemsSource = viewModel.Devices.Select(d => d.ModelName + "  " + d.SerialNumber + "  " + d.DsmCustomer?.Id + " " + d.DsmCustomer?.Name).ToList(),
                 MinHeight = 120,
                 MinWidth = 320
             };
