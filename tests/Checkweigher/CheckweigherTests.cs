@@ -7,6 +7,7 @@ using CheckweigherSimulation;
 using PRIRONOR.Lars3.Checkweigher;
 using PRIRONOR.Lars3.Checkweigher.Backup;
 using PRIRONOR.Lars3.Checkweigher.Calibration;
+using PRIRONOR.Lars3.Shell;
 using PRIRONOR.Lars3.Tests.Harness;
 using Xunit;
 
@@ -127,6 +128,10 @@ namespace PRIRONOR.Lars3.Tests.Checkweigher
             await ConnectAsync();
 
             var backup = (BackupActivity)await _h.RunActivityAsync(Ns + "Backup.BackupActivity");
+            // The shell finds and builds the screen's view model, whose sorted list is a WPF collection view that
+            // does not load here: the backup runs as its Proceed command runs it.
+            var screen = Assert.ThrowsAny<Exception>(() => new ViewModelLocator(_h.Core).ResolveViewModel(backup));
+            Assert.Contains(typeof(BackupActivityViewModel).FullName, screen.InnerException.Message);
             Assert.True(backup.Backups.Single().Selected);
             await backup.Backup();
             Assert.Equal(BackupActivityState.StoringSucceeded, backup.State);
@@ -137,15 +142,27 @@ namespace PRIRONOR.Lars3.Tests.Checkweigher
             await _h.WaitIdleAsync();
 
             var restore = (RestoreActivity)await _h.RunActivityAsync(Ns + "Backup.RestoreActivity");
-            var item = restore.ThisVisitItems.Single();
-            Assert.True(item.IsDownloaded);
-            await restore.RestoreToDevice(item);
+            var restoreScreen = (RestoreActivityViewModel)new ViewModelLocator(_h.Core).ResolveViewModel(restore);
+            Assert.False(restoreScreen.RestoreCommand.CanExecute());
+            restoreScreen.SelectedItem = restoreScreen.ThisVisitItems.Single();
+            Press(restoreScreen.RestoreCommand);
+            await ProgramHarness.Until(() => restore.State != RestoreActivityState.Ready && restore.State != RestoreActivityState.Restoring);
 
             Assert.Equal(RestoreActivityState.RestoringSucceeded, restore.State);
             var restored = _checkweigher.FullPath("DBbackup/FIFO_C");
             Assert.Contains(_checkweigher.Settings.SerialNumber, File.ReadAllText(Path.Combine(restored, "Settings.xml")));
             Assert.False(File.Exists(Path.Combine(restored, "metadata.xml")));
-            Assert.EndsWith(Path.GetFileName(stored), item.LocalFile);
+            Assert.EndsWith(Path.GetFileName(stored), restoreScreen.SelectedItem.LocalFile);
+            Press(restoreScreen.FinishCommand);
+            await _h.WaitIdleAsync();
+            Assert.NotSame(restore, _h.Executor.CurrentActivity);
+        }
+
+        /// <summary>Clicks the command's button: it must be enabled.</summary>
+        private static void Press(Prism.Commands.DelegateCommand command)
+        {
+            Assert.True(command.CanExecute());
+            command.Execute();
         }
 
         [Fact]
