@@ -662,8 +662,9 @@ namespace PRIRONOR.Lars3.Tests.InMotion
                     await options.Finish();
                     break;
                 case DefineNextStepsBaseActivity nextSteps:
-                    nextSteps.Checklist.Single(i => ((DefineNextStepsItem)i).RelatedEnumResult == NextStepResult.Continue).Options.First().IsChecked = true;
-                    await nextSteps.Finish();
+                    var nextStepsScreen = ViewModelOf<DefineNextStepsBaseActivityViewModel>(nextSteps);
+                    nextStepsScreen.Checklist.Single(i => ((DefineNextStepsItem)i).RelatedEnumResult == NextStepResult.Continue).Options.First().IsChecked = true;
+                    Press(nextStepsScreen.ProceedCommand);
                     break;
                 case ChecklistActivity checklist:
                     foreach (var checklistItem in checklist.Checklist.Where(i => i.Options.Any()))
