@@ -98,6 +98,27 @@ namespace PRIRONOR.Lars3.Tests.Framework
         }
 
         /// <summary>
+        /// Screens of the pH meter and the Osmanthus: the view model the locator builds (the Osmanthus home's is
+        /// named after its base class, HomeBaseActivity) and the view the shell shows for it.
+        /// </summary>
+        [Theory]
+        [InlineData("pHMeter", "PRIRONOR.Lars3.Ana.pHMeter.Home.HomeActivity", "PRIRONOR.Lars3.Ana.pHMeter.Home.HomeActivityViewModel")]
+        [InlineData("EasyUV", "PRIRONOR.Lars3.AnaNewDevices.Osmanthus.HomeActivity.HomeActivity", "PRIRONOR.Lars3.AnaNewDevices.Osmanthus.BaseClasses.HomeActivity.HomeBaseActivityViewModel")]
+        [InlineData("EasyUV", "PRIRONOR.Lars3.AnaNewDevices.Osmanthus.CheckList.Cleaning.CleaningActivity", "PRIRONOR.Lars3.AnaNewDevices.Osmanthus.CheckList.Cleaning.CleaningActivityViewModel")]
+        public async Task TheShellFindsTheViewModelAndTheViewOfTheAnaScreens(string model, string job, string viewModelName)
+        {
+            using var harness = new ProgramHarness();
+            await harness.StartAsync();
+            await harness.LoadOfflineAsync(model);
+
+            var viewModel = new ViewModelLocator(harness.Core).ResolveViewModel(harness.Core.RetrieveInstance<IActivity>(job));
+
+            Assert.Equal(viewModelName, viewModel?.GetType().FullName);
+            AssertViewInProgram(viewModelName.Substring(0, viewModelName.Length - "Model".Length));
+            await harness.Core.Shutdown();
+        }
+
+        /// <summary>
         /// The view class is in the program, and the markup URI its InitializeComponent loads (its one
         /// string, an ldstr) names a markup compiled into the program's resources.
         /// </summary>
