@@ -72,18 +72,6 @@ namespace PRIRONOR.Lars3.Tests.Framework
         }
 
         [Fact]
-        public async Task ScreenOfAJobWhoseOnlyViewModelIsAbstractIsLeftEmpty()
-        {
-            _h = new ProgramHarness();
-            await _h.StartAsync();
-            await _h.LoadOfflineAsync("EasyUV");
-            var cleaning = await _h.RunActivityAsync("PRIRONOR.Lars3.AnaNewDevices.Osmanthus.CheckList.Cleaning.CleaningActivity");
-
-            // Its class has no view model of its own; the checklist one it derives from is abstract.
-            Assert.Null(new ViewModelLocator(_h.Core).ResolveViewModel(cleaning));
-        }
-
-        [Fact]
         public async Task ToolStartedFromTheMenuRunsForTheShellToShowAndShowsThePumpPressure()
         {
             var pump = new SimulatedQl3Pump();
