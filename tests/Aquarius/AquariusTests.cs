@@ -497,9 +497,9 @@ namespace PRIRONOR.Lars3.Tests.Aquarius
         }
 
         /// <summary>
-        /// The preventive maintenance of the titrator with its dDrive and dPump runs through all its chapters (tests as
-        /// found, visual checks, cleaning, tests as left, adjustments, counters, service date) to its report, which the
-        /// program files in DSM.
+        /// The preventive maintenance of the titrator with its dDrive and two dPumps runs through all its chapters (tests
+        /// as found, visual checks, cleaning, tests as left, adjustments, counters, service date) to its report, which the
+        /// program files in DSM with both dPumps.
         /// </summary>
         [Fact]
         public async Task PreventiveMaintenanceRunsToItsReport()
@@ -508,6 +508,10 @@ namespace PRIRONOR.Lars3.Tests.Aquarius
             Program.User.SignatureFile = "Signature.png";
             Instrument.SetProperty("Device.DDrive1.PistonForceAdjustment", 0.0);
             Instrument.SetProperty("Device.DDrive1.SpindleCompensationAdjustment", 0.0);
+            Instrument.SetProperty("Device.Pump.Number", 2);
+            Instrument.SetProperty("Device.Pump2.SerialNumber", "DP000002");
+            foreach (var counter in Counters.Where(counter => counter.StartsWith("Pump1.")))
+                Instrument.SetProperty("Device." + counter.Replace("Pump1.", "Pump2."), 7);
             var workflow = (WorkflowExecutable)await Program.RunExecutableAsync(Ns + "Workflow.Maintenance.MaintenanceReport.MaintenanceReportExecutable");
 
             await RunMaintenance(workflow, ModuleType.Eva, ModuleType.DDrive, ModuleType.DPump);
@@ -521,6 +525,7 @@ namespace PRIRONOR.Lars3.Tests.Aquarius
             var report = FiledReport("Maintenance");
             Assert.Contains("DD000001", report);
             Assert.Contains("DP000001", report);
+            Assert.Contains("DP000002", report);
         }
 
         /// <summary>

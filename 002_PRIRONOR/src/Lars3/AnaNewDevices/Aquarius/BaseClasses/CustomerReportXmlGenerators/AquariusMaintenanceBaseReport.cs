@@ -1088,7 +1088,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReportXmlGen
                 // this branch.
                 if (id.Contains("DPump "))
                 {
-                    maintenanceResult.List.Add("DPump " + suffix, GetExecutorResult(section.getValue()));
+                    AddResult(maintenanceResult, "DPump " + suffix, GetExecutorResult(section.getValue()));
                     
                     AddSummaryResult(maintenanceResult, "DPump " + suffix + " " + GetSectionIdSerialNumber(id), GetExecutorResult(section.getValue()));
                     
@@ -1097,7 +1097,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReportXmlGen
                 }
                 if (id.Contains(string.Format("{0}", AquariusTest.FillAndDrain)))
                 {
-                    maintenanceResult.List.Add("DPump " + suffix + appendText, GetExecutorResult(section.getValue()));
+                    AddResult(maintenanceResult, "DPump " + suffix + appendText, GetExecutorResult(section.getValue()));
                     
                     AddSummaryResult(maintenanceResult, "DPump " + suffix + appendText + " " + GetSectionIdSerialNumber(id), GetExecutorResult(section.getValue()));
                     
