@@ -31,6 +31,7 @@ using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.PdkDb.Data.Aquarius;
 using PRIRONOR.Lars3.AnaNewDevices.Connectors.G5EthernetConnector;
 using PRIRONOR.Lars3.DirectConnect.v2;
 using PRIRONOR.Lars3.DSM.Arm.V1;
+using PRIRONOR.Lars3.Localization;
 using PRIRONOR.Lars3.Shell;
 using PRIRONOR.Lars3.Tests.Harness;
 using static PRIRONOR.Lars3.Tests.Harness.ProgramHarness;
@@ -218,8 +219,7 @@ namespace PRIRONOR.Lars3.Tests.Aquarius
                     DefineModules(defineModules, modules);
                     break;
                 case AnaNewDevices.Aquarius.Data.MainDevice.DataExport.DataExportActivity export:
-                    // The spreadsheet is sized by EPPlus through GDI+, which the Linux test machine lacks (see
-                    // DataExportReadsCountersAndServiceDates): the export is finished without it.
+                    await export.GetData();
                     export.Finish();
                     break;
                 case ChecklistTestBaseActivity test:
@@ -356,6 +356,9 @@ namespace PRIRONOR.Lars3.Tests.Aquarius
             Assert.Equal(ExecutorResult.Passed, step.ChecklistTests.First().Checklist.First().Result);
             Assert.Equal(new[] { "-2000", "0", "2000" }, Runner.Imports["SANTidSeCePolC"].Descendants("param")
                 .Where(p => (string)p.Attribute("name") == "polarization_value").Select(p => p.Value));
+            var calibration = (CalibrationChecklistTest)step.ChecklistTests.First();
+            await Until(() => calibration.OpenResultFileCommand.CanExecute());
+            Assert.True(File.Exists(calibration.ResultFileFullPath));
         }
 
         [Theory]
@@ -459,22 +462,30 @@ namespace PRIRONOR.Lars3.Tests.Aquarius
         }
 
         /// <summary>
-        /// The data export reads the modules, counters and service dates of the titrator. (The
-        /// spreadsheet itself is sized by EPPlus through GDI+, which the Linux test machine lacks,
-        /// so the test checks the data the export is made of.)
+        /// The data export, started from its screen, reads the modules, counters and service dates of the titrator and
+        /// writes them to the workbook the screen offers to open.
         /// </summary>
         [Fact]
-        public async Task DataExportReadsCountersAndServiceDates()
+        public async Task DataExportWritesCountersAndServiceDatesToItsWorkbook()
         {
-            await Program.RunActivityAsync(Ns + "Data.MainDevice.DataExport.DataExportActivity");
-            var data = Program.Resolve<AnaNewDevices.Aquarius.Data.MainDevice.DataExport.Data.IDataExportData>();
+            var step = (DataExportActivity)await Program.RunActivityAsync(Ns + "Data.MainDevice.DataExport.DataExportActivity");
+            var viewModel = ViewModel<DataExportActivityViewModel>(step);
+            await Until(() => viewModel.GetDataCommand.CanExecute());
 
-            await data.Initialize(CancellationToken.None);
-            await data.GetData(CancellationToken.None);
+            viewModel.GetDataCommand.Execute();
+            await Until(() => viewModel.OpenResultFileCommand.CanExecute());
+            viewModel.ProceedCommand.Execute();
 
-            Assert.Contains("DD000001", data.AquariusDevices.Modules.SelectMany(list => list.Items).Select(module => module.SerialNumber));
-            Assert.Contains(data.CountersData.SelectMany(list => list.List), counter => counter.PropertyAddress == "Device.DDrive1.PistonStrokeCounter" && counter.CurrentValue == "7");
-            Assert.Equal(DateTime.Today.AddMonths(1), data.NextServiceDate.Date);
+            Assert.Equal(ExecutorResult.Passed, step.Result);
+            using (var workbook = new OfficeOpenXml.ExcelPackage(new FileInfo(step.ResultFileFullPath)))
+            {
+                var sheet = workbook.Workbook.Worksheets["Lars export"];
+                var rows = Enumerable.Range(1, sheet.Dimension.End.Row)
+                    .Select(row => Enumerable.Range(1, 6).Select(column => sheet.Cells[row, column].Text).ToArray()).ToList();
+                Assert.Contains(rows, row => row.Contains("DD000001"));
+                Assert.Contains(rows, row => row[0] == LocalizationManager.Translate("Aquarius:PistonStroke") && row[1] == "7");
+                Assert.Contains(rows, row => row[0] == LocalizationManager.Translate("Aquarius:NextServiceDate") && row[1] == DateTime.Today.AddMonths(1).ToShortDateString());
+            }
         }
 
         [Fact]
