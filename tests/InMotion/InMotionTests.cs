@@ -606,6 +606,24 @@ namespace PRIRONOR.Lars3.Tests.InMotion
             Assert.Contains("Rack cleaned", text);
         }
 
+        /// <summary>
+        /// Without the maintenance right the dashboard says so, its chapters close and no step can be started: the
+        /// maintenance can only be finished.
+        /// </summary>
+        [Fact]
+        public async Task PreventiveMaintenanceWithoutTheRightCanOnlyBeFinished()
+        {
+            await ConnectAsync(InMotionModel.Pro, "InMotion Pro");
+            var workflow = (MaintenanceExecutable)await _program.RunExecutableAsync(Ns + "Workflow.Maintenance.MaintenanceExecutable");
+            var activity = Assert.IsType<MaintenanceActivity>(_program.Executor.CurrentActivity);
+            var dashboard = ViewModelOf<MaintenanceActivityViewModel>(activity);
+            await Until(() => activity.HasNoUserRights);
+
+            Assert.All(workflow.Chapters, chapter => Assert.False(chapter.IsOpen));
+            Assert.DoesNotContain(workflow.Chapters.SelectMany(chapter => chapter.Items), item => dashboard.StartItemCommand.CanExecute(item));
+            Assert.True(dashboard.ProceedCommand.CanExecute());
+        }
+
         /// <summary>Runs the mandatory steps the dashboard offers, in turn, until the maintenance can be finished.</summary>
         private async Task RunMaintenanceSteps(MaintenanceExecutable workflow, MaintenanceActivityViewModel dashboard)
         {

@@ -1,7 +1,9 @@
 using System;
+using System.ComponentModel;
 using PRIRONOR.Lars3.Record;
 using PRIRONOR.Lars3.Workflow;
 using PRIRONOR.Lars3.WorkflowBase.Report;
+using PRIRONOR.Lars3.WorkflowBase.Report.CertificateReport;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Workflow.Maintenance
 {
@@ -30,7 +32,25 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Workflow.Maintenance
         public override System.Threading.Tasks.Task InitializeAsync()
         {
             DashBoard.Completed += DashBoard_Completed;
+            DashBoard.PropertyChanged += DashBoard_PropertyChanged;
             return base.InitializeAsync();
+        }
+
+        /// <summary>
+        /// A device missing in DSM or missing rights allow no report: the chapters close and the
+        /// report may only be finished.
+        /// </summary>
+        private void DashBoard_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            var dashBoard = sender as CertificateReportBaseActivity;
+            if (dashBoard != null && (dashBoard.DeviceNotInDsm || dashBoard.HasNoUserRights))
+            {
+                foreach (var chapter in Chapters)
+                {
+                    chapter.IsOpen = false;
+                }
+                CanFinish = true;
+            }
         }
     }
 }

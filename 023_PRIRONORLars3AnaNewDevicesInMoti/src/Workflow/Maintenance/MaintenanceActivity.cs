@@ -24,5 +24,13 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Workflow.Maintenance
         {
             get { return "DRM/ApplicationSettings/Application/View1/ServiceDocument115"; }
         }
+
+        /// <summary>
+        /// The rights of the preventive maintenance are read under the tool its preparation reads them under.
+        /// </summary>
+        protected override ServiceTools UserRightsTool
+        {
+            get { return ServiceTools.BalanceFunctions; }
+        }
     }
 }

@@ -52,6 +52,14 @@ namespace PRIRONOR.Lars3.WorkflowBase.Report.CertificateReport
         /// </summary>
         protected abstract string UserRightsNode { get; }
 
+        /// <summary>
+        /// The service tool whose rights hold <see cref="UserRightsNode"/>.
+        /// </summary>
+        protected virtual ServiceTools UserRightsTool
+        {
+            get { return ServiceTools.LarsGerMaintenanceII; }
+        }
+
         public bool DeviceNotInDsm
         {
             get { return _deviceNotInDsm; }
@@ -130,7 +138,7 @@ namespace PRIRONOR.Lars3.WorkflowBase.Report.CertificateReport
                 if (!DeviceNotInDsm)
                 {
                     var rightsDocument = new XmlDocument();
-                    rightsDocument.LoadXml(await _armService.GetRightsManagementDataAsync(_core.Session.User.TechnicianId, ServiceTools.LarsGerMaintenanceII));
+                    rightsDocument.LoadXml(await _armService.GetRightsManagementDataAsync(_core.Session.User.TechnicianId, UserRightsTool));
                     var rightsNode = rightsDocument.SelectSingleNode(UserRightsNode);
                     HasNoUserRights = rightsNode == null || rightsNode.InnerText == "False";
                 }
