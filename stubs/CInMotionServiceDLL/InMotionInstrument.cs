@@ -116,13 +116,13 @@ namespace CInMotionServiceDLL
             { 14, new[] { 70, 62, 55, 48, 40, 28 } }, { 15, new[] { 16 } }, { 16, new[] { 18 } }, { 17, new[] { 17, 12 } },
             { 18, new[] { 27, 20, 14 } }, { 19, new[] { 26 } }, { 20, new[] { 24 } }, { 21, new[] { 20 } }, { 22, new[] { 6 } },
             { 23, new[] { 26, 20 } }, { 24, new[] { 20, 16 } }, { 25, new[] { 22 } }, { 26, new[] { 40, 32 } },
-            { 27, new[] { 50, 42 } }, { 28, new[] { 1 } }, { 29, new[] { 34, 26 } }, { 30, new[] { 32 } },
+            { 27, new[] { 50, 42 } }, { 28, new[] { 1 } }, { 29, new[] { 34, 26 } }, { 30, new[] { 32 } }, { 31, new[] { 6 } },
         };
 
-        // KF compact racks 19..22, PX racks 23..30 (the 250 size has no RFID tag: 19..25 and 28)
-        private static bool isKFRack(uint type) { return type >= 19 && type <= 22; }
+        // KF racks 19..22 and 31 (the KF Six rack), PX racks 23..30 (the 250 size has no RFID tag: 19..25, 28 and 31)
+        private static bool isKFRack(uint type) { return (type >= 19 && type <= 22) || type == 31; }
         private static bool isPXRack(uint type) { return type >= 23 && type <= 30; }
-        private static bool isRackSize250(uint type) { return (type >= 19 && type <= 25) || type == 28; }
+        private static bool isRackSize250(uint type) { return (type >= 19 && type <= 25) || type == 28 || type == 31; }
 
         #endregion
 

@@ -68,9 +68,11 @@ namespace PRIRONOR.Lars3.Tests.InMotion
 
         public Task InitializeAsync() => Task.CompletedTask;
 
-        private async Task ConnectAsync(InMotionModel model, string modelName)
+        private async Task ConnectAsync(InMotionModel model, string modelName, uint rackType = 0)
         {
             _sim = InMotionInstrument.Plug(Port, model);
+            if (rackType != 0)
+                _sim.RackType = rackType;
             global::Usb.Usb.Attach(_usb);
             _program.AddDevice(modelName, _sim.SerialNumber);
             await _program.StartAsync();
@@ -451,6 +453,17 @@ namespace PRIRONOR.Lars3.Tests.InMotion
             Assert.Contains("Pump 1", optional);
             Assert.Contains("Pump 2", optional);
             Assert.DoesNotContain("Air pump", optional);
+        }
+
+        /// <summary>A KF on the rack IM7_Rack connects as the KF Six that DSM holds; its home reads the rack (one row of 6).</summary>
+        [Fact]
+        public async Task KfSixConnectsOnItsRack()
+        {
+            await ConnectAsync(InMotionModel.KF, "InMotion KF Six", (uint)EModernTimes_RackType.IM7_Rack);
+            var home = Assert.IsType<Home>(_program.Executor.CurrentActivity);
+            Assert.Equal("InMotion KF Six", _program.Core.Context.DsmDevice.ModelName);
+            Assert.Equal(EModernTimes_RackType.IM7_Rack.GetDescription(), home.RackType);
+            Assert.Equal(1, home.RackRows);
         }
 
         [Fact]
