@@ -17,6 +17,7 @@ using PRIRONOR.Lars3.AnaNewDevices.NineFocus;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses.Executor;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Data.StartNineFocusSwUpdate;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Data.StoreResultsOnOff;
+using PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.AmmCond;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.HomeActivity;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.ModuleSelection;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Properties;
@@ -216,6 +217,26 @@ namespace PRIRONOR.Lars3.Tests.NineFocus
             await Press(viewModel.ProceedCommand, step);
 
             Assert.Equal(expected, step.Result);
+        }
+
+        /// <summary>
+        /// Without the ISFET kit's tool file the screen says so; a conductivity test started anyway fails before it
+        /// reaches the instrument, and the screen is usable again: the tests can be started and the step finished.
+        /// </summary>
+        [Fact]
+        public async Task AFailedTestRunLeavesTheScreenUsable()
+        {
+            File.Delete(Path.Combine(CommonBaseConstants.ConfigDataPath, "K2_calibkit_cond_ISFET.xml"));
+            var step = (AmmCondTestsActivity)await _program.RunActivityAsync(Ns + "FunctionalTests.AmmCond.AmmCondTestsActivity");
+            await ProgramHarness.ActivatedAsync(step);
+            var viewModel = (AmmCondTestsActivityViewModel)ViewModelOf(step);
+            Assert.Equal(NineFocusText.ServiceToolFileMissingInstruction, viewModel.Instruction.Text);
+
+            viewModel.RunConductivityTestAsyncCommand.Execute();
+            await Until(() => viewModel.RunConductivityTestAsyncCommand.CanExecute());
+
+            Assert.Empty(_runner.MethodsRun);
+            Assert.True(viewModel.ProceedCommand.CanExecute());
         }
 
         [Fact]

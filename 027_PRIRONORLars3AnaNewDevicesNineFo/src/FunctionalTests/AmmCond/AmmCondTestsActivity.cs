@@ -511,6 +511,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.AmmCond
             catch (Exception e)
             {
                 Console.WriteLine(e);
+                TestIsRunning = false;
             }
         }
 
