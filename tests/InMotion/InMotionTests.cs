@@ -68,9 +68,11 @@ namespace PRIRONOR.Lars3.Tests.InMotion
 
         public Task InitializeAsync() => Task.CompletedTask;
 
-        private async Task ConnectAsync(InMotionModel model, string modelName)
+        private async Task ConnectAsync(InMotionModel model, string modelName, uint rackType = 0)
         {
             _sim = InMotionInstrument.Plug(Port, model);
+            if (rackType != 0)
+                _sim.RackType = rackType;
             global::Usb.Usb.Attach(_usb);
             _program.AddDevice(modelName, _sim.SerialNumber);
             await _program.StartAsync();
@@ -453,6 +455,17 @@ namespace PRIRONOR.Lars3.Tests.InMotion
             Assert.DoesNotContain("Air pump", optional);
         }
 
+        /// <summary>A KF on the rack IM7_Rack connects as the KF Six that DSM holds; its home reads the rack (one row of 6).</summary>
+        [Fact]
+        public async Task KfSixConnectsOnItsRack()
+        {
+            await ConnectAsync(InMotionModel.KF, "InMotion KF Six", (uint)EModernTimes_RackType.IM7_Rack);
+            var home = Assert.IsType<Home>(_program.Executor.CurrentActivity);
+            Assert.Equal("InMotion KF Six", _program.Core.Context.DsmDevice.ModelName);
+            Assert.Equal(EModernTimes_RackType.IM7_Rack.GetDescription(), home.RackType);
+            Assert.Equal(1, home.RackRows);
+        }
+
         [Fact]
         public async Task DiagnosticsListTheComponentsOfTheInstrument()
         {
@@ -604,6 +617,24 @@ namespace PRIRONOR.Lars3.Tests.InMotion
             foreach (var step in new[] { "VisualChecks", "Cleaning", "MechanicsTests", "SensorsTests", "OptionsTests", "NextServiceDate" })
                 Assert.Contains("<Section Id=\"" + step + "\" Value=\"Passed\">", text);
             Assert.Contains("Rack cleaned", text);
+        }
+
+        /// <summary>
+        /// Without the maintenance right the dashboard says so, its chapters close and no step can be started: the
+        /// maintenance can only be finished.
+        /// </summary>
+        [Fact]
+        public async Task PreventiveMaintenanceWithoutTheRightCanOnlyBeFinished()
+        {
+            await ConnectAsync(InMotionModel.Pro, "InMotion Pro");
+            var workflow = (MaintenanceExecutable)await _program.RunExecutableAsync(Ns + "Workflow.Maintenance.MaintenanceExecutable");
+            var activity = Assert.IsType<MaintenanceActivity>(_program.Executor.CurrentActivity);
+            var dashboard = ViewModelOf<MaintenanceActivityViewModel>(activity);
+            await Until(() => activity.HasNoUserRights);
+
+            Assert.All(workflow.Chapters, chapter => Assert.False(chapter.IsOpen));
+            Assert.DoesNotContain(workflow.Chapters.SelectMany(chapter => chapter.Items), item => dashboard.StartItemCommand.CanExecute(item));
+            Assert.True(dashboard.ProceedCommand.CanExecute());
         }
 
         /// <summary>Runs the mandatory steps the dashboard offers, in turn, until the maintenance can be finished.</summary>
