@@ -5,7 +5,7 @@
 // (I2, I3, I4, I11, I14; the bridge's model and TDNR as XP0301, XP0303 hold them), internal adjustment
 // (C3), mode switch (XP0600), restart (XP0400), command-set unlock (XU0000, XP0000, XM0000), serial
 // number write (XP0304), tolerance profiles, min weigh data, histories and settings reads and writes,
-// the external (C1), service (XP0624), factory zero (XP0605) and linearity (XP0622) adjustments,
+// the external (C1), external service (M12), service (XP0624), factory zero (XP0605) and linearity (XP0622) adjustments,
 // calibrations (XM1073, XM1074) and the height stops of a dosing head (XP2404, XP2401); of a
 // moisture analyzer the user (XP0603 1) and built-in weight (MANSAV) adjustments and the terminal
 // tests of faulty terminal parts. Unknown commands get "ES".
@@ -310,6 +310,8 @@ namespace SicsBalance
                     return Calibration(args);
                 case "XM1074":
                     return Delete(code, _calibrations, args, 1);
+                case "M12" when args.Count == 0:
+                    return ExternalServiceAdjustment();
                 case "M12":
                     return Reply("M12 A");
                 case "XP3100":
@@ -868,6 +870,30 @@ namespace SicsBalance
                 SicsLine.Format("C1", "B", new[] { _settings["M19"][0], unit }),
                 SicsLine.Format("C1", "B", new[] { Format(0m), unit }),
                 "C1 A");
+        }
+
+        /// <summary>
+        /// M12 without a beep variant: the service adjustment with the external weight of M19. The
+        /// balance asks for the weight ("M12 B 1 \"value unit\""), then for the empty pan
+        /// ("M12 B 2 \"0 unit\""), and corrects the sensitivity to the weight.
+        /// </summary>
+        private SicsReply ExternalServiceAdjustment()
+        {
+            var weight = decimal.Parse(_settings["M19"][0], NumberStyles.Number, Invariant);
+            var unit = _settings["M19"][1];
+            if (ToGram(weight, unit) > Settings.Capacity)
+            {
+                return Reply("M12 I");
+            }
+
+            _zeroPoint = RawGross;
+            _tare = 0;
+            _sensitivityErrorPpm = 0;
+            _weightMovements += 2;
+            return Reply(
+                SicsLine.Format("M12", "B", new[] { "1", _settings["M19"][0] + " " + unit }),
+                SicsLine.Format("M12", "B", new[] { "2", Format(0m) + " " + unit }),
+                "M12 A");
         }
 
         /// <summary>

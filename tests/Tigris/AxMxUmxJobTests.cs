@@ -28,17 +28,6 @@ namespace PRIRONOR.Lars3.Tests.Tigris
     {
         private const string T = "PRIRONOR.Lars3.Balance.TigrisBalances.";
 
-        /// <summary>The stable net reading of the load after zeroing the empty pan.</summary>
-        private async Task<decimal> WeighAsync(decimal load)
-        {
-            var weights = _h.Resolve<IWeightProvider>();
-            _balance.Load = 0m;
-            await _h.Resolve<IBalance>().ZeroAsync(default);
-            _balance.Load = load;
-            await WaitForAsync(() => weights.GetCurrentWeight(default).Result.IsStable, "stable");
-            return (await weights.GetCurrentWeight(default)).Reading.Gram;
-        }
-
         /// <summary>The view model of the activity, as the shell builds it.</summary>
         private SensitivityAdjustmentActivityViewModelBase ViewModelOf(SensitivityAdjustmentActivityBase activity)
         {
@@ -54,12 +43,14 @@ namespace PRIRONOR.Lars3.Tests.Tigris
         }
 
         [Theory]
-        [InlineData("AxMxUmx", "AX205", "AxMxUmx.Adjustment.Sensitivity.ExternalService.ExternalServiceSensitivityAdjustmentActivity")]
-        [InlineData("AxWindowMC", "AX106", "AxWindowMC.Adjustment.Sensitivity.ExternalService.ExternalServiceSensitivityAdjustmentActivity")]
-        public async Task ExternalServiceAdjustmentRunsInTheSicsModeAndFinishesWithItsRecord(string family, string model, string job)
+        [InlineData("AxMxUmx", "AX205", "AxMxUmx.Adjustment.Sensitivity.ExternalService.ExternalServiceSensitivityAdjustmentActivity", 18)]
+        [InlineData("AxWindowMC", "AX106", "AxWindowMC.Adjustment.Sensitivity.ExternalService.ExternalServiceSensitivityAdjustmentActivity", -35)]
+        public async Task ExternalServiceAdjustmentRunsInTheSicsModeAndFinishesWithItsRecord(string family, string model, string job, int errorPpm)
         {
-            await ConnectAsync(family, model);
+            await ConnectAsync(family, model, s => s.SensitivityErrorPpm = errorPpm);
             var activity = (ExternalSensitivityAdjustmentActivityBase)await _h.RunActivityAsync(T + job);
+            var completed = 0;
+            activity.Completed += (s, e) => completed++;
             var viewModel = ViewModelOf(activity);
             await ProgramHarness.ActivatedAsync(activity);
             // The screen's Start confirms the settings and runs the adjustment.
@@ -73,10 +64,14 @@ namespace PRIRONOR.Lars3.Tests.Tigris
             Assert.Equal(0, _balance.Mode);
             Assert.Contains("M12", _balance.ReceivedCommands);
             Assert.Equal(100m, _h.Resolve<AxMxUmx.Adjustment.Sensitivity.ExternalService.ExternalServiceSensitivityAdjustment>().ReferenceWeight.Gram);
+            // The balance adjusts itself to its weight (M19); the program gives no result of its own.
+            Assert.Equal(ExecutorResult.NotAvailable, activity.Result);
             FinishThroughViewModel(viewModel);
             await ProgramHarness.ActivatedAsync(activity); // the run the screen started
             Assert.Equal(SensitivityAdjustmentState.Finished, activity.State);
+            Assert.Equal(1, completed);
             Assert.Contains(T + job, _h.LastRecord);
+            Assert.Equal(200.0000m, await WeighAsync(200m));
         }
 
         [Fact]
@@ -84,14 +79,17 @@ namespace PRIRONOR.Lars3.Tests.Tigris
         {
             await ConnectAsync("AxMxUmx", "AX205", s => s.SensitivityErrorPpm = 25m);
             var activity = (ExternalSensitivityAdjustmentActivityBase)await _h.RunActivityAsync(T + "AxMxUmx.Adjustment.Sensitivity.ExternalUser.ExternalUserSensitivityAdjustmentActivity");
+            var completed = 0;
+            activity.Completed += (s, e) => completed++;
             var viewModel = ViewModelOf(activity);
             await ProgramHarness.ActivatedAsync(activity);
-            var run = activity.StartAsync();
+            viewModel.ProceedCommand.Execute(); // Start
             await WaitForAsync(() => activity.State == SensitivityAdjustmentState.Completed, "adjusted", 30);
 
             Assert.Equal(ExecutorResult.Passed, activity.Result);
             FinishThroughViewModel(viewModel);
-            await run;
+            await ProgramHarness.ActivatedAsync(activity);
+            Assert.Equal(1, completed);
             Assert.Contains("ExternalUserSensitivityAdjustmentActivity", _h.LastRecord);
             Assert.Equal(100.0000m, await WeighAsync(100m));
         }
@@ -101,14 +99,17 @@ namespace PRIRONOR.Lars3.Tests.Tigris
         {
             await ConnectAsync("AxWindowMC", "AX106", s => s.SensitivityErrorPpm = 25m);
             var activity = (ExternalSensitivityAdjustmentActivityBase)await _h.RunActivityAsync(T + "AxWindowMC.Adjustment.Sensitivity.ExternalUser.ExternalUserSensitivityAdjustmentActivity");
+            var completed = 0;
+            activity.Completed += (s, e) => completed++;
             var viewModel = ViewModelOf(activity);
             await ProgramHarness.ActivatedAsync(activity);
-            var run = activity.StartAsync();
+            viewModel.ProceedCommand.Execute(); // Start
             await WaitForAsync(() => activity.State == SensitivityAdjustmentState.WaitConfirmation, "adjusted", 30);
 
             Assert.Equal(ExecutorResult.Passed, activity.Result);
             FinishThroughViewModel(viewModel);
-            await run;
+            await ProgramHarness.ActivatedAsync(activity);
+            Assert.Equal(1, completed);
             Assert.Equal(SensitivityAdjustmentState.Finished, activity.State);
             Assert.Contains(T + "AxWindowMC.Adjustment.Sensitivity.ExternalUser.ExternalUserSensitivityAdjustmentActivity", _h.LastRecord);
             Assert.Equal(100.0000m, await WeighAsync(100m));
@@ -120,9 +121,11 @@ namespace PRIRONOR.Lars3.Tests.Tigris
             // The AX balance takes the service adjustment in its SICS mode, the only one the job sets.
             await ConnectAsync("AxMxUmx", "AX205", s => { s.SensitivityErrorPpm = 25m; s.ServiceCommandsInSicsMode = true; });
             var activity = (AxMxUmx.Adjustment.Sensitivity.InternalService.InternalServiceSensitivityAdjustmentActivity)await _h.RunActivityAsync(T + "AxMxUmx.Adjustment.Sensitivity.InternalService.InternalServiceSensitivityAdjustmentActivity");
+            var completed = 0;
+            activity.Completed += (s, e) => completed++;
             var viewModel = ViewModelOf(activity);
             await ProgramHarness.ActivatedAsync(activity);
-            var run = activity.StartAsync();
+            viewModel.ProceedCommand.Execute(); // Start
             await WaitForAsync(() => activity.State == SensitivityAdjustmentState.Completed, "adjusted", 30);
 
             Assert.Equal(ExecutorResult.Passed, activity.Result);
@@ -131,7 +134,8 @@ namespace PRIRONOR.Lars3.Tests.Tigris
             // 25 ppm of the built-in 200 g: 0.0025 %.
             Assert.Equal(0.002500m.ToString(CultureInfo.CurrentCulture) + " %", activity.ResultString);
             FinishThroughViewModel(viewModel);
-            await run;
+            await ProgramHarness.ActivatedAsync(activity);
+            Assert.Equal(1, completed);
             Assert.Contains(activity.ResultString, _h.LastRecord);
             Assert.Equal(100.0000m, await WeighAsync(100m));
         }

@@ -125,20 +125,23 @@ namespace PRIRONOR.Lars3.Tests.Tigris
         [Fact]
         public async Task ExternalServiceAdjustmentActivitySwitchesToServiceModeAndSignalsTheOperatorToAdjustAtTheBalance()
         {
-            await ConnectTigrisAsync();
+            await ConnectTigrisAsync(s => s.SensitivityErrorPpm = 9m);
             var activity = (TB.Adjustment.Sensitivity.ExternalService.ExternalServiceSensitivityAdjustmentActivity)await _h.RunActivityAsync(T + "Adjustment.Sensitivity.ExternalService.ExternalServiceSensitivityAdjustmentActivity");
             Assert.True(activity.UsingConventional);
+            var viewModel = ViewModel<SensitivityAdjustmentActivityViewModelBase>(activity);
             await ProgramHarness.ActivatedAsync(activity);
-            var run = activity.StartAsync();
+            viewModel.ProceedCommand.Execute(); // Start
             await WaitForAsync(() => activity.State == SensitivityAdjustmentState.ReadyToFinish, "signalled", 30);
 
-            // The adjustment itself is done at the balance: the program gives no result of its own.
+            // The adjustment itself is done at the balance (to its weight, M19): the program gives no result of its own.
             Assert.Equal(ExecutorResult.NotAvailable, activity.Result);
             Assert.Equal(1, _balance.Mode);
             Assert.Equal("M12", _balance.ReceivedCommands.Last(c => !c.StartsWith("XP0600") && !c.StartsWith("I")));
-            activity.Finish();
-            await run;
+            Assert.True(viewModel.ProceedCommand.CanExecute());
+            viewModel.ProceedCommand.Execute(); // Finish
+            await CompletedAsync(activity);
             Assert.Contains("ExternalServiceSensitivityAdjustmentActivity", _h.LastRecord);
+            Assert.Equal(200.0000m, await WeighAsync(200m));
         }
 
         [Fact]

@@ -161,7 +161,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.Adjustment.Sensitivity.E
             }
 
             // An operator cancel always writes a record and raises Completed; otherwise only an
-            // explicit request writes one.
+            // explicit request (the user's Finish) writes one and raises Completed.
             if(State == SensitivityAdjustmentState.CancelledByOperator)
             {
                 await CreateRecord(cancellationToken);
@@ -171,6 +171,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.Adjustment.Sensitivity.E
             else if (_asyncRequest == AsyncRequest.CreateRecord)
             {
                 await CreateRecord(cancellationToken);
+                RaiseCompleted();
             }
         }
 

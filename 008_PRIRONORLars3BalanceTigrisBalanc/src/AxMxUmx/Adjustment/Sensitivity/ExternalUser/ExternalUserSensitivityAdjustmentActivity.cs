@@ -162,7 +162,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.Adjustment.Sensitivity.E
             }
 
             // An operator cancel always writes a record and raises Completed; otherwise only an
-            // explicit request writes one.
+            // explicit request (the user's Finish) writes one and raises Completed.
             if(State == SensitivityAdjustmentState.CancelledByOperator)
             {
                 await CreateRecord(cancellationToken);
@@ -172,6 +172,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.Adjustment.Sensitivity.E
             else if(_asyncRequest == AsyncRequest.CreateRecord)
             {
                 await CreateRecord(cancellationToken);
+                RaiseCompleted();
             }
         }
 

@@ -174,7 +174,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.Adjustment.Sensitivity.I
             }
 
             // An operator cancel always writes a record; otherwise a record is written only when
-            // one was requested during the run.
+            // one was requested during the run (the user's Finish), which then completes.
             if(State == SensitivityAdjustmentState.CancelledByOperator)
             {
                 await CreateRecord(cancellationToken);
@@ -184,6 +184,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.Adjustment.Sensitivity.I
             else if(_asyncRequest == AsyncRequest.CreateRecord)
             {
                 await CreateRecord(cancellationToken);
+                RaiseCompleted();
             }
         }
 

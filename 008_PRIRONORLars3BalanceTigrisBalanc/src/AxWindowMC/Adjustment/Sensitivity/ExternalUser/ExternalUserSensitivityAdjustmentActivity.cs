@@ -178,7 +178,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxWindowMC.Adjustment.Sensitivit
             }
 
             // A cancelled run is always recorded and completed here; otherwise a record is created
-            // only when one was requested during the run.
+            // only when one was requested during the run (the user's Finish), which then completes.
             if (State == SensitivityAdjustmentState.Canceled)
             {
                 await CreateRecord(cancellationToken);
@@ -187,6 +187,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxWindowMC.Adjustment.Sensitivit
             else if (_asyncRequest == AsyncRequest.CreateRecord)
             {
                 await CreateRecord(cancellationToken);
+                RaiseCompleted();
             }
         }
 
