@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using PRIRONOR.Lars3.Balance.BaseClasses.Inspection;
 using PRIRONOR.Lars3.Balance.BaseClasses.LoadCellData;
 using PRIRONOR.Lars3.Balance.BaseClasses.Repeatability;
 using PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Adjustment;
@@ -99,15 +100,24 @@ namespace PRIRONOR.Lars3.Tests.DropLet
         public async Task SerialNumberIsWrittenInServiceModeAndTheBalanceRestarted()
         {
             var activity = (PRIRONOR.Lars3.Balance.DropLet.Inspection.SerialNumberActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.DropLet.Inspection.SerialNumberActivity");
-            Assert.Throws<ArgumentException>(() => activity.MainSerialNumber = "B 123");
-            activity.MainSerialNumber = "B987654321";
-            activity.TerminalSerialNumber = "T987654321";
-            activity.State = PRIRONOR.Lars3.Balance.BaseClasses.Inspection.SerialNumberState.Editing;
-            await activity.Proceed();
+            var viewModel = ViewModel<PRIRONOR.Lars3.Balance.DropLet.Inspection.SerialNumberActivityViewModel>(activity);
+            await ProgramHarness.ActivatedAsync(activity);
+            viewModel.MainSerialNumber = "B 123";
+            Assert.False(viewModel.ProceedCommand.CanExecute());
+            viewModel.MainSerialNumber = "DL30059988";
+            viewModel.TerminalSerialNumber = "TDL3005998";
+            Assert.True(viewModel.ProceedCommand.CanExecute());
+            // While the balance switches to service mode the screen offers no Proceed (which in Error ends the job unwritten).
+            var offeredWhileWriting = false;
+            activity.PropertyChanged += (s, e) => offeredWhileWriting |= activity.State != SerialNumberState.Finished && viewModel.ProceedCommand.CanExecute();
+            viewModel.ProceedCommand.Execute();
+            await CompletedAsync(activity);
+            Assert.False(offeredWhileWriting);
 
             Assert.Equal(ExecutorResult.Passed, activity.Result);
-            Assert.Equal("B987654321", _balance.Settings.SerialNumber);
-            Assert.Equal("T987654321", _balance.Settings.TerminalSerialNumber);
+            Assert.Equal("DL30059988", _balance.Settings.SerialNumber);
+            Assert.Equal("TDL3005998", _balance.Settings.TerminalSerialNumber);
+            Assert.Contains("TDL3005998", _h.LastRecord);
             Assert.Contains("XP0600 1", _balance.ReceivedCommands);
             Assert.Contains("XP0400", _balance.ReceivedCommands);
         }

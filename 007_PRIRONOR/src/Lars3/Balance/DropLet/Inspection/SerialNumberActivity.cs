@@ -30,9 +30,9 @@ namespace PRIRONOR.Lars3.Balance.DropLet.Inspection
     /// </summary>
     protected override async Task SwitchBalanceMode(CancellationToken cancellationToken)
     {
-      // Only a Finished mode switch moves on to Downloading; every other reported state of the
-      // mode manager is treated as Error.
-      await BalanceModeManager.EnsureModeAsync(BalanceMode.ExpertUser, ((BalanceModeManagerState state) => {State = (state == BalanceModeManagerState.Finished ? SerialNumberState.Downloading : SerialNumberState.Error);}), cancellationToken);
+      // A Finished mode switch moves on to Downloading; every other reported state of the mode
+      // manager shows the switch in progress.
+      await BalanceModeManager.EnsureModeAsync(BalanceMode.ExpertUser, ((BalanceModeManagerState state) => {State = (state == BalanceModeManagerState.Finished ? SerialNumberState.Downloading : SerialNumberState.SwitchingMode);}), cancellationToken);
     }
 
     #endregion
