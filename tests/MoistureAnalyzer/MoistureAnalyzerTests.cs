@@ -470,26 +470,28 @@ namespace PRIRONOR.Lars3.Tests.MoistureAnalyzer
         {
             var test = (PRIRONOR.Lars3.Balance.MoistureAnalyzer.HE.Test.Eccentricity.ExternalEccentricityTestActivity)
                 await H.RunActivityAsync(He + "Test.Eccentricity.ExternalEccentricityTestActivity");
+            var viewModel = ViewModel<PRIRONOR.Lars3.Balance.MoistureAnalyzer.HE.Test.Eccentricity.ExternalEccentricityTestActivityViewModel>(test);
             await ProgramHarness.ActivatedAsync(test);
-            var run = test.StartAsync();
-            test.ConfirmSettings();
+            Assert.True(viewModel.ProceedCommand.CanExecute());
+            viewModel.ProceedCommand.Execute(); // Start
             await WaitForAsync(() => test.State == PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity.EccentricityState.AwaitingPanEmptyConfirmation, "empty pan");
-            test.ConfirmEmptyPan();
+            viewModel.ProceedCommand.Execute();
             // Centre, left front, left rear, right rear, right front, centre.
             foreach (var load in new[] { 100.0000m, 100.0001m, 99.9999m, 100.0002m, 100.0000m, 100.0000m })
             {
                 await WaitForAsync(() => test.State.ToString().StartsWith("AwaitingLoad") && !test.State.ToString().Contains("Stability"), "load " + load);
                 Analyzer.Load = load;
                 await WaitForAsync(() => test.State.ToString().StartsWith("AwaitingWeightTakeover"), "takeover " + load);
-                test.TakeWeight();
+                viewModel.ProceedCommand.Execute();
                 await WaitForAsync(() => test.State.ToString().StartsWith("AwaitingUnload") || test.State == PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity.EccentricityState.ReadyToFinish, "taken " + load);
                 Analyzer.Load = 0m;
             }
 
             Assert.Equal(0.0002m, test.EccentricityTestResult.EccentricityDeviation.Gram);
             Assert.Equal(ExecutorResult.Passed, test.Result);
-            test.Finish();
-            await run;
+            viewModel.ProceedCommand.Execute(); // Finish
+            await WaitForAsync(() => !ReferenceEquals(H.Executor.CurrentActivity, test), "completed");
+            await H.WaitIdleAsync();
             Assert.Contains("ExternalEccentricityTestActivity", H.LastRecord);
         }
 

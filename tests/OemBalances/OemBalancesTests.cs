@@ -161,23 +161,24 @@ namespace PRIRONOR.Lars3.Tests.OemBalances
         private async Task<EccentricityBaseTestActivity> RunEccentricityTestAsync(string activity, decimal[] loads)
         {
             var test = (EccentricityBaseTestActivity)await _h.RunActivityAsync(activity);
+            var viewModel = ViewModel<EccentricityBaseActivityViewModel>(test);
             await ProgramHarness.ActivatedAsync(test);
-            var run = test.StartAsync();
-            test.ConfirmSettings();
+            Assert.True(viewModel.ProceedCommand.CanExecute());
+            viewModel.ProceedCommand.Execute(); // Start
             await WaitForAsync(() => test.State == EccentricityState.AwaitingPanEmptyConfirmation, "empty pan");
-            test.ConfirmEmptyPan();
+            viewModel.ProceedCommand.Execute();
             foreach (var load in loads)
             {
                 await WaitForAsync(() => test.State.ToString().StartsWith("AwaitingLoad") && !test.State.ToString().Contains("Stability"), "load " + load);
                 _balance.Load = load;
                 await WaitForAsync(() => test.State.ToString().StartsWith("AwaitingWeightTakeover"), "takeover " + load);
-                test.TakeWeight();
+                viewModel.ProceedCommand.Execute();
                 await WaitForAsync(() => test.State.ToString().StartsWith("AwaitingUnload") || test.State == EccentricityState.ReadyToFinish, "taken " + load);
                 _balance.Load = 0m;
             }
 
-            test.Finish();
-            await run;
+            viewModel.ProceedCommand.Execute(); // Finish
+            await CompletedAsync(test);
             return test;
         }
 

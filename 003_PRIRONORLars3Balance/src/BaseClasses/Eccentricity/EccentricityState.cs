@@ -1,10 +1,12 @@
 namespace PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity
 {
     /// <summary>
-    /// The step an eccentricity test or adjustment is at.
+    /// The step an eccentricity test or adjustment is at. It opens in AwaitingSettingsConfirmation,
+    /// the idle state from which the screen starts it.
     /// </summary>
     public enum EccentricityState
     {
+        AwaitingSettingsConfirmation,
         Acknowledge,
         AwaitingApprovedModeSwitch,
         AwaitingEmptyStability,
@@ -33,7 +35,6 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity
         AwaitingPanEmptyConfirmation,
         AwaitingPanRemoval,
         AwaitingReherSettingTime,
-        AwaitingSettingsConfirmation,
         AwaitingUnloadCenter,
         AwaitingUnloadCenterLf,
         AwaitingUnloadCenterLr,
