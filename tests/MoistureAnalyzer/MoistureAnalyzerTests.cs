@@ -331,8 +331,7 @@ namespace PRIRONOR.Lars3.Tests.MoistureAnalyzer
             Assert.False(test.isHEDevice());
             await ProgramHarness.ActivatedAsync(test);
             var viewModel = ViewModel<LinearityDifferentialBaseTestActivityViewModel>(test);
-            test.ConfirmSettings();
-            viewModel.ProceedCommand.Execute();
+            viewModel.ProceedCommand.Execute(); // Start
             await WaitForAsync(() => test.State == LinearityTestState.AwaitingPanEmptyConfirmation, "empty pan");
             viewModel.ProceedCommand.Execute();
             // 200 g capacity in 100 g steps: the test weight on the empty pan, then on the 100 g preload.

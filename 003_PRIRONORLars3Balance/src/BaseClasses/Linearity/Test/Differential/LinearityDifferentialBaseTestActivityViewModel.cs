@@ -170,6 +170,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Test.Differential
                     {
                         // Start failures are swallowed here; the activity reports its own state
                         // and error.
+                        Activity.ConfirmSettings();
                         await Activity.StartAsync();
                     }
                     catch (OperationCanceledException)
