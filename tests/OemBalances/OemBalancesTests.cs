@@ -75,15 +75,17 @@ namespace PRIRONOR.Lars3.Tests.OemBalances
         {
             await ConnectAsync("PFK");
             var adjustment = (Pfk.Linearity.LinearityAdjustmentActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.OemBalances.PFK.Adjustment.Linearity.LinearityAdjustmentActivity");
+            var viewModel = ViewModel<Pfk.Linearity.LinearityAdjustmentActivityViewModel>(adjustment);
             // Its activation reads the built-in weights after the executor is idle.
             await ProgramHarness.ActivatedAsync(adjustment);
-            // The method the user picks from the methods the screen offers.
-            adjustment.SelectedMethod = adjustment.AvailableMethods[0];
-            var run = adjustment.StartAsync();
+            // The screen opens on the first of the methods it offers.
+            Assert.Equal(adjustment.AvailableMethods[0], viewModel.SelectedMethod);
+            Assert.True(viewModel.ProceedCommand.CanExecute());
+            viewModel.ProceedCommand.Execute(); // Start
             var continues = 0;
             await WaitForAsync(() =>
             {
-                if (adjustment.IsWaitingToContinue && continues < 10) { continues++; adjustment.Continue(); }
+                if (adjustment.IsWaitingToContinue && viewModel.ProceedCommand.CanExecute() && continues < 10) { continues++; viewModel.ProceedCommand.Execute(); }
                 return adjustment.State == LinearityState.ReadyToFinish;
             }, "adjusted", 30);
 
@@ -91,8 +93,9 @@ namespace PRIRONOR.Lars3.Tests.OemBalances
             Assert.Equal(4, _balance.ReceivedCommands.Count(c => c == "XP0632 C"));
             Assert.Contains(_balance.ReceivedCommands, c => c.StartsWith("XP0632 3 100"));
             Assert.Equal(50m, Math.Round(adjustment.TestWeight.Gram, 2));
-            adjustment.Finish();
-            await run;
+            Assert.True(viewModel.ProceedCommand.CanExecute());
+            viewModel.ProceedCommand.Execute(); // Finish
+            await CompletedAsync(adjustment);
             Assert.Contains("LinearityAdjustmentActivity", _h.LastRecord);
         }
 

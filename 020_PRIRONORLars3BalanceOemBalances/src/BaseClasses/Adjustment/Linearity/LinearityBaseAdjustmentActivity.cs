@@ -27,6 +27,8 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.BaseClasses.Adjustment.Linearity
 		/// <param name="eventNotifier">Initialization parameter. The event notifier.</param>
 		public LinearityBaseAdjustmentActivity(ILinearityBaseAdjustment adjustment, ITestSpecificationProvider testSpecificationProvider, IBuiltInWeights builtInWeights, ICore core, IBalanceModeManager balanceModeManager, IRecordService recordService, IBalance balance, IEventNotifier eventNotifier) : base(adjustment, testSpecificationProvider, builtInWeights, core, balanceModeManager, recordService, balance, eventNotifier)
 		{
+			// The screen opens on the first method it offers.
+			SelectedMethod = AvailableMethods[0];
 		}
 
 		/// <summary>Called when inintializing the activity asynchronously.</summary>
