@@ -1,13 +1,14 @@
 namespace PRIRONOR.Lars3.Balance
 {
     /// <summary>
-    /// The error an adjustment or test shows to the user; NoError when there is none (None is
-    /// its other name).
+    /// The error an adjustment or test shows to the user; NoError when there is none (None and Ok
+    /// are its other names).
     /// </summary>
     public enum ErrorState
     {
         NoError,
         None = NoError,
+        Ok = NoError,
         Rejected,
         ConnectionProblem,
         BalanceError,
@@ -42,7 +43,6 @@ namespace PRIRONOR.Lars3.Balance
         InternalWeightOverload,
         NoUnitEccentricity,
         Normal,
-        Ok,
         Overload,
         SystemError,
         Undefined,

@@ -104,11 +104,13 @@ namespace PRIRONOR.Lars3.Tests.OemBalances
         {
             await ConnectAsync("PFK");
             var adjustment = (Pfk.Sensitivity.ExternalService.ExternalServiceSensitivityAdjustmentActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.OemBalances.PFK.Adjustment.Sensitivity.ExternalService.ExternalServiceSensitivityAdjustmentActivity");
+            var viewModel = ViewModel<Pfk.Sensitivity.ExternalService.ExternalServiceSensitivityAdjustmentActivityViewModel>(adjustment);
             await ProgramHarness.ActivatedAsync(adjustment);
-            var run = adjustment.StartAsync();
+            Assert.True(viewModel.ProceedCommand.CanExecute());
+            viewModel.ProceedCommand.Execute(); // Start
             await WaitForAsync(() =>
             {
-                if (adjustment.IsWaitingToContinue) adjustment.Continue();
+                if (adjustment.IsWaitingToContinue && viewModel.ProceedCommand.CanExecute()) viewModel.ProceedCommand.Execute();
                 return adjustment.State == SensitivityAdjustmentState.ReadyToFinish;
             }, "adjusted", 30);
 
@@ -116,8 +118,9 @@ namespace PRIRONOR.Lars3.Tests.OemBalances
             Assert.Contains("XP0620 1", _balance.ReceivedCommands);
             Assert.Contains("XP0624 100", _balance.ReceivedCommands);
             Assert.Equal(2, _balance.ReceivedCommands.Count(c => c == "XP0624 C"));
-            adjustment.Finish();
-            await run;
+            Assert.True(viewModel.ProceedCommand.CanExecute());
+            viewModel.ProceedCommand.Execute(); // Finish
+            await CompletedAsync(adjustment);
             Assert.Contains("ExternalServiceSensitivityAdjustmentActivity", _h.LastRecord);
         }
 
@@ -126,20 +129,23 @@ namespace PRIRONOR.Lars3.Tests.OemBalances
         {
             await ConnectAsync("PFK");
             var adjustment = (Pfk.Sensitivity.ExternalUser.ExternalUserSensitivityAdjustmentActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.OemBalances.PFK.Adjustment.Sensitivity.ExternalUser.ExternalUserSensitivityAdjustmentActivity");
+            var viewModel = ViewModel<Pfk.Sensitivity.ExternalUser.ExternalUserSensitivityAdjustmentActivityViewModel>(adjustment);
             await ProgramHarness.ActivatedAsync(adjustment);
-            var run = adjustment.StartAsync();
+            Assert.True(viewModel.ProceedCommand.CanExecute());
+            viewModel.ProceedCommand.Execute(); // Start
             await WaitForAsync(() => adjustment.IsWaitingToContinue && adjustment.State == SensitivityAdjustmentState.WaitingForStandardWeight, "weight step");
             await WaitForAsync(() =>
             {
-                if (adjustment.IsWaitingToContinue) adjustment.Continue();
+                if (adjustment.IsWaitingToContinue && viewModel.ProceedCommand.CanExecute()) viewModel.ProceedCommand.Execute();
                 return adjustment.State == SensitivityAdjustmentState.ReadyToFinish;
             }, "adjusted", 30);
 
             Assert.Equal(ExecutorResult.Passed, adjustment.Result);
             Assert.Contains("C5 1", _balance.ReceivedCommands);
             Assert.Equal(2, _balance.ReceivedCommands.Count(c => c == "C2 C"));
-            adjustment.Finish();
-            await run;
+            Assert.True(viewModel.ProceedCommand.CanExecute());
+            viewModel.ProceedCommand.Execute(); // Finish
+            await CompletedAsync(adjustment);
             Assert.Contains("ExternalUserSensitivityAdjustmentActivity", _h.LastRecord);
         }
 

@@ -1,11 +1,13 @@
 namespace PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Adjustment
 {
     /// <summary>
-    /// The step a sensitivity adjustment is at.
+    /// The step a sensitivity adjustment is at. It opens in Activated, from where the screen starts
+    /// it (Extra_NotStarted is its other name).
     /// </summary>
     public enum SensitivityAdjustmentState
     {
         Activated,
+        Extra_NotStarted = Activated,
         Adjusting,
         AdjustmentAll,
         AdjustmentProceeding,
@@ -25,7 +27,6 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Adjustment
         Error,
         ExternalSensitivityScriptCancelled,
         ExternalSensitivityScriptReady,
-        Extra_NotStarted,
         FindSensitivity,
         Finished,
         HasEnteredMode,

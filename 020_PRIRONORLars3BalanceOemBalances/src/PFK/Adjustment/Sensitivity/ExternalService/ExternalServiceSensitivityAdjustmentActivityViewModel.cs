@@ -29,12 +29,14 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.PFK.Adjustment.Sensitivity.External
                 ClearError(nameof(Tolerance));
             }
 
-            // With no pending continue, a run can start only from an idle, error-free state.
+            // With no pending continue, a run can start only from an idle, error-free state, and a
+            // finished one can be finished.
             if (!_activity.IsWaitingToContinue)
             {
                 return (Activity.State == SensitivityAdjustmentState.Extra_NotStarted
                        || Activity.State == SensitivityAdjustmentState.Canceled
-                       || Activity.State == SensitivityAdjustmentState.RepeatRequiredUserSupervisor)
+                       || Activity.State == SensitivityAdjustmentState.RepeatRequiredUserSupervisor
+                       || Activity.State == SensitivityAdjustmentState.ReadyToFinish)
                        && !HasErrors
                        && (ErrorState == ErrorState.Ok || ErrorState == ErrorState.Warning);
             }

@@ -26,13 +26,14 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.PFK.Adjustment.Sensitivity.External
                 ClearError(nameof(Tolerance));
             }
 
-            // With no pending continue, Proceed may only start a run from an idle state when there
-            // are no errors and the error state is Ok or Warning.
+            // With no pending continue, Proceed may only start a run from an idle state, or finish a
+            // ready one, when there are no errors and the error state is Ok or Warning.
             if (!_activity.IsWaitingToContinue)
             {
                 return (Activity.State == SensitivityAdjustmentState.Extra_NotStarted
                        || Activity.State == SensitivityAdjustmentState.Canceled
-                       || Activity.State == SensitivityAdjustmentState.RepeatRequiredUserSupervisor)
+                       || Activity.State == SensitivityAdjustmentState.RepeatRequiredUserSupervisor
+                       || Activity.State == SensitivityAdjustmentState.ReadyToFinish)
                        && !HasErrors
                        && (ErrorState == ErrorState.Ok || ErrorState == ErrorState.Warning);
             }
