@@ -5,10 +5,10 @@
 // (I2, I3, I4, I11, I14; the bridge's model and TDNR as XP0301, XP0303 hold them), internal adjustment
 // (C3), mode switch (XP0600), restart (XP0400), command-set unlock (XU0000, XP0000, XM0000), serial
 // number write (XP0304), tolerance profiles, min weigh data, histories and settings reads and writes,
-// the external (C1), external service (M12), service (XP0624), factory zero (XP0605) and linearity (XP0622) adjustments,
-// calibrations (XM1073, XM1074) and the height stops of a dosing head (XP2404, XP2401); of a
-// moisture analyzer the user (XP0603 1) and built-in weight (MANSAV) adjustments and the terminal
-// tests of faulty terminal parts. Unknown commands get "ES".
+// the external (C1), external service (M12), service (XP0624), factory zero (XP0605) and linearity
+// (XP0622) adjustments, calibrations (XM1073, XM1074) and the height stops of a dosing head (XP2404,
+// XP2401); of a moisture analyzer the user (XP0603 1) and built-in weight (MANSAV) adjustments and
+// the terminal tests of faulty terminal parts. Unknown commands get "ES".
 using System;
 using System.Collections.Generic;
 using System.Globalization;
