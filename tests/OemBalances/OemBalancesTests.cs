@@ -75,15 +75,17 @@ namespace PRIRONOR.Lars3.Tests.OemBalances
         {
             await ConnectAsync("PFK");
             var adjustment = (Pfk.Linearity.LinearityAdjustmentActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.OemBalances.PFK.Adjustment.Linearity.LinearityAdjustmentActivity");
+            var viewModel = ViewModel<Pfk.Linearity.LinearityAdjustmentActivityViewModel>(adjustment);
             // Its activation reads the built-in weights after the executor is idle.
             await ProgramHarness.ActivatedAsync(adjustment);
-            // The method the user picks from the methods the screen offers.
-            adjustment.SelectedMethod = adjustment.AvailableMethods[0];
-            var run = adjustment.StartAsync();
+            // The screen opens on the first of the methods it offers.
+            Assert.Equal(adjustment.AvailableMethods[0], viewModel.SelectedMethod);
+            Assert.True(viewModel.ProceedCommand.CanExecute());
+            viewModel.ProceedCommand.Execute(); // Start
             var continues = 0;
             await WaitForAsync(() =>
             {
-                if (adjustment.IsWaitingToContinue && continues < 10) { continues++; adjustment.Continue(); }
+                if (adjustment.IsWaitingToContinue && viewModel.ProceedCommand.CanExecute() && continues < 10) { continues++; viewModel.ProceedCommand.Execute(); }
                 return adjustment.State == LinearityState.ReadyToFinish;
             }, "adjusted", 30);
 
@@ -91,8 +93,9 @@ namespace PRIRONOR.Lars3.Tests.OemBalances
             Assert.Equal(4, _balance.ReceivedCommands.Count(c => c == "XP0632 C"));
             Assert.Contains(_balance.ReceivedCommands, c => c.StartsWith("XP0632 3 100"));
             Assert.Equal(50m, Math.Round(adjustment.TestWeight.Gram, 2));
-            adjustment.Finish();
-            await run;
+            Assert.True(viewModel.ProceedCommand.CanExecute());
+            viewModel.ProceedCommand.Execute(); // Finish
+            await CompletedAsync(adjustment);
             Assert.Contains("LinearityAdjustmentActivity", _h.LastRecord);
         }
 
@@ -101,11 +104,13 @@ namespace PRIRONOR.Lars3.Tests.OemBalances
         {
             await ConnectAsync("PFK");
             var adjustment = (Pfk.Sensitivity.ExternalService.ExternalServiceSensitivityAdjustmentActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.OemBalances.PFK.Adjustment.Sensitivity.ExternalService.ExternalServiceSensitivityAdjustmentActivity");
+            var viewModel = ViewModel<Pfk.Sensitivity.ExternalService.ExternalServiceSensitivityAdjustmentActivityViewModel>(adjustment);
             await ProgramHarness.ActivatedAsync(adjustment);
-            var run = adjustment.StartAsync();
+            Assert.True(viewModel.ProceedCommand.CanExecute());
+            viewModel.ProceedCommand.Execute(); // Start
             await WaitForAsync(() =>
             {
-                if (adjustment.IsWaitingToContinue) adjustment.Continue();
+                if (adjustment.IsWaitingToContinue && viewModel.ProceedCommand.CanExecute()) viewModel.ProceedCommand.Execute();
                 return adjustment.State == SensitivityAdjustmentState.ReadyToFinish;
             }, "adjusted", 30);
 
@@ -113,8 +118,9 @@ namespace PRIRONOR.Lars3.Tests.OemBalances
             Assert.Contains("XP0620 1", _balance.ReceivedCommands);
             Assert.Contains("XP0624 100", _balance.ReceivedCommands);
             Assert.Equal(2, _balance.ReceivedCommands.Count(c => c == "XP0624 C"));
-            adjustment.Finish();
-            await run;
+            Assert.True(viewModel.ProceedCommand.CanExecute());
+            viewModel.ProceedCommand.Execute(); // Finish
+            await CompletedAsync(adjustment);
             Assert.Contains("ExternalServiceSensitivityAdjustmentActivity", _h.LastRecord);
         }
 
@@ -123,20 +129,23 @@ namespace PRIRONOR.Lars3.Tests.OemBalances
         {
             await ConnectAsync("PFK");
             var adjustment = (Pfk.Sensitivity.ExternalUser.ExternalUserSensitivityAdjustmentActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.OemBalances.PFK.Adjustment.Sensitivity.ExternalUser.ExternalUserSensitivityAdjustmentActivity");
+            var viewModel = ViewModel<Pfk.Sensitivity.ExternalUser.ExternalUserSensitivityAdjustmentActivityViewModel>(adjustment);
             await ProgramHarness.ActivatedAsync(adjustment);
-            var run = adjustment.StartAsync();
+            Assert.True(viewModel.ProceedCommand.CanExecute());
+            viewModel.ProceedCommand.Execute(); // Start
             await WaitForAsync(() => adjustment.IsWaitingToContinue && adjustment.State == SensitivityAdjustmentState.WaitingForStandardWeight, "weight step");
             await WaitForAsync(() =>
             {
-                if (adjustment.IsWaitingToContinue) adjustment.Continue();
+                if (adjustment.IsWaitingToContinue && viewModel.ProceedCommand.CanExecute()) viewModel.ProceedCommand.Execute();
                 return adjustment.State == SensitivityAdjustmentState.ReadyToFinish;
             }, "adjusted", 30);
 
             Assert.Equal(ExecutorResult.Passed, adjustment.Result);
             Assert.Contains("C5 1", _balance.ReceivedCommands);
             Assert.Equal(2, _balance.ReceivedCommands.Count(c => c == "C2 C"));
-            adjustment.Finish();
-            await run;
+            Assert.True(viewModel.ProceedCommand.CanExecute());
+            viewModel.ProceedCommand.Execute(); // Finish
+            await CompletedAsync(adjustment);
             Assert.Contains("ExternalUserSensitivityAdjustmentActivity", _h.LastRecord);
         }
 
@@ -161,23 +170,24 @@ namespace PRIRONOR.Lars3.Tests.OemBalances
         private async Task<EccentricityBaseTestActivity> RunEccentricityTestAsync(string activity, decimal[] loads)
         {
             var test = (EccentricityBaseTestActivity)await _h.RunActivityAsync(activity);
+            var viewModel = ViewModel<EccentricityBaseActivityViewModel>(test);
             await ProgramHarness.ActivatedAsync(test);
-            var run = test.StartAsync();
-            test.ConfirmSettings();
+            Assert.True(viewModel.ProceedCommand.CanExecute());
+            viewModel.ProceedCommand.Execute(); // Start
             await WaitForAsync(() => test.State == EccentricityState.AwaitingPanEmptyConfirmation, "empty pan");
-            test.ConfirmEmptyPan();
+            viewModel.ProceedCommand.Execute();
             foreach (var load in loads)
             {
                 await WaitForAsync(() => test.State.ToString().StartsWith("AwaitingLoad") && !test.State.ToString().Contains("Stability"), "load " + load);
                 _balance.Load = load;
                 await WaitForAsync(() => test.State.ToString().StartsWith("AwaitingWeightTakeover"), "takeover " + load);
-                test.TakeWeight();
+                viewModel.ProceedCommand.Execute();
                 await WaitForAsync(() => test.State.ToString().StartsWith("AwaitingUnload") || test.State == EccentricityState.ReadyToFinish, "taken " + load);
                 _balance.Load = 0m;
             }
 
-            test.Finish();
-            await run;
+            viewModel.ProceedCommand.Execute(); // Finish
+            await CompletedAsync(test);
             return test;
         }
 
