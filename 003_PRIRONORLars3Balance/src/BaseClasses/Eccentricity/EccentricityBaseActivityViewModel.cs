@@ -15,13 +15,13 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity
     /// <summary>
     /// Base of the eccentricity test and adjustment view models: the test weight and tolerance
     /// fields, the instruction for state and error, and the Proceed, Undo, Reset and Repeat
-    /// commands.
+    /// commands; the screen of the eccentricity activities that have no view model of their own.
     /// </summary>
-    public abstract class EccentricityBaseActivityViewModel : MeasurementTestBaseActivityViewModel
+    public class EccentricityBaseActivityViewModel : MeasurementTestBaseActivityViewModel
     {
         private readonly EccentricityBaseActivity _activity;
 
-        protected EccentricityBaseActivityViewModel(EccentricityBaseActivity activity, IEventNotifier eventNotifier, IMediaManager mediaManager)
+        public EccentricityBaseActivityViewModel(EccentricityBaseActivity activity, IEventNotifier eventNotifier, IMediaManager mediaManager)
             : base(activity, eventNotifier, mediaManager)
         {
             _activity = activity;
@@ -100,6 +100,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity
                     case EccentricityState.AwaitingSettingsConfirmation:
                         return Text.Start;
                     case EccentricityState.ReadyToFinish:
+                    case EccentricityState.Finishing:
                         return Text.Finish;
                     default:
                         return Text.Next;
@@ -179,6 +180,15 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity
                 case EccentricityState.AwaitingWeightTakeoverRequestRightRear:
                 case EccentricityState.AwaitingWeightTakeoverRequestRightFront:
                 case EccentricityState.ReadyToFinish:
+                // The mass comparator's test asks for the zeroing, each weight transfer and the
+                // finish of the completed test.
+                case EccentricityState.AwaitingZeroing:
+                case EccentricityState.AwaitingWeightTransferCenter:
+                case EccentricityState.AwaitingWeightTransferLeftFront:
+                case EccentricityState.AwaitingWeightTransferLeftRear:
+                case EccentricityState.AwaitingWeightTransferRightRear:
+                case EccentricityState.AwaitingWeightTransferRightFront:
+                case EccentricityState.Finishing:
                     return true;
                 default:
                     return false;
@@ -206,9 +216,11 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity
                         await _activity.StartAsync();
                         break;
                     case EccentricityState.AwaitingPanEmptyConfirmation:
+                    case EccentricityState.AwaitingZeroing:
                         _activity.ConfirmEmptyPan();
                         break;
                     case EccentricityState.ReadyToFinish:
+                    case EccentricityState.Finishing:
                         _activity.Finish();
                         break;
                     default:

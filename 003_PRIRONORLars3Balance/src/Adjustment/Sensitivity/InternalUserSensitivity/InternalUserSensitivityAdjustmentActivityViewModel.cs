@@ -1,0 +1,16 @@
+using PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Adjustment;
+
+namespace PRIRONOR.Lars3.Balance.Adjustment.Sensitivity.InternalUserSensitivity
+{
+    /// <summary>
+    /// View model of the adjustment with the built-in weights: Start runs it, Finish ends it, as the
+    /// sensitivity adjustment view model base offers them.
+    /// </summary>
+    public class InternalUserSensitivityAdjustmentActivityViewModel : SensitivityAdjustmentActivityViewModelBase
+    {
+        public InternalUserSensitivityAdjustmentActivityViewModel(InternalUserSensitivityAdjustmentActivity activity, IEventNotifier eventNotifier)
+            : base(activity, eventNotifier)
+        {
+        }
+    }
+}
