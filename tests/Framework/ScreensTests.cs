@@ -97,6 +97,91 @@ namespace PRIRONOR.Lars3.Tests.Framework
             AssertViewInProgram("PRIRONOR.Lars3.Peripherals.Ql3PumpModule.PressureDisplay.PressureDisplayView");
         }
 
+        // Issue 25: the balance screens that wait for the user (003, 006, 008, 025, 026). Per model
+        // each job and the view model the shell builds for it (null: the job's own, job + "ViewModel");
+        // a job marked "+" has its view in the first commit.
+        private const string Balance = "PRIRONOR.Lars3.Balance.";
+        private const string Eccentricity = Balance + "BaseClasses.Eccentricity.EccentricityBaseActivityViewModel";
+        private const string DaVinci = Balance + "DaVinci.";
+
+        private static readonly (string Model, (string Job, string ViewModel)[] Jobs)[] BalanceScreens =
+        {
+            ("XPR205", new (string, string)[]
+            {
+                ("+" + Balance + "Adjustment.LevelSensitivity.LevelSensitivityAdjustmentActivity", null),
+                (Balance + "BaseClasses.Repeatability.Internal.InternalRepeatabilityBaseTestActivity", null),
+                ("+" + Balance + "BaseClasses.Repeatability.Internal.InternalRepeatabilitySeriesBaseTestActivity", null),
+                (Balance + "Adjustment.Eccentricity.EccentricityAdjustmentActivity", Eccentricity),
+                (Balance + "Adjustment.Sensitivity.InternalServiceSensitivity.InternalServiceSensitivityAdjustmentActivity", null),
+                (Balance + "Adjustment.FactoryZero.FactoryZeroAdjustmentActivity", null),
+                (Balance + "ToleranceProfile.ToleranceProfileActivity", null)
+            }),
+            ("AX106", new (string, string)[]
+            {
+                (Balance + "Test.Eccentricity.MC.McEccentricityTestActivity", Eccentricity),
+                (Tigris + "AxWindowMC.Test.Eccentricity.MC.McEccentricityTestActivity", Eccentricity)
+            }),
+            ("DaVinci", new (string, string)[]
+            {
+                ("+" + DaVinci + "MCP.Test.LiftingLever.LiftingLeverTestActivity", null),
+                (DaVinci + "Quantos.DosingLiftTestActivity", null),
+                (DaVinci + "Quantos.MinWeighTestActivity", null),
+                (DaVinci + "Quantos.PowderTestActivity", null),
+                (DaVinci + "Adjustment.Sensitivity.InternalServiceSensitivity.InternalServiceSensitivityAdjustmentActivity", Balance + "Adjustment.Sensitivity.InternalServiceSensitivity.InternalServiceSensitivityAdjustmentActivityViewModel"),
+                (DaVinci + "Adjustment.Sensitivity.InternalUserSensitivity.InternalUserSensitivityAdjustmentActivity", Balance + "Adjustment.Sensitivity.InternalUserSensitivity.InternalUserSensitivityAdjustmentActivityViewModel")
+            }),
+            ("XP205/A", new (string, string)[]
+            {
+                (Tigris + "Checklist.FunctionTest.FunctionTestActivity", null),
+                (Tigris + "Data.SystemNumber.SystemNumberActivity", null),
+                (Tigris + "Inspections.ServiceMenuLock.ServiceMenuLockActivity", null)
+            }),
+            ("JMX204", new (string, string)[]
+            {
+                ("PRIRONOR.Lars3.Balance.MarcoPolo.Juno.TerminalTest.TerminalTestActivity", null),
+                ("+PRIRONOR.Lars3.Balance.MarcoPolo.Juno.Diagnostics.Hoover.HooverActivity", null),
+                ("PRIRONOR.Lars3.Balance.MarcoPolo.Juno.Diagnostics.Hoover.RdHooverActivity", null)
+            }),
+            ("HX204", new (string, string)[]
+            {
+                (Analyzer + "TerminalTest.TerminalTestActivity", null),
+                (Analyzer + "Inspections.ClearCounter.ClearCounterActivity", null)
+            }),
+            ("HE73", new (string, string)[] { (Analyzer + "HE.Inspections.ClearCounter.ClearCounterActivity", null) })
+        };
+
+        [Fact]
+        public async Task TheShellBuildsTheViewModelOfEachBalanceJobThatWaitsForTheUser()
+        {
+            foreach (var screen in BalanceScreens)
+            {
+                using var harness = new ProgramHarness();
+                await harness.StartAsync();
+                await harness.LoadOfflineAsync(screen.Model);
+                var locator = new ViewModelLocator(harness.Core);
+                foreach (var (job, expected) in screen.Jobs)
+                {
+                    var activity = harness.Core.RetrieveInstance<IActivity>(job.TrimStart('+'));
+                    var viewModel = expected ?? activity.GetType().FullName + "ViewModel";
+                    Assert.Equal(viewModel, locator.ResolveViewModel(activity)?.GetType().FullName);
+                    if (job.StartsWith("+"))
+                        AssertViewInProgram(viewModel.Substring(0, viewModel.Length - "Model".Length));
+                }
+                await harness.Core.Shutdown();
+            }
+
+            // The Tigris histories' view models build a WPF collection view, which does not load
+            // here: the locator's lookup finds them as the base activities' view models.
+            foreach (var history in new[] { "ChangeHistory", "FirmwareHistory" })
+            {
+                var activity = typeof(ViewModelLocator).Assembly.GetType(Tigris + "Histories." + history + "." + history + "Activity");
+                var viewModel = activity.Assembly.GetType(activity.BaseType.FullName + "ViewModel");
+                Assert.Equal("PRIRONOR.Lars3.Balance.History." + history + "ActivityViewModel", viewModel?.FullName);
+                Assert.True(!viewModel.IsAbstract && typeof(IViewModel).IsAssignableFrom(viewModel));
+                Assert.Contains(viewModel.GetConstructors().Single().GetParameters(), p => p.ParameterType.IsAssignableFrom(activity));
+            }
+        }
+
         /// <summary>
         /// The view class is in the program, and the markup URI its InitializeComponent loads (its one
         /// string, an ldstr) names a markup compiled into the program's resources.

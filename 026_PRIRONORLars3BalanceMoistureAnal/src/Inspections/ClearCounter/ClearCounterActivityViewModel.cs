@@ -26,9 +26,19 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.Inspections.ClearCounter
             _activity.PropertyChanged += (sender, e) =>
             {
                 RaisePropertyChanged(e.PropertyName);
+                if (e.PropertyName == nameof(ClearCounterActivity.Counters))
+                    WatchCounters();
                 ProceedCommand.RaiseCanExecuteChanged();
             };
-            foreach (Counter counter in Counters)
+            WatchCounters();
+        }
+
+        /// <summary>
+        /// The counters are read when the activity opens; marking one changes what Proceed may do.
+        /// </summary>
+        private void WatchCounters()
+        {
+            foreach (Counter counter in Counters ?? Enumerable.Empty<Counter>())
             {
                 counter.PropertyChanged += (sender, e) => ProceedCommand.RaiseCanExecuteChanged();
             }
