@@ -63,14 +63,17 @@ namespace PRIRONOR.Lars3.Tests.Balance
         {
             var activity = (FactoryZeroAdjustmentActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.Adjustment.FactoryZero.FactoryZeroAdjustmentActivity");
             await ProgramHarness.ActivatedAsync(activity);
-            var run = activity.StartAsync();
-            await WaitForAsync(() => activity.State == FactoryZeroAdjustmentState.ReadyToFinish, "adjusted");
+            // Through its screen: Start, then Finish once adjusted.
+            var screen = ViewModel<FactoryZeroAdjustmentActivityViewModel>(activity);
+            screen.ProceedCommand.Execute();
+            await WaitForAsync(() => screen.State == FactoryZeroAdjustmentState.ReadyToFinish, "adjusted");
 
-            Assert.Equal(ExecutorResult.Passed, activity.Result);
+            Assert.Equal(ExecutorResult.Passed, screen.Result);
             Assert.Equal(1, _balance.Mode);
             Assert.Equal(0m, _balance.ZeroDrift);
-            activity.Finish();
-            await run;
+            Assert.True(screen.ProceedCommand.CanExecute());
+            screen.ProceedCommand.Execute();
+            await CompletedAsync(activity);
             Assert.Contains("FactoryZeroAdjustmentActivity", _h.LastRecord);
         }
 
@@ -170,14 +173,16 @@ namespace PRIRONOR.Lars3.Tests.Balance
         {
             var activity = (InternalServiceSensitivityAdjustmentActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.Adjustment.Sensitivity.InternalServiceSensitivity.InternalServiceSensitivityAdjustmentActivity");
             await ProgramHarness.ActivatedAsync(activity);
-            var run = activity.StartAsync();
+            // Through its screen: Start, then Finish once adjusted.
+            var screen = ViewModel<InternalServiceSensitivityAdjustmentActivityViewModel>(activity);
+            screen.ProceedCommand.Execute();
             await WaitForAsync(() => activity.State == SensitivityAdjustmentState.ReadyToFinish, "adjusted", 30);
 
-            Assert.Equal(ExecutorResult.Passed, activity.Result);
+            Assert.Equal(ExecutorResult.Passed, screen.Result);
             Assert.Contains("XP0624", _balance.ReceivedCommands);
-            Assert.NotEmpty(activity.ResultString);
-            activity.Finish();
-            await run;
+            Assert.NotEmpty(screen.DisplayResultString);
+            screen.ProceedCommand.Execute();
+            await CompletedAsync(activity);
             Assert.Contains("InternalServiceSensitivityAdjustmentActivity", _h.LastRecord);
         }
 

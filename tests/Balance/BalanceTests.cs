@@ -102,18 +102,19 @@ namespace PRIRONOR.Lars3.Tests.Balance
             var test = (InternalRepeatabilityBaseTestActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.Internal.InternalRepeatabilityBaseTestActivity");
             // Its activation reads the built-in weights after the executor is idle.
             await ProgramHarness.ActivatedAsync(test);
-            var run = test.StartAsync();
-            test.ConfirmSettings();
+            // Through its screen: Start (which confirms the settings), Next on the empty pan, Finish.
+            var screen = ViewModel<InternalRepeatabilityBaseTestActivityViewModel>(test);
+            screen.ProceedCommand.Execute();
             await WaitForAsync(() => test.State == RepeatabilityState.AwaitingPanEmptyConfirmation, "empty pan");
-            test.ConfirmPanEmpty();
+            screen.ProceedCommand.Execute();
             await WaitForAsync(() => test.State == RepeatabilityState.ReadyToFinish, "series", 60);
 
             Assert.Equal(3, test.RepeatTestResult.NumberOfTestMeasurementsFinished);
             Assert.Equal(0m, test.RepeatTestResult.StandardDeviation.Gram);
-            Assert.Equal(ExecutorResult.Passed, test.Result);
+            Assert.Equal(ExecutorResult.Passed, screen.Result);
             Assert.Contains(_balance.ReceivedCommands, c => c.StartsWith("XP0328 ") && c != "XP0328 0");
-            test.Finish();
-            await run;
+            screen.ProceedCommand.Execute();
+            await CompletedAsync(test);
             Assert.Contains("InternalRepeatabilityBaseTestActivity", _h.LastRecord);
         }
 

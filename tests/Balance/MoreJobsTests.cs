@@ -171,20 +171,27 @@ namespace PRIRONOR.Lars3.Tests.Balance.MoreJobs
         public async Task ToleranceProfileActivitySavesANewProfileIntoTheBalance()
         {
             var activity = (ToleranceProfileActivity)await _h.RunActivityAsync(Ns + "ToleranceProfile.ToleranceProfileActivity");
-            await WaitForAsync(() => activity.State == ToleranceProfileState.AwaitingToleranceProfileSelectionConfirmation, "profiles read");
+            var screen = ViewModel<ToleranceProfileActivityViewModel>(activity);
+            await WaitForAsync(() => screen.State == ToleranceProfileState.AwaitingToleranceProfileSelectionConfirmation, "profiles read");
             var before = _balance.ToleranceProfiles.Count;
             Assert.Equal(before, activity.ToleranceProfiles.Count);
-            var profile = activity.CreateNewToleranceProfileExtended();
-            profile.NewToleranceProfileName = "Quality";
+            // A new profile, without calibration, in grams, set as default; Next through the steps saves it.
+            screen.NewToleranceProfileCommand.Execute();
+            screen.SelectedToleranceProfile.NewToleranceProfileName = "Quality";
+            screen.SelectedUnits.Add(Unit.Gram);
+            activity.ActIsDefault = true;
+            while (screen.State != ToleranceProfileState.WaitForFinish)
+            {
+                var step = screen.State;
+                screen.ProceedCommand.Execute();
+                await WaitForAsync(() => screen.State != step, "after " + step);
+            }
 
-            Assert.True(await activity.SaveToleranceProfileAsync(profile, null, new WeighingSetting(), new List<Unit> { Unit.Gram }, new List<GuiMinWeighData>(), 0, false, true));
-
-            Assert.Equal(ToleranceProfileState.WaitForFinish, activity.State);
             Assert.Equal(before + 1, _balance.ToleranceProfiles.Count);
             var row = _balance.ToleranceProfiles.Single(p => p[1] == "Quality");
             Assert.Equal(new[] { "Quality", "0", "1" }, row.Skip(1).Take(3));
-            activity.Finish();
-            await _h.WaitIdleAsync();
+            screen.ProceedCommand.Execute();
+            await CompletedAsync(activity);
             Assert.Contains("Quality", _h.LastRecord);
         }
 

@@ -23,19 +23,23 @@ namespace PRIRONOR.Lars3.Tests.Framework
             await StartConnectedAsync(new SimulatedBalanceSettings(), Specifications());
             var test = (InternalRepeatabilitySeriesBaseTestActivity)await _h.RunActivityAsync(typeof(InternalRepeatabilitySeriesBaseTestActivity).FullName);
             await ProgramHarness.ActivatedAsync(test);
-            var run = test.StartAsync();
+            var screen = ViewModel<InternalRepeatabilitySeriesBaseTestActivityViewModel>(test);
             // Fixed value release: each weight is taken once its stabilization time (1 s) has counted down.
-            test.InternalRepeatabilitySeriesBaseTestSettings.ValueRelease = EValueRelease.Fixed;
-            test.InternalRepeatabilitySeriesBaseTestSettings.StabilizationTime = 1;
-            test.ConfirmSettings();
+            screen.Settings.ValueRelease = EValueRelease.Fixed;
+            screen.Settings.StabilizationTime = 1;
+            screen.ProceedCommand.Execute();
             await WaitForAsync(() => test.State == RepeatabilityState.AwaitingPanEmptyConfirmation, "empty pan");
-            test.ConfirmPanEmpty();
+            screen.ProceedCommand.Execute();
+            var countdown = new System.Collections.Generic.List<int>();
+            screen.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(screen.StabilizationTimeCounter)) countdown.Add(screen.StabilizationTimeCounter); };
             await WaitForAsync(() => test.State == RepeatabilityState.ReadyToFinish, "series", 60);
 
             Assert.Equal(3, test.RepeatTestResult.NumberOfTestMeasurementsFinished);
-            Assert.Equal(ExecutorResult.Passed, test.Result);
-            test.Finish();
-            await run;
+            Assert.Equal(ExecutorResult.Passed, screen.Result);
+            // The screen shows the countdown of the stabilization time.
+            Assert.Contains(1, countdown);
+            screen.ProceedCommand.Execute();
+            await CompletedAsync(test);
         }
 
         [Fact]

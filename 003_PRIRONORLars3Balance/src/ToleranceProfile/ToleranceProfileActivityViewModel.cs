@@ -12,7 +12,8 @@ namespace PRIRONOR.Lars3.Balance.ToleranceProfile
     /// <summary>
     /// View model of the tolerance profile steps: a profile is chosen or created, its calibration,
     /// weighing setting and units are set, and Proceed takes each step; at the loading step it
-    /// saves the profile into the balance. Back returns to the step before.
+    /// saves the profile into the balance (without min weigh data). Back returns to the step
+    /// before.
     /// </summary>
     public class ToleranceProfileActivityViewModel : ObservableObject, IViewModel
     {
@@ -66,6 +67,13 @@ namespace PRIRONOR.Lars3.Balance.ToleranceProfile
             {
                 return _activity.SaveToleranceProfileAsync(SelectedToleranceProfile, SelectedCalibration, WeighingSetting, SelectedUnits,
                     new List<GuiMinWeighData>(), 0, false, _activity.ActIsDefault);
+            }
+
+            if (_activity.State == ToleranceProfileState.TestMinWeighInternalConfirmantion)
+            {
+                // No min weigh data are generated on this screen: the profile goes on without.
+                _activity.SetState(ToleranceProfileState.AwaitingWithoutMinweighConfirmation);
+                return Task.CompletedTask;
             }
 
             return _activity.Proceed(_activity.State);
