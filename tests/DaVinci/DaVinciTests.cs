@@ -69,11 +69,17 @@ namespace PRIRONOR.Lars3.Tests.DaVinci
             await WaitForAsync(() => _balance.ReceivedCommands.Contains("XM0052 0"), "homed");
             Assert.Equal(new[] { "XM0058 0", "XM0052 0" }, _balance.ReceivedCommands.Where(c => c.StartsWith("XM005")));
 
-            await activity.MoveLiftToDosePos();
+            // Through its screen: the lift to the dose position, then the result checked and Finish.
+            var screen = ViewModel<DosingLiftTestActivityViewModel>(activity);
+            screen.MoveLiftToDosePosCommand.Execute();
+            await WaitForAsync(() => _balance.GetSetting("XM0058")[0] == "3" && screen.DosingLiftMovingState == DosingLiftMovingState.Ready, "at dose position");
 
-            Assert.Equal(DosingLiftMovingState.Ready, activity.DosingLiftMovingState);
             Assert.Equal(new[] { "XM0058 2", "XM0058 3" }, _balance.ReceivedCommands.Where(c => c.StartsWith("XM005")).Skip(2));
-            Assert.Equal(new[] { "3" }, _balance.GetSetting("XM0058"));
+            screen.CheckAllCommand.Execute(screen.ChecklistOptions.Single(o => o.RelatedResult == ExecutorResult.Passed));
+            screen.ProceedCommand.Execute();
+            await CompletedAsync(activity);
+            Assert.Equal(ExecutorResult.Passed, activity.Result);
+            Assert.Contains("PRIRONOR.Lars3.Balance.DaVinci.Quantos.DosingLiftTestActivity", _h.LastRecord);
         }
 
         [Fact]
@@ -120,17 +126,17 @@ namespace PRIRONOR.Lars3.Tests.DaVinci
             var activity = (InternalUserSensitivityAdjustmentActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.DaVinci.Adjustment.Sensitivity.InternalUserSensitivity.InternalUserSensitivityAdjustmentActivity");
             Assert.False(activity.IsApproved);
             await ProgramHarness.ActivatedAsync(activity);
-            var run = activity.StartAsync();
+            // Through its screen (the 003 one): Start, then Finish once adjusted.
+            var screen = ViewModel<PRIRONOR.Lars3.Balance.Adjustment.Sensitivity.InternalUserSensitivity.InternalUserSensitivityAdjustmentActivityViewModel>(activity);
+            screen.ProceedCommand.Execute();
             await WaitForAsync(() => activity.State == SensitivityAdjustmentState.ReadyToFinish);
 
-            Assert.Equal(ExecutorResult.Passed, activity.Result);
+            Assert.Equal(ExecutorResult.Passed, screen.Result);
             var commands = _balance.ReceivedCommands.ToList();
             var c3 = commands.FindIndex(c => c.StartsWith("C3"));
             Assert.InRange(commands.FindIndex(c => c.StartsWith("XP0327")), 0, c3 - 1);
-            activity.Finish();
-            // The balance may already be adjusting when the view would offer Start; the run that counts is the one seen above.
-            await Task.WhenAny(run);
-            await _h.WaitIdleAsync();
+            screen.ProceedCommand.Execute();
+            await CompletedAsync(activity);
             // The record is written after Finish released the run.
             var records = (PRIRONOR.Lars3.Core.Record.RecordService)_h.Resolve<PRIRONOR.Lars3.Record.IRecordService>();
             await WaitForAsync(() => records.LastRecordFile != null);

@@ -36,30 +36,37 @@ namespace PRIRONOR.Lars3.Tests.DaVinci
             var activity = (LiftingLeverTestActivity)await _h.RunActivityAsync(Activity);
             // Once shown, the changer goes to position 0 and the test waits for the cover.
             await WaitForAsync(() => _balance.GetSetting("XM0055")[0] == "0" && activity.LiftingLeverState == LiftingLeverState.RemoveCover, "changer at 0");
+            // Through its screen, as the user steps through it: each step moves the changer.
+            var screen = ViewModel<LiftingLeverTestActivityViewModel>(activity);
             var states = new List<LiftingLeverState>();
-            activity.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(activity.LiftingLeverState)) states.Add(activity.LiftingLeverState); };
+            screen.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(screen.LiftingLeverState)) states.Add(screen.LiftingLeverState); };
+            async Task Step(Prism.Commands.DelegateCommand command, LiftingLeverState expected)
+            {
+                var moves = states.Count(s => s == LiftingLeverState.Running);
+                Assert.True(command.CanExecute());
+                command.Execute();
+                await WaitForAsync(() => states.Count(s => s == LiftingLeverState.Running) > moves && screen.LiftingLeverState == expected, expected.ToString());
+            }
 
-            await activity.Proceed();
-            Assert.Equal(LiftingLeverState.TestLiftingLeverPipettingPos, activity.LiftingLeverState);
+            await Step(screen.ProceedCommand, LiftingLeverState.TestLiftingLeverPipettingPos);
             // The step is shown, then Running while the changer moves, then the step again.
             Assert.Equal(new[] { LiftingLeverState.TestLiftingLeverPipettingPos, LiftingLeverState.Running, LiftingLeverState.TestLiftingLeverPipettingPos }, states);
-            await activity.Proceed();
-            Assert.Equal(LiftingLeverState.TestLiftingLeverWeighingPos, activity.LiftingLeverState);
-            await activity.ProceedBack();
-            Assert.Equal(LiftingLeverState.TestLiftingLeverPipettingPos, activity.LiftingLeverState);
-            await activity.Proceed();
+            await Step(screen.ProceedCommand, LiftingLeverState.TestLiftingLeverWeighingPos);
+            await Step(screen.ProceedBackCommand, LiftingLeverState.TestLiftingLeverPipettingPos);
+            await Step(screen.ProceedCommand, LiftingLeverState.TestLiftingLeverWeighingPos);
 
             // The manual moves: to 12, then to the next one, read from the changer.
-            await activity.MoveToPosTwelve();
-            await activity.MoveToNextPos();
+            await Step(screen.MoveToPosTwelveCommand, LiftingLeverState.TestLiftingLeverWeighingPos);
+            await Step(screen.MoveToNextPosCommand, LiftingLeverState.TestLiftingLeverWeighingPos);
             Assert.Equal(new[] { "13" }, _balance.GetSetting("XM0055"));
-            Assert.Equal(LiftingLeverState.TestLiftingLeverWeighingPos, activity.LiftingLeverState);
 
-            await activity.Proceed();
-            Assert.Equal(LiftingLeverState.MountCover, activity.LiftingLeverState);
-            activity.Checklist.Single().Options.Single(o => o.RelatedResult == ExecutorResult.Passed).IsChecked = true;
-            await activity.Proceed();
-            await _h.WaitIdleAsync();
+            screen.ProceedCommand.Execute();
+            Assert.Equal(LiftingLeverState.MountCover, screen.LiftingLeverState);
+            // Finish waits for the result.
+            Assert.False(screen.ProceedCommand.CanExecute());
+            screen.Checklist.Single().Options.Single(o => o.RelatedResult == ExecutorResult.Passed).IsChecked = true;
+            screen.ProceedCommand.Execute();
+            await CompletedAsync(activity);
 
             Assert.Equal(ExecutorResult.Passed, activity.Result);
             Assert.Equal(new[] { "0" }, _balance.GetSetting("XM0055"));

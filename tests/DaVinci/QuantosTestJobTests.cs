@@ -47,21 +47,27 @@ namespace PRIRONOR.Lars3.Tests.DaVinci
         public async Task MinWeighTestWeighsTheTestWeightTenTimesAndComputesTheMinimumWeight(int smallestNetWeightMilligram, bool passed)
         {
             var activity = (MinWeighTestActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.DaVinci.Quantos.MinWeighTestActivity");
-            await WaitForAsync(() => activity.State == MinWeighTestState.EnterMinWeighData, "data entry");
-            Assert.Throws<ArgumentException>(() => activity.SmallestNetWeight = new Weight(0m, Unit.Gram));
-            Assert.Throws<ArgumentException>(() => activity.ProcessTolerance = 1.005m);
-            activity.SelectedNumberOfTareWeights = NumberOfTareWeights.Two;
+            // Through its screen: the data entered, then Next through the steps to the result.
+            var screen = ViewModel<MinWeighTestActivityViewModel>(activity);
+            await WaitForAsync(() => screen.State == MinWeighTestState.EnterMinWeighData, "data entry");
+            Assert.Throws<ArgumentException>(() => screen.Activity.SmallestNetWeight = new Weight(0m, Unit.Gram));
+            Assert.Throws<ArgumentException>(() => screen.Activity.ProcessTolerance = 1.005m);
+            screen.Activity.SelectedNumberOfTareWeights = NumberOfTareWeights.Two;
             Assert.Equal(32.5m, activity.OverallTareWeight.Gram);
-            activity.SmallestNetWeight = new Weight(smallestNetWeightMilligram, Unit.Milligram);
+            screen.Activity.SmallestNetWeight = new Weight(smallestNetWeightMilligram, Unit.Milligram);
             Assert.True(activity.HasUnsavedData);
 
-            await activity.Proceed();
-            Assert.Equal(MinWeighTestState.PutSupportOnPanState, activity.State);
-            await activity.Proceed();
-            Assert.Equal(MinWeighTestState.AdjustMwCarrierState, activity.State);
+            async Task Next(params MinWeighTestState[] to)
+            {
+                Assert.True(screen.ProceedCommand.CanExecute());
+                screen.ProceedCommand.Execute();
+                await WaitForAsync(() => to.Contains(screen.State), to[0].ToString(), 60);
+            }
+            await Next(MinWeighTestState.PutSupportOnPanState);
+            await Next(MinWeighTestState.AdjustMwCarrierState);
             Assert.Contains("RM49 1 1 \"Tareholder positioning screen\"", _balance.ReceivedCommands);
 
-            await activity.Proceed();
+            await Next(MinWeighTestState.ReadyToFinish, MinWeighTestState.ReadyToFinishWithError);
 
             // 1 g read 0.2 % high ten times: no spread, so 0.41 d (0.041 mg) stands for it:
             // 0.041 mg * k 2 / 1 % = 8.2 mg.
@@ -75,8 +81,8 @@ namespace PRIRONOR.Lars3.Tests.DaVinci
             Assert.Equal(0m, _balance.Load);
             Assert.Equal(new[] { "0" }, _balance.GetSetting("XM0052"));
 
-            await activity.Proceed();
-            await _h.WaitIdleAsync();
+            screen.ProceedCommand.Execute();
+            await CompletedAsync(activity);
             Assert.Contains("PRIRONOR.Lars3.Balance.DaVinci.Quantos.MinWeighTestActivity", _h.LastRecord);
         }
 
@@ -105,14 +111,17 @@ namespace PRIRONOR.Lars3.Tests.DaVinci
         {
             _balance.Handle("XM0057 0 1 S QA075-P");
             var activity = (PowderTestActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.DaVinci.Quantos.PowderTestActivity");
-            await WaitForAsync(() => activity.State == PowderTestState.InPreparationState, "preparation");
+            // Through its screen: Next through the steps to the result, then Finish.
+            var screen = ViewModel<PowderTestActivityViewModel>(activity);
+            await WaitForAsync(() => screen.State == PowderTestState.InPreparationState, "preparation");
 
-            await activity.Proceed();
-            Assert.Equal(PowderTestState.EnterPowderTestData, activity.State);
-            Assert.Equal(250, activity.RemainingDosages);
-            Assert.Equal(10, activity.PowderTestRepeats);
+            screen.ProceedCommand.Execute();
+            await WaitForAsync(() => screen.State == PowderTestState.EnterPowderTestData, "data entry");
+            Assert.Equal(250, screen.Activity.RemainingDosages);
+            Assert.Equal(10, screen.Activity.PowderTestRepeats);
 
-            await activity.Proceed();
+            screen.ProceedCommand.Execute();
+            await WaitForAsync(() => screen.State == PowderTestState.ReadyToFinish, "dosed", 60);
 
             // The head has doses left (none taken of 250), so no dose primes it; 50 mg read 0.2 % high.
             Assert.Equal(PowderTestState.ReadyToFinish, activity.State);
@@ -125,8 +134,8 @@ namespace PRIRONOR.Lars3.Tests.DaVinci
             Assert.DoesNotContain(activity.PowderTestResults, r => r.HasError);
             Assert.Equal(ExecutorResult.Passed, activity.Result);
 
-            await activity.Proceed();
-            await _h.WaitIdleAsync();
+            screen.ProceedCommand.Execute();
+            await CompletedAsync(activity);
             Assert.Equal(PowderTestState.Finished, activity.State);
             Assert.Contains("PRIRONOR.Lars3.Balance.DaVinci.Quantos.PowderTestActivity", _h.LastRecord);
         }
