@@ -237,9 +237,11 @@ namespace PRIRONOR.Lars3.Tests.Tigris
             Assert.Equal(Unit.Gram, activity.DisplayUnit);
 
             await ProgramHarness.ActivatedAsync(activity);
-            var run = activity.StartAsync();
+            // Through its screen: Start, Next at each step the user confirms, Finish once levelled.
+            var screen = ViewModel<PRIRONOR.Lars3.Balance.Adjustment.LevelSensitivity.LevelSensitivityAdjustmentActivityViewModel>(activity);
+            screen.ProceedCommand.Execute();
             await WaitForAsync(() => activity.State.ToString() == "EmptyThePan", "started");
-            activity.Proceed();
+            screen.ProceedCommand.Execute();
             // Centre, left rear, left front, right rear, right front: no corner heavier than the centre.
             var loads = new[] { 110.0000m, 109.9998m, 110.0000m, 109.9999m, 109.9997m }.GetEnumerator();
             string answered = null;
@@ -251,14 +253,16 @@ namespace PRIRONOR.Lars3.Tests.Tigris
                 // The activity leaves the Load and Unload steps itself once the pan holds the load or is empty.
                 if (now.EndsWith("_Load")) { loads.MoveNext(); _balance.Load = (decimal)loads.Current; }
                 else if (now.EndsWith("_Unload")) _balance.Load = 0m;
-                else if (now.EndsWith("Read") || now.StartsWith("TurnLeft") || now.StartsWith("TurnRight")) activity.Proceed();
+                else if (now.EndsWith("Read") || now.StartsWith("TurnLeft") || now.StartsWith("TurnRight")) screen.ProceedCommand.Execute();
                 return now == "BalanceLeveled";
             }, "leveled", 60);
 
             Assert.Equal(110m, activity.WeightCenter.Gram);
+            Assert.Equal(activity.WeightCenterStr, screen.WeightCenter);
             Assert.Equal(109.9997m, activity.WeightRightFront.Gram);
-            activity.Finish();
-            await run;
+            Assert.True(screen.FinishCommand.CanExecute());
+            screen.FinishCommand.Execute();
+            await CompletedAsync(activity);
             Assert.Equal("Finished", activity.State.ToString());
             Assert.Contains(activity.WeightRightFrontStr, _h.LastRecord);
         }
@@ -270,10 +274,11 @@ namespace PRIRONOR.Lars3.Tests.Tigris
             await ConnectAsync("AxWindowMC", "AX106", specify: w => w.Repeatability.McStabilisationTimeValue = 1m);
             var activity = (AxWindowMC.Test.Eccentricity.MC.McEccentricityTestActivity)await _h.RunActivityAsync(T + "AxWindowMC.Test.Eccentricity.MC.McEccentricityTestActivity");
             await ProgramHarness.ActivatedAsync(activity);
-            var run = activity.StartAsync();
-            activity.ConfirmSettings();
+            // Through its screen (the eccentricity base one): Start, Next on the empty pan, Finish.
+            var screen = ViewModel<EccentricityBaseActivityViewModel>(activity);
+            screen.ProceedCommand.Execute();
             await WaitForAsync(() => activity.State == EccentricityState.AwaitingZeroing, "started");
-            activity.ConfirmEmptyPan();
+            screen.ProceedCommand.Execute();
             // Centre and corner loads alternate; the corners read at most 0.2 mg off the centre.
             var loads = new[] { 100.0000m, 100.0002m, 100.0000m, 99.9999m, 100.0000m, 100.0001m, 100.0000m, 99.9998m, 100.0000m }.GetEnumerator();
             string answered = null;
@@ -288,10 +293,10 @@ namespace PRIRONOR.Lars3.Tests.Tigris
             }, "measured", 120);
 
             Assert.Equal(9, activity.EccentricityResult.NumberOfTestMeasurementsFinished);
-            Assert.Equal(ExecutorResult.Passed, activity.Result);
-            activity.Finish();
-            await run;
-            await _h.WaitIdleAsync();
+            Assert.Equal(ExecutorResult.Passed, screen.Result);
+            Assert.Equal(PRIRONOR.Lars3.Balance.Properties.Text.Finish, screen.ProceedLabel);
+            screen.ProceedCommand.Execute();
+            await CompletedAsync(activity);
             Assert.Equal(ExecutorResult.Passed, activity.Result);
             Assert.Contains(T + "AxWindowMC.Test.Eccentricity.MC.McEccentricityTestActivity", _h.LastRecord);
         }

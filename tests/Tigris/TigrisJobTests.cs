@@ -146,12 +146,16 @@ namespace PRIRONOR.Lars3.Tests.Tigris
         {
             await ConnectTigrisAsync();
             var checklist = (ChecklistActivity)await _h.RunActivityAsync(T + "Checklist.FunctionTest.FunctionTestActivity");
-            Assert.Equal(6, checklist.Checklist.Count());
-            foreach (var item in checklist.Checklist)
+            // Through its screen: each function checked, then Finish.
+            var screen = ViewModel<TB.Checklist.FunctionTest.FunctionTestActivityViewModel>(checklist);
+            Assert.Equal(6, screen.Checklist.Count());
+            foreach (var item in screen.Checklist)
                 item.Options.First(o => o.RelatedResult == (item.Identifier == "PerformTouchScreenTest" ? ExecutorResult.Failed : ExecutorResult.Passed)).IsChecked = true;
             Assert.Equal(ChecklistActivityState.ReadyToFinish, checklist.State);
 
-            await checklist.Finish();
+            Assert.True(screen.ProceedCommand.CanExecute());
+            screen.ProceedCommand.Execute();
+            await CompletedAsync(checklist);
 
             Assert.Equal(ExecutorResult.Failed, checklist.Result);
             Assert.Contains("Balance:PerformTouchScreenTest", _h.LastRecord);
@@ -162,17 +166,20 @@ namespace PRIRONOR.Lars3.Tests.Tigris
         {
             await ConnectTigrisAsync(s => s.FactoryTables.Add(new IndexedSetting("XP0345", 1, new[] { "1", "SE-0001" }, new[] { "2", "BR-0002" })));
             var activity = (SystemNumberActivity)await _h.RunActivityAsync(T + "Data.SystemNumber.SystemNumberActivity");
+            // Through its screen: the new bridge number entered, then Next writes both.
+            var screen = ViewModel<SystemNumberActivityViewModel>(activity);
             // The activation copies the numbers read into the new ones last (the electronics' number).
-            await WaitForAsync(() => activity.NewSeparateElectronicSystemNumber == "SE-0001", "read");
-            Assert.Equal("SE-0001", activity.CurrentSeparateElectronicSystemNumber);
-            Assert.Equal("BR-0002", activity.CurrentBridgeSystemNumber);
+            await WaitForAsync(() => screen.NewSeparateElectronicSystemNumber == "SE-0001" && screen.ProceedCommand.CanExecute(), "read");
+            Assert.Equal("SE-0001", screen.CurrentSeparateElectronicSystemNumber);
+            Assert.Equal("BR-0002", screen.CurrentBridgeSystemNumber);
 
-            activity.NewBridgeSystemNumber = "BR-0815";
+            screen.NewBridgeSystemNumber = "BR-0815";
             Assert.True(activity.HasUnsavedData);
-            await activity.Proceed();
-            await _h.WaitIdleAsync();
+            screen.ProceedCommand.Execute();
+            await CompletedAsync(activity);
 
-            Assert.Equal(SystemNumberActivityState.FinishedState, activity.ActSystemNumberActivityState);
+            Assert.Equal(SystemNumberActivityState.FinishedState, screen.State);
+            Assert.Equal(ExecutorResult.Passed, activity.Result);
             Assert.Equal(new[] { new[] { "1", "SE-0001" }, new[] { "2", "BR-0815" } }, _balance.GetTable("XP0345"));
             Assert.Contains("BR-0815", _h.LastRecord);
         }
@@ -182,13 +189,15 @@ namespace PRIRONOR.Lars3.Tests.Tigris
         {
             await ConnectTigrisAsync();
             var activity = (ServiceMenuLockActivity)await _h.RunActivityAsync(T + "Inspections.ServiceMenuLock.ServiceMenuLockActivity");
-            Assert.Equal(ServiceMenuLockState.Ready, activity.State);
-            Assert.Equal(PRIRONOR.Lars3.Balance.ServiceMenuLock.Unlocked, activity.ServiceMenuLock);
+            // Through its screen: the lock chosen, then Finish writes it.
+            var screen = ViewModel<ServiceMenuLockActivityViewModel>(activity);
+            Assert.Equal(ServiceMenuLockState.Ready, screen.State);
+            Assert.Equal(PRIRONOR.Lars3.Balance.ServiceMenuLock.Unlocked, screen.ServiceMenuLock);
 
-            activity.ServiceMenuLock = PRIRONOR.Lars3.Balance.ServiceMenuLock.Locked;
+            screen.ServiceMenuLock = PRIRONOR.Lars3.Balance.ServiceMenuLock.Locked;
             Assert.True(activity.HasUnsavedData);
-            await activity.Finish();
-            await _h.WaitIdleAsync();
+            screen.FinishCommand.Execute();
+            await CompletedAsync(activity);
 
             Assert.Equal(ExecutorResult.Passed, activity.Result);
             Assert.Equal(new[] { "1" }, _balance.GetSetting("XP0366"));
@@ -256,18 +265,19 @@ namespace PRIRONOR.Lars3.Tests.Tigris
             await ConnectWxsWxtAsync();
             var test = (InternalRepeatabilityBaseTestActivity)await _h.RunActivityAsync(T + "WxsWxt.Test.Repeatability.Internal.InternalRepeatabilityTestActivity");
             await ProgramHarness.ActivatedAsync(test);
-            var run = test.StartAsync();
-            test.ConfirmSettings();
+            // Through its screen: Start (which confirms the settings), Next on the empty pan, Finish.
+            var screen = ViewModel<InternalRepeatabilityBaseTestActivityViewModel>(test);
+            screen.ProceedCommand.Execute();
             await WaitForAsync(() => test.State == RepeatabilityState.AwaitingPanEmptyConfirmation, "empty pan");
-            test.ConfirmPanEmpty();
+            screen.ProceedCommand.Execute();
             await WaitForAsync(() => test.State == RepeatabilityState.ReadyToFinish, "series", 60);
 
             Assert.Equal(3, test.RepeatTestResult.NumberOfTestMeasurementsFinished);
             Assert.Equal(0m, test.RepeatTestResult.StandardDeviation.Gram);
             Assert.Equal(ExecutorResult.Passed, test.Result);
             Assert.Contains(_balance.ReceivedCommands, c => c.StartsWith("XP0328 ") && c != "XP0328 0");
-            test.Finish();
-            await run;
+            screen.ProceedCommand.Execute();
+            await CompletedAsync(test);
             Assert.Contains("InternalRepeatabilityTestActivity", _h.LastRecord);
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using Prism.Commands;
+using PRIRONOR.Lars3.Logging;
 using PRIRONOR.Lars3.Balance.Properties;
 using PRIRONOR.Lars3.Style.Controls;
 
@@ -14,6 +15,8 @@ namespace PRIRONOR.Lars3.Balance.Adjustment.LevelSensitivity
     /// </summary>
     public class LevelSensitivityAdjustmentActivityViewModel : ObservableObject, IViewModel
     {
+        private static readonly ILogger Logger = new Logger();
+
         public LevelSensitivityAdjustmentActivityViewModel(LevelSensitivityAdjustmentActivity activity, IEventNotifier eventNotifier, IMediaManager mediaManager)
         {
             if (activity == null) throw new ArgumentNullException(nameof(activity));
@@ -21,8 +24,8 @@ namespace PRIRONOR.Lars3.Balance.Adjustment.LevelSensitivity
             if (mediaManager == null) throw new ArgumentNullException(nameof(mediaManager));
 
             Activity = activity;
-            ProceedCommand = new DelegateCommand(() => Activity.Proceed(), () => Activity.State != LevelSensitivityAdjustmentState.Finished);
-            FinishCommand = new DelegateCommand(() => Activity.Finish(), () => Activity.State == LevelSensitivityAdjustmentState.IdentifiedWeights);
+            ProceedCommand = new DelegateCommand(Proceed, () => Activity.State != LevelSensitivityAdjustmentState.Finished);
+            FinishCommand = new DelegateCommand(() => Activity.Finish(), () => Activity.State == LevelSensitivityAdjustmentState.BalanceLeveled);
             ResetCommand = new DelegateCommand(() => Activity.Reset(), () => Activity.State != LevelSensitivityAdjustmentState.Finished);
             Activity.PropertyChanged += Activity_PropertyChanged;
         }
@@ -107,6 +110,31 @@ namespace PRIRONOR.Lars3.Balance.Adjustment.LevelSensitivity
                 }
 
                 return new Instruction(ResultString);
+            }
+        }
+
+        /// <summary>
+        /// Start runs the adjustment; each later Proceed confirms the step shown.
+        /// </summary>
+        private async void Proceed()
+        {
+            // The AX window adjustment waits in Undefined.
+            if (Activity.State != LevelSensitivityAdjustmentState.AwaitingStart && Activity.State != LevelSensitivityAdjustmentState.Undefined)
+            {
+                Activity.Proceed();
+                return;
+            }
+
+            try
+            {
+                await Activity.StartAsync();
+            }
+            catch (OperationCanceledException)
+            {
+            }
+            catch (Exception exception)
+            {
+                Logger.Error(exception);
             }
         }
 

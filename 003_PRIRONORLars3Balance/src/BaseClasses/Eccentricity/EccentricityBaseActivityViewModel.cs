@@ -16,6 +16,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity
     /// Base of the eccentricity test and adjustment view models: the test weight and tolerance
     /// fields, the instruction for state and error, and the Proceed, Undo, Reset and Repeat
     /// commands; the screen of the eccentricity activities that have no view model of their own.
+    /// An activity that waits in Initialized (the mass comparator's) is started from there.
     /// </summary>
     public class EccentricityBaseActivityViewModel : MeasurementTestBaseActivityViewModel
     {
@@ -85,7 +86,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity
             }
         }
 
-        public virtual bool SettingsVisible => _activity.State == EccentricityState.AwaitingSettingsConfirmation;
+        public virtual bool SettingsVisible => _activity.State == EccentricityState.Initialized || _activity.State == EccentricityState.AwaitingSettingsConfirmation;
 
         public virtual bool MeasurementVisible => !SettingsVisible;
 
@@ -97,6 +98,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity
             {
                 switch (_activity.State)
                 {
+                    case EccentricityState.Initialized:
                     case EccentricityState.AwaitingSettingsConfirmation:
                         return Text.Start;
                     case EccentricityState.ReadyToFinish:
@@ -123,6 +125,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity
 
                 switch (_activity.State)
                 {
+                    case EccentricityState.Initialized:
                     case EccentricityState.AwaitingSettingsConfirmation:
                         return new Instruction(Text.ConfirmTestSettingsInstruction, Text.ClickStartInstruction);
                     case EccentricityState.AwaitingApprovedModeSwitch:
@@ -169,6 +172,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity
         {
             switch (_activity.State)
             {
+                case EccentricityState.Initialized:
                 case EccentricityState.AwaitingSettingsConfirmation:
                     return !HasErrors;
                 case EccentricityState.AwaitingPanEmptyConfirmation:
@@ -210,6 +214,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity
             {
                 switch (_activity.State)
                 {
+                    case EccentricityState.Initialized:
                     case EccentricityState.AwaitingSettingsConfirmation:
                         ResetToModelValues();
                         _activity.ConfirmSettings();
