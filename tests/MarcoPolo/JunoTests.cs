@@ -71,25 +71,29 @@ namespace PRIRONOR.Lars3.Tests.MarcoPolo
         public async Task TerminalTestPassesTheBrightnessTestAndFinishesFailedByTheStatusLight()
         {
             var activity = (TerminalTestActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.MarcoPolo.Juno.TerminalTest.TerminalTestActivity");
+            // Through its screen: tests run from the list, Repeat, Finish.
+            var screen = ViewModel<TerminalTestActivityViewModel>(activity);
             // An MX balance has the status light test.
-            Assert.Equal(new[] { TestType.BrightnessTest, TestType.TouchAndDisplayTest, TestType.SoundTest, TestType.StatusLightTest }, activity.Items.Select(i => i.Type));
+            Assert.Equal(new[] { TestType.BrightnessTest, TestType.TouchAndDisplayTest, TestType.SoundTest, TestType.StatusLightTest }, screen.Items.Select(i => i.Type));
+            async Task Run(int item, Func<bool> done)
+            {
+                screen.RunTestCommand.Execute(screen.Items[item]);
+                await WaitForAsync(() => done() && screen.FinishCommand.CanExecute(), screen.Items[item].Type.ToString());
+            }
 
-            await activity.RunTest(activity.Items[1]);
-            Assert.Equal(ActivityState.TestNotSupported, activity.State);
-            Assert.Equal(ItemStatus.NotStarted, activity.Items[1].Status);
-            await activity.RunTest(activity.Items[0]);
-            Assert.Equal(ItemStatus.Passed, activity.Items[0].Status);
-            Assert.Equal(ActivityState.ReadyToFinish, activity.State);
+            await Run(1, () => screen.State == ActivityState.TestNotSupported);
+            Assert.Equal(ItemStatus.NotStarted, screen.Items[1].Status);
+            await Run(0, () => screen.Items[0].Status == ItemStatus.Passed);
+            Assert.Equal(ActivityState.ReadyToFinish, screen.State);
             // Repeat records the statuses so far, then the tests can run again.
-            activity.Repeat();
+            screen.RepeatCommand.Execute();
             Assert.Contains(PRIRONOR.Lars3.Balance.Properties.Text.ChecklistResultPass, _h.LastRecord);
             Assert.False(activity.HasUnsavedData);
 
-            await activity.RunTest(activity.Items[0]);
-            await activity.RunTest(activity.Items[3]);
-            Assert.Equal(ItemStatus.Failed, activity.Items[3].Status);
+            await Run(0, () => screen.Items[0].Status == ItemStatus.Passed);
+            await Run(3, () => screen.Items[3].Status == ItemStatus.Failed);
             Assert.Contains("XU0014", _balance.ReceivedCommands);
-            activity.Finish();
+            screen.FinishCommand.Execute();
             await _h.WaitIdleAsync();
             Assert.Equal(ExecutorResult.Failed, activity.Result);
             Assert.Contains(PRIRONOR.Lars3.Balance.Properties.Text.ChecklistResultFail, _h.LastRecord);
@@ -166,8 +170,10 @@ namespace PRIRONOR.Lars3.Tests.MarcoPolo
         public async Task HooverReadsTheBalanceAndItsHooverParameters()
         {
             var activity = (HooverActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.MarcoPolo.Juno.Diagnostics.Hoover.HooverActivity");
-            Assert.Equal(HooverActivityState.NoErrors, activity.State);
-            Assert.Equal(Model, activity.Settings.BalanceName);
+            var screen = ViewModel<HooverActivityViewModel>(activity);
+            Assert.Equal(HooverActivityState.NoErrors, screen.State);
+            Assert.True(screen.StartCommand.CanExecute());
+            Assert.Equal(Model, screen.Settings.BalanceName);
             Assert.Equal(_balance.Settings.SerialNumber, activity.Settings.SerialNumber);
             Assert.DoesNotContain(HooverMode.MenuUpDown, activity.Settings.HooverModeList);
             Assert.True(activity.Settings.SamplesPerSecond > 0);
@@ -177,10 +183,26 @@ namespace PRIRONOR.Lars3.Tests.MarcoPolo
         public async Task ResearchHooverReadsTheBalanceAndItsHooverParameters()
         {
             var activity = (RdHooverActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.MarcoPolo.Juno.Diagnostics.Hoover.RdHooverActivity");
-            Assert.Equal(HooverActivityState.Idle, activity.State);
-            Assert.Equal(Model, activity.Settings.BalanceName);
-            Assert.DoesNotContain(HooverMode.Standard, activity.Settings.HooverModeList);
+            var screen = ViewModel<RdHooverActivityViewModel>(activity);
+            Assert.Equal(HooverActivityState.Idle, screen.State);
+            Assert.Equal(Model, screen.Settings.BalanceName);
+            Assert.DoesNotContain(HooverMode.Standard, screen.Settings.HooverModeList);
             Assert.True(_h.Resolve<IHooverCore>().RAndDHooverMode);
+
+            // Through its screen: 1 s on the pan, 1 s off, once; Start records, Reset ends the run.
+            var folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "hoover-" + Guid.NewGuid().ToString("N"));
+            screen.Settings.HooverModeValue = HooverMode.WeightDriftOnPan;
+            screen.Settings.WeightOnPanTime = 1;
+            screen.Settings.WeightOffPanTime = 1;
+            screen.Settings.Repetitions = 1;
+            screen.Settings.DataFolder = folder;
+            screen.StartCommand.Execute();
+            await WaitForAsync(() => screen.ResetCommand.CanExecute(), "recorded", 60);
+            Assert.Contains("XM0002 7", _balance.ReceivedCommands);
+            Assert.Single(System.IO.Directory.GetFiles(folder));
+            screen.ResetCommand.Execute();
+            await WaitForAsync(() => screen.StartCommand.CanExecute(), "run ended");
+            System.IO.Directory.Delete(folder, true);
         }
         [Fact]
         public async Task StandardAdjustmentRunsTheMarcoPoloAdjustmentInServiceMode()

@@ -252,11 +252,18 @@ namespace PRIRONOR.Lars3.Tests.MoistureAnalyzer
         public async Task ClearCounterResetsHeaterHoursAndDoorCycles()
         {
             var clear = (ClearCounterActivity)await H.RunActivityAsync(Ns + "Inspections.ClearCounter.ClearCounterActivity");
-            Assert.Contains(clear.Counters, c => c.Name == "Heater operating hours");
-            foreach (var counter in clear.Counters)
+            // Through its screen: the counters marked, Next clears them, Finish.
+            var screen = ViewModel<ClearCounterActivityViewModel>(clear);
+            Assert.Contains(screen.Counters, c => c.Name == "Heater operating hours");
+            Assert.False(screen.ProceedCommand.CanExecute());
+            foreach (var counter in screen.Counters)
                 counter.Clear = true;
-            await clear.Download();
+            screen.ProceedCommand.Execute();
+            await WaitForAsync(() => screen.State == ClearCounterState.ReadyToFinish, "cleared");
+            screen.ProceedCommand.Execute();
             await H.WaitIdleAsync();
+            Assert.NotSame(clear, H.Executor.CurrentActivity);
+            Assert.Contains("MoistureAnalyzer:HeaterOperatingHours", H.LastRecord);
             Assert.Contains("XM1061 0", Analyzer.ReceivedCommands);
             Assert.Contains("XM1042 0", Analyzer.ReceivedCommands);
         }

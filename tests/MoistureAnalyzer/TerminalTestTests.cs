@@ -34,18 +34,20 @@ namespace PRIRONOR.Lars3.Tests.MoistureAnalyzer
         {
             Analyzer.Settings.TerminalFaults.Add("XU0017");
             var activity = (TerminalTestActivity)await H.RunActivityAsync(Activity);
-            Assert.Equal(new[] { TestType.TouchAdjustment, TestType.BuzzerTest, TestType.ScreenTest, TestType.BacklightTest, TestType.MassStorageDevice }, activity.Items.Select(i => i.Type));
-            Assert.Equal(ActivityState.Initialized, activity.State);
+            // Through its screen: a test run from the list, then another, then Finish.
+            var screen = ViewModel<TerminalTestActivityViewModel>(activity);
+            Assert.Equal(new[] { TestType.TouchAdjustment, TestType.BuzzerTest, TestType.ScreenTest, TestType.BacklightTest, TestType.MassStorageDevice }, screen.Items.Select(i => i.Type));
+            Assert.Equal(ActivityState.Initialized, screen.State);
 
-            await activity.RunTest(activity.Items[3]);
-            Assert.Equal(ItemStatus.Pass, activity.Items[3].Status);
-            Assert.Equal(ActivityState.ReadyToFinish, activity.State);
+            screen.RunTestCommand.Execute(screen.Items[3]);
+            await WaitForAsync(() => screen.State == ActivityState.ReadyToFinish, "backlight");
+            Assert.Equal(ItemStatus.Pass, screen.Items[3].Status);
             // A completed test leaves the next one, and the finish, to the user.
-            await activity.RunTest(activity.Items[1]);
-            Assert.Equal(ItemStatus.Fail, activity.Items[1].Status);
+            screen.RunTestCommand.Execute(screen.Items[1]);
+            await WaitForAsync(() => screen.Items[1].Status == ItemStatus.Fail && screen.FinishCommand.CanExecute(), "buzzer");
             Assert.Contains("XU0017", Analyzer.ReceivedCommands);
 
-            activity.Finish();
+            screen.FinishCommand.Execute();
             await H.WaitIdleAsync();
             Assert.Equal(ExecutorResult.Failed, activity.Result);
             Assert.Contains(Text.ChecklistResultPass, H.LastRecord);
