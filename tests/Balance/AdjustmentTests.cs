@@ -176,7 +176,7 @@ namespace PRIRONOR.Lars3.Tests.Balance
             // Through its screen: Start, then Finish once adjusted.
             var screen = ViewModel<InternalServiceSensitivityAdjustmentActivityViewModel>(activity);
             screen.ProceedCommand.Execute();
-            await WaitForAsync(() => activity.State == SensitivityAdjustmentState.ReadyToFinish, "adjusted", 30);
+            await WaitForAsync(() => activity.State == SensitivityAdjustmentState.ReadyToFinish && screen.Result != ExecutorResult.NotAvailable, "adjusted", 30);
 
             Assert.Equal(ExecutorResult.Passed, screen.Result);
             Assert.Contains("XP0624", _balance.ReceivedCommands);

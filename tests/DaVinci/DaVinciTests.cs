@@ -129,7 +129,7 @@ namespace PRIRONOR.Lars3.Tests.DaVinci
             // Through its screen (the 003 one): Start, then Finish once adjusted.
             var screen = ViewModel<PRIRONOR.Lars3.Balance.Adjustment.Sensitivity.InternalUserSensitivity.InternalUserSensitivityAdjustmentActivityViewModel>(activity);
             screen.ProceedCommand.Execute();
-            await WaitForAsync(() => activity.State == SensitivityAdjustmentState.ReadyToFinish);
+            await WaitForAsync(() => activity.State == SensitivityAdjustmentState.ReadyToFinish && screen.Result != ExecutorResult.NotAvailable);
 
             Assert.Equal(ExecutorResult.Passed, screen.Result);
             var commands = _balance.ReceivedCommands.ToList();

@@ -285,10 +285,16 @@ namespace PRIRONOR.Lars3.Tests.MoistureAnalyzer
         {
             var adjustment = (SensitivityAdjustmentActivityBase)await H.RunActivityAsync("PRIRONOR.Lars3.Balance.Adjustment.Sensitivity.InternalUserSensitivity.InternalUserSensitivityAdjustmentActivity");
             await ProgramHarness.ActivatedAsync(adjustment);
-            var run = adjustment.StartAsync();
-            await WaitForAsync(() => adjustment.State == SensitivityAdjustmentState.ReadyToFinish, "adjusted");
-            Assert.Equal(ExecutorResult.Passed, adjustment.Result);
+            // Through its screen: Start, then Finish once adjusted.
+            var screen = ViewModel<PRIRONOR.Lars3.Balance.Adjustment.Sensitivity.InternalUserSensitivity.InternalUserSensitivityAdjustmentActivityViewModel>(adjustment);
+            screen.ProceedCommand.Execute();
+            await WaitForAsync(() => adjustment.State == SensitivityAdjustmentState.ReadyToFinish && screen.Result != ExecutorResult.NotAvailable, "adjusted");
+            Assert.Equal(ExecutorResult.Passed, screen.Result);
             Assert.Contains(Analyzer.ReceivedCommands, c => c.StartsWith("C3"));
+            screen.ProceedCommand.Execute();
+            await WaitForAsync(() => H.Executor.CurrentActivity != adjustment, "finished");
+            await H.WaitIdleAsync();
+            Assert.Contains("InternalUserSensitivityAdjustmentActivity", H.LastRecord);
         }
 
         [Fact]
@@ -318,11 +324,15 @@ namespace PRIRONOR.Lars3.Tests.MoistureAnalyzer
             Analyzer.Load = 0m;
             var adjustment = (SensitivityAdjustmentActivityBase)await H.RunActivityAsync("PRIRONOR.Lars3.Balance.Adjustment.Sensitivity.InternalServiceSensitivity.InternalServiceSensitivityAdjustmentActivity");
             await ProgramHarness.ActivatedAsync(adjustment);
-            var run = adjustment.StartAsync();
-            await WaitForAsync(() => adjustment.State == SensitivityAdjustmentState.ReadyToFinish, "adjusted", 30);
+            // Through its screen: Start, then Finish once adjusted.
+            var screen = ViewModel<PRIRONOR.Lars3.Balance.Adjustment.Sensitivity.InternalServiceSensitivity.InternalServiceSensitivityAdjustmentActivityViewModel>(adjustment);
+            screen.ProceedCommand.Execute();
+            await WaitForAsync(() => adjustment.State == SensitivityAdjustmentState.ReadyToFinish && screen.Result != ExecutorResult.NotAvailable, "adjusted", 30);
             Assert.Equal(1, Analyzer.Mode);
-            adjustment.Finish();
-            await run;
+            Assert.Equal(ExecutorResult.Passed, screen.Result);
+            screen.ProceedCommand.Execute();
+            await WaitForAsync(() => H.Executor.CurrentActivity != adjustment, "finished");
+            await H.WaitIdleAsync();
 
             // The standard calibration weight of the analyzer (XP0324).
             Assert.Contains("MANSAV \"B\" 200.0000", Analyzer.ReceivedCommands);

@@ -42,6 +42,7 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.Adjustment.Sensitivity.Interna
                 .AddArgument("B")
                 .AddArgument(SensitivityAdjustmentWeight.Gram) 
                 .ExecuteAsync(cancellationToken);
+            Result = ExecutorResult.Passed;
         }
 
         protected override void OnNewResponse(IReadOnlyList<string> data)
