@@ -61,7 +61,7 @@ namespace PRIRONOR.Lars3.Tests.DaVinci
             {
                 Assert.True(screen.ProceedCommand.CanExecute());
                 screen.ProceedCommand.Execute();
-                await WaitForAsync(() => to.Contains(screen.State), to[0].ToString(), 60);
+                await WaitForAsync(() => to.Contains(screen.State) && screen.ProceedCommand.CanExecute(), to[0].ToString(), 60);
             }
             await Next(MinWeighTestState.PutSupportOnPanState);
             await Next(MinWeighTestState.AdjustMwCarrierState);
@@ -116,12 +116,12 @@ namespace PRIRONOR.Lars3.Tests.DaVinci
             await WaitForAsync(() => screen.State == PowderTestState.InPreparationState, "preparation");
 
             screen.ProceedCommand.Execute();
-            await WaitForAsync(() => screen.State == PowderTestState.EnterPowderTestData, "data entry");
+            await WaitForAsync(() => screen.State == PowderTestState.EnterPowderTestData && screen.ProceedCommand.CanExecute(), "data entry");
             Assert.Equal(250, screen.Activity.RemainingDosages);
             Assert.Equal(10, screen.Activity.PowderTestRepeats);
 
             screen.ProceedCommand.Execute();
-            await WaitForAsync(() => screen.State == PowderTestState.ReadyToFinish, "dosed", 60);
+            await WaitForAsync(() => screen.State == PowderTestState.ReadyToFinish && screen.ProceedCommand.CanExecute(), "dosed", 60);
 
             // The head has doses left (none taken of 250), so no dose primes it; 50 mg read 0.2 % high.
             Assert.Equal(PowderTestState.ReadyToFinish, activity.State);

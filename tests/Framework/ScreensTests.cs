@@ -100,25 +100,25 @@ namespace PRIRONOR.Lars3.Tests.Framework
         // Issue 25: the balance screens that wait for the user (003, 006, 008, 025, 026). Per model
         // each job and the view model the shell builds for it (null: the job's own, job + "ViewModel");
         // a job marked "+" has its view in the first commit.
-        private const string Balance = "PRIRONOR.Lars3.Balance.";
-        private const string Eccentricity = Balance + "BaseClasses.Eccentricity.EccentricityBaseActivityViewModel";
-        private const string DaVinci = Balance + "DaVinci.";
+        private const string Balances = "PRIRONOR.Lars3.Balance.";
+        private const string Eccentricity = Balances + "BaseClasses.Eccentricity.EccentricityBaseActivityViewModel";
+        private const string DaVinci = Balances + "DaVinci.";
 
         private static readonly (string Model, (string Job, string ViewModel)[] Jobs)[] BalanceScreens =
         {
             ("XPR205", new (string, string)[]
             {
-                ("+" + Balance + "Adjustment.LevelSensitivity.LevelSensitivityAdjustmentActivity", null),
-                (Balance + "BaseClasses.Repeatability.Internal.InternalRepeatabilityBaseTestActivity", null),
-                ("+" + Balance + "BaseClasses.Repeatability.Internal.InternalRepeatabilitySeriesBaseTestActivity", null),
-                (Balance + "Adjustment.Eccentricity.EccentricityAdjustmentActivity", Eccentricity),
-                (Balance + "Adjustment.Sensitivity.InternalServiceSensitivity.InternalServiceSensitivityAdjustmentActivity", null),
-                (Balance + "Adjustment.FactoryZero.FactoryZeroAdjustmentActivity", null),
-                (Balance + "ToleranceProfile.ToleranceProfileActivity", null)
+                ("+" + Balances + "Adjustment.LevelSensitivity.LevelSensitivityAdjustmentActivity", null),
+                (Balances + "BaseClasses.Repeatability.Internal.InternalRepeatabilityBaseTestActivity", null),
+                ("+" + Balances + "BaseClasses.Repeatability.Internal.InternalRepeatabilitySeriesBaseTestActivity", null),
+                (Balances + "Adjustment.Eccentricity.EccentricityAdjustmentActivity", Eccentricity),
+                (Balances + "Adjustment.Sensitivity.InternalServiceSensitivity.InternalServiceSensitivityAdjustmentActivity", null),
+                (Balances + "Adjustment.FactoryZero.FactoryZeroAdjustmentActivity", null),
+                (Balances + "ToleranceProfile.ToleranceProfileActivity", null)
             }),
             ("AX106", new (string, string)[]
             {
-                (Balance + "Test.Eccentricity.MC.McEccentricityTestActivity", Eccentricity),
+                (Balances + "Test.Eccentricity.MC.McEccentricityTestActivity", Eccentricity),
                 (Tigris + "AxWindowMC.Test.Eccentricity.MC.McEccentricityTestActivity", Eccentricity)
             }),
             ("DaVinci", new (string, string)[]
@@ -127,8 +127,8 @@ namespace PRIRONOR.Lars3.Tests.Framework
                 (DaVinci + "Quantos.DosingLiftTestActivity", null),
                 (DaVinci + "Quantos.MinWeighTestActivity", null),
                 (DaVinci + "Quantos.PowderTestActivity", null),
-                (DaVinci + "Adjustment.Sensitivity.InternalServiceSensitivity.InternalServiceSensitivityAdjustmentActivity", Balance + "Adjustment.Sensitivity.InternalServiceSensitivity.InternalServiceSensitivityAdjustmentActivityViewModel"),
-                (DaVinci + "Adjustment.Sensitivity.InternalUserSensitivity.InternalUserSensitivityAdjustmentActivity", Balance + "Adjustment.Sensitivity.InternalUserSensitivity.InternalUserSensitivityAdjustmentActivityViewModel")
+                (DaVinci + "Adjustment.Sensitivity.InternalServiceSensitivity.InternalServiceSensitivityAdjustmentActivity", Balances + "Adjustment.Sensitivity.InternalServiceSensitivity.InternalServiceSensitivityAdjustmentActivityViewModel"),
+                (DaVinci + "Adjustment.Sensitivity.InternalUserSensitivity.InternalUserSensitivityAdjustmentActivity", Balances + "Adjustment.Sensitivity.InternalUserSensitivity.InternalUserSensitivityAdjustmentActivityViewModel")
             }),
             ("XP205/A", new (string, string)[]
             {

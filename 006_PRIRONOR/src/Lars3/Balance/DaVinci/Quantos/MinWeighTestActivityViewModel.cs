@@ -13,6 +13,7 @@ namespace PRIRONOR.Lars3.Balance.DaVinci.Quantos
     public class MinWeighTestActivityViewModel : ObservableObject, IViewModel
     {
         private static readonly ILogger Logger = new Logger();
+        private bool _running;
         private readonly MinWeighTestActivity _activity;
 
         public DelegateCommand ProceedCommand { get; }
@@ -28,17 +29,15 @@ namespace PRIRONOR.Lars3.Balance.DaVinci.Quantos
         public MinWeighTestActivityViewModel(MinWeighTestActivity activity)
         {
             _activity = activity;
-            ProceedCommand = new DelegateCommand(() => Run(_activity.Proceed), () => _activity.State != MinWeighTestState.MotorMoving);
-            ResetCommand = new DelegateCommand(() => Run(_activity.ResetActivity), () => _activity.State != MinWeighTestState.MotorMoving);
-            RepeatCommand = new DelegateCommand(() => Run(_activity.RepeatActivity), IsReadyToFinish);
+            ProceedCommand = new DelegateCommand(() => Run(_activity.Proceed), () => !_running && _activity.State != MinWeighTestState.MotorMoving);
+            ResetCommand = new DelegateCommand(() => Run(_activity.ResetActivity), () => !_running && _activity.State != MinWeighTestState.MotorMoving);
+            RepeatCommand = new DelegateCommand(() => Run(_activity.RepeatActivity), () => !_running && IsReadyToFinish());
             _activity.PropertyChanged += (sender, e) =>
             {
                 if (e.PropertyName != nameof(MinWeighTestActivity.State))
                     return;
                 RaisePropertyChanged(nameof(State));
-                ProceedCommand.RaiseCanExecuteChanged();
-                ResetCommand.RaiseCanExecuteChanged();
-                RepeatCommand.RaiseCanExecuteChanged();
+                RaiseCanExecuteChanged();
             };
         }
 
@@ -48,10 +47,13 @@ namespace PRIRONOR.Lars3.Balance.DaVinci.Quantos
         }
 
         /// <summary>
-        /// Exceptions of a step are logged so that they do not escape the async command.
+        /// No other step is offered while one runs. Exceptions of a step are logged so that they
+        /// do not escape the async command.
         /// </summary>
-        private static async void Run(Func<Task> step)
+        private async void Run(Func<Task> step)
         {
+            _running = true;
+            RaiseCanExecuteChanged();
             try
             {
                 await step();
@@ -60,6 +62,18 @@ namespace PRIRONOR.Lars3.Balance.DaVinci.Quantos
             {
                 Logger.Error(e);
             }
+            finally
+            {
+                _running = false;
+                RaiseCanExecuteChanged();
+            }
+        }
+
+        private void RaiseCanExecuteChanged()
+        {
+            ProceedCommand.RaiseCanExecuteChanged();
+            ResetCommand.RaiseCanExecuteChanged();
+            RepeatCommand.RaiseCanExecuteChanged();
         }
     }
 }

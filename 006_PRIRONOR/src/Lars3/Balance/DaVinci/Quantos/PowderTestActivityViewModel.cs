@@ -12,6 +12,7 @@ namespace PRIRONOR.Lars3.Balance.DaVinci.Quantos
     public class PowderTestActivityViewModel : ObservableObject, IViewModel
     {
         private static readonly ILogger Logger = new Logger();
+        private bool _running;
         private readonly PowderTestActivity _activity;
 
         public DelegateCommand ProceedCommand { get; }
@@ -26,23 +27,25 @@ namespace PRIRONOR.Lars3.Balance.DaVinci.Quantos
         public PowderTestActivityViewModel(PowderTestActivity activity)
         {
             _activity = activity;
-            ProceedCommand = new DelegateCommand(() => Run(_activity.Proceed), () => _activity.State != PowderTestState.MotorMoving && _activity.State != PowderTestState.DosingState);
+            ProceedCommand = new DelegateCommand(() => Run(_activity.Proceed), () => !_running && _activity.State != PowderTestState.MotorMoving);
             RepeatCommand = new DelegateCommand(() => _activity.Repeat(), () => _activity.State == PowderTestState.ErrorState || _activity.State == PowderTestState.SetZeroErrorState);
             _activity.PropertyChanged += (sender, e) =>
             {
                 if (e.PropertyName != nameof(PowderTestActivity.State))
                     return;
                 RaisePropertyChanged(nameof(State));
-                ProceedCommand.RaiseCanExecuteChanged();
-                RepeatCommand.RaiseCanExecuteChanged();
+                RaiseCanExecuteChanged();
             };
         }
 
         /// <summary>
-        /// Exceptions of a step are logged so that they do not escape the async command.
+        /// No other step is offered while one runs. Exceptions of a step are logged so that they
+        /// do not escape the async command.
         /// </summary>
-        private static async void Run(Func<Task> step)
+        private async void Run(Func<Task> step)
         {
+            _running = true;
+            RaiseCanExecuteChanged();
             try
             {
                 await step();
@@ -51,6 +54,17 @@ namespace PRIRONOR.Lars3.Balance.DaVinci.Quantos
             {
                 Logger.Error(e);
             }
+            finally
+            {
+                _running = false;
+                RaiseCanExecuteChanged();
+            }
+        }
+
+        private void RaiseCanExecuteChanged()
+        {
+            ProceedCommand.RaiseCanExecuteChanged();
+            RepeatCommand.RaiseCanExecuteChanged();
         }
     }
 }
