@@ -7,10 +7,8 @@ using System.Threading;
 using System.Threading.Tasks;
 using G5Instrument;
 using PRIRONOR.Lars3.Activity.Checklist;
-using PRIRONOR.Lars3.AnaNewDevices.Cellula.BaseClasses.Executor;
 using PRIRONOR.Lars3.AnaNewDevices.Cellula.Data.SetToShippingMode;
 using PRIRONOR.Lars3.AnaNewDevices.Cellula.Data.StartG5SwUpdate;
-using PRIRONOR.Lars3.AnaNewDevices.Cellula.FunctionalTests.DiagnosticsTests;
 using PRIRONOR.Lars3.AnaNewDevices.Cellula.FunctionalTests.InterfaceTests;
 using PRIRONOR.Lars3.AnaNewDevices.Cellula.HomeActivity;
 using PRIRONOR.Lars3.AnaNewDevices.Cellula.PerformanceTests.TestWithSlides;
@@ -18,6 +16,7 @@ using PRIRONOR.Lars3.AnaNewDevices.Cellula.Properties;
 using PRIRONOR.Lars3.AnaNewDevices.Cellula.Tools.PasswordReset;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses;
 using PRIRONOR.Lars3.AnaNewDevices.Connectors.G5EthernetConnector;
+using PRIRONOR.Lars3.Shell;
 using PRIRONOR.Lars3.Tests.Harness;
 using static PRIRONOR.Lars3.Tests.Harness.ProgramHarness;
 using PRIRONOR.Lars3.WorkflowBase.StdWfActivities.CreateReport;
@@ -25,6 +24,7 @@ using PRIRONOR.Lars3.WorkflowBase.WorkflowPro;
 using PRIRONOR.Lars3.WorkflowBase.WorkflowPro.StdDashboard;
 using PRIRONOR.Lars3.DSM.Arm.V1;
 using PRIRONOR.Lars3.Localization;
+using Prism.Commands;
 using ServiceInterface;
 using Xunit;
 
@@ -128,8 +128,9 @@ namespace PRIRONOR.Lars3.Tests.Cellula
             _runner.CountingDeviation = deviation;
             _runner.Slide = new PvkTestSlide { Type = slide, SerialNumber = "S1", LotNumber = "L7", NominalConcentration = 1e6, ReferenceConcentration = 1e6, ExpiryYear = 2030, ExpiryMonth = 6 };
             var test = (TestWithSlidesActivity)await _h.RunActivityAsync(Ns + "PerformanceTests.TestWithSlides.TestWithSlidesActivity");
+            var screen = (TestWithSlidesActivityViewModel)new ViewModelLocator(_h.Core).ResolveViewModel(test);
 
-            await test.StartConcentrationJob(CellulaTest.Concentration_2_Test);
+            Press(screen.RunConcentr_2_TestAsyncCommand);
             await Until(() => !test.TestIsRunning);
 
             Assert.Equal(6, test.SlideTestResultsCollection.Count);
@@ -137,26 +138,38 @@ namespace PRIRONOR.Lars3.Tests.Cellula
             Assert.Equal(expected, test.GetResult(CellulaText.Concentration_2, test.Checklist));
             // A slide of another type is recorded but does not count as the test's result.
             Assert.Equal(slide != "PV_Test_Slide_1E6", test.WrongSlidePackageDetected);
-            await test.Finish();
+            // Opened from the menu (outside a workflow), Finish finishes and records the step.
+            Press(screen.ProceedCommand);
+            Assert.Equal(expected, test.Result);
             Assert.Contains(firstCount, _h.LastRecord);
         }
 
         [Theory]
-        [InlineData("FunctionalTests.InterfaceTests.InterfaceTestsActivity", 3, "USB", "RfidReadWrite", ExecutorResult.Passed)]
-        [InlineData("FunctionalTests.InterfaceTests.InterfaceTestsActivity", 1, "USB", "UsbCPort", ExecutorResult.Failed)]
-        [InlineData("FunctionalTests.DiagnosticsTests.DiagnosticsActivity", 2, "FAN", "FanCheck", ExecutorResult.Failed)]
-        [InlineData("FunctionalTests.DiagnosticsTests.DiagnosticsActivity", 5, "FAN", "LightSourceCheck", ExecutorResult.Passed)]
-        public async Task ComponentTestShowsWhatTheInstrumentFound(string activity, int index, string defective, string item, ExecutorResult expected)
+        [InlineData("FunctionalTests.InterfaceTests.InterfaceTestsActivity", "RunRfIdReaderTestAsyncCommand", "USB", "RfidReadWrite", ExecutorResult.Passed)]
+        [InlineData("FunctionalTests.InterfaceTests.InterfaceTestsActivity", "RunUsbcPortTestAsyncCommand", "USB", "UsbCPort", ExecutorResult.Failed)]
+        [InlineData("FunctionalTests.DiagnosticsTests.DiagnosticsActivity", "RunFanCheckAsyncCommand", "FAN", "FanCheck", ExecutorResult.Failed)]
+        [InlineData("FunctionalTests.DiagnosticsTests.DiagnosticsActivity", "LightSourceCheckAsyncCommand", "FAN", "LightSourceCheck", ExecutorResult.Passed)]
+        public async Task ComponentTestShowsWhatTheInstrumentFound(string activity, string command, string defective, string item, ExecutorResult expected)
         {
             _runner.DefectiveComponents.Add(defective);
             var test = (ChecklistActivity)await _h.RunActivityAsync(Ns + activity);
-            var interfaceTests = test as InterfaceTestsActivity;
-            var diagnostics = test as DiagnosticsActivity;
-            await (interfaceTests != null ? interfaceTests.StartInterfaceTestJob(index) : diagnostics.StartDiagnosticsJob(index));
-            await Until(() => !(interfaceTests?.TestIsRunning ?? diagnostics.TestIsRunning));
+            var screen = new ViewModelLocator(_h.Core).ResolveViewModel(test);
+            Press((DelegateCommand)screen.GetType().GetProperty(command).GetValue(screen));
+            await Until(() => !(bool)screen.GetType().GetProperty("TestIsRunning").GetValue(screen));
 
             var row = test.Checklist.Single(i => i.Identifier == CellulaText.ResourceManager.GetString(item));
             Assert.Equal(expected, row.Options.First(o => o.IsChecked).RelatedResult);
+            // Opened from the menu (outside a workflow), Finish finishes and records the step.
+            Press(((ChecklistActivityViewModel)screen).ProceedCommand);
+            Assert.Equal(expected, test.Result);
+            Assert.Contains(Ns + activity, _h.LastRecord);
+        }
+
+        /// <summary>Clicks the command's button: it must be enabled.</summary>
+        private static void Press(DelegateCommand command)
+        {
+            Assert.True(command.CanExecute());
+            command.Execute();
         }
 
         [Fact]

@@ -299,8 +299,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.FunctionalTests.DiagnosticsTests
             else
             {
                 // Outside a workflow every test is optional, so proceeding is always allowed and
-                // the state is forced to Completed as a side effect of this query.
-                State = ChecklistActivityState.Finishing;
+                // the state is set to ReadyToFinish, from which Finish finishes, as a side effect
+                // of this query.
+                State = ChecklistActivityState.ReadyToFinish;
                 return true;
             }
 

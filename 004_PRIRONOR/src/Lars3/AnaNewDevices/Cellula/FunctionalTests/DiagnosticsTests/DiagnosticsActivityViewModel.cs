@@ -65,7 +65,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.FunctionalTests.DiagnosticsTests
         public override bool CanProceed()
         {
             // Proceeding needs every mandatory result plus no test in progress; the activity's
-            // check can also mark it Completed.
+            // check also sets it ReadyToFinish outside a workflow.
             return _activity.AreAllMandatoryTestsDone() && !TestIsRunning && !HasErrors;
         }
 

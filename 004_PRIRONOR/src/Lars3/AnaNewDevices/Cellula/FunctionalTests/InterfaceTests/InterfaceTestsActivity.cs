@@ -337,8 +337,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.FunctionalTests.InterfaceTests
         }
 
         /// <summary>
-        /// Outside a workflow this moves the state to Finishing as a side effect, and CanProceed
-        /// calls it each time the proceed button is re-evaluated.
+        /// Outside a workflow this moves the state to ReadyToFinish as a side effect, so that Finish
+        /// finishes; CanProceed calls it each time the proceed button is re-evaluated.
         /// </summary>
         public bool AreAllMandatoryTestsDone()
         {
@@ -350,7 +350,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.FunctionalTests.InterfaceTests
                        GetResult(CellulaText.SampleCarrierDetection) != ExecutorResult.NotAvailable;
             }
 
-            State = ChecklistActivityState.Finishing;
+            State = ChecklistActivityState.ReadyToFinish;
             return true;
         }
 

@@ -112,6 +112,20 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.PerformanceTests.TestWithSlides
         }
 
         /// <summary>
+        /// Outside a workflow CanProceed has put the step in Finished, where the base Proceed does
+        /// nothing: Finish finishes and records it here.
+        /// </summary>
+        public override void Proceed()
+        {
+            if (_activity.IsPartOfAWorkflow)
+            {
+                base.Proceed();
+                return;
+            }
+            _activity.Finish();
+        }
+
+        /// <summary>
         /// Exceptions from the job are swallowed here, since an async delegate has no caller to
         /// rethrow to and an escaping exception would crash the UI.
         /// </summary>
