@@ -123,7 +123,7 @@ namespace PRIRONOR.Lars3.Tests.Checkweigher
         }
 
         [Fact]
-        public async Task BackupStoresTheDeviceBackupInDsmAndRestoreWritesItBack()
+        public async Task BackupStoresTheDeviceBackupInDsmAndRestoreDownloadsAndWritesItBack()
         {
             await ConnectAsync();
 
@@ -140,11 +140,15 @@ namespace PRIRONOR.Lars3.Tests.Checkweigher
             Assert.Equal("LARS: Backup", _h.Dsm.GetServiceEvents(_h.Customer.Id, _checkweigher.Settings.SerialNumber).Single().EventName);
             backup.Finish();
             await _h.WaitIdleAsync();
+            // Made on another PC: only the DSM holds the backup, so Restore downloads it first.
+            foreach (var local in Directory.GetFiles(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), Path.GetFileName(stored), SearchOption.AllDirectories))
+                File.Delete(local);
 
             var restore = (RestoreActivity)await _h.RunActivityAsync(Ns + "Backup.RestoreActivity");
             var restoreScreen = (RestoreActivityViewModel)new ViewModelLocator(_h.Core).ResolveViewModel(restore);
             Assert.False(restoreScreen.RestoreCommand.CanExecute());
             restoreScreen.SelectedItem = restoreScreen.ThisVisitItems.Single();
+            Assert.False(restoreScreen.SelectedItem.IsDownloaded);
             Press(restoreScreen.RestoreCommand);
             await ProgramHarness.Until(() => restore.State != RestoreActivityState.Ready && restore.State != RestoreActivityState.Restoring);
 

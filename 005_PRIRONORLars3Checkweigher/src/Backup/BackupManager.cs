@@ -25,7 +25,7 @@ namespace PRIRONOR.Lars3.Checkweigher.Backup
         /// All local archives share one folder under the roaming application data, so backup names
         /// must be unique per device and timestamp.
         /// </summary>
-        private static readonly string LocalDirectory = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), @"Synerex Alnolor\DSM\Lars III\Backups");
+        private static readonly string LocalDirectory = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), @"PelnoTro\DSM\LARS III", "Backups");
         private const string ArchiveFileExtension = ".zip";
         private const string MetaDataFileName = "metadata.xml";
         private const string BackupEventName = "LARS: Backup";
