@@ -122,6 +122,27 @@ namespace PRIRONOR.Lars3.Tests.Tigris
             Assert.Contains("InternalServiceSensitivityAdjustmentActivity", _h.LastRecord);
         }
 
+        [Theory]
+        [InlineData("X_Precision", "XP203S")]
+        [InlineData("Tigris", "XP205/A")]
+        [InlineData("WxsWxt", "WXSS205DU")]
+        public async Task InternalUserAdjustmentAdjustsWithTheBuiltInWeightFromItsScreen(string family, string model)
+        {
+            await ConnectAsync(family, model, s => s.SensitivityErrorPpm = 25m);
+            var activity = (SensitivityAdjustmentActivityBase)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.Adjustment.Sensitivity.InternalUserSensitivity.InternalUserSensitivityAdjustmentActivity");
+            await ProgramHarness.ActivatedAsync(activity);
+            var viewModel = ViewModel<SensitivityAdjustmentActivityViewModelBase>(activity);
+            Assert.True(viewModel.ProceedCommand.CanExecute());
+            viewModel.ProceedCommand.Execute(); // Start
+            await WaitForAsync(() => activity.State == SensitivityAdjustmentState.ReadyToFinish && activity.Result != ExecutorResult.NotAvailable, "adjusted", 30);
+            Assert.Equal(ExecutorResult.Passed, activity.Result);
+            Assert.True(viewModel.ProceedCommand.CanExecute());
+            viewModel.ProceedCommand.Execute(); // Finish
+            await CompletedAsync(activity);
+            Assert.Contains("InternalUserSensitivityAdjustmentActivity", _h.LastRecord);
+            Assert.Equal(200.0000m, await WeighAsync(200m));
+        }
+
         [Fact]
         public async Task ExternalServiceAdjustmentActivitySwitchesToServiceModeAndSignalsTheOperatorToAdjustAtTheBalance()
         {
