@@ -258,6 +258,7 @@ namespace PRIRONOR.Lars3.Tests.MoistureAnalyzer
             Assert.False(screen.ProceedCommand.CanExecute());
             foreach (var counter in screen.Counters)
                 counter.Clear = true;
+            Assert.True(screen.ProceedCommand.CanExecute());
             screen.ProceedCommand.Execute();
             await WaitForAsync(() => screen.State == ClearCounterState.ReadyToFinish, "cleared");
             screen.ProceedCommand.Execute();
@@ -451,12 +452,19 @@ namespace PRIRONOR.Lars3.Tests.MoistureAnalyzer
         {
             var clear = (PRIRONOR.Lars3.Balance.MoistureAnalyzer.HE.Inspections.ClearCounter.ClearCounterActivity)
                 await H.RunActivityAsync(He + "Inspections.ClearCounter.ClearCounterActivity");
-            foreach (var counter in clear.Counters)
+            // Through its screen: both counters marked, Next clears them, Finish.
+            var screen = ViewModel<PRIRONOR.Lars3.Balance.MoistureAnalyzer.HE.Inspections.ClearCounter.ClearCounterActivityViewModel>(clear);
+            foreach (var counter in screen.Counters)
                 counter.Clear = true;
-            await clear.Download();
+            Assert.True(screen.ProceedCommand.CanExecute());
+            screen.ProceedCommand.Execute();
+            await WaitForAsync(() => screen.State == ClearCounterState.ReadyToFinish, "cleared");
             Assert.Equal(new[] { 0, 1, 2 }, Analyzer.ResetTemperatureCalibrationPoints);
             Assert.Contains("XA0002", Analyzer.ReceivedCommands);
-            Assert.Equal(ClearCounterState.ReadyToFinish, clear.State);
+            screen.ProceedCommand.Execute();
+            await H.WaitIdleAsync();
+            Assert.NotSame(clear, H.Executor.CurrentActivity);
+            Assert.Contains("MoistureAnalyzer:TemperatureCalibrationData", H.LastRecord);
         }
 
         /// <summary>

@@ -5,9 +5,9 @@ namespace PRIRONOR.Lars3.Balance.Inspection
     /// </summary>
     public enum ClearCounterState
     {
+        Ready,
         Downloading,
         Error,
-        Ready,
         ReadyToFinish
     }
 }
