@@ -130,17 +130,21 @@ namespace PRIRONOR.Lars3.Tests.Balance
 
             var adjustment = (StandardAdjustmentActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.Adjustment.Standard.StandardAdjustment.StandardAdjustmentActivity");
             await ProgramHarness.ActivatedAsync(adjustment);
-            var run = adjustment.StartAsync();
+            // Through its screen: Start, then Finish once adjusted.
+            var screen = ViewModel<StandardAdjustmentActivityViewModel>(adjustment);
+            Assert.True(screen.ProceedCommand.CanExecute());
+            screen.ProceedCommand.Execute();
             await WaitForAsync(() => adjustment.State == StandardAdjustmentState.ReadyToFinish, "adjusted", 30);
 
-            Assert.Equal(ExecutorResult.Passed, adjustment.Result);
+            Assert.Equal(ExecutorResult.Passed, screen.Result);
             Assert.Equal(1, _balance.Mode);
             Assert.Contains("XP0603 100", _balance.ReceivedCommands);
             _balance.Load = 100m;
             await WaitForAsync(() => weights.GetCurrentWeight(default).Result.IsStable, "stable");
             Assert.Equal(100m, (await weights.GetCurrentWeight(default)).Reading.Gram);
-            adjustment.Finish();
-            await run;
+            Assert.True(screen.ProceedCommand.CanExecute());
+            screen.ProceedCommand.Execute();
+            await CompletedAsync(adjustment);
             Assert.Contains("StandardAdjustmentActivity", _h.LastRecord);
         }
 

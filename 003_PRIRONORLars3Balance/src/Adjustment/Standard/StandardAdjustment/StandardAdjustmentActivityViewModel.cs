@@ -1,16 +1,21 @@
 using System;
 using System.ComponentModel;
+using Prism.Commands;
 using PRIRONOR.Lars3.Balance.Properties;
+using PRIRONOR.Lars3.Connector;
+using PRIRONOR.Lars3.Logging;
 using PRIRONOR.Lars3.Style.Controls;
 
 namespace PRIRONOR.Lars3.Balance.Adjustment.Standard.StandardAdjustment
 {
     /// <summary>
     /// Exposes the standard adjustment activity to the view: its state, error and result mapped to
-    /// an instruction. Balance families derive from it to change single instructions.
+    /// an instruction, and the Proceed (start, finish), Reset and Repeat commands. Balance families
+    /// derive from it to change single instructions.
     /// </summary>
     public class StandardAdjustmentActivityViewModel : ObservableObject, IViewModel
     {
+        private static readonly ILogger Logger = new Logger();
         private readonly StandardAdjustmentActivity _activity;
         private readonly IEventNotifier _eventNotifier;
 
@@ -21,6 +26,12 @@ namespace PRIRONOR.Lars3.Balance.Adjustment.Standard.StandardAdjustment
         public ExecutorResult Result => _activity.Result;
 
         protected IEventNotifier EventNotifier => _eventNotifier;
+
+        public DelegateCommand ProceedCommand { get; }
+
+        public DelegateCommand ResetCommand { get; }
+
+        public DelegateCommand RepeatCommand { get; }
 
         /// <summary>
         /// An error state takes priority over the step instruction; when ready to finish, the
@@ -68,14 +79,55 @@ namespace PRIRONOR.Lars3.Balance.Adjustment.Standard.StandardAdjustment
 
             _activity = activity;
             _eventNotifier = eventNotifier;
+            ProceedCommand = new DelegateCommand(Proceed, CanProceed);
+            ResetCommand = new DelegateCommand(() => _activity.Reset(), () => _activity.State != StandardAdjustmentState.AwaitingSettingsConfirmation);
+            RepeatCommand = new DelegateCommand(() => _activity.Repeat(), () => _activity.State == StandardAdjustmentState.ReadyToFinish);
             _activity.PropertyChanged += _activity_PropertyChanged;
         }
 
+        public virtual bool CanProceed()
+        {
+            return _activity.State == StandardAdjustmentState.AwaitingSettingsConfirmation || _activity.State == StandardAdjustmentState.ReadyToFinish;
+        }
+
         /// <summary>
-        /// State, error and result changes all change the instruction.
+        /// Starts the adjustment, or finishes it once it is ready.
+        /// </summary>
+        protected virtual async void Proceed()
+        {
+            try
+            {
+                if (_activity.State == StandardAdjustmentState.ReadyToFinish)
+                {
+                    _activity.Finish();
+                }
+                else if (_activity.State == StandardAdjustmentState.AwaitingSettingsConfirmation)
+                {
+                    await _activity.StartAsync();
+                }
+            }
+            catch (OperationCanceledException)
+            {
+            }
+            catch (ConnectorException)
+            {
+                _eventNotifier.Publish(new ConnectionRequiredEvent());
+            }
+            catch (Exception exception)
+            {
+                Logger.Error(exception);
+            }
+        }
+
+        /// <summary>
+        /// State, error and result changes all change the instruction; the state also what the
+        /// commands may do.
         /// </summary>
         private void _activity_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
+            ProceedCommand.RaiseCanExecuteChanged();
+            ResetCommand.RaiseCanExecuteChanged();
+            RepeatCommand.RaiseCanExecuteChanged();
             RaisePropertyChanged(nameof(ErrorState));
             RaisePropertyChanged(nameof(Result));
             RaisePropertyChanged(nameof(Instruction));
