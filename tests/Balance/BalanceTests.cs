@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Balance;
+using PRIRONOR.Lars3.Balance.Adjustment.Eccentricity;
 using PRIRONOR.Lars3.Balance.Adjustment.Standard;
 using PRIRONOR.Lars3.Balance.Adjustment.Standard.StandardAdjustment;
 using PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity;
@@ -93,6 +94,36 @@ namespace PRIRONOR.Lars3.Tests.Balance
             test.Finish();
             await run;
             Assert.Contains("0.0004", _h.LastRecord);
+        }
+
+        [Fact]
+        public async Task EccentricityAdjustmentWeighsTheFivePositionsThroughItsScreen()
+        {
+            await ConnectAsync();
+            var activity = (EccentricityAdjustmentActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.Adjustment.Eccentricity.EccentricityAdjustmentActivity");
+            await ProgramHarness.ActivatedAsync(activity);
+            // Through its screen: Start, Next on the empty pan and at each position, Finish.
+            var screen = ViewModel<EccentricityBaseActivityViewModel>(activity);
+            void Proceed() { Assert.True(screen.ProceedCommand.CanExecute(), activity.State.ToString()); screen.ProceedCommand.Execute(); }
+            Proceed();
+            await WaitForAsync(() => activity.State == EccentricityState.AwaitingPanEmptyConfirmation, "empty pan");
+            Proceed();
+            // Centre, left, rear, right, front, centre.
+            foreach (var load in new[] { 100.0000m, 100.0002m, 99.9999m, 100.0001m, 99.9998m, 100.0000m })
+            {
+                await WaitForAsync(() => activity.State.ToString().StartsWith("AwaitingLoad") && !activity.State.ToString().Contains("Stability"), "load " + load);
+                _balance.Load = load;
+                await WaitForAsync(() => activity.State.ToString().StartsWith("AwaitingWeightTakeover"), "takeover " + load);
+                Proceed();
+                await WaitForAsync(() => activity.State.ToString().StartsWith("AwaitingUnload") || activity.State == EccentricityState.ReadyToFinish, "taken " + load);
+                _balance.Load = 0m;
+            }
+
+            Assert.Equal(0.0002m, activity.EccentricityResult.EccentricityDeviationAbs.Gram);
+            Assert.Equal(ExecutorResult.Passed, screen.Result);
+            Proceed();
+            await CompletedAsync(activity);
+            Assert.Contains("PRIRONOR.Lars3.Balance.Adjustment.Eccentricity.EccentricityAdjustmentActivity", _h.LastRecord);
         }
 
         [Fact]

@@ -204,8 +204,10 @@ namespace PRIRONOR.Lars3.Tests.Tigris
             await ConnectAsync("AxWindowMC", "AX106");
             var activity = (EccentricityBaseActivity)await _h.RunActivityAsync(T + "AxWindowMC.Adjustment.Eccentricity.EccentricityAdjustmentActivity");
             await ProgramHarness.ActivatedAsync(activity);
-            var run = activity.StartAsync();
-            activity.ConfirmSettings();
+            // Through its screen: Start, Next on the empty pan and at each position, Finish.
+            var screen = ViewModel<EccentricityBaseActivityViewModel>(activity);
+            void Proceed() { Assert.True(screen.ProceedCommand.CanExecute(), activity.State.ToString()); screen.ProceedCommand.Execute(); }
+            Proceed();
             // Centre, left, rear, right, front, centre: 0.2 mg off at most, within 0.3 mg.
             var loads = new[] { 100.0000m, 100.0002m, 99.9999m, 100.0001m, 99.9998m, 100.0000m }.GetEnumerator();
             string answered = null;
@@ -214,20 +216,16 @@ namespace PRIRONOR.Lars3.Tests.Tigris
                 var now = activity.State.ToString();
                 if (now == answered) return activity.State == EccentricityState.ReadyToFinish;
                 answered = now;
-                if (now == "AwaitingPanEmptyConfirmation") activity.ConfirmEmptyPan();
+                if (now == "AwaitingPanEmptyConfirmation" || now.Contains("TakeoverRequest")) Proceed();
                 else if (now.Contains("Unload")) _balance.Load = 0m;
                 else if (now.StartsWith("AwaitingLoad") && !now.Contains("Stability")) { loads.MoveNext(); _balance.Load = (decimal)loads.Current; }
-                else if (now.Contains("TakeoverRequest"))
-                {
-                    try { activity.TakeWeight(); } catch (InvalidOperationException) { answered = null; }
-                }
                 return activity.State == EccentricityState.ReadyToFinish;
             }, "measured", 60);
 
             Assert.Equal(6, activity.EccentricityResult.NumberOfTestMeasurementsFinished);
-            Assert.Equal(ExecutorResult.Passed, activity.Result);
-            activity.Finish();
-            await run;
+            Assert.Equal(ExecutorResult.Passed, screen.Result);
+            Proceed();
+            await CompletedAsync(activity);
             Assert.Contains(T + "AxWindowMC.Adjustment.Eccentricity.EccentricityAdjustmentActivity", _h.LastRecord);
         }
 

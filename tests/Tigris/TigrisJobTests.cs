@@ -88,18 +88,20 @@ namespace PRIRONOR.Lars3.Tests.Tigris
             await (family == "Tigris" ? ConnectTigrisAsync() : ConnectWxsWxtAsync());
             var activity = (EccentricityBaseActivity)await _h.RunActivityAsync(T + job);
             await ProgramHarness.ActivatedAsync(activity);
-            var run = activity.StartAsync();
-            activity.ConfirmSettings();
+            // Through its screen: Start, Next on the empty pan and at each position, Finish.
+            var screen = ViewModel<EccentricityBaseActivityViewModel>(activity);
+            void Proceed() { Assert.True(screen.ProceedCommand.CanExecute(), activity.State.ToString()); screen.ProceedCommand.Execute(); }
+            Proceed();
             // Centre, left, rear, right, front, centre: 0.2 mg off at most, within 0.3 mg.
             var loads = new[] { 100.0000m, 100.0002m, 99.9999m, 100.0001m, 99.9998m, 100.0000m }.GetEnumerator();
-            await OperateAsync(() => activity.State.ToString(), activity.ConfirmEmptyPan, activity.TakeWeight,
+            await OperateAsync(() => activity.State.ToString(), Proceed, Proceed,
                 () => { loads.MoveNext(); return (decimal)loads.Current; }, () => activity.State == EccentricityState.ReadyToFinish, "measured");
 
             Assert.Equal(6, activity.EccentricityResult.NumberOfTestMeasurementsFinished);
             Assert.Equal(0.0002m, activity.EccentricityResult.EccentricityDeviationAbs.Gram);
-            Assert.Equal(ExecutorResult.Passed, activity.Result);
-            activity.Finish();
-            await run;
+            Assert.Equal(ExecutorResult.Passed, screen.Result);
+            Proceed();
+            await CompletedAsync(activity);
             Assert.Contains(T + job, _h.LastRecord);
         }
 

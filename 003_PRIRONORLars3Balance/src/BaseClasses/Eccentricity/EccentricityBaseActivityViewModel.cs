@@ -183,6 +183,10 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity
                 case EccentricityState.AwaitingWeightTakeoverRequestLeftRear:
                 case EccentricityState.AwaitingWeightTakeoverRequestRightRear:
                 case EccentricityState.AwaitingWeightTakeoverRequestRightFront:
+                case EccentricityState.AwaitingWeightTakeoverRequestLeft:
+                case EccentricityState.AwaitingWeightTakeoverRequestRear:
+                case EccentricityState.AwaitingWeightTakeoverRequestRight:
+                case EccentricityState.AwaitingWeightTakeoverRequestFront:
                 case EccentricityState.ReadyToFinish:
                 // The mass comparator's test asks for the zeroing, each weight transfer and the
                 // finish of the completed test.
