@@ -144,6 +144,16 @@ namespace PRIRONOR.Lars3.Tests.Balance
             Assert.Equal(0m, test.RepeatTestResult.StandardDeviation.Gram);
             Assert.Equal(ExecutorResult.Passed, screen.Result);
             Assert.Contains(_balance.ReceivedCommands, c => c.StartsWith("XP0328 ") && c != "XP0328 0");
+            // Repeat, then one Start runs the series again.
+            Assert.True(screen.RepeatCommand.CanExecute());
+            screen.RepeatCommand.Execute();
+            await WaitForAsync(() => test.State == RepeatabilityState.AwaitingSettingsConfirmation, "repeat");
+            await ProgramHarness.ActivatedAsync(test);
+            screen.ProceedCommand.Execute();
+            await WaitForAsync(() => test.State == RepeatabilityState.AwaitingPanEmptyConfirmation, "empty pan again");
+            screen.ProceedCommand.Execute();
+            await WaitForAsync(() => test.State == RepeatabilityState.ReadyToFinish, "series again", 60);
+            Assert.Equal(ExecutorResult.Passed, screen.Result);
             screen.ProceedCommand.Execute();
             await CompletedAsync(test);
             Assert.Contains("InternalRepeatabilityBaseTestActivity", _h.LastRecord);

@@ -21,7 +21,8 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.Internal
         public int StabilizationTimeCounter => _activity.StabilizationTimeCounter;
 
         /// <summary>
-        /// The run waits for the settings to be confirmed once it has started.
+        /// The settings are confirmed before the run starts, so the Repeat request that ended the
+        /// run before does not end this one at once.
         /// </summary>
         protected override async void Proceed()
         {
@@ -33,9 +34,8 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.Internal
 
             await RunProceedStepAsync(() =>
             {
-                var run = _activity.StartAsync();
                 _activity.ConfirmSettings();
-                return run;
+                return _activity.StartAsync();
             });
         }
 
