@@ -78,10 +78,12 @@ namespace PRIRONOR.Lars3.Tests.Tigris
             Assert.Equal(Text.MaintenanceMcWorkflowTitle, workflow.Name);
             Assert.IsType<PRIRONOR.Lars3.Balance.BaseClasses.Workflow.Maintenance.McMaintenanceActivity>(_h.Executor.CurrentActivity);
             Assert.Equal(new[] { Text.AsFoundTestMCWorkflowTitle, Text.AsLeftTestMCWorkflowTitle, Text.FinalStepsTitle }, workflow.UpcomingChapters);
+            // Each item started from the dashboard's screen.
+            var dashboard = ViewModel<PRIRONOR.Lars3.Balance.BaseClasses.TestBaseActivityViewModel>(_h.Executor.CurrentActivity);
             foreach (var item in workflow.Chapters[0].Items.Take(3).ToList())
             {
-                Assert.True(workflow.CanStartItem(item));
-                workflow.StartItem(item);
+                Assert.True(dashboard.StartItemCommand.CanExecute(item));
+                dashboard.StartItemCommand.Execute(item);
                 await _h.WaitIdleAsync();
                 var checklist = (ChecklistActivity)_h.Executor.CurrentActivity;
                 foreach (var point in checklist.Checklist)
