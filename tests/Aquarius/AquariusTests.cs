@@ -276,11 +276,15 @@ namespace PRIRONOR.Lars3.Tests.Aquarius
         {
             Instrument.SetProperty("Setup.Device.InstrumentType", "");
             var step = (ModifyDataActivity)await Program.RunActivityAsync(Ns + "Data.ModelType.LoadModelTypeActivity");
+            var viewModel = ViewModel<ModifyDataActivityViewModel>(step);
 
-            await step.Execute();
+            Assert.True(viewModel.ProceedCommand.CanExecute());
+            viewModel.ProceedCommand.Execute();
+            await Until(() => step.State == ModifyDataState.Finished || step.State == ModifyDataState.Error);
 
             Assert.Equal(ExecutorResult.Passed, step.Result);
             Assert.Equal(Model, Instrument.GetProperty("Setup.Device.InstrumentType"));
+            Assert.Contains("LoadModelTypeActivity", Program.LastRecord);
         }
 
         /// <summary>A multimeter and a resistor adapter box in the calibration tool files.</summary>
@@ -451,8 +455,10 @@ namespace PRIRONOR.Lars3.Tests.Aquarius
             var step = (ServiceDateBaseActivity)await Program.RunActivityAsync(Ns + "Data.ServiceDate.ServiceDateActivity");
             await ProgramHarness.ActivatedAsync(step);
             var viewModel = ViewModel<ServiceDateBaseActivityViewModel>(step);
+            viewModel.NextServiceDate = DateTime.Today;
             viewModel.SelectedFrequency = ServiceDateFrequency.InSixMonths;
 
+            Assert.True(viewModel.ProceedCommand.CanExecute());
             viewModel.ProceedCommand.Execute();
             await Until(() => step.State == ServiceDateActivityState.Finished || step.State == ServiceDateActivityState.ErrorState);
 

@@ -183,8 +183,10 @@ namespace PRIRONOR.Lars3.Tests.NineFocus
             var step = (ServiceDateBaseActivity)await _program.RunActivityAsync(Ns + "Data.ServiceDate.ServiceDateActivity");
             await ProgramHarness.ActivatedAsync(step);
             var viewModel = (ServiceDateBaseActivityViewModel)ViewModelOf(step);
+            viewModel.NextServiceDate = DateTime.Today.AddDays(10);
             viewModel.SelectedFrequency = ServiceDateFrequency.InSixMonths;
 
+            Assert.Equal(DateTime.Today.AddMonths(6), viewModel.NextServiceDate);
             await Press(viewModel.ProceedCommand, step);
 
             Assert.Equal(ExecutorResult.Passed, step.Result);

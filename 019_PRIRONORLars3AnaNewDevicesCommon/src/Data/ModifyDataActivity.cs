@@ -153,11 +153,12 @@ namespace PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data
         }
 
         /// <summary>
-        /// Sets the edited value back to its default.
+        /// Sets the edited value back to its default and lets the user edit it.
         /// </summary>
         public virtual void Reset()
         {
             SingleStringProperty?.Reset();
+            State = ModifyDataState.Editing;
         }
 
         /// <summary>

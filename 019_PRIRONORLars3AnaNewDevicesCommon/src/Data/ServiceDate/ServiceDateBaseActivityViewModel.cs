@@ -175,6 +175,12 @@ namespace PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data.ServiceDate
                 RaisePropertyChanged(nameof(Instruction));
                 RaisePropertyChanged(nameof(ServiceDateActivityState));
             }
+            // A chosen frequency sets the activity's next date; the screen shows it, without the
+            // error of a date typed before.
+            if (e.PropertyName == nameof(ServiceDateBaseActivity.NextServiceDate))
+            {
+                SetProperty(nameof(NextServiceDate), _activity.NextServiceDate);
+            }
         }
 
         private void ViewModel_ErrorsChanged(object sender, DataErrorsChangedEventArgs e)
