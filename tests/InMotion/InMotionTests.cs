@@ -43,8 +43,11 @@ using PRIRONOR.Lars3.Workflow;
 using Usb;
 using Xunit;
 using BaseTest = PRIRONOR.Lars3.AnaNewDevices.InMotion.BaseTestActivity.BaseTestActivity;
+using BaseTestState = PRIRONOR.Lars3.AnaNewDevices.InMotion.BaseTestActivity.BaseTestState;
+using BaseTestViewModel = PRIRONOR.Lars3.AnaNewDevices.InMotion.BaseTestActivity.BaseTestActivityViewModel;
 using Home = PRIRONOR.Lars3.AnaNewDevices.InMotion.HomeActivity.HomeActivity;
 using ManualMechanics = PRIRONOR.Lars3.AnaNewDevices.InMotion.MechanicsTestActivity.MechanicsTestActivity;
+using ManualMechanicsViewModel = PRIRONOR.Lars3.AnaNewDevices.InMotion.MechanicsTestActivity.MechanicsTestActivityViewModel;
 using ManualPumps = PRIRONOR.Lars3.AnaNewDevices.InMotion.PumpStirrerManTest.Pumps.PumpsTestManualActivity;
 using ManualPumpsViewModel = PRIRONOR.Lars3.AnaNewDevices.InMotion.PumpStirrerManTest.Pumps.PumpsTestManualActivityViewModel;
 using ManualStirrers = PRIRONOR.Lars3.AnaNewDevices.InMotion.PumpStirrerManTest.Stirrers.StirrersTestManualActivity;
@@ -113,18 +116,31 @@ namespace PRIRONOR.Lars3.Tests.InMotion
             return activity.Checklist.Single(i => i.Identifier == identifier).Options.Single(o => o.IsChecked).RelatedResult;
         }
 
+        /// <summary>
+        /// The supply is measured twice, then the USB, LED and buzzer (judged by the technician) and
+        /// PX barcode tests run from their buttons and Next.
+        /// </summary>
         [Fact]
-        public async Task BasicTestsMeasureThePowerSupplyAndRunTheUsbTest()
+        public async Task BasicTestsMeasureThePowerSupplyAndRunTheUsbLedAndBarcodeTests()
         {
-            await ConnectAsync(InMotionModel.Pro, "InMotion Pro");
+            await ConnectAsync(InMotionModel.PXPro, "InMotion PX Pro");
             _sim.SupplyVoltage = 23456;
             var test = await RunAsync<BaseTest>("BaseTestActivity.BaseTestActivity");
-            await test.RunPowerTestAsync();
-            Assert.Equal(ExecutorResult.Passed, ResultOf(test, "PowerSupplyTest"));
+            var viewModel = ViewModelOf<BaseTestViewModel>(test);
+            foreach (var command in new[] { viewModel.RunPowerTestCommand, viewModel.RunPowerTestCommand, viewModel.RunUsbTestAsyncCommand, viewModel.RunStatusTestAsyncCommand, viewModel.RunBarcodeTestCommand })
+            {
+                Press(command);
+                if (command != viewModel.RunPowerTestCommand)
+                    Press(viewModel.ProceedCommand);
+                await Until(() => command.CanExecute() || test.ActBaseTestState == BaseTestState.LedBuzzerTestSelectResultState);
+                if (!command.CanExecute())
+                    test.Checklist.Single(i => i.Identifier == "StatusTest").Options.First().IsChecked = true;
+            }
+            Assert.Equal(2, test.PowerSupplyTestResults.Count);
             Assert.StartsWith((23.456).ToString("0.0"), test.PowerSupplyTestResults[0].ValueString);
-            await test.StartUsbTestAsync();
-            await test.Proceed();
-            Assert.Equal(ExecutorResult.Passed, ResultOf(test, "UsbTest"));
+            Assert.All(test.Checklist, item => Assert.Equal(ExecutorResult.Passed, ResultOf(test, item.Identifier)));
+            await FinishAsync(test, viewModel, ExecutorResult.Passed);
+            Assert.Contains((23.456).ToString("0.0"), _program.LastRecord);
         }
 
         [Fact]
@@ -143,42 +159,74 @@ namespace PRIRONOR.Lars3.Tests.InMotion
             Assert.Equal(ExecutorResult.Passed, ResultOf(test, "RackTest"));
         }
 
+        /// <summary>The Pro has the outer barcode and smart sample readers only.</summary>
         [Fact]
         public async Task OptionsTestReadsTheBarcodeAndSmartSampleReaders()
         {
             await ConnectAsync(InMotionModel.Pro, "InMotion Pro");
             var test = await RunAsync<BarcodeRfIdTestActivity>("AutoTests.BarcodeRfId.BarcodeRfIdTestActivity");
-            await test.StartBarcodeOuterTestAsync();
-            await test.Proceed();
-            await test.StartBarcodeInnerTestAsync();
-            await test.Proceed();
-            Assert.Equal(ExecutorResult.Passed, ResultOf(test, "BarcodeOuterTest"));
-            Assert.Equal(ExecutorResult.Failed, ResultOf(test, "BarcodeInnerTest"));
+            var viewModel = ViewModelOf<BarcodeRfIdTestActivityViewModel>(test);
+            await RunTestsAsync(viewModel, viewModel.RunBarcodeTestOuterAsyncCommand, viewModel.RunBarcodeTestInnerAsyncCommand,
+                viewModel.RunSmartSampleTestOuterAsyncCommand, viewModel.RunSmartSampleTestInnerAsyncCommand);
+            Assert.Equal(new[] { ExecutorResult.Passed, ExecutorResult.Failed, ExecutorResult.Passed, ExecutorResult.Failed },
+                test.Checklist.Select(i => ResultOf(test, i.Identifier)));
+            await FinishAsync(test, viewModel, ExecutorResult.Failed);
         }
 
+        /// <summary>The Pro has cover-ups 1 and 2 only.</summary>
         [Fact]
         public async Task CoverUpTestMeasuresTheMagnetVoltages()
         {
             await ConnectAsync(InMotionModel.Pro, "InMotion Pro");
             var test = await RunAsync<CoverUpsTestActivity>("AutoTests.Peripherals.CoverUps.CoverUpsTestActivity");
-            await test.StartCoverUp1TestAsync();
-            await test.Proceed();
-            Assert.Equal(ExecutorResult.Passed, ResultOf(test, "CoverUp1Test"));
+            var viewModel = ViewModelOf<CoverUpsTestActivityViewModel>(test);
+            await RunTestsAsync(viewModel, viewModel.StartCoverUp1TestAsyncCommand, viewModel.StartCoverUp2TestAsyncCommand,
+                viewModel.StartCoverUp3TestAsyncCommand, viewModel.StartCoverUp4TestAsyncCommand);
+            Assert.Equal(new[] { ExecutorResult.Passed, ExecutorResult.Passed, ExecutorResult.Failed, ExecutorResult.Failed },
+                test.Checklist.Select(i => ResultOf(test, i.Identifier)));
             Assert.Equal(4, test.CoverUpTestResults.Count);
-            await test.StartCoverUp3TestAsync();
-            await test.Proceed();
-            Assert.Equal(ExecutorResult.Failed, ResultOf(test, "CoverUp3Test"));
+            await FinishAsync(test, viewModel, ExecutorResult.Failed);
         }
 
+        /// <summary>
+        /// The Pro's function board lists outputs 3 and 4, which have no pump; output 2 has the SPR200.
+        /// </summary>
         [Fact]
         public async Task PumpTestMeasuresThePumpOutputs()
         {
             await ConnectAsync(InMotionModel.Pro, "InMotion Pro");
             var test = await RunAsync<PumpsTestActivity>("AutoTests.Peripherals.Pumps.PumpsTestActivity");
-            await test.StartPump1TestAsync();
-            await test.Proceed();
-            Assert.Equal(ExecutorResult.Passed, ResultOf(test, "Pump1Test"));
-            Assert.NotEmpty(test.PumpTestResults);
+            var viewModel = ViewModelOf<PumpsTestActivityViewModel>(test);
+            await RunTestsAsync(viewModel, viewModel.StartPump1TestAsyncCommand, viewModel.StartPump2TestAsyncCommand);
+            Assert.Contains(test.PumpTestResults, r => r.PastFailedStatus && r.ParameterDescription.Contains(InMotionText.Reversible));
+            await RunTestsAsync(viewModel, viewModel.StartPump3TestAsyncCommand, viewModel.StartPump4TestAsyncCommand);
+            Assert.Equal(new[] { ExecutorResult.Passed, ExecutorResult.Passed, ExecutorResult.Failed, ExecutorResult.Failed },
+                test.Checklist.Select(i => ResultOf(test, i.Identifier)));
+            await FinishAsync(test, viewModel, ExecutorResult.Failed);
+        }
+
+        /// <summary>Runs each test as its screen does: its button, then Next, until the buttons are enabled again.</summary>
+        private static async Task RunTestsAsync(ChecklistActivityViewModel viewModel, params Prism.Commands.DelegateCommand[] tests)
+        {
+            foreach (var command in tests)
+            {
+                Press(command);
+                Assert.Equal(global::PRIRONOR.Lars3.Properties.Text.Next, viewModel.ProceedLabel);
+                Press(viewModel.ProceedCommand);
+                await Until(() => command.CanExecute());
+            }
+        }
+
+        /// <summary>Finishes the checklist with its screen's Finish; the record holds each item's result.</summary>
+        private async Task FinishAsync(ChecklistActivity test, ChecklistActivityViewModel viewModel, ExecutorResult result)
+        {
+            Assert.Equal(global::PRIRONOR.Lars3.Properties.Text.Finish, viewModel.ProceedLabel);
+            Press(viewModel.ProceedCommand);
+            await Until(() => test.State == ChecklistActivityState.Finished);
+            Assert.Equal(result, test.Result);
+            Assert.Contains(test.GetType().FullName, _program.LastRecord);
+            foreach (var item in test.Checklist)
+                Assert.Contains($"Key=\"{item.TextKey}\" Value=\"{item.Options.Single(o => o.IsChecked).NameKey}\"", _program.LastRecord);
         }
 
         [Fact]
@@ -201,19 +249,31 @@ namespace PRIRONOR.Lars3.Tests.InMotion
             Assert.Equal(ExecutorResult.Passed, ResultOf(test, "RackDetectionTest"));
         }
 
+        /// <summary>The technician judges the rack's turns after stopping them.</summary>
         [Fact]
-        public async Task ManualMechanicsTestMovesTheTowerAndTurnsTheRack()
+        public async Task ManualMechanicsTestMovesTheTowerAndArmAndTurnsTheRack()
         {
             await ConnectAsync(InMotionModel.Pro, "InMotion Pro");
             _sim.RackPresent = false;
             var test = await RunAsync<ManualMechanics>("MechanicsTestActivity.MechanicsTestActivity");
-            await test.ManOpTowerAAsync();
-            Assert.Equal(ExecutorResult.Passed, ResultOf(test, "TowerATest"));
+            var viewModel = ViewModelOf<ManualMechanicsViewModel>(test);
+            foreach (var command in new[] { viewModel.RunTowerTestAAsyncCommand, viewModel.RunArmTestAAsyncCommand })
+            {
+                Press(command);
+                await Until(() => command.CanExecute());
+            }
             _sim.RackPresent = true;
             var beaker = _sim.ActualBeaker;
-            await test.ManOpRackCwAsync();
-            Assert.Equal(beaker + 1, _sim.ActualBeaker);
-            await test.StopRackAsync();
+            foreach (var (command, item, position) in new[] { (viewModel.ManOpRackCwAsyncCommand, "RackCwTest", beaker + 1), (viewModel.ManOpRackCcwAsyncCommand, "RackCcwTest", beaker) })
+            {
+                Press(command);
+                await Until(() => !command.CanExecute());
+                Assert.Equal(position, _sim.ActualBeaker);
+                Press(viewModel.StopRackAsyncCommand);
+                test.Checklist.Single(i => i.Identifier == item).Options.First().IsChecked = true;
+            }
+            Assert.All(test.Checklist, item => Assert.Equal(ExecutorResult.Passed, ResultOf(test, item.Identifier)));
+            await FinishAsync(test, viewModel, ExecutorResult.Passed);
         }
 
         /// <summary>

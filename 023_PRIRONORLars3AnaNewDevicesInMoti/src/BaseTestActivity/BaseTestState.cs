@@ -1,11 +1,13 @@
 namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.BaseTestActivity
 {
     /// <summary>
-    /// Steps of the basic tests (power supply, USB, LED and buzzer, barcode).
+    /// Steps of the basic tests (power supply, USB, LED and buzzer, barcode). The activity returns to
+    /// IdleState after each test (ReadyState is its other name).
     /// </summary>
     public enum BaseTestState
     {
         IdleState,
+        ReadyState = IdleState,
         BarcodeTestFailedState,
         BarcodeTestStartedState,
         BarcodeTestState,
@@ -13,7 +15,6 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.BaseTestActivity
         LedBuzzerTestSelectResultState,
         LedBuzzerTestStartedState,
         PowerSupplyTestState,
-        ReadyState,
         RestMechanicsState,
         UsbTestFailedState,
         UsbTestStartedState,

@@ -1,10 +1,12 @@
 namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.MechanicsTestActivity
 {
     /// <summary>
-    /// Steps of the manual mechanics test.
+    /// Steps of the manual mechanics test. The activity starts in ReadyState; TestDoneState, which
+    /// a tower or arm test ends in, is 0, as the view model names it.
     /// </summary>
     public enum MechanicsTestState
     {
+        TestDoneState,
         ReadyState,
         ArmATestFailedState,
         ArmATestState,
@@ -17,7 +19,6 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.MechanicsTestActivity
         RackTestDoneState,
         RemoveRackState,
         ResetMechanicsState,
-        TestDoneState,
         TowerATestFailedState,
         TowerATestState,
         TowerBTestFailedState,

@@ -70,7 +70,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.BarcodeRfId
                         return new Instruction(string.Format(InMotionText.ConnectServiceBoxSmartSample,
                             InMotionText.INNER),
                             InMotionText.ClickNextToStartTheTest);
-                    // ReadyState, NotStartedState and any state without a case land here. They get
+                    // ReadyState and any state without a case land here. They get
                     // an instruction only in the activity's start, restart or last-step states;
                     // otherwise the getter throws, so a new test state needs a case above.
                     default:

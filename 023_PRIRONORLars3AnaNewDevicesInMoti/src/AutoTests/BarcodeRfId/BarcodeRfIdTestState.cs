@@ -1,7 +1,8 @@
 namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.BarcodeRfId
 {
     /// <summary>
-    /// Steps of the barcode and smart sample (RFID) reader test.
+    /// Steps of the barcode and smart sample (RFID) reader test. The outer barcode test waits in
+    /// BarcodeOuterTestStartedState (NotStartedState is its other name).
     /// </summary>
     public enum BarcodeRfIdTestState
     {
@@ -12,7 +13,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.BarcodeRfId
         BarcodeOuterTestFailedState,
         BarcodeOuterTestRunningState,
         BarcodeOuterTestStartedState,
-        NotStartedState,
+        NotStartedState = BarcodeOuterTestStartedState,
         ResetMechanicsState,
         SmartSampleInnerTestFailedState,
         SmartSampleInnerTestRunningState,

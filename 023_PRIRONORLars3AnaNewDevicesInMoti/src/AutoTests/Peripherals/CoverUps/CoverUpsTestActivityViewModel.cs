@@ -133,9 +133,6 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Peripherals.CoverUps
                 {
                     return new Style.Controls.Instruction(InMotionText.TestIsRunning, InMotionText.PleaseWait);
                 }
-                // CoverUp1TestStartedState shows the same instruction but is left out of
-                // ProceedLabel and CanProceed, so in that state the button keeps the base label
-                // and stays disabled.
                 case CoverUpsTestState.CoverUp1TestStartedState:
                 case CoverUpsTestState.CoverUp2TestStartedState:
                 case CoverUpsTestState.CoverUp3TestStartedState:

@@ -170,10 +170,10 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.MechanicsTestActivity
 
         private bool CanDo()
         {
-            // The enum value 0 is accepted alongside the named states, so commands stay enabled
-            // before the activity has set a test state. RackCcwFailedTestState is not in this
-            // list, so after a counter-clockwise rack failure the rack, tower, arm and reset
-            // commands all stay disabled.
+            // The enum value 0 (TestDoneState, after a tower or arm test) is accepted alongside
+            // the named states. RackCcwFailedTestState is not in this list, so after a
+            // counter-clockwise rack failure the rack, tower, arm and reset commands all stay
+            // disabled.
             return ActMechanicsTestState == MechanicsTestState.ReadyState || ActMechanicsTestState == 0 || ActMechanicsTestState == MechanicsTestState.RackCwFailedTestState
                 || ActMechanicsTestState == MechanicsTestState.TowerATestFailedState
                 || ActMechanicsTestState == MechanicsTestState.TowerBTestFailedState
