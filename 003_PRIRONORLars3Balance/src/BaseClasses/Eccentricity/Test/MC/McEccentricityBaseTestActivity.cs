@@ -803,7 +803,10 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity.Test.MC
                     break;
             }
 
-            Console.Beep(frequency, 500);
+            if (OperatingSystem.IsWindows())
+            {
+                Console.Beep(frequency, 500);
+            }
         }
 
         /// <summary>

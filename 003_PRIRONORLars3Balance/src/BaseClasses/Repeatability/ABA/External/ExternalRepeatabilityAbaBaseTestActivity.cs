@@ -277,7 +277,10 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA.External
                     // and temperature belong together.
                     RepAbaTestResult.SetMeasurement(currentWeightSample, currentWeightTemperature);
 
-                    Console.Beep(1000, 500);
+                    if (OperatingSystem.IsWindows())
+                    {
+                        Console.Beep(1000, 500);
+                    }
 
                     State = RepAbaTestResult.IsMeasurementFinished() ? RepeatabilityState.ReadyToFinish : RepeatabilityState.AwaitingTestWeightUnload;
 

@@ -439,7 +439,10 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Test.MC
                     // TakeWeight again.
                     _stabilizationTimer.End();
                     ((McSensitivityTestMeasurement)_testResult.PendingMeasurement).SetEmptyPanWeighing(currentWeightSample, currentCellTemperature);
-                    Console.Beep(2637, 500);
+                    if (OperatingSystem.IsWindows())
+                    {
+                        Console.Beep(2637, 500);
+                    }
                     State = SensitivityState.AwaitingLoad;
                     break;
                 case SensitivityState.AwaitingLoad:
@@ -504,7 +507,10 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Test.MC
                 case SensitivityState.AwaitingLoadStability:
                     _stabilizationTimer.End();
                     ((McSensitivityTestMeasurement)_testResult.PendingMeasurement).SetTestWeightWeighing(currentWeightSample, currentCellTemperature);
-                    Console.Beep(1976, 500);
+                    if (OperatingSystem.IsWindows())
+                    {
+                        Console.Beep(1976, 500);
+                    }
                     State = SensitivityState.AwaitingUnload;
                     break;
                 case SensitivityState.AwaitingUnload:
@@ -549,7 +555,10 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Test.MC
                 case SensitivityState.AwaitingWithoutWeightStability:
                     _stabilizationTimer.End();
                     ((McSensitivityTestMeasurement)_testResult.PendingMeasurement).SetWithoutTestWeightWeighing(currentWeightSample, currentCellTemperature);
-                    Console.Beep(2489, 500);
+                    if (OperatingSystem.IsWindows())
+                    {
+                        Console.Beep(2489, 500);
+                    }
                     State = SensitivityState.ReadyToFinish;
                     // The pass or fail result is decided only when the third weighing is recorded.
                     // A Result of Error or Cancelled can only come from the zeroing step.
