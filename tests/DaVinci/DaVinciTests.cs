@@ -151,15 +151,27 @@ namespace PRIRONOR.Lars3.Tests.DaVinci
             var completed = 0;
             activity.Completed += (s, e) => completed++;
             await ProgramHarness.ActivatedAsync(activity);
-            var run = activity.StartAsync();
+            // Through its screen: Start, Repeat (which records the first round), Start again, Finish.
+            var screen = ViewModel<PRIRONOR.Lars3.Balance.DaVinci.Adjustment.Standard.StandardAdjustmentActivityViewModel>(activity);
+            var records = (PRIRONOR.Lars3.Core.Record.RecordService)_h.Resolve<PRIRONOR.Lars3.Record.IRecordService>();
+            screen.ProceedCommand.Execute();
             await WaitForAsync(() => activity.State == StandardAdjustmentState.ReadyToFinish, "adjusted", 30);
 
-            Assert.Equal(ExecutorResult.Passed, activity.Result);
+            Assert.Equal(ExecutorResult.Passed, screen.Result);
             Assert.Contains(_balance.ReceivedCommands, c => c.StartsWith("XP0603 "));
-            activity.Finish();
-            await run;
+            var before = records.LastRecordFile;
+            Assert.True(screen.RepeatCommand.CanExecute());
+            screen.RepeatCommand.Execute();
+            await WaitForAsync(() => records.LastRecordFile != before && _h.LastRecord.Contains(job), "first round recorded");
+            var first = records.LastRecordFile;
+            Assert.True(screen.ProceedCommand.CanExecute());
+            screen.ProceedCommand.Execute();
+            await WaitForAsync(() => activity.State == StandardAdjustmentState.ReadyToFinish, "adjusted again", 30);
+            screen.ProceedCommand.Execute();
+            await CompletedAsync(activity);
             Assert.Equal(StandardAdjustmentState.Finished, activity.State);
             Assert.Equal(1, completed);
+            Assert.NotEqual(first, records.LastRecordFile);
             Assert.Contains(job, _h.LastRecord);
         }
 

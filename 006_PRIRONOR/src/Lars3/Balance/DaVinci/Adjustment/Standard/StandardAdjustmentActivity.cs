@@ -178,14 +178,14 @@ namespace PRIRONOR.Lars3.Balance.DaVinci.Adjustment.Standard
             }
 
             // A failed run, and one the user finished (Finish sets Finished), writes its record and
-            // completes; otherwise a record is written only when CreateRecord was requested while
+            // completes; otherwise a record is written only when Repeat was requested while
             // waiting.
             if (State == StandardAdjustmentState.Failed || State == StandardAdjustmentState.Finished)
             {
                 await CreateRecord(cancellationToken);
                 RaiseCompleted();
             }
-            else if (_asyncRequest == AsyncRequest.CreateRecord)
+            else if (_asyncRequest == AsyncRequest.Repeat)
             {
                 await CreateRecord(cancellationToken);
             }
