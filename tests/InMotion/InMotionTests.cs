@@ -48,6 +48,7 @@ using BaseTestViewModel = PRIRONOR.Lars3.AnaNewDevices.InMotion.BaseTestActivity
 using Home = PRIRONOR.Lars3.AnaNewDevices.InMotion.HomeActivity.HomeActivity;
 using ManualMechanics = PRIRONOR.Lars3.AnaNewDevices.InMotion.MechanicsTestActivity.MechanicsTestActivity;
 using ManualMechanicsViewModel = PRIRONOR.Lars3.AnaNewDevices.InMotion.MechanicsTestActivity.MechanicsTestActivityViewModel;
+using MechanicsTestState = PRIRONOR.Lars3.AnaNewDevices.InMotion.MechanicsTestActivity.MechanicsTestState;
 using ManualPumps = PRIRONOR.Lars3.AnaNewDevices.InMotion.PumpStirrerManTest.Pumps.PumpsTestManualActivity;
 using ManualPumpsViewModel = PRIRONOR.Lars3.AnaNewDevices.InMotion.PumpStirrerManTest.Pumps.PumpsTestManualActivityViewModel;
 using ManualStirrers = PRIRONOR.Lars3.AnaNewDevices.InMotion.PumpStirrerManTest.Stirrers.StirrersTestManualActivity;
@@ -262,7 +263,12 @@ namespace PRIRONOR.Lars3.Tests.InMotion
                 Press(command);
                 await Until(() => command.CanExecute());
             }
+            Press(viewModel.ManOpRackCcwAsyncCommand);
+            await Until(() => test.ActMechanicsTestState == MechanicsTestState.RackCcwFailedTestState);
+            Assert.True(viewModel.StopRackAsyncCommand.CanExecute() && viewModel.ProceedCommand.CanExecute());
             _sim.RackPresent = true;
+            Press(viewModel.ResetMechanicsAsyncCommand);
+            await Until(() => test.ActMechanicsTestState == MechanicsTestState.ReadyState);
             var beaker = _sim.ActualBeaker;
             foreach (var (command, item, position) in new[] { (viewModel.ManOpRackCwAsyncCommand, "RackCwTest", beaker + 1), (viewModel.ManOpRackCcwAsyncCommand, "RackCcwTest", beaker) })
             {
@@ -274,6 +280,7 @@ namespace PRIRONOR.Lars3.Tests.InMotion
             }
             Assert.All(test.Checklist, item => Assert.Equal(ExecutorResult.Passed, ResultOf(test, item.Identifier)));
             await FinishAsync(test, viewModel, ExecutorResult.Passed);
+            Assert.Contains("Rack Type invalid", _program.LastRecord);
         }
 
         /// <summary>

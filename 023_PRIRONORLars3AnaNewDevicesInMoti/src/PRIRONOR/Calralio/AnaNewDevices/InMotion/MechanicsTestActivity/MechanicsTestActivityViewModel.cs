@@ -171,10 +171,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.MechanicsTestActivity
         private bool CanDo()
         {
             // The enum value 0 (TestDoneState, after a tower or arm test) is accepted alongside
-            // the named states. RackCcwFailedTestState is not in this list, so after a
-            // counter-clockwise rack failure the rack, tower, arm and reset commands all stay
-            // disabled.
-            return ActMechanicsTestState == MechanicsTestState.ReadyState || ActMechanicsTestState == 0 || ActMechanicsTestState == MechanicsTestState.RackCwFailedTestState
+            // the named states, among them a rack failure either way.
+            return ActMechanicsTestState == MechanicsTestState.ReadyState || ActMechanicsTestState == 0 || ActMechanicsTestState == MechanicsTestState.RackCwFailedTestState || ActMechanicsTestState == MechanicsTestState.RackCcwFailedTestState
                 || ActMechanicsTestState == MechanicsTestState.TowerATestFailedState
                 || ActMechanicsTestState == MechanicsTestState.TowerBTestFailedState
                 || ActMechanicsTestState == MechanicsTestState.ArmATestFailedState
@@ -184,12 +182,11 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.MechanicsTestActivity
         private bool CanDoIfTurningOrError()
         {
             // Stop is allowed while the rack is turning either way, at state 0, and after a
-            // clockwise rack failure. It is not allowed after a counter-clockwise failure or any
-            // tower or arm failure.
+            // rack failure either way. It is not allowed after any tower or arm failure.
             return ActMechanicsTestState == MechanicsTestState.RackIsTurningCwState
             || ActMechanicsTestState == MechanicsTestState.RackIsTurningCcwState
             || ActMechanicsTestState == 0
-            || ActMechanicsTestState == MechanicsTestState.RackCwFailedTestState;
+            || ActMechanicsTestState == MechanicsTestState.RackCwFailedTestState || ActMechanicsTestState == MechanicsTestState.RackCcwFailedTestState;
         }
 
 
@@ -206,7 +203,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.MechanicsTestActivity
         {
             // Same state list as CanDo, with the extra rule that validation errors on the view
             // model block Proceed even in an allowed state.
-            return (ActMechanicsTestState == MechanicsTestState.ReadyState || ActMechanicsTestState == 0 || ActMechanicsTestState == MechanicsTestState.RackCwFailedTestState
+            return (ActMechanicsTestState == MechanicsTestState.ReadyState || ActMechanicsTestState == 0 || ActMechanicsTestState == MechanicsTestState.RackCwFailedTestState || ActMechanicsTestState == MechanicsTestState.RackCcwFailedTestState
                 || ActMechanicsTestState == MechanicsTestState.TowerATestFailedState
                 || ActMechanicsTestState == MechanicsTestState.TowerBTestFailedState
                 || ActMechanicsTestState == MechanicsTestState.ArmATestFailedState
