@@ -152,6 +152,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Test
                     case SensitivityState.SwitchingMode:
                     case SensitivityState.AwaitingBalanceMode:
                         return new Instruction(Text.AwaitingModeSwitchInstruction);
+                    case SensitivityState.AwaitingPanEmptyConfirmation:
                     case SensitivityState.AwaitingUnload:
                     case SensitivityState.AwaitingEmptyTakeoverRequest:
                         return new Instruction(Text.EmptyWeighingPanInstruction, Text.ConfirmWithNextInstruction);
@@ -200,6 +201,8 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Test
             {
                 case SensitivityState.AwaitingSettingsConfirmation:
                     return !HasErrors;
+                // The mass comparator's test asks to confirm the empty pan before zeroing.
+                case SensitivityState.AwaitingPanEmptyConfirmation:
                 case SensitivityState.AwaitingEmptyTakeoverRequest:
                 case SensitivityState.AwaitingWeightTakeoverRequest:
                 case SensitivityState.ReadyToFinish:
@@ -227,6 +230,9 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Test
                         ResetToModelValues();
                         _activity.ConfirmSettings(true);
                         await _activity.StartAsync();
+                        break;
+                    case SensitivityState.AwaitingPanEmptyConfirmation:
+                        _activity.ConfirmPanEmpty();
                         break;
                     case SensitivityState.AwaitingEmptyTakeoverRequest:
                     case SensitivityState.AwaitingWeightTakeoverRequest:
