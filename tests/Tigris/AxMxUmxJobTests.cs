@@ -357,6 +357,67 @@ namespace PRIRONOR.Lars3.Tests.Tigris
         }
 
         [Fact]
+        public async Task McEccentricityTestWeighsCentreAndCornersFromItsScreenAndFinishesWithItsRecord()
+        {
+            await ConnectAsync("AxMxUmx", "AX205", specify: w => w.Repeatability.McStabilisationTimeValue = 1m);
+            const string job = "PRIRONOR.Lars3.Balance.Test.Eccentricity.MC.McEccentricityTestActivity";
+            var activity = (EccentricityBaseActivity)await _h.RunActivityAsync(job);
+            await ProgramHarness.ActivatedAsync(activity);
+            // Through its screen: Start, Next on the empty pan; the timer takes each reading; Finish.
+            var screen = ViewModel<EccentricityBaseActivityViewModel>(activity);
+            void Proceed() { Assert.True(screen.ProceedCommand.CanExecute(), activity.State.ToString()); screen.ProceedCommand.Execute(); }
+            Proceed();
+            await WaitForAsync(() => activity.State == EccentricityState.AwaitingPanEmptyConfirmation, "started");
+            Proceed();
+            // Centre and corner loads alternate; the worst corner reads 0.4 mg off its centre, over 0.3 mg.
+            var loads = new[] { 100.0000m, 100.0001m, 100.0000m, 99.9999m, 100.0000m, 100.0004m, 100.0000m, 99.9998m, 100.0000m }.GetEnumerator();
+            string answered = null;
+            await WaitForAsync(() =>
+            {
+                var now = activity.State.ToString();
+                if (now == answered) return activity.State == EccentricityState.ReadyToFinish;
+                answered = now;
+                if (now.StartsWith("AwaitingUnload")) _balance.Load = 0m;
+                else if (now.StartsWith("AwaitingLoad") && !now.Contains("Stability")) { loads.MoveNext(); _balance.Load = (decimal)loads.Current; }
+                return activity.State == EccentricityState.ReadyToFinish;
+            }, "measured", 120);
+
+            Assert.Equal(9, activity.EccentricityResult.NumberOfTestMeasurementsFinished);
+            Assert.Equal(0.0004m, ((PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity.Test.MC.McEccentricityBaseTestActivity)activity).McEccTestResult.EccentricityDeviationAbs.Gram);
+            Assert.Equal(ExecutorResult.Failed, screen.Result);
+            Proceed(); // Finish
+            await CompletedAsync(activity);
+            Assert.Contains(job, _h.LastRecord);
+        }
+
+        [Fact]
+        public async Task McSensitivityTestWeighsEmptyLoadedAndEmptyFromItsScreenAndFinishesWithItsRecord()
+        {
+            await ConnectAsync("AxMxUmx", "AX205", s => s.SensitivityErrorPpm = 3m, specify: w => w.Repeatability.McStabilisationTimeValue = 1m);
+            const string job = "PRIRONOR.Lars3.Balance.Test.Sensitivity.MC.McSensitivityTestActivity";
+            var activity = (PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Test.MC.McSensitivityBaseTestActivity)await _h.RunActivityAsync(job);
+            await ProgramHarness.ActivatedAsync(activity);
+            // Through its screen: Start, Next on the empty pan; the timer takes each reading; Finish.
+            var screen = ViewModel<PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Test.SensitivityTestBaseActivityViewModel>(activity);
+            void Proceed() { Assert.True(screen.ProceedCommand.CanExecute(), activity.State.ToString()); screen.ProceedCommand.Execute(); }
+            Proceed();
+            await WaitForAsync(() => activity.State == PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Test.SensitivityState.AwaitingPanEmptyConfirmation, "started");
+            Proceed();
+            await WaitForAsync(() => activity.State == PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Test.SensitivityState.AwaitingLoad, "empty pan taken");
+            _balance.Load = 100m;
+            await WaitForAsync(() => activity.State == PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Test.SensitivityState.AwaitingUnload, "test weight taken");
+            _balance.Load = 0m;
+            await WaitForAsync(() => activity.State == PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Test.SensitivityState.ReadyToFinish, "measured");
+
+            // 3 ppm of 100 g: 0.3 mg, within 0.5 mg.
+            Assert.Equal(0.0003m, activity.Deviation.Gram);
+            Assert.Equal(ExecutorResult.Passed, activity.Result);
+            Proceed(); // Finish
+            await CompletedAsync(activity);
+            Assert.Contains(job, _h.LastRecord);
+        }
+
+        [Fact]
         public async Task LoadMinWeighAsksForTheConnectionWhenNoBalanceIsConnected()
         {
             await ConnectAsync("AxMxUmx", "AX205");
