@@ -4,6 +4,11 @@ using System.Linq;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Balance;
 using PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity;
+using PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Test;
+using PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Test.Differential;
+using PRIRONOR.Lars3.Balance.BaseClasses.Repeatability;
+using PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA;
+using PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA.External;
 using PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Adjustment;
 using PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Adjustment.ExternalSensitivity;
 using PRIRONOR.Lars3.Balance.Report.SettingsReport;
@@ -368,6 +373,75 @@ namespace PRIRONOR.Lars3.Tests.Tigris
 
             Assert.Equal(requests + 1, _h.ConnectionRequests);
             Assert.IsNotType<AxMxUmx.LoadMinWeigh.LoadMinWeighActivity>(_h.Executor.CurrentActivity);
+        }
+
+        [Fact]
+        public async Task ExternalRepeatabilityAbaTestReadsTheAbaCyclesToItsResultAndRecord()
+        {
+            // One second of stabilization before each reading.
+            await ConnectAsync("AxMxUmx", "AX205", specify: w => w.Repeatability.McStabilisationTimeValue = 1m);
+            var activity = (ExternalRepeatabilityAbaBaseTestActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.Test.Repeatability.ABA.External.ExternalRepeatabilityAbaTestActivity");
+            await ProgramHarness.ActivatedAsync(activity);
+            var screen = ViewModel<RepeatabilityAbaBaseTestActivityViewModel>(activity);
+            screen.ProceedCommand.Execute(); // Start
+            await WaitForAsync(() => activity.State == RepeatabilityState.AwaitingPanEmptyConfirmation, "settings confirmed");
+            screen.ProceedCommand.Execute();
+            // A and B alternate on the pan, unloaded in between; the timer takes each reading.
+            var loads = new[] { 100.0000m, 100.0002m, 100.0000m, 100.0001m, 100.0000m, 100.0003m, 100.0000m }.GetEnumerator();
+            var answered = RepeatabilityState.Initialized;
+            await WaitForAsync(() =>
+            {
+                var now = activity.State;
+                if (now == answered) return now == RepeatabilityState.ReadyToFinish;
+                answered = now;
+                if (now == RepeatabilityState.AwaitingTestWeightLoad && loads.MoveNext()) _balance.Load = (decimal)loads.Current;
+                else if (now == RepeatabilityState.AwaitingTestWeightUnload) _balance.Load = 0m;
+                return now == RepeatabilityState.ReadyToFinish;
+            }, "cycles", 90);
+
+            // Three cycles, B - (A1 + A2) / 2: 0.2, 0.1 and 0.3 mg.
+            Assert.Equal(7, activity.RepAbaTestResult.NumberOfIndividualMeasurementsFinished);
+            Assert.Equal(0.0002m, activity.RepAbaTestResult.MeanDifference.Gram);
+            Assert.Equal(0.0003m, activity.RepAbaTestResult.MaxDifference.Gram);
+            Assert.Equal(ExecutorResult.Passed, screen.Result);
+            Assert.Equal(PRIRONOR.Lars3.Balance.Properties.Text.Finish, screen.ProceedLabel);
+            screen.ProceedCommand.Execute();
+            await CompletedAsync(activity);
+            Assert.Contains("ExternalRepeatabilityAbaTestActivity", _h.LastRecord); System.IO.File.WriteAllText("/tmp/aba_rec.txt", _h.LastRecord);
+        }
+
+        [Fact]
+        public async Task McLinearityDifferentialTestTaresEachPreloadAndFinishesWithItsRecord()
+        {
+            await ConnectAsync("AxMxUmx", "AX205", specify: w => w.Linearity = new ConfigurationLinearity { ReferenceWeight = 100m, Tolerance = 0.0002m, MaxCap = 200m });
+            var activity = (LinearityDifferentialBaseTestActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.Test.Linearity.Differential.MC.McLinearityDifferentialTestActivity");
+            await ProgramHarness.ActivatedAsync(activity);
+            var screen = ViewModel<LinearityDifferentialBaseTestActivityViewModel>(activity);
+            // Waits for the state, then loads the pan or (no load) presses Next.
+            async Task Next(LinearityTestState state, decimal? load = null)
+            {
+                await WaitForAsync(() => activity.State == state, state.ToString());
+                if (load != null) _balance.Load = load.Value;
+                else { Assert.True(screen.ProceedCommand.CanExecute(), state.ToString()); screen.ProceedCommand.Execute(); }
+            }
+            await Next(LinearityTestState.AwaitingSettingsConfirmation);
+            await Next(LinearityTestState.AwaitingPanEmptyConfirmation);
+            // 200 g in 100 g steps: the test weight on the empty pan, then on the tared 100 g preload.
+            await Next(LinearityTestState.AwaitingTestWeightLoad, 100.0000m);
+            await Next(LinearityTestState.AwaitingTestWeightTakeoverRequest);
+            await Next(LinearityTestState.AwaitingPreloadMove, 0m);
+            await Next(LinearityTestState.AwaitingPreload, 100.0000m);
+            await Next(LinearityTestState.AwaitingPreloadWeightTakeoverRequest);
+            await Next(LinearityTestState.AwaitingTestWeightLoad, 200.0001m);
+            await Next(LinearityTestState.AwaitingTestWeightTakeoverRequest);
+            await WaitForAsync(() => activity.State == LinearityTestState.ReadyToFinish, "tested", 30);
+
+            Assert.Equal(ExecutorResult.Passed, screen.Result);
+            // The readings 100.0000 and 100.0001 g lie 0.05 mg off their mean.
+            Assert.Equal(0.00005m, activity.LinTestResult.LinearityDeviation.Gram);
+            screen.ProceedCommand.Execute();
+            await CompletedAsync(activity);
+            Assert.Contains("McLinearityDifferentialTestActivity", _h.LastRecord); System.IO.File.WriteAllText("/tmp/lin_rec.txt", _h.LastRecord);
         }
     }
 }
