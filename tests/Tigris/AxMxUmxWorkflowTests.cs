@@ -5,6 +5,8 @@ using System.Threading.Tasks;
 using PRIRONOR.Lars3.Activity.Checklist;
 using PRIRONOR.Lars3.Balance;
 using PRIRONOR.Lars3.Balance.Inspection;
+using PRIRONOR.Lars3.Balance.BaseClasses.Repeatability;
+using PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA;
 using PRIRONOR.Lars3.Balance.BaseClasses.TypeData;
 using PRIRONOR.Lars3.Balance.Properties;
 using PRIRONOR.Lars3.Balance.Workflow.CleaningAndInspection;
@@ -65,39 +67,101 @@ namespace PRIRONOR.Lars3.Tests.Tigris
         }
 
         /// <summary>
-        /// The mass comparator maintenance of an approved model (no service data): once cleaning,
-        /// inspection and door test passed (the internal weight test is optional), the mass
-        /// comparator as-found tests follow.
+        /// The mass comparator maintenance, driven from its dashboard's screen: once cleaning,
+        /// inspection, door test and (mandatory but on approved models) internal weight test
+        /// passed, the mass comparator as-found tests follow (the ABA repeatability test is
+        /// mandatory), then the as-left tests headed by the certificate, the service date (not on
+        /// approved models) and the final steps, whose record is the last it files; then it finishes.
         /// </summary>
-        [Fact]
-        public async Task McMaintenanceShowsTheMassComparatorTestsAfterCleaningAndInspection()
+        [Theory]
+        [InlineData("AX205", false)]
+        [InlineData("AX205/A", true)]
+        public async Task McMaintenanceRunsFromCleaningThroughTheMassComparatorTestsToItsFinish(string model, bool approved)
         {
-            await ConnectAsync("AxMxUmx", "AX205/A");
+            await ConnectAsync("AxMxUmx", model, specify: w => w.Repeatability.McStabilisationTimeValue = 1m);
             var workflow = (AxMxUmx.Workflow.MC.McMaintenanceExecutable)await _h.RunExecutableAsync(W + "MC.McMaintenanceExecutable");
 
             Assert.Equal(Text.MaintenanceMcWorkflowTitle, workflow.Name);
             Assert.IsType<PRIRONOR.Lars3.Balance.BaseClasses.Workflow.Maintenance.McMaintenanceActivity>(_h.Executor.CurrentActivity);
-            Assert.Equal(new[] { Text.AsFoundTestMCWorkflowTitle, Text.AsLeftTestMCWorkflowTitle, Text.FinalStepsTitle }, workflow.UpcomingChapters);
+            var upcoming = new[] { Text.AsFoundTestMCWorkflowTitle, Text.AsLeftTestMCWorkflowTitle, Text.ServiceDataWorkflowTitle, Text.FinalStepsTitle };
+            Assert.Equal(upcoming.Where(c => !approved || c != Text.ServiceDataWorkflowTitle), workflow.UpcomingChapters);
             // Each item started from the dashboard's screen.
             var dashboard = ViewModel<PRIRONOR.Lars3.Balance.BaseClasses.TestBaseActivityViewModel>(_h.Executor.CurrentActivity);
-            foreach (var item in workflow.Chapters[0].Items.Take(3).ToList())
+            async Task<T> StartAsync<T>(IWorkflowItem item)
             {
+                Assert.True(item.IsNext);
                 Assert.True(dashboard.StartItemCommand.CanExecute(item));
                 dashboard.StartItemCommand.Execute(item);
                 await _h.WaitIdleAsync();
-                var checklist = (ChecklistActivity)_h.Executor.CurrentActivity;
-                foreach (var point in checklist.Checklist)
+                return (T)_h.Executor.CurrentActivity;
+            }
+            async Task PassChecklistAsync(IWorkflowItem item)
+            {
+                var checklist = await StartAsync<ChecklistActivity>(item);
+                await ProgramHarness.ActivatedAsync(checklist);
+                var screen = ViewModel<ChecklistActivityViewModel>(checklist);
+                foreach (var point in checklist.Checklist.Where(p => p.Options.Any()))
                     point.Options.First().IsChecked = true;
-                await checklist.Finish();
-                await _h.WaitIdleAsync();
+                Assert.True(screen.ProceedCommand.CanExecute());
+                screen.ProceedCommand.Execute();
+                await CompletedAsync(checklist);
                 Assert.Equal(ExecutorResult.Passed, item.Result);
             }
+            async Task PassAbaTestAsync(IWorkflowItem item)
+            {
+                var test = await StartAsync<RepeatabilityAbaBaseTestActivity>(item);
+                await ProgramHarness.ActivatedAsync(test);
+                var screen = ViewModel<RepeatabilityAbaBaseTestActivityViewModel>(test);
+                screen.ProceedCommand.Execute();
+                await WaitForAsync(() => test.State == RepeatabilityState.AwaitingPanEmptyConfirmation, "settings confirmed");
+                screen.ProceedCommand.Execute();
+                await WaitForAsync(() =>
+                {
+                    if (test.State == RepeatabilityState.AwaitingTestWeightLoad) _balance.Load = 100m;
+                    else if (test.State == RepeatabilityState.AwaitingTestWeightUnload) _balance.Load = 0m;
+                    return test.State == RepeatabilityState.ReadyToFinish;
+                }, "cycles", 120);
+                _balance.Load = 0m;
+                screen.ProceedCommand.Execute();
+                await CompletedAsync(test);
+                Assert.Equal(ExecutorResult.Passed, item.Result);
+            }
+
+            foreach (var item in workflow.Chapters[0].Items.Where(i => i.IsMandatory).ToList())
+                await PassChecklistAsync(item);
 
             Assert.Equal(2, workflow.Chapters.Count);
             Assert.Equal(Text.AsFoundTestMCWorkflowTitle, workflow.Chapters[1].Name);
             Assert.Equal(new[] { Text.RepeatabilityABAextMCTestTitle, Text.ExternalEccentricityTestTitle, Text.LinearityDifferentialTestTitle, Text.ExternalSensitivityTestTitle },
                 ItemNames(workflow.Chapters[1]));
-            Assert.Equal(new[] { Text.AsLeftTestMCWorkflowTitle, Text.FinalStepsTitle }, workflow.UpcomingChapters);
+            Assert.Equal(upcoming.Skip(1).Where(c => !approved || c != Text.ServiceDataWorkflowTitle), workflow.UpcomingChapters);
+            await PassAbaTestAsync(workflow.Chapters[1].Items[0]);
+
+            // The as-left tests, headed by the certificate the technician answers on the dashboard.
+            Assert.Equal(Text.AsLeftTestMCWorkflowTitle, workflow.Chapters[2].Name);
+            var certificate = Assert.IsType<CertificateWorkflowItem>(workflow.Chapters[2].Items[0]);
+            certificate.CertificatePerformed = true;
+            await PassAbaTestAsync(workflow.Chapters[2].Items[1]);
+
+            if (!approved)
+            {
+                Assert.Equal(Text.ServiceDataWorkflowTitle, workflow.Chapters[3].Name);
+                var serviceDate = await StartAsync<ServiceDateActivity>(workflow.Chapters[3].Items.Single());
+                await ProgramHarness.ActivatedAsync(serviceDate);
+                ViewModel<ServiceDateActivityViewModel>(serviceDate).ProceedCommand.Execute();
+                await CompletedAsync(serviceDate);
+                Assert.True(certificate.IsFinal);
+            }
+
+            Assert.Equal(Text.FinalStepsTitle, workflow.Chapters.Last().Name);
+            Assert.Empty(workflow.UpcomingChapters);
+            await PassChecklistAsync(workflow.Chapters.Last().Items.Single());
+            Assert.Contains("FinalStepsActivity", _h.LastRecord);
+            Assert.True(dashboard.FinishCommand.CanExecute());
+            dashboard.FinishCommand.Execute();
+            await _h.WaitIdleAsync();
+            Assert.Equal(ExecutorResult.Passed, workflow.Result);
+            Assert.Empty(_h.Errors);
         }
 
         /// <summary>
