@@ -393,12 +393,13 @@ namespace PRIRONOR.Lars3.Tests.Tigris
             Proceed(); // Finish
             await CompletedAsync(activity);
             Assert.Contains(job, _h.LastRecord);
+            Assert.Contains("Key=\"Balance:TestResult\" Value=\"Failed\"", _h.LastRecord);
         }
 
         [Fact]
         public async Task McSensitivityTestWeighsEmptyLoadedAndEmptyFromItsScreenAndFinishesWithItsRecord()
         {
-            await ConnectAsync("AxMxUmx", "AX205", s => s.SensitivityErrorPpm = 3m, specify: w => w.Repeatability.McStabilisationTimeValue = 1m);
+            await ConnectAsync("AxMxUmx", "AX205", s => s.SensitivityErrorPpm = -8m, specify: w => w.Repeatability.McStabilisationTimeValue = 1m);
             const string job = "PRIRONOR.Lars3.Balance.Test.Sensitivity.MC.McSensitivityTestActivity";
             var activity = (PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Test.MC.McSensitivityBaseTestActivity)await _h.RunActivityAsync(job);
             await ProgramHarness.ActivatedAsync(activity);
@@ -414,12 +415,13 @@ namespace PRIRONOR.Lars3.Tests.Tigris
             _balance.Load = 0m;
             await WaitForAsync(() => activity.State == PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Test.SensitivityState.ReadyToFinish, "measured");
 
-            // 3 ppm of 100 g: 0.3 mg, within 0.5 mg.
-            Assert.Equal(0.0003m, activity.Deviation.Gram);
-            Assert.Equal(ExecutorResult.Passed, activity.Result);
+            // -8 ppm of 100 g: -0.8 mg, outside 0.5 mg.
+            Assert.Equal(-0.0008m, activity.Deviation.Gram);
+            Assert.Equal(ExecutorResult.Failed, activity.Result);
             Proceed(); // Finish
             await CompletedAsync(activity);
             Assert.Contains(job, _h.LastRecord);
+            Assert.Contains("Key=\"Balance:TestResult\" Value=\"Failed\"", _h.LastRecord);
         }
 
         [Fact]
@@ -468,7 +470,7 @@ namespace PRIRONOR.Lars3.Tests.Tigris
             Assert.Equal(PRIRONOR.Lars3.Balance.Properties.Text.Finish, screen.ProceedLabel);
             screen.ProceedCommand.Execute();
             await CompletedAsync(activity);
-            Assert.Contains("ExternalRepeatabilityAbaTestActivity", _h.LastRecord); System.IO.File.WriteAllText("/tmp/aba_rec.txt", _h.LastRecord);
+            Assert.Contains("ExternalRepeatabilityAbaTestActivity", _h.LastRecord);
         }
 
         [Fact]
@@ -502,7 +504,7 @@ namespace PRIRONOR.Lars3.Tests.Tigris
             Assert.Equal(0.00005m, activity.LinTestResult.LinearityDeviation.Gram);
             screen.ProceedCommand.Execute();
             await CompletedAsync(activity);
-            Assert.Contains("McLinearityDifferentialTestActivity", _h.LastRecord); System.IO.File.WriteAllText("/tmp/lin_rec.txt", _h.LastRecord);
+            Assert.Contains("McLinearityDifferentialTestActivity", _h.LastRecord);
         }
     }
 }

@@ -445,14 +445,14 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity.Test.MC
                         catch (PRIRONOR.Lars3.Connector.ConnectorException)
                         {
                             McEccTestResult.EccTestResult = EccTestResult.ZeroFailed;
-                            Result = ExecutorResult.Failed;
+                            Result = ExecutorResult.Timeout;
                             State = EccentricityState.ReadyToFinish;
                             throw;
                         }
                         catch (TimeoutException)
                         {
                             McEccTestResult.EccTestResult = EccTestResult.ZeroFailed;
-                            Result = ExecutorResult.Failed;
+                            Result = ExecutorResult.Timeout;
                             State = EccentricityState.ReadyToFinish;
                         }
                         catch (OperationCanceledException)
@@ -694,9 +694,9 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity.Test.MC
             result.AppendTitle(new Title() { Key = "Balance:OverallResultsTitle" });
             result.AppendParameter(new Parameter() { Key = "Balance:Tolerance", Value = FormatWeight(_settings.Tolerance) });
             result.AppendParameter(new Parameter() { Key = "Balance:Deviation", Value = FormatWeight(McEccTestResult.EccentricityDeviationAbs) });
-            // An executor error is reported as a timeout instead of the measured pass or fail
-            // result.
-            result.AppendParameter(new TranslatableParameter() { Key = "Balance:TestResult", Value = EnumToTranslatableKey.GetKey(Result == ExecutorResult.Failed ? TestResult.Timeout : BaseResult.TestResult) });
+            // A zeroing failure (Timeout result) is reported as a timeout instead of the measured
+            // pass or fail result.
+            result.AppendParameter(new TranslatableParameter() { Key = "Balance:TestResult", Value = EnumToTranslatableKey.GetKey(Result == ExecutorResult.Timeout ? TestResult.Timeout : BaseResult.TestResult) });
             RecordService.AppendPart(result);
             RecordService.FinishRecord(null);
 

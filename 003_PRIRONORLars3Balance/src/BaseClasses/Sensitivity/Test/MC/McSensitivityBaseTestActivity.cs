@@ -393,7 +393,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Test.MC
                         }
                         catch (ConnectorException)
                         {
-                            Result = ExecutorResult.Failed;
+                            Result = ExecutorResult.Timeout;
                             State = SensitivityState.ReadyToFinish;
                             // Unlike a timeout or a cancellation, a connector failure is rethrown
                             // after the state is set, so the caller also sees the error.
@@ -401,7 +401,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Test.MC
                         }
                         catch (TimeoutException)
                         {
-                            Result = ExecutorResult.Failed;
+                            Result = ExecutorResult.Timeout;
                             State = SensitivityState.ReadyToFinish;
 
                         }
@@ -634,8 +634,8 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Test.MC
             testReport.AppendTitle(new Title { Key = "Balance:OverallResultsTitle" });
             testReport.AppendParameter(new Parameter { Key = "Balance:SensitivityOffset", Value = FormatWeight(_testResult.Deviation) });
             testReport.AppendParameter(new Parameter { Key = "Balance:Tolerance", Value = FormatWeight(_settings.Tolerance) });
-            // An Error result is reported as a timeout, whatever the measured result says.
-            testReport.AppendParameter(new TranslatableParameter { Key = "Balance:TestResult", Value = EnumToTranslatableKey.GetKey(Result == ExecutorResult.Failed ? TestResult.Timeout : _testResult.TestResult) });
+            // A zeroing failure (Timeout result) is reported as a timeout, whatever the measured result says.
+            testReport.AppendParameter(new TranslatableParameter { Key = "Balance:TestResult", Value = EnumToTranslatableKey.GetKey(Result == ExecutorResult.Timeout ? TestResult.Timeout : _testResult.TestResult) });
             RecordService.AppendPart(testReport);
 
             RecordService.FinishRecord(null);
