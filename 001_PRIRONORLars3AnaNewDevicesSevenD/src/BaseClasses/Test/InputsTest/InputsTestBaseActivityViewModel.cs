@@ -93,9 +93,10 @@ namespace PRIRONOR.Lars3.AnaNewDevices.SevenDirect.Activities.BaseClasses.Test.I
             // bindings refresh; all other names go to the base handler.
             if (e.PropertyName == nameof(InputsTestBaseActivity.TestResultItems))
             {
-                // Only the list is raised here, so a binding to the visibility flag is not
-                // notified by this handler when items arrive.
+                // The list and the visibility flag derived from it are raised together so both
+                // bindings refresh when items arrive.
                 RaisePropertyChanged(nameof(CertificateAsFoundTestResultItems));
+                RaisePropertyChanged(nameof(VisibleCertificateAsFoundTestResultItems));
             }
             else
             {
