@@ -411,6 +411,10 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Executor
                 }
               }
             }
+            catch (OperationCanceledException) when (cancellationToken.IsCancellationRequested)
+            {
+              break;
+            }
             catch (Exception ex)
             {
               Logger.Debug($"last state = {AquariusExecutorState}");
