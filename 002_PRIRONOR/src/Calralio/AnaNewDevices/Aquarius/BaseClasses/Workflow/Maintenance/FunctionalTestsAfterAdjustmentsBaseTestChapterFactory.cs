@@ -46,9 +46,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow.Maintenance
                     {
                       Name = AquariusText.FunctionalTestsAfterAdjustmentsWorkflowTitle
                     };
-      // A fresh chapter always uses DDriveWorkflowTestActivity and does not check the firmware
+      // A fresh chapter picks the DDrive test type from the firmware
       // version.
-      chapter.AddItem(GetWorkflowItem(typeof(DDriveWorkflowTestActivity), chapter, true, null));
+      chapter.AddItem(GetWorkflowItem(GetDDriveTestType(FirmwareIsV2AndAbove()), chapter, true, null));
       return chapter;
     }
 
