@@ -21,10 +21,10 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Adjustment.DDrive.PistonForceV2
         public override string ActivityNameTextId => "Aquarius:PistonForceAdjustmentTitle";
         protected override ModuleType ModuleType => ModuleType.DDrive;
         /// <summary>
-        /// Reports SpindleCompensationV2Adjustment as its test type, while the single item in
-        /// PistonForceV2AdjustmentList uses PistonForceV2Adjustment.
+        /// Reports PistonForceV2Adjustment as its test type, matching the single item in
+        /// PistonForceV2AdjustmentList.
         /// </summary>
-        protected override AquariusTest TestType => AquariusTest.SpindleCompensationV2Adjustment;
+        protected override AquariusTest TestType => AquariusTest.PistonForceV2Adjustment;
 
         public PistonForceV2AdjustmentActivity(IPistonForceV2AdjustmentList adjustmentList, ICore core, DSM.Arm.V1.IArmService armService,
             IDeviceCommunication deviceCommunication, IFunctionalTestDefinedModuleManager moduleManager,
