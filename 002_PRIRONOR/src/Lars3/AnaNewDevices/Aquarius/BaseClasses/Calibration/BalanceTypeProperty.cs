@@ -33,7 +33,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Calibration
         /// </summary>
         public override void UpdateNewSelectedValue(string stringValue)
         {
-            if (Enum.TryParse(stringValue, out BalanceConnected result))
+            if (Enum.TryParse(stringValue, out EBalanceType result))
             {
                 NewSelectedValue = result;
             }
