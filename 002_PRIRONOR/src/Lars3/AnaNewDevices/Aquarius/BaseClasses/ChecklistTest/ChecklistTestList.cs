@@ -28,9 +28,17 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ChecklistTest
         /// <returns>List of output values</returns>
         public IChecklistItemOption[] CreateOptions()
         {
-            // Returns the same array on every call, so any change to its options is seen by every
-            // caller.
-            return _checklistOptions;
+            // Returns new copies of the options on every call, so a change to one caller's options
+            // is not seen by other callers.
+            return _checklistOptions
+                .Select(option => (IChecklistItemOption)new AquariusChecklistItemOption
+                    {
+                        Name = option.Name,
+                        NameKey = option.NameKey,
+                        RelatedResult = option.RelatedResult,
+                        IsChecked = option.IsChecked
+                    })
+                .ToArray();
         }
 
         /// <summary>
