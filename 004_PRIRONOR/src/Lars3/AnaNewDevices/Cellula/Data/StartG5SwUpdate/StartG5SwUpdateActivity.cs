@@ -117,11 +117,12 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.Data.StartG5SwUpdate
         }
 
         /// <summary>
-        /// async void: callers cannot await it, and an exception from the backup call is not passed
-        /// back to them.
+        /// async void: callers cannot await it; an exception from the backup call is logged here.
         /// </summary>
         public virtual async void Proceed()
         {
+            try
+            {
             await Task.FromResult(0);
             switch (State)
             {
@@ -155,6 +156,14 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.Data.StartG5SwUpdate
                         State = LoadSoftwareState.ReadyToFinish;
                     }
                     break;
+            }
+            }
+            catch (OperationCanceledException)
+            {
+            }
+            catch (Exception ex)
+            {
+                Logger.Error(ex);
             }
         }
 

@@ -107,11 +107,13 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.SwUpdate
         }
 
         /// <summary>
-        /// Async void, so callers cannot await it and an exception thrown after the first await is
-        /// not returned to them.
+        /// Async void, so callers cannot await it; an exception of a step is logged here, and a
+        /// cancelled wait ends the step quietly.
         /// </summary>
         public virtual async void Proceed()
         {
+            try
+            {
             await Task.FromResult(0);
 
             switch(State)
@@ -148,6 +150,14 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.SwUpdate
                         State = LoadSoftwareState.ReadyToFinish;
                     }
                     break;
+            }
+            }
+            catch(OperationCanceledException)
+            {
+            }
+            catch(Exception ex)
+            {
+                Logger.Error(ex);
             }
         }
 
