@@ -189,13 +189,14 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.SwUpdate
                         return new Instruction(Balance.Properties.Text.ClickNextToLoadTheFile);
                     case LoadSoftwareState.ReadyToFinish:
                     case LoadSoftwareState.FileLoadedToDevice:
+                    case LoadSoftwareState.LoadedWithWarnings:
                         return new Instruction(AquariusText.UpdateFinished + "\n" + AquariusText.PleaseCheckTheSoftwareVersionOnTheDevice, Balance.Properties.Text.ClickFinishToCloseTheActivity);
                     case LoadSoftwareState.AwaitingFinishLoadFile:
                         return new Instruction(AquariusText.SeeTheUpdateStatusOnTheDeviceDisplay, AquariusText.DoNotCloseThisTaskUntilTheUpdateHasFinished, InstructionCharacter.Warning);
                     case LoadSoftwareState.Finished:
                         return new Instruction(Balance.Properties.Text.ReportExportedInstruction);
                     default:
-                        // Any state not listed throws, including LoadedWithWarnings; new states
+                        // Any state not listed throws; new states
                         // need an entry here.
                         throw new ArgumentOutOfRangeException();
                 }
