@@ -167,6 +167,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Executor
 			{
 				Logger.Error(ex.Message);
 				_errorMessageFromDevice = ex.Message;
+				_stopWorker = true;
 
 				// This exact device message is mapped to its own error state; any other text is
 				// treated as a general error.

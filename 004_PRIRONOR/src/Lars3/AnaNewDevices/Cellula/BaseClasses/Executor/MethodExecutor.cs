@@ -117,6 +117,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.BaseClasses.Executor
             {
                 Logger.Error(ex.Message);
                 _errorMessageFromDevice = ex.Message;
+                _stopWorker = true;
                 if (ex.Message == "The operation failed on the device")
                 {
                     MethodExecutorState = MethodExecutorState.ExecuteMethodErrorState;
