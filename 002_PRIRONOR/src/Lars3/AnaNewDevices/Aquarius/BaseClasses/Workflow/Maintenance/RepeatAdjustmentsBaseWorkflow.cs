@@ -91,6 +91,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow.Maintenance
             for (var counter = 1; counter <= numberOfRepeats; counter++)
             {
                 var execResults = new Dictionary<object, ExecutorResult>();
+                var afterAdjChapters = new List<Chapter>();
                 // Keys are walked in reverse order. Every RepeatAdj key of this round goes into
                 // execResults under "<first word> Adj".
                 foreach (var key in finishedResults.Keys.Reverse())
@@ -98,40 +99,26 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow.Maintenance
                     var k = key.ToString();
                     // "RepeatAfterAdj" does not contain "RepeatAdj", so the two key kinds never
                     // match each other's branch.
-                    if (k.Contains($"{"RepeatAdj"} {counter}"))
+                    if (k.EndsWith($"{"RepeatAdj"} {counter}"))
                     {
                         execResults.Add(k.Split(' ').First() + " Adj", finishedResults[key]);
-                        if (execResults.Count == 1)
-                        {
-                            // An adjustments chapter is added here only when the round has exactly
-                            // one RepeatAdj key and no RepeatAfterAdj key. Otherwise the
-                            // RepeatAfterAdj branch adds it, so a round is not listed twice.
-                            if (finishedResults.Keys.Count(resultKey => resultKey.ToString()
-                                .Contains($"{"RepeatAdj"} {counter}")) == 1)
-                            {
-                                if (finishedResults.Keys.Count(resultKey => resultKey.ToString()
-                                    .Contains($"{"RepeatAfterAdj"} {counter}")) == 0)
-                                {
-                                    chapters.Add(_adjustmentsChapterFactory.CreateTestChapter(execResults));
-                                    if (_nextStepsChapterFactory != null)
-                                    {
-                                        chapters.Add(_nextStepsChapterFactory.CreateTestChapter(finishedResults));
-                                    }
-                                }
-                            }
-                        }
                     }
-                    else if (k.Contains($"{"RepeatAfterAdj"} {counter}"))
+                    else if (k.EndsWith($"{"RepeatAfterAdj"} {counter}"))
                     {
-                        // This adjustments chapter gets the same execResults dictionary that this
-                        // round's RepeatAdj keys are added to.
-                        chapters.Add(_adjustmentsChapterFactory.CreateTestChapter(execResults));
-                        chapters.Add(_testChapterFactory.CreateTestChapter(new Dictionary<object, ExecutorResult> {
+                        afterAdjChapters.Add(_testChapterFactory.CreateTestChapter(new Dictionary<object, ExecutorResult> {
                             { k.Split(' ').First() + " AfterAdj", finishedResults[key] } }));
-                        if (_nextStepsChapterFactory != null)
-                        {
-                            chapters.Add(_nextStepsChapterFactory.CreateTestChapter(finishedResults));
-                        }
+                    }
+                }
+
+                // The round's adjustments chapter is built once all its keys are read, followed by
+                // its tests after adjustment and one next-steps chapter.
+                if (execResults.Count > 0 || afterAdjChapters.Count > 0)
+                {
+                    chapters.Add(_adjustmentsChapterFactory.CreateTestChapter(execResults));
+                    chapters.AddRange(afterAdjChapters);
+                    if (_nextStepsChapterFactory != null)
+                    {
+                        chapters.Add(_nextStepsChapterFactory.CreateTestChapter(finishedResults));
                     }
                 }
             }
