@@ -1,4 +1,5 @@
 using System;
+using System.Security;
 using PRIRONOR.Lars3.CustomerReportFunctions.Interfaces;
 using PRIRONOR.Lars3.CustomerReportGenerators.StdSerializer;
 
@@ -17,9 +18,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.CustomerReportXmlGenerators
 
         protected override string getAttributeListClassElement(ICustomerReportItem customerReportItem, Boolean inclAttributeType)
         {
-            // Id and title are inserted without escaping, so quotes or ampersands in them end up
-            // in the XML as they are.
-            string strAttribut = " Key=\"" + customerReportItem.getItemId() + "\" Label=\"" + customerReportItem.getTitle() + "\"";
+            // Id and title are escaped, so quotes or ampersands in them are written as XML entities.
+            string strAttribut = " Key=\"" + SecurityElement.Escape(Convert.ToString(customerReportItem.getItemId())) + "\" Label=\"" + SecurityElement.Escape(Convert.ToString(customerReportItem.getTitle())) + "\"";
             // Items that are not signatures still get Key and Label but no SignatureData.
             if (customerReportItem is ICustomerReportSignature)
             {
