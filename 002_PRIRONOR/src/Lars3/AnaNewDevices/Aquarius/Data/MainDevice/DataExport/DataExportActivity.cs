@@ -244,9 +244,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Data.MainDevice.DataExport
 
                     foreach (var parameterName in parameterNames)
                     {
-                        // Every adjustment entry is scanned, not just the current module type, so
-                        // one parameter name collects matching rows from all modules.
-                        foreach (var workFlowData in _dataExportData.AdjustmentData)
+                        // Only adjustment entries of the current module type are scanned, so each
+                        // module's rows are listed once under its own type.
+                        foreach (var workFlowData in _dataExportData.AdjustmentData.Where(x => x.ModuleData.ModuleType == module))
                         {
                             var moduleType = AquariusTableHelper.GetEnumStringName(workFlowData.ModuleData.ModuleType);
                             // Channel is the second space-separated word of the name, e.g. "Buret
