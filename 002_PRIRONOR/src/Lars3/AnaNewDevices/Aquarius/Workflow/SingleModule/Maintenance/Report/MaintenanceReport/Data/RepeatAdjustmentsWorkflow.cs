@@ -57,6 +57,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.SingleModule.Maintenanc
             // ends when no inactive chapters remain.
             do
             {
+                nextChapter = true;
                 var chapter = InactiveChapters.FirstOrDefault();
                 if (chapter != null && !Chapters.Contains(chapter))
                 {
