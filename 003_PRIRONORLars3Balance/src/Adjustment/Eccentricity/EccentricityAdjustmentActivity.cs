@@ -456,8 +456,10 @@ namespace PRIRONOR.Lars3.Balance.Adjustment.Eccentricity
                             // zeroing ends, whatever the outcome.
                             using (SubTaskCancellationToken = new CancellationTokenSource())
                             {
-                                cancellationToken.Register(SubTaskCancellationToken.Cancel);
-                                await Balance.SetBalanceToZeroAsync(SubTaskCancellationToken.Token);
+                                using (cancellationToken.Register(SubTaskCancellationToken.Cancel))
+                                {
+                                    await Balance.SetBalanceToZeroAsync(SubTaskCancellationToken.Token);
+                                }
                             }
                         }
                         catch (ConnectorException)
