@@ -166,10 +166,10 @@ namespace PRIRONOR.Lars3.Balance.Adjustment.FactoryZero
             try
             {
                 using (_subTaskCancellationToken = new CancellationTokenSource())
+                // Links the outer token to the sub-task source so a workflow cancel also stops
+                // the adjustment and the wait; Reset cancels only the sub-task.
+                using (cancellationToken.Register(_subTaskCancellationToken.Cancel))
                 {
-                    // Links the outer token to the sub-task source so a workflow cancel also stops
-                    // the adjustment and the wait; Reset cancels only the sub-task.
-                    cancellationToken.Register(_subTaskCancellationToken.Cancel);
                     // Start conditions are captured before executing so the record can compare
                     // them with the end state.
                     _startCondition = await RecordHelper.GetBalanceStatusAtStartAsync(_balance, cancellationToken);
@@ -232,6 +232,7 @@ namespace PRIRONOR.Lars3.Balance.Adjustment.FactoryZero
                 // through the null check.
                 _semaphore?.Dispose();
                 _semaphore = null;
+                _subTaskCancellationToken = null;
             }
 
             // A record is written when finished and also for each repeat, so every repeated

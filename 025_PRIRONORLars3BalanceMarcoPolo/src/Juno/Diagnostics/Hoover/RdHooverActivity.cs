@@ -178,10 +178,10 @@ namespace PRIRONOR.Lars3.Balance.MarcoPolo.Juno.Diagnostics.Hoover
             try
             {
             using (_subTaskCancellationToken = new CancellationTokenSource())
+            // Cancelling the activity also cancels the test and the wait above, which share
+            // this linked source.
+            using (cancellationToken.Register(_subTaskCancellationToken.Cancel))
             {
-                // Cancelling the activity also cancels the test and the wait above, which share
-                // this linked source.
-                cancellationToken.Register(_subTaskCancellationToken.Cancel);
                 await Task.Run(
                     () =>
                     {

@@ -80,10 +80,10 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.Adjustment.Sensitivity.E
             try
             {
                 using(_subTaskCancellationToken = new CancellationTokenSource())
+                // Operator cancel reaches the inner source; Reset can cancel the inner source
+                // alone.
+                using (cancellationToken.Register(_subTaskCancellationToken.Cancel))
                 {
-                    // Operator cancel reaches the inner source; Reset can cancel the inner source
-                    // alone.
-                    cancellationToken.Register(_subTaskCancellationToken.Cancel);
 
 
                     // Get the actual state of the balance.

@@ -84,10 +84,10 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.Adjustment.Sensitivity.I
             try
             {
                 using(_subTaskCancellationToken = new CancellationTokenSource())
+                // Linking the outer token lets an operator cancel stop the adjustment and the
+                // final wait, while Reset can cancel the inner source alone.
+                using (cancellationToken.Register(_subTaskCancellationToken.Cancel))
                 {
-                    // Linking the outer token lets an operator cancel stop the adjustment and the
-                    // final wait, while Reset can cancel the inner source alone.
-                    cancellationToken.Register(_subTaskCancellationToken.Cancel);
 
 
                     // Get the actual state of the balance.
