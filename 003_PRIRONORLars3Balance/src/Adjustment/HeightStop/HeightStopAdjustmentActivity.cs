@@ -181,15 +181,13 @@ namespace PRIRONOR.Lars3.Balance.Adjustment.HeightStop
                 CurrentTask = lowerPositionTask;
                 LowerPosition = await lowerPositionTask;
 
-                    // The tolerance uses the signed difference of magnitudes, so any case with
-                    // |lower| above |upper| counts as within tolerance; e.g. upper 0.30, lower
-                    // 0.15 gives 0.15 and is outside, but upper 0.15, lower 0.30 gives -0.15 and
-                    // is within.
-                    if ((Math.Abs(UpperPosition) - Math.Abs(LowerPosition)) <= 0.1)
+                    // The tolerance uses the absolute difference of magnitudes; e.g. upper 0.30,
+                    // lower 0.15 and upper 0.15, lower 0.30 both give 0.15 and are outside.
+                    if (Math.Abs(Math.Abs(UpperPosition) - Math.Abs(LowerPosition)) <= 0.1)
                     {
                         PositionStatus = PositionStatus.WithinTolerance;
                     }
-                    else if ((Math.Abs(UpperPosition) - Math.Abs(LowerPosition)) > 0.1)
+                    else if (Math.Abs(Math.Abs(UpperPosition) - Math.Abs(LowerPosition)) > 0.1)
                     {
                         PositionStatus = PositionStatus.OutsideTolerance;
                     }
