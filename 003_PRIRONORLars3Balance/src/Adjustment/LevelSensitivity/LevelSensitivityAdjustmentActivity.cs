@@ -274,6 +274,7 @@ namespace PRIRONOR.Lars3.Balance.Adjustment.LevelSensitivity
         {
             _asyncRequest = AsyncRequest.None;
             IWeightSample weightSample;
+            var startState = State;
             switch (State)
             {
                 case LevelSensitivityAdjustmentState.Awaiting_WeightCenter_Zeroing:
@@ -296,7 +297,7 @@ namespace PRIRONOR.Lars3.Balance.Adjustment.LevelSensitivity
                     // reading simply waits for the next poll.
                     if (weightSample?.Reading != null && weightSample.Reading.IsInRange(referenceWeight, new Weight(referenceWeight.Gram * .1m)))
                     {
-                        State = GetNextStep(State);
+                        State = GetNextStep(startState);
                     }
                     break;
 
@@ -309,10 +310,10 @@ namespace PRIRONOR.Lars3.Balance.Adjustment.LevelSensitivity
                     if (weightSample?.Reading != null && weightSample.Reading.IsInRange(referenceWeight, new Weight(referenceWeight.Gram * .1m)))
                     {
                         // A second sample is taken so that stability is judged on a fresh reading.
-                        // That sample's reading is not range-checked again and is not null-checked
+                        // That sample's reading is not range-checked again, but it must be present
                         // before IsStable is used.
                         weightSample = await GetCurrentWeight(cancellationToken);
-                        if (weightSample.IsStable)
+                        if (weightSample?.Reading != null && weightSample.IsStable)
                         {
                             SetWeightValue(State, weightSample.Reading);
                             // The tone plays on Windows only.
@@ -346,7 +347,7 @@ namespace PRIRONOR.Lars3.Balance.Adjustment.LevelSensitivity
                     // example, with a 100 g test load, anything within ±10 g counts as empty.
                     if (weightSample?.Reading != null && weightSample.Reading.IsInRange(Weight.Zero, new Weight(referenceWeight.Gram * .1m)))
                     {
-                        State = GetNextStep(State);
+                        State = GetNextStep(startState);
                     }
                     break;
 
