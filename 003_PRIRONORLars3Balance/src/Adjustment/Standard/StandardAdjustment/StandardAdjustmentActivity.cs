@@ -189,12 +189,12 @@ namespace PRIRONOR.Lars3.Balance.Adjustment.Standard.StandardAdjustment
             await SwitchBalanceMode(cancellationToken);
 
             using (_subTaskCancellationToken = new CancellationTokenSource())
+            // Cancelling the outer token also cancels the sub token. Reset cancels only
+            // the sub token, so the catch below can tell the two apart.
+            using (cancellationToken.Register(_subTaskCancellationToken.Cancel))
             {
                 try
                 {
-                    // Cancelling the outer token also cancels the sub token. Reset cancels only
-                    // the sub token, so the catch below can tell the two apart.
-                    cancellationToken.Register(_subTaskCancellationToken.Cancel);
                     _settings.NumberOfInternalWeights = await _builtInWeights.GetNumberOfWeights(_subTaskCancellationToken.Token);
                     await StatusStartRecord(cancellationToken);
                     _adjustment.ReferenceWeight = Settings.ConventionalWeight;
@@ -253,6 +253,11 @@ namespace PRIRONOR.Lars3.Balance.Adjustment.Standard.StandardAdjustment
                         ErrorState = ErrorState.InstrumentBusy;
                         throw;
                     }
+                }
+                finally
+                {
+                    // Cleared so that Reset called after the run does not cancel a disposed source.
+                    _subTaskCancellationToken = null;
                 }
             }
 
