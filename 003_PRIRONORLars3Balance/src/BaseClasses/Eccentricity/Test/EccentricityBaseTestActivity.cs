@@ -451,8 +451,10 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity.Test
 
                                 // The linked source lets the outer token also cancel zeroing,
                                 // while the sub-task can be canceled on its own.
-                                cancellationToken.Register(SubTaskCancellationToken.Cancel);
-                                await Balance.SetBalanceToZeroAsync(SubTaskCancellationToken.Token);
+                                using (cancellationToken.Register(SubTaskCancellationToken.Cancel))
+                                {
+                                    await Balance.SetBalanceToZeroAsync(SubTaskCancellationToken.Token);
+                                }
 
                                 State = GetNextLoadState();
                             }
