@@ -437,8 +437,10 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity.Test.MC
                             using (SubTaskCancellationToken = new CancellationTokenSource())
                             {
                                 State = EccentricityState.Zeroing;
-                                cancellationToken.Register(SubTaskCancellationToken.Cancel);
-                                await Balance.SetBalanceToZeroAsync(SubTaskCancellationToken.Token);
+                                using (cancellationToken.Register(SubTaskCancellationToken.Cancel))
+                                {
+                                    await Balance.SetBalanceToZeroAsync(SubTaskCancellationToken.Token);
+                                }
                                 State = EccentricityState.AwaitingEmptyStability;
                             }
                         }
