@@ -367,7 +367,8 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.LevelSensor
             {
                 // Runs until Finish sets Finished or Reset requests a stop; the device is read
                 // about every 200 ms.
-                while ((State != LevelSensorAdjustmentState.Finished) && (_asyncRequest != AsyncRequest.Reset))
+                while ((State != LevelSensorAdjustmentState.Finished) && (_asyncRequest != AsyncRequest.Reset)
+                       && (State != LevelSensorAdjustmentState.AwaitingStart))
                 {
                     try
                     {
@@ -377,6 +378,9 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.LevelSensor
 
                         InclinometerStatus inclinometerStatus =
                             await _balance.GetInclinometerStatus(cancellationToken);
+                        // A Reset during the read changes the request; stop without touching State.
+                        if (_asyncRequest != AsyncRequest.ReadPosition)
+                            break;
                         // Leveled only if every LevelOk flag bit is set in the status.
                         State = ((inclinometerStatus & InclinometerStatus.LevelOk) == InclinometerStatus.LevelOk)
                             ? LevelSensorAdjustmentState.InstrumentLeveled
@@ -501,8 +505,8 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.LevelSensor
         }
 
         /// <summary>
-        /// async void: its errors cannot be awaited. Any exception other than ConnectorException is
-        /// not caught here.
+        /// async void: its errors cannot be awaited. Exceptions other than ConnectorException are
+        /// logged here.
         /// </summary>
         public async void Reset()
         {
@@ -518,6 +522,10 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.LevelSensor
             catch (ConnectorException)
             {
                 EventNotifier.Publish(new ConnectionRequiredEvent());
+            }
+            catch (Exception e)
+            {
+                Logger.Error(e);
             }
 
             State = LevelSensorAdjustmentState.AwaitingStart;
