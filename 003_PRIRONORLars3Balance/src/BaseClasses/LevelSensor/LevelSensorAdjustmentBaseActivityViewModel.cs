@@ -220,7 +220,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.LevelSensor
 
         /// <summary>
         /// async void because it is an event handler; an exception thrown by
-        /// StartPostAdjustmentAsync is not caught here.
+        /// StartPostAdjustmentAsync is caught and handled here.
         /// </summary>
         private async void _activity_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
@@ -240,7 +240,12 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.LevelSensor
                     // automatically, with no button press by the technician.
                     if (_activity.State == LevelSensorAdjustmentState.InstrumentInclinationAdjusted)
                     {
-                        await _activity.StartPostAdjustmentAsync();
+                        try
+                        {
+                            await _activity.StartPostAdjustmentAsync();
+                        }
+                        catch (ConnectorException) { _eventNotifier.Publish(new ConnectionRequiredEvent()); }
+                        catch (Exception ex) { Logger.Error(ex); }
                     }
 
                     break;
@@ -277,11 +282,16 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.LevelSensor
 
 
         /// <summary>
-        /// Exceptions from Proceed are not caught here.
+        /// Exceptions from Proceed are caught and handled here.
         /// </summary>
         public async void Proceed()
         {
-            await _activity.Proceed();
+            try
+            {
+                await _activity.Proceed();
+            }
+            catch (ConnectorException) { _eventNotifier.Publish(new ConnectionRequiredEvent()); }
+            catch (Exception ex) { Logger.Error(ex); }
         }
 
         private void Reset()
