@@ -233,7 +233,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Adjustment
 
           break;
         case "0+2":
-          state = stepRunning ? LinearityState.MeasurementFive : LinearityState.PutWeightThree;
+          state = stepRunning ? LinearityState.MeasurementThree : LinearityState.PutWeightThree;
           break;
         case "0+0":
           // "0+0" after the third or fourth measurement, or after removing weight two, is the
@@ -242,7 +242,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Adjustment
               _state == LinearityState.RemoveWeightTwo ||
               _state == LinearityState.MeasurementFour)
           {
-            state = stepRunning ? LinearityState.MeasurementEight : LinearityState.PutWeightFour;
+            state = stepRunning ? LinearityState.MeasurementFour : LinearityState.RemoveWeightTwo;
           }
           else
           {
