@@ -459,6 +459,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Adjustment
 					finally
 					{
 						Adjustment.PropertyChanged -= _adjustment_PropertyChanged;
+						_subTaskCancellationToken = null;
 					}
 				}
 			}
@@ -541,8 +542,8 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Adjustment
 
 			// The cancel stops a running adjustment; the release ends a wait at ReadyToFinish.
 			// Doing both covers either point.
-			_subTaskCancellationToken?.Cancel();
 			_asyncRequest = AsyncRequest.Reset;
+			_subTaskCancellationToken?.Cancel();
 
 			_semaphore?.Release();
 		}
