@@ -112,9 +112,10 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Test.Absolute
                             {
                                 State = LinearityTestState.Zeroing;
                                 // Cancelling the outer token also cancels the zeroing sub-task.
-                                cancellationToken.Register(SubTaskCancellationToken.Cancel);
-
-                                await Balance.SetBalanceToZeroAsync(SubTaskCancellationToken.Token);
+                                using (cancellationToken.Register(SubTaskCancellationToken.Cancel))
+                                {
+                                    await Balance.SetBalanceToZeroAsync(SubTaskCancellationToken.Token);
+                                }
 
                                 State = LinearityTestState.AwaitingEmptyStability;
                             }
