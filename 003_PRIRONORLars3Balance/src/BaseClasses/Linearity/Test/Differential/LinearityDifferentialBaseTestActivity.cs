@@ -167,9 +167,9 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Test.Differential
                             // A fresh linked source per zeroing lets the outer token cancel it;
                             // the field is disposed when the block ends.
                             using (SubTaskCancellationToken = new CancellationTokenSource())
+                            using (cancellationToken.Register(SubTaskCancellationToken.Cancel))
                             {
                                 State = LinearityTestState.Zeroing;
-                                cancellationToken.Register(SubTaskCancellationToken.Cancel);
                                 await Balance.SetBalanceToZeroAsync(SubTaskCancellationToken.Token);
                                 // Runs the Zeroing branch at once so the state moves on to
                                 // AwaitingEmptyStability in the same pass.
@@ -300,8 +300,8 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Test.Differential
                         try
                         {
                             using (SubTaskCancellationToken = new CancellationTokenSource())
+                            using (cancellationToken.Register(SubTaskCancellationToken.Cancel))
                             {
-                                cancellationToken.Register(SubTaskCancellationToken.Cancel);
                                 await TareAsync(SubTaskCancellationToken.Token);
                                 CurrentTareValue = await GetTareValueAsync(SubTaskCancellationToken.Token);
                             }
@@ -474,6 +474,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Test.Differential
             try
             {
                 using (SubTaskCancellationToken = new CancellationTokenSource())
+                using (cancellationToken.Register(SubTaskCancellationToken.Cancel))
                 {
                     await UndoTare(cancellationToken);
                 }
@@ -501,8 +502,6 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Test.Differential
         {
             if (State == LinearityTestState.AwaitingPreload)
             {
-                cancellationToken.Register(SubTaskCancellationToken.Cancel);
-
                 // measurements does not containing counting the current measurement
                 // needed tare is counted without current measurement
                 // minus one due to undo
