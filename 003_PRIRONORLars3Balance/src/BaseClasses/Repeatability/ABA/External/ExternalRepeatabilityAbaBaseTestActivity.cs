@@ -173,8 +173,10 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA.External
 
                                 // Links the outer token to the zeroing sub-task so cancelling the
                                 // run also aborts zeroing.
-                                cancellationToken.Register(SubTaskCancellationToken.Cancel);
-                                await Balance.SetBalanceToZeroAsync(SubTaskCancellationToken.Token);
+                                using (cancellationToken.Register(SubTaskCancellationToken.Cancel))
+                                {
+                                    await Balance.SetBalanceToZeroAsync(SubTaskCancellationToken.Token);
+                                }
 
                                 State = RepeatabilityState.AwaitingEmptyStability;
 
