@@ -154,9 +154,9 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA.External.Window
                             // A linked token source is used so that zeroing can be cancelled
                             // either by the outer token or through SubTaskCancellationToken.
                             using (var tokenSource = SubTaskCancellationToken = new CancellationTokenSource())
+                            using (cancellationToken.Register(tokenSource.Cancel))
                             {
                                 State = RepeatabilityState.Zeroing;
-                                cancellationToken.Register(tokenSource.Cancel);
                                 await Balance.SetBalanceToZeroAsync(tokenSource.Token);
                                 State = RepeatabilityState.AwaitingEmptyStability;
                                 // The first measurement slot opens only after zeroing succeeds.
