@@ -315,9 +315,9 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA.ExternalCombined
                         {
                             // Cancellation of the base task cancels this sub-task at once
                             using (this.SubTaskCancellationToken = new CancellationTokenSource())
+                            using (cancellationToken.Register(this.SubTaskCancellationToken.Cancel))
                             {
                                 this.State = RepeatabilityState.Zeroing;
-                                cancellationToken.Register(this.SubTaskCancellationToken.Cancel);
                                 await this.Balance.SetBalanceToZeroAsync(this.SubTaskCancellationToken.Token);
 
                                 this.State = RepeatabilityState.AwaitingWithoutTestWeight;
@@ -597,7 +597,9 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA.ExternalCombined
                                          : RepeatabilityState.AwaitingPanEmptyConfirmation;
                         break;
                     case RepeatabilityState.AwaitingTestWeightTakeoverRequest2:
-                        this.State = RepeatabilityState.AwaitingWithoutTestWeightUndo;
+                        this.State = this.RepeatTestResult.ReadOnlyTestMeasurements.Any()
+                                         ? RepeatabilityState.AwaitingWithoutTestWeightUndo
+                                         : RepeatabilityState.AwaitingPanEmptyConfirmation;
                         break;
                     case RepeatabilityState.AwaitingTestWeightLoad:
                         this.State = this.RepeatTestResult.ReadOnlyTestMeasurements.Any()
