@@ -181,13 +181,11 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA.Internal
                 }
             }
 
-            // This assignment runs unconditionally and overwrites Finished, even when the mode
-            // switch above was canceled. So the check that follows is always true, and the weight
-            // count is always queried.
-            State = RepeatabilityState.AwaitingSettingsConfirmation;
-
+            // The state is moved on and the weight count is queried only when the test was not
+            // finished above, so a canceled mode switch keeps Finished.
             if (State != RepeatabilityState.Finished)
             {
+                State = RepeatabilityState.AwaitingSettingsConfirmation;
                 NumberOfBalanceInternalWeights = await _builtInWeights.GetNumberOfWeights(cancellationToken);
             }
         }
@@ -412,8 +410,10 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA.Internal
                             using (SubTaskCancellationToken = new CancellationTokenSource())
                             {
                                 State = RepeatabilityState.Zeroing;
-                                cancellationToken.Register(SubTaskCancellationToken.Cancel);
-                                await Balance.SetBalanceToZeroAsync(SubTaskCancellationToken.Token);
+                                using (cancellationToken.Register(SubTaskCancellationToken.Cancel))
+                                {
+                                    await Balance.SetBalanceToZeroAsync(SubTaskCancellationToken.Token);
+                                }
 
                                 State = RepeatabilityState.AwaitingEmptyStability;
 
@@ -791,8 +791,10 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA.Internal
                 // decides what happens next.
                 using (SubTaskCancellationToken = new CancellationTokenSource())
                 {
-                    cancellationToken.Register(SubTaskCancellationToken.Cancel);
-                    await _builtInWeights.ApplyWeight(SubTaskCancellationToken.Token, builtInWeight);
+                    using (cancellationToken.Register(SubTaskCancellationToken.Cancel))
+                    {
+                        await _builtInWeights.ApplyWeight(SubTaskCancellationToken.Token, builtInWeight);
+                    }
                     return;
                 }
             }
