@@ -352,8 +352,10 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA
                             using (SubTaskCancellationToken = new CancellationTokenSource())
                             {
                                 State = RepeatabilityState.Zeroing;
-                                cancellationToken.Register(SubTaskCancellationToken.Cancel);
-                                await Balance.SetBalanceToZeroAsync(SubTaskCancellationToken.Token);
+                                using (cancellationToken.Register(SubTaskCancellationToken.Cancel))
+                                {
+                                    await Balance.SetBalanceToZeroAsync(SubTaskCancellationToken.Token);
+                                }
                                 State = RepeatabilityState.AwaitingEmptyStability;
                                 // Open the first measurement slot only after zeroing has
                                 // succeeded.
@@ -415,6 +417,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA
                     // is checked second.
                     if (!isInLoadRange)
                     {
+                        StabilizationTimer.End();
                         State = RepeatabilityState.AwaitingTestWeightLoad;
                     }
                     if (request == AsyncRequest.TakeWeight)
