@@ -431,12 +431,12 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.External
                 case RepeatabilityState.AwaitingTareWeightTakeoverRequest:
                     if (!isWithinTareWeightTolerance)
                     {
-                        // The state falls back to AwaitingTareWeight, but a confirmation in the
-                        // same cycle still tares, because this is not an else-if.
+                        // The state falls back to AwaitingTareWeight, and a confirmation in the
+                        // same cycle does not tare.
                         State = RepeatabilityState.AwaitingTareWeight;
                     } 
                     
-                    if (currentReq == AsyncRequest.ConfirmTareWeight)
+                    else if (currentReq == AsyncRequest.ConfirmTareWeight)
                     {
                         State = RepeatabilityState.Taring;
                         await TareAsync(cancellationToken);
