@@ -420,12 +420,12 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.Internal
                     {
                         try
                         {
+                            // The outer token cancels the zeroing subtask too, while Reset can
+                            // cancel it separately through SubTaskCancellationToken.
                             using (SubTaskCancellationToken = new CancellationTokenSource())
+                            using (cancellationToken.Register(SubTaskCancellationToken.Cancel))
                             {
                                 State = RepeatabilityState.Zeroing;
-                                // The outer token cancels the zeroing subtask too, while Reset can
-                                // cancel it separately through SubTaskCancellationToken.
-                                cancellationToken.Register(SubTaskCancellationToken.Cancel);
 
                                 // Zero the balance
                                 await Balance.SetBalanceToZeroAsync(SubTaskCancellationToken.Token);
@@ -777,9 +777,8 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.Internal
                 // Each apply gets its own cancellable subtask so Reset can stop the pending weight
                 // movement without cancelling the whole run.
                 using (SubTaskCancellationToken = new CancellationTokenSource())
+                using (cancellationToken.Register(SubTaskCancellationToken.Cancel))
                 {
-                    cancellationToken.Register(SubTaskCancellationToken.Cancel);
-
                     await _builtInWeights.ApplyWeight(SubTaskCancellationToken.Token, builtInWeight);
                 }
             }

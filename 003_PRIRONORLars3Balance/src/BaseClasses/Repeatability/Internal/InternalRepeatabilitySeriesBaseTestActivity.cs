@@ -183,8 +183,10 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.Internal
 							{
 								State = RepeatabilityState.Zeroing;
 
-								cancellationToken.Register(SubTaskCancellationToken.Cancel);
-								await Balance.SetBalanceToZeroAsync(SubTaskCancellationToken.Token);
+								using (cancellationToken.Register(SubTaskCancellationToken.Cancel))
+								{
+									await Balance.SetBalanceToZeroAsync(SubTaskCancellationToken.Token);
+								}
 
 								State = RepeatabilityState.RepeatPoint;
 							}
