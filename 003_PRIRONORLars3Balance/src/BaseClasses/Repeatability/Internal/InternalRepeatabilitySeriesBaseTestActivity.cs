@@ -230,7 +230,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.Internal
 				case RepeatabilityState.AwaitingInternalWeightLoaded:
 					// NoValidWeight is accepted here because an overloaded reading is also handled
 					// in this step.
-					if (ErrorState == ErrorState.NoError || ErrorState == ErrorState.NoValidWeight)
+					if (ErrorState == ErrorState.NoError || ErrorState == ErrorState.NoValidWeight || ErrorState == ErrorState.InternalWeightOverload)
 					{
 						if (loadRange == LoadRange.Overload)
 						{
