@@ -169,11 +169,11 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Adjustment
             //Start the adjustment
             try
             {
+                // Cancelling the outer token also cancels the adjustment and the wait below,
+                // while Reset can cancel only the inner source.
                 using (_subTaskCancellationToken = new CancellationTokenSource())
+                using (cancellationToken.Register(_subTaskCancellationToken.Cancel))
                 {
-                    // Cancelling the outer token also cancels the adjustment and the wait below,
-                    // while Reset can cancel only the inner source.
-                    cancellationToken.Register(_subTaskCancellationToken.Cancel);
 
                     // Both start conditions are captured before the adjustment changes the
                     // balance, since CreateRecord writes them into the record.
