@@ -380,14 +380,15 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Test.MC
                         try
                         {
                             // A linked source lets the outer token cancel the zeroing. The outer
-                            // token's Register call returns a registration that is not disposed,
-                            // so that callback stays attached to the outer token after this block
-                            // ends.
+                            // token's registration is disposed when this block ends, so the
+                            // callback does not stay attached to the outer token.
                             using (_subTaskCancellationToken = new CancellationTokenSource())
                             {
                                 State = SensitivityState.Zeroing;
-                                cancellationToken.Register(_subTaskCancellationToken.Cancel);
-                                await Balance.SetBalanceToZeroAsync(_subTaskCancellationToken.Token);
+                                using (cancellationToken.Register(_subTaskCancellationToken.Cancel))
+                                {
+                                    await Balance.SetBalanceToZeroAsync(_subTaskCancellationToken.Token);
+                                }
                                 State = SensitivityState.AwaitingPanEmpty;
                             }
                         }
@@ -533,6 +534,11 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Test.MC
                         _stabilizationTimer.Stop();
                         _currentStateDuringOverload = State;
                         State = SensitivityState.AwaitingWeightTakeoverRequestNoValidWeight;
+                    }
+                    else if (!isInUnloadRange)
+                    {
+                        _stabilizationTimer.Stop();
+                        State = SensitivityState.AwaitingUnload;
                     }
                     else if (request == AsyncRequest.TakeWeight)
                     {
