@@ -166,6 +166,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Standard
             await SwitchBalanceMode(cancellationToken);
 
             using (_subTaskCancellationToken = new CancellationTokenSource())
+            using (cancellationToken.Register(_subTaskCancellationToken.Cancel))
             {
                 try
                 {
@@ -173,8 +174,6 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Standard
                     // sub-task source can also be cancelled by itself (Reset). The
                     // OperationCanceledException handler uses this to tell an abort apart from a
                     // reset.
-                    cancellationToken.Register(_subTaskCancellationToken.Cancel);
-
                     var settings = StandardSettings;
                     settings.NumberOfInternalWeights = await _builtInWeights.GetNumberOfWeights(_subTaskCancellationToken.Token);
 
@@ -246,6 +245,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Standard
                     }
                 }
             }
+            _subTaskCancellationToken = null;
 
             // The semaphore is disposed only after the using block ends. Finish, Reset and Repeat
             // use ?. so a late release after this point does nothing.
