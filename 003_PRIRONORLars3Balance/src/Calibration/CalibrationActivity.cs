@@ -400,9 +400,11 @@ namespace PRIRONOR.Lars3.Balance.Calibration
             catch (OperationCanceledException)
             {
             }
-            catch (Exception)
+            catch (Exception e)
             {
-
+                _logger.Debug(e);
+                State = CalibrationState.AwaitingNoDataFoundConfirmation;
+                return;
             }
 
             if (ActivityCalibrations != null && ActivityCalibrations.Count > 0)
@@ -756,12 +758,12 @@ namespace PRIRONOR.Lars3.Balance.Calibration
             _commandCancellationTokenSource?.Dispose();
             _commandCancellationTokenSource = null;
             _commandCancellationTokenSource = new CancellationTokenSource();
-            _savedCalibration = calibration;
 
-            // Unlike SaveCalibrationAsync, the state changes before the save is awaited. The view
-            // advances even if the save then fails.
-            State = CalibrationState.AwaitingCalibrationPerformedConfirmation;
+            // The calibration is kept for the report and the state changes only after the save
+            // has completed.
             await _calibrationManager.SaveCalibrationAsync(calibration, _commandCancellationTokenSource.Token);
+            _savedCalibration = calibration;
+            State = CalibrationState.AwaitingCalibrationPerformedConfirmation;
         }
 
         public IList<WeighingMode> GetWeighingModeList(int filters)
