@@ -86,7 +86,7 @@ namespace PRIRONOR.Lars3.Balance.Calibration
                     foreach (IMinWeighSettings minWeighSetting in group.MinWeighSettingsList)
                     {
                         // An empty text counts as an error. Text that is not empty but cannot be
-                        // parsed is not flagged here or in the range pass below.
+                        // parsed is flagged in the range pass below.
                         if (minWeighSetting.MinWeighMinimumWeight.Length < 1)
                         {
                             sumErrorFree = true;
@@ -107,6 +107,10 @@ namespace PRIRONOR.Lars3.Balance.Calibration
                                 {
                                     sumErrorFree = true;
                                 }
+                            }
+                            else
+                            {
+                                sumErrorFree = true;
                             }
                         }
                     }
@@ -270,14 +274,14 @@ namespace PRIRONOR.Lars3.Balance.Calibration
         }
 
         /// <summary>
-        /// The value is read back as uint and widened to ulong, while the constructor registers it
-        /// as ulong. The getter and the registration have to agree on the stored type.
+        /// The value is read back as ulong, matching the constructor's ulong registration. The
+        /// getter and the registration have to agree on the stored type.
         /// </summary>
         public ulong CalibrationId
         {
             get
             {
-                return GetProperty<uint>();
+                return GetProperty<ulong>();
             }
             set
             {
@@ -826,11 +830,12 @@ namespace PRIRONOR.Lars3.Balance.Calibration
                 ActCalibration.Description = CertificateName;
                 try
                 {
-                    // A failed save is ignored here, so the screen gives no feedback.
+                    // A failed save is logged here, but the screen gives no feedback.
                     await _activity.SaveCalibrationAsync(ActCalibration);
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    Logger.Error(ex);
                 }
 
 
@@ -1026,13 +1031,20 @@ namespace PRIRONOR.Lars3.Balance.Calibration
                         {
                             if (r.Confirmed)
                             {
-                                // Weighing settings go back to the profile without keeping a
-                                // calibration, and the selection is cleared after the activity
-                                // reset.
-                                GenerateWeighingSettings(false);
-                                await _activity.Reset();
-                                RaisePropertyChanged(nameof(Calibrations));
-                                ActCalibration = null;
+                                try
+                                {
+                                    // Weighing settings go back to the profile without keeping a
+                                    // calibration, and the selection is cleared after the activity
+                                    // reset.
+                                    GenerateWeighingSettings(false);
+                                    await _activity.Reset();
+                                    RaisePropertyChanged(nameof(Calibrations));
+                                    ActCalibration = null;
+                                }
+                                catch (Exception ex)
+                                {
+                                    Logger.Error(ex);
+                                }
                             }
 
 
