@@ -27,8 +27,8 @@ namespace PRIRONOR.Lars3.Balance.Inspection
 
             this._activity.PropertyChanged += this._activity_PropertyChanged;
 
-            // Handlers are attached only to the counters present at construction; counters created
-            // by a later Update do not raise AllSelected or the Proceed state.
+            // Handlers are attached to the counters present at construction; counters created
+            // by a later Update are attached when the activity reports a new Counters collection.
             foreach (Counter counter in this.Counters)
             {
                 counter.PropertyChanged += this.Counter_PropertyChanged;
@@ -60,7 +60,15 @@ namespace PRIRONOR.Lars3.Balance.Inspection
 
             if (e.PropertyName == nameof(ClearCounterActivity.Counters))
             {
+                foreach (Counter counter in this.Counters)
+                {
+                    counter.PropertyChanged -= this.Counter_PropertyChanged;
+                    counter.PropertyChanged += this.Counter_PropertyChanged;
+                }
+
                 this.RaisePropertyChanged(nameof(ClearCounterActivityViewModel.Counters));
+                this.RaisePropertyChanged(nameof(ClearCounterActivityViewModel.AllSelected));
+                this.ProceedCommand.RaiseCanExecuteChanged();
             }
         }
 
