@@ -39,9 +39,13 @@ namespace PRIRONOR.Lars3.Balance.Report.SettingsReport
             if (Key != other.Key) return false;
             if (Column1Label != other.Column1Label) return false;
             if (Column2Label != other.Column2Label) return false;
-            // ObservableCollection does not override Equals, so this is a reference comparison:
-            // equal only when both tables hold the same Items instance.
-            return Items.Equals(other.Items);
+            // ObservableCollection does not override Equals, so the rows are compared one by one.
+            if (Items.Count != other.Items.Count) return false;
+            for (int i = 0; i < Items.Count; i++)
+            {
+                if (!Items[i].Equals(other.Items[i])) return false;
+            }
+            return true;
         }
     }
 }
