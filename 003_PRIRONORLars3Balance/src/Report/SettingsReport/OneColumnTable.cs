@@ -51,8 +51,21 @@ namespace PRIRONOR.Lars3.Balance.Report.SettingsReport
                 return false;
             }
 
-            // Compares Items by reference, not row by row, and throws if this Items is null.
-            return Items.Equals(other.Items);
+            // Compares Items row by row; throws if this Items is null.
+            if (other.Items == null || Items.Count != other.Items.Count)
+            {
+                return false;
+            }
+
+            for (int i = 0; i < Items.Count; i++)
+            {
+                if (!Items[i].Equals(other.Items[i]))
+                {
+                    return false;
+                }
+            }
+
+            return true;
         }
         #endregion Compare
     }
