@@ -1,4 +1,5 @@
 using System.Collections.ObjectModel;
+using System.IO;
 using System.Xml.Serialization;
 
 namespace PRIRONOR.Lars3.Balance.Report.SettingsReport
@@ -27,12 +28,18 @@ namespace PRIRONOR.Lars3.Balance.Report.SettingsReport
 
         #region Deep Copy
         /// <summary>
-        /// Shallow copy: the copy shares the same Items collection and row objects as the original.
+        /// Deep copy: the copy gets its own Items collection and row objects.
         /// </summary>
         internal ParameterSettingsTable Copy()
         {
-            ParameterSettingsTable copy = (ParameterSettingsTable)MemberwiseClone();
-            return copy;
+            XmlSerializer serializer = new XmlSerializer(typeof(ParameterSettingsTable));
+            using (MemoryStream stream = new MemoryStream())
+            {
+                serializer.Serialize(stream, this);
+                stream.Position = 0;
+                ParameterSettingsTable copy = (ParameterSettingsTable)serializer.Deserialize(stream);
+                return copy;
+            }
         }
         #endregion Deep Copy
 
