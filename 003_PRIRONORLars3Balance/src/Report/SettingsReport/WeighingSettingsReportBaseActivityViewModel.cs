@@ -290,10 +290,11 @@ namespace PRIRONOR.Lars3.Balance.Report.SettingsReport
                     break;
 
                 case "InstrumentConfigurationGroup":
-                    // The collection is replaced, not updated, but no change notification is
+                    // The collection is replaced, not updated, so a change notification is
                     // raised for InstrumentConfigurationItems here.
                     InstrumentConfigurationItems = new ProjectedObservableCollection<SettingsItemViewModel, SettingsItem>(
                                                   _activity.InstrumentConfigurationGroup.Items, ItemFactory);
+                    RaisePropertyChanged(nameof(InstrumentConfigurationItems));
                     break;
                 case "Mode":
                     // Any change of Mode, including ones made by the radio-button setters,
@@ -334,12 +335,12 @@ namespace PRIRONOR.Lars3.Balance.Report.SettingsReport
 
             if (hasErrors == false)
             {
-                var item = EditableItems.FirstOrDefault(i => i.HasErrors);
+                var item = EditableItems.FirstOrDefault(i => i.HasErrors && i.GetErrors("ValueAsFound") != null);
 
                 if (item != null)
                 {
-                    // Only an as-found error on the first item with errors counts here, so an item
-                    // whose errors are all on other properties leaves the result false.
+                    // Only an as-found error on any item counts here, so items whose errors are
+                    // all on other properties leave the result false.
                     hasErrors = item.GetErrors("ValueAsFound") != null;
                 }
             }
