@@ -72,7 +72,8 @@ namespace PRIRONOR.Lars3.Balance.ToleranceProfile
               // Position of the separator to the end of the string equals the decimal places plus
               // 2 when exactly one digit too many has been typed. For example, with 2 dp, "0.555"
               // gives 5 - 1 = 4, so the last digit is dropped.
-              if (stringValueCopy.Length - stringValueCopy.IndexOf(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator, StringComparison.Ordinal) == decimalPlace + 2)
+              if (stringValueCopy.IndexOf(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator, StringComparison.Ordinal) >= 0
+                && stringValueCopy.Length - stringValueCopy.IndexOf(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator, StringComparison.Ordinal) == decimalPlace + 2)
                 return stringValue.Remove(stringValue.Length - 1);
             }
           }
