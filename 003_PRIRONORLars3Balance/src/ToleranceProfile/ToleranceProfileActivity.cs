@@ -906,7 +906,11 @@ namespace PRIRONOR.Lars3.Balance.ToleranceProfile
             if (toleranceProfileExtended.Id == 0 && calibration != null && guiMinweighData.Count > 0)
             {
                 string actToleranceProfileName = toleranceProfileExtended.NewToleranceProfileName;
-                await _toleranceProfileManager.SaveToleranceProfileAsync(toleranceProfileExtended, calibration, weighingSetting, selectedUnits, actIsDefault, GetCancellationToken());
+                if (!await _toleranceProfileManager.SaveToleranceProfileAsync(toleranceProfileExtended, calibration, weighingSetting, selectedUnits, actIsDefault, GetCancellationToken()))
+                {
+                    State = ToleranceProfileState.AwaitingWrongSelectionConfirmation;
+                    return false;
+                }
 
                 await _toleranceProfileManager.LoadToleranceProfiles(GetCancellationToken());
                 ToleranceProfiles = _toleranceProfileManager.ToleranceProfiles;
@@ -970,8 +974,7 @@ namespace PRIRONOR.Lars3.Balance.ToleranceProfile
                 State = ToleranceProfileState.WaitForFinish;
             }
 
-            // Reaching this point means no save reported failure. The branch for a new profile
-            // with a calibration and entries does not check its save result.
+            // Reaching this point means no save reported failure.
             State = ToleranceProfileState.WaitForFinish;
             return true;
         }
