@@ -215,9 +215,9 @@ namespace PRIRONOR.Lars3.Balance.Weighing
       decimal value;
       if (formatProvider == null)
       {
-        // Without a provider, parsing uses the current culture and default number styles, so "1,5"
-        // is read differently depending on the system culture.
-        if (!decimal.TryParse(weightValue, out value))
+        // Without a provider, parsing uses the current culture and number styles without thousands
+        // separators, so "1,5" is read differently depending on the system culture.
+        if (!decimal.TryParse(weightValue, NumberStyles.Number & ~NumberStyles.AllowThousands, CultureInfo.CurrentCulture, out value))
           throw new ArgumentException(Text.ArgumentExceptionNotWithinExpectedRange); //not exactly fitting exception message!
       }
       else
