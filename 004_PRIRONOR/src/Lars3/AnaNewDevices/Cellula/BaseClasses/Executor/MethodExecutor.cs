@@ -511,8 +511,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.BaseClasses.Executor
 
                 SlideTestResultsCollection.Add(testResults);
             }
-            bool allStatesTrue = testNameList.All(o => (o == TestSlideName[(int)TestType]));
-            Result = overallStatus.All(x => x == "1")
+            bool allStatesTrue = testNameList.Count > 0 && testNameList.All(o => (o == TestSlideName[(int)TestType]));
+            Result = overallStatus.Count == SlideTestResultsCollection.Count && overallStatus.All(x => x == "1")
                 ? allStatesTrue
                     ? ExecutorResult.Passed
                     : ExecutorResult.Failed
@@ -526,7 +526,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.BaseClasses.Executor
         private string ConvertDoubleToIntString(string input)
         {
             double number;
-            bool success = double.TryParse(input, NumberStyles.Any, CultureInfo.CurrentCulture, out number);
+            bool success = double.TryParse(input, NumberStyles.Any, CultureInfo.InvariantCulture, out number);
 
             if (success)
             {
