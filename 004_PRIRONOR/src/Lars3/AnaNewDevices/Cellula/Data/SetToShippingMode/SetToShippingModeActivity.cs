@@ -161,8 +161,10 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.Data.SetToShippingMode
 					    break;
 					}
 
-                    // Not cancellable, so the unload runs even if the activity's token was
-                    // cancelled after the write.
+                    // The step is finished and recorded while the device is still loaded. Not
+                    // cancellable, so the unload runs even if the activity's token was cancelled
+                    // after the write.
+                    await this.Finish();
                     await this._core.UnloadDeviceAsync(System.Threading.CancellationToken.None);
                     break;
 
