@@ -263,6 +263,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.FunctionalTests.DiagnosticsTests
             catch(Exception e)
             {
                 System.Console.WriteLine(e);
+                SetResult(ExecutorResult.Failed, actTestString);
+                TestIsRunning = false;
             }
         }
 

@@ -310,9 +310,11 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.FunctionalTests.InterfaceTests
             }
             catch (System.Exception ex)
             {
-                // Exceptions from the job are written to the console only, and TestIsRunning is
-                // not cleared here.
+                // Exceptions from the job are written to the console, the item fails and the
+                // test is no longer running.
                 System.Console.WriteLine(ex);
+                SetResult(ExecutorResult.Failed, actTestString);
+                TestIsRunning = false;
             }
         }
         /// <summary>

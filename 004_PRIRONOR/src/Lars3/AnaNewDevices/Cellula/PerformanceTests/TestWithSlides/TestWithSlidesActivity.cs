@@ -253,9 +253,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.PerformanceTests.TestWithSlides
 
         }
         /// <summary>
-        /// Exceptions from the run are written to the console and not rethrown, so callers never
-        /// see a failure. TestIsRunning then stays true unless the executor reports cancellation or
-        /// finish.
+        /// Exceptions from the run are written to the console and not rethrown; the item then fails
+        /// and TestIsRunning is cleared.
         /// </summary>
         public async Task StartConcentrationJob(CellulaTest test)
         {
@@ -294,6 +293,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.PerformanceTests.TestWithSlides
             catch (Exception taskException)
             {
                 Console.WriteLine(taskException);
+                SetResult(ExecutorResult.Failed, actTestString);
+                TestIsRunning = false;
             }
         }
 
