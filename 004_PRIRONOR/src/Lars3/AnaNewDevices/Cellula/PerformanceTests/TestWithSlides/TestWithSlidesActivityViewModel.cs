@@ -126,7 +126,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.PerformanceTests.TestWithSlides
         }
 
         /// <summary>
-        /// Exceptions from the job are swallowed here, since an async delegate has no caller to
+        /// Exceptions from the job are caught and traced here, since an async delegate has no caller to
         /// rethrow to and an escaping exception would crash the UI.
         /// </summary>
         private async Task StartConcentration(CellulaTest test)
@@ -135,8 +135,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.PerformanceTests.TestWithSlides
             {
                 await _activity.StartConcentrationJob(test);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                System.Diagnostics.Trace.TraceError("Concentration test {0} failed: {1}", test, ex);
             }
         }
 
