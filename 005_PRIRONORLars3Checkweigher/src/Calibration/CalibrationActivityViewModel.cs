@@ -83,7 +83,7 @@ namespace PRIRONOR.Lars3.Checkweigher.Calibration
 				{
 					// The newer-order notice is queued at idle priority so the dialog is raised
 					// after the binding read of Order finishes, not during it.
-					Application.Current.Dispatcher.Invoke(DispatcherPriority.ApplicationIdle,
+					Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.ApplicationIdle,
 						new Action(() => { CheckForNewerOrder(); }));
 				}
 
@@ -207,6 +207,8 @@ namespace PRIRONOR.Lars3.Checkweigher.Calibration
 				case CalibrationActivityState.ResultsTransferred:
 				case CalibrationActivityState.NoOrder:
 				case CalibrationActivityState.OrderExpired:
+				case CalibrationActivityState.OrderTransferFailed:
+				case CalibrationActivityState.ResultTransferFailed:
 					return true;
 				case CalibrationActivityState.OrderReady:
 					// In OrderReady the user may only proceed once the chosen export file passes
@@ -288,6 +290,7 @@ namespace PRIRONOR.Lars3.Checkweigher.Calibration
 				RaisePropertyChanged("ResultImportFile");
 
 				RaisePropertyChanged("HasOrder");
+				RaisePropertyChanged("HasNoOrder");
 				RaisePropertyChanged("HasResult");
 				RaisePropertyChanged("OrderStateDescription");
 				RaisePropertyChanged("ResultStateDescription");
