@@ -422,8 +422,8 @@ namespace PRIRONOR.Lars3.Balance.DaVinci.Quantos
             {
                 // A failed radius read returns an empty string, which makes this parse throw, so
                 // the caught path below reports Error instead of moving. The parse uses the
-                // current culture, unlike the pin readings.
-                Decimal tableRadius = Decimal.Parse(await this.GetSampleChangerRadius());
+                // invariant culture, like the pin readings.
+                Decimal tableRadius = Decimal.Parse(await this.GetSampleChangerRadius(), CultureInfo.InvariantCulture);
 
                 this.MotorDevicesCtrlState = MotorDevicesCtrlState.Running;
 
@@ -498,11 +498,11 @@ namespace PRIRONOR.Lars3.Balance.DaVinci.Quantos
                 //holt die maxLiftpos laut Gerät
                 try
                 {
-                    // Both readings are parsed with the current culture; an empty string from a
+                    // Both readings are parsed with the invariant culture; an empty string from a
                     // failed read throws and ends in Error.
-                    var maxLiftPos = Decimal.Parse(await GetLowestDosingLiftPosition());
+                    var maxLiftPos = Decimal.Parse(await GetLowestDosingLiftPosition(), CultureInfo.InvariantCulture);
 
-                    var actualDosingLiftPos = Decimal.Parse(await GetActDosingLiftPosition());
+                    var actualDosingLiftPos = Decimal.Parse(await GetActDosingLiftPosition(), CultureInfo.InvariantCulture);
 
 
                     // A request within 0.5 of the device maximum is cut to maximum - 0.8. The
