@@ -92,11 +92,13 @@ namespace PRIRONOR.Lars3.Balance.DaVinci.Adjustment.Standard
 
             using (_subTaskCancellationToken = new CancellationTokenSource())
             {
+                CancellationTokenRegistration registration = default(CancellationTokenRegistration);
+
                 try
                 {
                     // Links the outer token to the sub-task source so that cancelling the activity
                     // also cancels the adjustment and the final wait.
-                    cancellationToken.Register(_subTaskCancellationToken.Cancel);
+                    registration = cancellationToken.Register(_subTaskCancellationToken.Cancel);
 
                     // Read number of built-in weights for record
                     _settings.NumberOfInternalWeights = await _builtInWeights.GetNumberOfWeights(_subTaskCancellationToken.Token);
@@ -168,6 +170,10 @@ namespace PRIRONOR.Lars3.Balance.DaVinci.Adjustment.Standard
 
                         throw;
                     }
+                }
+                finally
+                {
+                    registration.Dispose();
                 }
             }
 
