@@ -70,12 +70,13 @@ namespace PRIRONOR.Lars3.Balance.DaVinci.Analytical.McpToleranceProfile
         }
 
         /// <summary>
-        /// Proceeding is allowed only at Start and ReadyToFinish; in LoadingFail the Finish label
-        /// is shown but the command stays disabled.
+        /// Proceeding is allowed at Start, LoadingFail and ReadyToFinish; in LoadingFail the
+        /// Finish command closes the activity.
         /// </summary>
         private bool CanProceed()
         {
             return _activity.State == LoadMcpToleranceProfileSettingsState.Start ||
+                    _activity.State == LoadMcpToleranceProfileSettingsState.LoadingFail ||
                     _activity.State == LoadMcpToleranceProfileSettingsState.ReadyToFinish;
         }
 
@@ -95,9 +96,10 @@ namespace PRIRONOR.Lars3.Balance.DaVinci.Analytical.McpToleranceProfile
                         return new Instruction(
                             DaVinciText.LoadMcpToleraceProfilesInstruction);
 
-                    // LoadingFail falls through and shows the same "profiles loaded" instruction
-                    // as ReadyToFinish.
+                    // LoadingFail only tells the user how to close the activity.
                     case LoadMcpToleranceProfileSettingsState.LoadingFail:
+                        return new Instruction(
+                            Text.ClickFinishToCloseTheActivity);
 
                     case LoadMcpToleranceProfileSettingsState.ReadyToFinish:
                         return new Instruction(
