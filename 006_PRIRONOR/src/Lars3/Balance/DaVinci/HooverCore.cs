@@ -179,21 +179,27 @@ namespace PRIRONOR.Lars3.Balance.DaVinci
                     await Task.Delay(CycleTime, cancellationToken);
                 }
 
-                await Task.Run(() => this._hooverWriter.Close(), cancellationToken);
             }
             catch (CommandFailedException e)
             {
                 // An XP0000 rejection with the single data value "I" is reported as
-                // InvalidSerialOption. Any other command failure is swallowed without setting an
-                // error type.
+                // InvalidSerialOption. Any other command failure is passed on to the caller.
                 if (e.Response.ResponseCode == "XP0000" && e.Response.Data.Count == 1 && e.Response.Data[0] == "I")
                 {
                     this._typeOfError = EErrorType.InvalidSerialOption;
+                }
+                else
+                {
+                    throw;
                 }
             }
             catch (OperationCanceledException)
             {
                 await Stop(cancellationToken);
+            }
+            finally
+            {
+                await Task.Run(() => this._hooverWriter.Close());
             }
         }
 
@@ -1075,9 +1081,9 @@ namespace PRIRONOR.Lars3.Balance.DaVinci
                     this._currentCycle = 0;
                     break;
                 case HooverMode.UserDefined:
-                    // Here the minute values are stored without conversion to seconds, but only
-                    // _durationInSeconds is multiplied by 60.
-                    this._startDelayDurationInSeconds = this._settings.StartDelayInMinutes;
+                    // Here the cycle length is stored in minutes; the start delay and
+                    // _durationInSeconds are converted to seconds.
+                    this._startDelayDurationInSeconds = this._settings.StartDelayInMinutes * 60;
                     this._repetitionCycleDurationInSeconds = this._settings.DurationInMinutes;
                     this._durationInSeconds = this._settings.DurationInMinutes * 60;
                     this._currentCycle = 0;
@@ -1087,7 +1093,7 @@ namespace PRIRONOR.Lars3.Balance.DaVinci
                 case HooverMode.TemperatureDriftAndLoadConditionsOnPan:
                 case HooverMode.DialWeightsWithHoover:
                 case HooverMode.DialWeights:
-                    this._startDelayDurationInSeconds = this._settings.StartDelayInMinutes;
+                    this._startDelayDurationInSeconds = this._settings.StartDelayInMinutes * 60;
                     if (!this.RAndDHooverMode) {
                         this._durationInSeconds = this._settings.DurationInMinutes * 60;
                         this._startDelayDurationInSeconds += this._internalWeightWeighingDuration;
@@ -1114,7 +1120,7 @@ namespace PRIRONOR.Lars3.Balance.DaVinci
                     this._durationInSeconds += this._settings.WeightOffPanTime;
                     break;
                 case HooverMode.TemperatureDriftHooverRunning:
-                    this._startDelayDurationInSeconds = this._settings.StartDelayInMinutes;
+                    this._startDelayDurationInSeconds = this._settings.StartDelayInMinutes * 60;
                     if (!this.RAndDHooverMode)
                     {
                         this._durationInSeconds = this._settings.DurationInMinutes * 60;
@@ -1124,8 +1130,8 @@ namespace PRIRONOR.Lars3.Balance.DaVinci
                     {
                         this._durationInSeconds = this._settings.WeightOnPanTime * 2 * this._settings.Repetitions;
                     }
-                    // Example in normal mode: a 10 min run with 2 min delay gives 600 + (2 + 30) =
-                    // 632 s.
+                    // Example in normal mode: a 10 min run with 2 min delay gives 600 + (120 + 30) =
+                    // 750 s.
                     this._durationInSeconds += this._startDelayDurationInSeconds;
                     this._currentCycle = 0;
                     break;
