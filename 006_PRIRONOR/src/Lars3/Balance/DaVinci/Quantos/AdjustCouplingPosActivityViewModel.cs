@@ -181,35 +181,85 @@ namespace PRIRONOR.Lars3.Balance.DaVinci.Quantos
             // so their enabled state follows state changes.
             LockHeadCommand = new DelegateCommand(async () =>
                 {
-                    await _activity.LockHead();
+                    try
+                    {
+                        await _activity.LockHead();
+                    }
+                    catch (OperationCanceledException)
+                    {
+                    }
+                    catch (Exception ex)
+                    {
+                        Logger.Error(ex);
+                    }
                 }, CanMove)
                 .ObservesProperty(() => _activity.AdjustCouplingState)
                 .ObservesProperty(() => Instruction);
 
             UnlockHeadCommand = new DelegateCommand(async () =>
                 {
-                    await _activity.UnlockHead();
+                    try
+                    {
+                        await _activity.UnlockHead();
+                    }
+                    catch (OperationCanceledException)
+                    {
+                    }
+                    catch (Exception ex)
+                    {
+                        Logger.Error(ex);
+                    }
                 }, CanMove)
                 .ObservesProperty(() => _activity.AdjustCouplingState)
                 .ObservesProperty(() => Instruction);
 
             MovePinOPointOneMmUpCommand = new DelegateCommand(async () =>
                 {
-                    await _activity.MovePinOPointOneMmUp();
+                    try
+                    {
+                        await _activity.MovePinOPointOneMmUp();
+                    }
+                    catch (OperationCanceledException)
+                    {
+                    }
+                    catch (Exception ex)
+                    {
+                        Logger.Error(ex);
+                    }
                 }, CanMove)
                 .ObservesProperty(() => _activity.AdjustCouplingState)
                 .ObservesProperty(() => Instruction);
 
             MovePinOPointOneMmDownCommand = new DelegateCommand(async () =>
                 {
-                    await _activity.MovePinOPointOneMmDown();
+                    try
+                    {
+                        await _activity.MovePinOPointOneMmDown();
+                    }
+                    catch (OperationCanceledException)
+                    {
+                    }
+                    catch (Exception ex)
+                    {
+                        Logger.Error(ex);
+                    }
                 }, CanMove)
                 .ObservesProperty(() => _activity.AdjustCouplingState)
                 .ObservesProperty(() => Instruction);
 
             SaveTheNewCouplingPosCommand = new DelegateCommand(async () =>
                 {
-                    await _activity.SaveTheNewCouplingPos();
+                    try
+                    {
+                        await _activity.SaveTheNewCouplingPos();
+                    }
+                    catch (OperationCanceledException)
+                    {
+                    }
+                    catch (Exception ex)
+                    {
+                        Logger.Error(ex);
+                    }
                 }, CanMove)
                 .ObservesProperty(() => _activity.AdjustCouplingState)
                 .ObservesProperty(() => Instruction);
