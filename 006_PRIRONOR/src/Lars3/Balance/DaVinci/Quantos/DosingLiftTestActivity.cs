@@ -182,6 +182,8 @@ namespace PRIRONOR.Lars3.Balance.DaVinci.Quantos
         protected override async Task OnActivatedAsync(CancellationToken cancellationToken)
         {
             // Homing runs before the base activation, so the test starts from a known position.
+            _motorDevicesCtrl.MotorStateChanged -= OnMotorStateChanged;
+            _motorDevicesCtrl.MotorStateChanged += OnMotorStateChanged;
             await _motorDevicesCtrl.MoveAllDevicesToHome();
             await base.OnActivatedAsync(cancellationToken);
         }
