@@ -140,7 +140,8 @@ namespace PRIRONOR.Lars3.Balance.DaVinci.Quantos
         }
 
         /// <summary>
-        /// Only ReadyState and ReadyToFinishState may proceed; any other lift state throws.
+        /// ReadyState and ReadyToFinishState proceed, ErrorState ends the activity as cancelled;
+        /// any other lift state throws.
         /// </summary>
         public async Task Proceed()
         {
@@ -156,6 +157,11 @@ namespace PRIRONOR.Lars3.Balance.DaVinci.Quantos
                     // its instruction while Finish runs.
                     DosingLiftState = DosingLiftState.FinishedState;
                     await Finish();
+                    break;
+                case DosingLiftState.ErrorState:
+                    Result = ExecutorResult.Canceled;
+                    _motorDevicesCtrl.MotorStateChanged -= OnMotorStateChanged;
+                    RaiseCompleted();
                     break;
                 default:
                     throw new ArgumentOutOfRangeException();
