@@ -30,7 +30,7 @@ namespace PRIRONOR.Lars3.Balance.DaVinci.Quantos
         private string DeviceMessage => _activity.DeviceMessage;
 
         /// <summary>
-        /// An error state without a device message throws here instead of producing an instruction.
+        /// A state without a device message produces an empty instruction.
         /// </summary>
         public Instruction Instruction
         {
@@ -56,7 +56,7 @@ namespace PRIRONOR.Lars3.Balance.DaVinci.Quantos
                 return DeviceMessage?.Length > 0
                     ? new Instruction(DaVinciText.MessageFromDevice + ": \"" + DeviceMessage + "\"",
                         DaVinciText.ConfirmResultAndClickFinishToEndTheTask, InstructionCharacter.Red)
-                    : throw new ArgumentOutOfRangeException();
+                    : new Instruction("", "");
             }
         }
 
