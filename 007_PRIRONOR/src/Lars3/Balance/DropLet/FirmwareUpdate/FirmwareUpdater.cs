@@ -181,7 +181,7 @@ namespace PRIRONOR.Lars3.Balance.DropLet.FirmwareUpdate
 
         HardwareIdentificationCommand hardwareIdentificationCommand =
           new HardwareIdentificationCommand(InternalSicsProcessor);
-        await hardwareIdentificationCommand.ExecuteAsync(cancellationToken, wait: false);
+        await hardwareIdentificationCommand.ExecuteAsync(cancellationToken, wait: true);
         Identification = hardwareIdentificationCommand.HardwareId;
       }
       catch (Exception e)
