@@ -31,12 +31,12 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx
             }
         }
 
-        public override Task<int> GetOpeningWidthPercent(CancellationToken cancellationToken)
+        public override async Task<int> GetOpeningWidthPercent(CancellationToken cancellationToken)
         {
             try
             {
                 this.HasOpeningWidthOptions = true;
-                return base.GetOpeningWidthPercent(cancellationToken);
+                return await base.GetOpeningWidthPercent(cancellationToken).ConfigureAwait(false);
             }
             catch (Exception)
             {
