@@ -249,9 +249,9 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.Workflow
                 certificateWorkflowItem.IsFinal = true;
             }
 
-            if (_hasCreateRecordActivity)
+            if (_hasCreateRecordActivity && !Chapters.Any(x => x?.Name == _activityFactory.GetActivityDisplayName(CreateRecordActivity)))
             {
-                // A new report chapter is built on every completion of load-min-weigh.
+                // The report chapter is built on the first completion of load-min-weigh.
                 var createCustomerReportChapter = new Chapter { Name = _activityFactory.GetActivityDisplayName(CreateRecordActivity) };
                 _createCustomerReportItem = new ActivityWorkflowItem(_activityFactory, CreateRecordActivity, createCustomerReportChapter)
                 {
