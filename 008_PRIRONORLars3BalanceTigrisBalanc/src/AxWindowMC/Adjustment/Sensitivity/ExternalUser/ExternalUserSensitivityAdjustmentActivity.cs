@@ -53,8 +53,8 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxWindowMC.Adjustment.Sensitivit
                 log1.Debug(e1);
 
                 // The balance is only marked Completed with an initialization failure if the
-                // failure came while still Initializing; otherwise the state stays as it was.
-                if (State == SensitivityAdjustmentState.Initializing)
+                // failure came while still Started; otherwise the state stays as it was.
+                if (State == SensitivityAdjustmentState.Started)
                 {
                     State = SensitivityAdjustmentState.Completed;
                     ErrorState = ErrorState.InitializationFailure;
@@ -93,10 +93,10 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxWindowMC.Adjustment.Sensitivit
             try
             {
                 using (_subTaskCancellationToken = new CancellationTokenSource())
+                // Links the caller's token to the sub-task source, so an outer cancel also
+                // stops Execute and the confirmation wait.
+                using (cancellationToken.Register(_subTaskCancellationToken.Cancel))
                 {
-                    // Links the caller's token to the sub-task source, so an outer cancel also
-                    // stops Execute and the confirmation wait.
-                    cancellationToken.Register(_subTaskCancellationToken.Cancel);
                     _startCondition = await RecordHelper.GetBalanceStatusAtStartAsync(_balance, cancellationToken);
                     _startAdjustmentCondition =
                         await RecordHelper.GetAdjustmentStatusAtStartAsync(_balance, cancellationToken);
