@@ -699,8 +699,10 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxWindowMC.Test.Eccentricity.MC
                             using (this.SubTaskCancellationToken = new CancellationTokenSource())
                             {
                                 this.State = EccentricityState.StartDeviceZero;
-                                cancellationToken.Register(this.SubTaskCancellationToken.Cancel);
-                                await this.Balance.SetBalanceToZeroAsync(this.SubTaskCancellationToken.Token);
+                                using (cancellationToken.Register(this.SubTaskCancellationToken.Cancel))
+                                {
+                                    await this.Balance.SetBalanceToZeroAsync(this.SubTaskCancellationToken.Token);
+                                }
                                 this.State = EccentricityState.InTargetZero;
                             }
                         }
@@ -788,9 +790,8 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxWindowMC.Test.Eccentricity.MC
                             this.State = this.GetNextLoadState();
                         }
 
-                        // This check also runs after the reset above; a take-weight request from
-                        // the same poll then moves on even though the load was removed.
-                        if (request == AsyncRequest.TakeWeight)
+                        // A take-weight request is only acted on while the load is still in range.
+                        else if (request == AsyncRequest.TakeWeight)
                         {
                             this.State = this.GetNextAwaitingLoadStability();
                         }
