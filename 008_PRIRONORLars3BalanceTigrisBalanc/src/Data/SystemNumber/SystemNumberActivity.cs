@@ -133,6 +133,8 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.Data.SystemNumber
             catch (ConnectorException)
             {
                 _eventNotifier.Publish(new ConnectionRequiredEvent());
+                ActSystemNumberActivityState = SystemNumberActivityState.NotPossibleToContinue;
+                return;
             }
             catch (Exception e)
             {
