@@ -201,9 +201,8 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances
         formattedResult.AppendParameter(new Record.Parameter() { Key = "DaVinci:BridgeSerialNumber", Value = BridgeSerialNumber + StatusFromBool(BridgeSerialNumberIsOk) });
         formattedResult.AppendParameter(new Record.TranslatableParameter() { Key = "Balance:CellId", Value = CellId != null ? CellId + StatusFromBool(CellIdIsOk) : "Balance:NotReadable" });
         formattedResult.AppendParameter(new Record.Parameter() { Key = "DaVinci:TerminalType", Value = TerminalModelDesignation + StatusFromBool(TerminalModelIsOk) });
-        // Here validity comes from TerminalTdnr itself rather than TerminalTdnrIsValid; a null
-        // TerminalTdnr throws and aborts the whole record.
-        formattedResult.AppendParameter(new Record.Parameter() { Key = "DaVinci:TerminalTdnr", Value = TerminalTdnr?.ToString() + StatusFromBool(TerminalTdnr.IsValidProductTdnr) });
+        // A null TerminalTdnr is listed with an invalid status.
+        formattedResult.AppendParameter(new Record.Parameter() { Key = "DaVinci:TerminalTdnr", Value = TerminalTdnr?.ToString() + StatusFromBool(TerminalTdnr?.IsValidProductTdnr ?? false) });
         formattedResult.AppendParameter(new Record.Parameter() { Key = "DaVinci:TerminalSerialNumber", Value = TerminalSerialNumber + StatusFromBool(!String.IsNullOrEmpty(TerminalSerialNumber)) });
         formattedResult.AppendParameter(new Record.TranslatableParameter() { Key = "Balance:ProductionDate", Value = ProductionInfo != null ? ProductionInfo.ProductionDate.ToShortDateString() : "Balance:NotReadable" });
         formattedResult.AppendParameter(new Record.Parameter() { Key = "Balance:BridgeSoftwareVersion", Value = BridgeSoftwareVersion });
