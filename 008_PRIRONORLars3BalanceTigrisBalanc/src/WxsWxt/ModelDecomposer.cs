@@ -11,7 +11,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.WxsWxt
         }
 
         /// <summary>
-        /// Turns a balance model into its bridge model by inserting the third letter after the
+        /// Turns a balance model into its bridge model by inserting the fourth letter after the
         /// capacity digits, e.g. WXSS205DU becomes WXS205SDU and WXTS205 becomes WXT205S.
         /// </summary>
         public override string GetBridgeModelByBalanceModel(string systemModel)
@@ -32,8 +32,9 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.WxsWxt
             if (systemModel.StartsWith("WXSS") || systemModel.StartsWith("WXTS") || systemModel.StartsWith("WXTJ") || systemModel.StartsWith("WXTP"))
             {
                 var weights = systemModel.Substring(4);
+                var letter = systemModel[3].ToString();
                 string result2 = "";
-                // Copies digits until the first non-digit, then inserts the series letter followed
+                // Copies digits until the first non-digit, then inserts the fourth letter followed
                 // by the rest; if all characters are digits, the letter goes at the end.
                 for (int i = 0; i < weights.Length; ++i)
                 {
@@ -43,12 +44,12 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.WxsWxt
                     }
                     else
                     {
-                        result2 += n + weights.Substring(i);
+                        result2 += letter + weights.Substring(i);
                         break;
                     }
                     if (i == weights.Length - 1)
                     {
-                        result2 += n;
+                        result2 += letter;
                         break;
                     }
                 }
