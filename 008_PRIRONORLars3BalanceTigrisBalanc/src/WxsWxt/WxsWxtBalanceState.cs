@@ -201,9 +201,8 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.WxsWxt
                 if (HasTerminal)
                 {
                     recordResult.AppendParameter(new Parameter { Key = "DaVinci:TerminalType", Value = TerminalModelDesignation + StatusFromBool(TerminalModelIsOk) });
-                    // This line throws if TerminalTdnr is null. The exception is caught below and
-                    // the whole record is dropped.
-                    recordResult.AppendParameter(new Parameter { Key = "DaVinci:TerminalTdnr", Value = TerminalTdnr?.ToString() + StatusFromBool(TerminalTdnr.IsValidProductTdnr) });
+                    // A null TerminalTdnr is listed with an invalid status.
+                    recordResult.AppendParameter(new Parameter { Key = "DaVinci:TerminalTdnr", Value = TerminalTdnr?.ToString() + StatusFromBool(TerminalTdnr?.IsValidProductTdnr ?? false) });
                     recordResult.AppendParameter(new Parameter { Key = "DaVinci:TerminalSerialNumber", Value = TerminalSerialNumber + StatusFromBool(!string.IsNullOrEmpty(TerminalSerialNumber)) });
                     recordResult.AppendParameter(new Parameter { Key = "Balance:LcdType", Value = LcdType });
                     recordResult.AppendParameter(new Parameter { Key = "Balance:TerminalMemoryBadDataBlocks", Value = TerminalMemoryBadBlocks });
