@@ -372,6 +372,10 @@ namespace PRIRONOR.Lars3.Peripherals.Ql3PumpModule
             {
                 // Any exception, including cancellation, ends the sequence; the finally block
                 // still records a result.
+                if (Ql3PumpModuleTestState != Ql3PumpModuleTestState.CancelledState)
+                {
+                    Ql3PumpModuleTestState = Ql3PumpModuleTestState.ErrorState;
+                }
                 return;
             }
             finally
