@@ -10,9 +10,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Connectors.InMotionServiceUsbConnector
 {
     /// <summary>
     /// Wraps one CInMotionService instance and funnels its calls through a single-slot semaphore,
-    /// so at most one device call runs at a time. After CloseAsync, Dispose or setting IsOpen to
-    /// false the semaphore is null, and any later call that waits on it throws a
-    /// NullReferenceException.
+    /// so at most one device call runs at a time. After Dispose the semaphore is null, and any
+    /// later call that waits on it throws a NullReferenceException.
     /// </summary>
     public class InMotionServiceUsbConnection : IConnection
     {
@@ -21,6 +20,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Connectors.InMotionServiceUsbConnector
 
         // currently used for performing no parallel function calls
         private SemaphoreSlim _semaphore = new SemaphoreSlim(1, 1);
+        private bool _isClosed;
 
         /// <summary>
         /// Disposes the semaphore without calling disconnect. Use CloseAsync to end the device
@@ -67,8 +67,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Connectors.InMotionServiceUsbConnector
         /// </summary>
         public async Task CloseAsync(CancellationToken cancellationToken)
         {
-            // A second close finds the semaphore already null and does nothing.
-            if (_semaphore != null)
+            // A second close finds the connection already closed and does nothing.
+            if (_semaphore != null && !_isClosed)
             {
                 await _semaphore.WaitAsync(cancellationToken);
                 try
@@ -81,12 +81,10 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Connectors.InMotionServiceUsbConnector
                 }
                 finally
                 {
-                    // The release comes before the dispose so no awaiting caller is left blocked
-                    // on a semaphore that never becomes free. Any waiter that still wakes up will
-                    // then find the semaphore disposed.
+                    // The semaphore is released and kept, so every awaiting caller still gets its
+                    // turn and can release it again. It is disposed in Dispose.
+                    _isClosed = true;
                     _semaphore?.Release();
-                    _semaphore?.Dispose();
-                    _semaphore = null;
                 }
             }
         }
@@ -447,7 +445,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Connectors.InMotionServiceUsbConnector
             await _semaphore.WaitAsync(cancellationToken);
             try
             {
-                return _inMotionService.moveTowerUp(tower);
+                return _inMotionService.moveTowerDown(tower);
             }
             finally
             {
@@ -2018,28 +2016,28 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Connectors.InMotionServiceUsbConnector
         }
 
         /// <summary>
-        /// IsOpen means only that the semaphore still exists. It can be set to false but never to
+        /// IsOpen means only that the connection is not closed and the semaphore still exists. It
+        /// can be set to false but never to
         /// true, so a closed connection cannot be reopened through this property.
         /// </summary>
         public bool IsOpen
         {
-            get => _semaphore != null;
+            get => _semaphore != null && !_isClosed;
             set
             {
-                // Reopening is refused because a disposed semaphore cannot be brought back.
+                // Reopening is refused because a closed connection cannot be brought back.
                 if (value)
                 {
                     throw new InvalidOperationException();
                 }
 
-                // The null check makes a second close a no-op, so ConnectionFailed fires at most
+                // The closed check makes a second close a no-op, so ConnectionFailed fires at most
                 // once.
-                if (_semaphore != null)
+                if (_semaphore != null && !_isClosed)
                 {
-                    // The semaphore is disposed here without being acquired first, so a call that
-                    // holds it will fail when it reaches Release in its finally block.
-                    _semaphore.Dispose();
-                    _semaphore = null;
+                    // The semaphore is kept so a call that holds or awaits it can still release
+                    // it. It is disposed in Dispose.
+                    _isClosed = true;
 
                     // The handler is copied into a local so a subscriber that detaches in between
                     // cannot cause a null invocation.

@@ -400,6 +400,20 @@ namespace inMotionService
         }
 
         /// <summary>
+        /// Lowers the tower to its down position.
+        /// </summary>
+        public bool moveTowerDown(EInMotionTower tower)
+        {
+            if (!connectionstate.connected)
+            {
+                return false;
+            }
+
+            InMotionError err = new InMotionError();
+            return moveTowerToRelPositionAndCheck(tower, EModernTimes_LiftPositionId.eModernTimes_LiftPositionDown, DEFAULT_TIMEOUT_XYZ, ref err);
+        }
+
+        /// <summary>
         /// Stops the rack drive.
         /// </summary>
         public bool stopRackDrive()
