@@ -100,6 +100,7 @@ namespace PRIRONOR.Lars3.Checkweigher
             catch (Exception ex)
             {
                 _logger.Error(ex);
+                OnConnectionFailed();
             }
         }
 
