@@ -28,6 +28,7 @@ namespace PRIRONOR.Lars3.Checkweigher.Communication
         private readonly string _host;
         private readonly int _port;
         private TcpClient _tcpClient;
+        private byte[] _pending = new byte[0];
 
         public Engine(Stream stream)
         {
@@ -114,9 +115,9 @@ namespace PRIRONOR.Lars3.Checkweigher.Communication
                     return _eventMessages.Dequeue();
                 }
 
-                // Returns null instead of blocking when a NetworkStream has no data. Other stream
-                // types always read.
-                if (_stream is NetworkStream stream && !stream.DataAvailable)
+                // Returns null instead of blocking when a NetworkStream has no data and no complete
+                // line is held. Other stream types always read.
+                if (_stream is NetworkStream stream && !stream.DataAvailable && FindLineEnd(_pending, _pending.Length) < 0)
                 {
                     return null;
                 }
@@ -132,7 +133,9 @@ namespace PRIRONOR.Lars3.Checkweigher.Communication
         private async Task<string> ReadMessage(CancellationToken cancellationToken)
         {
             var buffer = new byte[BufferSize];
-            int index = 0;
+            int index = _pending.Length;
+            Array.Copy(_pending, buffer, index);
+            _pending = new byte[0];
 
             // Each message read is limited to 10 seconds (10000 ms). On timeout or cancellation
             // the registration closes the stream to abort the pending ReadAsync.
@@ -147,6 +150,17 @@ namespace PRIRONOR.Lars3.Checkweigher.Communication
             {
                 while (!combinedCts.Token.IsCancellationRequested)
                 {
+                    // A message is complete once the received bytes contain CR LF. The
+                    // terminator is stripped from the returned text and later bytes are kept.
+                    var lineEnd = FindLineEnd(buffer, index);
+                    if (lineEnd >= 0)
+                    {
+                        _pending = buffer.Skip(lineEnd + 2).Take(index - lineEnd - 2).ToArray();
+                        var message = Encoding.UTF8.GetString(buffer, 0, lineEnd);
+                        _logger.Debug("RX " + message);
+                        return message;
+                    }
+
                     // A message including its CR LF must fit in the 2048-byte buffer, otherwise
                     // InvalidOperationException is thrown.
                     if (index >= buffer.Length - 1)
@@ -163,6 +177,11 @@ namespace PRIRONOR.Lars3.Checkweigher.Communication
                                                     buffer.Length - index,
                                                     combinedCts.Token);
 
+                        if (bytesRead == 0)
+                        {
+                            throw new IOException("Connection closed by peer");
+                        }
+
                         index += bytesRead;
                     }
                     catch (ObjectDisposedException mex)
@@ -171,21 +190,24 @@ namespace PRIRONOR.Lars3.Checkweigher.Communication
                         _logger.Error(mex.Message);
                         throw new TimeoutException();
                     }
-                    
-
-                    // A message is complete only when the received bytes end in CR LF. The
-                    // terminator is stripped from the returned text.
-                    if (buffer[index - 1] == 10 && buffer[index - 2] == 13)
-                    {
-                        var message = Encoding.UTF8.GetString(buffer, 0, index - 2);
-                        _logger.Debug("RX " + message);
-                        return message;
-                    }
                 }
             }
 
             // Reached only when cancellation is seen before a full message arrives.
             return null;
+        }
+
+        private static int FindLineEnd(byte[] buffer, int count)
+        {
+            for (int i = 1; i < count; i++)
+            {
+                if (buffer[i - 1] == 13 && buffer[i] == 10)
+                {
+                    return i - 1;
+                }
+            }
+
+            return -1;
         }
 
         /// <summary>
@@ -195,6 +217,7 @@ namespace PRIRONOR.Lars3.Checkweigher.Communication
         {
             if (!_tcpClient.Connected)
             {
+                _pending = new byte[0];
                 _stream?.Dispose();
                 _tcpClient?.Dispose();
                 _tcpClient = new TcpClient();
