@@ -9,10 +9,19 @@ namespace PRIRONOR.Lars3.Ana
     public class I14Reader
     {
         private static readonly List<List<string>> _allI14Data = new List<List<string>>();
+        private static readonly SemaphoreSlim _allI14DataLock = new SemaphoreSlim(1, 1);
         public async Task<List<List<string>>> GetAllBalanceInfo(ISicsClient sicsClient, CancellationToken cancellationToken)
         {
-            await CollectAllI14Data(sicsClient, cancellationToken);
-            return _allI14Data;
+            await _allI14DataLock.WaitAsync(cancellationToken);
+            try
+            {
+                await CollectAllI14Data(sicsClient, cancellationToken);
+                return new List<List<string>>(_allI14Data);
+            }
+            finally
+            {
+                _allI14DataLock.Release();
+            }
         }
 
         private async Task CollectAllI14Data(ISicsClient sicsClient, CancellationToken cancellationToken)
