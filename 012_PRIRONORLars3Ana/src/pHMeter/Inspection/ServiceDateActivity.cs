@@ -262,6 +262,7 @@ namespace PRIRONOR.Lars3.Ana.pHMeter.Inspection
             // Leaving the ready state disables the proceed command, so a second click cannot start
             // another save while this one runs.
             State = ServiceDateActivityState.LoadDateState;
+            ErrorState = ServiceDateErrorState.NoError;
 
             // delayed to get a bit eye candy
             await Task.Delay(1000, CancellationTokenSource.Token);
