@@ -166,14 +166,21 @@ namespace PRIRONOR.Lars3.History
             string fileNameWithExtension = Path.GetFileName(item.ServiceEvent.File);
 
             if (fileNameWithExtension == null)
+            {
+                item.IsDownloading = false;
                 throw new ArgumentNullException();
+            }
 
             try {
                 if (!await _armService.DownloadSpecificFileAsync(ServiceTools.Lars,
                     Path.Combine(_recordsDirectory, fileNameWithExtension),
                     Path.Combine(_recordsDirectory, fileNameWithExtension)))
+                {
+                    item.IsDownloading = false;
                     throw new InvalidOperationException();
+                }
             } catch (EndpointNotFoundException endpointNotFoundException) {
+                item.IsDownloading = false;
                 throw new DsmNoServiceException(endpointNotFoundException);
             }
 
