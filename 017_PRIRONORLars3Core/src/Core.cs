@@ -184,9 +184,9 @@ namespace PRIRONOR.Lars3.Core
                 if (_deviceInfos[i] is DeviceInfo.DeviceInfo device)
                     device.ApplySkills(_dsmSession.User.Skills.ToArray());
             }
-            // The Plug and Play scan runs on a thread-pool thread, and any exception from it is
-            // dropped so a management query failure never reaches the caller.
-            ThreadPool.QueueUserWorkItem(new WaitCallback(delegate(object state)
+            // The Plug and Play scan runs before the priority list is chosen, and any exception from
+            // it is dropped so a management query failure never reaches the caller.
+            new WaitCallback(delegate(object state)
             {                               
                 try
                 {                  
@@ -220,7 +220,7 @@ namespace PRIRONOR.Lars3.Core
                 catch (Exception)
                 {
                 }
-            }));
+            }).Invoke(null);
 
           
 
@@ -465,6 +465,7 @@ namespace PRIRONOR.Lars3.Core
         private async Task ConnectInternal(CancellationToken cancellationToken, IConnector connector)
         {
             var entryState = CoreState;
+            var isNewContext = _context == null;
             IList<IConnector> connectors;
 
             if (_context == null)
@@ -588,6 +589,8 @@ namespace PRIRONOR.Lars3.Core
                     Connection.Dispose();
                     Connection = null;
                 }
+                if (isNewContext)
+                    _context = null;
                 CoreState = entryState;
                 Logger.Error(exf);
                 throw;
