@@ -43,7 +43,7 @@ namespace PRIRONOR.Lars3.Core
         // Returns path to .../PRIRONOR.Lars3/Tools directory.
         public string ToolsPath
         {
-            get { return ExtensionPath + "Tools" + Path.DirectorySeparatorChar; }
+            get { return InstallationBasePath + "Tools" + Path.DirectorySeparatorChar; }
         }
 
         // Constructor, for injecting DeploymentInfo into constructor of default implementation of IDeploymentInfo.
