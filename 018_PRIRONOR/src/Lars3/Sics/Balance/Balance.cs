@@ -248,8 +248,8 @@ namespace PRIRONOR.Lars3.Sics.Balance
                         throw new ResponseParsingException();
                     }
 
-                    // The third of four fields is parsed with the current culture.
-                    return double.Parse(data[2]);
+                    // The third of four fields is parsed with the invariant culture.
+                    return double.Parse(data[2], NumberStyles.Any, CultureInfo.InvariantCulture);
                 },
                 "XP0197");
             return await command.ExecuteAsync(cancellationToken);
@@ -2042,13 +2042,17 @@ namespace PRIRONOR.Lars3.Sics.Balance
                 try
                 {
                     var returnValue = await GetWeighingProfileEntry(i, cancellationToken);
+                    var wm = Converter.WeighingModeFromId(Int32.Parse(returnValue.Item3));
+                    var em = Converter.EnvironmentalConditionFromId(Int32.Parse(returnValue.Item4));
+                    var vr = Converter.WeighingValueReleaseFromId(Int32.Parse(returnValue.Item5));
+                    var rd = Converter.ReadabilityFromId(Int32.Parse(returnValue.Item7));
                     name.Add(returnValue.Item1);
                     isEnabled.Add(returnValue.Item2 == "1");
-                    WM.Add(Converter.WeighingModeFromId(Int32.Parse(returnValue.Item3)));
-                    EM.Add(Converter.EnvironmentalConditionFromId(Int32.Parse(returnValue.Item4)));
-                    VR.Add(Converter.WeighingValueReleaseFromId(Int32.Parse(returnValue.Item5)));
+                    WM.Add(wm);
+                    EM.Add(em);
+                    VR.Add(vr);
                     AZ.Add(returnValue.Item6 == "1");
-                    readability.Add(Converter.ReadabilityFromId(Int32.Parse(returnValue.Item7)));
+                    readability.Add(rd);
                 }
                 catch (Exception)
                 {
@@ -2100,7 +2104,10 @@ namespace PRIRONOR.Lars3.Sics.Balance
                 try
                 {
                     var returnValue = await GetCalibrationAndMinWeighSettingEntry(i, cancellationToken);
-                    ids.Add(uint.Parse(returnValue.Item1));
+                    var id = uint.Parse(returnValue.Item1);
+                    var smallestNetWeight = decimal.Parse(returnValue.Item5, CultureInfo.InvariantCulture);
+                    var smallestNetWeightUnit = UnitMethods.IntToUnit(Int32.Parse(returnValue.Item6));
+                    ids.Add(id);
                     certificateIDs.Add(returnValue.Item2);
                     try
                     {
@@ -2118,8 +2125,8 @@ namespace PRIRONOR.Lars3.Sics.Balance
                     {
                         nextCalibrationDates.Add(new DateTime(1970, 1, 1));
                     }
-                    smallestNetWeights.Add(decimal.Parse(returnValue.Item5, CultureInfo.InvariantCulture));
-                    smallestNetWeightUnits.Add(UnitMethods.IntToUnit(Int32.Parse(returnValue.Item6)));
+                    smallestNetWeights.Add(smallestNetWeight);
+                    smallestNetWeightUnits.Add(smallestNetWeightUnit);
                 }
                 catch (Exception)
                 {
