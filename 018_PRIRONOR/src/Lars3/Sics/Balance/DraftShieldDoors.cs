@@ -130,9 +130,9 @@ namespace PRIRONOR.Lars3.Sics.Balance
 		public abstract OpeningWidthOptions OpeningWidthOptions { get; }
 
 		/// <summary>
-		/// Compares with the Single member, not the SingleDoor member checked in Open.
+		/// Compares with the SingleDoor member, the same member checked in Open.
 		/// </summary>
-		public bool CanOpenDoorsIndividually => DraftShieldDoorArrangement != DraftShieldDoorArrangement.Single;
+		public bool CanOpenDoorsIndividually => DraftShieldDoorArrangement != DraftShieldDoorArrangement.SingleDoor;
 
 		#endregion
 	}
