@@ -126,7 +126,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Certification.TestEquip
                 {
                     case TestEquipmentDataManagementActivityState.SelectingFunction:
                     case TestEquipmentDataManagementActivityState.Editing:
-                        return ActivityFunction == TestEquipmentManagmentDataFunction.CreateNew || ActivityFunction == TestEquipmentManagmentDataFunction.Edit  ? Properties.CommonBaseClassesText.SaveAndClose : PRIRONOR.Lars3.Properties.Text.Finish;
+                        return ActivityFunction == TestEquipmentManagmentDataFunction.CreateNew || ActivityFunction == TestEquipmentManagmentDataFunction.Edit  ? (_activity.State == TestEquipmentDataManagementActivityState.Editing ? Properties.CommonBaseClassesText.SaveAndClose : PRIRONOR.Lars3.Properties.Text.Next) : PRIRONOR.Lars3.Properties.Text.Finish;
                     case TestEquipmentDataManagementActivityState.Finished:
                     case TestEquipmentDataManagementActivityState.Error:
                         return PRIRONOR.Lars3.Properties.Text.Finish;
