@@ -121,6 +121,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data
       // Raised with the handler's own name rather than the child property's name, so listeners
       // only learn that something changed.
       RaisePropertyChanged(nameof(Info_PropertyChanged));
+      RaisePropertyChanged(nameof(HasErrors));
+      RaisePropertyChanged(nameof(HasUnsavedData));
     }
   }
 }
