@@ -52,8 +52,12 @@ namespace PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.DeviceCommunication.Usb
         public override bool IsDeviceDetected()
         {
             var propertiesList = new List<DeviceProperties>();
+            if (_vid == null || _pid == null)
+            {
+                return false;
+            }
             // VID and PID are read as hex text without a prefix, so "1A2B" parses as 0x1A2B. A
-            // null or non-hex value throws here instead of returning false.
+            // non-hex value throws here instead of returning false.
             Usb.Usb.GetUsbDevice(uint.Parse(_vid, NumberStyles.AllowHexSpecifier), uint.Parse(_pid, NumberStyles.AllowHexSpecifier), ref propertiesList);
             // Detection means at least one USB device with this VID and PID is attached.
             if (propertiesList.Count > 0)
