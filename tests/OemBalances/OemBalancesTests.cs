@@ -272,7 +272,7 @@ namespace PRIRONOR.Lars3.Tests.OemBalances
             _balance.Load = 12.5m;
             await _h.Core.StartToolAsync("PRIRONOR.Lars3.Balance.OemBalances.BalanceDisplay.BalanceDisplay");
             var display = _h.Core.RunningTools.OfType<PRIRONOR.Lars3.Balance.OemBalances.BalanceDisplay.BalanceDisplay>().Single();
-            await WaitForAsync(() => display.State == PRIRONOR.Lars3.Balance.OemBalances.BalanceDisplay.BalanceDisplayState.DisplayingWeight, "weight");
+            await WaitForAsync(() => display.State == PRIRONOR.Lars3.Balance.OemBalances.BalanceDisplay.BalanceDisplayState.Idle && display.CurrentWeight != null, "weight");
 
             Assert.Equal(ToolState.Started, display.ToolState);
             Assert.Contains("SI", _balance.ReceivedCommands);

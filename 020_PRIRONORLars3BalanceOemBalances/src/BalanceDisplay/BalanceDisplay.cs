@@ -144,9 +144,9 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.BalanceDisplay
                                     .ConfigureAwait(false);
                         _timer.Change(Timeout.Infinite, Timeout.Infinite);
 
-                        // Once a read succeeds the state becomes DisplayingWeight, so further
-                        // reads depend on something setting Idle again.
-                        State = BalanceDisplayState.DisplayingWeight;
+                        // Once a read succeeds the state returns to Idle, so the next loop
+                        // reads again and tare/zero remain available.
+                        State = BalanceDisplayState.Idle;
                     }
                     else
                     {
@@ -189,7 +189,7 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.BalanceDisplay
                 }
                 finally
                 {
-                    State = BalanceDisplayState.DisplayingWeight;
+                    State = BalanceDisplayState.Idle;
                 }
             }
         }
@@ -205,7 +205,7 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.BalanceDisplay
                 }
                 finally
                 {
-                    State = BalanceDisplayState.DisplayingWeight;
+                    State = BalanceDisplayState.Idle;
                 }
             }
         }
