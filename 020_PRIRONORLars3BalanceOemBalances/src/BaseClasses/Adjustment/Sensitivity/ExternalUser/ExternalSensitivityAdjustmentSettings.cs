@@ -184,10 +184,11 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.BaseClasses.Adjustment.Sensitivity.
             {
                 var weightValue = new Weight(newReferenceWeight.Gram, _specification.ReferenceWeight != null ? _specification.ReferenceWeight.Decimals : newReferenceWeight.Decimals).RoundedValue;
 
-                _newReferenceWeight = new Weight(weightValue);
-                // Validated by the setter, so an out-of-range weight throws after
-                // _newReferenceWeight has already been stored.
-                ReferenceWeight = _newReferenceWeight;
+                var candidateReferenceWeight = new Weight(weightValue);
+                // Validated by the setter, so an out-of-range weight throws before
+                // _newReferenceWeight is stored.
+                ReferenceWeight = candidateReferenceWeight;
+                _newReferenceWeight = candidateReferenceWeight;
                 ConventionalWeight = new Weight(ReferenceWeight.Gram, ReferenceWeight.Decimals);
             }
         }
