@@ -70,7 +70,14 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.PFK.Adjustment.Linearity
         /// </summary>
         public async void Continue()
         {
-            await _linearityAdjustment.Continue();
+            try
+            {
+                await _linearityAdjustment.Continue();
+            }
+            catch (Exception exception)
+            {
+                Logger.Error(exception.Message);
+            }
         }
 
         /// <summary>
