@@ -64,7 +64,14 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.PFK.Adjustment.Sensitivity.External
         // PUBLIC METHODS
         public async void Continue()
         {
-            await _adjustment.Continue();
+            try
+            {
+                await _adjustment.Continue();
+            }
+            catch (Exception ex)
+            {
+                System.Diagnostics.Trace.TraceError(ex.ToString());
+            }
         }
 
         public override void Reset()
