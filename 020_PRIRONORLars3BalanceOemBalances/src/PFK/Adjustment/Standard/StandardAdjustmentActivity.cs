@@ -1,3 +1,4 @@
+using System;
 using System.Threading;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Balance.BaseClasses.Standard;
@@ -52,7 +53,14 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.PFK.Adjustment.Standard
         // PUBLIC METHODS
         public async void Continue()
         {
-            await _standardAdjustment.Continue();
+            try
+            {
+                await _standardAdjustment.Continue();
+            }
+            catch (Exception)
+            {
+                // A failure here is not rethrown, as nothing can observe it from an async void method.
+            }
         }
 
         public override void Reset()
