@@ -166,7 +166,7 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.SELDEVEX.Specification
                 DeviceConfigurationWeighingData = new DSM.Arm.V1.DeviceConfigurationWeighing
                 {
                     Capacity1 = balanceMaxCapacityAndWeightUnit.Value,
-                    D1 = (decimal)(1 / Math.Pow(10, capacity.Substring(capacity.IndexOf(".", StringComparison.Ordinal) + 1).Length)),
+                    D1 = (decimal)(1 / Math.Pow(10, capacity.IndexOf(".", StringComparison.Ordinal) < 0 ? 0 : capacity.Substring(capacity.IndexOf(".", StringComparison.Ordinal) + 1).Length)),
                     UnitOfMeasure = balanceMaxCapacityAndWeightUnit.Key
                 },
             };
