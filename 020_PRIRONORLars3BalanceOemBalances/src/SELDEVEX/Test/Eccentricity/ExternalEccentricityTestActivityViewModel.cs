@@ -31,10 +31,15 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.SELDEVEX.Test.Eccentricity
                         Title = PRIRONOR.Lars3.Properties.Text.CancelConfirmationTitle,
                         Content = PRIRONOR.Lars3.Properties.Text.CancelConfirmationMessage
                     }, async r => {
-                        if (r.Confirmed) {
-                            Activity.Reset();
-                            ResetToModelValues();
-                            await ResetToModelValuesAgain();
+                        try {
+                            if (r.Confirmed) {
+                                Activity.Reset();
+                                ResetToModelValues();
+                                await ResetToModelValuesAgain();
+                            }
+                        }
+                        catch (Exception e) {
+                            Logger.Error(e);
                         }
                     });
                 }
