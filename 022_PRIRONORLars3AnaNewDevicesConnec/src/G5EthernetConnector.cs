@@ -128,8 +128,12 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Connectors.G5EthernetConnector
                 {
                     Logger.Error(e1);
                 }
-                // Only the message survives; the original exception type and stack trace are
-                // logged above but not rethrown.
+                if (e is OperationCanceledException)
+                {
+                    throw;
+                }
+                // Apart from cancellation, only the message survives; the original exception
+                // type and stack trace are logged above but not rethrown.
                 throw new Exception(e.Message);
             }
 
