@@ -226,6 +226,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.ArmRack
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
