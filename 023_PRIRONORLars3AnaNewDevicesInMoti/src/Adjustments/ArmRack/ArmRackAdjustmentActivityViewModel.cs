@@ -63,6 +63,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.ArmRack
                     case ArmRackAdjustmentState.ResetMechanicsState:
                         return new Instruction(InMotionText.ResetMechanics, InMotionText.PleaseWait);
                     case ArmRackAdjustmentState.MovingTowerAFailedState:
+                    case ArmRackAdjustmentState.MoveDeviceFailedSate:
                     case ArmRackAdjustmentState.MovingTowerBFailedState:
                     case ArmRackAdjustmentState.MovingArmAFailedState:
                     case ArmRackAdjustmentState.MovingArmBFailedState:
