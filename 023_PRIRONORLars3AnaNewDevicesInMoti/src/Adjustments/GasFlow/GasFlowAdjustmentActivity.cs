@@ -85,10 +85,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.GasFlow
       get => this.targetFlowRate;
       set
       {
-        // The value is stored and announced before any check runs, so a rejected value still stays
-        // in the field when the exception is thrown.
-        this.targetFlowRate = value;
-        this.RaisePropertyChanged(nameof (TargetFlowRate));
+        // The value is stored and announced only after every check has passed.
         if (!value.HasValue)
           throw new ArgumentException(InMotionText.InputMustBeANumber);
         // Byte 2 of the flags word from decimal.GetBits holds the decimal scale, so a scale above
@@ -102,6 +99,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.GasFlow
           throw new ArgumentException(string.Format(InMotionText.GasFlowMustBeBetween, (object) 30, (object) 70));
         if (this.ActGasFlowAdjustmentState == GasFlowAdjustmentState.GasFlowAdjustmentStabilisationTwoState && (value < 180.0 || value > 220.0))
           throw new ArgumentException(string.Format(InMotionText.GasFlowMustBeBetween, (object) 180.0, (object) 220.0));
+        this.targetFlowRate = value;
+        this.RaisePropertyChanged(nameof (TargetFlowRate));
       }
     }
 
@@ -130,13 +129,14 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.GasFlow
         // first target before the second entry.
         this.targetFlowRate = new float?();
         // Part two only starts when the device accepted the first set point.
-        if (this.ActGasFlowAdjustmentState != GasFlowAdjustmentState.GasFlowAdjustmentSetFlowFailedState)
+        if (this.ActGasFlowAdjustmentState == GasFlowAdjustmentState.GasFlowAdjustmentStabilisationState)
           await this.StartGasFlowAdjustmentPartTwoAsync();
       }
       else if (this.ActGasFlowAdjustmentState == GasFlowAdjustmentState.GasFlowAdjustmentStabilisationTwoState)
       {
         await this.PerformGasFlowAdjustmentValue2();
-        if (this.ActGasFlowAdjustmentState != GasFlowAdjustmentState.GasFlowAdjustmentSetFlowFailedState)
+        // The adjustment is only saved when the device accepted the second set point.
+        if (this.ActGasFlowAdjustmentState == GasFlowAdjustmentState.GasFlowAdjustmentSaveState)
           await this.SaveGasFlowAdjustmentAsync();
       }
       else
@@ -164,6 +164,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.GasFlow
       // the state after an await.
       this.ActGasFlowAdjustmentState = GasFlowAdjustmentState.ReadyToFinishState;
       await this.ResetMechanicsAsync();
+      this.ActGasFlowAdjustmentState = GasFlowAdjustmentState.ReadyToFinishState;
       await base.OnCancelAsync();
     }
 
