@@ -204,15 +204,16 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.RinsingStation
         {
             try
             {
-                // If this call fails the exception is swallowed, base initialization is skipped
-                // and _instrumentInfo stays null, which CreateRecord later reads.
+                // If this call fails the exception is swallowed and _instrumentInfo stays null,
+                // which CreateRecord later reads.
                 _instrumentInfo = await _inMotionCommunication.GetInstrumentInfoAsync(cancellationToken);
-                await base.OnInitializeAsync(cancellationToken);
             }
             catch (Exception)
             {
                 // ignored
             }
+
+            await base.OnInitializeAsync(cancellationToken);
         }
 
         protected override async Task OnActivateAsync(CancellationToken cancellationToken)
@@ -236,8 +237,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.RinsingStation
             // The working state is set first so the screen shows a wait text and disables the
             // buttons during the device call.
             ActRinsingStationAdjustmentState = state;
-            // errorCode 0 means success; if the call throws in the first two groups this default
-            // stays, so an exception is treated as success.
+            // errorCode 0 means success; if the call throws in the first two groups the error
+            // state is set instead.
             var inMotionError = new InMotionError() {errorCode = 0};
             switch (method)
             {
@@ -247,13 +248,14 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.RinsingStation
                     try
                     {
                         // Each method returns a different result type; the cast must match the
-                        // method, and a wrong cast is caught and treated as success.
+                        // method, and a wrong cast is caught and treated as a failure.
                         var inMotionResult = (InMotionError) await ExecuteMethod(method);
                         inMotionError = inMotionResult;
                     }
                     catch (Exception)
                     {
-                        // ignored
+                        ActRinsingStationAdjustmentState = errorState;
+                        return;
                     }
 
                     break;
@@ -267,7 +269,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.RinsingStation
                     }
                     catch (Exception)
                     {
-                        // ignored
+                        ActRinsingStationAdjustmentState = errorState;
+                        return;
                     }
 
                     
@@ -456,7 +459,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.RinsingStation
             // _instrumentInfo, which stays null if initialization failed.
             results.AppendTableRow(new TableRow()
             {
-                Values = new[] {InMotionText.SwVersion, _instrumentInfo.softwareVersion}
+                Values = new[] {InMotionText.SwVersion, _instrumentInfo?.softwareVersion ?? "-"}
             });
 
 
