@@ -123,9 +123,10 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.RinsingStation
         /// </summary>
         public async Task Proceed()
         {
-            // Proceed has three meanings: start when NotActive, save when stepping, otherwise
-            // reset the mechanics and finish.
-            if (ActRinsingStationAdjustmentState == RinsingStationAdjustmentState.NotActive)
+            // Proceed has three meanings: start when NotActive or Ready, save when stepping,
+            // otherwise reset the mechanics and finish.
+            if (ActRinsingStationAdjustmentState == RinsingStationAdjustmentState.NotActive ||
+                ActRinsingStationAdjustmentState == RinsingStationAdjustmentState.ReadyState)
             {
                 await StartRinsingStationAdjustmentAsync();
             }

@@ -225,9 +225,10 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.RinsingStation
          public override bool CanProceed()
         {
 
-            // Proceed is open when a run can start (NotActive), be saved (DoAdjustStepState) or be
+            // Proceed is open when a run can start (NotActive, ReadyState), be saved (DoAdjustStepState) or be
             // ended after a failure; it stays closed while any device call is in progress.
             return ActRinsingStationAdjustmentState == RinsingStationAdjustmentState.NotActive ||
+                   ActRinsingStationAdjustmentState == RinsingStationAdjustmentState.ReadyState ||
                    ActRinsingStationAdjustmentState == RinsingStationAdjustmentState.MoveDeviceFailedSate||
                    ActRinsingStationAdjustmentState == RinsingStationAdjustmentState.ResetRinsingStationAdjustmentFailedSate ||
                    ActRinsingStationAdjustmentState == RinsingStationAdjustmentState.StartRinsingStationAdjustmentFailedState ||
@@ -244,7 +245,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.RinsingStation
             {
                 // Before the adjustment has started the button reads Next, because Proceed then
                 // starts the adjustment instead of finishing.
-                if (ActRinsingStationAdjustmentState == RinsingStationAdjustmentState.NotActive)
+                if (ActRinsingStationAdjustmentState == RinsingStationAdjustmentState.NotActive ||
+                    ActRinsingStationAdjustmentState == RinsingStationAdjustmentState.ReadyState)
                 {
                     return PRIRONOR.Lars3.Properties.Text.Next;
                 }
