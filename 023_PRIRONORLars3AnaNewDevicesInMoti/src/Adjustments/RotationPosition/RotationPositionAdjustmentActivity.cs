@@ -114,7 +114,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.RotationPosition
       {
         // The record is written before the restart, while the results of the previous run are
         // still in place.
-        base.CreateRecord();
+        CreateRecord();
         await StartRotationPositionAdjustmentAsync();
         return;
       }
