@@ -180,7 +180,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.Tower
             {
                 await StartZAdjustmentAsync();
                 //mount the rack if missing
-                if (ActTowerAdjustmentState == TowerAdjustmentState.MountRackState || ActTowerAdjustmentState == TowerAdjustmentState.FatalZAdjustmentError)
+                if (ActTowerAdjustmentState == TowerAdjustmentState.MountRackState || ActTowerAdjustmentState == TowerAdjustmentState.FatalZAdjustmentError ||
+                    ActTowerAdjustmentState == TowerAdjustmentState.StartZAdjustmentFailedState)
                     return;
 
                 await DoZAdjustmentStepsAsync();
@@ -239,7 +240,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.Tower
                 {
                     // The rack type is read first so that an unknown rack sends the user to mount
                     // it instead of starting the adjustment. If the read fails, the method returns
-                    // and the state stays at the given step state.
+                    // with the fatal state unless the activity is finishing.
                     result = await ExecuteMethod(InMotionMethods.GetRackType);                  
 
                     // ExecuteMethod returns null once ReadyToFinishState is reached, and this
@@ -252,6 +253,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.Tower
                 }
                 catch (Exception)
                 {
+                    if (ActTowerAdjustmentState != TowerAdjustmentState.ReadyToFinishState)
+                        ActTowerAdjustmentState = TowerAdjustmentState.FatalZAdjustmentError;
                     return;
                 }
             }
