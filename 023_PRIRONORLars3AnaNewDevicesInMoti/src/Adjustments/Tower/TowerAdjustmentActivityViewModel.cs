@@ -86,6 +86,11 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.Tower
                             InMotionText.PleaseWait
                             );
                         
+                    case TowerAdjustmentState.StartZAdjustmentDoneState:
+                        return new Instruction(
+                           InMotionText.TowerAdjustmentInProgress,
+                           InMotionText.ClickNextToContinue);
+
                     case TowerAdjustmentState.StartZAdjustmentState:
                     case TowerAdjustmentState.SaveZAdjustmentState:
                     case TowerAdjustmentState.RunZAdjustmentState:
@@ -269,16 +274,23 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.Tower
               },
                    async r =>
                    {
-                       if (r.Confirmed)
+                       try
                        {
-                           await _activity.ResetZAdjustmentAsync();
+                           if (r.Confirmed)
+                           {
+                               await _activity.ResetZAdjustmentAsync();
+                           }
+                       }
+                       catch (Exception)
+                       {
+                           //ignore
                        }
                    }
                    );
 
               // Raise returns right away and the confirmed reset runs in the callback. This await
-              // only satisfies the async signature, so the try block does not see failures that
-              // happen inside the callback.
+              // only satisfies the async signature, so failures inside the callback are handled
+              // there.
               await Task.FromResult(0);
         }
         catch (Exception)
