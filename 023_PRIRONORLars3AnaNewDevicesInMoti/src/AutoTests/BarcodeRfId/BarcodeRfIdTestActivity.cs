@@ -176,6 +176,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.BarcodeRfId
                 new ChecklistItem("", "SmartSampleInnerTest", "InMotion:SmartSampleTestInnerResult", CreateOptions()),
             }.ToArray();
 
+            ErrorList.Clear();
+
             base.OnReset();
         }
 

@@ -196,6 +196,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Mechanics
                 checklistItems.Add(new ChecklistItem("", "ArmBTest", "InMotion:ArmBTestResultReturnedFromInstrument", CreateOptions()));
             }
             _items = checklistItems.ToArray();
+            ErrorList.Clear();
             base.OnReset();
         }
 

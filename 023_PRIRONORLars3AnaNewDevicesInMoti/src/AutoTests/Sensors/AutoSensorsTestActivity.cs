@@ -424,6 +424,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Sensors
                 items.Add(new ChecklistItem("", "SafetyCoverDetectionTest", "InMotion:SafetyCoverTestResultFromTheInstrument", CreateOptions()));
             }
             _items = items.ToArray();
+            ErrorList.Clear();
             base.OnReset();
         }
 

@@ -112,6 +112,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Peripherals.CoverUps
                 new ChecklistItem("D", "CoverUp4Test",
                     "InMotion:CoverUp4TestResultReturnedFromInstrument", CreateOptions(), false, null)
             };
+            ErrorList.Clear();
             base.OnReset();
         }
 

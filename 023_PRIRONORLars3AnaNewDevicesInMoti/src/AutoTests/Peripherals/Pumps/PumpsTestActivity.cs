@@ -174,6 +174,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Peripherals.Pumps
                 }
             }
             _items = itemList.ToArray();
+            ErrorList.Clear();
             base.OnReset();
         }
         public PumpsTestActivity(IRecordService recordService, ICore core, IInMotionCommunication inMotionCommunication) : base(ChecklistActivityState.Started, recordService)
