@@ -258,7 +258,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.ArmRack
 			{
                 // Before starting, the rack type is read. If it is Type_AdjTopRack, the state
                 // becomes MountRackState and no start command is sent. A failure while reading the
-                // rack type ends the call without any state change beyond the first one.
+                // rack type ends the call back in ReadyState, so the start can be tried again.
                 try
                 {
                     var rackType = await ExecuteMethod(InMotionMethods.GetRackType);
@@ -270,6 +270,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.ArmRack
 				}
                 catch (Exception)
                 {
+                    ActArmRackAdjustmentState = ArmRackAdjustmentState.ReadyState;
                     return;
                 }
 				

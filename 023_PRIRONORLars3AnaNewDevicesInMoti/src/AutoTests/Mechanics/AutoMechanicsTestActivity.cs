@@ -161,7 +161,13 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Mechanics
                 return ;
             }
 
-            await ResetMechanicsAsync();
+            try
+            {
+                await ResetMechanicsAsync();
+            }
+            catch (Exception)
+            {
+            }
             State = ChecklistActivityState.ReadyToFinish;
             await Finish();
         }
@@ -213,7 +219,13 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Mechanics
         /// </summary>
         protected override async Task OnCancelAsync()
         {
-            await ResetMechanicsAsync();
+            try
+            {
+                await ResetMechanicsAsync();
+            }
+            catch (Exception)
+            {
+            }
             await base.OnCancelAsync();
         }
 
@@ -260,8 +272,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Mechanics
 
             // For every test except the rack test, a rack that is present blocks the run when
             // there is no KF or PX function board, and the operator is asked to remove it. If the
-            // rack-type query throws, the method returns silently and the state stays in its
-            // running value.
+            // rack-type query throws, the item is marked Fail and the state moves to the test's
+            // failed state with the exception message shown.
             if (method != InMotionMethods.RunRackTest)
             {
                 try
@@ -273,8 +285,11 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Mechanics
                         return;
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    DeviceMessage = ex.Message;
+                    SetResult(ExecutorResult.Failed, test);
+                    ActAutoMechanicsTestState = errorState;
                     return;
                 }
             }
@@ -344,8 +359,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Mechanics
 
 
         /// <summary>
-        /// Any exception is swallowed, so after a failed call the state stays ResetMechanicsState
-        /// rather than going back to ready.
+        /// After a failed call the state goes back to ready and the exception is passed on to the
+        /// caller: activation fails, while cancel and finish go on.
         /// </summary>
         public async Task ResetMechanicsAsync()
         {
@@ -361,6 +376,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Mechanics
             }
             catch (Exception)
             {
+                ActAutoMechanicsTestState = AutoMechanicsTestState.ReadyState;
+                throw;
             }
 
         }

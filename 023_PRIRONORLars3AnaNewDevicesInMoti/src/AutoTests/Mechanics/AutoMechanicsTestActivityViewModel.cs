@@ -111,7 +111,13 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Mechanics
             ResetMechanicsAsyncCommand = new DelegateCommand(
                     async () =>
                     {
-                        await _activity.ResetMechanicsAsync();
+                        try
+                        {
+                            await _activity.ResetMechanicsAsync();
+                        }
+                        catch (Exception)
+                        {
+                        }
                     }
                     , CanDo);
             RunRackTestAsyncCommand = new DelegateCommand(
