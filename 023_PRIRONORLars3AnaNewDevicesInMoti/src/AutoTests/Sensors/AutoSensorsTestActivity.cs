@@ -266,8 +266,11 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Sensors
                         return;
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    DeviceMessage = ex.Message;
+                    SetResult(ExecutorResult.Failed, test);
+                    ActAutoSensorsTestState = errorState;
                     return;
                 }
             }
