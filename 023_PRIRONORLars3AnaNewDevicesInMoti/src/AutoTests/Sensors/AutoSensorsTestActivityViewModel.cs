@@ -52,8 +52,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Sensors
 
         /// <summary>
         /// Maps the current test state to the text shown to the technician. Any state without a
-        /// case here, ReadyState included, reaches the default branch and throws unless the
-        /// checklist activity is Finished, Failed or Canceled. A new AutoSensorsTestState therefore
+        /// case here reaches the default branch and throws unless the checklist activity is
+        /// Finished, Failed or Canceled, or the state is ReadyState. A new AutoSensorsTestState therefore
         /// needs its own case.
         /// </summary>
         public override Instruction Instruction
@@ -140,6 +140,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Sensors
                             case ChecklistActivityState.ReadyToFinish:
                                 return new Instruction(InMotionText.ClickTheTestButton, InMotionText.ClickFinishToEndTheTask);
                     }
+                        if (ActAutoSensorsTestState == AutoSensorsTestState.ReadyState)
+                            return new Instruction(InMotionText.ClickTheTestButton, "");
                         throw new ArgumentOutOfRangeException();
                 }
                 
