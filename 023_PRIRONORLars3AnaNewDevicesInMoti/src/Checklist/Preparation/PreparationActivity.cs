@@ -91,6 +91,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Checklist.Preparation
             }
             else
             {
+                HasNoUserRights = false;
                 await base.OnActivateAsync(cancellationToken);
             }
         }
