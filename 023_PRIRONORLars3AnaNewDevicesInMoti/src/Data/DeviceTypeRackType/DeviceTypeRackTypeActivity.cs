@@ -146,7 +146,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Data.DeviceTypeRackType
                 // This must run after both detections because it branches on SelectedDeviceType.
                 // It may overwrite the detected device type, so the rack list is rebuilt for the
                 // final device afterwards.
-                GenerateDeviceTypesCollection();
+                await GenerateDeviceTypesCollection();
                 GenerateRackTypesCollection(SelectedDeviceType);
 
                 _instrumentInfo = await Task.Run(async () => await _inMotionCommunication.GetInstrumentInfoAsync(cancellationToken), CancellationTokenSource.Token);
@@ -166,12 +166,11 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Data.DeviceTypeRackType
 
 
         /// <summary>
-        /// async void, so the caller does not wait for it. On the PX branch with an untypified or
-        /// test model, the list is filled after the hardware check returns, which can be after
-        /// OnInitializeAsync has moved on. An exception thrown there is not caught by
-        /// OnInitializeAsync's catch.
+        /// Returns a Task that the caller awaits. On the PX branch with an untypified or test
+        /// model, the list is filled after the hardware check returns, before OnInitializeAsync
+        /// moves on. An exception thrown there is caught by OnInitializeAsync's catch.
         /// </summary>
-        private async void GenerateDeviceTypesCollection()
+        private async Task GenerateDeviceTypesCollection()
         {
             DeviceTypes.Clear();
 
