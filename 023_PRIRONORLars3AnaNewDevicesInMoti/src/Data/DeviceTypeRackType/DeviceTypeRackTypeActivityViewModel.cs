@@ -101,12 +101,13 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Data.DeviceTypeRackType
         }
 
         /// <summary>
-        /// Any property change on the activity re-raises State. This is how the Instruction text,
+        /// Any property change on the activity re-raises State and Instruction. This is how the Instruction text,
         /// which depends on State and the selections, gets refreshed.
         /// </summary>
         private void _activity_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             RaisePropertyChanged(nameof(State));
+            RaisePropertyChanged(nameof(Instruction));
         }
     }
 }
