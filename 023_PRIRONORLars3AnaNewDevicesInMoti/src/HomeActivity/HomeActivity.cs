@@ -275,8 +275,11 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.HomeActivity
         {
             // This unsubscribes the handler added in OnInitializeAsync, so that no 410
             // notification starts a disconnect while the application is closing.
-            _inMotionCommunication.GetInMotionConnection().GetInMotionService().evtInMotionErrorNotifReceived -=
-                OnevtInMotionErrorNotifReceived;
+            if (_inMotionCommunication.GetInMotionConnection() != null)
+            {
+                _inMotionCommunication.GetInMotionConnection().GetInMotionService().evtInMotionErrorNotifReceived -=
+                    OnevtInMotionErrorNotifReceived;
+            }
             // The disconnect record is written only while still connected. It reuses the values
             // loaded by the last UpdateContent, so it reflects that state, not a fresh read.
             if (_core.CoreState == CoreState.Connected)
