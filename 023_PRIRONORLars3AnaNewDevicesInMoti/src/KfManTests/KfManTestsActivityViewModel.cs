@@ -116,6 +116,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.KfManTests
                     case KfManTestsState.StopValveFailedState:
                     case KfManTestsState.HeatingTubeFailedState:
                     case KfManTestsState.AirPumpFailedState:
+                    case KfManTestsState.OvenTempTestFailedState:
                     case KfManTestsState.GasFlowTestFailedState:
                         return new Instruction(
                             InMotionText.MessageFromDevice + "\r" + "\"" + DeviceMessage + "\"",
