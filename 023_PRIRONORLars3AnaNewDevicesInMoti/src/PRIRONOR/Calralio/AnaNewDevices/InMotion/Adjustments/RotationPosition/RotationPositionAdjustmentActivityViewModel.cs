@@ -192,7 +192,13 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.RotationPosition
             // The repeat state must be set before Proceed so that the activity continues from it
             // rather than from the test state.
             _activity.ActRotationPositionAdjustmentState = RotationPositionAdjustmentState.RotationPositionAdjustmentTestRepeatState;
-            await _activity.Proceed();
+            try
+            {
+                await _activity.Proceed();
+            }
+            catch( Exception )
+            {
+            }
         }
 
         private bool IsReadyToReset()
