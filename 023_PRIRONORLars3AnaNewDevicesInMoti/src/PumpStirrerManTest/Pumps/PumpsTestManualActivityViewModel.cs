@@ -235,6 +235,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.PumpStirrerManTest.Pumps
             RaisePropertyChanged(nameof(HasSpr200Pump4));
             RaisePropertyChanged(nameof(HasSpr200Pump5));
             RaisePropertyChanged(nameof(HasSpr200Pump6));
+            ProceedCommand.RaiseCanExecuteChanged();
             ResetMechanicsAsyncCommand.RaiseCanExecuteChanged();
             StartPump1CwTestAsyncCommand.RaiseCanExecuteChanged();
             StartPump2CwTestAsyncCommand.RaiseCanExecuteChanged();

@@ -213,6 +213,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.PxManTests.PxManPumpTest
 			RaisePropertyChanged(nameof(RinsePumpSpeed));
 			RaisePropertyChanged(nameof(DryPumpSpeed));
 
+			ProceedCommand.RaiseCanExecuteChanged();
 			ResetMechanicsAsyncCommand.RaiseCanExecuteChanged();
 			StartFillPumpTestAsyncCommand.RaiseCanExecuteChanged();
 			StartRinsePumpTestAsyncCommand.RaiseCanExecuteChanged();
