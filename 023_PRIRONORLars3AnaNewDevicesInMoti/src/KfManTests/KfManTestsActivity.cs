@@ -493,8 +493,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.KfManTests
         public async Task StopOvenAsync() { await DoFunctionAsync(KfManTestsState.OvenTempTestStoppedState, "", "StopOven", InMotionMethods.StopOven, KfManTestsState.OvenTempTestFailedState, KfManTestsState.OvenTempTestDoneState); }
         public async Task StopGasFlowTestAsync() { await DoFunctionAsync(KfManTestsState.GasFlowTestStoppedState, "", "StopOven", InMotionMethods.StopGasFlow, KfManTestsState.GasFlowTestFailedState, KfManTestsState.GasFlowTestDoneState); }
         /// <summary>
-        /// Every exception is swallowed. If ExecuteMethod throws, the state stays at
-        /// ResetMechanicsState.
+        /// Every exception is swallowed. If ExecuteMethod throws, the state returns to
+        /// ReadyState.
         /// </summary>
         public async Task ResetMechanicsAsync()
         {
@@ -511,6 +511,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.KfManTests
             }
             catch (Exception)
             {
+                ActKfManTestsState = KfManTestsState.ReadyState;
             }
         }
 

@@ -380,7 +380,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.MechanicsTestActivity
       try
       {
         // Any exception is swallowed so that cancel, activate and proceed still continue; in that
-        // case the state stays at ResetMechanicsState.
+        // case the state returns to ReadyState.
         ActMechanicsTestState = MechanicsTestState.ResetMechanicsState;
         string rotate = InMotionText.ResetMechanics;
         var error = (InMotionError)await ExecuteMethod(InMotionMethods.ResetMechanics);
@@ -389,7 +389,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.MechanicsTestActivity
         ActMechanicsTestState = MechanicsTestState.ReadyState;
       }
       catch(Exception)
-      { }
+      { ActMechanicsTestState = MechanicsTestState.ReadyState; }
     }
 
     private async Task<object> ExecuteMethod(InMotionMethods inMotionMethod)

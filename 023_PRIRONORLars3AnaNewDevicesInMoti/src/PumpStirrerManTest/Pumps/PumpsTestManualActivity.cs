@@ -917,7 +917,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.PumpStirrerManTest.Pumps
 
 				// The ResetMechanics result is cast straight to InMotionError. Any exception,
 				// including a failed cast or a cancellation, is swallowed. In that case the state
-				// stays ResetMechanicsState instead of returning to ReadyState.
+				// also returns to ReadyState.
 				var result = await ExecuteMethod(InMotionMethods.ResetMechanics, 0);
 
 				AddToErrorList(errorText, (InMotionError)result);
@@ -926,6 +926,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.PumpStirrerManTest.Pumps
 			catch (Exception)
 			{
 				// this is a silent run - like a ping command - no nothing - we don't care
+				ActPumpsTestState = PumpsTestState.ReadyState;
 			}
 		}
 

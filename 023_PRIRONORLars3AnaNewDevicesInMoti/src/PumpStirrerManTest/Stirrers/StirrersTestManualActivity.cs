@@ -663,7 +663,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.PumpStirrerManTest.Stirrers
 
         /// <summary>
         /// Exceptions are swallowed so that cancel and proceed always continue; on failure the
-        /// state may stay at ResetMechanicsState, which hides the grid in the view.
+        /// state returns to ReadyState, so the grid stays shown in the view.
         /// </summary>
         public async Task ResetMechanicsAsync()
         {
@@ -679,6 +679,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.PumpStirrerManTest.Stirrers
             }
             catch (Exception)
             {
+                ActStirrersTestState = StirrersTestState.ReadyState;
             }
         }
 

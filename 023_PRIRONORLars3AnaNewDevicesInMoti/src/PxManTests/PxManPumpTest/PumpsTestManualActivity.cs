@@ -369,7 +369,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.PxManTests.PxManPumpTest
 
       /// <summary>
       /// Any exception is caught so that Proceed and OnCancelAsync still reach their later steps.
-      /// If it throws, the state stays ResetMechanicsState.
+      /// If it throws, the state returns to ReadyState.
       /// </summary>
       public async Task ResetMechanicsAsync()
       {
@@ -384,6 +384,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.PxManTests.PxManPumpTest
          }
          catch (Exception ex)
          {
+            ActPumpsTestState = PumpsTestState.ReadyState;
          }
       }
       

@@ -391,8 +391,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.PxManTests.PxManValveTest
         }
 
         /// <summary>
-        /// Swallows every exception, so a failed reset leaves the state at ResetMechanicsState and
-        /// the caller continues as if it had succeeded.
+        /// Swallows every exception, so a failed reset returns the state to ReadyState and the
+        /// caller continues as if it had succeeded.
         /// </summary>
         public async Task ResetMechanicsAsync()
         {
@@ -411,6 +411,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.PxManTests.PxManValveTest
             }
             catch (Exception)
             {
+                ActPxManValveState = PxManValveState.ReadyState;
             }
         }
 

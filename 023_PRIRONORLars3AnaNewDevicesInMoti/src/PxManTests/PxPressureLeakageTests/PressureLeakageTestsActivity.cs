@@ -371,6 +371,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.PxManTests.PxPressureLeakageTest
             }
             catch (Exception)
             {
+                ActPxManTestsState = PressureLeakageTestsState.ReadyState;
                 
             }
         }
