@@ -27,6 +27,10 @@ namespace PRIRONOR.Lars3.Balance.Inspection
 
         private void ServiceDateActivityView_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
+            if (_viewModel != null)
+            {
+                _viewModel.PropertyChanged -= ViewModel_PropertyChanged;
+            }
             _viewModel = DataContext as ServiceDateActivityViewModel;
             if (_viewModel != null)
             {

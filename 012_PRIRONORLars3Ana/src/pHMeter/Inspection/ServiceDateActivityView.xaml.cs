@@ -33,6 +33,10 @@ namespace PRIRONOR.Lars3.Ana.pHMeter.Inspection
         /// </summary>
         private void ServiceDateActivityView_DataContextChanged(object sender, System.Windows.DependencyPropertyChangedEventArgs e)
         {
+            if (_viewModel != null)
+            {
+                _viewModel.PropertyChanged -= ViewModel_PropertyChanged;
+            }
             _viewModel = DataContext as ServiceDateActivityViewModel;
             if (_viewModel != null)
             {

@@ -17,6 +17,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Report.CreateReport {
     }
 
     private void CreateReportActivityView_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e) {
+      if(_viewModel != null) _viewModel.PropertyChanged -= ViewModel_PropertyChanged;
       _viewModel = DataContext as CreateReportActivityViewModel;
       if(_viewModel != null) _viewModel.PropertyChanged += ViewModel_PropertyChanged;
     }

@@ -24,6 +24,11 @@ namespace PRIRONOR.Lars3.WorkflowBase.StdWfActivities.CreateReport
 
 		private void CreateReportActivityView_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
 		{
+			if (_viewModel != null)
+			{
+				_viewModel.PropertyChanged -= ViewModel_PropertyChanged;
+			}
+
 			_viewModel = DataContext as CreateReportActivityViewModel;
 
 			if (_viewModel != null)
