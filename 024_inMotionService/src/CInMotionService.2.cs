@@ -263,6 +263,7 @@ namespace inMotionService
                                 {
                                     res.error = tempErr;
                                     state = EPXVialDetectionCheckState.finalize;
+                                    break;
                                 }
                                 else
                                 {
