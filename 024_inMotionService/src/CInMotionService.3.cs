@@ -1149,7 +1149,19 @@ namespace inMotionService
             InMotionError err = new InMotionError();
 
             // Detect file, return InMotionError
-            System.IO.FileStream fstrm = System.IO.File.OpenRead(fwVersionFile);
+            System.IO.FileStream fstrm = null;
+            try
+            {
+                fstrm = System.IO.File.OpenRead(fwVersionFile);
+            }
+            catch (System.IO.IOException)
+            {
+                fstrm = null;
+            }
+            catch (UnauthorizedAccessException)
+            {
+                fstrm = null;
+            }
             if (fstrm == null)
             {
                 err.setError(EInMotionErrorCode.eInMotionErrorCode_FwUpdateError,
