@@ -1092,9 +1092,9 @@ namespace inMotionService
                 return error; 
             }
 
-            // The check lets beaker equal 4, but only indices 0 to 3 of zAdjustmentBeakers are
-            // filled by startZAdjustment. startZAdjustment has to run first so the targets exist.
-            if( beaker > 4 )
+            // Only indices 0 to 3 of zAdjustmentBeakers are filled by startZAdjustment.
+            // startZAdjustment has to run first so the targets exist.
+            if( beaker >= 4 )
             {
                 error.setError( EInMotionErrorCode.eInMotionErrorCode_InvalidParam, "Beaker Number", beaker.ToString() + " (Limit: " + 4.ToString() + ")" );
                 return error;
@@ -1131,9 +1131,9 @@ namespace inMotionService
                 if( towerB_available )
                 {
                     System.Threading.Thread.Sleep( 200 );                    
-                    // An error from lowering tower B is not checked here. It stays in error and
-                    // can be replaced by the calculation result below.
-                    checkAndMoveTowerDown( EInMotionTower.eInMotionTower_TowerB, ref error );
+                    // An error from lowering tower B stops the process before the calculation.
+                    if( checkAndMoveTowerDown( EInMotionTower.eInMotionTower_TowerB, ref error ) == false )
+                    { return error; }
                 }
 
                 if( family == EInMotionDeviceFamily.PX )
@@ -1175,7 +1175,7 @@ namespace inMotionService
                 return error; 
             }
 
-            if( pos > 4 )
+            if( pos >= 4 )
             {
                 error.setError( EInMotionErrorCode.eInMotionErrorCode_InvalidParam, "Beaker Number", pos.ToString() + " (Limit: " + 4.ToString() + ")" );
                 return error;
