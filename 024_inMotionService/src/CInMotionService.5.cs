@@ -272,7 +272,7 @@ namespace inMotionService
                 calValueZ2 = manualCalValueZ2;
             }
 
-            if (calValueZ1 > tol)
+            if (Math.Abs(calValueZ1) > tol)
             {
                 res.setError(EInMotionErrorCode.eInMotionErrorCode_AdjustmentValue, "Tower A", Math.Abs(calValueZ1).ToString() + " (Limit: " + tol.ToString() + ")");
                 return res;
@@ -299,7 +299,7 @@ namespace inMotionService
 
                 if (towerB_available)
                 {
-                    if (calValueZ2 > tol)
+                    if (Math.Abs(calValueZ2) > tol)
                     {
                         res.setError(EInMotionErrorCode.eInMotionErrorCode_AdjustmentValue, "Tower B", Math.Abs(calValueZ2).ToString() + " (Limit: " + tol.ToString() + ")");
                         return res;
@@ -851,7 +851,7 @@ namespace inMotionService
                 pxRaRes.rotateAbsPosFromHomeSteps = absPos;
                 pxRaRes.rotateOffsetFromHomeSteps = pxRaRes.rotateAbsPosFromHomeSteps - pxRaRes.defaultRotatePosFromHomeSteps;
 
-                pxRaRes.error = checkLimitsRotationAdj_PX(pxRaRes.rotateOffsetFromHomeSteps);
+                pxRaRes.error = checkLimitsRotationAdj_PX(pxRaRes.rotateOffsetFromHomeSteps, adjInDmm);
                 if (pxRaRes.error.isSet())
                 {
                     return pxRaRes;
@@ -1086,8 +1086,7 @@ namespace inMotionService
         }
 
         /// <summary>
-        /// The range is inclusive at both ends. unitIsDMM selects the DMM limits, but no caller
-        /// shown here passes true.
+        /// The range is inclusive at both ends. unitIsDMM selects the DMM limits.
         /// </summary>
         private InMotionError checkLimitsRotationAdj_PX(int adjValue, bool unitIsDMM = false)
         {
