@@ -15,17 +15,17 @@ namespace PRIRONOR.Lars3.Balance.MarcoPolo.Juno
         /// <summary>
         /// Reads the LFT key press counter as the device sends it.
         /// </summary>
-        public Task<string> GetTotalNumberOfLftKeyPressesAsync(CancellationToken cancellationToken)
+        public async Task<string> GetTotalNumberOfLftKeyPressesAsync(CancellationToken cancellationToken)
         {
             try
             {
                 // I33 is tried first. XP0323 is used when a SyntaxErrorException reaches the catch
                 // below.
-                return new SingleStringReadCommand(SicsClient, "I33").ExecuteAsync(cancellationToken, true);
+                return await new SingleStringReadCommand(SicsClient, "I33").ExecuteAsync(cancellationToken, true);
             }
             catch (SyntaxErrorException)
             {
-                return new SingleStringReadCommand(SicsClient, "XP0323").ExecuteAsync(cancellationToken, true);
+                return await new SingleStringReadCommand(SicsClient, "XP0323").ExecuteAsync(cancellationToken, true);
             }
         }
         /// <summary>
