@@ -159,9 +159,11 @@ namespace PRIRONOR.Lars3.Balance.MarcoPolo.Juno.Diagnostics.Hoover
 				{
 					// Cancelling the activity token also cancels the core run and the wait on the
 					// semaphore.
-					cancellationToken.Register(_subTaskCancellationToken.Cancel);
-					await _hooverCore.ExecuteAsync(Settings, _subTaskCancellationToken.Token);
-					await _semaphore.WaitAsync(_subTaskCancellationToken.Token);
+					using (cancellationToken.Register(_subTaskCancellationToken.Cancel))
+					{
+						await _hooverCore.ExecuteAsync(Settings, _subTaskCancellationToken.Token);
+						await _semaphore.WaitAsync(_subTaskCancellationToken.Token);
+					}
 				}
 			}
 			catch (InvalidOperationException)
@@ -202,7 +204,7 @@ namespace PRIRONOR.Lars3.Balance.MarcoPolo.Juno.Diagnostics.Hoover
 
 		public void Reset()
 		{
-			_semaphore.Release();
+			_semaphore?.Release();
 		}
 
 

@@ -251,7 +251,7 @@ namespace PRIRONOR.Lars3.Balance.MarcoPolo.Juno.Diagnostics.Hoover
 
         public void Reset()
         {
-            _semaphore.Release();
+            _semaphore?.Release();
         }
 
         private void _hooverCore_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
