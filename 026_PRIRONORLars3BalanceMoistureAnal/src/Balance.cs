@@ -529,7 +529,14 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer
         /// </summary>
         public async void SwitchParameterControlOff(CancellationToken cancellationToken)
         {
-            await new StatusCommand(SicsClient, "XM1036").AddArgument(0).ExecuteAsync(cancellationToken);
+            try
+            {
+                await new StatusCommand(SicsClient, "XM1036").AddArgument(0).ExecuteAsync(cancellationToken);
+            }
+            catch (Exception)
+            {
+                // Not available
+            }
         }
 
         public async Task SetFanSpeed(int fanSpeed, CancellationToken cancellationToken)
