@@ -116,8 +116,8 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.DryerUnit.HeaterDiagnose
             {
                 if (value != this._heaterTemperature)
                 {
-                    this._heaterTemperature = value;
                     this.HeaterTemperature = value;
+                    this._heaterTemperature = value;
                 }
 
                 this.RaisePropertyChanged(nameof(this.HeaterTemperatureSlider));
@@ -289,12 +289,14 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.DryerUnit.HeaterDiagnose
                     break;
                 case ErrorState.NoErrorWithInstruction:
                 case ErrorState.HeaterUnitNotClosed:
+                    if (this.CurrentTemperature == null)
+                        break;
                     // Must be set before starting the heater, so the next poll takes the pre-heat
                     // temperature as its baseline.
                     this.ManualDoorMonitoring = ClosedManualDoorDetection.Started;
                     // Target is 45 when the reading is below 40, otherwise the reading + 10 (for
-                    // example, 52.34 gives 62.3). A null reading compares false and leads to
-                    // .Value throwing.
+                    // example, 52.34 gives 62.3). A null reading leaves the switch before this
+                    // point.
                     if (this.CurrentTemperature < this.MinHeaterTemperature)
                         await this.SetHeaterTemperature(this.MinHeaterTemperature + 5);
                     else
