@@ -174,12 +174,35 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer
 				// Silently continue
 			}
 
-			// These three reads sit outside any try block, so an exception here aborts the whole
-			// update and leaves every later property at its previous value.
-			HasAutomatedDoor = await _modularBalance.HasAutomatedDoor(cancellationToken);
-			HasBuiltInWeights = await _builtInWeights.GetIfHasBuiltInWeights(cancellationToken);
-			var inclinationState = await _modularBalance.GetInclinationState(cancellationToken);
-			HasInclinationSensor = inclinationState != InclinationState.NotAvailable;
+			// Each of these three reads falls back to false when it fails, so the later
+			// properties are still updated.
+			try
+			{
+				HasAutomatedDoor = await _modularBalance.HasAutomatedDoor(cancellationToken);
+			}
+			catch (Exception)
+			{
+				HasAutomatedDoor = false;
+			}
+
+			try
+			{
+				HasBuiltInWeights = await _builtInWeights.GetIfHasBuiltInWeights(cancellationToken);
+			}
+			catch (Exception)
+			{
+				HasBuiltInWeights = false;
+			}
+
+			try
+			{
+				var inclinationState = await _modularBalance.GetInclinationState(cancellationToken);
+				HasInclinationSensor = inclinationState != InclinationState.NotAvailable;
+			}
+			catch (Exception)
+			{
+				HasInclinationSensor = false;
+			}
 
 			try
 			{
@@ -376,8 +399,7 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer
 			{
 				var condition = await Balance.GetBalanceCondition(cancellationToken);
 				// If the condition read throws, WeighingSetting becomes null. The settings section
-				// of CreateRecord then fails on WeighingSetting.EnvironmentMode, and the outer
-				// catch logs the error without writing a record.
+				// of CreateRecord then reports these settings as not readable.
 				WeighingSetting = condition.WeighingSetting;
 			}
 			catch (Exception)
@@ -611,12 +633,12 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer
 				recordResult.AppendParameter(new TranslatableParameter
 				{
 					Key = "Balance:Environment",
-					Value = EnumToTranslatableKey.GetKey(WeighingSetting.EnvironmentMode)
+					Value = WeighingSetting != null ? EnumToTranslatableKey.GetKey(WeighingSetting.EnvironmentMode) : "Balance:NotReadable"
 				});
 				recordResult.AppendParameter(new TranslatableParameter
 				{
 					Key = "Balance:AutoZero",
-					Value = EnumToTranslatableKey.GetKey(WeighingSetting.AutoZero)
+					Value = WeighingSetting != null ? EnumToTranslatableKey.GetKey(WeighingSetting.AutoZero) : "Balance:NotReadable"
 				});
 				recordResult.AppendTitle(new Title { Key = "Balance:StatusAndStatisticsTitle" });
 				recordResult.AppendTitle(new Title { Key = "Balance:Adjustments" });
@@ -707,10 +729,10 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer
 					});
 				}
 
-				if (HasAutomatedDoor)
+				if (HasAutomatedDoor && DoorCyclesInfo != null)
 				{
 					// HasAutomatedDoor does not guarantee DoorCyclesInfo was read; when the read
-					// failed it is null, this throws, and no record is written.
+					// failed it is null and the door lines are left out.
 					recordResult.AppendParameter(new Parameter
 					{
 						Key = "MoistureAnalyzer:DoorCyclesTotal",
