@@ -94,7 +94,9 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.PasswordReset
                 RaisePropertyChanged(nameof(Instruction));
                 RaisePropertyChanged(nameof(ResetScreenVisible));
                 RaisePropertyChanged(nameof(CanSelectPasswords));
+                RaisePropertyChanged(nameof(CanReset));
                 ProceedCommand.RaiseCanExecuteChanged();
+                ResetButtonCommand.RaiseCanExecuteChanged();
             }
 
             if (e.PropertyName == nameof(_activity.Settings))
