@@ -42,7 +42,8 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.Test.Linearity.Differential
         {
             var tare = _virtualTare != null ? _virtualTare.Gram : 0m;
             var weightSample = await GetCurrentWeight(cancellationToken);
-            _virtualTare = new Weight(tare + weightSample.Reading.Gram, HostUnit);
+            var gramsPerHostUnit = new Weight(1m, HostUnit).Gram;
+            _virtualTare = new Weight((tare + weightSample.Reading.Gram) / gramsPerHostUnit, HostUnit);
             await Balance.ZeroAsync(cancellationToken);
         }
 
