@@ -315,6 +315,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Adjustments.AmmCond
             catch (Exception exception)
             {
                 Console.WriteLine(exception);
+                _nineFocusActivityHelper.SetResult(ExecutorResult.Failed,
+                    index == NineFocusTest.InclNtc30kAdjustment ? NineFocusText.InclNtc30k : NineFocusText.ExternalNtc30k, Checklist);
+                TestIsRunning = false;
             }
         }
 
