@@ -351,9 +351,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Adjustments.AmmPhRedoxIon
 
         /// <summary>
         /// Builds and pushes the adjustment file for one test, then starts it on the device. Any
-        /// exception, including out-of-range selections and push failures, is only written to the
-        /// console. TestIsRunning then stays true, because no executor state change follows to
-        /// reset it.
+        /// exception, including out-of-range selections and push failures, is written to the
+        /// console, records Fail on the test's row and clears TestIsRunning.
         /// </summary>
         public async Task StartAdjustmentJob(NineFocusTest index)
         {
@@ -437,6 +436,10 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Adjustments.AmmPhRedoxIon
             catch (Exception exception)
             {
                 Console.WriteLine(exception);
+                var failedTest = index == NineFocusTest.PhMvAdjustment ? NineFocusText.PhMv
+                    : index == NineFocusTest.PhNtc30kAdjustment ? NineFocusText.Ntc30k : NineFocusText.Pt1000;
+                _nineFocusActivityHelper.SetResult(ExecutorResult.Failed, failedTest, Checklist);
+                TestIsRunning = false;
             }
         }
 
