@@ -258,6 +258,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Adjustments.SbDesCond
             {
                 // Exceptions are only written to the console and never passed on to the caller.
                 Console.WriteLine(e);
+                TestIsRunning = false;
             }
         }
 

@@ -451,6 +451,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmCond
                 // Any failure while building, pushing or running a job is only written to the
                 // console. The caller gets no exception.
                 Console.WriteLine(e);
+                TestIsRunning = false;
             }
         }
 

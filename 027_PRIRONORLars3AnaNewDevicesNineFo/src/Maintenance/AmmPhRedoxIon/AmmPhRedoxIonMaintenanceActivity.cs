@@ -457,6 +457,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmPhRedoxIon
                 // Any failure while preparing or pushing the file ends here. No checklist result
                 // is set for it.
                 Console.WriteLine(e);
+                TestIsRunning = false;
             }
         }
 

@@ -411,6 +411,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.SbDesCond
 				// Any failure while preparing, pushing or starting the job is only written to the
 				// console; the checklist item keeps its previous result.
 				Console.WriteLine(ex);
+				TestIsRunning = false;
 			}
 		}
 

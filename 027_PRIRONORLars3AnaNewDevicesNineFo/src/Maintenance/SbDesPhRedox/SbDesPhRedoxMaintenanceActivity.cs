@@ -336,8 +336,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.SbDesPhRedox
 
         /// <summary>
         /// Both branches write the same temp file and push it as "import.xml", so each run
-        /// overwrites the previous adjustment file. Exceptions are only written to the console, and
-        /// TestIsRunning can stay true if one occurs before the method starts.
+        /// overwrites the previous adjustment file. Exceptions are written to the console and clear
+        /// TestIsRunning.
         /// </summary>
         public async Task StartAdjustmentJob(NineFocusTest index)
         {
@@ -395,6 +395,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.SbDesPhRedox
             catch (Exception e)
             {
                 Console.WriteLine(e);
+                TestIsRunning = false;
             }
         }
 
