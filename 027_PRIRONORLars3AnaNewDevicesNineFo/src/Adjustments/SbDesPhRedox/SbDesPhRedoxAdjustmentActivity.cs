@@ -414,8 +414,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Adjustments.SbDesPhRedox
             catch (Exception exception)
             {
                 // Every failure, including a missing tool file, a push error or an index error, is
-                // only written to the console; TestIsRunning stays true in that case.
+                // written to the console and clears the running flag.
                 Console.WriteLine(exception);
+                TestIsRunning = false;
             }
         }
 
