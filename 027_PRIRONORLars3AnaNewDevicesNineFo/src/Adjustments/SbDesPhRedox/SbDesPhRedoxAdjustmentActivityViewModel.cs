@@ -234,8 +234,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Adjustments.SbDesPhRedox
                 IsSelectable = false;
                 RaisePropertyChanged(nameof(IsSelectable));
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                System.Diagnostics.Trace.TraceError("Adjustment job {0} failed: {1}", test, ex);
             }
         }
 
