@@ -174,6 +174,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses.Executor
             {
                 Logger.Error(e.Message);
                 _errorMessageFromDevice = e.Message;
+                _stopWorker = true;
                 // Deregistering protects against a late state change from a method that started
                 // but then failed.
                 _method?.DeregisterEventHandler(this.Method_StateChanged);
