@@ -251,7 +251,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Calibrations.AmmCond
 
         /// <summary>
         /// After a successful start the module selection is locked by clearing IsSelectable. If
-        /// StartJob throws, the exception is swallowed and the selection stays open.
+        /// StartJob throws, the exception is traced and the selection stays open.
         /// </summary>
         private async Task StartJob(NineFocusTest test)
         {
@@ -264,8 +264,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Calibrations.AmmCond
                 IsSelectable = false;
                 RaisePropertyChanged(nameof(IsSelectable));
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                System.Diagnostics.Trace.TraceError("Starting calibration job {0} failed: {1}", test, ex);
                 return;
             }
         }
