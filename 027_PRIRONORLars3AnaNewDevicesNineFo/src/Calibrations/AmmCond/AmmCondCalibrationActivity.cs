@@ -457,9 +457,10 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Calibrations.AmmCond
             }
             catch (Exception ex)
             {
-                // Any failure while building or pushing the XML ends here, so TestIsRunning stays
-                // true and no checklist result is set for this step.
+                // Any failure while building or pushing the XML ends here; TestIsRunning is
+                // cleared and no checklist result is set for this step.
                 Console.WriteLine(ex);
+                TestIsRunning = false;
             }
 
         }

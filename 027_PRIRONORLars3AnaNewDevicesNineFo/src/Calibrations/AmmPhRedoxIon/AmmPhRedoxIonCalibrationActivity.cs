@@ -506,6 +506,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Calibrations.AmmPhRedoxIon
             catch (Exception e)
             {
                 Console.WriteLine(e);
+                TestIsRunning = false;
             }
         }
 
