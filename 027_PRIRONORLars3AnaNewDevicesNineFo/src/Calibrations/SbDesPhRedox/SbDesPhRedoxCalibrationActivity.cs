@@ -430,9 +430,13 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Calibrations.SbDesPhRedox
             }
             catch (Exception e)
             {
-                // Failures while preparing or pushing files are only written to the console, and
-                // the method returns normally.
+                // Failures while preparing or pushing files are written to the console, the
+                // matching checklist item is marked cancelled, and the exception is passed on.
                 Console.WriteLine(e);
+                _nineFocusActivityHelper.SetResult(ExecutorResult.Canceled,
+                    index == NineFocusTest.SbDesPhRedoxPhMvCalibration ? NineFocusText.PhMv : NineFocusText.Ntc30k, Checklist);
+                TestIsRunning = false;
+                throw;
             }
         }
 
