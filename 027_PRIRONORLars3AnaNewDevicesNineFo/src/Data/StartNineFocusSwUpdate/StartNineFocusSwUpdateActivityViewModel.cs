@@ -207,6 +207,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Data.StartNineFocusSwUpdate
                         return new Instruction(Text.ClickNextToLoadTheFile);
                     case LoadSoftwareState.ReadyToFinish:
                     case LoadSoftwareState.FileLoadedToDevice:
+                    case LoadSoftwareState.LoadedWithWarnings:
                         return new Instruction(NineFocusText.UpdateFinished + "\n" + NineFocusText.PleaseCheckTheSwVersion, Text.ClickFinishToCloseTheActivity);
                     case LoadSoftwareState.AwaitingFinishLoadFile:
                         return new Instruction(NineFocusText.SeeTheUpdateStatusOnTheDeviceDisplay, NineFocusText.DoNotCloseThisTaskUntilTheUpdateHasFinished);
@@ -228,6 +229,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Data.StartNineFocusSwUpdate
                     case LoadSoftwareState.FileIsOpen:
                     case LoadSoftwareState.AwaitingLoadFileConfirmation:
                     case LoadSoftwareState.AwaitingFinishLoadFile:
+                    case LoadSoftwareState.AwaitingWrongFileTypeConfirmation:
                     case LoadSoftwareState.None:
                         return Lars3.Properties.Text.Next;
                     case LoadSoftwareState.ReadyToFinish:
