@@ -145,8 +145,16 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Data.StartNineFocusSwUpdate
                 case LoadSoftwareState.AwaitingLoadFileConfirmation:
                     // The state only advances to AwaitingFinishLoadFile after the executor call
                     // has completed.
-                    await _methodExecutor.InitiatBackup(CancellationTokenSource.Token, FileName);
-                    State = LoadSoftwareState.AwaitingFinishLoadFile;
+                    try
+                    {
+                        await _methodExecutor.InitiatBackup(CancellationTokenSource.Token, FileName);
+                        State = LoadSoftwareState.AwaitingFinishLoadFile;
+                    }
+                    catch (Exception)
+                    {
+                        ErrorCounter++;
+                        State = LoadSoftwareState.ReadyToFinish;
+                    }
                     break;
                 case LoadSoftwareState.AwaitingFinishLoadFile:
                     Result = ExecutorResult.Passed;
