@@ -494,6 +494,29 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.AmmPhRedoxIon
             catch (Exception e)
             {
                 Console.WriteLine(e);
+                TestIsRunning = false;
+                string failedTestText = GetTestText(index);
+                if (failedTestText.Length > 0)
+                {
+                    _nineFocusActivityHelper.SetResult(ExecutorResult.Failed, failedTestText, Checklist);
+                }
+            }
+        }
+
+        private static string GetTestText(NineFocusTest test)
+        {
+            switch (test)
+            {
+                case NineFocusTest.StirrerTest:
+                    return NineFocusText.StirrerTest;
+                case NineFocusTest.AmmPhRedoxIonMvFunctionTest:
+                    return NineFocusText.PhMv;
+                case NineFocusTest.AmmPhRedoxIonPhNtc30kFunctionTest:
+                    return NineFocusText.Ntc30k;
+                case NineFocusTest.AmmPhRedoxIonPhPt1000FunctionTest:
+                    return NineFocusText.Pt1000;
+                default:
+                    return "";
             }
         }
 
