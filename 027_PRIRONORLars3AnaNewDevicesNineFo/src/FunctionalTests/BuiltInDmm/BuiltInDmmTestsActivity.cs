@@ -183,6 +183,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.BuiltInDmm
             catch (Exception e)
             {
                 Console.WriteLine(e);
+                TestIsRunning = false;
             }
         }
 

@@ -398,6 +398,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.SbPhRedox
             catch (Exception e)
             {
                 Console.WriteLine(e);
+                TestIsRunning = false;
             }
         }
 
