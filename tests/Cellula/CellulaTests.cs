@@ -165,6 +165,22 @@ namespace PRIRONOR.Lars3.Tests.Cellula
             Assert.Contains(Ns + activity, _h.LastRecord);
         }
 
+        /// <summary>A diagnostics test started while the instrument is not connected fails and ends.</summary>
+        [Fact]
+        public async Task DiagnosticsTestWithoutTheInstrumentFails()
+        {
+            var test = (ChecklistActivity)await _h.RunActivityAsync(Ns + "FunctionalTests.DiagnosticsTests.DiagnosticsActivity");
+            var screen = (AnaNewDevices.Cellula.FunctionalTests.DiagnosticsTests.DiagnosticsActivityViewModel)new ViewModelLocator(_h.Core).ResolveViewModel(test);
+            _instrument.Stop();
+            await Until(() => _h.Core.CoreState == CoreState.Disconnected);
+
+            Press(screen.RunFanCheckAsyncCommand);
+            await Until(() => !screen.TestIsRunning);
+
+            var row = test.Checklist.Single(i => i.Identifier == CellulaText.FanCheck);
+            Assert.Equal(ExecutorResult.Failed, row.Options.First(o => o.IsChecked).RelatedResult);
+        }
+
         /// <summary>Clicks the command's button: it must be enabled.</summary>
         private static void Press(DelegateCommand command)
         {
@@ -181,6 +197,18 @@ namespace PRIRONOR.Lars3.Tests.Cellula
 
             Assert.Equal(true, _instrument.GetProperty("Service.ShippingMode"));
             Assert.Equal(CoreState.Ready, _h.Core.CoreState);
+        }
+
+        /// <summary>Set on the instrument, the shipping mode is recorded for it.</summary>
+        [Fact]
+        public async Task ShippingModeSetIsRecordedForTheInstrument()
+        {
+            var activity = await ShippingModeActivated();
+
+            await activity.Proceed();
+
+            var records = Directory.GetFiles(Path.GetDirectoryName(((Core.Record.RecordService)_h.Resolve<PRIRONOR.Lars3.Record.IRecordService>()).LastRecordFile)).Select(File.ReadAllText);
+            Assert.Contains(records, record => record.Contains("Cellula:SetToShippingModeTitle") && record.Contains(Serial));
         }
 
         [Fact]
