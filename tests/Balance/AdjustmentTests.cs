@@ -132,6 +132,25 @@ namespace PRIRONOR.Lars3.Tests.Balance
             Assert.Contains("LinearityBaseAdjustmentActivity", _h.LastRecord);
         }
 
+        /// <summary>The three-point method's steps "0+2" and "0+0" show as its third and fourth measurement.</summary>
+        [Fact]
+        public async Task LinearityAdjustmentShowsTheFourMeasurementsOfTheThreePointMethod()
+        {
+            var activity = (LinearityBaseAdjustmentActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Adjustment.LinearityBaseAdjustmentActivity");
+            var viewModel = ViewModel<LinearityBaseAdjustmentActivityViewModel>(activity);
+            await ProgramHarness.ActivatedAsync(activity);
+
+            viewModel.ProceedCommand.Execute();
+            await WaitForAsync(() => activity.State == LinearityState.ReadyToFinish, "adjusted", 30);
+
+            var states = activity.Steps.Select(step => step.State).ToList();
+            Assert.Equal(new[] { LinearityState.MeasurementOne, LinearityState.MeasurementTwo, LinearityState.MeasurementThree, LinearityState.MeasurementFour },
+                states.Where(state => state.ToString().StartsWith("Measurement")));
+            Assert.DoesNotContain(LinearityState.PushPans, states);
+            viewModel.ProceedCommand.Execute();
+            await CompletedAsync(activity);
+        }
+
         [Fact]
         public async Task ExternalUserSensitivityAdjustmentAdjustsWithTheWeightOfM19()
         {
@@ -312,6 +331,22 @@ namespace PRIRONOR.Lars3.Tests.Balance
             activity.Finish();
             Assert.Equal(ExecutorResult.Failed, activity.Result);
             Assert.Contains("HeightStopAdjustmentActivity", _h.LastRecord);
+        }
+
+        /// <summary>A lower stop deeper than the upper one is as far out of tolerance as the reverse.</summary>
+        [Fact]
+        public async Task HeightStopAdjustmentJudgesALowerStopDeeperThanTheUpperOutsideTolerance()
+        {
+            _balance.Settings.UpperHeightStop = 0.15m;
+            _balance.Settings.LowerHeightStop = -0.30m;
+            var activity = (HeightStopAdjustmentActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.Adjustment.HeightStop.HeightStopAdjustmentActivity");
+
+            await activity.TestPositions();
+
+            Assert.Equal(PositionStatus.OutsideTolerance, activity.PositionStatus);
+            Assert.Equal(Correction.Up, activity.Correction);
+            activity.Finish();
+            Assert.Equal(ExecutorResult.Failed, activity.Result);
         }
     }
 }
