@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -101,6 +102,45 @@ namespace PRIRONOR.Lars3.Tests.DaVinci
             await _h.WaitIdleAsync();
             Assert.Equal(DosingLiftState.FinishedState, activity.DosingLiftState);
             Assert.Contains("PRIRONOR.Lars3.Balance.DaVinci.Quantos.TransportPreparationActivity", _h.LastRecord);
+        }
+
+        /// <summary>On a German Windows the lift readings "2.0" and "50.0" still mean 2 mm and 50 mm.</summary>
+        [Fact]
+        public async Task TransportPreparationReadsTheLiftPositionsAlsoUnderAGermanCulture()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var activity = (TransportPreparationActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.DaVinci.Quantos.TransportPreparationActivity");
+                await ProgramHarness.ActivatedAsync(activity);
+
+                await activity.Proceed();
+
+                var lift = _balance.GetTable("XM0041").Single(r => r[0] == "5");
+                Assert.Equal(20m, decimal.Parse(lift[1], CultureInfo.InvariantCulture));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        /// <summary>Motors that cannot be homed show the device's error, and Close ends the job.</summary>
+        [Fact]
+        public async Task TransportPreparationWithMotorsThatCannotMoveClosesOnProceed()
+        {
+            // A Quantos that knows no lift (XM0058) and head pin (XM0052) moves.
+            await DisposeAsync();
+            await StartConnectedAsync(new SimulatedBalanceSettings { Model = Model }, Specifications());
+            var activity = (TransportPreparationActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.DaVinci.Quantos.TransportPreparationActivity");
+            await WaitForAsync(() => activity.DosingLiftState == DosingLiftState.ErrorState, "error shown");
+            var screen = ViewModel<TransportPreparationActivityViewModel>(activity);
+            Assert.Equal(PRIRONOR.Lars3.Properties.Text.Close, screen.ProceedLabel);
+
+            screen.ProceedCommand.Execute();
+            await CompletedAsync(activity);
+            Assert.Equal(ExecutorResult.Canceled, activity.Result);
         }
 
         [Fact]
