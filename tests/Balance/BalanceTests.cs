@@ -159,6 +159,27 @@ namespace PRIRONOR.Lars3.Tests.Balance
             Assert.Contains("InternalRepeatabilityBaseTestActivity", _h.LastRecord);
         }
 
+        /// <summary>
+        /// The series test whose built-in weight overloads the balance on the first load ends as
+        /// failed with the overload, and does not wait for ever in the loaded step.
+        /// </summary>
+        [Fact]
+        public async Task InternalRepeatabilitySeriesTestEndsFailedWhenTheBuiltInWeightOverloadsTheBalance()
+        {
+            await ConnectAsync();
+            var test = (InternalRepeatabilitySeriesBaseTestActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.Internal.InternalRepeatabilitySeriesBaseTestActivity");
+            await ProgramHarness.ActivatedAsync(test);
+            var screen = ViewModel<InternalRepeatabilitySeriesBaseTestActivityViewModel>(test);
+            _balance.Settings.BuiltInWeightMass = 150m;
+            screen.ProceedCommand.Execute();
+            await WaitForAsync(() => test.State == RepeatabilityState.AwaitingPanEmptyConfirmation, "empty pan");
+            screen.ProceedCommand.Execute();
+            await WaitForAsync(() => test.State == RepeatabilityState.ReadyToFinish, "overload", 30);
+
+            Assert.Equal(ErrorState.InternalWeightOverload, test.ErrorState);
+            Assert.Equal(ExecutorResult.Failed, screen.Result);
+        }
+
         [Fact]
         public async Task StandardAdjustmentInServiceModeCorrectsTheSensitivityToTheReferenceWeight()
         {

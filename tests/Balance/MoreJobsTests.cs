@@ -321,5 +321,36 @@ namespace PRIRONOR.Lars3.Tests.Balance.MoreJobs
             await CompletedAsync(activity);
             Assert.Contains("RepeatabilityAbaBaseTestActivity", _h.LastRecord);
         }
+
+        /// <summary>
+        /// The reference weight lifted during the stabilization countdown sends the ABA test back to
+        /// waiting for the weight; the countdown stops, so it neither takes a reading nor fails later.
+        /// </summary>
+        [Fact]
+        public async Task RepeatabilityAbaTestWaitsForTheWeightAgainWhenItIsLiftedDuringTheCountdown()
+        {
+            var activity = (RepeatabilityAbaBaseTestActivity)await _h.RunActivityAsync(Ns + "BaseClasses.Repeatability.ABA.RepeatabilityAbaBaseTestActivity");
+            await ProgramHarness.ActivatedAsync(activity);
+            var viewModel = ViewModel<RepeatabilityAbaBaseTestActivityViewModel>(activity);
+            viewModel.StabilizationTime = "2";
+            viewModel.ProceedCommand.Execute();
+            await WaitForAsync(() => activity.State == RepeatabilityState.AwaitingPanEmptyConfirmation, "settings confirmed");
+            viewModel.ProceedCommand.Execute();
+            await WaitForAsync(() => activity.State == RepeatabilityState.AwaitingTestWeightLoad, "empty pan");
+            _balance.Load = 100m;
+            await WaitForAsync(() => activity.State == RepeatabilityState.AwaitingTestWeightTakeoverRequest, "countdown");
+            _balance.Load = 0m;
+            await WaitForAsync(() => activity.State == RepeatabilityState.AwaitingTestWeightLoad, "weight lifted");
+            await Task.Delay(3000);
+            Assert.Equal(RepeatabilityState.AwaitingTestWeightLoad, activity.State);
+
+            await WaitForAsync(() =>
+            {
+                if (activity.State == RepeatabilityState.AwaitingTestWeightLoad) _balance.Load = 100m;
+                else if (activity.State == RepeatabilityState.AwaitingTestWeightUnload) _balance.Load = 0m;
+                return activity.State == RepeatabilityState.ReadyToFinish;
+            }, "cycles", 60);
+            Assert.Equal(ExecutorResult.Passed, activity.Result);
+        }
     }
 }

@@ -424,6 +424,36 @@ namespace PRIRONOR.Lars3.Tests.Tigris
             Assert.Contains("Key=\"Balance:TestResult\" Value=\"Failed\"", _h.LastRecord);
         }
 
+        /// <summary>
+        /// A test weight put back on the pan while the unload countdown runs sends the MC sensitivity
+        /// test back to the unload step; the loaded reading is not taken as the empty pan.
+        /// </summary>
+        [Fact]
+        public async Task McSensitivityTestWaitsForTheUnloadAgainWhenTheWeightIsPutBackDuringItsCountdown()
+        {
+            await ConnectAsync("AxMxUmx", "AX205", s => s.SensitivityErrorPpm = -8m, specify: w => w.Repeatability.McStabilisationTimeValue = 3m);
+            const string job = "PRIRONOR.Lars3.Balance.Test.Sensitivity.MC.McSensitivityTestActivity";
+            var activity = (PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Test.MC.McSensitivityBaseTestActivity)await _h.RunActivityAsync(job);
+            await ProgramHarness.ActivatedAsync(activity);
+            var screen = ViewModel<PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Test.SensitivityTestBaseActivityViewModel>(activity);
+            screen.ProceedCommand.Execute();
+            await WaitForAsync(() => activity.State == PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Test.SensitivityState.AwaitingPanEmptyConfirmation, "started");
+            screen.ProceedCommand.Execute();
+            await WaitForAsync(() => activity.State == PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Test.SensitivityState.AwaitingLoad, "empty pan taken");
+            _balance.Load = 100m;
+            await WaitForAsync(() => activity.State == PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Test.SensitivityState.AwaitingUnload, "test weight taken");
+            _balance.Load = 0m;
+            await WaitForAsync(() => activity.State == PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Test.SensitivityState.AwaitingWithoutWeightTakeoverRequestTimed, "unload countdown");
+            _balance.Load = 100m;
+            await WaitForAsync(() => activity.State == PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Test.SensitivityState.AwaitingUnload
+                || activity.State == PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Test.SensitivityState.ReadyToFinish, "weight put back");
+            Assert.Equal(PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Test.SensitivityState.AwaitingUnload, activity.State);
+
+            _balance.Load = 0m;
+            await WaitForAsync(() => activity.State == PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Test.SensitivityState.ReadyToFinish, "measured");
+            Assert.Equal(-0.0008m, activity.Deviation.Gram);
+        }
+
         [Fact]
         public async Task LoadMinWeighAsksForTheConnectionWhenNoBalanceIsConnected()
         {
