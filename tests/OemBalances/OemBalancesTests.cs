@@ -281,6 +281,28 @@ namespace PRIRONOR.Lars3.Tests.OemBalances
         }
 
         [Fact]
+        public async Task BalanceDisplayFollowsTheLoadAndShowsTheNetWeightAfterTare()
+        {
+            await ConnectAsync("SPC");
+            _balance.Load = 12.5m;
+            await _h.Core.StartToolAsync("PRIRONOR.Lars3.Balance.OemBalances.BalanceDisplay.BalanceDisplay");
+            var display = _h.Core.RunningTools.OfType<PRIRONOR.Lars3.Balance.OemBalances.BalanceDisplay.BalanceDisplay>().Single();
+            await WaitForAsync(() => Near(display, 12.5m), "first weight");
+
+            // The display reads on after its first weight: a new load shows, and a tare gives the net weight.
+            _balance.Load = 20m;
+            await WaitForAsync(() => Near(display, 20m), "new load");
+            await display.TareAsync();
+            await WaitForAsync(() => Near(display, 0m), "net weight after tare");
+
+            Assert.Contains("T", _balance.ReceivedCommands);
+            _h.Core.StopTool("PRIRONOR.Lars3.Balance.OemBalances.BalanceDisplay.BalanceDisplay");
+
+            // The balance reads 25 ppm high.
+            bool Near(PRIRONOR.Lars3.Balance.OemBalances.BalanceDisplay.BalanceDisplay d, decimal gram) => d.CurrentWeight != null && Math.Abs(d.CurrentWeight.Reading.Gram - gram) < 0.01m;
+        }
+
+        [Fact]
         public async Task SpcLoadDataWorkflowShowsItsDashboardAndLoadsTheTypeDataOnly()
         {
             await ConnectAsync("SPC");
