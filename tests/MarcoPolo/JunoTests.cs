@@ -68,6 +68,20 @@ namespace PRIRONOR.Lars3.Tests.MarcoPolo
         }
 
         [Fact]
+        public async Task HomeReadsTheLftKeyPressesWithXp0323WhereTheBalanceDoesNotKnowI33()
+        {
+            _balance.Handle("XP0323 57");
+            var home = Assert.IsType<HomeActivity>(await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.MarcoPolo.Juno.HomeActivity"));
+            var state = Assert.IsType<JunoBalanceState>(home.MarcoPoloBalanceState);
+            await state.UpdateState(CancellationToken.None);
+            var viewModel = new PRIRONOR.Lars3.Balance.MarcoPolo.Juno.HomeActivityViewModel(home, _h.Core, _h.Resolve<IMediaManager>());
+
+            // I33 is not known to this balance (ES): the counter comes from XP0323.
+            Assert.Contains("I33", _balance.ReceivedCommands);
+            Assert.Equal("57", viewModel.LftKeyPressed);
+        }
+
+        [Fact]
         public async Task TerminalTestPassesTheBrightnessTestAndFinishesFailedByTheStatusLight()
         {
             var activity = (TerminalTestActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.MarcoPolo.Juno.TerminalTest.TerminalTestActivity");
