@@ -174,6 +174,25 @@ namespace PRIRONOR.Lars3.Tests.InMotion
             await FinishAsync(test, viewModel, ExecutorResult.Failed);
         }
 
+        /// <summary>
+        /// The inner barcode reader the Pro lacks fails; after Repeat only the outer reader is
+        /// tested and passes, so the new record has no device errors.
+        /// </summary>
+        [Fact]
+        public async Task OptionsTestRepeatedRecordsOnlyTheErrorsOfTheNewRun()
+        {
+            await ConnectAsync(InMotionModel.Pro, "InMotion Pro");
+            var test = await RunAsync<BarcodeRfIdTestActivity>("AutoTests.BarcodeRfId.BarcodeRfIdTestActivity");
+            var viewModel = ViewModelOf<BarcodeRfIdTestActivityViewModel>(test);
+            await RunTestsAsync(viewModel, viewModel.RunBarcodeTestInnerAsyncCommand);
+            Assert.Equal(ExecutorResult.Failed, ResultOf(test, "BarcodeInnerTest"));
+            Press(viewModel.RepeatCommand);
+            await RunTestsAsync(viewModel, viewModel.RunBarcodeTestOuterAsyncCommand);
+            Assert.Equal(ExecutorResult.Passed, ResultOf(test, "BarcodeOuterTest"));
+            await FinishAsync(test, viewModel, ExecutorResult.Passed);
+            Assert.DoesNotContain("InMotion:DeviceErrorStatus", _program.LastRecord);
+        }
+
         /// <summary>The Pro has cover-ups 1 and 2 only.</summary>
         [Fact]
         public async Task CoverUpTestMeasuresTheMagnetVoltages()
@@ -339,6 +358,23 @@ namespace PRIRONOR.Lars3.Tests.InMotion
         }
 
         /// <summary>
+        /// The instrument refuses to start with its stored beaker height of 600 mm (limit 500 mm):
+        /// no beaker is measured and no Z adjustment is saved.
+        /// </summary>
+        [Fact]
+        public async Task TowerAdjustmentThatFailsToStartSavesNothing()
+        {
+            await ConnectAsync(InMotionModel.Pro, "InMotion Pro");
+            _sim.setBeakerHeight(0, 6000);
+            var test = await RunAsync<TowerAdjustmentActivity>("Adjustments.Tower.TowerAdjustmentActivity");
+            var before = _sim.GetAdjustment(0);
+            await test.Proceed();
+            Assert.Equal(TowerAdjustmentState.StartZAdjustmentFailedState, test.ActTowerAdjustmentState);
+            Assert.Equal(ExecutorResult.Failed, ResultOf(test, "RackTest"));
+            Assert.Equal(before, _sim.GetAdjustment(0));
+        }
+
+        /// <summary>
         /// The saved adjustment is checked at the beaker opposite beaker 1 and at the last beaker of
         /// the Pro rack (17, 11 and 6 beakers); each check waits for the technician's verdict.
         /// </summary>
@@ -389,6 +425,25 @@ namespace PRIRONOR.Lars3.Tests.InMotion
             await test.Proceed();
             Assert.Equal(RotationPositionAdjustmentState.RotationPositionAdjustmentTestState, test.ActRotationPositionAdjustmentState);
             Assert.NotEqual(before, _sim.GetAdjustment(5));
+        }
+
+        /// <summary>
+        /// Repeating the adjustment from its test step records the finished run, with the
+        /// instrument's software version, before it starts again.
+        /// </summary>
+        [Fact]
+        public async Task RotationPositionAdjustmentRepeatRecordsTheSoftwareVersion()
+        {
+            await ConnectAsync(InMotionModel.KFPro, "InMotion KF Pro");
+            var test = await RunAsync<RotationPositionAdjustmentActivity>("Adjustments.RotationPosition.RotationPositionAdjustmentActivity");
+            var viewModel = ViewModelOf<RotationPositionAdjustmentActivityViewModel>(test);
+            await test.Proceed();
+            await test.MoveTowerStepDownAsync();
+            await test.Proceed();
+            Press(viewModel.AdjustmentRepeatCommand);
+            await Until(() => test.ActRotationPositionAdjustmentState == RotationPositionAdjustmentState.RotationPositionAdjustmentRunningState);
+            Assert.Contains(test.GetType().FullName, _program.LastRecord);
+            Assert.Contains(InMotionText.SwVersion, _program.LastRecord);
         }
 
         /// <summary>
