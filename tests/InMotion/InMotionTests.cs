@@ -375,6 +375,21 @@ namespace PRIRONOR.Lars3.Tests.InMotion
         }
 
         /// <summary>
+        /// Tower A meets the beakers of the Pro 350 steps above their nominal height: each beaker is
+        /// within its limit (400), the average is not (300), so nothing is saved to the instrument.
+        /// </summary>
+        [Fact]
+        public async Task TowerAdjustmentDoesNotSaveAnAverageBeyondTheLimitAboveTheBeakers()
+        {
+            await ConnectAsync(InMotionModel.Pro, "InMotion Pro");
+            _sim.MechanicalOffset[0] = -350;
+            var test = await RunAsync<TowerAdjustmentActivity>("Adjustments.Tower.TowerAdjustmentActivity");
+            var before = _sim.GetAdjustment(0);
+            await test.Proceed();
+            Assert.Equal(before, _sim.GetAdjustment(0));
+        }
+
+        /// <summary>
         /// The saved adjustment is checked at the beaker opposite beaker 1 and at the last beaker of
         /// the Pro rack (17, 11 and 6 beakers); each check waits for the technician's verdict.
         /// </summary>
