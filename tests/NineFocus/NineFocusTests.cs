@@ -14,6 +14,7 @@ using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data.ServiceDate;
 using PRIRONOR.Lars3.AnaNewDevices.Connectors.G5EthernetConnector;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus;
+using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Adjustments.AmmCond;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses.Executor;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Data.StartNineFocusSwUpdate;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Data.StoreResultsOnOff;
@@ -130,6 +131,26 @@ namespace PRIRONOR.Lars3.Tests.NineFocus
 
             Assert.Contains(NineFocusConstants.MethodName[test], _runner.MethodsRun);
             Assert.Equal(ExecutorResult.Passed, ResultOf(step, item));
+        }
+
+        /// <summary>
+        /// Without the calibration kit's tool file the external NTC adjustment fails before it reaches the instrument:
+        /// its row shows Fail and the screen is usable again.
+        /// </summary>
+        [Fact]
+        public async Task AFailedAdjustmentStartIsRecordedAndLeavesTheScreenUsable()
+        {
+            File.Delete(Path.Combine(CommonBaseConstants.ConfigDataPath, "K1_calibkit_meter.xml"));
+            var step = (AmmCondAdjustmentActivity)await _program.RunActivityAsync(Ns + "Adjustments.AmmCond.AmmCondAdjustmentActivity");
+            await ProgramHarness.ActivatedAsync(step);
+            var viewModel = (AmmCondAdjustmentActivityViewModel)ViewModelOf(step);
+
+            viewModel.RunExternalNtc30kAdjustmentAsyncCommand.Execute();
+            await Until(() => viewModel.RunExternalNtc30kAdjustmentAsyncCommand.CanExecute());
+
+            Assert.Empty(_runner.MethodsRun);
+            Assert.Equal(ExecutorResult.Failed, ResultOf(step, "ExternalNtc30k"));
+            Assert.True(viewModel.ProceedCommand.CanExecute());
         }
 
         [Fact]
