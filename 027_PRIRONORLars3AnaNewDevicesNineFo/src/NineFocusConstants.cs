@@ -106,7 +106,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus
                     {NineFocusTest.SbCondNtc30kTest, "SpHADBTScNTC"},
                     
                     {NineFocusTest.PhMvAdjustment, "SpHAMMAJpMV" },
-                    {NineFocusTest.Ntc30kAdjustment, "SpHAMMCApNTC" },
+                    {NineFocusTest.Ntc30kAdjustment, "SpHAMMAJpNTC" },
                     {NineFocusTest.Pt1000Adjustment, "SpHAMMAJpPT" },
                     {NineFocusTest.InclNtc30kAdjustment, "SpHAMMAJcRNT" },
                     {NineFocusTest.ExternalNtc30kAdjustment, "SpHAMMAJcEXT" },
