@@ -11,6 +11,7 @@ using PRIRONOR.Lars3.WorkflowBase.WorkflowPro.Report;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.IO;
 using System.Xml.Linq;
 using BalanceText = PRIRONOR.Lars3.Balance.Properties.Text;
@@ -1544,7 +1545,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
 
                 if (convertUnit)
                 {
-                    if (double.TryParse(nominalValueVal, out double nominalValueDbl) && double.TryParse(certifiedValueVal, out double certifiedValueDbl))
+                    if (double.TryParse(nominalValueVal, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double nominalValueDbl)
+                        && double.TryParse(certifiedValueVal, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double certifiedValueDbl))
                     {
                         // Switches to kilo units only when the certified value exceeds 500, e.g.
                         // 1500 and 1499.8 become "1.500000" and "1.499800" with the unit scaled by
@@ -1553,8 +1555,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
                         {
                             nominalValueDbl /= 1000;
                             certifiedValueDbl /= 1000;
-                            nominalValueVal = nominalValueDbl.ToString("F6");
-                            certifiedValueVal = certifiedValueDbl.ToString("F6");
+                            nominalValueVal = nominalValueDbl.ToString("F6", CultureInfo.InvariantCulture);
+                            certifiedValueVal = certifiedValueDbl.ToString("F6", CultureInfo.InvariantCulture);
                             unitVal = XmlHelper.ConvertEServiceResistorUnitString(unitVal, 0.001);
                         }
                     }
