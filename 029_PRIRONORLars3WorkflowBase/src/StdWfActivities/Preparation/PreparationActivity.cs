@@ -54,15 +54,6 @@ namespace PRIRONOR.Lars3.WorkflowBase.StdWfActivities.Preparation {
         }
         
         /// <summary>
-        /// The configuration is reset before the base reset runs, so base handling sees the default
-        /// values.
-        /// </summary>
-        protected override void OnReset() {
-            _configuration.resetToDefault();
-            base.OnReset();
-        }
-
-        /// <summary>
         /// Only the Started, ReadyToFinish and Finished states are handled, and all three return the
         /// same configured instruction. Any other state throws ArgumentOutOfRangeException.
         /// </summary>
