@@ -169,7 +169,7 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro.Report
 
         public static string GetBinSectionIDStartString(BinSectionType binSectionType, string ObjectTypeAsStartString)
         {
-            return binSectionType + "::" + ObjectTypeAsStartString + "::" + ObjectTypeAsStartString;
+            return binSectionType + "::" + ObjectTypeAsStartString;
         }
 
         public readonly BinSectionType SectionType;
