@@ -227,7 +227,7 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro.Report
             // xsi:noNamespaceSchemaLocation="INPUT_ROOT.xsd" ReportType="RootReport">.
             string tempXMLREootNoteStart = "<" + _XMLRootNoteName;
             if (null != _XMLRootNoteAttributeName)
-                tempXMLREootNoteStart += " name:=\"" + _XMLRootNoteAttributeName + "\"";
+                tempXMLREootNoteStart += " name=\"" + _XMLRootNoteAttributeName + "\"";
 
             if (null != _XMLRootNoteAttributeXmlnsXsi)
                 tempXMLREootNoteStart += " xmlns:xsi=\"" + _XMLRootNoteAttributeXmlnsXsi + "\"";
