@@ -845,7 +845,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
             string maxTolaranceValPercent = "-";
             if (!String.IsNullOrEmpty(maxTolaranceVal))
             {
-                if (double.TryParse(maxTolaranceVal, out double maxTolaranceDouble))
+                if (double.TryParse(maxTolaranceVal, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double maxTolaranceDouble))
                 {
                     // Only a fraction strictly between 0 and 1 is shown as a percentage, e.g. 0.05
                     // becomes "5.00 %"; zero, one, larger or unparseable values leave "-".
