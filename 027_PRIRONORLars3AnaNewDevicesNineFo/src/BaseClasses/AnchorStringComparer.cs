@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses
 {
@@ -19,8 +20,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses
         public int Compare(string x, string y)
         {
             double a, b;
-            bool pa = double.TryParse(x, out a);
-            bool pb = double.TryParse(y, out b);
+            bool pa = double.TryParse(x, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out a);
+            bool pb = double.TryParse(y, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out b);
 
             // Two unparsable strings still need a stable order, so they fall back to an ordinal
             // comparison.
