@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -318,6 +319,31 @@ namespace PRIRONOR.Lars3.Tests.NineFocus
             foreach (var result in reported)
                 Assert.Contains(typeof(NineFocusText).GetProperty(result)?.GetValue(null) as string ?? result, text);
             Assert.DoesNotContain(NineFocusText.DmmOptionalTitle, text);
+        }
+
+        /// <summary>
+        /// On a German Windows the maintenance report still prints a kit resistor certified as "1499.8" Ω (the kit
+        /// file's dot decimal) as 1.499800 kΩ.
+        /// </summary>
+        [Fact]
+        public async Task MaintenanceReportPrintsTheKitValuesAlsoUnderAGermanCulture()
+        {
+            var kit = Path.Combine(CommonBaseConstants.ConfigDataPath, "K1_calibkit_meter.xml");
+            var file = XDocument.Load(kit);
+            var certified = file.Descendants("param-list").Single(l => l.Elements().Any(p => p.Value == "Conductivity 1.5 kΩ")).Elements().Last();
+            certified.Value = "1499.8";
+            certified.AddBeforeSelf(new XElement("param", new XAttribute("name", "nominal_value"), "1500"));
+            file.Save(kit);
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                await WorkflowRunsFromTheModuleSelectionToItsReport("Workflow.Maintenance.MaintenanceExecutable", "ServiceDocument103", "Maintenance.xml", "1.499800");
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         /// <summary>
