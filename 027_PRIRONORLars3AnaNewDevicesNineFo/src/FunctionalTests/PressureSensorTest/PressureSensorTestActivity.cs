@@ -199,6 +199,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.PressureSensorT
             catch (Exception e)
             {
                 Console.WriteLine(e);
+                _nineFocusActivityHelper.SetResult(ExecutorResult.Failed, actTestString, Checklist);
                 TestIsRunning = false;
             }
         }
