@@ -283,6 +283,7 @@ false;
             catch (Exception e)
             {
                 Console.WriteLine(e);
+                _nineFocusActivityHelper.SetResult(ExecutorResult.Failed, actTestString, Checklist);
                 TestIsRunning = false;
             }
         }
