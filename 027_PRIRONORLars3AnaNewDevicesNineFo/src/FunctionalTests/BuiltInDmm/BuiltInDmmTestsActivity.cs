@@ -81,8 +81,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.BuiltInDmm
         protected override async Task OnActivatedAsync(CancellationToken cancellationToken)
         {
             // Without a ready platform the step completes at once and never subscribes to executor
-            // state changes, so a test started afterwards leaves TestIsRunning true and records no
-            // result.
+            // state changes; a test started afterwards cannot start and is recorded Failed.
             if (_core.CoreState != CoreState.Connected)
             {
                 RaiseCompleted();
@@ -183,6 +182,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.BuiltInDmm
             catch (Exception e)
             {
                 Console.WriteLine(e);
+                _nineFocusActivityHelper.SetResult(ExecutorResult.Failed, actTestString, Checklist);
                 TestIsRunning = false;
             }
         }
