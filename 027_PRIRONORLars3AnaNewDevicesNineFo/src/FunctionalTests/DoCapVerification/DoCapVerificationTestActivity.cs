@@ -236,6 +236,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.DoCapVerificati
             catch (Exception e)
             {
                 Console.WriteLine(e);
+                _nineFocusActivityHelper.SetResult(ExecutorResult.Failed, actTestString, Checklist);
                 TestIsRunning = false;
             }
         }
