@@ -408,8 +408,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.SbDesCond
 			}
 			catch (Exception ex)
 			{
-				// Any failure while preparing, pushing or starting the job is only written to the
-				// console; the checklist item keeps its previous result.
+				// Any failure while preparing, pushing or starting the job is written to the
+				// console and ends the running state; the checklist item keeps its previous result.
 				Console.WriteLine(ex);
 				TestIsRunning = false;
 			}
