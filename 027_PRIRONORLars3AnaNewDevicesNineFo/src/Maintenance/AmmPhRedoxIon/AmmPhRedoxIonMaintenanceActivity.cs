@@ -235,7 +235,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmPhRedoxIon
             }
 
             // All selections start at the first entry. If a list is empty, ElementAt in
-            // StartMaintenanceJob throws, and the catch there only writes it to the console.
+            // StartMaintenanceJob throws, and the catch there writes it to the console and ends
+            // the running state.
             SelectedModuleIndex = 0;
             SelectedVoltMeterToolSnrIndex = 0;
             SelectedToolSnrNtc30kIndex = 0;
