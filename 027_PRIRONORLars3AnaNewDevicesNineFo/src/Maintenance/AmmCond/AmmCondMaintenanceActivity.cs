@@ -448,8 +448,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmCond
             }
             catch (Exception e)
             {
-                // Any failure while building, pushing or running a job is only written to the
-                // console. The caller gets no exception.
+                // Any failure while building, pushing or running a job is written to the console
+                // and ends the running state. The caller gets no exception.
                 Console.WriteLine(e);
                 TestIsRunning = false;
             }
