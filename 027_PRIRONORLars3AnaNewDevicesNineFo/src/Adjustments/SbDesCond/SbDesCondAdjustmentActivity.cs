@@ -256,7 +256,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Adjustments.SbDesCond
             }
             catch (Exception e)
             {
-                // Exceptions are only written to the console and never passed on to the caller.
+                // Exceptions are written to the console, end the running state and are never
+                // passed on to the caller.
                 Console.WriteLine(e);
                 TestIsRunning = false;
             }
