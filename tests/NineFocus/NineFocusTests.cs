@@ -20,6 +20,7 @@ using PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses.Executor;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Data.StartNineFocusSwUpdate;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Data.StoreResultsOnOff;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.AmmCond;
+using PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.PressureSensorTest;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.HomeActivity;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.ModuleSelection;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Properties;
@@ -152,6 +153,26 @@ namespace PRIRONOR.Lars3.Tests.NineFocus
             Assert.Empty(_runner.MethodsRun);
             Assert.Equal(ExecutorResult.Failed, ResultOf(step, "ExternalNtc30k"));
             Assert.True(viewModel.ProceedCommand.CanExecute());
+        }
+
+        /// <summary>
+        /// The link to the instrument drops before the pressure sensor test is pressed: the test cannot run, its row
+        /// shows Fail and the screen is usable again.
+        /// </summary>
+        [Fact]
+        public async Task APressureSensorTestThatCannotRunIsRecordedFailed()
+        {
+            var step = (ChecklistActivity)await _program.RunActivityAsync(Ns + "FunctionalTests.PressureSensorTest.PressureSensorTestActivity");
+            await ProgramHarness.ActivatedAsync(step);
+            var viewModel = (PressureSensorTestActivityViewModel)ViewModelOf(step);
+            _instrument.Stop();
+            await Until(() => _program.Core.CoreState == CoreState.Disconnected);
+
+            viewModel.RunPressureSensorTestAsyncCommand.Execute();
+            await Until(() => viewModel.RunPressureSensorTestAsyncCommand.CanExecute());
+
+            Assert.Empty(_runner.MethodsRun);
+            Assert.Equal(ExecutorResult.Failed, ResultOf(step, "PressureSensorTest"));
         }
 
         [Fact]
