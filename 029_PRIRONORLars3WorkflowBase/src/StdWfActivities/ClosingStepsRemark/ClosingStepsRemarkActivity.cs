@@ -85,14 +85,6 @@ namespace PRIRONOR.Lars3.WorkflowBase.StdWfActivities.ClosingStepsRemark
             return _configuration;
         }
 
-        protected override void OnReset()
-        {
-            // The configuration is reset in place, so an object passed to SetConfiguration is
-            // itself overwritten with the defaults.
-            _configuration.resetToDefault();
-            base.OnReset();
-        }
-
         public virtual Instruction Instruction()
         {
             // Any state outside Started, ReadyToFinish and Finished throws instead of returning an instruction.
