@@ -1,11 +1,14 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
+using PRIRONOR.Lars3.Activity.Checklist;
 using PRIRONOR.Lars3.CustomerReportFunctions;
 using PRIRONOR.Lars3.CustomerReportFunctions.CustomerReportItems;
 using PRIRONOR.Lars3.CustomerReportFunctions.Interfaces;
 using PRIRONOR.Lars3.CustomerReportGenerators.StdSerializer;
 using PRIRONOR.Lars3.DSM.Arm.V1;
+using PRIRONOR.Lars3.Shell;
 using PRIRONOR.Lars3.Tests.Framework;
 using PRIRONOR.Lars3.Tests.Harness;
 using PRIRONOR.Lars3.WorkflowBase.StdWfActivities.Preparation;
@@ -50,6 +53,24 @@ namespace PRIRONOR.Lars3.Tests.Workflow
             Assert.False(dashboard.CanStartItem(preparationItem));
             Assert.True(dashboard.CanStartItem(testItem));
             Assert.False(dashboard.CanStartItem(reportItem));
+        }
+
+        [Fact]
+        public async Task PreparationStepKeepsItsChapterChecklistWhenReset()
+        {
+            using var harness = new ProgramHarness();
+            harness.User.Grant(ServiceTools.WorkFlowPro, "ApplicationSettings/Application/View1/ServiceDocument125");
+            await harness.StartAsync();
+            await harness.LoadOfflineAsync(OfflineCellula.Model);
+            var executable = (WorkflowBaseProExecutable)await harness.RunExecutableAsync("PRIRONOR.Lars3.AnaNewDevices.Cellula.Workflow.FunctionalTestReport.FunctionalTestReportExecutable");
+            ((StdWorkflowDashboardActivity)harness.Executor.CurrentActivity).StartItem(executable.Chapters[0].Items[0]);
+            await harness.WaitIdleAsync();
+            var preparation = Assert.IsType<PreparationActivity>(harness.Executor.CurrentActivity);
+
+            ((ChecklistActivityViewModel)new ViewModelLocator(harness.Core).ResolveViewModel(preparation)).ResetCommand.Execute();
+
+            Assert.Equal("Cellula:TalkToCustomerIfThereAreProblemsDuringServiceVisit", preparation.Checklist.First().TextKey);
+            Assert.Equal(string.Empty, preparation.MediaDocumentNumber);
         }
 
         [Fact]
