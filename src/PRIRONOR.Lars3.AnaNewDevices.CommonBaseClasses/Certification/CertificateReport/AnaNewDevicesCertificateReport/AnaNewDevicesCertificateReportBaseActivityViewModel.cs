@@ -20,11 +20,11 @@ namespace PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Certification.Certifica
     {
       get
       {
-        // AB#38605 Instruction above certification wizard if checksum error occured
+        // Instruction above certification wizard if checksum error occured
         if (_activity.HasChecksumError && _activity.CanFinish)
           return new Instruction(CommonBaseClassesText.WorkflowChecksumError, InstructionCharacter.WarningChar);
 
-        // AB#38016 Instructions to guide user through the assistant
+        // Instructions to guide user through the assistant
         if (!_activity.DeviceNotInDsm && !_activity.HasNoUserRights && !_activity.IsSuspended && !_activity.HasChecksumError && _activity.CanFinish)
           return new Instruction(CommonBaseClassesText.CertificationWorkflowComplete, InstructionCharacter.CheckboxChecked);
         // Any state not covered above falls back to the base instruction.
