@@ -97,7 +97,7 @@ namespace PRIRONOR.Lars3.Tests.Framework
             AssertViewInProgram("PRIRONOR.Lars3.Peripherals.Ql3PumpModule.PressureDisplay.PressureDisplayView");
         }
 
-        // Issue 25: the balance screens that wait for the user (003, 006, 008, 025, 026). Per model
+        // The balance screens that wait for the user (003, 006, 008, 025, 026). Per model
         // each job and the view model the shell builds for it (null: the job's own, job + "ViewModel");
         // a job marked "+" has its view in the first commit.
         private const string Balances = "PRIRONOR.Lars3.Balance.";
