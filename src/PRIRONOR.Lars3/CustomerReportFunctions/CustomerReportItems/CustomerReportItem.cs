@@ -200,26 +200,26 @@ namespace PRIRONOR.Lars3.CustomerReportFunctions.CustomerReportItems
         /// </summary>
         public string getTitleAndValueAsOneString(string TitleValueSeperator)
         {
-            string text = this.m_Title.Trim();
-            string text2 = this.m_Value.Trim();
-            string text3;
-            if (text.Length > 0)
+            string title = this.m_Title.Trim();
+            string value = this.m_Value.Trim();
+            string titleAndValue;
+            if (title.Length > 0)
             {
-                if (text2.Length > 0)
+                if (value.Length > 0)
                 {
-                    text3 = text + TitleValueSeperator + text2;
+                    titleAndValue = title + TitleValueSeperator + value;
                 }
                 else
                 {
-                    text3 = text;
+                    titleAndValue = title;
                 }
             }
             else
             {
-                text3 = text2;
+                titleAndValue = value;
             }
 
-            return text3;
+            return titleAndValue;
         }
 
         public void setItemId(string inItemId)
