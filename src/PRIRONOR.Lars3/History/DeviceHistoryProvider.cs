@@ -109,9 +109,9 @@ namespace PRIRONOR.Lars3.History
                     {
                         // Fetched one device at a time; a failure for any device aborts the whole
                         // load.
-                        var resd = await _armService.GetAllServiceEventsAsync(_core.Context.DsmDevice.DsmCustomer.Id, device.SerialNumber);
+                        var deviceServiceEvents = await _armService.GetAllServiceEventsAsync(_core.Context.DsmDevice.DsmCustomer.Id, device.SerialNumber);
 
-                        serviceEvents = serviceEvents.Concat(resd).ToArray();
+                        serviceEvents = serviceEvents.Concat(deviceServiceEvents).ToArray();
                     }
 
                     foreach (var serviceEvent in serviceEvents.Reverse())
