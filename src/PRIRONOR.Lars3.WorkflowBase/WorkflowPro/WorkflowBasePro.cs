@@ -165,14 +165,14 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro
     {
       foreach (Chapter chapter in this.Chapters)
       {
-        ChapterBasePro ControllConectToWorkflow = chapter as ChapterBasePro;
-        if (ControllConectToWorkflow == null) throw new InvalidOperationException("WorkflowBasePro can only handles BaseChapters");
+        ChapterBasePro chapterBasePro = chapter as ChapterBasePro;
+        if (chapterBasePro == null) throw new InvalidOperationException("WorkflowBasePro can only handles BaseChapters");
 
-        if (ControllConectToWorkflow.IsFinalized == false && ControllConectToWorkflow.IsUpcommingChapter == false)
+        if (chapterBasePro.IsFinalized == false && chapterBasePro.IsUpcommingChapter == false)
         {
-          if (ControllConectToWorkflow.HasItem(item) == true)
+          if (chapterBasePro.HasItem(item) == true)
           {
-            return ControllConectToWorkflow.CanStartItem(item);
+            return chapterBasePro.CanStartItem(item);
           }
         }
       }
@@ -192,10 +192,10 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro
       lastIndex++;
       for (; lastIndex < this.Chapters.Count; lastIndex++)
       {
-        ChapterBasePro ControllConectToWorkflow = this.Chapters[lastIndex] as ChapterBasePro;
-        if (ControllConectToWorkflow == null) throw new InvalidOperationException("WorkflowBasePro with a none ChapterBasePro");
+        ChapterBasePro chapterBasePro = this.Chapters[lastIndex] as ChapterBasePro;
+        if (chapterBasePro == null) throw new InvalidOperationException("WorkflowBasePro with a none ChapterBasePro");
 
-        if (ControllConectToWorkflow.IsActivChapter == true)
+        if (chapterBasePro.IsActivChapter == true)
         {
           return lastIndex;
         }
@@ -210,10 +210,10 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro
     {
       for (int chapterIndex = 0; chapterIndex < this.Chapters.Count; chapterIndex++)
       {
-        ChapterBasePro ControllConectToWorkflow = this.Chapters[chapterIndex] as ChapterBasePro;
-        if (ControllConectToWorkflow == null) throw new InvalidOperationException("WorkflowBasePro with a none ChapterBasePro");
+        ChapterBasePro chapterBasePro = this.Chapters[chapterIndex] as ChapterBasePro;
+        if (chapterBasePro == null) throw new InvalidOperationException("WorkflowBasePro with a none ChapterBasePro");
 
-        if (ControllConectToWorkflow.IsUpcommingChapter == true)
+        if (chapterBasePro.IsUpcommingChapter == true)
         {
           return chapterIndex;
         }
@@ -365,8 +365,8 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro
     /// </summary>
     public void raiseCertificateItemUpdate(ChapterBasePro chapter, int itemIndex)
     {
-      CertificateWorkflowItem cuccItem = chapter.Items[itemIndex] as CertificateWorkflowItem;
-      if (cuccItem != null)
+      CertificateWorkflowItem certificateItem = chapter.Items[itemIndex] as CertificateWorkflowItem;
+      if (certificateItem != null)
         RaisePropertyChanged(Text.CalibrationCertificatePerformed);
     }
 
@@ -379,10 +379,10 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro
     {
       foreach (Chapter chapter in this.Chapters)
       {
-        ChapterBasePro ControllConectToWorkflow = chapter as ChapterBasePro;
-        if (ControllConectToWorkflow != null)
+        ChapterBasePro chapterBasePro = chapter as ChapterBasePro;
+        if (chapterBasePro != null)
         {
-          ControllConectToWorkflow.InitializeAfterRestart(CustomerReportFileHandler);
+          chapterBasePro.InitializeAfterRestart(CustomerReportFileHandler);
         }
       }
     }
@@ -399,10 +399,10 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro
     /// </summary>
     public virtual void WorkflowItemIsStarted(IWorkflowItem item, IWorkflowProCustomerReportFileHandler customerReportFileHandler)
     {
-      ChapterBasePro ControllConectToWorkflow = item.Chapter as ChapterBasePro;
-      if (ControllConectToWorkflow != null)
+      ChapterBasePro chapterBasePro = item.Chapter as ChapterBasePro;
+      if (chapterBasePro != null)
       {
-        if (!ControllConectToWorkflow.IsReportStarted)
+        if (!chapterBasePro.IsReportStarted)
         {
           int indexOfNewActivChap = this.Chapters.IndexOf(item.Chapter);
 
@@ -416,9 +416,9 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro
               chapter.finalize();
             }
           }
-          ControllConectToWorkflow.writeChapterStateInBinFile(customerReportFileHandler, BinSectionState.Started);
+          chapterBasePro.writeChapterStateInBinFile(customerReportFileHandler, BinSectionState.Started);
         }
-        ControllConectToWorkflow.WorkflowItemIsStarted(item, customerReportFileHandler);
+        chapterBasePro.WorkflowItemIsStarted(item, customerReportFileHandler);
       }
     }
 
@@ -432,10 +432,10 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro
     public virtual object GetActivityConfiguration(IWorkflowItem workflowItem, Type activityType, object activityConfiguration)
     {
       // Null when the item's chapter is not a ChapterBasePro.
-      ChapterBasePro ControllConectToWorkflow = workflowItem.Chapter as ChapterBasePro;
-      if (ControllConectToWorkflow != null)
+      ChapterBasePro chapterBasePro = workflowItem.Chapter as ChapterBasePro;
+      if (chapterBasePro != null)
       {
-        return ControllConectToWorkflow.GetActivityConfiguration(workflowItem, activityType, activityConfiguration);
+        return chapterBasePro.GetActivityConfiguration(workflowItem, activityType, activityConfiguration);
       }
 
       return null;
@@ -531,10 +531,10 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro
     {
       foreach (Chapter chapter in this.Chapters)
       {
-        ChapterBasePro ControllConectToWorkflow = chapter as ChapterBasePro;
-        if (ControllConectToWorkflow != null)
+        ChapterBasePro chapterBasePro = chapter as ChapterBasePro;
+        if (chapterBasePro != null)
         {
-          ControllConectToWorkflow.TriggerNotFinishedChapter(WorkflowUpdateRequestID);
+          chapterBasePro.TriggerNotFinishedChapter(WorkflowUpdateRequestID);
         }
       }
     }
