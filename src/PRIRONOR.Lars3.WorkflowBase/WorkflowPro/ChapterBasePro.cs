@@ -233,7 +233,7 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro
                         }
 
                         // Performed: the last covered item becomes next. It counts as completed,
-                        // so the following UpateIsNext moves on past the covered range.
+                        // so the following UpdateIsNext moves on past the covered range.
                         Items[CertificateLastActivityWorkflowIndex].IsNext = true;
                         _workflowHandle.raiseCertificateItemUpdate(this, CertificateWorkflowItemIndex);
 
@@ -334,14 +334,14 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro
         /// when every item, optional ones included, is completed. An empty chapter is finalized at
         /// once.
         /// </summary>
-        public virtual bool UpateIsNext()
+        public virtual bool UpdateIsNext()
         {
             if (0 >= Items.Count)
             {
                 _allMandatoryTaskDone = true;
                 _allOpenTasksDone = true;
                 finalize();
-                return UpateIsNext_Postprocess(NO_ITEM_INDEX, true);
+                return UpdateIsNext_Postprocess(NO_ITEM_INDEX, true);
             }
 
             // IsNextSearch
@@ -359,7 +359,7 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro
             {
                 // there is no IsNext item, search the first IsMandatory item           
 
-                actItemIsNextIndex = UpateIsNext_getNextItemIndex(NO_ITEM_INDEX);
+                actItemIsNextIndex = UpdateIsNext_getNextItemIndex(NO_ITEM_INDEX);
 
                 if (NO_ITEM_INDEX == actItemIsNextIndex)
                 {
@@ -372,11 +372,11 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro
                     {
                         finalize();
                     }
-                    return UpateIsNext_Postprocess(NO_ITEM_INDEX, true);
+                    return UpdateIsNext_Postprocess(NO_ITEM_INDEX, true);
                 }
                 // there is a IsMandatory item
                 Items[actItemIsNextIndex].IsNext = true;
-                return UpateIsNext_Postprocess(actItemIsNextIndex, false);
+                return UpdateIsNext_Postprocess(actItemIsNextIndex, false);
             }
 
             if (isActItemCompleted(actItemIsNextIndex))
@@ -408,7 +408,7 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro
 
                 // Clear before searching so that only one item holds IsNext.
                 Items[actItemIsNextIndex].IsNext = false;
-                actItemIsNextIndex = UpateIsNext_getNextItemIndex(actItemIsNextIndex);
+                actItemIsNextIndex = UpdateIsNext_getNextItemIndex(actItemIsNextIndex);
                 if (actItemIsNextIndex < 0)
                 {
                     #region There is no more Mandatory Item
@@ -421,21 +421,21 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro
                         finalize();
                     }
 
-                    return UpateIsNext_Postprocess(actItemIsNextIndex, true);
+                    return UpdateIsNext_Postprocess(actItemIsNextIndex, true);
 
                     #endregion //There is no more Mandatory Item
                 }
 
                 Items[actItemIsNextIndex].IsNext = true;
-                return UpateIsNext_Postprocess(actItemIsNextIndex, false);
+                return UpdateIsNext_Postprocess(actItemIsNextIndex, false);
             }
             else
             {
-                return UpateIsNext_Postprocess(actItemIsNextIndex, false);
+                return UpdateIsNext_Postprocess(actItemIsNextIndex, false);
             }
         }
 
-        protected virtual bool UpateIsNext_Postprocess(int NextItemIndex, bool ChapterIsComplete)
+        protected virtual bool UpdateIsNext_Postprocess(int NextItemIndex, bool ChapterIsComplete)
         {
             return ChapterIsComplete;
         }
@@ -471,7 +471,7 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro
         /// Returns the first mandatory item at or after the start position, or -1. Completion is
         /// not checked here.
         /// </summary>
-        protected virtual int UpateIsNext_getNextItemIndex(int actItemIsNextIndex)
+        protected virtual int UpdateIsNext_getNextItemIndex(int actItemIsNextIndex)
         {
             int NextItemIndex = 0;
             if (NO_ITEM_INDEX == actItemIsNextIndex)
@@ -726,7 +726,7 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro
                 {
                     item.IsNext = false;
                 }
-                var nextItemIndex = UpateIsNext_getNextItemIndex(NO_ITEM_INDEX);
+                var nextItemIndex = UpdateIsNext_getNextItemIndex(NO_ITEM_INDEX);
 
                 if (NO_ITEM_INDEX == nextItemIndex)
                 {

@@ -274,7 +274,7 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro
       }
 
       // Walk the active chapters in index order. A chapter reporting true from
-      // ActiveChapter_UpateIsNext is finalized once all its open tasks are done, and the walk
+      // ActiveChapter_UpdateIsNext is finalized once all its open tasks are done, and the walk
       // moves on. The first chapter still in progress ends the call with the workflow not
       // completed.
       do
@@ -282,10 +282,10 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro
         ChapterBasePro activeChapter = this.Chapters[indexOfNextActiveChapter] as ChapterBasePro;
         if (activeChapter == null) throw new InvalidOperationException("WorkflowBasePro with a none ChapterBasePro");
 
-        if (ActiveChapter_UpateIsNext(activeChapter) == true) //continue with next chapter
+        if (ActiveChapter_UpdateIsNext(activeChapter) == true) //continue with next chapter
         {
           if (activeChapter.AllOpenTasksDone == true )
-            activeChapter.finalize();// => makes ActiveChapter_UpateIsNext to true
+            activeChapter.finalize();// => makes ActiveChapter_UpdateIsNext to true
 
           // The flag only describes the chapter from the activation step above, so it is cleared
           // when moving on.
@@ -334,9 +334,9 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro
     {
       return workflowIsCompleted;
     }
-    protected virtual bool ActiveChapter_UpateIsNext(ChapterBasePro activeChapter)
+    protected virtual bool ActiveChapter_UpdateIsNext(ChapterBasePro activeChapter)
     {
-      return activeChapter.UpateIsNext();
+      return activeChapter.UpdateIsNext();
     }
     /// <summary>
     /// Gives the index after a closed chapter, or NO_CHAPTER_INDEX past the end. With 3 chapters, 1
