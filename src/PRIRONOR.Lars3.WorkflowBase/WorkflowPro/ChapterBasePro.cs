@@ -38,10 +38,10 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro
         /// <summary>
         /// A chapter starts as upcoming and leaves that state only through ActivateAndOpen.
         /// </summary>
-        private bool _isUpcommingChapter = true;
-        public bool IsUpcommingChapter
+        private bool _isUpcomingChapter = true;
+        public bool IsUpcomingChapter
         {
-            get { return _isUpcommingChapter; }
+            get { return _isUpcomingChapter; }
         }
 
         private bool _isReportStarted;
@@ -59,9 +59,9 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro
         /// <summary>
         /// True once activated and until finalized.
         /// </summary>
-        public bool IsActivChapter
+        public bool IsActiveChapter
         {
-            get { return !_isFinalized && !_isUpcommingChapter; }
+            get { return !_isFinalized && !_isUpcomingChapter; }
         }
 
         protected IWorkflowBaseProHandle _workflowHandle;
@@ -269,7 +269,7 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro
                 return false;
             }
 
-            if (this.IsUpcommingChapter)
+            if (this.IsUpcomingChapter)
             {
                 return false;
             }
@@ -687,7 +687,7 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro
         /// </summary>
         public virtual bool open()
         {
-            if (!_isUpcommingChapter)
+            if (!_isUpcomingChapter)
             {
                 IsOpen = true;
             }
@@ -705,17 +705,17 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro
         /// </summary>
         public virtual bool ActivateAndOpen()
         {
-            if ((!_isUpcommingChapter) || _isFinalized)
+            if ((!_isUpcomingChapter) || _isFinalized)
             {
                 return false;
             }
 
-            if (_isUpcommingChapter)
+            if (_isUpcomingChapter)
             {
                 UpdateBeforeActivate();
             }
 
-            _isUpcommingChapter = false;
+            _isUpcomingChapter = false;
             IsOpen = true;
 
             bool ChapterIsComplete;

@@ -168,7 +168,7 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro
         ChapterBasePro chapterBasePro = chapter as ChapterBasePro;
         if (chapterBasePro == null) throw new InvalidOperationException("WorkflowBasePro can only handles BaseChapters");
 
-        if (chapterBasePro.IsFinalized == false && chapterBasePro.IsUpcommingChapter == false)
+        if (chapterBasePro.IsFinalized == false && chapterBasePro.IsUpcomingChapter == false)
         {
           if (chapterBasePro.HasItem(item) == true)
           {
@@ -195,7 +195,7 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro
         ChapterBasePro chapterBasePro = this.Chapters[lastIndex] as ChapterBasePro;
         if (chapterBasePro == null) throw new InvalidOperationException("WorkflowBasePro with a none ChapterBasePro");
 
-        if (chapterBasePro.IsActivChapter == true)
+        if (chapterBasePro.IsActiveChapter == true)
         {
           return lastIndex;
         }
@@ -206,14 +206,14 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro
     /// <summary>
     /// Searches from index 0, so the lowest upcoming chapter always wins.
     /// </summary>
-    private int getIndexFirstUpcommingChapter()
+    private int getIndexFirstUpcomingChapter()
     {
       for (int chapterIndex = 0; chapterIndex < this.Chapters.Count; chapterIndex++)
       {
         ChapterBasePro chapterBasePro = this.Chapters[chapterIndex] as ChapterBasePro;
         if (chapterBasePro == null) throw new InvalidOperationException("WorkflowBasePro with a none ChapterBasePro");
 
-        if (chapterBasePro.IsUpcommingChapter == true)
+        if (chapterBasePro.IsUpcomingChapter == true)
         {
           return chapterIndex;
         }
@@ -243,9 +243,9 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro
       }
 
       int indexOfNextActiveChapter = getIndexOfNextActiveChapter(NO_CHAPTER_INDEX);//if one or more active chapters exist  
-      int indexOfFirstUpcommingChapter = getIndexFirstUpcommingChapter();
+      int indexOfFirstUpcomingChapter = getIndexFirstUpcomingChapter();
 
-      if (NO_CHAPTER_INDEX == indexOfNextActiveChapter && NO_CHAPTER_INDEX == indexOfFirstUpcommingChapter)
+      if (NO_CHAPTER_INDEX == indexOfNextActiveChapter && NO_CHAPTER_INDEX == indexOfFirstUpcomingChapter)
       {
         return UpdateIsNext_Postprocess(NO_CHAPTER_INDEX, false, true); //workflow completed - all chapters are finialized
       }
@@ -254,16 +254,16 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro
       // false but the chapter is already active, it is evaluated in the walk below instead.
       if (NO_CHAPTER_INDEX == indexOfNextActiveChapter)
       {
-        ChapterBasePro firstUpcommingChapter = this.Chapters[indexOfFirstUpcommingChapter] as ChapterBasePro;
-        if (firstUpcommingChapter == null) throw new InvalidOperationException("WorkflowBasePro with a none ChapterBasePro");
+        ChapterBasePro firstUpcomingChapter = this.Chapters[indexOfFirstUpcomingChapter] as ChapterBasePro;
+        if (firstUpcomingChapter == null) throw new InvalidOperationException("WorkflowBasePro with a none ChapterBasePro");
 
-        indexOfNextActiveChapter = indexOfFirstUpcommingChapter;
+        indexOfNextActiveChapter = indexOfFirstUpcomingChapter;
         rollbackWorkflowInstruction();
-        if (firstUpcommingChapter.ActivateAndOpen() == true)
+        if (firstUpcomingChapter.ActivateAndOpen() == true)
         {
-          return UpdateIsNext_Postprocess(indexOfFirstUpcommingChapter, true, false);  //new chapter activated, workflow isn't completed
+          return UpdateIsNext_Postprocess(indexOfFirstUpcomingChapter, true, false);  //new chapter activated, workflow isn't completed
         }
-        else if(firstUpcommingChapter.IsActivChapter == true)
+        else if(firstUpcomingChapter.IsActiveChapter == true)
         {
           activeChapterBeforeActivation = true;
         }
@@ -304,21 +304,21 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro
       do
       {
         rollbackWorkflowInstruction();
-        indexOfFirstUpcommingChapter = getIndexFirstUpcommingChapter();
-        if (NO_CHAPTER_INDEX == indexOfFirstUpcommingChapter)
+        indexOfFirstUpcomingChapter = getIndexFirstUpcomingChapter();
+        if (NO_CHAPTER_INDEX == indexOfFirstUpcomingChapter)
         {
           break;  //no more chapter are available, workflow is completed
         }
 
-        ChapterBasePro firstUpcommingChapter = this.Chapters[indexOfFirstUpcommingChapter] as ChapterBasePro;
-        if (firstUpcommingChapter == null) throw new InvalidOperationException("WorkflowBasePro with a none ChapterBasePro");
+        ChapterBasePro firstUpcomingChapter = this.Chapters[indexOfFirstUpcomingChapter] as ChapterBasePro;
+        if (firstUpcomingChapter == null) throw new InvalidOperationException("WorkflowBasePro with a none ChapterBasePro");
 
-        indexOfNextActiveChapter = indexOfFirstUpcommingChapter;
-        if (firstUpcommingChapter.ActivateAndOpen() == true)
+        indexOfNextActiveChapter = indexOfFirstUpcomingChapter;
+        if (firstUpcomingChapter.ActivateAndOpen() == true)
         {
           return UpdateIsNext_Postprocess(indexOfNextActiveChapter, true, false);  //new chapter activated, workflow not completed
         }
-        else if(firstUpcommingChapter.IsActivChapter == false)
+        else if(firstUpcomingChapter.IsActiveChapter == false)
         {
           throw new InvalidOperationException("WorkflowBasePro could not activate next chapter");
         }
@@ -404,11 +404,11 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro
       {
         if (!chapterBasePro.IsReportStarted)
         {
-          int indexOfNewActivChap = this.Chapters.IndexOf(item.Chapter);
+          int indexOfNewActiveChapter = this.Chapters.IndexOf(item.Chapter);
 
           // Starting an item in chapter 3 finalizes chapters 0 to 2 if not yet finalized; a
           // chapter missing from the list gives index -1, and nothing is closed.
-          for (int indexOfChapterWhichShouldClose = 0; indexOfNewActivChap > indexOfChapterWhichShouldClose; indexOfChapterWhichShouldClose++)
+          for (int indexOfChapterWhichShouldClose = 0; indexOfNewActiveChapter > indexOfChapterWhichShouldClose; indexOfChapterWhichShouldClose++)
           {
             ChapterBasePro chapter = this.Chapters[indexOfChapterWhichShouldClose] as ChapterBasePro;
             if (chapter != null && chapter.IsFinalized == false)
