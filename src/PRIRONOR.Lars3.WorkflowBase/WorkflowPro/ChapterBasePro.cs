@@ -73,7 +73,7 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro
             get
             {
                 // Checks the index first so Items is never indexed with -1.
-                if (-1 != CertificateWorkflowItemIndex && (null != Items[CertificateWorkflowItemIndex]))
+                if (NO_ITEM_INDEX != CertificateWorkflowItemIndex && (null != Items[CertificateWorkflowItemIndex]))
                 {
                     return Items[CertificateWorkflowItemIndex] as CertificateWorkflowItem;
                 }

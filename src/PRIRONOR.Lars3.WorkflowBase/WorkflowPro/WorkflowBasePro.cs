@@ -184,9 +184,9 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro
     /// Returns the first active chapter after lastIndex, or NO_CHAPTER_INDEX. Values below -1 are
     /// raised to -1 so the search starts at 0; for example, lastIndex 2 searches from index 3.
     /// </summary>
-    private int getIndexOfNextActiveChapter(int lastIndex = -1)
+    private int getIndexOfNextActiveChapter(int lastIndex = NO_CHAPTER_INDEX)
     {
-      if(lastIndex<-1)
+      if(lastIndex<NO_CHAPTER_INDEX)
         lastIndex=NO_CHAPTER_INDEX;
 
       lastIndex++;
