@@ -112,7 +112,7 @@ namespace PRIRONOR.Lars3.WorkflowBase.CustomerReportXmlGenerators.CertificateRep
       }
     }
 
-    protected override string getAttributeStringForColumnLabelForTableElement(int ColumnIndex, ICustomerReportItem inColumnHeaderRowCell, int NoOfColumsInTable)
+    protected override string getAttributeStringForColumnLabelForTableElement(int ColumnIndex, ICustomerReportItem inColumnHeaderRowCell, int NoOfColumnsInTable)
     {
       if (inColumnHeaderRowCell != null)
       {
@@ -125,10 +125,10 @@ namespace PRIRONOR.Lars3.WorkflowBase.CustomerReportXmlGenerators.CertificateRep
     }
 
     /// <summary>
-    /// Always emits exactly NoOfColums cell attributes; a row with fewer cells gets the missing
+    /// Always emits exactly NoOfColumns cell attributes; a row with fewer cells gets the missing
     /// columns logged and left out rather than failing.
     /// </summary>
-    protected override void writeRowElement(ICustomerReportItem RowCandidate, string RowPrefix, string RowElementName, int NoOfColums, string Postfix, ref StreamWriter ioStream)
+    protected override void writeRowElement(ICustomerReportItem RowCandidate, string RowPrefix, string RowElementName, int NoOfColumns, string Postfix, ref StreamWriter ioStream)
     {
       if (RowCandidate is Row)
       {
@@ -138,7 +138,7 @@ namespace PRIRONOR.Lars3.WorkflowBase.CustomerReportXmlGenerators.CertificateRep
 
         int NoOfRowCells = RowCandidate.getNoOfChildren();
         // Cells beyond the table's column count are ignored.
-        for (int ColumnIndex = 0; ColumnIndex < NoOfColums; ColumnIndex++)
+        for (int ColumnIndex = 0; ColumnIndex < NoOfColumns; ColumnIndex++)
         {
           ICustomerReportItem RowCell = null;
           if (ColumnIndex < NoOfRowCells)

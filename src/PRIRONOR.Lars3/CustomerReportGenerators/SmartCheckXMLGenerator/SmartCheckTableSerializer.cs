@@ -122,7 +122,7 @@ namespace PRIRONOR.Lars3.CustomerReportGenerators.SmartCheckXMLGenerator
             ioStream.WriteLine(Prefix + "</" + TableElementName + ">" + Postfix);
         }
 
-        protected virtual void writeRowElement(ICustomerReportItem RowCandidate, string RowPrefix, string RowElementName, int NoOfColums, string Postfix, ref StreamWriter ioStream)
+        protected virtual void writeRowElement(ICustomerReportItem RowCandidate, string RowPrefix, string RowElementName, int NoOfColumns, string Postfix, ref StreamWriter ioStream)
         {
             if (!(RowCandidate is Row))
             {
@@ -131,14 +131,14 @@ namespace PRIRONOR.Lars3.CustomerReportGenerators.SmartCheckXMLGenerator
             }
 
             string attributes = getLabelAttributStringForRowElement(RowCandidate) + getKeyAttributStringForRowElement(RowCandidate);
-            for (int columnIndex = 0; columnIndex < NoOfColums; columnIndex++)
+            for (int columnIndex = 0; columnIndex < NoOfColumns; columnIndex++)
             {
                 attributes += getCellAttributStringForRowElement(columnIndex, RowCandidate.getChild(columnIndex));
             }
             ioStream.WriteLine(RowPrefix + "<" + RowElementName + attributes + " />" + Postfix);
         }
 
-        protected virtual string getAttributeStringForColumnLabelForTableElement(int ColumnIndex, ICustomerReportItem inColumnHeaderRowCell, int NoOfColumsInTable)
+        protected virtual string getAttributeStringForColumnLabelForTableElement(int ColumnIndex, ICustomerReportItem inColumnHeaderRowCell, int NoOfColumnsInTable)
         {
             if (inColumnHeaderRowCell == null)
             {
