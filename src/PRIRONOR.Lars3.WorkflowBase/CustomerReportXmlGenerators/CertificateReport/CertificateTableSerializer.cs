@@ -29,11 +29,11 @@ namespace PRIRONOR.Lars3.WorkflowBase.CustomerReportXmlGenerators.CertificateRep
         string tableInnerPrefix = Prefix + getTabulatorString();
         writeTableStartElement(customerReportItem, tableOuterPrefix, tableElementName, noOfColumns, Postfix, ref ioStream);
 
-        int noChilds = customerReportItem.getNoOfChildren();
+        int noOfChildren = customerReportItem.getNoOfChildren();
 
         // Starts at 1, so child 0 is never written as a row; children that are not Rows are logged
         // and skipped by writeRowElement.
-        for (int RowIndex = 1; RowIndex < noChilds; RowIndex++)
+        for (int RowIndex = 1; RowIndex < noOfChildren; RowIndex++)
         {
           ICustomerReportItem CustomReportRow = customerReportItem.getChild(RowIndex);
           writeRowElement(CustomReportRow, tableInnerPrefix, rowElementName, noOfColumns, Postfix, ref ioStream);
@@ -165,8 +165,8 @@ namespace PRIRONOR.Lars3.WorkflowBase.CustomerReportXmlGenerators.CertificateRep
       {
         if (inRow is Row)
         {
-          string isCritical = inRow.getTitle();
-          return " Label=\"" + isCritical + "\"";
+          string label = inRow.getTitle();
+          return " Label=\"" + label + "\"";
 
         }
         else
