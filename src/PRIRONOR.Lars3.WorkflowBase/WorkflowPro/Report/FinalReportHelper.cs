@@ -89,7 +89,7 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro.Report
             { 
                 // Column count of the table type decides the layout. Zero or less skips the table,
                 // leaving only the summary title.
-                int SumBinEntries = CRIt.NamedTableCreator.GetNamedOfColums(TableType);
+                int SumBinEntries = CRIt.NamedTableCreator.GetNoOfColumns(TableType);
                 CRIt.NamedRowType NamedRowType = CRIt.NamedTableCreator.GetNamedRowType(TableType);
                 
                 List<string> SumLabels = new List<string>();

@@ -35,7 +35,7 @@ namespace PRIRONOR.Lars3.CustomerReportFunctions.CustomerReportItems
         public static NamedTable NamedTable(NamedTableType tableType, string label, string key, params string[] columnLabels)
         {
             var table = new NamedTable(tableType, label, key);
-            int noOfColumns = GetNamedOfColums(tableType);
+            int noOfColumns = GetNoOfColumns(tableType);
             for (int i = 0; i < noOfColumns && i < columnLabels.Length; i++)
             {
                 table.addMetaData("Column" + (i + 1) + "Label", columnLabels[i] ?? "");
@@ -61,7 +61,7 @@ namespace PRIRONOR.Lars3.CustomerReportFunctions.CustomerReportItems
         /// <summary>
         /// Number of value columns of the layout; 0 for None.
         /// </summary>
-        public static int GetNamedOfColums(NamedTableType tableType)
+        public static int GetNoOfColumns(NamedTableType tableType)
         {
             switch (tableType)
             {
