@@ -119,12 +119,12 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro.Report
         {
             if (null == parentItem)
                 return null;
-            int nextInxed = 0;
+            int nextIndex = 0;
             // Example: a section found at index 3 makes the scan start at index 4, so the same
             // section is never returned twice.
             if (null != actBinSection && actBinSection.ReadingChildIndex >= 0)
-                nextInxed = actBinSection.ReadingChildIndex + 1;
-            for (int i = nextInxed; i < parentItem.getNoOfChildren(); i++)
+                nextIndex = actBinSection.ReadingChildIndex + 1;
+            for (int i = nextIndex; i < parentItem.getNoOfChildren(); i++)
             {
                 BinSection res = parentItem.getChild(i) as BinSection;
                 if (null != res)
@@ -144,10 +144,10 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro.Report
         {
             if (null == parentItem)
                 return null;
-            int nextInxed = 0;
+            int nextIndex = 0;
             if (null != actBinSection && actBinSection.ReadingChildIndex >= 0)
-                nextInxed = actBinSection.ReadingChildIndex + 1;
-            for (int i = nextInxed; i < parentItem.getNoOfChildren(); i++)
+                nextIndex = actBinSection.ReadingChildIndex + 1;
+            for (int i = nextIndex; i < parentItem.getNoOfChildren(); i++)
             {
                 BinSection res = parentItem.getChild(i) as BinSection;
                 if (null != res && type == res.SectionType)
@@ -229,10 +229,10 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro.Report
         {
             if (null == parentItem)
                 return null;
-            int nextInxed = 0;
+            int nextIndex = 0;
             if (null != actBinSection && actBinSection.ReadingChildIndex >= 0)
-                nextInxed = actBinSection.ReadingChildIndex + 1;
-            for (int i = nextInxed; i < parentItem.getNoOfChildren(); i++)
+                nextIndex = actBinSection.ReadingChildIndex + 1;
+            for (int i = nextIndex; i < parentItem.getNoOfChildren(); i++)
             {
                 BinSection res = parentItem.getChild(i) as BinSection;
                 if (null != res && res.getItemId() == Id)
@@ -248,10 +248,10 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro.Report
         {
             if (null == parentItem)
                 return null;
-            int nextInxed = 0;
+            int nextIndex = 0;
             if (null != actBinSection && actBinSection.ReadingChildIndex >= 0)
-                nextInxed = actBinSection.ReadingChildIndex + 1;
-            for (int i = nextInxed; i < parentItem.getNoOfChildren(); i++)
+                nextIndex = actBinSection.ReadingChildIndex + 1;
+            for (int i = nextIndex; i < parentItem.getNoOfChildren(); i++)
             {
                 BinSection res = parentItem.getChild(i) as BinSection;
                 // Assumes getItemId() on a BinSection returns non-null; StartsWith would throw on
@@ -269,10 +269,10 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro.Report
         {
             if (null == parentItem)
                 return null;
-            int nextInxed = 0;
+            int nextIndex = 0;
             if (null != actBinSection && actBinSection.ReadingChildIndex >= 0)
-                nextInxed = actBinSection.ReadingChildIndex + 1;
-            for (int i = nextInxed; i < parentItem.getNoOfChildren(); i++)
+                nextIndex = actBinSection.ReadingChildIndex + 1;
+            for (int i = nextIndex; i < parentItem.getNoOfChildren(); i++)
             {
                 BinSection res = parentItem.getChild(i) as BinSection;
                 // Same null requirement as the StartsWith search, here for Contains.
