@@ -74,9 +74,9 @@ namespace PRIRONOR.Lars3.WorkflowBase.StdWfActivities.StdChecklistReportActivity
 				if (checkList != null)
 				{
 					int rowIndex = 0;
-					List<IChecklistItem> singeChecklistList = checkList.ToList();
-					BinEntrySingleCheckList.AddKeyValue("NoOfRows", singeChecklistList.Count());
-					foreach (var item in singeChecklistList)
+					List<IChecklistItem> singleChecklistList = checkList.ToList();
+					BinEntrySingleCheckList.AddKeyValue("NoOfRows", singleChecklistList.Count());
+					foreach (var item in singleChecklistList)
 					{
 						rowIndex++;
 						string postFix = "_" + rowIndex.ToString();
