@@ -225,25 +225,25 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro.Report
             // non-null, so a subclass drops one by setting it to null. With the defaults this
             // gives <ROOT xmlns:xsi="..." xmlns:xsd="..."
             // xsi:noNamespaceSchemaLocation="INPUT_ROOT.xsd" ReportType="RootReport">.
-            string tempXMLREootNoteStart = "<" + _XMLRootNoteName;
+            string tempXMLRootNoteStart = "<" + _XMLRootNoteName;
             if (null != _XMLRootNoteAttributeName)
-                tempXMLREootNoteStart += " name=\"" + _XMLRootNoteAttributeName + "\"";
+                tempXMLRootNoteStart += " name=\"" + _XMLRootNoteAttributeName + "\"";
 
             if (null != _XMLRootNoteAttributeXmlnsXsi)
-                tempXMLREootNoteStart += " xmlns:xsi=\"" + _XMLRootNoteAttributeXmlnsXsi + "\"";
+                tempXMLRootNoteStart += " xmlns:xsi=\"" + _XMLRootNoteAttributeXmlnsXsi + "\"";
 
             if (null != _XMLRootNoteAttributeXmlnsXsd)
-                tempXMLREootNoteStart += " xmlns:xsd=\"" + _XMLRootNoteAttributeXmlnsXsd + "\"";
+                tempXMLRootNoteStart += " xmlns:xsd=\"" + _XMLRootNoteAttributeXmlnsXsd + "\"";
 
             if (null != _XMLRootNoteAttributeXmlnsXsiNoNamespaceSchemaLocation)
-                tempXMLREootNoteStart += " xsi:noNamespaceSchemaLocation=\"" + _XMLRootNoteAttributeXmlnsXsiNoNamespaceSchemaLocation + "\"";
+                tempXMLRootNoteStart += " xsi:noNamespaceSchemaLocation=\"" + _XMLRootNoteAttributeXmlnsXsiNoNamespaceSchemaLocation + "\"";
 
             if (null != _XMLRootNoteAttributeReportType)
-                tempXMLREootNoteStart += " ReportType=\"" + _XMLRootNoteAttributeReportType + "\"";
+                tempXMLRootNoteStart += " ReportType=\"" + _XMLRootNoteAttributeReportType + "\"";
 
-            tempXMLREootNoteStart += ">";
+            tempXMLRootNoteStart += ">";
 
-            _CertificateBaseProXmlGenerator.XMLRootNoteStart = tempXMLREootNoteStart;
+            _CertificateBaseProXmlGenerator.XMLRootNoteStart = tempXMLRootNoteStart;
 
             // Uses the same root name as the opening tag, so both tags stay matched.
             _CertificateBaseProXmlGenerator.XMLRootNoteEnd = "</" + _XMLRootNoteName + ">";
