@@ -113,7 +113,7 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro.Report
         /// Increments the row count, then stores the label and key under the new 1-based row
         /// suffix. The first row becomes "_1".
         /// </summary>
-        public static void NamedTableCreator_AddTableRowToBinSection(ref BinSection binSelection, string rowLable, string rowKey)
+        public static void NamedTableCreator_AddTableRowToBinSection(ref BinSection binSelection, string rowLabel, string rowKey)
         {
             if (null == binSelection)
                 throw new System.ArgumentNullException("binSelection");
@@ -126,7 +126,7 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro.Report
 
             string rowIDSave = @"_" + noOfRows.ToString();
 
-            binSelection.AddKeyValue(BinReportReader.RowLabelAttrKey + rowIDSave, rowLable, EValueType.String);
+            binSelection.AddKeyValue(BinReportReader.RowLabelAttrKey + rowIDSave, rowLabel, EValueType.String);
             binSelection.AddKeyValue(BinReportReader.RowKeyAttrKey + rowIDSave, rowKey, EValueType.String);
         }
 

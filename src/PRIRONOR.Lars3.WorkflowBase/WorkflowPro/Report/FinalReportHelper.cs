@@ -467,18 +467,18 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro.Report
         /// RemarkLabel is replaced; if replacement fails and creation is allowed, the key is added
         /// and success is reported.
         /// </summary>
-        public static bool UpdateRemarkLabel(ref BinSection activityBinSection, string newRemarkLable, bool createIfNotExist = true)
+        public static bool UpdateRemarkLabel(ref BinSection activityBinSection, string newRemarkLabel, bool createIfNotExist = true)
         {
-            if (activityBinSection == null || newRemarkLable == null)
+            if (activityBinSection == null || newRemarkLabel == null)
             {
                 return false;
             }
 
-            bool success = activityBinSection.ReplaceValue("RemarkLabel", newRemarkLable, CRIntf.EValueType.String);
+            bool success = activityBinSection.ReplaceValue("RemarkLabel", newRemarkLabel, CRIntf.EValueType.String);
 
             if (!success && createIfNotExist)
             {
-                activityBinSection.AddKeyValue("RemarkLabel", newRemarkLable, CRIntf.EValueType.String);
+                activityBinSection.AddKeyValue("RemarkLabel", newRemarkLabel, CRIntf.EValueType.String);
                 success = true;
             }
             return success;
