@@ -382,8 +382,7 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro.Report
         /// </summary>
         public ICustomerReportItem GetICustomerReportItem(string ItemId)
         {
-            var ItemFound = getChildById(ItemId);
-            return ItemFound ?? null;
+            return getChildById(ItemId);
         }
 
         public int getParentChildIndex()
