@@ -175,8 +175,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.DeviceCommunication
                 // Opens a session and enters service mode first if there is no session yet. Device
                 // commands below rely on this.
                 await PerformConnectionCheck(cancellationToken);
-                IInstrumentInfo instrumentInfo = await _connection.GetInstrumentInfoAsync(cancellationToken);
-                return instrumentInfo;
+                return await _connection.GetInstrumentInfoAsync(cancellationToken);
             }
             catch (Exception e)
             {
