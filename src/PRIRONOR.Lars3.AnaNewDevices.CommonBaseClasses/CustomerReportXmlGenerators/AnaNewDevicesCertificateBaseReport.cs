@@ -260,16 +260,15 @@ namespace PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.CustomerReportXmlGenera
         {
             if (ContentItem != null)
             {
-                const int i = 0;
-                var j = ContentItem.getNoOfChildren();
+                var noOfChildren = ContentItem.getNoOfChildren();
                 var index = -1;
                 // Searches all children and keeps the last match, so the newest section with this
                 // id is returned.
-                for (var ii = i; ii < j; ii++)
+                for (var childIndex = 0; childIndex < noOfChildren; childIndex++)
                 {
-                    if (ContentItem.getChild(ii).getItemId() == itemId)
+                    if (ContentItem.getChild(childIndex).getItemId() == itemId)
                     {
-                        index = ii;
+                        index = childIndex;
                     }
                 }
 
