@@ -45,7 +45,7 @@ namespace PRIRONOR.Lars3.WorkflowBase.StdWfActivities.ClosingSteps
                 RaisePropertyChanged(nameof(Checklist));
                 // Unload is started but not awaited; the method returns true before the device has
                 // disconnected.
-                if(_configuration.diconnectDeviceWhenStartActivity)
+                if(_configuration.disconnectDeviceWhenStartActivity)
                 {
                     _core.UnloadDeviceAsync(CancellationToken.None);
                 }

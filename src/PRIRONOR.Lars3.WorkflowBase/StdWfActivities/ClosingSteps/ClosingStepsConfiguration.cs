@@ -12,7 +12,7 @@ namespace PRIRONOR.Lars3.WorkflowBase.StdWfActivities.ClosingSteps
         public string Name;
         public IEnumerable<IChecklistItem> Items;
         public IEnumerable<IChecklistItemOption> ChecklistOptions;
-        public bool diconnectDeviceWhenStartActivity;
+        public bool disconnectDeviceWhenStartActivity;
 
         public ClosingStepsConfiguration()
         {
@@ -36,7 +36,7 @@ namespace PRIRONOR.Lars3.WorkflowBase.StdWfActivities.ClosingSteps
             };
             // Empty array rather than null so consumers can enumerate without a null check.
             ChecklistOptions = System.Array.Empty<IChecklistItemOption>();
-            diconnectDeviceWhenStartActivity = false;
+            disconnectDeviceWhenStartActivity = false;
         }
     }
 }

@@ -71,7 +71,7 @@ namespace PRIRONOR.Lars3.WorkflowBase.StdWfActivities.ClosingStepsRemark
                 RaisePropertyChanged(nameof(Checklist));
                 // The device unload is started without being awaited, so SetConfiguration returns
                 // before the device is disconnected.
-                if (_configuration.diconnectDeviceWhenStartActivity)
+                if (_configuration.disconnectDeviceWhenStartActivity)
                 {
                     _core.UnloadDeviceAsync(System.Threading.CancellationToken.None);
                 }

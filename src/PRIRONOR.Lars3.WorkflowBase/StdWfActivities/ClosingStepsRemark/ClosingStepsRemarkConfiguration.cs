@@ -22,7 +22,7 @@ namespace PRIRONOR.Lars3.WorkflowBase.StdWfActivities.ClosingStepsRemark
         public ChecklistItem[] Items;
 
         public IEnumerable<IChecklistItemOption> ChecklistOptions;
-        public bool diconnectDeviceWhenStartActivity;
+        public bool disconnectDeviceWhenStartActivity;
         #endregion
 
         #region Logic
@@ -54,7 +54,7 @@ namespace PRIRONOR.Lars3.WorkflowBase.StdWfActivities.ClosingStepsRemark
             ChecklistOptions = new IChecklistItemOption[0];
 
             // Defaults to keeping the device connected when the activity starts.
-            diconnectDeviceWhenStartActivity = false;
+            disconnectDeviceWhenStartActivity = false;
         }
         #endregion
     }
