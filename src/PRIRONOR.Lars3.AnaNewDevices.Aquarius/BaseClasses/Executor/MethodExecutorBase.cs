@@ -563,8 +563,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Executor
 				_stopWorker = true;
 				_method.DeregisterEventHandler(Method_StateChanged);
 
-				// Issue #936: The operation failed on the device caused by Cleanup results downloaded
-				//             Also fixed #931
+				// The operation failed on the device caused by Cleanup results downloaded
 				try
 				{
 					Logger.Debug("_method.Cleanup() started.");
