@@ -22,12 +22,12 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow.Maintenance
     /// Builds the visual-inspection chapter of the maintenance workflow in three ways: with every
     /// check, from the results of a finished run, or from the modules that are actually installed.
     /// </summary>
-    public abstract class VisualInspectionBaseTestChapterFactory1 :
+    public abstract class VisualInspectionBaseTestChapterFactory :
         AquariusBaseTestChapterFactory, IVisualInspectionTestChapterFactory
     {
         private readonly IFunctionalTestDefinedModuleManager _moduleManager;
 
-        public VisualInspectionBaseTestChapterFactory1(IActivityFactory activityFactory,
+        public VisualInspectionBaseTestChapterFactory(IActivityFactory activityFactory,
             IFunctionalTestDefinedModuleManager moduleManager) : base(activityFactory)
         {
             _moduleManager = moduleManager;
