@@ -107,8 +107,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.CustomerReportXmlGenerators
             {
                 // The "Name" parameter selects the Display attribute's Name, and InvariantCulture
                 // makes the output independent of the current UI culture.
-                var value = (string)converter.Convert(enumValue, enumValue.GetType(), "Name", CultureInfo.InvariantCulture);
-                return value;
+                return (string)converter.Convert(enumValue, enumValue.GetType(), "Name", CultureInfo.InvariantCulture);
             }
             catch
             {

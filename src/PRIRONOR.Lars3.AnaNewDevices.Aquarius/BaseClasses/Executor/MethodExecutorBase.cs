@@ -542,8 +542,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Executor
 
 		public virtual FormattedResult GetFormattedResult(AquariusTest testType, string fullPath, string titratorSerialNumber)
 		{
-			FormattedResult formattedResult = AquariusTableHelper.GetFormattedResultForRecord(testType, fullPath);
-			return formattedResult;
+			return AquariusTableHelper.GetFormattedResultForRecord(testType, fullPath);
 		}
 
 		/// <summary>

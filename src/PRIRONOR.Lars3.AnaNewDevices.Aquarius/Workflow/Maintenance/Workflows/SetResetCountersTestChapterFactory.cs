@@ -86,8 +86,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.Workflows
         /// </summary>
         public override Chapter CreateTestChapter(System.Collections.Generic.Dictionary<object, ExecutorResult> finishedResults)
         {
-            var maintenanceChapter = new AquariusMaintenanceChapter();
-            return maintenanceChapter;
+            return new AquariusMaintenanceChapter();
         }
     }
 }
