@@ -25,7 +25,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.CustomerReportXmlGenerators
             var loadedPdkDb = PdkDbUtility.LoadPdkDb(fullPath);
             // Only resource 0 is read. Any further resources in the file are ignored.
             var record =
-                (LarsCoulGeneratorCalibrationRecord)((object[]) loadedPdkDb.resources)[0];
+                (LarsCoulGeneratorCalibrationRecord)loadedPdkDb.resources[0];
 
             var formattedResult = GetInitializedFormattedResultForRecord(record);
             formattedResult.AppendTitle(new Title() {Key = "Aquarius:DeviceInformation"});

@@ -21,7 +21,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.CustomerReportXmlGenerators
 			var table = (Table)TableBuilder.createTable(tableIdWithSerialNumber, "", GetReportTableColumns(GetTableId(tableIdWithSerialNumber)));
 			TableBuilder.addDataRowToTable(table, "1", "", interfacePrefix + ": " + AquariusText.GeneratorElectrodeSuccessfullyDetected, PRIRONOR.Lars3.Balance.Properties.Text.NA);
 			TableBuilder.addDataRowToTable(table, "2", "", interfacePrefix + ": " + AquariusText.GeneratorElectrodeSignalIntegrityTestSuccessful, PRIRONOR.Lars3.Balance.Properties.Text.NA);
-			return (Table)table;
+			return table;
 		}
 
 		/// <summary>
@@ -33,7 +33,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.CustomerReportXmlGenerators
 			var table = (Table)TableBuilder.createTable(tableIdWithSerialNumber, "", GetReportTableColumns(GetTableId(tableIdWithSerialNumber)));
 			TableBuilder.addDataRowToTable(table, "1", "", AquariusText.GeneratorElectrodeSuccessfullyDetected, PRIRONOR.Lars3.Balance.Properties.Text.NA);
 			TableBuilder.addDataRowToTable(table, "2", "", AquariusText.GeneratorElectrodeIntegrityTestSuccessful, PRIRONOR.Lars3.Balance.Properties.Text.NA);
-			return (Table)table;
+			return table;
 		}
 	}
 }

@@ -32,7 +32,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Calibration
         /// <summary>
         /// Indicates if any property has errors
         /// </summary>
-        public bool HasError => Properties.Any(x => ((INotifyDataErrorInfo)x).HasErrors);
+        public bool HasError => Properties.Any(x => x.HasErrors);
 
         /// <summary>
         /// Serial number of the balance

@@ -193,7 +193,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Calibration
                     newProp = new CalibrationToolSingleStringProperty((CalibrationToolBaseStringProperty)prop);
                 }
 
-                ((INotifyPropertyChanged)newProp).PropertyChanged += Data_PropertyChanged;
+                newProp.PropertyChanged += Data_PropertyChanged;
                 list.Add(newProp);
             }
 

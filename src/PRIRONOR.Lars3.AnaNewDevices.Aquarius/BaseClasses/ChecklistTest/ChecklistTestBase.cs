@@ -109,7 +109,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ChecklistTest
                 var serialNumber = ModuleData == null ? string.Empty : ModuleData.SerialNumber;
                 IModuleTestSettings settings = _moduleManager == null ? null : _moduleManager.GetModuleTestSettings(item.TestType, serialNumber);
                 IChecklistTestItem moduleItem = settings != null
-                    ? (IChecklistTestItem)new ChecklistTestItemWithSettings(identifier, item, options, settings, item.IsMandatory, ModuleData)
+                    ? new ChecklistTestItemWithSettings(identifier, item, options, settings, item.IsMandatory, ModuleData)
                     : new ChecklistTestItem(identifier, item, options, item.IsMandatory, ModuleData);
                 foreach (var option in options)
                 {

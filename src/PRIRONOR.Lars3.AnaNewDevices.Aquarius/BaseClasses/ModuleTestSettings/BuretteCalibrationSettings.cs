@@ -177,7 +177,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ModuleTestSettings
         var input = PdkDbUtility.LoadPdkDb(_fullPath);
         // Only the first resource in the file is used, and it must be a
         // BuretteCalibrationInputRecord, otherwise the cast throws.
-        result = (BuretteCalibrationInputRecord)((object[])input.resources)[0];
+        result = (BuretteCalibrationInputRecord)input.resources[0];
       }
 
       return result;

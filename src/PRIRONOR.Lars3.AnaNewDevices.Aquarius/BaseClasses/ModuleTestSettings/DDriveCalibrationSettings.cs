@@ -89,7 +89,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ModuleTestSettings
         var input = PdkDbUtility.LoadPdkDb(_fullPath);
         // Only the first resource is read; it must be a DDriveCalibrationInputRecord, otherwise
         // the cast throws.
-        result = (DDriveCalibrationInputRecord)((object[])input.resources)[0];
+        result = (DDriveCalibrationInputRecord)input.resources[0];
       }
 
       return result;

@@ -92,7 +92,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ModuleTestSettings
         var input = PdkDbUtility.LoadPdkDb(_fullPath);
         // Only the first resource is used; it must be a DSensCalibrationInputRecord, otherwise the
         // cast throws.
-        result = (DSensCalibrationInputRecord)((object[])input.resources)[0];
+        result = (DSensCalibrationInputRecord)input.resources[0];
       }
 
       return result;

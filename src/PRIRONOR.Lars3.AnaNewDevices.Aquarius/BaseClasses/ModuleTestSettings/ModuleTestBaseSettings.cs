@@ -76,7 +76,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ModuleTestSettings
         var input = PdkDbUtility.LoadPdkDb(_fullPath);
         // Only the first resource is used; it must be a FunctionalTestToolDataInputRecord,
         // otherwise the cast throws.
-        result = (FunctionalTestToolDataInputRecord)((object[])input.resources)[0];
+        result = (FunctionalTestToolDataInputRecord)input.resources[0];
       }
       return result;
     }

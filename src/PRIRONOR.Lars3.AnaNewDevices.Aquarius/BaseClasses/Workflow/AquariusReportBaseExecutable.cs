@@ -82,7 +82,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow
             }
             DashBoard = dashBoard;
             DashBoard.Completed += DashBoard_Completed;
-            ((INotifyPropertyChanged)DashBoard).PropertyChanged += Dashboard_PropertyChanged;
+            DashBoard.PropertyChanged += Dashboard_PropertyChanged;
 
             CustomerReportFileHandler.SetActTypeOfCustomerReport(TypeOfReport);
             var wasSuspended = CustomerReportFileHandler.WasSuspended();
@@ -97,7 +97,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow
                 workflow.Completed += Workflow_Completed;
                 workflow.PropertyChanged += Workflow_PropertyChanged;
                 // A chapter a sub-workflow opens once its steps are done shows on the dashboard.
-                ((IWorkflow)workflow).Chapters.CollectionChanged += (sender, e) => RefreshInactiveChapters();
+                workflow.Chapters.CollectionChanged += (sender, e) => RefreshInactiveChapters();
             }
 
             if (!wasSuspended && _workflowCollection.List.Count > 0)
@@ -149,7 +149,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow
             }
 
             RefreshInactiveChapters();
-            if (((IWorkflow)workflow).CanFinish && workflow.Status != WorkflowStatus.Finished)
+            if (workflow.CanFinish && workflow.Status != WorkflowStatus.Finished)
             {
                 var next = _workflowCollection.GetNextWorkflow(workflow);
                 CloseChaptersForWorkflow(workflow);
@@ -236,7 +236,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow
             {
                 if (ActiveSubWorkflows.Contains(workflow) || workflow.Status == WorkflowStatus.Finished)
                 {
-                    shown.AddRange(((IWorkflow)workflow).Chapters);
+                    shown.AddRange(workflow.Chapters);
                 }
             }
             foreach (var chapter in Chapters.ToList())
@@ -273,7 +273,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow
                 {
                     continue;
                 }
-                foreach (var chapter in ((IWorkflow)workflow).Chapters.Concat(workflow.InactiveChapters))
+                foreach (var chapter in workflow.Chapters.Concat(workflow.InactiveChapters))
                 {
                     if (!Chapters.Contains(chapter) && chapter.Name != null && !UpcomingChapters.Contains(chapter.Name))
                     {
@@ -285,7 +285,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow
 
         private static bool HasMandatoryItem(IAquariusBaseWorkflow workflow)
         {
-            return ((IWorkflow)workflow).Chapters.Concat(workflow.InactiveChapters).Any(chapter => chapter.Items.Any(item => item.IsMandatory));
+            return workflow.Chapters.Concat(workflow.InactiveChapters).Any(chapter => chapter.Items.Any(item => item.IsMandatory));
         }
     }
 }

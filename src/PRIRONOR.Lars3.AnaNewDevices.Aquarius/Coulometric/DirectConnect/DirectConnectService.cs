@@ -67,7 +67,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Coulometric.DirectConnect
             _directConnectMethodExecutor = _methodExecutorCoulometric;            
 
             _multiMeterData = MultiMeter;
-            await ((IGeneratorInterfaceCalibrationMethodExecutor) _methodExecutorCoulometric).ExecuteMethod(testType, configFileFullPathList, moduleData, _multiMeterData, cancellationToken);
+            await _methodExecutorCoulometric.ExecuteMethod(testType, configFileFullPathList, moduleData, _multiMeterData, cancellationToken);
         }
 
         private async Task ExecuteMethodDSens(AquariusTest testType, List<string> configFileFullPathList, IModuleData moduleData, System.Threading.CancellationToken cancellationToken)
@@ -77,7 +77,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Coulometric.DirectConnect
 
             _multiMeterData = MultiMeter;
             ResistorBoxData resistorBoxData = ResistorBox;
-            await ((IDSensCalibrationMethodExecutor) _methodExecutorDSens).ExecuteMethod(testType, configFileFullPathList, moduleData, _multiMeterData, resistorBoxData, cancellationToken);
+            await _methodExecutorDSens.ExecuteMethod(testType, configFileFullPathList, moduleData, _multiMeterData, resistorBoxData, cancellationToken);
         }
     }
 }

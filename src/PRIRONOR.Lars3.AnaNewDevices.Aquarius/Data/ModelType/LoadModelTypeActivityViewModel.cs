@@ -26,7 +26,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Data.ModelType
             {
                 // The cast selects the ModifyDataActivity State member, which may differ from a
                 // State member declared in the derived class.
-                if (((ModifyDataActivity)_activity).State == ModifyDataState.Error)
+                if (_activity.State == ModifyDataState.Error)
                 {
                     if (_activity.ErrorDetails == LoadModelTypeErrorDetails.DeviceNotInDsm)
                     {

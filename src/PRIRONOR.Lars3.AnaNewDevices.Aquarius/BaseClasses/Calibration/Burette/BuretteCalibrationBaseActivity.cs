@@ -133,7 +133,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Calibration.Burette
 			IBuretteCalibrationMethodExecutor methodExecutor,
 			IEventNotifier eventNotifier,
 			IRecordService recordService)
-			: base(calibrationToolsDataList as ICalibrationToolsDataList, balanceServiceTool, testList, core, armService, deviceCommunication, moduleManager, connectedModuleManager, methodExecutor, eventNotifier, recordService)
+			: base(calibrationToolsDataList, balanceServiceTool, testList, core, armService, deviceCommunication, moduleManager, connectedModuleManager, methodExecutor, eventNotifier, recordService)
 		{
 			_core = core;
 			_testList = testList;
@@ -155,11 +155,11 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Calibration.Burette
 
 			State = CalibrationActivityState.Initializing;
 
-			(CalibrationToolsDataList as ICalibrationToolsDataList).InitializeData();
-			(CalibrationToolsDataList as INotifyPropertyChanged).PropertyChanged += Data_PropertyChanged;
+			CalibrationToolsDataList.InitializeData();
+			CalibrationToolsDataList.PropertyChanged += Data_PropertyChanged;
 
 			BalanceServiceTool.InitializeData();
-			(BalanceServiceTool as INotifyPropertyChanged).PropertyChanged += Data_PropertyChanged;
+			BalanceServiceTool.PropertyChanged += Data_PropertyChanged;
 
 			// Any failure here is swallowed, leaving BuretteVolume at None and the serial number
 			// empty; the missing-tools check below then decides the state.

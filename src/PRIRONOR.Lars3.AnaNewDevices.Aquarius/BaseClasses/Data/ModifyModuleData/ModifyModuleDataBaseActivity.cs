@@ -52,9 +52,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.ModifyModuleDat
         protected override async Task OnInitializeAsync(CancellationToken cancellationToken)
         {
             // The module manager must be initialised before the module list is queried.
-            await ((IBaseModuleManager)_moduleManager).Initialize(cancellationToken);
+            await _moduleManager.Initialize(cancellationToken);
 
-            var modules = await ((IBaseModuleManager) _moduleManager).GetModuleNamesAndSerialNumbersAsync(ModuleType, cancellationToken);
+            var modules = await _moduleManager.GetModuleNamesAndSerialNumbersAsync(ModuleType, cancellationToken);
             var totalModules = modules.Count;
 
             var index = 1;
@@ -89,7 +89,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.ModifyModuleDat
         /// </summary>
         protected override async Task<bool> AllModulesAreInDsm(CancellationToken cancellationToken)
         {
-            var modules = await ((IBaseModuleManager)_moduleManager).GetModuleNamesAndSerialNumbersAsync(ModuleType, cancellationToken);
+            var modules = await _moduleManager.GetModuleNamesAndSerialNumbersAsync(ModuleType, cancellationToken);
             foreach (var module in modules)
             {
                 var result = await _armService.GetDevicesAsync(module.SerialNumber);
@@ -103,7 +103,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.ModifyModuleDat
 
         protected override async Task<bool> AllModulesHaveSameCustomerIdAsEva(CancellationToken cancellationToken)
         {
-            var modules = await ((IBaseModuleManager)_moduleManager).GetModuleNamesAndSerialNumbersAsync(ModuleType, cancellationToken);
+            var modules = await _moduleManager.GetModuleNamesAndSerialNumbersAsync(ModuleType, cancellationToken);
 
             var customerId = _core.Context.DsmDevice.DsmCustomer.Id;
             // Fetched once and then shared by all modules; every module serial must appear in it.

@@ -88,7 +88,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.SerialNumber
                 var defaultValue = await GetDefaultValue(cancellationToken);
                 // The device value is read once and kept in _serialNumber for the checks and the
                 // record lookup.
-                var currentValue = await (Task<object>)DeviceCommunication.GetProperty(cancellationToken, PropertyAddress);
+                var currentValue = await DeviceCommunication.GetProperty(cancellationToken, PropertyAddress);
                 _serialNumber = (string)currentValue;
                 var serialNumberProperty = GetSerialNumberProperty(RecordKeyPropertyName, defaultValue, _serialNumber);
                 this.SingleStringProperty = new SingleStringProperty(serialNumberProperty);
@@ -117,7 +117,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.SerialNumber
 
         public virtual async Task<string> GetDefaultValue(CancellationToken cancellationToken)
         {
-            return (string)await (Task<object>)DeviceCommunication.GetProperty(cancellationToken, PropertyAddress);
+            return (string)await DeviceCommunication.GetProperty(cancellationToken, PropertyAddress);
         }
 
         protected virtual DeviceBaseProperty GetSerialNumberProperty(string propertyName, string defaultValue, string currentValue)

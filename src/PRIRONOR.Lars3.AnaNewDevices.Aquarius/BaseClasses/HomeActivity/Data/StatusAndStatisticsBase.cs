@@ -122,7 +122,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.HomeActivity.Data
 						SingleStringBaseDeviceProperty temp = property;
 						// A failed read of one property is swallowed so the remaining counters
 						// still load; that property keeps its previous value.
-						object property2 = await (Task<object>)_deviceCommunication.GetProperty(cancellationToken, property.PropertyAddress);
+						object property2 = await _deviceCommunication.GetProperty(cancellationToken, property.PropertyAddress);
 						temp.UpdateCurrentValueFromDevice(property2);
 						// Reset runs after the device value is applied, so the freshly read value
 						// becomes the unmodified baseline.

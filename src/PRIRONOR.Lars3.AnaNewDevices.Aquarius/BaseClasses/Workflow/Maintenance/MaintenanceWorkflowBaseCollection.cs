@@ -46,7 +46,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Workflow.Maintenance
         if (i > indexToMaintain)
           workflow.InitializeAsync();
         else
-          ((ICertificateAsFoundTestBaseWorkflow)workflow).InitializeAsync(results.List);
+          workflow.InitializeAsync(results.List);
         workflow.SetToInactive();
       }
       return Task.FromResult(0);

@@ -106,7 +106,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.Maintenance
                             {
                                 foreach (var maintenanceWorkflow in _workflowCollection.MaintenanceWorkflows)
                                 {
-                                    if (_workflowCollection.List.IndexOf((IAquariusBaseWorkflow)maintenanceWorkflow) > uptoIndex)
+                                    if (_workflowCollection.List.IndexOf(maintenanceWorkflow) > uptoIndex)
                                     {
                                         await maintenanceWorkflow.RefreshChaptersFromDefinedModules(System.Threading.CancellationToken.None);
                                     }
@@ -189,7 +189,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.Maintenance
             // The repeat choice is the workflow control that define-next-steps wrote to the report
             // (the framework's results have no "repeat").
             if (defineNextStepsWorkflow != null && GetLastWorkflowControl(CustomerReportFileHandler.GetActCustomerReport()) == TypeOfWorkflowControl.Repeat ||
-                repeatAdjustmentsWorkflow != null && ((IWorkflow)repeatAdjustmentsWorkflow).CanFinish)
+                repeatAdjustmentsWorkflow != null && repeatAdjustmentsWorkflow.CanFinish)
             {
                 if (GetWorkflowControl(CustomerReportFileHandler.GetActCustomerReport()) ==
                     TypeOfWorkflowControl.Suspend)
@@ -209,7 +209,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.Maintenance
             // Taken before the finishing loop, which walks backwards and reassigns the current
             // workflow.
             IAquariusBaseWorkflow next = _workflowCollection.GetNextWorkflow(workflow);
-            if (((IWorkflow)workflow).CanFinish)
+            if (workflow.CanFinish)
             {
                 IAquariusBaseWorkflow currentWorkflow = workflow;
                 // When the finished workflow has a mandatory item, earlier workflows without
@@ -249,7 +249,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.Maintenance
                     }
                 }
             }
-            else if (!((IWorkflow)workflow).CanFinish)
+            else if (!workflow.CanFinish)
             {
                 // FirstOrDefault keeps a workflow without chapters from throwing; its null is then
                 // not found in Chapters.

@@ -43,7 +43,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.Workflows
         {
             return new List<Chapter>
             {
-                ((IWorkflowTestChapterBaseFactory)_testChapterFactory).CreateTestChapter(default(TestChapterType))
+                _testChapterFactory.CreateTestChapter(default(TestChapterType))
             };
         }
 
@@ -55,7 +55,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.Workflows
         {
             return new List<Chapter>
             {
-                ((ICertificateTestChapterFactory)_testChapterFactory).CreateTestChapter(finishedResults)
+                _testChapterFactory.CreateTestChapter(finishedResults)
             };
         }
     }

@@ -80,7 +80,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.Workflows
                     // longer reach TestCompleted.
                     foreach (var item in InactiveChapters[i].Items)
                     {
-                        ((ICompletable)item).Completed -= TestCompleted;
+                        item.Completed -= TestCompleted;
                     }
                     // Remove then insert at the same index keeps the chapter order intact.
                     InactiveChapters.RemoveAt(i);
@@ -89,7 +89,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.Workflows
                     // Every item must implement ICompletable, or the cast throws.
                     foreach (var item in newMaintenanceChapter.Items)
                     {
-                        ((ICompletable)item).Completed += TestCompleted;
+                        item.Completed += TestCompleted;
                     }
                 }
             }

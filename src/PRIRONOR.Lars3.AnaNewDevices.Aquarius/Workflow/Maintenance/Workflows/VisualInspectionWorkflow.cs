@@ -29,7 +29,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.Workflows
         {
             return new List<Chapter>
             {
-                ((IWorkflowTestChapterBaseFactory) _testChapterFactory).CreateTestChapter(TestChapterType.NoSetup)
+                _testChapterFactory.CreateTestChapter(TestChapterType.NoSetup)
             };
         }
 
@@ -41,7 +41,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.Workflows
         {
             return new List<Chapter>
             {
-                ((ICertificateTestChapterFactory)_testChapterFactory).CreateTestChapter(finishedResults)
+                _testChapterFactory.CreateTestChapter(finishedResults)
             };
         }
     }
