@@ -119,11 +119,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.HomeActivity.Data
 				{
 					try
 					{
-						SingleStringBaseDeviceProperty temp = property;
 						// A failed read of one property is swallowed so the remaining counters
 						// still load; that property keeps its previous value.
-						object property2 = await _deviceCommunication.GetProperty(cancellationToken, property.PropertyAddress);
-						temp.UpdateCurrentValueFromDevice(property2);
+						property.UpdateCurrentValueFromDevice(await _deviceCommunication.GetProperty(cancellationToken, property.PropertyAddress));
 						// Reset runs after the device value is applied, so the freshly read value
 						// becomes the unmodified baseline.
 						property.Reset();
