@@ -55,11 +55,11 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ChecklistTest
                 // Falls back to the enum value 0 when no option is checked.
                 ExecutorResult result = 0;
                 // If several options are checked, only the first one counts.
-                var checkedDuableOption = Options.FirstOrDefault(x => x.IsChecked);
+                var checkedOption = Options.FirstOrDefault(x => x.IsChecked);
 
-                if (checkedDuableOption != null)
+                if (checkedOption != null)
                 {
-                    result = checkedDuableOption.RelatedResult;
+                    result = checkedOption.RelatedResult;
                 }
 
                 return result;

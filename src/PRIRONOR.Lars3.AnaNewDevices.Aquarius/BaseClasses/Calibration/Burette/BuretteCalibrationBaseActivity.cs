@@ -528,15 +528,15 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Calibration.Burette
 					if (isReferenceBurette)
 					{
 						var reference = CalibrationToolsDataList.BuretteDataList.GetSelectedBurette(BuretteVolume);
-						var referenceBuretterRecord = reference.ReferenceBuretteData.GetReferenceBuretteRecord();
+						var referenceBuretteRecord = reference.ReferenceBuretteData.GetReferenceBuretteRecord();
 						var buretteRecords = reference.BuretteCertificateDataList.GetBuretteCertificateRecords();
 
 						i++;
 						worksheet.Cells[i++, j].Value = AquariusText.ReferenceBurette;
 						worksheet.Cells[i, j].Value = AquariusText.CertificateNumber;
-						worksheet.Cells[i++, j + 1].Value = referenceBuretterRecord.CertificateNumber;
+						worksheet.Cells[i++, j + 1].Value = referenceBuretteRecord.CertificateNumber;
 						worksheet.Cells[i, j].Value = AquariusText.LastCalibrationDate;
-						worksheet.Cells[i, j + 1].Value = referenceBuretterRecord.LastCertificationDate.ToShortDateString();
+						worksheet.Cells[i, j + 1].Value = referenceBuretteRecord.LastCertificationDate.ToShortDateString();
 
 						i = i + 2;
 						worksheet.Cells[i, j].Value = AquariusText.PartialVolumePercent;
