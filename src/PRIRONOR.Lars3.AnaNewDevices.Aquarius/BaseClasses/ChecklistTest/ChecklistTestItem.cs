@@ -53,7 +53,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ChecklistTest
             get
             {
                 // Falls back to the enum value 0 when no option is checked.
-                ExecutorResult result = 0;
+                ExecutorResult result = ExecutorResult.NotAvailable;
                 // If several options are checked, only the first one counts.
                 var checkedOption = Options.FirstOrDefault(x => x.IsChecked);
 
