@@ -46,10 +46,10 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Executor
         Task ExecuteMethod(AquariusTest testType, List<string> configFileFullPathList, IModuleData moduleData, CancellationToken cancellationToken);
 
         /// <summary>
-        /// Starts a device backup to the given file; it is cancelled through the token like a
+        /// Starts a software update with the given file; it is cancelled through the token like a
         /// method run.
         /// </summary>
-        Task InitiatBackup(CancellationToken cancellationToken, string fileName);
+        Task StartSoftwareUpdate(CancellationToken cancellationToken, string fileName);
 
         /// <summary>
         /// Cancels the method executor.

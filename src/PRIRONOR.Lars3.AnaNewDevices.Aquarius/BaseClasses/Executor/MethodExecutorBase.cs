@@ -186,7 +186,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Executor
 		/// Starts a software update with the given file; unlike ExecuteMethod, no method object or
 		/// background worker is involved, so on success the state stays RunningState.
 		/// </summary>
-		public async Task InitiatBackup(CancellationToken cancellationToken, string fileName)
+		public async Task StartSoftwareUpdate(CancellationToken cancellationToken, string fileName)
 		{
 			Result = ExecutorResult.NotAvailable;
 

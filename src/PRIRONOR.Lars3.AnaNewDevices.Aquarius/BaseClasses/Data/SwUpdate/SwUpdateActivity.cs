@@ -128,7 +128,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.SwUpdate
                     // State is set before the backup starts, so the UI shows the wait instruction
                     // while the transfer runs.
                     State = LoadSoftwareState.AwaitingFinishLoadFile;
-                    await _methodExecutor.InitiatBackup(CancellationTokenSource.Token, FileName);
+                    await _methodExecutor.StartSoftwareUpdate(CancellationTokenSource.Token, FileName);
                     break;
                 case LoadSoftwareState.AwaitingFinishLoadFile:
                     // Fixed 20 s wait (20000 ms) before allowing finish; cancelling the activity
