@@ -394,8 +394,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius
         /// </summary>
         public static string CalibrationExportStoragePath => Path.Combine(CommonBaseConstants.CertificateExportStoragePath, "Calibration");
         public static string DataExportStoragePath => Path.Combine(CommonBaseConstants.CertificateExportStoragePath, "DataExport");
-        public static string DSensCalibrationInputtFileName => "DSensCalibrationInputRecord.xml";
-        public static string BuretteCalibrationInputtFileName => "BuretteCalibrationInputRecord.xml";
+        public static string DSensCalibrationInputFileName => "DSensCalibrationInputRecord.xml";
+        public static string BuretteCalibrationInputFileName => "BuretteCalibrationInputRecord.xml";
         public static string GeneratorInterfaceCalibrationInputFileName => "GeneratorInterfaceCalibrationInputRecord.xml";
         /// <summary>
         /// Every read gives a new array, so a caller may change its copy without affecting other

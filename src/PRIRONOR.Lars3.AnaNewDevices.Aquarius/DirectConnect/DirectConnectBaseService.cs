@@ -302,7 +302,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.DirectConnect
                         MultiMeterDataRecord = MultiMeter.GetMultiMeterDataRecord(),
                         ResistorBoxDataRecord = ResistorBox.GetResistorBoxDataRecord()
                     };
-                    fileName = AquariusConstants.DSensCalibrationInputtFileName;
+                    fileName = AquariusConstants.DSensCalibrationInputFileName;
                     break;
                 case AquariusTest.CalibrateGeneratorInterface:
                 case AquariusTest.GeneratorInterfaceCalibration:

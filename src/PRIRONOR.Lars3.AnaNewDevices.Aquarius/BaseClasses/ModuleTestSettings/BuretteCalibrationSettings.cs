@@ -16,7 +16,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ModuleTestSettings
   {
     private readonly string _buretteSerialNumber;
     private string _path => CommonBaseConstants.CertificateExportStoragePath;
-    private string _fullPath => Path.Combine(_path, AquariusConstants.BuretteCalibrationInputtFileName);
+    private string _fullPath => Path.Combine(_path, AquariusConstants.BuretteCalibrationInputFileName);
 
     /// <param name="buretteSerialNumber"></param>
     /// <param name="testType"></param>

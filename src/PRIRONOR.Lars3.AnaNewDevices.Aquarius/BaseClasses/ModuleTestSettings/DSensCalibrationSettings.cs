@@ -14,7 +14,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.ModuleTestSettings
   {
     private readonly string _serialNumber;
     private string _path => CommonBaseConstants.CertificateExportStoragePath;
-    private string _fullPath => Path.Combine(_path, AquariusConstants.DSensCalibrationInputtFileName);
+    private string _fullPath => Path.Combine(_path, AquariusConstants.DSensCalibrationInputFileName);
 
     /// <param name="serialNumber"></param>
     /// <param name="testType"></param>

@@ -54,7 +54,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Calibration.DSens
 
         private string _path => CommonBaseConstants.CertificateExportStoragePath;
 
-        private string _fullPath => Path.Combine(_path, AquariusConstants.DSensCalibrationInputtFileName);
+        private string _fullPath => Path.Combine(_path, AquariusConstants.DSensCalibrationInputFileName);
 
         private string _resultPath => CommonBaseConstants.CertificateTempPath;
 

@@ -85,7 +85,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Calibration.Burette
 		{
 			get
 			{
-				return Path.Combine(_path, AquariusConstants.BuretteCalibrationInputtFileName);
+				return Path.Combine(_path, AquariusConstants.BuretteCalibrationInputFileName);
 			}
 		}
 
