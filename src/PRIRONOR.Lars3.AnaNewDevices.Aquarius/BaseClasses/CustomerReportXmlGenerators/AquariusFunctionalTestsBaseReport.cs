@@ -80,14 +80,14 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReportXmlGen
 
 			foreach (KeyValuePair<ModuleType, List<AquariusTest>> subTestForModuleType in subTestsForModulesDictionary)
 			{
-				ModuleType key2 = subTestForModuleType.Key;
-				foreach (var subTest in subTestsForModulesDictionary[key2])
+				ModuleType moduleType = subTestForModuleType.Key;
+				foreach (var subTest in subTestsForModulesDictionary[moduleType])
 				{
 					// if a type is defined, include test per module instance with instance reference included
-					if (definedModules.ContainsKey(key2))
+					if (definedModules.ContainsKey(moduleType))
 					{
 						// check if there is more than one instance for a defined module
-						foreach (var name in GetSerialNumbersOfModules(definedModules[key2]))
+						foreach (var name in GetSerialNumbersOfModules(definedModules[moduleType]))
 						{
 							String formattedTestAndName = subTest.ToString();
 
