@@ -266,8 +266,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.ModifyMultipleD
 
             else if (property.PropertyType == typeof(double))
             {
-                var me = double.Parse(property.NewValue, CultureInfo.CurrentCulture);
-                await _deviceCommunication.SetProperty(cancellationToken, property.PropertyAddress, me);
+                await _deviceCommunication.SetProperty(cancellationToken, property.PropertyAddress, double.Parse(property.NewValue, CultureInfo.CurrentCulture));
             }
 
             else if (property.PropertyType == typeof(string))
@@ -288,8 +287,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.ModifyMultipleD
                 return true;
             }
 
-            var result1 = await _deviceCommunication.GetProperty(cancellationToken, SerialNumberPropertyAddress);
-            _serialNumber = (string) result1;
+            _serialNumber = (string)await _deviceCommunication.GetProperty(cancellationToken, SerialNumberPropertyAddress);
             var result = await _armService.GetDevicesAsync(_serialNumber);
             if (result.Length == 0)
             {
@@ -310,8 +308,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.ModifyMultipleD
                 return true;
             }
 
-            var result1 = await _deviceCommunication.GetProperty(cancellationToken, SerialNumberPropertyAddress);
-            _serialNumber = (string)result1;
+            _serialNumber = (string)await _deviceCommunication.GetProperty(cancellationToken, SerialNumberPropertyAddress);
 
             var customerId = _core.Context.DsmDevice.DsmCustomer.Id;
             var result = await _armService.GetDevicesByCustomerIdAndModelTypesAsync(customerId, new string[] { "Titrator","Accessories" }, false);
