@@ -291,9 +291,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReportXmlGen
 				// Return columnLabelRow for first param
 				ICustomerReportItem reportTable = TableBuilder.createTable(String.Empty, currentSection.getNoOfChildren() == 0 ? AquariusText.FunctionalTests : String.Empty, columnTitles.ToArray());
 
-				foreach (ICustomerReportItem reportItm2 in sortedList)
+				foreach (ICustomerReportItem reportItem in sortedList)
 				{
-					Row row = reportItm2 as Row;
+					Row row = reportItem as Row;
 					if (row == null || IsColumnLabelRow(row)) continue;
 					int resultIndex = 0;
 
@@ -494,9 +494,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReportXmlGen
 
 			int rows = table.getNoOfChildren();
 			// Starts at 1 to skip the template's first child, taken to be its column label row.
-			for (int index2 = 1; index2 < rows; index2++)
+			for (int index = 1; index < rows; index++)
 			{
-				ICustomerReportItem row = table.getChild(index2);
+				ICustomerReportItem row = table.getChild(index);
 				String rowId = row.getItemId();
 				// A row from the n/a template is added only when no row with the same id exists
 				// yet, so real results are never replaced or duplicated.

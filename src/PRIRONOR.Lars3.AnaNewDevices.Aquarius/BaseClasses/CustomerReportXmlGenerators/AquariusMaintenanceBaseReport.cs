@@ -284,9 +284,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReportXmlGen
 
             var outputSummarySectionTitle = new Section("Summary", AquariusText.Summary);
 
-            var table1 = TableBuilder.createTable("Summary", SummaryTableTitle, GetSummaryFunctionalTestColumns().ToArray());
+            var summaryTable = TableBuilder.createTable("Summary", SummaryTableTitle, GetSummaryFunctionalTestColumns().ToArray());
 
-            outputSummarySectionTitle.addChild(ref table1);
+            outputSummarySectionTitle.addChild(ref summaryTable);
 
             Section currentSection = null;
 
@@ -362,7 +362,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReportXmlGen
                     // version captured when that section was opened, not the current module's.
                     if (currentSection != null && currentSection.getTitle() != sectionTitle)
                     {
-                        AddSummaryRowToSummaryTable((Table)table1, moduleType, moduleName, serialNumber, softwareVersion, results);
+                        AddSummaryRowToSummaryTable((Table)summaryTable, moduleType, moduleName, serialNumber, softwareVersion, results);
                         _reportSections.Add(currentSection);
                         currentSection = null;
                     }
@@ -470,7 +470,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReportXmlGen
             // starts.
             if (currentSection != null)
             {
-                AddSummaryRowToSummaryTable((Table)table1, moduleType, moduleName, serialNumber, softwareVersion, results);
+                AddSummaryRowToSummaryTable((Table)summaryTable, moduleType, moduleName, serialNumber, softwareVersion, results);
                 _reportSections.Add(currentSection);
             }
 
@@ -638,30 +638,30 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReportXmlGen
                         var rowTitle = buffRow.getChild(0).getValue();
                         var row2 = new Row(buffRow.getItemId(), rowTitle);
 
-                        string result1 = BalanceText.NA;
-                        string result2 = BalanceText.NA;
+                        string asFoundResult = BalanceText.NA;
+                        string asLeftResult = BalanceText.NA;
 
                         // Results are matched by row title, and the last matching row wins. A test
                         // with n/a in both columns is dropped.
                         foreach (var asFoundRow in GetAsFoundFunctionalTestsTableRows().Where(item => item.getChild(0).getValue() == rowTitle))
                         {
-                            result1 = asFoundRow.getChild(1).getValue();
+                            asFoundResult = asFoundRow.getChild(1).getValue();
                         }
 
                         foreach (var asLeftRow in GetAsLeftFunctionalTestsTableRows().Where(item => item.getChild(0).getValue() == rowTitle))
                         {
-                            result2 = asLeftRow.getChild(1).getValue();
+                            asLeftResult = asLeftRow.getChild(1).getValue();
                         }
 
-                        if (result1 == BalanceText.NA && result2 == BalanceText.NA)
+                        if (asFoundResult == BalanceText.NA && asLeftResult == BalanceText.NA)
                         {
                             continue;
                         }
 
-                        ICustomerReportItem cell1 = new Text("", "", result1);
+                        ICustomerReportItem cell1 = new Text("", "", asFoundResult);
                         row2.addChild(ref cell1);
 
-                        ICustomerReportItem cell2 = new Text("", "", result2);
+                        ICustomerReportItem cell2 = new Text("", "", asLeftResult);
                         row2.addChild(ref cell2);
 
                         rows.Add(row2);

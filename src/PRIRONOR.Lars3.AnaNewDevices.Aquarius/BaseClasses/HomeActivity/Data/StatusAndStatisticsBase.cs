@@ -86,22 +86,22 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.HomeActivity.Data
 			{
 				foreach (IModuleData module in availableModules)
 				{
-					foreach (IDevicePropertiesList devicePropertiesList2 in devicePropertiesList)
+					foreach (IDevicePropertiesList propertyList in devicePropertiesList)
 					{
-						PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.ModifyMultipleData.DevicePropertiesList devicePropertiesList3 = new PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.ModifyMultipleData.DevicePropertiesList(devicePropertiesList2.List, moduleCounter++, module);
-						devicePropertiesList3.NameKey = nameKey;
+						PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.ModifyMultipleData.DevicePropertiesList modulePropertyList = new PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.ModifyMultipleData.DevicePropertiesList(propertyList.List, moduleCounter++, module);
+						modulePropertyList.NameKey = nameKey;
 						// With several modules the serial number is appended so the entries can be
 						// told apart; with one module the plain translated name is used.
 						if (numberOfModules > 1)
 						{
-							devicePropertiesList3.Name = name + " " + module.SerialNumber;
+							modulePropertyList.Name = name + " " + module.SerialNumber;
 						}
 						else if (numberOfModules == 1)
 						{
-							devicePropertiesList3.Name = name;
+							modulePropertyList.Name = name;
 						}
 
-						moduleCounters.Add(devicePropertiesList3);
+						moduleCounters.Add(modulePropertyList);
 					}
 				}
 			}

@@ -122,10 +122,10 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.Workflows
                 // fitted, and each looks up its own result independently of whether the DDrive
                 // step has one.
                 if (finishedResults.TryGetValue("SpindleComp Adj",
-                    out ExecutorResult executorResult2))
+                    out ExecutorResult spindleCompensationResult))
                 {
                     chapter.AddItem(GetWorkflowItem(GetSpindleCompensationAdjustmentType(firmwareIsV2AndAbove), chapter,
-                        false, executorResult2));
+                        false, spindleCompensationResult));
                 }
                 else
                 {
@@ -133,10 +133,10 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.Workflows
                 }
 
                 if (finishedResults.TryGetValue("PistonForce Adj",
-                    out ExecutorResult executorResult3))
+                    out ExecutorResult pistonForceResult))
                 {
                     chapter.AddItem(GetWorkflowItem(GetPistonForceAdjustmentType(firmwareIsV2AndAbove), chapter, false,
-                        executorResult3));
+                        pistonForceResult));
                 }
                 else
                 {
