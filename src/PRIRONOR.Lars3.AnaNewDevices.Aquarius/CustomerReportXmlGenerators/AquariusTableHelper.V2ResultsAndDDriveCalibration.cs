@@ -162,12 +162,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.CustomerReportXmlGenerators
             formattedRecord.AppendParameter(new Parameter { Key = "" });
 
 
-            // resultTable and resultRow point to the same object as formattedRecord, so the header
-            // and every row are appended to the report being returned.
-            FormattedResult resultTable = formattedRecord;
             // Seven column keys, which must match the seven values built per row in the loop
             // below.
-            resultTable.AppendTableHeader(new TableHeaderFixedEqualWidthBigText
+            formattedRecord.AppendTableHeader(new TableHeaderFixedEqualWidthBigText
             {
                 Keys = new[] { "Aquarius:Index", "Aquarius:Status", "Aquarius:GeneratorCurrentMode",
                     "Aquarius:GeneratorCurrent", "Aquarius:GeneratorFormerCurrent", "Aquarius:GeneratorTargetCurrent", "Aquarius:RelStdDev"}
@@ -177,8 +174,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.CustomerReportXmlGenerators
             for (int i = 0; i < record.adjustment_results.Length; i ++)
             {
                 LarsCoulGeneratorAdjustmentResults adjResult = record.adjustment_results[i];
-                FormattedResult resultRow = formattedRecord;
-                resultRow.AppendTableRow(new TableRowFixedEqualWidth()
+                formattedRecord.AppendTableRow(new TableRowFixedEqualWidth()
                 {
                     Values = new[]
                     {
