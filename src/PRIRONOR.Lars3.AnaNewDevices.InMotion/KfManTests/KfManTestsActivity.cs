@@ -428,7 +428,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.KfManTests
             ActKfManTestsState = KfManTestsState.AirPumpStartedState;
             await Task.FromResult(0);
         }
-        //Just running with second mouse click [#4235]
+        //Just running with second mouse click
         private async Task RunAirPumpAsync() { await DoFunctionAsync(KfManTestsState.AirPumpRunningState, "AirPumpTest", "AirPumpTest", InMotionMethods.StartKfAirPump, KfManTestsState.AirPumpFailedState, KfManTestsState.AirPumpRunningState); }
         public async Task StopAirPumpAsync() { await DoFunctionAsync(KfManTestsState.AirPumpStoppedState, "AirPumpTest", "AirPumpTest", InMotionMethods.StopKfAirPump, KfManTestsState.AirPumpFailedState, KfManTestsState.AirPumpDoneState); }
 
@@ -460,7 +460,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.KfManTests
             ActKfManTestsState = KfManTestsState.StopValveStartedState;
             await Task.FromResult(0);
         }
-        //Just running with second mouse click [#4235]
+        //Just running with second mouse click
         private async Task RunKfStopValveAsync() { await DoFunctionAsync(KfManTestsState.StopValveStartedState, "StopValveTest", "StopValveTest", InMotionMethods.StartKfStopValve, KfManTestsState.StopValveFailedState, KfManTestsState.StopValveRunningState); }
         /// <summary>
         /// After a successful stop valve stop the activity returns to ReadyState directly, not to
@@ -533,7 +533,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.KfManTests
 
         #region [Set Result]
 
-        /// <summary>Set test result in checkList [#7049]
+        /// <summary>Set test result in checkList
         /// </summary>
         private void SetResult(ExecutorResult result, string testIdentifier)
         {
@@ -552,7 +552,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.KfManTests
             }
         }
 
-        /// <summary>Get result from checkList [#7054]
+        /// <summary>Get result from checkList
         /// </summary>
         private ExecutorResult GetResult(string testIdentifier)
         {
@@ -571,7 +571,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.KfManTests
             return ExecutorResult.NotAvailable;
         }
 
-        /// <summary>Delete result checkList [#7063]
+        /// <summary>Delete result checkList
         /// </summary>
         private void DeleteResult(string testIdentifier)
         {
