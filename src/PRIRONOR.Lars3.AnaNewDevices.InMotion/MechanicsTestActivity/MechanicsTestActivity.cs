@@ -396,7 +396,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.MechanicsTestActivity
     {
       // Each call builds a new communication object and executor on the thread pool, and both can
       // be cancelled through the activity's token source.
-      return await Task.Run((Func<Task<Object>>)(async () => await new SynchronousExecutor(new InMotionCommunication(_core), inMotionMethod, base.CancellationTokenSource).Execute(0u)), base.CancellationTokenSource.Token);
+      return await Task.Run(async () => await new SynchronousExecutor(new InMotionCommunication(_core), inMotionMethod, base.CancellationTokenSource).Execute(0u), base.CancellationTokenSource.Token);
     }
 
     private void SetResult(ExecutorResult result, string testIdentifier)

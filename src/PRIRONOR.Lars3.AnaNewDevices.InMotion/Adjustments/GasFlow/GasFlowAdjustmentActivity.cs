@@ -91,14 +91,14 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.GasFlow
         // Byte 2 of the flags word from decimal.GetBits holds the decimal scale, so a scale above
         // 1 means more than one decimal place. For example, 45.5 (scale 1) passes and 45.25 (scale
         // 2) is rejected.
-        if ((int) BitConverter.GetBytes(decimal.GetBits((Decimal) value.Value)[3])[2] > 1)
-          throw new ArgumentException(string.Format(Text.MaxDecimalPlacesAllowed, (object) 1));
+        if (BitConverter.GetBytes(decimal.GetBits((Decimal) value.Value)[3])[2] > 1)
+          throw new ArgumentException(string.Format(Text.MaxDecimalPlacesAllowed, 1));
         // Which range applies depends on the current step: 30–70 in the first stabilisation and
         // 180–220 in the second. In any other state, only the null and decimal-place checks apply.
         if (this.ActGasFlowAdjustmentState == GasFlowAdjustmentState.GasFlowAdjustmentStabilisationState && (value < 30f || value > 70f))
-          throw new ArgumentException(string.Format(InMotionText.GasFlowMustBeBetween, (object) 30, (object) 70));
+          throw new ArgumentException(string.Format(InMotionText.GasFlowMustBeBetween, 30, 70));
         if (this.ActGasFlowAdjustmentState == GasFlowAdjustmentState.GasFlowAdjustmentStabilisationTwoState && (value < 180.0 || value > 220.0))
-          throw new ArgumentException(string.Format(InMotionText.GasFlowMustBeBetween, (object) 180.0, (object) 220.0));
+          throw new ArgumentException(string.Format(InMotionText.GasFlowMustBeBetween, 180.0, 220.0));
         this.targetFlowRate = value;
         this.RaisePropertyChanged(nameof (TargetFlowRate));
       }
@@ -194,7 +194,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.GasFlow
       // This rebuilds the single checklist item with fresh options, clearing earlier choices.
       this._items = new List<ChecklistItem>()
       {
-        new ChecklistItem("", "", InMotionText.CheckIfTheMovement, CreateOptions(), true, (string) null)
+        new ChecklistItem("", "", InMotionText.CheckIfTheMovement, CreateOptions(), true, null)
       }.ToArray();
       base.OnReset();
     }
@@ -295,24 +295,24 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.GasFlow
     {
       object obj;
       if (this.ActGasFlowAdjustmentState == GasFlowAdjustmentState.ReadyToFinishState)
-        obj = (object) null;
+        obj = null;
       else if (this.ActGasFlowAdjustmentState == GasFlowAdjustmentState.GasFlowAdjustmentSetFlowOneState)
       {
-        obj = await Task.Run<object>((Func<Task<object>>) (async () => await new SynchronousExecutor(this._inMotionCommunication, inMotionMethod, this.CancellationTokenSource)
+        obj = await Task.Run<object>(async () => await new SynchronousExecutor(this._inMotionCommunication, inMotionMethod, this.CancellationTokenSource)
         {
           FloatValue = this.TargetFlowRate,
           IntValue = 1
-        }.Execute(new uint?(0U))), this.CancellationTokenSource.Token);
+        }.Execute(new uint?(0U)), this.CancellationTokenSource.Token);
       }
       else
       {
         if (this.ActGasFlowAdjustmentState != GasFlowAdjustmentState.GasFlowAdjustmentSetFlowTwoState)
-          return await Task.Run<object>((Func<Task<object>>) (async () => await new SynchronousExecutor(this._inMotionCommunication, inMotionMethod, this.CancellationTokenSource).Execute(new uint?(0U))), this.CancellationTokenSource.Token);
-        obj = await Task.Run<object>((Func<Task<object>>) (async () => await new SynchronousExecutor(this._inMotionCommunication, inMotionMethod, this.CancellationTokenSource)
+          return await Task.Run<object>(async () => await new SynchronousExecutor(this._inMotionCommunication, inMotionMethod, this.CancellationTokenSource).Execute(new uint?(0U)), this.CancellationTokenSource.Token);
+        obj = await Task.Run<object>(async () => await new SynchronousExecutor(this._inMotionCommunication, inMotionMethod, this.CancellationTokenSource)
         {
           FloatValue = this.TargetFlowRate,
           IntValue = 2
-        }.Execute(new uint?(0U))), this.CancellationTokenSource.Token);
+        }.Execute(new uint?(0U)), this.CancellationTokenSource.Token);
       }
       return obj;
     }
@@ -332,11 +332,10 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.GasFlow
       // a started record is still closed.
       try
       {
-        this._recordService.StartRecord(((object) this).GetType().FullName);
+        this._recordService.StartRecord(this.GetType().FullName);
         this._recordService.AddConversionDictionary(RecordHelper.ConversionDictionary);
         FormattedResult formattedResult = new FormattedResult();
-        FormattedResult objects = formattedResult;
-        objects.AppendTableRow(new TableRow()
+        formattedResult.AppendTableRow(new TableRow()
         {
           Values = new string[2]
           {
@@ -364,8 +363,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.GasFlow
           {
             foreach (IInMotionTestError error in this.ErrorList)
             {
-              FormattedResult start = formattedResult;
-              start.AppendTableRow(new TableRow()
+              formattedResult.AppendTableRow(new TableRow()
               {
                 Values = new string[5]
                 {
@@ -387,7 +385,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.GasFlow
       catch
       {
       }
-      this._recordService.FinishRecord((string) null);
+      this._recordService.FinishRecord(null);
     }
 
     private void BackgroundWorker(int milliseconds, CancellationToken token)
@@ -395,7 +393,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.GasFlow
       // This is captured on the calling thread because it is null inside Task.Run. ErrorList is an
       // observable collection and must be changed on that context.
       SynchronizationContext uiContext = SynchronizationContext.Current;
-      Task.Run((Func<Task>) (async () =>
+      Task.Run(async () =>
       {
         while (!token.IsCancellationRequested && this.State != ChecklistActivityState.Finished)
         {
@@ -411,15 +409,15 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.GasFlow
               {
                 DeviceMessage = actErrorState.errorMessage + " " + actErrorState.errorDetail;
                 InMotionError state = actErrorState;
-                uiContext.Send((SendOrPostCallback) (x =>
+                uiContext.Send(x =>
                 {
                   this.AddToErrorList("", state);
-                }), (object) null);
+                }, null);
                 this.ActGasFlowAdjustmentState = GasFlowAdjustmentState.GasFlowAdjustmentFailedState;
                 break;
               }
               ActGasFlowRate = (await this._inMotionCommunication.GetActGasFlowRate(token)).Item2;
-              await Task.Delay(TimeSpan.FromMilliseconds((double) milliseconds), token);
+              await Task.Delay(TimeSpan.FromMilliseconds(milliseconds), token);
             }
           }
           catch (Exception)
@@ -427,7 +425,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.GasFlow
           }
           await Task.Delay(50, token);
         }
-      }), token);
+      }, token);
     }
 
     private void AddToErrorList(string test, InMotionError error)
@@ -435,7 +433,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.GasFlow
       // An error code of 0 means no error and is not recorded.
       if (error.errorCode == 0U)
         return;
-      this.ErrorData = (IInMotionTestError) new InMotionTestError();
+      this.ErrorData = new InMotionTestError();
       this.ErrorData.ItemText1 = test;
       this.ErrorData.ItemText2 = error.errorCode.ToString();
       this.ErrorData.ItemText2 = error.errorCode.ToString();
