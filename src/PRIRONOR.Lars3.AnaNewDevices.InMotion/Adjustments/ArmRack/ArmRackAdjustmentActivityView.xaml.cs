@@ -6,7 +6,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.ArmRack
     {
       this.InitializeComponent();
       // The view binds to itself.
-      this.DataContext = (object) this;
+      this.DataContext = this;
     }
   }
 }

@@ -9,7 +9,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.GasFlow
     {
       this.InitializeComponent();
       // The view binds to itself rather than to the activity.
-      this.DataContext = (object) this;
+      this.DataContext = this;
     }
 
     /// <summary>
@@ -26,7 +26,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.GasFlow
         RoutedEvent = UIElement.MouseWheelEvent,
         Source = sender
       };
-      (((System.Windows.Controls.Control) sender).Parent as UIElement)?.RaiseEvent((RoutedEventArgs) mouseWheelEventArgs);
+      (((System.Windows.Controls.Control) sender).Parent as UIElement)?.RaiseEvent(mouseWheelEventArgs);
     }
   }
 }
