@@ -38,7 +38,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.PxManTests.PxPressureLeakageTest
         private InMotionInstrumentInfo _instrumentInfo;
 
         private const string PressureLeakageText = "Pressure leakage test";
-        private const string FilPumpText = "Fill pump test";
+        private const string FillPumpText = "Fill pump test";
         #endregion
 
         #region Public Properties
@@ -328,7 +328,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.PxManTests.PxPressureLeakageTest
 
         public async Task StartStandardTestAsync()
         {
-            await DoFunctionAsync(PressureLeakageTestsState.StandardTestRunningState, FilPumpText, FilPumpText,
+            await DoFunctionAsync(PressureLeakageTestsState.StandardTestRunningState, FillPumpText, FillPumpText,
                 InMotionMethods.StartStandardPxTest, PressureLeakageTestsState.StandardTestFailedState,
                 PressureLeakageTestsState.ReadyState);
         }
@@ -342,8 +342,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.PxManTests.PxPressureLeakageTest
 
         public async Task StopStandardTestAsyncAsync()
         {
-            await DoFunctionAsync(PressureLeakageTestsState.StandardTestStoppedState, FilPumpText,
-                FilPumpText, InMotionMethods.StopStandardPxTest,
+            await DoFunctionAsync(PressureLeakageTestsState.StandardTestStoppedState, FillPumpText,
+                FillPumpText, InMotionMethods.StopStandardPxTest,
                 PressureLeakageTestsState.StandardTestFailedState, PressureLeakageTestsState.StandardTestStoppedState);
         }
 
@@ -461,8 +461,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.PxManTests.PxPressureLeakageTest
                             {
                                 if (ActPxManTestsState == PressureLeakageTestsState.StandardTestRunningState)
                                 {
-                                    uiContext.Send(x => AddToErrorList(FilPumpText, actErrorState), null);
-                                    SetResult(ExecutorResult.Failed, FilPumpText);
+                                    uiContext.Send(x => AddToErrorList(FillPumpText, actErrorState), null);
+                                    SetResult(ExecutorResult.Failed, FillPumpText);
                                     DeviceMessage = actErrorState.errorMessage + " " + actErrorState.errorDetail;
                                     ActPxManTestsState = PressureLeakageTestsState.StandardTestFailedState;
                                 }
@@ -522,7 +522,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.PxManTests.PxPressureLeakageTest
             // them by comparing Identifier with these same text constants.
             _items = new List<ChecklistItem>
             {
-                new ChecklistItem(string.Empty, FilPumpText, InMotionText.FillPumpTestResultIs, CreateOptions()),
+                new ChecklistItem(string.Empty, FillPumpText, InMotionText.FillPumpTestResultIs, CreateOptions()),
                 new ChecklistItem(string.Empty, PressureLeakageText, InMotionText.LeakagePressureTestResultIs, CreateOptions())
             }.ToArray();
 

@@ -296,10 +296,10 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Peripherals.CoverUps
             try
             {
                 ActCoverUpsTestState = CoverUpsTestState.ResetMechanicsState;
-                var title34 = InMotionText.ResetMechanics;
-                var result38 = await ExecuteMethod(InMotionMethods.ResetMechanics);
+                var testName = InMotionText.ResetMechanics;
+                var result = await ExecuteMethod(InMotionMethods.ResetMechanics);
                 // The cast assumes the executor returns an InMotionError for ResetMechanics.
-                AddToErrorList(title34, (InMotionError) result38);
+                AddToErrorList(testName, (InMotionError) result);
                 ActCoverUpsTestState = CoverUpsTestState.ReadyState;
             }
             catch (Exception)

@@ -583,8 +583,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Peripherals.Stirrers
                 string text = InMotionText.ResetMechanics;
                 // ResetMechanics is expected to return an InMotionError, and the cast relies on
                 // that.
-                object eR = await this.ExecuteMethod(InMotionMethods.ResetMechanics);
-                this.AddToErrorList(text, (InMotionError)eR);
+                object result = await this.ExecuteMethod(InMotionMethods.ResetMechanics);
+                this.AddToErrorList(text, (InMotionError)result);
 
                 this.ActStirrersTestState = StirrersTestState.ReadyState;
             }
