@@ -427,7 +427,7 @@ namespace inMotionService
                     // in 12840. The offset is folded into the range of minus half a turn to plus
                     // half a turn, so a position just short of home counts as a small negative
                     // offset and not as nearly a whole turn.
-                    int rackHomeing_stepsPerTurn = ( rackSize250 == true ) ? 5220 : 12840;                 
+                    int rackHoming_stepsPerTurn = ( rackSize250 == true ) ? 5220 : 12840;                 
                     // rackHomingPos must already hold the position captured by a start or check
                     // step on this connection. Otherwise the offset is measured from a stale or
                     // default base.
@@ -436,10 +436,10 @@ namespace inMotionService
                     // With 12840 steps per turn, a raw offset of 12800 is more than 6420 and
                     // becomes 12800 - 12840 = -40. An offset of -12800 is less than -6420 and
                     // becomes +40.
-                    if( currRackPos > ( rackHomeing_stepsPerTurn / 2 ) )
-                    { currRackPos -= rackHomeing_stepsPerTurn; }                     
-                    else if( currRackPos < ( rackHomeing_stepsPerTurn * -1 / 2 ) )
-                    { currRackPos += rackHomeing_stepsPerTurn; }
+                    if( currRackPos > ( rackHoming_stepsPerTurn / 2 ) )
+                    { currRackPos -= rackHoming_stepsPerTurn; }                     
+                    else if( currRackPos < ( rackHoming_stepsPerTurn * -1 / 2 ) )
+                    { currRackPos += rackHoming_stepsPerTurn; }
 
                     // The allowed offset depends on the device family. The check is on the
                     // absolute value, so a negative offset is held to the same limit as a positive

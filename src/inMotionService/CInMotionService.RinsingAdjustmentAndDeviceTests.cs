@@ -217,9 +217,9 @@ namespace inMotionService
         {
             InMotionRackDriveResults stResult = new InMotionRackDriveResults();
             stResult.error = new InMotionError();
-            // timo receives the position reported by each gotoTestPosition call; it is copied into
-            // pos2, pos3 and pos4.
-            int timo = 0;
+            // reachedPosition receives the position reported by each gotoTestPosition call; it is
+            // copied into pos2, pos3 and pos4.
+            int reachedPosition = 0;
 
             if (!connectionstate.connected)
             {
@@ -257,12 +257,12 @@ namespace inMotionService
                     // tower position checking
                     int towerPos = getAbsPosition((uint)EInMotionMotors.towerA);
                     if (towerPos > POS.moveTowerUpBeforeRackDrive)
-                        stResult.error = gotoTestPosition((uint)EInMotionMotors.towerA, towerPos - POS.moveTowerUpBeforeRackDrive, false, true, ref timo);
+                        stResult.error = gotoTestPosition((uint)EInMotionMotors.towerA, towerPos - POS.moveTowerUpBeforeRackDrive, false, true, ref reachedPosition);
                     if (device.getTowerType((uint)EInMotionTower.eInMotionTower_TowerB).m_bTowerAvailable)
                     {
                         towerPos = getAbsPosition((uint)EInMotionMotors.towerB);
                         if (towerPos > POS.moveTowerUpBeforeRackDrive)
-                            stResult.error = gotoTestPosition((uint)EInMotionMotors.towerB, towerPos - POS.moveTowerUpBeforeRackDrive, false, true, ref timo);
+                            stResult.error = gotoTestPosition((uint)EInMotionMotors.towerB, towerPos - POS.moveTowerUpBeforeRackDrive, false, true, ref reachedPosition);
                     }
                     if (stResult.error.isSet())
                     {
@@ -305,8 +305,8 @@ namespace inMotionService
 
 
                 // go to specified test position
-                stResult.error = gotoTestPosition((uint)EInMotionMotors.rackX, rackTestPos, bLars, false, ref timo);
-                stResult.pos2 = timo;
+                stResult.error = gotoTestPosition((uint)EInMotionMotors.rackX, rackTestPos, bLars, false, ref reachedPosition);
+                stResult.pos2 = reachedPosition;
                 if (stResult.error.isSet())
                 {
                     stResult.success = false;
@@ -364,8 +364,8 @@ namespace inMotionService
                 }
 
                 // go to position of a full turn
-                stResult.error = gotoTestPosition((uint)EInMotionMotors.rackX, pos, bLars, false, ref timo);
-                stResult.pos3 = timo;
+                stResult.error = gotoTestPosition((uint)EInMotionMotors.rackX, pos, bLars, false, ref reachedPosition);
+                stResult.pos3 = reachedPosition;
                 if (stResult.error.isSet())
                 {
                     stResult.success = false;
@@ -397,8 +397,8 @@ namespace inMotionService
                 }
 
                 // go back to original position
-                stResult.error = gotoTestPosition((uint)EInMotionMotors.rackX, pos, bLars, false, ref timo);
-                stResult.pos4 = timo;
+                stResult.error = gotoTestPosition((uint)EInMotionMotors.rackX, pos, bLars, false, ref reachedPosition);
+                stResult.pos4 = reachedPosition;
                 if (stResult.error.isSet())
                 {
                     stResult.success = false;
