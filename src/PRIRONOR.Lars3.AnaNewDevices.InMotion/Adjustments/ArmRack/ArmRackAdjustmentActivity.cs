@@ -289,8 +289,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.ArmRack
 						// Start, save, reset and the beaker checks return an InMotionError
 						// directly. The cast would throw for any other result type, and that
 						// exception ends the call.
-						var obj = await ExecuteMethod(method);
-						methodResult = (InMotionError)obj;
+						methodResult = (InMotionError)await ExecuteMethod(method);
 						if (method == InMotionMethods.SaveXyAdjustment)
 						{
 							// short pause on saving
@@ -312,10 +311,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.ArmRack
 					{
 						try
 						{
-							var obj = await ExecuteMethod(method);
 							// Arm steps and rack turns return FinalInspectionMotorAdjustmentResults,
 							// and only its error field is used here.
-							var detailResult = (FinalInspectionMotorAdjustmentResults)obj;
+							var detailResult = (FinalInspectionMotorAdjustmentResults)await ExecuteMethod(method);
 							methodResult = detailResult.error;
 						}
 						catch (Exception)
@@ -448,8 +446,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.ArmRack
             {
                 ActArmRackAdjustmentState = ArmRackAdjustmentState.ResetMechanicsState;
                 string errorText = InMotionText.ResetMechanics;
-				var obj = await ExecuteMethod(InMotionMethods.ResetMechanics);
-				var methodResult = (InMotionError)obj;
+				var methodResult = (InMotionError)await ExecuteMethod(InMotionMethods.ResetMechanics);
                 AddToErrorList(errorText, methodResult);
                 ActArmRackAdjustmentState = ArmRackAdjustmentState.ReadyState;
             }

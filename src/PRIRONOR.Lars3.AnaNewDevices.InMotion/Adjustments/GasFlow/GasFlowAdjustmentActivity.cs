@@ -293,12 +293,12 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.GasFlow
     /// </summary>
     private async Task<object> ExecuteMethod(InMotionMethods inMotionMethod)
     {
-      object obj;
+      object result;
       if (this.ActGasFlowAdjustmentState == GasFlowAdjustmentState.ReadyToFinishState)
-        obj = null;
+        result = null;
       else if (this.ActGasFlowAdjustmentState == GasFlowAdjustmentState.GasFlowAdjustmentSetFlowOneState)
       {
-        obj = await Task.Run<object>(async () => await new SynchronousExecutor(this._inMotionCommunication, inMotionMethod, this.CancellationTokenSource)
+        result = await Task.Run<object>(async () => await new SynchronousExecutor(this._inMotionCommunication, inMotionMethod, this.CancellationTokenSource)
         {
           FloatValue = this.TargetFlowRate,
           IntValue = 1
@@ -308,13 +308,13 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.GasFlow
       {
         if (this.ActGasFlowAdjustmentState != GasFlowAdjustmentState.GasFlowAdjustmentSetFlowTwoState)
           return await Task.Run<object>(async () => await new SynchronousExecutor(this._inMotionCommunication, inMotionMethod, this.CancellationTokenSource).Execute(new uint?(0U)), this.CancellationTokenSource.Token);
-        obj = await Task.Run<object>(async () => await new SynchronousExecutor(this._inMotionCommunication, inMotionMethod, this.CancellationTokenSource)
+        result = await Task.Run<object>(async () => await new SynchronousExecutor(this._inMotionCommunication, inMotionMethod, this.CancellationTokenSource)
         {
           FloatValue = this.TargetFlowRate,
           IntValue = 2
         }.Execute(new uint?(0U)), this.CancellationTokenSource.Token);
       }
-      return obj;
+      return result;
     }
 
     public override Task Finish()
