@@ -505,8 +505,6 @@ namespace inMotionService
 
             err = activatePressureNotifications();
 
-            bool err2 = err.isSet();
-
             return err;
         }
 
