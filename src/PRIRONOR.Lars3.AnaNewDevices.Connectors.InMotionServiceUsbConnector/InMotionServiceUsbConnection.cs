@@ -737,7 +737,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Connectors.InMotionServiceUsbConnector
                 {
                     // The enum value minus one is used as the accessory index. This assumes the
                     // pump enum values start at 1.
-                    var accessoryInfo = _inMotionService.getAccessoryInfo((uint) (int) pump - 1);
+                    var accessoryInfo = _inMotionService.getAccessoryInfo((uint) pump - 1);
                     if (accessoryInfo.type !=
                         EModernTimes_ChannelType.EModernTimesChannelType_PeristalticConstSpeed_DC1 && accessoryInfo.type != EModernTimes_ChannelType.EModernTimesChannelType_StopValveAC1)
                     {
