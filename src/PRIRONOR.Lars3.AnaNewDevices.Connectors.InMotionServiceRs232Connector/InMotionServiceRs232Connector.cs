@@ -36,15 +36,15 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Connectors.InMotionServiceRs232Connector
 
                 foreach (var mo in classList.GetInstances())
                 {
-                    var primData = mo.GetPropertyValue("ClassGuid");
+                    var classGuid = mo.GetPropertyValue("ClassGuid");
                     // Device IDs containing "BTH" are skipped, and so are entries with no class
                     // GUID.
-                    if (!mo.GetPropertyValue("DeviceID").ToString().Contains("BTH") && primData != null)
+                    if (!mo.GetPropertyValue("DeviceID").ToString().Contains("BTH") && classGuid != null)
                     {
 
                         // Only these two device class GUIDs are considered. The comparison is made
                         // on the upper-cased text.
-                        if (primData.ToString().ToUpper() == "{28A57F37-88BD-4753-BAA0-B013AA31C51B}" ||   primData.ToString().ToUpper() == "{4D36E978-E325-11CE-BFC1-08002BE10318}")
+                        if (classGuid.ToString().ToUpper() == "{28A57F37-88BD-4753-BAA0-B013AA31C51B}" ||   classGuid.ToString().ToUpper() == "{4D36E978-E325-11CE-BFC1-08002BE10318}")
                         {
 
                             var name = mo.GetPropertyValue("Caption").ToString();
