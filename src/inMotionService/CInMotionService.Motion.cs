@@ -74,7 +74,7 @@ namespace inMotionService
                 receiverThread.resetFatalError();
 
                 device.resetMechanics();
-                if (!waitForDeviceMsg(EModernTimes_MsgIdCode.eModernTimes_MsgIdResetMechanics, (uint)DEFAULT_TIMEOUT_XYZ, new uint[0], ref err))
+                if (!waitForDeviceMsg(EModernTimes_MsgIdCode.eModernTimes_MsgIdResetMechanics, DEFAULT_TIMEOUT_XYZ, new uint[0], ref err))
                 {
                     // a failed homing is reported as the fatal error the instrument raised for it
                     deviceErrorOccurred(ref err);
@@ -183,7 +183,7 @@ namespace inMotionService
                 device.moveRackToPosition(beaker, (uint)direction);
                 if (waitForDeviceMsg(EModernTimes_MsgIdCode.eModernTimes_MsgIdMoveRackToPosition, DEFAULT_TIMEOUT_REPLY, new uint[] { beaker, (uint)direction }, ref err))
                 {
-                    waitForDeviceMsg(EModernTimes_MsgIdCode.eModernTimes_MsgIdRackPositionReached, (uint)DEFAULT_TIMEOUT_XYZ, new uint[] { beaker, IGNORE_PARAM }, ref err);
+                    waitForDeviceMsg(EModernTimes_MsgIdCode.eModernTimes_MsgIdRackPositionReached, DEFAULT_TIMEOUT_XYZ, new uint[] { beaker, IGNORE_PARAM }, ref err);
                 }
             }
             catch (CDeviceAdapterException e)
@@ -285,7 +285,7 @@ namespace inMotionService
         /// </summary>
         private InMotionError gotoTestPosition(uint motorId, int position, bool bLars, bool checkPosition, ref int reachedPosition)
         {
-            return gotoMotorPosition(motorId, position, bLars ? (uint)DEFAULT_TIMEOUT_XYZ : 10000u, checkPosition, ref reachedPosition);
+            return gotoMotorPosition(motorId, position, bLars ? DEFAULT_TIMEOUT_XYZ : 10000u, checkPosition, ref reachedPosition);
         }
 
         private InMotionError gotoMotorPosition(uint motorId, int position, uint timeout, bool checkPosition, ref int reachedPosition)

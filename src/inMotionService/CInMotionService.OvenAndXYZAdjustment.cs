@@ -120,7 +120,7 @@ namespace inMotionService
                 // Oven test command 1 returns the temperature scaled by 1000, so 37560 becomes
                 // 37.56. Any failure yields INVALID_VALUE in place of an error object.
                 int currentTemperature = device.getOvenTestCommand( 1u );
-                return (float) currentTemperature / 1000.0f; 
+                return currentTemperature / 1000.0f; 
             }
             catch( CDeviceAdapterException e )
             { e.finalize(); return INVALID_VALUE; }

@@ -72,8 +72,8 @@ namespace inMotionService
 
                     // The reply is matched on the pump, speed and direction that were sent, so
                     // only the confirmation of this exact request counts as success.
-                    if (waitForDeviceMsg(EModernTimes_MsgIdCode.eModernTimes_MsgIdSetChannelSpeed, (uint)rackTestPos,
-                         new uint[] { (uint)pump, (uint)speed, rotation_direction }, ref res) == false)
+                    if (waitForDeviceMsg(EModernTimes_MsgIdCode.eModernTimes_MsgIdSetChannelSpeed, rackTestPos,
+                         new uint[] { (uint)pump, speed, rotation_direction }, ref res) == false)
                     {
                         return res;
                     }
@@ -85,7 +85,7 @@ namespace inMotionService
 
                 // The channel state reply uses 2 for on and 1 for off. Its result is checked
                 // below, not by the return value.
-                waitForDeviceMsg(EModernTimes_MsgIdCode.eModernTimes_MsgIdSetChannelState, (uint)rackTestPos, new uint[] { (uint)pump, state == true ? (uint)2 : (uint)1 }, ref res);
+                waitForDeviceMsg(EModernTimes_MsgIdCode.eModernTimes_MsgIdSetChannelState, rackTestPos, new uint[] { (uint)pump, state == true ? (uint)2 : (uint)1 }, ref res);
 
                 if (res.isSet() == false)
                 {
@@ -1102,8 +1102,8 @@ namespace inMotionService
             {
                 this.device.setChannelSpeed((uint)pump, speed, rotation_direction);
 
-                waitForDeviceMsg(EModernTimes_MsgIdCode.eModernTimes_MsgIdSetChannelSpeed, (uint)rackTestPos,
-                     new uint[] { (uint)pump, (uint)speed, rotation_direction }, ref res);
+                waitForDeviceMsg(EModernTimes_MsgIdCode.eModernTimes_MsgIdSetChannelSpeed, rackTestPos,
+                     new uint[] { (uint)pump, speed, rotation_direction }, ref res);
             }
             catch (CDeviceAdapterException e)
             {

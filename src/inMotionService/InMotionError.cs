@@ -194,10 +194,10 @@ namespace inMotionService
         /// </summary>
         public void setCmdRejectionError(InMotionCmdRejectionError cmdRejError)
         {
-            errorCode = (UInt32)cmdRejError.code;
+            errorCode = cmdRejError.code;
             // Rejection codes are expected below 400, where convertInMotionErrorCodeToString
             // always returns the generic "command rejected" text.
-            errorMessage = convertInMotionErrorCodeToString((EInMotionErrorCode)((UInt32)cmdRejError.code));
+            errorMessage = convertInMotionErrorCodeToString((EInMotionErrorCode)(cmdRejError.code));
             errorSource = convertMessageIdToString((EModernTimes_MsgIdCode)(cmdRejError.source));
             errorDetail = convertCmdResultToString((EModernTimes_CmdResult)(cmdRejError.detail));
         }

@@ -344,10 +344,10 @@ namespace inMotionService
         {
             error = new InMotionError();
 
-            operatingHours = (int)INVALID_VALUE_INT;
-            nrOfLiftCycles = (int)INVALID_VALUE_INT;
-            nrOfArmCycles = (int)INVALID_VALUE_INT;
-            nrOfRackMovements = (int)INVALID_VALUE_INT;
+            operatingHours = INVALID_VALUE_INT;
+            nrOfLiftCycles = INVALID_VALUE_INT;
+            nrOfArmCycles = INVALID_VALUE_INT;
+            nrOfRackMovements = INVALID_VALUE_INT;
 
             pxPumpStats = new Dictionary<EInMotionPXPump, InMotionPXPumpStats>();
             pxValveStats = new Dictionary<EInMotionPXValve, int>();
@@ -360,7 +360,7 @@ namespace inMotionService
             }
             foreach (EInMotionPXValve val in Enum.GetValues(typeof(EInMotionPXValve)))
             {
-                pxValveStats.Add(val, (int)INVALID_VALUE_INT);
+                pxValveStats.Add(val, INVALID_VALUE_INT);
             }
 
         }
@@ -714,9 +714,9 @@ namespace inMotionService
             success = false;
             error = new InMotionError();
 
-            adjValue = (int)INVALID_VALUE_INT;
-            absPosition = (int)INVALID_VALUE_INT;
-            defaultPosition = (int)INVALID_VALUE_INT;
+            adjValue = INVALID_VALUE_INT;
+            absPosition = INVALID_VALUE_INT;
+            defaultPosition = INVALID_VALUE_INT;
         }
 
         /// <summary>
@@ -724,7 +724,7 @@ namespace inMotionService
         /// </summary>
         public Boolean isAdjInitialized()
         {
-            return (defaultPosition > (int)INVALID_VALUE_INT);
+            return (defaultPosition > INVALID_VALUE_INT);
         }
     }
 
@@ -751,13 +751,13 @@ namespace inMotionService
             success = false;
             error = new InMotionError();
 
-            rotateOffsetSteps = (int)INVALID_VALUE_INT;
-            rotateOffsetAbsPosSteps = (int)INVALID_VALUE_INT;
-            defaultRotatePosSteps = (int)INVALID_VALUE_INT;
+            rotateOffsetSteps = INVALID_VALUE_INT;
+            rotateOffsetAbsPosSteps = INVALID_VALUE_INT;
+            defaultRotatePosSteps = INVALID_VALUE_INT;
 
-            rotateOffsetFromHomeSteps = (int)INVALID_VALUE_INT;
-            rotateAbsPosFromHomeSteps = (int)INVALID_VALUE_INT;
-            defaultRotatePosFromHomeSteps = (int)INVALID_VALUE_INT;
+            rotateOffsetFromHomeSteps = INVALID_VALUE_INT;
+            rotateAbsPosFromHomeSteps = INVALID_VALUE_INT;
+            defaultRotatePosFromHomeSteps = INVALID_VALUE_INT;
             deviceFamily = EInMotionDeviceFamily.Undefined;
         }
 
@@ -765,7 +765,7 @@ namespace inMotionService
         {
             // Both the home-based default and a device family other than Undefined are needed
             // before the adjustment counts as initialized.
-            return (defaultRotatePosFromHomeSteps > (int)INVALID_VALUE_INT) && ((int)deviceFamily != (int)EInMotionDeviceFamily.Undefined);
+            return (defaultRotatePosFromHomeSteps > INVALID_VALUE_INT) && (deviceFamily != EInMotionDeviceFamily.Undefined);
         }
     }
 
@@ -783,7 +783,7 @@ namespace inMotionService
             success = false;
             error = new InMotionError();
 
-            absPositionSteps = (int)INVALID_VALUE_INT;
+            absPositionSteps = INVALID_VALUE_INT;
         }
     }
 
