@@ -217,10 +217,10 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.KfManTests
             _activity.PropertyChanged += _activity_PropertyChanged;
             // Exposes the activity's float? values as strings. The first delegate converts view
             // text to the model value and the second converts the model value to text.
-            RegisterProperty<float?, string>((INotifyPropertyChanged)_activity, nameof(TargetOvenTemperature), data => FloatFromString(data), data => data.ToString());
-            RegisterProperty<float?, string>((INotifyPropertyChanged)_activity, nameof(TargetFlowRate), data => FloatFromString(data), data => data.ToString());
-            RegisterProperty<float?, string>((INotifyPropertyChanged)_activity, nameof(ActOvenTemperature), data => FloatFromString(data), data => data.ToString());
-            RegisterProperty<float?, string>((INotifyPropertyChanged)_activity, nameof(ActGasFlowRate), data => FloatFromString(data), data => data.ToString());
+            RegisterProperty<float?, string>(_activity, nameof(TargetOvenTemperature), data => FloatFromString(data), data => data.ToString());
+            RegisterProperty<float?, string>(_activity, nameof(TargetFlowRate), data => FloatFromString(data), data => data.ToString());
+            RegisterProperty<float?, string>(_activity, nameof(ActOvenTemperature), data => FloatFromString(data), data => data.ToString());
+            RegisterProperty<float?, string>(_activity, nameof(ActGasFlowRate), data => FloatFromString(data), data => data.ToString());
         }
 
         /// <summary>

@@ -34,7 +34,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.GasFlow
 
     public override string Name => InMotionText.GasFlowAdjustmentTitle;
 
-    public override IEnumerable<IChecklistItem> Checklist => (IEnumerable<IChecklistItem>) this._items;
+    public override IEnumerable<IChecklistItem> Checklist => this._items;
 
     /// <summary>
     /// A new array is built on every call, so checklist items never share option instances or their
@@ -42,17 +42,17 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.GasFlow
     /// </summary>
     private static IChecklistItemOption[] CreateOptions() => new IChecklistItemOption[3]
     {
-      (IChecklistItemOption) new ChecklistItemOption()
+      new ChecklistItemOption()
       {
         Name = Text.ChecklistResultPass,
         RelatedResult = ExecutorResult.Passed
       },
-      (IChecklistItemOption) new ChecklistItemOption()
+      new ChecklistItemOption()
       {
         Name = Text.ChecklistResultFail,
         RelatedResult = ExecutorResult.Failed
       },
-      (IChecklistItemOption) new ChecklistItemOption()
+      new ChecklistItemOption()
       {
         Name = Text.NA,
         RelatedResult = ExecutorResult.NotAvailable,

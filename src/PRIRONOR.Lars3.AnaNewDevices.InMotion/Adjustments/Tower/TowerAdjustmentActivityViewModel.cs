@@ -134,7 +134,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Adjustments.Tower
             // The text box binds to a string while the activity holds a uint?. Text that does not
             // parse becomes null, and the activity setter rejects null with a message instead of
             // keeping the old value.
-            RegisterProperty<uint?, string>((INotifyPropertyChanged)_activity, nameof(BeakerHeight), IntFromString, i => i.ToString());
+            RegisterProperty<uint?, string>(_activity, nameof(BeakerHeight), IntFromString, i => i.ToString());
 
             ResetMechanicsAsyncCommand = new DelegateCommand(async () => await _activity.ResetMechanicsAsync(), CanDo);
 

@@ -103,7 +103,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Sensors
         {
             _stabilizationTimer = new StabilizationTimer();
             _inMotionCommunication = inMotionCommunication;
-            ((ObservableObject)_stabilizationTimer).PropertyChanged += StabilizationTimer_PropertyChanged;
+            _stabilizationTimer.PropertyChanged += StabilizationTimer_PropertyChanged;
             _core = core;
             _recordService = recordService;
         }
@@ -134,7 +134,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Sensors
         private void StabilizationTimer_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             // The progress value follows the countdown counter, so the view shows seconds left.
-            ActProgressValue = ((CountdownTimer)_stabilizationTimer).Counter;
+            ActProgressValue = _stabilizationTimer.Counter;
         }
 
         /// <summary>
@@ -143,7 +143,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Sensors
         /// <returns>Task.</returns>
         protected override async Task OnCancelAsync()
         {
-            ((ObservableObject)_stabilizationTimer).PropertyChanged -= StabilizationTimer_PropertyChanged;
+            _stabilizationTimer.PropertyChanged -= StabilizationTimer_PropertyChanged;
             // The handler is removed so a later instrument prompt cannot change the state of a
             // cancelled activity.
             _inMotionCommunication.GetInMotionConnection().GetInMotionService().evtUserInputRequired -= new EventHandler<EInMotionUserInstruction>(OnevtUserInputRequired);
@@ -308,7 +308,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Sensors
                     // counts down while the instrument waits.
                     CountBackTime = 30;
                     ActProgressValue = CountBackTime;
-                    ((CountdownTimer)_stabilizationTimer).Initialize(CountBackTime, 1000);
+                    _stabilizationTimer.Initialize(CountBackTime, 1000);
                     InMotionPXSafetyCoverResults safetyResults =
                         (InMotionPXSafetyCoverResults)await ExecuteMethod(method);
                     inMotionError = safetyResults.error;
@@ -318,13 +318,13 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Sensors
                     // Smart sensor tests use a 20 second countdown with the same 1000 ms tick.
                     CountBackTime = 20;
                     ActProgressValue = CountBackTime;
-                    ((CountdownTimer)_stabilizationTimer).Initialize(CountBackTime, 1000);
+                    _stabilizationTimer.Initialize(CountBackTime, 1000);
                     inMotionError =
                         (InMotionError)(await ExecuteMethod(method));
                     await ExecuteMethod(InMotionMethods.Beep);
                     break;
             }
-            ((CountdownTimer)_stabilizationTimer).Stop();
+            _stabilizationTimer.Stop();
             AddToErrorList(errorText, inMotionError);
             // An error code of 0 means pass; any other value means fail. Only the matching option
             // is checked here.

@@ -402,25 +402,25 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Peripherals.Stirrers
             resultData.ParameterDescription = String.Format(CultureInfo.InvariantCulture, InMotionText.VoltageAtPercentSpeed, InMotionText.Zero);
             // Raw values are scaled by 0.001 and shown with one decimal in the user's culture. A
             // raw 11800 becomes "11.8 V", or "11,8 V" under a comma-decimal culture.
-            resultData.ValueString = String.Format(CultureInfo.CurrentCulture, "{0:0.0}", ((double)result.voltage0 * 0.001)) + " " + InMotionText.VoltUnit;
+            resultData.ValueString = String.Format(CultureInfo.CurrentCulture, "{0:0.0}", (result.voltage0 * 0.001)) + " " + InMotionText.VoltUnit;
             // Limits use the same scaling, so a min of 10000 and a max of 14000 read "10.0 ...
             // 14.0 V".
-            resultData.ToleranceCriterionString = String.Format(CultureInfo.CurrentCulture, "{0:0.0}", ((double)limits.stirrer0_min * 0.001)) + " ... "
-                + String.Format(CultureInfo.CurrentCulture, "{0:0.0}", ((double)limits.stirrer0_max * 0.001)) + " " + InMotionText.VoltUnit;
+            resultData.ToleranceCriterionString = String.Format(CultureInfo.CurrentCulture, "{0:0.0}", (limits.stirrer0_min * 0.001)) + " ... "
+                + String.Format(CultureInfo.CurrentCulture, "{0:0.0}", (limits.stirrer0_max * 0.001)) + " " + InMotionText.VoltUnit;
             resultData.PastFailedStatus = result.voltage0_success;
             this.StirrerTestResults.Add(resultData);
 
             resultData.ParameterDescription = String.Format(CultureInfo.InvariantCulture, InMotionText.VoltageAtPercentSpeed, InMotionText.Fifty);
-            resultData.ValueString = String.Format(CultureInfo.CurrentCulture, "{0:0.0}", ((double)result.voltage50 * 0.001)) + " " + InMotionText.VoltUnit;
-            resultData.ToleranceCriterionString = String.Format(CultureInfo.CurrentCulture, "{0:0.0}", ((double)limits.stirrer50_min * 0.001)) + " ... "
-                + String.Format(CultureInfo.CurrentCulture, "{0:0.0}", ((double)limits.stirrer50_max * 0.001)) + " " + InMotionText.VoltUnit;
+            resultData.ValueString = String.Format(CultureInfo.CurrentCulture, "{0:0.0}", (result.voltage50 * 0.001)) + " " + InMotionText.VoltUnit;
+            resultData.ToleranceCriterionString = String.Format(CultureInfo.CurrentCulture, "{0:0.0}", (limits.stirrer50_min * 0.001)) + " ... "
+                + String.Format(CultureInfo.CurrentCulture, "{0:0.0}", (limits.stirrer50_max * 0.001)) + " " + InMotionText.VoltUnit;
             resultData.PastFailedStatus = result.voltage50_success;
             this.StirrerTestResults.Add(resultData);
 
             resultData.ParameterDescription = String.Format(CultureInfo.InvariantCulture, InMotionText.VoltageAtPercentSpeed, InMotionText.Hundred);
-            resultData.ValueString = String.Format(CultureInfo.CurrentCulture, "{0:0.0}", ((double)result.voltage100 * 0.001)) + " " + InMotionText.VoltUnit;
-            resultData.ToleranceCriterionString = String.Format(CultureInfo.CurrentCulture, "{0:0.0}", ((double)limits.stirrer100_min * 0.001)) + " ... "
-                + String.Format(CultureInfo.CurrentCulture, "{0:0.0}", ((double)limits.stirrer100_max * 0.001)) + " " + InMotionText.VoltUnit;
+            resultData.ValueString = String.Format(CultureInfo.CurrentCulture, "{0:0.0}", (result.voltage100 * 0.001)) + " " + InMotionText.VoltUnit;
+            resultData.ToleranceCriterionString = String.Format(CultureInfo.CurrentCulture, "{0:0.0}", (limits.stirrer100_min * 0.001)) + " ... "
+                + String.Format(CultureInfo.CurrentCulture, "{0:0.0}", (limits.stirrer100_max * 0.001)) + " " + InMotionText.VoltUnit;
             resultData.PastFailedStatus = result.voltage100_success;
             this.StirrerTestResults.Add(resultData);
 
