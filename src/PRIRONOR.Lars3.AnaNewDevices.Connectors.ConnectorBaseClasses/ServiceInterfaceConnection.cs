@@ -335,7 +335,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Connectors.ConnectorBaseClasses
 
             try
             {
-                return await Task.Run(() => (object)_device.GetProperty(path), cancellationToken);
+                return await Task.Run(() => _device.GetProperty(path), cancellationToken);
             }
             finally
             {
