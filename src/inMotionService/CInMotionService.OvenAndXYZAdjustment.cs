@@ -969,7 +969,7 @@ namespace inMotionService
                 System.Threading.Thread.Sleep( 100 );
 
                 device.setBeakerHeight( 0, beakerHeight );       
-                if( !waitForDeviceMsg( EModernTimes_MsgIdCode.eModernTimes_MsgIdSetBeakerHeight, 1000, new uint[] { 0, beakerHeight }, ref error ) )
+                if( !waitForDeviceMsg( EModernTimes_MsgIdCode.eModernTimes_MsgIdSetBeakerHeight, DEFAULT_TIMEOUT_REPLY, new uint[] { 0, beakerHeight }, ref error ) )
                 {
                     return checkInvalidBeakerHeightError( error, beakerHeight );
                 }
@@ -977,7 +977,7 @@ namespace inMotionService
                 if( towerB_available == true )
                 {
                     device.setBeakerHeight( 1, beakerHeight );
-                    if( !waitForDeviceMsg( EModernTimes_MsgIdCode.eModernTimes_MsgIdSetBeakerHeight, 1000, new uint[] { 1, beakerHeight }, ref error ) )
+                    if( !waitForDeviceMsg( EModernTimes_MsgIdCode.eModernTimes_MsgIdSetBeakerHeight, DEFAULT_TIMEOUT_REPLY, new uint[] { 1, beakerHeight }, ref error ) )
                     {
                         return checkInvalidBeakerHeightError( error, beakerHeight ); 
                     }
@@ -1119,7 +1119,7 @@ namespace inMotionService
                 {
                     // On PX, vial detection is checked during the descent, with a 30 s limit,
                     // before the regular lowering of tower A.
-                    if( moveTowerDownAndCheckVialDetecion( EInMotionTower.eInMotionTower_TowerA, 30000, ref error ) == false )
+                    if( moveTowerDownAndCheckVialDetecion( EInMotionTower.eInMotionTower_TowerA, DEFAULT_TIMEOUT_XYZ, ref error ) == false )
                     { return error; }
                 }
 

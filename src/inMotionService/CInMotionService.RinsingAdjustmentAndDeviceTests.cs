@@ -936,7 +936,7 @@ namespace inMotionService
                 else
                     extendedParam = new uint[3] { (uint)towerId, 10, IGNORE_PARAM };           // for GT the lift goes up by actually only half the distance after moveLiftDown. Use this and bRackPresent to set the sensor result accordingly in the order to be able to do the homing
 
-                if (!waitForDeviceMsg(EModernTimes_MsgIdCode.eModernTimes_MsgIdLiftPositionReached, 30000, extendedParam, ref stResult.error))
+                if (!waitForDeviceMsg(EModernTimes_MsgIdCode.eModernTimes_MsgIdLiftPositionReached, DEFAULT_TIMEOUT_XYZ, extendedParam, ref stResult.error))
                 {
                     stResult.homeSensor = false;
                     stResult.positioning = false;
