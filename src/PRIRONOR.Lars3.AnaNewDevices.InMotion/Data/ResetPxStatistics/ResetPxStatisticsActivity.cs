@@ -25,7 +25,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Data.ResetPxStatistics
         private readonly ICustomerReportFileHandler _customerReportFileHandler;
         private ObservableCollection<InMotionPxDeviceStatistic> pxDeviceStatistics = new ObservableCollection<InMotionPxDeviceStatistic>();
 
-        private ResetPxStatisticsState _actActResetPxStatisticsState;
+        private ResetPxStatisticsState _actResetPxStatisticsState;
         private IRecordService _recordService;
         public ObservableCollection<InMotionPxDeviceStatistic> PxDeviceStatistics
         {
@@ -60,10 +60,10 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.Data.ResetPxStatistics
 
         public ResetPxStatisticsState ActResetPxStatisticsState
         {
-            get { return _actActResetPxStatisticsState; }
+            get { return _actResetPxStatisticsState; }
             set
             {
-                _actActResetPxStatisticsState = value;
+                _actResetPxStatisticsState = value;
                 RaisePropertyChanged("ActResetPxStatisticsState");
             }
         }
