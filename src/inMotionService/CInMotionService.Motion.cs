@@ -360,7 +360,7 @@ namespace inMotionService
         /// PX: lowers the tower to the vial detection position, where the PX vial sensor must see
         /// the vial.
         /// </summary>
-        private bool moveTowerDownAndCheckVialDetecion(EInMotionTower tower, int timeout, ref InMotionError error)
+        private bool moveTowerDownAndCheckVialDetection(EInMotionTower tower, int timeout, ref InMotionError error)
         {
             if (!moveTowerToRelPositionAndCheck(tower, EModernTimes_LiftPositionId.eModernTimes_LiftPositionPX_VialDetect, timeout, ref error))
             {

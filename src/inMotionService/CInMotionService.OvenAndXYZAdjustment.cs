@@ -1119,7 +1119,7 @@ namespace inMotionService
                 {
                     // On PX, vial detection is checked during the descent, with a 30 s limit,
                     // before the regular lowering of tower A.
-                    if( moveTowerDownAndCheckVialDetecion( EInMotionTower.eInMotionTower_TowerA, DEFAULT_TIMEOUT_XYZ, ref error ) == false )
+                    if( moveTowerDownAndCheckVialDetection( EInMotionTower.eInMotionTower_TowerA, DEFAULT_TIMEOUT_XYZ, ref error ) == false )
                     { return error; }
                 }
 
