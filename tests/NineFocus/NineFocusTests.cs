@@ -374,7 +374,7 @@ namespace PRIRONOR.Lars3.Tests.NineFocus
         private async Task RunWorkflowStep(IActivity step)
         {
             await ProgramHarness.ActivatedAsync(step);
-            // The report step's view model cannot be built yet (RegisterProperty casts its dates, issue 16.4): its
+            // The report step's view model cannot be built yet (RegisterProperty casts its dates): its
             // activity is driven as its view model does.
             var viewModel = step is CreateReportActivity ? null : ViewModelOf(step);
             switch (step)
