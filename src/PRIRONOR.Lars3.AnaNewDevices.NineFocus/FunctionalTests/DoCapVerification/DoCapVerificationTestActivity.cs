@@ -247,7 +247,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.DoCapVerificati
             {
                 return true;
             }
-            return (ExecutorResult)_nineFocusActivityHelper.GetResult(NineFocusText.DoCapVerificationTitle, Checklist) != ExecutorResult.NotAvailable;
+            return _nineFocusActivityHelper.GetResult(NineFocusText.DoCapVerificationTitle, Checklist) != ExecutorResult.NotAvailable;
         }
 
         private async Task DoNineFocusJob(NineFocusTest actJob, string textIdentifier)

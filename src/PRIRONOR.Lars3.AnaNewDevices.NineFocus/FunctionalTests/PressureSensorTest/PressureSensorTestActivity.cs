@@ -210,7 +210,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.PressureSensorT
             {
                 return true;
             }
-            return (ExecutorResult)_nineFocusActivityHelper.GetResult(NineFocusText.PressureSensorTest, Checklist) != ExecutorResult.NotAvailable;
+            return _nineFocusActivityHelper.GetResult(NineFocusText.PressureSensorTest, Checklist) != ExecutorResult.NotAvailable;
         }
 
         private async Task DoNineFocusJob(NineFocusTest actJob, string textIdentifier)

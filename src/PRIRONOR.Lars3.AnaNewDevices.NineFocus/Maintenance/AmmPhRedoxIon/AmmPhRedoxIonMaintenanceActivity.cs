@@ -216,7 +216,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmPhRedoxIon
                 State = ChecklistActivityState.Started;
             }
 
-            ((INotifyPropertyChanged)MethodExecutor).PropertyChanged += MethodExecutorOnPropertyChanged;
+            MethodExecutor.PropertyChanged += MethodExecutorOnPropertyChanged;
 
             await base.OnActivatedAsync(cancellationToken);
         }
@@ -270,7 +270,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmPhRedoxIon
 
         protected override async Task OnCancelAsync()
         {
-            ((INotifyPropertyChanged)MethodExecutor).PropertyChanged -= MethodExecutorOnPropertyChanged;
+            MethodExecutor.PropertyChanged -= MethodExecutorOnPropertyChanged;
             await base.OnCancelAsync();
         }
 

@@ -19,9 +19,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.FunctionalTest
     public FunctionalTestExecutable(ICore core, IArmService armService, IRecordService recordService, IActivityFactory activityFactory, IMediaManager mediaManager)
       : base(NineFocusText.FunctionalTestTitle, core, armService, recordService, activityFactory)
     {
-      this.Workflow = (WorkflowBasePro) new FunctionalTestWorkflow(this.Name, activityFactory, mediaManager);
-      this.DashBoard = (IActivity) new StdWorkflowDashboardActivity((WorkflowBaseProExecutable)this);
-      this.CustomerReportFileHandler = (IWorkflowProCustomerReportFileHandler) new WorkflowProCustomerReportFileHandler(TypeOfReport.FunctionalTest, (IWorkflowProCustomerReportCreator) new FunctionalTestReportCreator(core, armService), core, armService);
+      this.Workflow = new FunctionalTestWorkflow(this.Name, activityFactory, mediaManager);
+      this.DashBoard = new StdWorkflowDashboardActivity(this);
+      this.CustomerReportFileHandler = new WorkflowProCustomerReportFileHandler(TypeOfReport.FunctionalTest, new FunctionalTestReportCreator(core, armService), core, armService);
       // Creating the functional test report needs this separate user right; without it the error
       // instruction with a cancel hint appears.
       this.SetCreateReportUserRight("DRM/ApplicationSettings/Application/View1/ServiceDocument126", new Instruction(NineFocusText.FunctionalTestReportUserRightsError, NineFocusText.ClickCancel, InstructionCharacter.Error));

@@ -95,12 +95,12 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.FunctionalTest
 
                 // Only a BinSection whose item id contains "ModuleSelection" is treated as the
                 // module selection result; any other BinSection only changes the instruction text.
-                if (((CustomerReportItem)binSection).getItemId().Contains("ModuleSelection"))
+                if (binSection.getItemId().Contains("ModuleSelection"))
                 { // the module selection activity ended
                     // Compares the stored "ActivityResult" string with the text of
                     // ExecutorResult.Passed; a missing value yields the empty default and so
                     // counts as failure.
-                    if (((ExecutorResult)ExecutorResult.Passed).ToString().Equals(binSection.GetValueAsString("ActivityResult", ""))) // the activity result
+                    if (ExecutorResult.Passed.ToString().Equals(binSection.GetValueAsString("ActivityResult", ""))) // the activity result
                     { // everything was fine
 
                         // update workflow configuration

@@ -18,9 +18,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.Maintenance
     public MaintenanceExecutable(ICore core, IArmService armService, IRecordService recordService, IActivityFactory activityFactory, IMediaManager mediaManager)
       : base(NineFocusText.MaintenanceTitle, core, armService, recordService, activityFactory)
     {
-      this.Workflow = (WorkflowBasePro) new MaintenanceWorkflow(this.Name, activityFactory, mediaManager);
-      this.DashBoard = (IActivity) new StdWorkflowDashboardActivity((WorkflowBaseProExecutable)this);
-      this.CustomerReportFileHandler = (IWorkflowProCustomerReportFileHandler) new WorkflowProCustomerReportFileHandler(TypeOfReport.Maintenance, (IWorkflowProCustomerReportCreator) new MaintenanceReportCreator(core, armService), core, armService);
+      this.Workflow = new MaintenanceWorkflow(this.Name, activityFactory, mediaManager);
+      this.DashBoard = new StdWorkflowDashboardActivity(this);
+      this.CustomerReportFileHandler = new WorkflowProCustomerReportFileHandler(TypeOfReport.Maintenance, new MaintenanceReportCreator(core, armService), core, armService);
       // The report can only be created with this user right; without it the error instruction is
       // shown with a cancel hint.
       this.SetCreateReportUserRight("DRM/ApplicationSettings/Application/View1/ServiceDocument103", new Instruction(NineFocusText.CertificateUserRightsError, NineFocusText.ClickCancel, InstructionCharacter.Error));

@@ -28,25 +28,25 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.Maintenance
     {
       this._workflowInstruction = new Instruction(Text.PerformTasksStepByStep);
       this.AddMediaInstruction(NineFocusText.MaintenanceWorkflowInstructionDocName, "MaintenanceWorkflowInstructionDocNumber");
-      this.AddChapter((ChapterBasePro) new SingleActivityChapter(NineFocusText.DefineModules, activityFactory, (IWorkflowBaseProHandle) this, typeof (ModuleSelectionActivity), NineFocusText.DefineModules));
+      this.AddChapter(new SingleActivityChapter(NineFocusText.DefineModules, activityFactory, this, typeof (ModuleSelectionActivity), NineFocusText.DefineModules));
       // All request ids must be present up front, because GetWorkflowConfigurationObject returns
       // null for unknown keys and the indexer writes in UpdateWorkflowConfiguration rely on them
       // existing.
-      this._WorkflowConfigurationObjects.Add(this.WF_REQ_ID_STD_BEFORE_CHAPTER_ACTIVATED(), (object) null);
-      this._WorkflowConfigurationObjects.Add(1, (object) null);
-      this._WorkflowConfigurationObjects.Add(2, (object) null);
-      this._WorkflowConfigurationObjects.Add(3, (object) null);
-      this._WorkflowConfigurationObjects.Add(this.WF_REQ_ID_LAST_ADDED_WF_CONFIG(), (object) null);
+      this._WorkflowConfigurationObjects.Add(this.WF_REQ_ID_STD_BEFORE_CHAPTER_ACTIVATED(), null);
+      this._WorkflowConfigurationObjects.Add(1, null);
+      this._WorkflowConfigurationObjects.Add(2, null);
+      this._WorkflowConfigurationObjects.Add(3, null);
+      this._WorkflowConfigurationObjects.Add(this.WF_REQ_ID_LAST_ADDED_WF_CONFIG(), null);
     }
 
     private void AddPreconfiguredChapters(List<INineFocusModuleDefinition> selectedModules)
     {
-      this.AddChapter(NineFocusWorkflowHelper.GetPreparationChapter((IWorkflowBaseProHandle) this, this._activityFactory, selectedModules));
-      this.AddChapter((ChapterBasePro) new VisualInspectionChapter(NineFocusText.VisualInspectionAndCleaningChapterTitle, this._activityFactory, (IWorkflowBaseProHandle) this, NineFocusText.BaseChecks, selectedModules));
-      this.AddChapter((ChapterBasePro) new FunctionalTestsChapter(NineFocusText.FunctionalTestsAsLeft, this._activityFactory, (IWorkflowBaseProHandle) this, selectedModules));
-      this.AddChapter((ChapterBasePro) new SingleActivityChapter(NineFocusText.ServiceData, this._activityFactory, (IWorkflowBaseProHandle) this, typeof (ServiceDateActivity), NineFocusText.ServiceData, false));
-      this.AddChapter((ChapterBasePro) new StdCreateReportChapter(NineFocusText.ReportCreation, this._activityFactory, (IWorkflowBaseProHandle) this, NineFocusText.ReportCreation));
-      this.AddChapter((ChapterBasePro) new ClosingStepsChapter(NineFocusText.ClosingTasks, this._activityFactory, (IWorkflowBaseProHandle) this, NineFocusText.ClosingSteps));
+      this.AddChapter(NineFocusWorkflowHelper.GetPreparationChapter(this, this._activityFactory, selectedModules));
+      this.AddChapter(new VisualInspectionChapter(NineFocusText.VisualInspectionAndCleaningChapterTitle, this._activityFactory, this, NineFocusText.BaseChecks, selectedModules));
+      this.AddChapter(new FunctionalTestsChapter(NineFocusText.FunctionalTestsAsLeft, this._activityFactory, this, selectedModules));
+      this.AddChapter(new SingleActivityChapter(NineFocusText.ServiceData, this._activityFactory, this, typeof (ServiceDateActivity), NineFocusText.ServiceData, false));
+      this.AddChapter(new StdCreateReportChapter(NineFocusText.ReportCreation, this._activityFactory, this, NineFocusText.ReportCreation));
+      this.AddChapter(new ClosingStepsChapter(NineFocusText.ClosingTasks, this._activityFactory, this, NineFocusText.ClosingSteps));
     }
 
     public override void UpdateWorkflowConfiguration(object workflowConfiguration)
@@ -66,7 +66,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.Maintenance
             // handed out by GetWorkflowConfigurationObject.
             this._WorkflowConfigurationObjects[1] = workflowConfiguration;
             List<INineFocusModuleDefinition> selectedModuleList = NineFocusWorkflowHelper.GetSelectedNineFocusModules(binSection);
-            this._WorkflowConfigurationObjects[2] = (object) selectedModuleList;
+            this._WorkflowConfigurationObjects[2] = selectedModuleList;
             this.AddPreconfiguredChapters(selectedModuleList);
           }
           else
@@ -107,11 +107,11 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.Maintenance
     /// </summary>
     public override object GetWorkflowConfigurationObject(ChapterBasePro ChapterWhichReqestObject, int requestID)
     {
-      if (!this.Chapters.Contains((Chapter) ChapterWhichReqestObject) || !this._WorkflowConfigurationObjects.ContainsKey(requestID))
-        return (object) null;
+      if (!this.Chapters.Contains(ChapterWhichReqestObject) || !this._WorkflowConfigurationObjects.ContainsKey(requestID))
+        return null;
       if (3 == requestID)
         return this._WorkflowConfigurationObjects[requestID];
-      return (object) null;
+      return null;
     }
   }
 }

@@ -766,7 +766,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
                     logger.Error("Error: Can not create an entry in the result table for type: " + xmlType);
                     break;
                 }
-                xmlResultBinSection = BinReportReader.GetNextXDocumentBinSelection((ICustomerReportItem)activityResultBinSection, xmlResultBinSection);
+                xmlResultBinSection = BinReportReader.GetNextXDocumentBinSelection(activityResultBinSection, xmlResultBinSection);
                 xmlSensorResult = BinSectionConverter.ConverterBinSectionToXDocument(xmlResultBinSection);
             }
             // A table with no rows is not added, and false lets the caller keep the sensor title

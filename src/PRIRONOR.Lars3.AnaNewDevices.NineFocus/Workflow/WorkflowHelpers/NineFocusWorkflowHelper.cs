@@ -38,9 +38,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
       preparationConfiguration.PreparationInstruction = new Instruction(NineFocusText.MaintenancePreparationInstruction);
       preparationConfiguration.Items = new ChecklistItem[3]
       {
-        new ChecklistItem("A", "TalkToCustomerIfThereAreProblems", "WorkflowBase:TalkToCustomerIfThereAreProblems", new IChecklistItemOption[0], true, (string) null),
-        new ChecklistItem("B", "PrepareWearAndSpareParts", "WorkflowBase:PrepareWearAndSpareParts", new IChecklistItemOption[0], true, (string) null),
-        new ChecklistItem("C", "MakeSureServiceToolsArePrepared", "WorkflowBase:MakeSureServiceToolsArePrepared", new IChecklistItemOption[0], true, (string) null)
+        new ChecklistItem("A", "TalkToCustomerIfThereAreProblems", "WorkflowBase:TalkToCustomerIfThereAreProblems", new IChecklistItemOption[0], true, null),
+        new ChecklistItem("B", "PrepareWearAndSpareParts", "WorkflowBase:PrepareWearAndSpareParts", new IChecklistItemOption[0], true, null),
+        new ChecklistItem("C", "MakeSureServiceToolsArePrepared", "WorkflowBase:MakeSureServiceToolsArePrepared", new IChecklistItemOption[0], true, null)
       };
       StdPreparationChapter stdPreparationChapter = new StdPreparationChapter(preparationConfiguration.Name, activityFactory, workflow, preparationConfiguration.Name, preparationConfiguration);
       return (ChapterBasePro) stdPreparationChapter;
@@ -56,9 +56,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
 			preparationConfiguration.PreparationInstruction = new Instruction(NineFocusText.MaintenancePreparationInstruction);
 			preparationConfiguration.Items = new ChecklistItem[3]
 			{
-				new ChecklistItem("A", "TalkToCustomerIfThereAreProblemsDuringFunctionalTests", "WorkflowBase:TalkToCustomerIfThereAreProblemsDuringFunctionalTests", new IChecklistItemOption[0], true, (string) null),
-				new ChecklistItem("B", "InformCustomerAboutTheWork", "WorkflowBase:InformCustomerAboutTheWork", new IChecklistItemOption[0], true, (string) null),
-				new ChecklistItem("C", "MakeSureServiceToolsArePrepared", "WorkflowBase:MakeSureServiceToolsArePrepared", new IChecklistItemOption[0], true, (string) null)
+				new ChecklistItem("A", "TalkToCustomerIfThereAreProblemsDuringFunctionalTests", "WorkflowBase:TalkToCustomerIfThereAreProblemsDuringFunctionalTests", new IChecklistItemOption[0], true, null),
+				new ChecklistItem("B", "InformCustomerAboutTheWork", "WorkflowBase:InformCustomerAboutTheWork", new IChecklistItemOption[0], true, null),
+				new ChecklistItem("C", "MakeSureServiceToolsArePrepared", "WorkflowBase:MakeSureServiceToolsArePrepared", new IChecklistItemOption[0], true, null)
 			};
 			StdPreparationChapter stdPreparationChapter = new StdPreparationChapter(preparationConfiguration.Name, activityFactory, workflow, preparationConfiguration.Name, preparationConfiguration);
 			return (ChapterBasePro) stdPreparationChapter;
@@ -75,7 +75,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
       int i = workflowConfig.GetValueAsInt("NoOfRows");
       for (int i1 = 1; i1 <= i; ++i1)
       {
-        string str = "_" + (object) i1;
+        string str = "_" + i1;
         if (workflowConfig.GetValueAsBool("IsSelected", str))
         {
           NineFocusModuleDefinition focusModuleDefinition = new NineFocusModuleDefinition();
@@ -94,7 +94,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
             focusModuleDefinition.ModuleType = result;
           focusModuleDefinition.PressureSensorIsConnected = workflowConfig.GetValueAsBool("PressureSensorIsConnected", str);
           focusModuleDefinition.SoftwareVersion = workflowConfig.GetValueAsString("SoftwareVersion", str);
-          focusModuleDefinitionList.Add((INineFocusModuleDefinition) focusModuleDefinition);
+          focusModuleDefinitionList.Add(focusModuleDefinition);
         }
       }
       return focusModuleDefinitionList;
