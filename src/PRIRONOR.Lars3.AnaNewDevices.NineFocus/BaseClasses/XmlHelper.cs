@@ -59,8 +59,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses
 
 		public string ReadXmlParam(XDocument doc, string value)
 		{
-			string? returnValue = doc.Descendants("param").FirstOrDefault(p => (string)p.Attribute("name") == value)?.Value;
-			return returnValue;
+			return doc.Descendants("param").FirstOrDefault(p => (string)p.Attribute("name") == value)?.Value;
 		}
 
 		public XDocument GetToolXml(string XmlName)
@@ -73,8 +72,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses
 			XElement? record = doc.Descendants("record").FirstOrDefault(r => (string)r.Attribute("type") == section);
 			if (record != null)
 			{
-				string? returnValue = record.Descendants("param").FirstOrDefault(p => (string)p.Attribute("name") == parameter)?.Value;
-				return returnValue;
+				return record.Descendants("param").FirstOrDefault(p => (string)p.Attribute("name") == parameter)?.Value;
 			}
 
 			return "";
@@ -319,8 +317,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses
 				return null;
 			}
 			// Copies the element into a new document, so edits to the result never change doc.
-			XDocument documentRecord = new XDocument(new XElement(element));
-			return documentRecord;
+			return new XDocument(new XElement(element));
 		}
 
 		/// <summary>

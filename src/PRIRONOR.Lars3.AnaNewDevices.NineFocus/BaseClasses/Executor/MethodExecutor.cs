@@ -451,9 +451,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses.Executor
                                                 Directory.CreateDirectory(folderPath);
                                             }
 
-                                            string temp = Path.Combine(folderPath, resultFileName);
-
-                                            await _deviceCommunication.PullFile(cancellationToken, DeviceFileSystem.WORKSPACE, results.ElementAt(i).FileName, temp);
+                                            await _deviceCommunication.PullFile(cancellationToken, DeviceFileSystem.WORKSPACE, results.ElementAt(i).FileName, Path.Combine(folderPath, resultFileName));
                                             Logger.Debug("Finish pull " + methodResults[i].FileName);
                                         }
 

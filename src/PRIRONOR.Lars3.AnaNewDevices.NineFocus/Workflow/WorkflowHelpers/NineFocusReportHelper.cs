@@ -648,8 +648,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
             //get the result as textto be showed in the _report_
             string stirrerRestul = XmlHelper.GetTextFromNineFocusEStatusValue(XmlHelper.GetFirstParamValue(stirrerResultRecord, "overall_status"));
 
-            ICustomerReportItem tableRow = NamedRowCreator.NamedRow(namedRowType, "", "", NineFocusText.StirrerTest, NineFocusText.StirrerTestIsSuccessful, stirrerRestul, "", "");
-            return tableRow;
+            return NamedRowCreator.NamedRow(namedRowType, "", "", NineFocusText.StirrerTest, NineFocusText.StirrerTestIsSuccessful, stirrerRestul, "", "");
         }
         private static ICustomerReportItem GetStirrerTestRowFromChecklist(NamedRowType namedRowType, BinSection activityBinSection)
         {
@@ -665,8 +664,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
                 // Without a stirrer checklist entry the result shows as Unknown.
                 optionVal = ExecutorResult.NotAvailable.ToString();
             }
-            ICustomerReportItem tableRow = NamedRowCreator.NamedRow(namedRowType, "", "", NineFocusText.StirrerTest, NineFocusText.StirrerTestIsSuccessful, optionVal, "", "");
-            return tableRow;
+            return NamedRowCreator.NamedRow(namedRowType, "", "", NineFocusText.StirrerTest, NineFocusText.StirrerTestIsSuccessful, optionVal, "", "");
 
         }
 

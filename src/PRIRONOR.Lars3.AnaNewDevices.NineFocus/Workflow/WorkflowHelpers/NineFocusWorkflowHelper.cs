@@ -42,8 +42,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
         new ChecklistItem("B", "PrepareWearAndSpareParts", "WorkflowBase:PrepareWearAndSpareParts", new IChecklistItemOption[0], true, null),
         new ChecklistItem("C", "MakeSureServiceToolsArePrepared", "WorkflowBase:MakeSureServiceToolsArePrepared", new IChecklistItemOption[0], true, null)
       };
-      StdPreparationChapter stdPreparationChapter = new StdPreparationChapter(preparationConfiguration.Name, activityFactory, workflow, preparationConfiguration.Name, preparationConfiguration);
-      return (ChapterBasePro) stdPreparationChapter;
+      return new StdPreparationChapter(preparationConfiguration.Name, activityFactory, workflow, preparationConfiguration.Name, preparationConfiguration);
     }
 
     /// <summary>
@@ -60,8 +59,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
 				new ChecklistItem("B", "InformCustomerAboutTheWork", "WorkflowBase:InformCustomerAboutTheWork", new IChecklistItemOption[0], true, null),
 				new ChecklistItem("C", "MakeSureServiceToolsArePrepared", "WorkflowBase:MakeSureServiceToolsArePrepared", new IChecklistItemOption[0], true, null)
 			};
-			StdPreparationChapter stdPreparationChapter = new StdPreparationChapter(preparationConfiguration.Name, activityFactory, workflow, preparationConfiguration.Name, preparationConfiguration);
-			return (ChapterBasePro) stdPreparationChapter;
+			return new StdPreparationChapter(preparationConfiguration.Name, activityFactory, workflow, preparationConfiguration.Name, preparationConfiguration);
     }
 
     /// <summary>
