@@ -81,8 +81,7 @@ namespace PRIRONOR.Lars3.Ana.pHMeter
                     .AddArgument(4712);
                 // The second argument to ExecuteAsync is false for this preparatory step.
                 await newcm.ExecuteAsync(cancellationToken, false).ConfigureAwait(false);
-                var result = await (new SingleStringReadCommand(SicsClient, "XP0314")).ExecuteAsync(cancellationToken);
-                return result;
+                return await (new SingleStringReadCommand(SicsClient, "XP0314")).ExecuteAsync(cancellationToken);
             }
             catch (Exception e)
             {
