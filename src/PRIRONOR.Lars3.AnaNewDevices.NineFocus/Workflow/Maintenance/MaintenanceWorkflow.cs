@@ -33,9 +33,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.Maintenance
       // null for unknown keys and the indexer writes in UpdateWorkflowConfiguration rely on them
       // existing.
       this._WorkflowConfigurationObjects.Add(this.WF_REQ_ID_STD_BEFORE_CHAPTER_ACTIVATED(), null);
-      this._WorkflowConfigurationObjects.Add(1, null);
-      this._WorkflowConfigurationObjects.Add(2, null);
-      this._WorkflowConfigurationObjects.Add(3, null);
+      this._WorkflowConfigurationObjects.Add(NineFocusWorkflowHelper.NINEFOCUS_WF_REQ_ID_MODUL_ALL, null);
+      this._WorkflowConfigurationObjects.Add(NineFocusWorkflowHelper.NINEFOCUS_WF_REQ_ID_MODUL_SELECTION, null);
+      this._WorkflowConfigurationObjects.Add(NineFocusWorkflowHelper.NINEFOCUS_WF_REQ_ID_TOOLS, null);
       this._WorkflowConfigurationObjects.Add(this.WF_REQ_ID_LAST_ADDED_WF_CONFIG(), null);
     }
 
@@ -64,9 +64,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.Maintenance
           {
             // Slot 1 keeps the raw selection section and slot 2 the parsed module list; neither is
             // handed out by GetWorkflowConfigurationObject.
-            this._WorkflowConfigurationObjects[1] = workflowConfiguration;
+            this._WorkflowConfigurationObjects[NineFocusWorkflowHelper.NINEFOCUS_WF_REQ_ID_MODUL_ALL] = workflowConfiguration;
             List<INineFocusModuleDefinition> selectedModuleList = NineFocusWorkflowHelper.GetSelectedNineFocusModules(binSection);
-            this._WorkflowConfigurationObjects[2] = selectedModuleList;
+            this._WorkflowConfigurationObjects[NineFocusWorkflowHelper.NINEFOCUS_WF_REQ_ID_MODUL_SELECTION] = selectedModuleList;
             this.AddPreconfiguredChapters(selectedModuleList);
           }
           else
@@ -83,20 +83,20 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.Maintenance
         NineFocusActivityConfiguration activityConfiguration1 = (NineFocusActivityConfiguration) workflowConfiguration;
         // Slot 3 holds the shared activity configuration. An existing one absorbs the new values,
         // and open chapters are only re-triggered when Merge reports a change.
-        NineFocusActivityConfiguration activityConfiguration2 = (NineFocusActivityConfiguration) this._WorkflowConfigurationObjects[3];
+        NineFocusActivityConfiguration activityConfiguration2 = (NineFocusActivityConfiguration) this._WorkflowConfigurationObjects[NineFocusWorkflowHelper.NINEFOCUS_WF_REQ_ID_TOOLS];
         if (activityConfiguration2 != null)
         {
           if (activityConfiguration2.Merge(activityConfiguration1))
           {
-            this._WorkflowConfigurationObjects[3] = (object) activityConfiguration2;
-            this.TriggerAllNotFinishedChapters(3);
+            this._WorkflowConfigurationObjects[NineFocusWorkflowHelper.NINEFOCUS_WF_REQ_ID_TOOLS] = (object) activityConfiguration2;
+            this.TriggerAllNotFinishedChapters(NineFocusWorkflowHelper.NINEFOCUS_WF_REQ_ID_TOOLS);
           }
         }
         else
         {
           // The first activity configuration is stored as is and pushed to all open chapters.
-          this._WorkflowConfigurationObjects[3] = workflowConfiguration;
-          this.TriggerAllNotFinishedChapters(3);
+          this._WorkflowConfigurationObjects[NineFocusWorkflowHelper.NINEFOCUS_WF_REQ_ID_TOOLS] = workflowConfiguration;
+          this.TriggerAllNotFinishedChapters(NineFocusWorkflowHelper.NINEFOCUS_WF_REQ_ID_TOOLS);
         }
       }
     }
@@ -109,7 +109,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.Maintenance
     {
       if (!this.Chapters.Contains(ChapterWhichReqestObject) || !this._WorkflowConfigurationObjects.ContainsKey(requestID))
         return null;
-      if (3 == requestID)
+      if (NineFocusWorkflowHelper.NINEFOCUS_WF_REQ_ID_TOOLS == requestID)
         return this._WorkflowConfigurationObjects[requestID];
       return null;
     }

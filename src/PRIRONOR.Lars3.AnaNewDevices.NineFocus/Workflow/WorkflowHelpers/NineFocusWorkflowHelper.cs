@@ -21,8 +21,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
 	public class NineFocusWorkflowHelper
   {
     /// <summary>
-    /// Request ids for the workflow configuration store; MaintenanceWorkflow uses the literals 1, 2
-    /// and 3 as keys, so changing a value here must be matched there.
+    /// Request ids for the workflow configuration store; MaintenanceWorkflow uses them as keys.
     /// </summary>
     public const int NINEFOCUS_WF_REQ_ID_MODUL_ALL = 1;
     public const int NINEFOCUS_WF_REQ_ID_MODUL_SELECTION = 2;
