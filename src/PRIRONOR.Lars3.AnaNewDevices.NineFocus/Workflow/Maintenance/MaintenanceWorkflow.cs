@@ -88,7 +88,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.Maintenance
         {
           if (activityConfiguration2.Merge(activityConfiguration1))
           {
-            this._WorkflowConfigurationObjects[NineFocusWorkflowHelper.NINEFOCUS_WF_REQ_ID_TOOLS] = (object) activityConfiguration2;
+            this._WorkflowConfigurationObjects[NineFocusWorkflowHelper.NINEFOCUS_WF_REQ_ID_TOOLS] = activityConfiguration2;
             this.TriggerAllNotFinishedChapters(NineFocusWorkflowHelper.NINEFOCUS_WF_REQ_ID_TOOLS);
           }
         }
