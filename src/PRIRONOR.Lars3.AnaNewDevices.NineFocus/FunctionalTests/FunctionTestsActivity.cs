@@ -26,7 +26,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests
         private readonly ICore _core;
         private readonly INineFocusActivityHelper _nineFocusActivityHelper;
         private readonly Dictionary<NineFocusTest, XDocument> _methodResultDictionary = new Dictionary<NineFocusTest, XDocument>();
-        private readonly Dictionary<NineFocusTest, XDocument> _usedCertifcationToolData = new Dictionary<NineFocusTest, XDocument>();
+        private readonly Dictionary<NineFocusTest, XDocument> _usedCertificationToolData = new Dictionary<NineFocusTest, XDocument>();
         private ChecklistItem[] _items;
         private bool _testIsRunning;
 
@@ -154,7 +154,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests
             {
                 TestIsRunning = true;
                 NeedsDeviceGuiAttention = true;
-                _usedCertifcationToolData[test] = null;
+                _usedCertificationToolData[test] = null;
                 await DoNineFocusJob(test, GetTestText(test));
             }
             catch (Exception e)
@@ -167,7 +167,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests
         {
             NineFocusActivityReportHelper.AddModulTypeToBinEntry(ModuleType.NineFocus, ref BinEntry);
             NineFocusActivityReportHelper.AddMethodResultsToBinEntry(this, ref BinEntry, _methodResultDictionary);
-            NineFocusActivityReportHelper.AddMethodResultToolDataToBinEntry(this, ref BinEntry, _usedCertifcationToolData);
+            NineFocusActivityReportHelper.AddMethodResultToolDataToBinEntry(this, ref BinEntry, _usedCertificationToolData);
         }
 
         private static string GetTestText(NineFocusTest test)

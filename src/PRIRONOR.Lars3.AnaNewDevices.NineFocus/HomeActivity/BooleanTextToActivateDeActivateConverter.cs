@@ -30,12 +30,12 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.HomeActivity
 			// A null value yields an empty string rather than the Off text.
 			if (value != null)
 			{
-				bool boo;
+				bool isOn;
 				// The return value is ignored; text that is not "True" or "False" (any case)
-				// leaves boo false and shows Off.
-				bool.TryParse((string) value, out boo);
+				// leaves isOn false and shows Off.
+				bool.TryParse((string) value, out isOn);
 
-                if (boo == true)
+                if (isOn == true)
 				{
 					return NineFocusText.On;
 				}

@@ -50,7 +50,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.Dmm
         /// Filled with a null entry per test when that test starts, so the report lists every test
         /// that was run even though no tool data is stored here.
         /// </summary>
-        private Dictionary<NineFocusTest, XDocument> _usedCertifcationToolData = new Dictionary<NineFocusTest, XDocument>();
+        private Dictionary<NineFocusTest, XDocument> _usedCertificationToolData = new Dictionary<NineFocusTest, XDocument>();
 
         public override string Name => NineFocusText.DmmOptionalTitle;
         public override IEnumerable<IChecklistItem> Checklist => _items;
@@ -270,12 +270,12 @@ false;
                         // Makes the running-state instruction tell the technician to act on the
                         // device instead of only waiting.
                         NeedsDeviceGuiAttention = true;
-                        _usedCertifcationToolData[NineFocusTest.StirrerTest] = null;
+                        _usedCertificationToolData[NineFocusTest.StirrerTest] = null;
                         await DoNineFocusJob(NineFocusTest.StirrerTest, NineFocusText.StirrerTest);
                         break;
                     case NineFocusTest.DigitalInputTest:
                         NeedsDeviceGuiAttention = true;
-                        _usedCertifcationToolData[NineFocusTest.DigitalInputTest] = null;
+                        _usedCertificationToolData[NineFocusTest.DigitalInputTest] = null;
                         await DoNineFocusJob(NineFocusTest.DigitalInputTest, NineFocusText.DigitalInputTest);
                         break;
                 }
@@ -367,7 +367,7 @@ false;
             // Uses the selected channel, so this throws if no module was found.
             NineFocusActivityReportHelper.AddChannelToBinEntry(_channels[SelectedModuleIndex].ToString(), ref BinEntry);
             NineFocusActivityReportHelper.AddMethodResultsToBinEntry(this, ref BinEntry, _methodResultDictionary);
-            NineFocusActivityReportHelper.AddMethodResultToolDataToBinEntry(this, ref BinEntry, _usedCertifcationToolData);
+            NineFocusActivityReportHelper.AddMethodResultToolDataToBinEntry(this, ref BinEntry, _usedCertificationToolData);
         }
     }
 }

@@ -98,7 +98,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.DoCapVerificati
         }
 
         #region Constructors and Destructors
-        private Dictionary<NineFocusTest, XDocument> _usedCertifcationToolData = new Dictionary<NineFocusTest, XDocument>();
+        private Dictionary<NineFocusTest, XDocument> _usedCertificationToolData = new Dictionary<NineFocusTest, XDocument>();
         
         public DoCapVerificationTestActivity(IRecordService recordService, IMethodExecutor methodExecutor, ICore core, INineFocusActivityHelper nineFokusActivityHelper, INineFocusBaseModuleManager nineFocusBaseModuleManager)
             : base(ChecklistActivityState.AwaitingStart, recordService)
@@ -229,7 +229,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.DoCapVerificati
                 if (index == NineFocusTest.DoCapVerificationTest)
                 {
                     NeedsDeviceGuiAttention = true;
-                    _usedCertifcationToolData[NineFocusTest.DoCapVerificationTest] = null;
+                    _usedCertificationToolData[NineFocusTest.DoCapVerificationTest] = null;
                         await DoNineFocusJob(NineFocusTest.DoCapVerificationTest, NineFocusText.DoCapVerificationTitle);
                 }
             }
@@ -267,7 +267,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.DoCapVerificati
             NineFocusActivityReportHelper.AddSerialNoToBinEntry(_serialNumbers[_selectedModuleIndex],ref BinEntry);
             NineFocusActivityReportHelper.AddChannelToBinEntry(_channels[_selectedModuleIndex].ToString(),ref BinEntry);
             NineFocusActivityReportHelper.AddMethodResultsToBinEntry(this, ref BinEntry,_methodResultDictionary);
-            NineFocusActivityReportHelper.AddMethodResultToolDataToBinEntry(this, ref BinEntry,_usedCertifcationToolData);
+            NineFocusActivityReportHelper.AddMethodResultToolDataToBinEntry(this, ref BinEntry,_usedCertificationToolData);
             
         }
         #endregion

@@ -39,7 +39,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmCond
         private XmlHelper _xmlHelper;
 
         private Dictionary<NineFocusTest, XDocument> _methodResultDictionary;
-        private Dictionary<NineFocusTest, XDocument> _usedCertifcationToolData = new Dictionary<NineFocusTest, XDocument>();
+        private Dictionary<NineFocusTest, XDocument> _usedCertificationToolData = new Dictionary<NineFocusTest, XDocument>();
         public List<string> MeterToolFilesSnrList { get; set; } = new List<string>();
         private List<string> MeterToolFileList = new List<string>();
         public List<string> IsfetToolFilesSnrList { get; set; } = new List<string>();
@@ -345,7 +345,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmCond
                             // The stirrer test uses no calibration kit. Its entry is set to null
                             // so the report still has a slot for this test and holds no tool data
                             // from a previous run.
-                            _usedCertifcationToolData[NineFocusTest.StirrerTest] = null;
+                            _usedCertificationToolData[NineFocusTest.StirrerTest] = null;
                             var stirrerXml = _maintenanceXmlHelper.CreateMaintenanceXml(NineFocusTest.StirrerTest);
                             // The stirrer job is addressed by channel, while the other tests are
                             // addressed by module serial number.
@@ -362,7 +362,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmCond
 
                         var conductivityMaintenanceXml = _maintenanceXmlHelper.CreateMaintenanceXml(NineFocusTest.ConductivityMaintenance);
                         var condISFETToolData = _xmlHelper.GetToolXml(IsfetToolFileList.ElementAt(SelectedIsfetToolSnrIndex));
-                        _usedCertifcationToolData[NineFocusTest.ConductivityMaintenance] = condISFETToolData;
+                        _usedCertificationToolData[NineFocusTest.ConductivityMaintenance] = condISFETToolData;
                         _xmlHelper.ChangeXmlValue(ref conductivityMaintenanceXml, "param", "snr", _serialNumbers.ElementAt(SelectedModuleIndex));
                         // Kit calibration values are copied in first. The certified resistor
                         // values below are then written separately for each key.
@@ -396,7 +396,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmCond
                         // The internal NTC test reads the first meter kit selection. The external
                         // test uses the second one.
                         var sensorToolData = _xmlHelper.GetToolXml(MeterToolFileList.ElementAt(SelectedMeterToolSnrIndex));
-                        _usedCertifcationToolData[NineFocusTest.InternalNtc30kMaintenance] = sensorToolData;
+                        _usedCertificationToolData[NineFocusTest.InternalNtc30kMaintenance] = sensorToolData;
                         var internalNtcMaintenanceXml = _maintenanceXmlHelper.CreateMaintenanceXml(NineFocusTest.InternalNtc30kMaintenance);
                         _xmlHelper.ChangeXmlValue(ref internalNtcMaintenanceXml, "param", "snr", _serialNumbers.ElementAt(SelectedModuleIndex));
                         _xmlHelper.ChangeAllCalibMeterValues(sensorToolData, ref internalNtcMaintenanceXml);
@@ -421,7 +421,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmCond
                         // The second meter kit selection lets the external sensor use a different
                         // kit file than the internal one.
                         var sensorToolDataExternal = _xmlHelper.GetToolXml(MeterToolFileList.ElementAt(SelectedMeterTool2SnrIndex));
-                        _usedCertifcationToolData[NineFocusTest.ExternalNtc30kMaintenance] = sensorToolDataExternal;
+                        _usedCertificationToolData[NineFocusTest.ExternalNtc30kMaintenance] = sensorToolDataExternal;
                         var externalNtcMaintenanceXml = _maintenanceXmlHelper.CreateMaintenanceXml(NineFocusTest.ExternalNtc30kMaintenance);
                         _xmlHelper.ChangeXmlValue(ref externalNtcMaintenanceXml, "param", "snr", _serialNumbers.ElementAt(SelectedModuleIndex));
                         _xmlHelper.ChangeAllCalibMeterValues(sensorToolDataExternal, ref externalNtcMaintenanceXml);
@@ -557,7 +557,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmCond
             NineFocusActivityReportHelper.AddMethodResultsToBinEntry(this, ref BinEntry, _methodResultDictionary);
             // Tool data is reported per test next to the method results. The stirrer entry is
             // null.
-            NineFocusActivityReportHelper.AddMethodResultToolDataToBinEntry(this, ref BinEntry, _usedCertifcationToolData);
+            NineFocusActivityReportHelper.AddMethodResultToolDataToBinEntry(this, ref BinEntry, _usedCertificationToolData);
         }
     }
 }

@@ -101,7 +101,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmPhRedoxIon
 
         private List<string> ToolFileMeterList = new List<string>();
         private List<int> _channels = new List<int>();
-        private Dictionary<NineFocusTest, XDocument> _usedCertifcationToolData = new Dictionary<NineFocusTest, XDocument>();
+        private Dictionary<NineFocusTest, XDocument> _usedCertificationToolData = new Dictionary<NineFocusTest, XDocument>();
         private List<string> _serialNumbers = new List<string>();
         private ObservableCollection<string> moduleList = new ObservableCollection<string>();
 
@@ -372,7 +372,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmPhRedoxIon
                     case NineFocusTest.StirrerTest:
                         // The stirrer test uses no certified tool. The null entry still records
                         // the test in the tool data passed to the report.
-                        _usedCertifcationToolData[NineFocusTest.StirrerTest] = null;
+                        _usedCertificationToolData[NineFocusTest.StirrerTest] = null;
                         var xDocument = _maintenanceXmlHelper.CreateMaintenanceXml(NineFocusTest.StirrerTest);
                         // Only the stirrer template is addressed by channel. The other tests
                         // identify the module by serial number.
@@ -390,7 +390,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmPhRedoxIon
                         // cleared anywhere in this class.
                         NeedsDeviceGuiAttention = true;
                         var xmlDocumentTool = _xmlHelper.GetToolXml(VoltMeterToolFileList.ElementAt(SelectedVoltMeterToolSnrIndex));//get voltmeter snr
-                        _usedCertifcationToolData[NineFocusTest.AmmPhRedoxIonMvMaintenance] = xmlDocumentTool;
+                        _usedCertificationToolData[NineFocusTest.AmmPhRedoxIonMvMaintenance] = xmlDocumentTool;
                         var xmlDocumentpH = _maintenanceXmlHelper.CreateMaintenanceXml(NineFocusTest.AmmPhRedoxIonMvMaintenance);
                         // The template takes the model and serial number from the chosen voltmeter
                         // tool file, plus the serial number of the selected module.
@@ -405,7 +405,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmPhRedoxIon
                     case NineFocusTest.AmmPhRedoxIonPhNtc30kMaintenance:
                         NeedsDeviceGuiAttention = true;
                         var xmlDocumentMeterTool_Ntc30k = _xmlHelper.GetToolXml(ToolFileMeterList.ElementAt(SelectedToolSnrNtc30kIndex));//get meter snr
-                        _usedCertifcationToolData[NineFocusTest.AmmPhRedoxIonPhNtc30kMaintenance] = xmlDocumentMeterTool_Ntc30k;
+                        _usedCertificationToolData[NineFocusTest.AmmPhRedoxIonPhNtc30kMaintenance] = xmlDocumentMeterTool_Ntc30k;
                         var xmlDocumentNtc30k = _maintenanceXmlHelper.CreateMaintenanceXml(NineFocusTest.AmmPhRedoxIonPhNtc30kMaintenance);
                         _xmlHelper.ChangeXmlValue(ref xmlDocumentNtc30k, "param", "snr", _serialNumbers.ElementAt(SelectedModuleIndex));
                         _xmlHelper.ChangeAllCalibMeterValues(xmlDocumentMeterTool_Ntc30k, ref xmlDocumentNtc30k);
@@ -430,7 +430,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmPhRedoxIon
                     case NineFocusTest.AmmPhRedoxIonPhPt1000Maintenance:
                         NeedsDeviceGuiAttention = true;
                         var xmlDocumentMeterTool_Pt1000 = _xmlHelper.GetToolXml(ToolFileMeterList.ElementAt(SelectedToolSnrPt1000Index));//get meter snr
-                        _usedCertifcationToolData[NineFocusTest.AmmPhRedoxIonPhPt1000Maintenance] = xmlDocumentMeterTool_Pt1000;
+                        _usedCertificationToolData[NineFocusTest.AmmPhRedoxIonPhPt1000Maintenance] = xmlDocumentMeterTool_Pt1000;
                         var xmlDocumentPt1000 = _maintenanceXmlHelper.CreateMaintenanceXml(NineFocusTest.AmmPhRedoxIonPhPt1000Maintenance);
                         _xmlHelper.ChangeXmlValue(ref xmlDocumentPt1000, "param", "snr", _serialNumbers.ElementAt(SelectedModuleIndex));
                         _xmlHelper.ChangeAllCalibMeterValues(xmlDocumentMeterTool_Pt1000, ref xmlDocumentPt1000);
@@ -546,7 +546,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmPhRedoxIon
             NineFocusActivityReportHelper.AddSerialNoToBinEntry(_serialNumbers[SelectedModuleIndex], ref BinEntry);
             NineFocusActivityReportHelper.AddChannelToBinEntry(_channels[SelectedModuleIndex].ToString(), ref BinEntry);
             NineFocusActivityReportHelper.AddMethodResultsToBinEntry(this, ref BinEntry, _methodResultDictionary);
-            NineFocusActivityReportHelper.AddMethodResultToolDataToBinEntry(this, ref BinEntry, _usedCertifcationToolData);
+            NineFocusActivityReportHelper.AddMethodResultToolDataToBinEntry(this, ref BinEntry, _usedCertificationToolData);
         }
     }
 }

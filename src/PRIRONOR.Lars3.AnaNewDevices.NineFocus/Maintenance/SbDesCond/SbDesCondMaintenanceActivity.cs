@@ -67,7 +67,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.SbDesCond
 		private List<string> MeterToolFileList = new List<string>();
 		public List<string> IsfetToolFilesSnrList { get; set; } = new List<string>();
 		private List<string> IsfetToolFileList = new List<string>();
-		private Dictionary<NineFocusTest, XDocument> _usedCertifcationToolData = new Dictionary<NineFocusTest, XDocument>();
+		private Dictionary<NineFocusTest, XDocument> _usedCertificationToolData = new Dictionary<NineFocusTest, XDocument>();
 
 		private List<string> _serialNumbers = new List<string>();
 		private List<int> _channels = new List<int>();
@@ -340,7 +340,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.SbDesCond
 						// must stay aligned with IsfetToolFilesSnrList, which is built from the
 						// same list in the same order.
 						var tooldoc = _xmlHelper.GetToolXml(IsfetToolFileList[SelectedIsfetToolSnrIndex]);
-						_usedCertifcationToolData[NineFocusTest.SbDesConductivityMaintenance] = tooldoc;
+						_usedCertificationToolData[NineFocusTest.SbDesConductivityMaintenance] = tooldoc;
 
 						_xmlHelper.ChangeXmlValue(ref doc, "param", "snr", _serialNumbers[SelectedModuleIndex]);
 						_xmlHelper.ChangeAllCalibIsfetValues(tooldoc, ref doc);
@@ -374,7 +374,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.SbDesCond
 						NeedsDeviceGuiAttention = true;
 
 						var tooldocMeter = _xmlHelper.GetToolXml(MeterToolFileList[SelectedMeterToolSnrIndex]);
-						_usedCertifcationToolData[NineFocusTest.SbDesNtc30kMaintenance] = tooldocMeter;
+						_usedCertificationToolData[NineFocusTest.SbDesNtc30kMaintenance] = tooldocMeter;
 
 						var doc2 = _maintenanceXmlHelper.CreateMaintenanceXml(NineFocusTest.SbDesNtc30kMaintenance);
 
@@ -549,7 +549,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.SbDesCond
 			NineFocusActivityReportHelper.AddSerialNoToBinEntry(_serialNumbers[SelectedModuleIndex], ref BinEntry);
 			NineFocusActivityReportHelper.AddChannelToBinEntry(_channels[SelectedModuleIndex].ToString(), ref BinEntry);
 			NineFocusActivityReportHelper.AddMethodResultsToBinEntry(this, ref BinEntry, _methodResultDictionary);
-			NineFocusActivityReportHelper.AddMethodResultToolDataToBinEntry(this, ref BinEntry, _usedCertifcationToolData);
+			NineFocusActivityReportHelper.AddMethodResultToolDataToBinEntry(this, ref BinEntry, _usedCertificationToolData);
             
 		}
 		#endregion Report

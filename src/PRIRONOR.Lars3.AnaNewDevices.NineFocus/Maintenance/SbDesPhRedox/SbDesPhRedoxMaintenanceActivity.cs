@@ -56,7 +56,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.SbDesPhRedox
         /// Keyed by test, so running the same adjustment again replaces the tool file that goes
         /// into the record.
         /// </summary>
-        private Dictionary<NineFocusTest, System.Xml.Linq.XDocument> _usedCertifcationToolData = new Dictionary<NineFocusTest, System.Xml.Linq.XDocument>(); 
+        private Dictionary<NineFocusTest, System.Xml.Linq.XDocument> _usedCertificationToolData = new Dictionary<NineFocusTest, System.Xml.Linq.XDocument>(); 
         private int _selectedModuleIndex;
         private int _selectedVoltMeterToolSnrIndex;
         public List<String> VoltMeterToolFilesSnrList { get; set; } = new List<string>();
@@ -352,7 +352,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.SbDesPhRedox
                         // The tool file is stored before the adjustment starts, so it is recorded
                         // even if the push or the run then fails.
                         var voltmeter = _xmlHelper.GetToolXml(VoltMeterToolFileList.ElementAt(SelectedVoltMeterToolSnrIndex));
-                        _usedCertifcationToolData[NineFocusTest.SbDesPhRedoxMvMaintenance] = voltmeter;
+                        _usedCertificationToolData[NineFocusTest.SbDesPhRedoxMvMaintenance] = voltmeter;
                         var maintenanceXml = _maintenanceXmlHelper.CreateMaintenanceXml(NineFocusTest.SbDesPhRedoxMvMaintenance);
                         // The template receives the voltmeter article_id as its model and the
                         // serial numbers of the voltmeter and the selected module.
@@ -366,7 +366,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.SbDesPhRedox
                     case NineFocusTest.SbDesPhRedoxNtc30kMaintenance:
                         NeedsDeviceGuiAttention = true;
                         var ntc30kToolFile = _xmlHelper.GetToolXml(ToolFileMeterList.ElementAt(SelectedToolSnrNtc30kIndex));
-                        _usedCertifcationToolData[NineFocusTest.SbDesPhRedoxNtc30kMaintenance] = ntc30kToolFile;
+                        _usedCertificationToolData[NineFocusTest.SbDesPhRedoxNtc30kMaintenance] = ntc30kToolFile;
                         var ntcMaintenanceXml = _maintenanceXmlHelper.CreateMaintenanceXml(NineFocusTest.SbDesPhRedoxNtc30kMaintenance);
                         _xmlHelper.ChangeXmlValue(ref ntcMaintenanceXml, "param", "snr", _serialNumbers.ElementAt(SelectedModuleIndex));
                         // Fills the general meter values first. The five certified NTC resistor
@@ -517,7 +517,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.SbDesPhRedox
             // Add Maintenance measurements values & state to record.
             NineFocusActivityReportHelper.AddMethodResultsToBinEntry(this, ref BinEntry, _methodResultDictionary);
             // Report the used tool files
-            NineFocusActivityReportHelper.AddMethodResultToolDataToBinEntry(this, ref BinEntry, _usedCertifcationToolData);
+            NineFocusActivityReportHelper.AddMethodResultToolDataToBinEntry(this, ref BinEntry, _usedCertificationToolData);
         }
 
     }

@@ -133,7 +133,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.FunctionalTest
             {
 
 
-                NineFocusActivityConfiguration newConfg = (NineFocusActivityConfiguration)workflowConfiguration;
+                NineFocusActivityConfiguration newConfig = (NineFocusActivityConfiguration)workflowConfiguration;
                 // Null until the first functional test result; the cast requires that only
                 // NineFocusActivityConfiguration is ever stored under this key.
                 NineFocusActivityConfiguration oldConfig = (NineFocusActivityConfiguration)_WorkflowConfigurationObjects[(int)WF_CHAPTER_ID_CODE.FUNCTIONAL_TEST_FINISHED];
@@ -142,7 +142,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.FunctionalTest
                 {
                     // Later results are merged into the first stored object; chapters are only
                     // triggered again when Merge reports a change.
-                    if (oldConfig.Merge(newConfg))
+                    if (oldConfig.Merge(newConfig))
                     {
                         _WorkflowConfigurationObjects[(int)WF_CHAPTER_ID_CODE.FUNCTIONAL_TEST_FINISHED] = oldConfig;
                         TriggerAllNotFinishedChapters((int)WF_CHAPTER_ID_CODE.FUNCTIONAL_TEST_FINISHED);// all chapters will receive the merged config which were not finished yet.

@@ -80,15 +80,15 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.Maintenance
         // Any other configuration type is ignored.
         if (!(workflowConfiguration is NineFocusActivityConfiguration))
           return;
-        NineFocusActivityConfiguration activityConfiguration1 = (NineFocusActivityConfiguration) workflowConfiguration;
+        NineFocusActivityConfiguration newConfiguration = (NineFocusActivityConfiguration) workflowConfiguration;
         // Slot 3 holds the shared activity configuration. An existing one absorbs the new values,
         // and open chapters are only re-triggered when Merge reports a change.
-        NineFocusActivityConfiguration activityConfiguration2 = (NineFocusActivityConfiguration) this._WorkflowConfigurationObjects[NineFocusWorkflowHelper.NINEFOCUS_WF_REQ_ID_TOOLS];
-        if (activityConfiguration2 != null)
+        NineFocusActivityConfiguration storedConfiguration = (NineFocusActivityConfiguration) this._WorkflowConfigurationObjects[NineFocusWorkflowHelper.NINEFOCUS_WF_REQ_ID_TOOLS];
+        if (storedConfiguration != null)
         {
-          if (activityConfiguration2.Merge(activityConfiguration1))
+          if (storedConfiguration.Merge(newConfiguration))
           {
-            this._WorkflowConfigurationObjects[NineFocusWorkflowHelper.NINEFOCUS_WF_REQ_ID_TOOLS] = activityConfiguration2;
+            this._WorkflowConfigurationObjects[NineFocusWorkflowHelper.NINEFOCUS_WF_REQ_ID_TOOLS] = storedConfiguration;
             this.TriggerAllNotFinishedChapters(NineFocusWorkflowHelper.NINEFOCUS_WF_REQ_ID_TOOLS);
           }
         }

@@ -646,9 +646,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
             }
 
             //get the result as textto be showed in the _report_
-            string stirrerRestul = XmlHelper.GetTextFromNineFocusEStatusValue(XmlHelper.GetFirstParamValue(stirrerResultRecord, "overall_status"));
+            string stirrerResult = XmlHelper.GetTextFromNineFocusEStatusValue(XmlHelper.GetFirstParamValue(stirrerResultRecord, "overall_status"));
 
-            return NamedRowCreator.NamedRow(namedRowType, "", "", NineFocusText.StirrerTest, NineFocusText.StirrerTestIsSuccessful, stirrerRestul, "", "");
+            return NamedRowCreator.NamedRow(namedRowType, "", "", NineFocusText.StirrerTest, NineFocusText.StirrerTestIsSuccessful, stirrerResult, "", "");
         }
         private static ICustomerReportItem GetStirrerTestRowFromChecklist(NamedRowType namedRowType, BinSection activityBinSection)
         {

@@ -31,7 +31,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
     /// Builds the standard preparation chapter with three fixed checklist items A to C; the
     /// selected module list is accepted but not used.
     /// </summary>
-    public static ChapterBasePro GetPreparationChapter(IWorkflowBaseProHandle workflow, IActivityFactory activityFactory, List<INineFocusModuleDefinition> selectedModuls = null)
+    public static ChapterBasePro GetPreparationChapter(IWorkflowBaseProHandle workflow, IActivityFactory activityFactory, List<INineFocusModuleDefinition> selectedModules = null)
     {
       PreparationConfiguration preparationConfiguration = new PreparationConfiguration();
       preparationConfiguration.PreparationInstruction = new Instruction(NineFocusText.MaintenancePreparationInstruction);
@@ -48,7 +48,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
     /// Same as GetPreparationChapter but with checklist items worded for a functional test run,
     /// including informing the customer about the work.
     /// </summary>
-    public static ChapterBasePro GetPreparationChapterForFunctionalTestWorkflow(IWorkflowBaseProHandle workflow, IActivityFactory activityFactory, List<INineFocusModuleDefinition> selectedModuls = null)
+    public static ChapterBasePro GetPreparationChapterForFunctionalTestWorkflow(IWorkflowBaseProHandle workflow, IActivityFactory activityFactory, List<INineFocusModuleDefinition> selectedModules = null)
 		{
 			PreparationConfiguration preparationConfiguration = new PreparationConfiguration();
 			preparationConfiguration.PreparationInstruction = new Instruction(NineFocusText.MaintenancePreparationInstruction);
@@ -69,28 +69,28 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
     public static List<INineFocusModuleDefinition> GetSelectedNineFocusModules(BinSection workflowConfig)
     {
       List<INineFocusModuleDefinition> focusModuleDefinitionList = new List<INineFocusModuleDefinition>();
-      int i = workflowConfig.GetValueAsInt("NoOfRows");
-      for (int i1 = 1; i1 <= i; ++i1)
+      int rowCount = workflowConfig.GetValueAsInt("NoOfRows");
+      for (int row = 1; row <= rowCount; ++row)
       {
-        string str = "_" + i1;
-        if (workflowConfig.GetValueAsBool("IsSelected", str))
+        string rowSuffix = "_" + row;
+        if (workflowConfig.GetValueAsBool("IsSelected", rowSuffix))
         {
           NineFocusModuleDefinition focusModuleDefinition = new NineFocusModuleDefinition();
           focusModuleDefinition.IsSelected = true;
-          focusModuleDefinition.ModuleName = workflowConfig.GetValueAsString("ModuleName", str);
-          focusModuleDefinition.EasyMixIsConnected = workflowConfig.GetValueAsBool("EasyMixIsConnected", str);
-          focusModuleDefinition.ModuleChannel = workflowConfig.GetValueAsInt("ModuleChannel", str);
-          focusModuleDefinition.ModuleIsConnected = workflowConfig.GetValueAsBool("ModuleIsConnected", str);
-          focusModuleDefinition.ModuleIsInDsm = workflowConfig.GetValueAsBool("ModuleIsInDsm", str);
-          focusModuleDefinition.ModuleIsInDsmSystem = workflowConfig.GetValueAsBool("ModuleIsInDsmSystem", str);
-          focusModuleDefinition.ModuleSerialNumber = workflowConfig.GetValueAsString("ModuleSerialNumber", str);
+          focusModuleDefinition.ModuleName = workflowConfig.GetValueAsString("ModuleName", rowSuffix);
+          focusModuleDefinition.EasyMixIsConnected = workflowConfig.GetValueAsBool("EasyMixIsConnected", rowSuffix);
+          focusModuleDefinition.ModuleChannel = workflowConfig.GetValueAsInt("ModuleChannel", rowSuffix);
+          focusModuleDefinition.ModuleIsConnected = workflowConfig.GetValueAsBool("ModuleIsConnected", rowSuffix);
+          focusModuleDefinition.ModuleIsInDsm = workflowConfig.GetValueAsBool("ModuleIsInDsm", rowSuffix);
+          focusModuleDefinition.ModuleIsInDsmSystem = workflowConfig.GetValueAsBool("ModuleIsInDsmSystem", rowSuffix);
+          focusModuleDefinition.ModuleSerialNumber = workflowConfig.GetValueAsString("ModuleSerialNumber", rowSuffix);
           // A ModuleType string that does not parse leaves the definition's default type in place
           // instead of failing the whole row.
           PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data.ModuleType result;
-          if (Enum.TryParse<PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data.ModuleType>(workflowConfig.GetValueAsString("ModuleType", str), out result))
+          if (Enum.TryParse<PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data.ModuleType>(workflowConfig.GetValueAsString("ModuleType", rowSuffix), out result))
             focusModuleDefinition.ModuleType = result;
-          focusModuleDefinition.PressureSensorIsConnected = workflowConfig.GetValueAsBool("PressureSensorIsConnected", str);
-          focusModuleDefinition.SoftwareVersion = workflowConfig.GetValueAsString("SoftwareVersion", str);
+          focusModuleDefinition.PressureSensorIsConnected = workflowConfig.GetValueAsBool("PressureSensorIsConnected", rowSuffix);
+          focusModuleDefinition.SoftwareVersion = workflowConfig.GetValueAsString("SoftwareVersion", rowSuffix);
           focusModuleDefinitionList.Add(focusModuleDefinition);
         }
       }
