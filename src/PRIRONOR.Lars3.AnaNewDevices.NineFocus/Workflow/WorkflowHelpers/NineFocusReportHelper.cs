@@ -1315,13 +1315,13 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
             switch (toolType)
             {
                 case CertificationToolType.CertifiedDigitalVoltmeter:
-                    AddAllCertifiedDigitalVoltmeterTabelsToSection(toolCertificates, reportType, ref section);
+                    AddAllCertifiedDigitalVoltmeterTablesToSection(toolCertificates, reportType, ref section);
                     break;
                 case CertificationToolType.MeterCalibrationKit:
-                    AddAllMeterCalibrationKitTabelsToSection(toolCertificates, reportType, ref section);
+                    AddAllMeterCalibrationKitTablesToSection(toolCertificates, reportType, ref section);
                     break;
                 case CertificationToolType.SevenConductivityIsfetKit:
-                    AddAllSevenConductivityIsfetKitTabelsToSection(toolCertificates, reportType, ref section);
+                    AddAllSevenConductivityIsfetKitTablesToSection(toolCertificates, reportType, ref section);
                     break;
                 default:
                     // Only these three tool types produce tables; any other value throws, so the
@@ -1388,7 +1388,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
             }
             return retVal;
         }
-        private static void AddAllCertifiedDigitalVoltmeterTabelsToSection(Dictionary<string, XDocument> toolCertificates, TypeOfReport reportType, ref Section section)
+        private static void AddAllCertifiedDigitalVoltmeterTablesToSection(Dictionary<string, XDocument> toolCertificates, TypeOfReport reportType, ref Section section)
         {
             if (toolCertificates == null || toolCertificates.Count == 0)
             {
@@ -1402,7 +1402,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
             }
         }
 
-        private static void AddAllMeterCalibrationKitTabelsToSection(Dictionary<string, XDocument> toolCertificates,
+        private static void AddAllMeterCalibrationKitTablesToSection(Dictionary<string, XDocument> toolCertificates,
             TypeOfReport reportType, ref Section section)
         {
             if (toolCertificates == null || toolCertificates.Count == 0)
@@ -1416,7 +1416,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
                 AddCertificateDataTableToSection(toolCert.Value, reportType, ref section, true);
             }
         }
-        private static void AddAllSevenConductivityIsfetKitTabelsToSection(Dictionary<string, XDocument> toolCertificates, TypeOfReport reportType, ref Section section)
+        private static void AddAllSevenConductivityIsfetKitTablesToSection(Dictionary<string, XDocument> toolCertificates, TypeOfReport reportType, ref Section section)
         {
             if (toolCertificates == null || toolCertificates.Count == 0)
             {
@@ -1436,10 +1436,10 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
         /// </summary>
         /// <param name="certXDoc">the xml that contains the certification tool information</param>
         /// <param name="reportType">the type of the report </param>
-        /// <param name="tabelTitle">the title of the table</param>
+        /// <param name="tableTitle">the title of the table</param>
         /// <param name="section">the report section the info table shoul be added to</param>
         private static void AddCertificateInfoTableToSection(XDocument certXDoc, TypeOfReport reportType,
-            string tabelTitle, ref Section section)
+            string tableTitle, ref Section section)
         {
             // TypeOfReport.None produces no certificate tables at all.
             if (reportType == TypeOfReport.None)
@@ -1464,7 +1464,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
 
 
 
-            string title = tabelTitle + " (" + NineFocusText.SN + ": " + serialNumberVal + ")";
+            string title = tableTitle + " (" + NineFocusText.SN + ": " + serialNumberVal + ")";
             ICustomerReportItem infoTable = NamedTableCreator.NamedTable(NamedTableType.FourColumnTable, title, "", "", "", "", "", "");
             ICustomerReportItem tableRow1 = NamedRowCreator.NamedRow(NamedRowType.FourColumnRow, "", "", NineFocusText.Manufacturer + ":", manufacturerVal, NineFocusText.CertificationNumber + ":", certificateIDVal, "");
             ICustomerReportItem tableRow2 = NamedRowCreator.NamedRow(NamedRowType.FourColumnRow, "", "", NineFocusText.Type + ":", articleIDVal, NineFocusText.DateOfCertification + ":", dateOfCertificateVal, "");
