@@ -425,7 +425,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Osmanthus.CustomerReportXmlGenerators
 
 				TableBuilder.addDataRowToTable
 				(
-					(Table) table,
+					table,
 					"",
 					description,
 					asFoundResults[asFoundResult.Key] == ExecutorResult.Passed

@@ -125,7 +125,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Osmanthus.Data
 		{
 			Section resetLampUsageSection = new Section(BaseClasses.CustomerReportXmlGenerators.OsmanthusTest.ResetLampUsage.ToString(), "", Result.ToString());
 			ICustomerReportItem setLampUsageDataTable = TableBuilder.createTable("ResetLampUsage", OsmanthusText.SetOrResetLampUsage, " ", OsmanthusText.BeforeSetLampUsage, OsmanthusText.AfterSetLampUsage);
-			TableBuilder.addDataRowToTable((Table)setLampUsageDataTable, "", "", OsmanthusText.LampUsage, SingleStringProperty.CurrentValue + " " + OsmanthusText.Hours, "0 " + OsmanthusText.Hours);
+			TableBuilder.addDataRowToTable(setLampUsageDataTable, "", "", OsmanthusText.LampUsage, SingleStringProperty.CurrentValue + " " + OsmanthusText.Hours, "0 " + OsmanthusText.Hours);
 			resetLampUsageSection.addChild(ref setLampUsageDataTable);
 
 			_customerReportFileHandler.AddDataToFile(resetLampUsageSection);
