@@ -356,7 +356,7 @@ false;
         public override object GetConfiguration()
         {
             // Channel -1 in the saved configuration means no fixed channel is chosen.
-            return new NineFocusActivityConfiguration(Name) {ModulChannel = -1};
+            return new NineFocusActivityConfiguration(Name) {ModulChannel = NineFocusActivityConfiguration.UNDEFINED};
         }
 
         protected override void AddMoreActivityResultData(ref BinSection BinEntry)

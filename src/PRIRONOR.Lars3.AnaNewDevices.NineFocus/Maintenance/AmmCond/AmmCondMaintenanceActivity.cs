@@ -500,7 +500,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmCond
             // -1 means no kit was configured. An index past the end of the list is ignored and the
             // current selection is kept. Both meter selections get the same index, because the
             // configuration stores only one.
-            if (changeConfiguration.SelectedToolSnrNtc30kIndex != -1 &&
+            if (changeConfiguration.SelectedToolSnrNtc30kIndex != NineFocusActivityConfiguration.UNDEFINED &&
                 MeterToolFilesSnrList.Count > changeConfiguration.SelectedToolSnrNtc30kIndex)
             {
                 SelectedMeterToolSnrIndex = changeConfiguration.SelectedToolSnrNtc30kIndex;
@@ -509,7 +509,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmCond
 
             // The bound is taken from the file list, which has the same count as the shown
             // serial-number list.
-            if (changeConfiguration.SelectedIsFetToolSnrIndex != -1 &&
+            if (changeConfiguration.SelectedIsFetToolSnrIndex != NineFocusActivityConfiguration.UNDEFINED &&
                 IsfetToolFileList.Count > changeConfiguration.SelectedIsFetToolSnrIndex)
             {
                 SelectedIsfetToolSnrIndex = changeConfiguration.SelectedIsFetToolSnrIndex;
@@ -522,7 +522,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmCond
         {
             return new NineFocusActivityConfiguration(this.Name)
             {
-                ModulChannel = -1
+                ModulChannel = NineFocusActivityConfiguration.UNDEFINED
             };
         }
 
@@ -530,7 +530,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmCond
         {
             var configuration = new NineFocusActivityConfiguration(this.Name);
             // The channel comes from the module selection, so no channel is stored here.
-            configuration.ModulChannel = -1; // for this activity not needed
+            configuration.ModulChannel = NineFocusActivityConfiguration.UNDEFINED; // for this activity not needed
             configuration.isOnlySelectedChannelAvailable = false;
             configuration.SelectedIsFetToolSnrIndex = _selectedIsfetToolSnrIndex;
             configuration.isOnlySelectedIsFetToolSnrAvailable = false;

@@ -491,7 +491,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmPhRedoxIon
             // a module or tool. Only the tool indices carry over.
             return new NineFocusActivityConfiguration(Name)
             {
-                ModulChannel = -1, isOnlySelectedChannelAvailable = false,
+                ModulChannel = NineFocusActivityConfiguration.UNDEFINED, isOnlySelectedChannelAvailable = false,
                 SelectedVoltMeterToolSnrIndex = SelectedVoltMeterToolSnrIndex, isOnlySelectedVoltMeterToolSnrIndexAvailable = false,
                 SelectedToolSnrNtc30kIndex = SelectedToolSnrNtc30kIndex, isOnlySelectedToolSnrNtc30kIndexAvailable = false,
                 SelectedToolSnrPt1000Index = SelectedToolSnrPt1000Index, isOnlySelectedToolSnrPt1000IndexAvailable = false
@@ -515,16 +515,16 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmPhRedoxIon
 
             // A configured index is used only if it is not -1 and lies within the current tool
             // list. Otherwise the current selection stays.
-            if (conf.SelectedVoltMeterToolSnrIndex != -1 && VoltMeterToolFilesSnrList.Count > conf.SelectedVoltMeterToolSnrIndex)
+            if (conf.SelectedVoltMeterToolSnrIndex != NineFocusActivityConfiguration.UNDEFINED && VoltMeterToolFilesSnrList.Count > conf.SelectedVoltMeterToolSnrIndex)
             {
                 SelectedVoltMeterToolSnrIndex = conf.SelectedVoltMeterToolSnrIndex;
             }
 
-            if (conf.SelectedToolSnrNtc30kIndex != -1 && ToolFileMeterList.Count > conf.SelectedToolSnrNtc30kIndex)
+            if (conf.SelectedToolSnrNtc30kIndex != NineFocusActivityConfiguration.UNDEFINED && ToolFileMeterList.Count > conf.SelectedToolSnrNtc30kIndex)
             {
                 SelectedToolSnrNtc30kIndex = conf.SelectedToolSnrNtc30kIndex;
             }
-            if (conf.SelectedToolSnrPt1000Index != -1 && ToolFileMeterList.Count > conf.SelectedToolSnrPt1000Index)
+            if (conf.SelectedToolSnrPt1000Index != NineFocusActivityConfiguration.UNDEFINED && ToolFileMeterList.Count > conf.SelectedToolSnrPt1000Index)
             {
                 SelectedToolSnrPt1000Index = conf.SelectedToolSnrPt1000Index;
             }
@@ -535,7 +535,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmPhRedoxIon
         public override object GetConfiguration()
         {
             // Unlike GetWorkflowConfiguration, this carries only the name and an unset channel.
-            return new NineFocusActivityConfiguration(Name) { ModulChannel = -1 };
+            return new NineFocusActivityConfiguration(Name) { ModulChannel = NineFocusActivityConfiguration.UNDEFINED };
         }
 
         protected override void AddMoreActivityResultData(ref BinSection BinEntry)

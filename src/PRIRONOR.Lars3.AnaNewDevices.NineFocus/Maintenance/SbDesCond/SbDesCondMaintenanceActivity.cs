@@ -490,14 +490,14 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.SbDesCond
 			}
 
 			// Set the selected Meter Tool SNR
-			if (conf.SelectedToolSnrNtc30kIndex != -1 && MeterToolFilesSnrList.Count > conf.SelectedToolSnrNtc30kIndex)
+			if (conf.SelectedToolSnrNtc30kIndex != NineFocusActivityConfiguration.UNDEFINED && MeterToolFilesSnrList.Count > conf.SelectedToolSnrNtc30kIndex)
 			{
 				SelectedMeterToolSnrIndex = conf.SelectedToolSnrNtc30kIndex;
 				SelectedMeterTool2SnrIndex = conf.SelectedToolSnrNtc30kIndex;
 			}
 
 			// Set the selected ISFET Tool SNR
-			if (conf.SelectedIsFetToolSnrIndex != -1 && IsfetToolFileList.Count > conf.SelectedIsFetToolSnrIndex)
+			if (conf.SelectedIsFetToolSnrIndex != NineFocusActivityConfiguration.UNDEFINED && IsfetToolFileList.Count > conf.SelectedIsFetToolSnrIndex)
 			{
 				SelectedIsfetToolSnrIndex = conf.SelectedIsFetToolSnrIndex;
 			}
@@ -509,7 +509,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.SbDesCond
 		{
 			return new NineFocusActivityConfiguration(Name)
 			{
-				ModulChannel = -1
+				ModulChannel = NineFocusActivityConfiguration.UNDEFINED
 			};
 		}
 
@@ -517,7 +517,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.SbDesCond
 		{
 			var conf = new NineFocusActivityConfiguration(Name)
 			{
-				ModulChannel = -1,
+				ModulChannel = NineFocusActivityConfiguration.UNDEFINED,
 				isOnlySelectedChannelAvailable = false,
 
 				SelectedIsFetToolSnrIndex = SelectedIsfetToolSnrIndex,

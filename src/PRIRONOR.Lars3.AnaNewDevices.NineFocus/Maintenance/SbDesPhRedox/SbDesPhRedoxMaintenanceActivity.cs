@@ -430,7 +430,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.SbDesPhRedox
             // open to the user.
             return new NineFocusActivityConfiguration(Name)
             {
-                ModulChannel = -1,
+                ModulChannel = NineFocusActivityConfiguration.UNDEFINED,
                 isOnlySelectedChannelAvailable = false,
                 SelectedVoltMeterToolSnrIndex = SelectedVoltMeterToolSnrIndex,
                 isOnlySelectedVoltMeterToolSnrIndexAvailable = false,
@@ -480,11 +480,11 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.SbDesPhRedox
             }
             // An index from a saved configuration is used only if it still fits the current file
             // list. Otherwise the current selection stays.
-            if (actConfiguration.SelectedVoltMeterToolSnrIndex != -1 && VoltMeterToolFilesSnrList.Count > actConfiguration.SelectedVoltMeterToolSnrIndex)
+            if (actConfiguration.SelectedVoltMeterToolSnrIndex != NineFocusActivityConfiguration.UNDEFINED && VoltMeterToolFilesSnrList.Count > actConfiguration.SelectedVoltMeterToolSnrIndex)
             {
                 SelectedVoltMeterToolSnrIndex = actConfiguration.SelectedVoltMeterToolSnrIndex;
             }
-            if (actConfiguration.SelectedToolSnrNtc30kIndex != -1 && ToolFileMeterList.Count > actConfiguration.SelectedToolSnrNtc30kIndex)
+            if (actConfiguration.SelectedToolSnrNtc30kIndex != NineFocusActivityConfiguration.UNDEFINED && ToolFileMeterList.Count > actConfiguration.SelectedToolSnrNtc30kIndex)
             {
                 SelectedToolSnrNtc30kIndex = actConfiguration.SelectedToolSnrNtc30kIndex;
             }
@@ -495,7 +495,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.SbDesPhRedox
         {
             return new NineFocusActivityConfiguration(Name)
             {
-                ModulChannel = -1
+                ModulChannel = NineFocusActivityConfiguration.UNDEFINED
             };
         } 
         #endregion WorkflowConfiguration

@@ -113,7 +113,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
       bool focusChannelAvailable = focusActivityConfiguration.isOnlySelectedChannelAvailable;
       // channels and moduleList are expected to run in parallel; moduleList must be at least as
       // long as channels or RemoveAt throws.
-      if (moduleChannel != -1 && channels.Contains(moduleChannel))
+      if (moduleChannel != NineFocusActivityConfiguration.UNDEFINED && channels.Contains(moduleChannel))
       {
         for (int index = 0; index < channels.Count; ++index)
         {
