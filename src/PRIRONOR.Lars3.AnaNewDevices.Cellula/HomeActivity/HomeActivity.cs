@@ -167,8 +167,6 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.HomeActivity
 
         protected override async Task OnInitializeAsync(CancellationToken cancellationToken)
         {
-            CoreState tmp = _core.CoreState;
-
             await base.OnInitializeAsync(cancellationToken);            
         }
 
