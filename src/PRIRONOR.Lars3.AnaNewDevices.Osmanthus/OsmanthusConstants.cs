@@ -26,7 +26,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Osmanthus
 		/// exactly.
 		/// </summary>
 		public static string SerialNumberPropertyAddress => "Setup.Device.Serialnumber";
-		public static string OpticalUntiIdPropertyAddress => "Setup.Device.OpticalUnitId";
+		public static string OpticalUnitIdPropertyAddress => "Setup.Device.OpticalUnitId";
 		public static string ModelTypePropertyAddress => "Setup.Device.ModelType";
 		public static string LampUsagePropertyAddress => "Statistics.Lamp.Usage";
 		public static string LastServiceDatePropertyAddress => "Service.LastDate";

@@ -38,7 +38,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Osmanthus.Data
 		{
 			get
 			{
-				return OsmanthusConstants.OpticalUntiIdPropertyAddress;
+				return OsmanthusConstants.OpticalUnitIdPropertyAddress;
 			}
 		}
 
