@@ -47,12 +47,12 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus
         /// current UI culture. They are getter-bodied properties rather than stored fields for this
         /// reason.
         /// </summary>
-        public static string PredefinedResultLables_ExtTempInput { get { return NineFocusText.ExternalTemperatureInput; } }
-        public static string PredefinedResultLables_IntTempInput { get { return NineFocusText.InternalTemperatureInput; } }
-        public static string PredefinedResultLables_TempInput { get { return NineFocusText.TemperatureInput; } }
-        public static string PredefinedResultLables_ConductivityInput { get { return NineFocusText.ConductivityInput; } }
-        public static string PredefinedResultLables_PhMv_HIGH_IMPEDANCE { get { return NineFocusText.pHmVInputHighImpedanceTest; } }
-        public static string PredefinedResultLables_PhMv_Input { get { return NineFocusText.pHmVInput; } }
+        public static string PredefinedResultLabels_ExtTempInput { get { return NineFocusText.ExternalTemperatureInput; } }
+        public static string PredefinedResultLabels_IntTempInput { get { return NineFocusText.InternalTemperatureInput; } }
+        public static string PredefinedResultLabels_TempInput { get { return NineFocusText.TemperatureInput; } }
+        public static string PredefinedResultLabels_ConductivityInput { get { return NineFocusText.ConductivityInput; } }
+        public static string PredefinedResultLabels_PhMv_HIGH_IMPEDANCE { get { return NineFocusText.pHmVInputHighImpedanceTest; } }
+        public static string PredefinedResultLabels_PhMv_Input { get { return NineFocusText.pHmVInput; } }
 
         /// <summary>
         /// Marks whether a result was taken before or after servicing. The Display attributes take

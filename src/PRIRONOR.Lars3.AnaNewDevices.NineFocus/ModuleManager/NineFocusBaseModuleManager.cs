@@ -129,7 +129,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.ModuleManager
                 var update = false;
                 // A connected module whose serial number is already registered replaces the
                 // registered entry, so live data such as channel and hardware id wins.
-                if (InAlreadyInList(connectedModule.SerialNumber))
+                if (IsAlreadyInList(connectedModule.SerialNumber))
                 {
                     update = true;
 
@@ -279,7 +279,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.ModuleManager
             return customerDevices != null && customerDevices.Any(o => o.SystemName == systemName && o.SerialNumber == moduleSerialNumber);
         }
 
-        private bool InAlreadyInList(string serialNumber)
+        private bool IsAlreadyInList(string serialNumber)
         {
             return NineFocusModuleDefinitions.Any(x => x.ModuleSerialNumber == serialNumber );
         }

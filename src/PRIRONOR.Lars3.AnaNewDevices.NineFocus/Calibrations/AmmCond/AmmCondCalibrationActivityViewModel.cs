@@ -27,7 +27,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Calibrations.AmmCond
         /// Backing field only for AsFondAsLeftMode; the selected mode shown in the list is kept
         /// through the registered SelectedAsFoundAsLeftMode property instead.
         /// </summary>
-        private NineFocusConstants.AsFoundAsLeftMode _asFondAsLeftMode;
+        private NineFocusConstants.AsFoundAsLeftMode _asFoundAsLeftMode;
 
         public DelegateCommand LinkCommand { get; }
         bool NeedsDeviceGuiAttention
@@ -102,10 +102,10 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Calibrations.AmmCond
 
         public NineFocusConstants.AsFoundAsLeftMode AsFondAsLeftMode
         {
-            get { return _asFondAsLeftMode; }
+            get { return _asFoundAsLeftMode; }
             set
             {
-                _asFondAsLeftMode = value;
+                _asFoundAsLeftMode = value;
                 RaisePropertyChanged(nameof(AsFondAsLeftMode));
             }
         }

@@ -714,9 +714,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
         /// <param name="sensorType">the type of the sensor for which the result table shout be created</param>
         /// <param name="activityResultBinSection">the BinSection object that contins the test result</param>
         /// <param name="sensorInputSection">the report object, a result table section should be added to this object</param>
-        /// <param name="defaultTableLable">use this text by creting the result table label, if this value is null en empty</param>
+        /// <param name="defaultTableLabel">use this text by creting the result table label, if this value is null en empty</param>
         public static bool AddOneSensorResultTablesToSection(TypeOfReport reportType, ModuleType sensorType, BinSection activityResultBinSection,
-            ref Section sensorInputSection, string defaultTableLable)
+            ref Section sensorInputSection, string defaultTableLabel)
         {
             BinSection xmlResultBinSection = BinReportReader.GetNextXDocumentBinSelection(activityResultBinSection, null);
             if (xmlResultBinSection == null)
@@ -731,7 +731,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
             // get the result table label
             int chNo = -1;
 
-            string resultTableLabel = GetSenorResultTableLabelFromXML(xmlSensorResult, chNo, defaultTableLable);
+            string resultTableLabel = GetSensorResultTableLabelFromXML(xmlSensorResult, chNo, defaultTableLabel);
             WorkflowBase.WorkflowPro.Report.FinalReportHelper.UpdateRemarkLabel(ref activityResultBinSection, resultTableLabel);
             // get the std result table
             NamedTable resultTable = GetStdSensorResultTable(NamedTableType.LabeledFourColumnsTable, resultTableLabel);
@@ -906,7 +906,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
             }
             //get the expected value from the test point
             string expectedValueVal = GetStdNineFocusTestPointAsResultRow_GetExpectedValue(stdTestPoint);
-            if (lastTestParameters != null && rowLabel.Equals(NineFocusConstants.PredefinedResultLables_PhMv_HIGH_IMPEDANCE)
+            if (lastTestParameters != null && rowLabel.Equals(NineFocusConstants.PredefinedResultLabels_PhMv_HIGH_IMPEDANCE)
                  && expectedValueVal.Contains("0E-16"))
             {
                 expectedValueVal = GetStdNineFocusTestPointAsResultRow_GetMeasuredValue(lastTestParameters, "measured_value", "measured_value_unit");
@@ -916,7 +916,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
 
             //first the "dirtly" mV input pH redox module result
             //the init value = -1900 mV is ignored -> do not create the report row
-            if (rowLabel.Equals(NineFocusConstants.PredefinedResultLables_PhMv_Input) && GetStdNineFocusValueFromRecord(stdTestParameters, "nominal_value", "nominal_value_unit").Equals("-1900.0 mV"))
+            if (rowLabel.Equals(NineFocusConstants.PredefinedResultLabels_PhMv_Input) && GetStdNineFocusValueFromRecord(stdTestParameters, "nominal_value", "nominal_value_unit").Equals("-1900.0 mV"))
             {
                 return null;
             }
@@ -939,17 +939,17 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
             // not from the result data; unmatched rows show "-".
             if (ModuleType.AmmPhRedoxIon == sensorType || ModuleType.SbDesPhRedox == sensorType)
             {
-                if (rowLabel.StartsWith(NineFocusConstants.PredefinedResultLables_PhMv_HIGH_IMPEDANCE))
+                if (rowLabel.StartsWith(NineFocusConstants.PredefinedResultLabels_PhMv_HIGH_IMPEDANCE))
                 {
                     return NineFocusConstants.PredefinedTolerance_xxxPhRedox_HighImpedance;
                 }
-                else if (rowLabel.StartsWith(NineFocusConstants.PredefinedResultLables_PhMv_Input))
+                else if (rowLabel.StartsWith(NineFocusConstants.PredefinedResultLabels_PhMv_Input))
                 {
                     return NineFocusConstants.PredefinedTolerance_xxxPhRedox_pHmV;
                 }
-                else if (rowLabel.StartsWith(NineFocusConstants.PredefinedResultLables_ExtTempInput)
-                    || rowLabel.StartsWith(NineFocusConstants.PredefinedResultLables_IntTempInput)
-                    || rowLabel.StartsWith(NineFocusConstants.PredefinedResultLables_TempInput))
+                else if (rowLabel.StartsWith(NineFocusConstants.PredefinedResultLabels_ExtTempInput)
+                    || rowLabel.StartsWith(NineFocusConstants.PredefinedResultLabels_IntTempInput)
+                    || rowLabel.StartsWith(NineFocusConstants.PredefinedResultLabels_TempInput))
                 {
                     return NineFocusConstants.PredefinedTolerance_xxxPhRedox_Temperature;
                 }
@@ -958,13 +958,13 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
             {
                 // Conductivity needs an exact label match, while the temperature rows are matched
                 // by prefix because they carry a resistor designation.
-                if (NineFocusConstants.PredefinedResultLables_ConductivityInput.Equals(rowLabel))
+                if (NineFocusConstants.PredefinedResultLabels_ConductivityInput.Equals(rowLabel))
                 {
                     return NineFocusConstants.PredefinedTolerance_xxxCond_ConductivityInput;
                 }
-                else if (rowLabel.StartsWith(NineFocusConstants.PredefinedResultLables_ExtTempInput)
-                    || rowLabel.StartsWith(NineFocusConstants.PredefinedResultLables_IntTempInput)
-                    || rowLabel.StartsWith(NineFocusConstants.PredefinedResultLables_TempInput))
+                else if (rowLabel.StartsWith(NineFocusConstants.PredefinedResultLabels_ExtTempInput)
+                    || rowLabel.StartsWith(NineFocusConstants.PredefinedResultLabels_IntTempInput)
+                    || rowLabel.StartsWith(NineFocusConstants.PredefinedResultLabels_TempInput))
                 {
                     return NineFocusConstants.PredefinedTolerance_xxxCond_Temperature;
                 }
@@ -1049,7 +1049,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
                 return null;
             }
             //get the row lable dictionary
-            Dictionary<string, string> rowLableDictionary = GetRowLableDictionary(testRecord);
+            Dictionary<string, string> rowLabelDictionary = GetRowLabelDictionary(testRecord);
 
             // get the result tables by record
             string testParamRecodTyp = XmlHelper.GetTestParametersRecordTypeFromTestRecordType(XmlHelper.GetTypeOfTheFirstRecord(testRecord));
@@ -1079,7 +1079,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
                 foreach (KeyValuePair<string, XDocument> testPointRecord in testPointRecords)
                 {
                     // add the test point to a ResultTable row
-                    string rowLabel = GetRowLableKey(testParamRecord.Value, testPointRecord.Value, rowLableDictionary);
+                    string rowLabel = GetRowLabelKey(testParamRecord.Value, testPointRecord.Value, rowLabelDictionary);
                     NamedRow testParamAsResultRow = GetStdNineFocusTestPointAsResultRow(RowType, testParamRecord.Value, testPointRecord.Value, rowLabel, sensorType, lastTestParamRecord);
                     if (testParamAsResultRow != null)
                     {
@@ -1090,7 +1090,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
             }
             return retVal;
         }
-        private static string GetRowLableKey(XDocument testParamRecord, XDocument testPointRecord, Dictionary<string, string> rowLabelDictionary)
+        private static string GetRowLabelKey(XDocument testParamRecord, XDocument testPointRecord, Dictionary<string, string> rowLabelDictionary)
         {
             string xmlType = XmlHelper.GetTypeOfTheFirstRecord(testPointRecord);
             //special cases for ph and cond modul
@@ -1136,7 +1136,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
                     }
                     else
                     {
-                        // Every record type handled by GetRowLableDictionary adds NOTEXIST, so
+                        // Every record type handled by GetRowLabelDictionary adds NOTEXIST, so
                         // this lookup only fails when that method returned null for a missing
                         // record type.
                         return rowLabelDictionary[KEY_LABEL_NOT_EXIST];
@@ -1151,7 +1151,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
         public const string KEY_LABEL_NOT_EXIST = "NOTEXIST";
         public const string KEY_LABEL_DEFAULT = "DEFAULT_LABLE";
         public const string KEY_LABEL_HIGH_IMPEDANCE = "HIGH_IMPEDANCE";
-        protected static Dictionary<string, string> GetRowLableDictionary(XDocument testRecord)
+        protected static Dictionary<string, string> GetRowLabelDictionary(XDocument testRecord)
         {
             if (testRecord == null)
             {
@@ -1171,28 +1171,28 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
 
                     //get the int and ext label from the method id
                     string ctrlSheedId = XmlHelper.GetFirstParamValue(testRecord, "method_id");
-                    string tempInputLableBase;
+                    string tempInputLabelBase;
                     // The method id picks the external, internal or generic temperature label
                     // base.
                     switch (ctrlSheedId)
                     {
                         case "SpHAMMITcEXT":
                         case "SpHAMMTScEXT":
-                            tempInputLableBase = NineFocusConstants.PredefinedResultLables_ExtTempInput;
+                            tempInputLabelBase = NineFocusConstants.PredefinedResultLabels_ExtTempInput;
                             break;
                         case "SpHAMMITcINT":
                         case "SpHAMMTScINT":
-                            tempInputLableBase = NineFocusConstants.PredefinedResultLables_IntTempInput;
+                            tempInputLabelBase = NineFocusConstants.PredefinedResultLabels_IntTempInput;
                             break;
                         default:
-                            tempInputLableBase = NineFocusConstants.PredefinedResultLables_TempInput;
+                            tempInputLabelBase = NineFocusConstants.PredefinedResultLabels_TempInput;
                             break;
                     }
 
                     // get all tool box resistors
                     Dictionary<string, XDocument> toolboxValuesRecords = XmlHelper.GetRecordDictionaryByType(testRecord, "ToolBoxValues");
                     // Added first so later resistors without a designation can reuse it.
-                    retVal.Add(KEY_LABEL_NOT_EXIST, tempInputLableBase + " -");
+                    retVal.Add(KEY_LABEL_NOT_EXIST, tempInputLabelBase + " -");
                     if (toolboxValuesRecords != null && toolboxValuesRecords.Count > 0)
                     {
                         foreach (KeyValuePair<string, XDocument> resistorRecord in toolboxValuesRecords)
@@ -1213,7 +1213,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
                             }
                             else
                             {
-                                designationVal = tempInputLableBase + " " + designationVal;
+                                designationVal = tempInputLabelBase + " " + designationVal;
                             }
                             // Dictionary.Add throws when two toolbox resistors carry the same
                             // certified value, so certified values must be unique within one
@@ -1226,14 +1226,14 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
                 }
                 case "LarsCondFunctionalTestRecord":
                 {
-                    retVal.Add(KEY_LABEL_DEFAULT, NineFocusConstants.PredefinedResultLables_ConductivityInput);
+                    retVal.Add(KEY_LABEL_DEFAULT, NineFocusConstants.PredefinedResultLabels_ConductivityInput);
                     retVal.Add(KEY_LABEL_NOT_EXIST, "-");
                     return retVal;
                 }
                 case "LarsFunctionalTestmVRecord":
                 {
-                    retVal.Add(KEY_LABEL_HIGH_IMPEDANCE, NineFocusConstants.PredefinedResultLables_PhMv_HIGH_IMPEDANCE);
-                    retVal.Add(KEY_LABEL_DEFAULT, NineFocusConstants.PredefinedResultLables_PhMv_Input);
+                    retVal.Add(KEY_LABEL_HIGH_IMPEDANCE, NineFocusConstants.PredefinedResultLabels_PhMv_HIGH_IMPEDANCE);
+                    retVal.Add(KEY_LABEL_DEFAULT, NineFocusConstants.PredefinedResultLabels_PhMv_Input);
                     retVal.Add(KEY_LABEL_NOT_EXIST, "");
                     return retVal;
                 }
@@ -1253,7 +1253,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
         /// <param name="xmlSensorResult">the xml that contains the test point results</param>
         /// <param name="channelNo">the ch (or -1 if there is no channle) of the sensor, the reportitem is representing</param>
         /// <param name="defaultTableLabel">the lable to use if there is no type in the xml (= module invalied)</param>
-        protected static string GetSenorResultTableLabelFromXML(XDocument xmlSensorResult, int channelNo, string defaultTableLabel)
+        protected static string GetSensorResultTableLabelFromXML(XDocument xmlSensorResult, int channelNo, string defaultTableLabel)
         {
             // get the result table header from the xml file
             string resultTableLabel = "";
@@ -1592,7 +1592,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.WorkflowHelpers
                 // Reads fixed sample result files from the user's application data folder; Load
                 // throws if any file is missing.
                 XDocument xmlSensorResult = XDocument.Load(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "ExampleVendor\\LARS III\\Export\\Temp", resultXmlName));
-                string defaultTableLabel = GetSenorResultTableLabelFromXML(xmlSensorResult, -1, "- / -");
+                string defaultTableLabel = GetSensorResultTableLabelFromXML(xmlSensorResult, -1, "- / -");
                 NamedTable resultTable = GetStdSensorResultTable(NamedTableType.LabeledFourColumnsTable, defaultTableLabel);
 
                 //get the modul type
