@@ -865,9 +865,7 @@ namespace PRIRONOR.Lars3.Balance.DaVinci
                     return data;
                 }, "XM0001", null);
 
-            var balanceSettings = await getParamsCommand.ExecuteAsync(CancellationToken.None, true);
-
-            return balanceSettings;
+            return await getParamsCommand.ExecuteAsync(CancellationToken.None, true);
         }
 
         private void WriteInitialHooverInfo()

@@ -430,7 +430,7 @@ namespace PRIRONOR.Lars3.Balance.DaVinci.Quantos
                 // The table's reported extent is split into 31 equal steps, shifted back by 1. For
                 // example, a radius of 62 and pos 10 give 10 * 2 - 1 = 19.00. Pos 0 gives -1,
                 // which is raised to 0.2 below.
-                relPos = ((decimal)pos * (tableRadius / 31)) - 1M;
+                relPos = (pos * (tableRadius / 31)) - 1M;
 
                 if (relPos < 0.2M)
                 {
