@@ -533,7 +533,7 @@ namespace PRIRONOR.Lars3.Balance.DaVinci.Quantos
                     {
                         TimeoutMs = 20000
                     }
-                    .AddArgument(5)
+                    .AddArgument(DosingLiftDeviceId)
                     .AddArgument(relPos)
                     .ExecuteAsync(_cancellationTokenSource.Token);
 
