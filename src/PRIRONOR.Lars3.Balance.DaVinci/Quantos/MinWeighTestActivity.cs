@@ -1523,8 +1523,8 @@ namespace PRIRONOR.Lars3.Balance.DaVinci.Quantos
                 // number of decimal places as written. For example, 1.50M has scale 2 and 1.5M has
                 // scale 1.
                 var flags = decimal.GetBits(value)[3];
-                byte number1 = BitConverter.GetBytes(flags)[2];
-                if (number1 > decimals)
+                byte scale = BitConverter.GetBytes(flags)[2];
+                if (scale > decimals)
                 {
                     throw new ArgumentException(string.Format(Text.MaxDecimalPlacesAllowed, decimals));
                 }

@@ -20,7 +20,7 @@ namespace PRIRONOR.Lars3.Balance.DaVinci.Quantos
         /// instance.
         /// </summary>
         private readonly CancellationTokenSource _cancellationTokenSource;
-        private bool _interenalLiftError = false;
+        private bool _internalLiftError = false;
         private decimal _actValue = 0.0M;
         private MotorDevicesCtrlState _motorDevicesCtrlState;
         private IModularBalance _modularBalance;
@@ -84,7 +84,7 @@ namespace PRIRONOR.Lars3.Balance.DaVinci.Quantos
             // state becomes VialRequested, unless MoveLift already reported Error.
             await MoveLift(2, ignoreError: true);
 
-            if (_interenalLiftError)
+            if (_internalLiftError)
             {
                 if (this.MotorDevicesCtrlState == MotorDevicesCtrlState.Error)
                     return;
@@ -214,7 +214,7 @@ namespace PRIRONOR.Lars3.Balance.DaVinci.Quantos
 
             // The flag path and an Error state share this branch, but Error returns at once, so
             // only the flag path moves to 0 and requests a vial.
-            if (_interenalLiftError || this.MotorDevicesCtrlState == MotorDevicesCtrlState.Error)
+            if (_internalLiftError || this.MotorDevicesCtrlState == MotorDevicesCtrlState.Error)
             {
                 if (this.MotorDevicesCtrlState == MotorDevicesCtrlState.Error)
                     return;
@@ -237,7 +237,7 @@ namespace PRIRONOR.Lars3.Balance.DaVinci.Quantos
 
             // When position 2 fails with the flag set and no Error, the lift tries position 1.
             // Otherwise it goes to position 0, and a Ready state is turned into VialNotAllowed.
-            if (_interenalLiftError && this.MotorDevicesCtrlState != MotorDevicesCtrlState.Error)
+            if (_internalLiftError && this.MotorDevicesCtrlState != MotorDevicesCtrlState.Error)
             {
                 await MoveLift(1);
             }
@@ -312,7 +312,7 @@ namespace PRIRONOR.Lars3.Balance.DaVinci.Quantos
         private async Task MoveLift(int pos, bool ignoreError = false)
         {
             // The flag is cleared on every call, so it describes only the most recent lift move.
-            this._interenalLiftError = false;
+            this._internalLiftError = false;
             MotorDevicesCtrlState = MotorDevicesCtrlState.Running;
             try
             {
@@ -336,7 +336,7 @@ namespace PRIRONOR.Lars3.Balance.DaVinci.Quantos
                 if ((e.Response?.Data?.Count >= 2) && (e.Response.Data[1] == "1")) //RUNNING
                 {
                     DeviceMessage = e.Message;
-                    this._interenalLiftError = true;
+                    this._internalLiftError = true;
                    
                     MotorDevicesCtrlState = MotorDevicesCtrlState.Error;
                 }
@@ -355,8 +355,8 @@ namespace PRIRONOR.Lars3.Balance.DaVinci.Quantos
                     else
                     {
                         // State is Ready here although the move failed, so callers must check
-                        // _interenalLiftError rather than the state alone.
-                        _interenalLiftError = true;
+                        // _internalLiftError rather than the state alone.
+                        _internalLiftError = true;
                         MotorDevicesCtrlState = MotorDevicesCtrlState.Ready;
                     }
                 }

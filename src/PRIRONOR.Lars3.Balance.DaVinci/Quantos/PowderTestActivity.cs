@@ -724,9 +724,9 @@ public class PowderTestActivity : Activity.BaseActivity
 
 	private async Task RefreshDosages()
 	{
-		var dosingLimit = await _rfIdCtrl.GetIntGetRfIdParameter(_rfIdCtrl.DosingModulRfIdReaderId,
+		var dosingLimit = await _rfIdCtrl.GetRfIdIntParameter(_rfIdCtrl.DosingModulRfIdReaderId,
 		                                                         RfIdParameters.DosingLimit);
-		var numberOfDosages = await _rfIdCtrl.GetIntGetRfIdParameter(_rfIdCtrl.DosingModulRfIdReaderId,
+		var numberOfDosages = await _rfIdCtrl.GetRfIdIntParameter(_rfIdCtrl.DosingModulRfIdReaderId,
 		                                                             RfIdParameters.NumberOfDosages);
 		// A head counts as unused when no doses have been taken from its limit. For example, a
 		// limit of 250 with 0 taken gives 250 remaining and marks the head unused.

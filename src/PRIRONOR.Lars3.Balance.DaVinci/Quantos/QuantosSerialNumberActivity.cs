@@ -75,7 +75,7 @@ namespace PRIRONOR.Lars3.Balance.DaVinci.Quantos
                 HasSampleChanger = await _modularBalance.HasAutoSampler(cancellationToken);
                 if (HasSampleChanger)
                 {
-                    await GetQS3SerialNumberAsync(cancellationToken);
+                    await GetQS30SerialNumberAsync(cancellationToken);
                 }
             }
             catch (Connector.ConnectorException)
@@ -209,7 +209,7 @@ namespace PRIRONOR.Lars3.Balance.DaVinci.Quantos
             CurrentQ3SerialNumber = await GetActValue(Q3Id, cancellationToken);
         }
 
-        private async Task GetQS3SerialNumberAsync(CancellationToken cancellationToken)
+        private async Task GetQS30SerialNumberAsync(CancellationToken cancellationToken)
         {
             CurrentQS30SerialNumber = await GetActValue(QS30Id, cancellationToken);
         }

@@ -47,7 +47,7 @@ namespace PRIRONOR.Lars3.Balance.DaVinci.Quantos
         /// An unparsable value throws, and so does a failed read, because the empty string it
         /// returns cannot be parsed.
         /// </summary>
-        public async Task<int> GetIntGetRfIdParameter(int deviceId, RfIdParameters parameter)
+        public async Task<int> GetRfIdIntParameter(int deviceId, RfIdParameters parameter)
         {
             if (int.TryParse(await GetRfIdStringParameter(deviceId, parameter), NumberStyles.Any, CultureInfo.InvariantCulture, out var answerInt))
             {

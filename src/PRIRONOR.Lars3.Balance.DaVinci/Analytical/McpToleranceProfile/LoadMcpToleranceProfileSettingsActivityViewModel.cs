@@ -3,7 +3,7 @@ using System.ComponentModel;
 using PRIRONOR.Lars3.Balance.DaVinci.Properties;
 using PRIRONOR.Lars3.Balance.Properties;
 using Prism.Commands;
-using v = PRIRONOR.Lars3.Properties.Text;
+using CommonText = PRIRONOR.Lars3.Properties.Text;
 using PRIRONOR.Lars3.Style.Controls;
 
 namespace PRIRONOR.Lars3.Balance.DaVinci.Analytical.McpToleranceProfile
@@ -127,11 +127,11 @@ namespace PRIRONOR.Lars3.Balance.DaVinci.Analytical.McpToleranceProfile
                 switch (_activity.State)
                 {
                     case LoadMcpToleranceProfileSettingsState.Start:
-                        return v.Next;
+                        return CommonText.Next;
 
                     case LoadMcpToleranceProfileSettingsState.LoadingFail:
                     case LoadMcpToleranceProfileSettingsState.ReadyToFinish:
-                        return v.Finish;
+                        return CommonText.Finish;
 
                     default:
                         throw new ArgumentOutOfRangeException();
