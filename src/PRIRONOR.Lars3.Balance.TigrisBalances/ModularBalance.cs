@@ -22,14 +22,12 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances
 
       private async Task<List<string>> GetBridgeTermOptionSoftwareVersionAsync(CancellationToken cancellationToken)
       {
-         var versionInfo = await I14Reader.GetBridgeTerminalOptionSoftwareVersionAsync(SicsClient, cancellationToken);
-         return versionInfo;
+         return await I14Reader.GetBridgeTerminalOptionSoftwareVersionAsync(SicsClient, cancellationToken);
       }
 
       private async Task<List<string>> GetDeviceIdentifiersAsync(CancellationToken cancellationToken)
       {
-         var identifierInfo = await I14Reader.GetDeviceIdentifiersAsync(SicsClient, cancellationToken);
-         return identifierInfo;
+         return await I14Reader.GetDeviceIdentifiersAsync(SicsClient, cancellationToken);
       }
 
       /// <summary>

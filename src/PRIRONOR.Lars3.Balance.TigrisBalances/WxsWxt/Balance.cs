@@ -176,9 +176,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.WxsWxt
                 TimeoutMs = 3000
             };
 
-            var result = await commandII.ExecuteAsync(cancellationToken, true);
-
-            return result;
+            return await commandII.ExecuteAsync(cancellationToken, true);
         }
 
         /// <summary>
