@@ -27,39 +27,39 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.WxsWxt
             }
 
             // The third character, S or T, is the series letter used as the bridge suffix.
-            var n = systemModel[2].ToString();
+            var seriesLetter = systemModel[2].ToString();
 
             if (systemModel.StartsWith("WXSS") || systemModel.StartsWith("WXTS") || systemModel.StartsWith("WXTJ") || systemModel.StartsWith("WXTP"))
             {
                 var weights = systemModel.Substring(4);
                 var letter = systemModel[3].ToString();
-                string result2 = "";
+                string bridgeModelTail = "";
                 // Copies digits until the first non-digit, then inserts the fourth letter followed
                 // by the rest; if all characters are digits, the letter goes at the end.
                 for (int i = 0; i < weights.Length; ++i)
                 {
                     if (char.IsDigit(weights[i]))
                     {
-                        result2 += weights[i];
+                        bridgeModelTail += weights[i];
                     }
                     else
                     {
-                        result2 += letter + weights.Substring(i);
+                        bridgeModelTail += letter + weights.Substring(i);
                         break;
                     }
                     if (i == weights.Length - 1)
                     {
-                        result2 += letter;
+                        bridgeModelTail += letter;
                         break;
                     }
                 }
-                return systemModel.Substring(0, 3) + result2;
+                return systemModel.Substring(0, 3) + bridgeModelTail;
             }
             else if (systemModel.StartsWith("WXS") || systemModel.StartsWith("WXT"))
             {
                 // A name without the fourth-letter split is its own bridge model only when the
                 // series letter appears again after position 3.
-                if (systemModel.Substring(3).Contains(n))
+                if (systemModel.Substring(3).Contains(seriesLetter))
                 {
                     return systemModel;
                 }

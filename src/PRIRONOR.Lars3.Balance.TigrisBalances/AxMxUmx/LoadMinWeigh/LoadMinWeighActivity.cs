@@ -324,8 +324,8 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.LoadMinWeigh
                 LoadMinWeighDataSettings.ValueReleaseList = await _balance.GetValueReleasesAsync(cancellationToken);
 
                 //Read Next Calibration Date
-                DateTime tempNextMinWeighTestDate = await _balance.GetMinWeighNextTestDateAsync(cancellationToken);
-                LoadMinWeighDataSettings.CurrentNextMinWeighTestDate = tempNextMinWeighTestDate.ToShortDateString();
+                DateTime nextTestDate = await _balance.GetMinWeighNextTestDateAsync(cancellationToken);
+                LoadMinWeighDataSettings.CurrentNextMinWeighTestDate = nextTestDate.ToShortDateString();
 
                 var today = DateTime.Today.AddYears(1);
                 var numberOfDaysInCurrentMonth = DateTime.DaysInMonth(today.Year, today.Month);

@@ -47,10 +47,10 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxWindowMC.Adjustment.Sensitivit
             {
                 await Adjustment.EnsureModeAsync(cancellationToken);
             }
-            catch (ConnectorException e1)
+            catch (ConnectorException e)
             {
-                Logger log1 = new Logger();
-                log1.Debug(e1);
+                Logger log = new Logger();
+                log.Debug(e);
 
                 // The balance is only marked Completed with an initialization failure if the
                 // failure came while still Started; otherwise the state stays as it was.
@@ -64,8 +64,8 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxWindowMC.Adjustment.Sensitivit
             }
             catch (Exception e)
             {
-                Logger log1 = new Logger();
-                log1.Debug(e);
+                Logger log = new Logger();
+                log.Debug(e);
 
                 State = SensitivityAdjustmentState.Undefined;
 
@@ -110,11 +110,11 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxWindowMC.Adjustment.Sensitivit
 
                     if (!string.IsNullOrWhiteSpace(Adjustment.ResultString))
                     {
-                        string temp = CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
+                        string decimalSeparator = CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
                         // The adjustment reports its result with a dot; it is shown with the
                         // current culture's separator and a percent sign, e.g. "0.012" becomes
                         // "0,012 %" in German.
-                        ResultString = Adjustment.ResultString.Replace(".", temp) + " %";
+                        ResultString = Adjustment.ResultString.Replace(".", decimalSeparator) + " %";
                     }
 
                     Result = Adjustment.Result;
