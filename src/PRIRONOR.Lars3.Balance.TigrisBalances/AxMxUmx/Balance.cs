@@ -68,7 +68,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx
             }
             catch (Exception)
             {
-                // MCTLNC-321   fallback to get serial number (very old two port terminals didnt support I14 command and return I4)
+                // fallback to get serial number (very old two port terminals didnt support I14 command and return I4)
                 return await new SingleReadCommand<String>(SicsClient, (data) =>
                                                                {
                                                                    // The I4 reply is expected to hold exactly two
