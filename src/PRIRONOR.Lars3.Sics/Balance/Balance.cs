@@ -1291,9 +1291,7 @@ namespace PRIRONOR.Lars3.Sics.Balance
                 weighingSetting.Readability = Weighing.Readability.None;
             }
 
-            var balanceCondition = new BalanceCondition(balanceMode, inclinationState, null, weighingSetting);
-
-            return balanceCondition;
+            return new BalanceCondition(balanceMode, inclinationState, null, weighingSetting);
         }
 
         public virtual async Task<IAdjustmentInfo> GetAdjustmentInfo(CancellationToken cancellationToken)

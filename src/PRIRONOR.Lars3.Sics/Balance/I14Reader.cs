@@ -206,8 +206,7 @@ namespace PRIRONOR.Lars3.Sics.Balance
             {
                 try
                 {
-                    var l = await GetParameterListAsync(index, sicsClient, cancellationToken);
-                    _allI14Data.Add(l);
+                    _allI14Data.Add(await GetParameterListAsync(index, sicsClient, cancellationToken));
                     index++;
                 }
                 catch (Exception)

@@ -55,7 +55,7 @@ namespace PRIRONOR.Lars3.Sics.Balance
 				return null;
 			}
 
-			var res = await new SingleReadCommand<Tuple<int, int>>(SicsClient, (data) =>
+			return await new SingleReadCommand<Tuple<int, int>>(SicsClient, (data) =>
 			{
 				// The reply must have exactly three fields. Fields 1 and 2 hold the two values,
 				// and any other count is a parsing error.
@@ -69,8 +69,6 @@ namespace PRIRONOR.Lars3.Sics.Balance
 				return new Tuple<int, int>(int.Parse(data[1]), int.Parse(data[2]));
 			}, "XP0322")
 				.ExecuteAsync(cancellationToken, requiresExclusiveAccess: true);
-
-			return res;
 		}
 
 		/// <summary>
