@@ -437,14 +437,14 @@ namespace PRIRONOR.Lars3.Sics.Balance
         public virtual async Task<bool> IsApprovedModel(CancellationToken cancellationToken)
         {
             string DsmModel = _core.Context.DsmDevice.ModelName;
-            string modeltmp = await GetModelNameAsync(cancellationToken);
+            string modelName = await GetModelNameAsync(cancellationToken);
             // When the device reports an empty model name, the name from the DSM context is used
             // instead.
-            if (modeltmp == "" && DsmModel != "")
+            if (modelName == "" && DsmModel != "")
             {
-                modeltmp = DsmModel;
+                modelName = DsmModel;
             }
-            return _modelDecomposer.IsApprovedModel(modeltmp);
+            return _modelDecomposer.IsApprovedModel(modelName);
         }
 
         public virtual Task<string> GetHardwareIdentification(CancellationToken cancellationToken)
@@ -1338,16 +1338,16 @@ namespace PRIRONOR.Lars3.Sics.Balance
             {
                 if (await _builtInWeights.GetNumberOfWeights(cancellationToken) > 0) // only do when the balance has a StandardWeight 
                 {
-                    int err2 = 0;
+                    int readFailed = 0;
                     try
                     {
                         adjustmentInfo.StandardCalibration = await ReadAdjustmentState("XP0216", 0, cancellationToken);
                     }
                     catch (Exception)
                     {
-                        err2 = 1;
+                        readFailed = 1;
                     }
-                    if (err2 == 1)
+                    if (readFailed == 1)
                     {
                         adjustmentInfo.StandardCalibration = await ReadAdjustmentStateXP1801("XP1804", 16, 0, cancellationToken);
                     }

@@ -117,9 +117,9 @@ namespace PRIRONOR.Lars3.Sics.Balance
         /// <returns></returns>
         public async Task<int> GetAllowedEnviromentsAsync(CancellationToken cancellationToken)
         {
-            int enviroments = 0;
+            int environments = 0;
             CancellationTokenSource linkedTokenSource = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken);
-            var enviromentsValue = await new SingleReadCommand<int>(_sicsClient, data =>
+            var environmentsValue = await new SingleReadCommand<int>(_sicsClient, data =>
             {
                 if (data.Count != 3)
                 {
@@ -128,11 +128,11 @@ namespace PRIRONOR.Lars3.Sics.Balance
 
                 // XP0371 must return three fields, and the value is in field 1. An unparsable
                 // value is returned as 0.
-                return int.TryParse(data[1], out enviroments) ? enviroments : 0;
+                return int.TryParse(data[1], out environments) ? environments : 0;
             }, "XP0371").ExecuteAsync(cancellationToken);
 
-            enviroments = enviromentsValue;
-            return enviroments;
+            environments = environmentsValue;
+            return environments;
         }
 
         /// <summary>

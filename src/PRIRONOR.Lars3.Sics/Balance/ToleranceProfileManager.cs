@@ -177,13 +177,13 @@ namespace PRIRONOR.Lars3.Sics.Balance
         /// </summary>
         private IServiceToleranceProfile ProcessResponse(IReadOnlyList<string> data)
         {
-            int l = 6;
+            int expectedFieldCount = 6;
             if (_isReadabilityBlocked)
             {
-                l = 5;
+                expectedFieldCount = 5;
             }
 
-            if (data.Count != l)
+            if (data.Count != expectedFieldCount)
                 throw new ResponseParsingException();
             
             var weighingSetting = new WeighingSetting();
