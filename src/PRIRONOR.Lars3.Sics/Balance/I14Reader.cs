@@ -93,12 +93,12 @@ namespace PRIRONOR.Lars3.Sics.Balance
                     case "PipetteTest":
                     case "SmartCheck":
                     case "Pipette Checker":
-                        _systemIndex[0] = data[2];
+                        _systemIndex[BalanceComponent] = data[2];
                         break;
                     case "Bridge":
                     case "Weight Sensor":
                     case "Moisture Analyzer":
-                        _systemIndex[1] = data[2];
+                        _systemIndex[BridgeComponent] = data[2];
 
                         // detect if a modular SICS version includes a dosing system.
                         List<string> dosCfg = _allI14Data[5];
@@ -108,7 +108,7 @@ namespace PRIRONOR.Lars3.Sics.Balance
                             {
                                 if (dosCfg[0] == dosCfg[1])
                                 {
-                                    _systemIndex[0] = data[2];
+                                    _systemIndex[BalanceComponent] = data[2];
                                 }
                                 else
                                 {
@@ -134,24 +134,24 @@ namespace PRIRONOR.Lars3.Sics.Balance
                             {
                                 if (dosCfgx[0] != dosCfgx[1])
                                 {
-                                    _systemIndex[2] = data[2];
+                                    _systemIndex[TerminalComponent] = data[2];
                                 }
                             }
                         }
                         break;
                     case "Option":
-                        _systemIndex[7] = data[2];
+                        _systemIndex[OptionComponent] = data[2];
                         break;
                     case "PowderDosing":
-                        _systemIndex[3] = data[2];
+                        _systemIndex[PowderDosingComponent] = data[2];
                         _isDosingSystem = true;
                         break;
                     case "QL3 Pump":
-                        _systemIndex[4] = data[2];
+                        _systemIndex[LiquidDosingComponent] = data[2];
                         _isDosingSystem = true;
                         break;
                     case "SampleChanger":
-                        _systemIndex[5] = data[2];
+                        _systemIndex[SampleChangerComponent] = data[2];
                         _isDosingSystem = true;
                         _hasAutoSampler = true;
                         break;
@@ -162,7 +162,7 @@ namespace PRIRONOR.Lars3.Sics.Balance
                         _hasJunoDraftShield = true;
                         break;
                     case "LiquidDosing":
-                        _systemIndex[8] = data[2];
+                        _systemIndex[QLX3Component] = data[2];
                         // Clears the dosing flag set by any earlier row. A later PowderDosing, QL3
                         // Pump or SampleChanger row sets it again, so the result depends on the
                         // order of rows in the reply.
@@ -170,11 +170,11 @@ namespace PRIRONOR.Lars3.Sics.Balance
                         _isOnlyLiquidSystem = true;
                         break;
                     case "AntiStaticKit":
-                        _systemIndex[6] = data[2];
+                        _systemIndex[IonizerComponent] = data[2];
                         _hasIonizer = true;
                         break;
                     case "MCP-R":
-                        _systemIndex[9] = data[2];
+                        _systemIndex[MultiChannelComponent] = data[2];
                         _hasMultiChannelComponent = true;
                         break;
                     case "TopDoor":
@@ -244,7 +244,7 @@ namespace PRIRONOR.Lars3.Sics.Balance
 
                 // In a modular system the serial number belongs to the bridge row; otherwise to
                 // the balance row. Returns null when no row carries that index.
-                if (data[2] == (_isModularSystem ? _systemIndex[1] : _systemIndex[0]))
+                if (data[2] == (_isModularSystem ? _systemIndex[BridgeComponent] : _systemIndex[BalanceComponent]))
                 {
                     balanceSerialNumber = data[3];
                 }
@@ -269,10 +269,10 @@ namespace PRIRONOR.Lars3.Sics.Balance
         {
             // Both a balance index and a terminal index were found. The balance index is moved to
             // the bridge slot, the balance slot is emptied, and the system is treated as modular.
-            if ((_systemIndex[0]?.Length > 0) && (_systemIndex[2]?.Length > 0))
+            if ((_systemIndex[BalanceComponent]?.Length > 0) && (_systemIndex[TerminalComponent]?.Length > 0))
             {
-                _systemIndex[1] = _systemIndex[0];
-                _systemIndex[0] = "";
+                _systemIndex[BridgeComponent] = _systemIndex[BalanceComponent];
+                _systemIndex[BalanceComponent] = "";
                 _isModularSystem = true;
             }
         }
