@@ -111,7 +111,7 @@ namespace PRIRONOR.Lars3.Balance.DropLet.FirmwareUpdate
       {
         if (Core.Connection is SicsConnection)
         {
-          var statusCommand = new StatusCommand(SicsClient, "XP3100");
+          var statusCommand = new StatusCommand(SicsClient, BootMonitorCommandCode);
           // No reply is awaited and errors are ignored, presumably since the balance leaves normal
           // mode and the link drops.
           await statusCommand.ExecuteAsync(cancellationToken, wait: false);
