@@ -34,7 +34,7 @@ namespace PRIRONOR.Lars3.Balance.IndustryBalances
         public override async Task<IWeightSample> GetCurrentWeight(CancellationToken cancellationToken)
         {
             // Default timeout of 5000 ms.
-            return await GetCurrentSxiWeight(cancellationToken, 5000);
+            return await GetCurrentSxiWeight(cancellationToken, SicsCommand.DefaultTimeoutMs);
         }
 
         public IWeightSample GetCurrentTareWeight()
