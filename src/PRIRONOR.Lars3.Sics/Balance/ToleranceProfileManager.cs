@@ -71,7 +71,7 @@ namespace PRIRONOR.Lars3.Sics.Balance
 
             // The profile is built fresh from the Id, so values already on
             // toleranceProfileExtended other than the new name are not sent.
-            ToleranceProfile toleranceProfile = new ToleranceProfileExtended(((IToleranceProfile)toleranceProfileExtended).Id);
+            ToleranceProfile toleranceProfile = new ToleranceProfileExtended(toleranceProfileExtended.Id);
 
             toleranceProfile.AllowedUnits = selectedUnits;
             toleranceProfile.Name = toleranceProfileExtended.NewToleranceProfileName;
