@@ -47,8 +47,7 @@ namespace PRIRONOR.Lars3.Checkweigher
             // Path.Combine returns the second argument alone when it is rooted, so a path starting
             // with a slash is not placed under /HMI.
             var items = await _client.GetListingAsync(Path.Combine(_basePath, path), cancellationToken);
-            var rv = items.Select(item => new FtpRemoteItem() { Item = item }).Cast<IRemoteItem>().ToArray();
-            return rv;
+            return items.Select(item => new FtpRemoteItem() { Item = item }).Cast<IRemoteItem>().ToArray();
         }
 
         public Task<DateTime> GetModifiedTimeAsync(string path, CancellationToken cancellationToken)
