@@ -184,8 +184,7 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.DryerUnit.HeaterDiagnose
 
             try
             {
-                var currentTemperature = await this._balance.GetHeatingUnitTemperature(this.CancellationTokenSource.Token);
-                this.CurrentTemperature = currentTemperature;
+                this.CurrentTemperature = await this._balance.GetHeatingUnitTemperature(this.CancellationTokenSource.Token);
 
                 // Started is set by Proceed. The first reading afterwards becomes the baseline,
                 // and the state moves to Awaiting.
