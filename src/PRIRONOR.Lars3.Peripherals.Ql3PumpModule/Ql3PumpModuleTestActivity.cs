@@ -150,10 +150,8 @@ namespace PRIRONOR.Lars3.Peripherals.Ql3PumpModule
                 {
                     try
                     {
-                        var sysState = await _ql3PumpCtrl.GetActSystemStatus();
-                        this.ActualSystemState = sysState;
-                        var pressure = await _ql3PumpCtrl.GetActPressure();
-                        this.ActualPressure = pressure;
+                        this.ActualSystemState = await _ql3PumpCtrl.GetActSystemStatus();
+                        this.ActualPressure = await _ql3PumpCtrl.GetActPressure();
                         // Readings of 0.008 or more count as under pressure; 0.0079 does not.
                         if (ActualPressure >= 0.008m) { IsUnderPressure = true; }
                         else { IsUnderPressure = false; }
