@@ -64,8 +64,7 @@ namespace PRIRONOR.Lars3.Balance.MarcoPolo
                     {
                         // A malformed version.xml is logged and its directory is skipped.
                         var logger = new Logger();
-                        string errorMsg = versionFile + " " + e.Message;
-                        logger.Error(errorMsg);
+                        logger.Error(versionFile + " " + e.Message);
                         continue;
                     }
                 }
