@@ -33,7 +33,7 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.BaseClasses.Adjustment.Sensitivity.
 		/// <param name="recordService">Initialization parameter. The record service.</param>
 		/// <param name="core">Initialization parameter. The core.</param>
 		public ExternalServiceSensitivityBaseAdjustmentActivity(IBalance balance, IOemExternalServiceSensitivityAdjustment adjustment, IBalanceModeManager balanceModeManager, ITestSpecificationProvider testSpecificationProvider, IRecordService recordService, ICore core) :
-			base(balance, (ISensitivityAdjustmentBase)adjustment, balanceModeManager, testSpecificationProvider, recordService, core)
+			base(balance, adjustment, balanceModeManager, testSpecificationProvider, recordService, core)
 		{
 			_testSpecificationProvider = testSpecificationProvider as SELDEVEX.Specification.ITestSpecificationProvider;
 		}
