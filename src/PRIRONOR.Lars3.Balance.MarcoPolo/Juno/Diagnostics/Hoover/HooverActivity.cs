@@ -260,8 +260,8 @@ namespace PRIRONOR.Lars3.Balance.MarcoPolo.Juno.Diagnostics.Hoover
 			// Cleared first so the previous balance's name is not shown while the new one is read.
 			Settings.BalanceName = "";
 			State = PRIRONOR.Lars3.Balance.Diagnostics.Hoover.HooverActivityState.NotRunning;
-			Settings.BalanceName = await ((IDevice)_balance).GetModelNameAsync(cancellationToken);
-			Settings.SerialNumber = await ((IDevice)_balance).GetSerialNumberAsync(cancellationToken);
+			Settings.BalanceName = await _balance.GetModelNameAsync(cancellationToken);
+			Settings.SerialNumber = await _balance.GetSerialNumberAsync(cancellationToken);
 			Settings.Tdnr = (await _balance.GetTdnrAsync(cancellationToken)).ToString();
 
 			if (!await GetHooverParamsFromBalanceAsync(cancellationToken))
