@@ -24,7 +24,7 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.HE.Inspections.SerialNumber
         {
             try
             {
-                CurrentMainSerialNumber = await ((IDevice) _balance).GetSerialNumberAsync(cancellationToken);
+                CurrentMainSerialNumber = await _balance.GetSerialNumberAsync(cancellationToken);
                 MainSerialNumber = _core.Context.DsmDevice.SerialNumber;
             }
             catch (ConnectorException)
