@@ -50,7 +50,7 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.Balance
             var balanceMode = await GetBalanceModeAsync(cancellationToken).ConfigureAwait(false);
 
             // Inclination is not read here; the enum's zero value is always reported.
-            const InclinationState inclinationState = 0;
+            const InclinationState inclinationState = InclinationState.Unknown;
 
             var weighingSetting = new WeighingSetting
             {
