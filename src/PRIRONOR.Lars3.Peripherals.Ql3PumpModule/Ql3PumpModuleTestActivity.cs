@@ -383,7 +383,7 @@ namespace PRIRONOR.Lars3.Peripherals.Ql3PumpModule
                 {
                     // Steps skipped because of a problem stay NotChecked, so HasProblems is needed
                     // here besides the step results.
-                    if (!HasProblems() && TestWasSuccsessful())
+                    if (!HasProblems() && TestWasSuccessful())
                     {
                         SetResult(ExecutorResult.Passed);
                         Ql3PumpModuleTestState = Ql3PumpModuleTestState.TestPassedState;
@@ -411,7 +411,7 @@ namespace PRIRONOR.Lars3.Peripherals.Ql3PumpModule
             catch (Exception) { }
         }
 
-        private bool TestWasSuccsessful()
+        private bool TestWasSuccessful()
         {
             var areFine = true;
             foreach (var pumpTestStepResult in _pumpTestStepResults)

@@ -19,7 +19,7 @@ namespace PRIRONOR.Lars3.Peripherals.Ql3PumpModule {
     public class Ql3PumpModuleTestActivityViewModel : ChecklistActivityViewModel {
         public Ql3PumpModuleTestState Ql3PumpModuleTestState => _activity.Ql3PumpModuleTestState;
 
-        public IList<FixPressures> PressureSelctionList => _activity.PressureSelectionList;
+        public IList<FixPressures> PressureSelectionList => _activity.PressureSelectionList;
 
         public uint ActualSystemState => _activity.ActualSystemState;
 
