@@ -308,13 +308,13 @@ namespace PRIRONOR.Lars3.Checkweigher.DirectConnect
             // certificate ID and once to upload.
             await testOrderStream.CopyToAsync(memoryStream);
             memoryStream.Seek(0, SeekOrigin.Begin);
-            var cerificateID = GetCertificateID(memoryStream);
+            var certificateID = GetCertificateID(memoryStream);
 
             // The certificate ID becomes the file name only when it has no path characters.
             // Otherwise the fixed name is used, so an ID like "A/B" cannot choose a different
             // folder. Example: the ID "C123" gives "C123.xml", and an empty ID gives
             // "TestOrder.xml.xml".
-            var tempFilename = (IsPlainFileName(cerificateID) ? cerificateID : "TestOrder.xml") + ".xml";
+            var tempFilename = (IsPlainFileName(certificateID) ? certificateID : "TestOrder.xml") + ".xml";
             responsePath.ResponseData.TryGetValue("orderFullPath", out orderPath);
             if (string.IsNullOrEmpty(orderPath))
             {
