@@ -301,7 +301,7 @@ namespace PRIRONOR.Lars3.Balance.MarcoPolo
 
             try
             {
-                var attr = await new SingleReadCommand<Readability>(SicsClient, data =>
+                var readability = await new SingleReadCommand<Readability>(SicsClient, data =>
                 {
                     if (data.Count != 2)
                     {
@@ -334,7 +334,7 @@ namespace PRIRONOR.Lars3.Balance.MarcoPolo
                             throw new ResponseParsingException();
                     }
                 }, "M23").ExecuteAsync(cancellationToken);
-                weighingSetting.Readability = attr;
+                weighingSetting.Readability = readability;
             }
             catch (SyntaxErrorException)
             {
