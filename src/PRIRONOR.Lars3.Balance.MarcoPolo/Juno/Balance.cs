@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Sics;
-using sysExcept = System.Exception;
 using System.Threading;
 
 namespace PRIRONOR.Lars3.Balance.MarcoPolo.Juno
