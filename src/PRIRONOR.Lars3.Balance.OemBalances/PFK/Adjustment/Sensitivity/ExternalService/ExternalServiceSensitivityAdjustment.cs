@@ -73,11 +73,11 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.PFK.Adjustment.Sensitivity.External
                 IsWaitingToContinue = false;
                 await _command.Continue();
             }
-            catch (CommandFailedException especialException)
+            catch (CommandFailedException commandFailedException)
             {
                 // The exception message carries the balance's error code; codes "0" to "5" set
                 // both the error type and the result.
-                switch (especialException.Message)
+                switch (commandFailedException.Message)
                 {
                     case "0":
                         TypeOfError = EErrorType.FileCreation;
@@ -106,7 +106,7 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.PFK.Adjustment.Sensitivity.External
                     default:
                         // Any other message fails with ArgumentOutOfRangeException, unless it is a
                         // status "I" failure, which is treated as a bad operator sequence.
-                        if (especialException.Message.StartsWith("Command failed with status I"))
+                        if (commandFailedException.Message.StartsWith("Command failed with status I"))
                         {
                             TypeOfError = EErrorType.BadOperatorSequence;
                             Result = ExecutorResult.Failed;
