@@ -18,18 +18,18 @@ namespace PRIRONOR.Lars3.Balance.OemBalances.TypeData
         private void ToggleButton_OnChecked(object sender, RoutedEventArgs e)
         {
             var button = (RadioButton) sender;
-            var m = ((TypeDataActivityViewModel) DataContext);
+            var viewModel = ((TypeDataActivityViewModel) DataContext);
 
-            m.IsTypeDataSetFromList = false;
+            viewModel.IsTypeDataSetFromList = false;
 
-            if (m.MainTypeDataSets != null && m.MainTypeDataSets.Any(o => o.Tdnr == (Tdnr) button.DataContext))
+            if (viewModel.MainTypeDataSets != null && viewModel.MainTypeDataSets.Any(o => o.Tdnr == (Tdnr) button.DataContext))
             {
-                m.SelectedTypeDataSet = m.MainTypeDataSets.First(o => o.Tdnr == (Tdnr) button.DataContext);
+                viewModel.SelectedTypeDataSet = viewModel.MainTypeDataSets.First(o => o.Tdnr == (Tdnr) button.DataContext);
             }
-            else if (m.TerminalTypeDataSets != null)
+            else if (viewModel.TerminalTypeDataSets != null)
             {
                 // First throws if no terminal set has the button's Tdnr.
-                m.SelectedTypeDataSet = m.TerminalTypeDataSets.First(o => o.Tdnr == (Tdnr) button.DataContext);
+                viewModel.SelectedTypeDataSet = viewModel.TerminalTypeDataSets.First(o => o.Tdnr == (Tdnr) button.DataContext);
             }
         }
 
