@@ -119,15 +119,13 @@ namespace PRIRONOR.Lars3.Peripherals.Ql3PumpModule {
         /// releasing.
         /// </summary>
         private bool CanDo() {
-            var r = (Ql3PumpModuleTestState == Ql3PumpModuleTestState.ReadyState)
+            return (Ql3PumpModuleTestState == Ql3PumpModuleTestState.ReadyState)
                 || Ql3PumpModuleTestState == Ql3PumpModuleTestState.ErrorState
                 || Ql3PumpModuleTestState == Ql3PumpModuleTestState.LeakageErrorState
                 || Ql3PumpModuleTestState == Ql3PumpModuleTestState.OverPressureState
                 || Ql3PumpModuleTestState == Ql3PumpModuleTestState.TestFailedState
                 || Ql3PumpModuleTestState == Ql3PumpModuleTestState.TestPassedState
                 || Ql3PumpModuleTestState == Ql3PumpModuleTestState.CancelledState;
-
-            return r;
         }
 
         private bool CanDoStop() {
