@@ -227,7 +227,7 @@ namespace PRIRONOR.Lars3.Balance.LoadData
                     case LoadCellDataState.LoadedWithWarnings:
 
                         // ErrorCounter fills the placeholder in the warning text.
-                        return new Instruction($"{string.Format((string)Text.TheCellParametersHaveBeenSavedWithWarnings, _activity.ErrorCounter)}", Text.AfterCellDataDownload, InstructionCharacter.Attention);
+                        return new Instruction($"{string.Format(Text.TheCellParametersHaveBeenSavedWithWarnings, _activity.ErrorCounter)}", Text.AfterCellDataDownload, InstructionCharacter.Attention);
 
                     case LoadCellDataState.Finished:
 

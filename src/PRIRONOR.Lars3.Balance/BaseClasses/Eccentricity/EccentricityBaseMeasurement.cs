@@ -147,7 +147,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity
                 StepState = EnumStepState.Done;
             }
 
-            Timestamp = (testWeightWeighing != null) ? DateTime.Now : (DateTime?)null;
+            Timestamp = (testWeightWeighing != null) ? DateTime.Now : null;
             // All bound properties change together, so one notification refreshes the whole row
             // instead of one per property.
             RaiseAllPropertiesChanged();

@@ -210,7 +210,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.LevelSensor
 
             // Binds Remark to the activity's Remark property, so edits are held in the activity
             // and survive a reset of the view model values.
-            RegisterProperty<string>((INotifyPropertyChanged)_activity, "Remark");
+            RegisterProperty<string>(_activity, "Remark");
         }
 
         private void ActivityViewModel_ErrorsChanged(object sender, DataErrorsChangedEventArgs e)

@@ -105,7 +105,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA
                     case RepeatabilityState.ReadyToFinish:
                         // An error result at ReadyToFinish is reported as a zeroing failure, ahead
                         // of any pass or fail verdict.
-                        if (((BaseActivity)Activity).Result == ExecutorResult.Failed)
+                        if (Activity.Result == ExecutorResult.Failed)
                         {
                             return new Instruction(Text.ZeroingFailed, Text.RemoveCauseAndRestartTest, InstructionCharacter.Error);
                         }
@@ -122,7 +122,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA
                             // Undetermined is shown as cancelled only when the activity was
                             // cancelled; otherwise only the finish prompt appears.
                             case TestResult.Undetermined:
-                                if (((BaseActivity)Activity).Result == ExecutorResult.Canceled)
+                                if (Activity.Result == ExecutorResult.Canceled)
                                 {
                                     return new Instruction(Text.TestCanceledInstruction,
                                         Text.FinishTestInstruction,
@@ -293,7 +293,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA
                     // publishes a connection request; an ErrorState change alone does not.
                     if (e.PropertyName == "State"
                         && (Activity.State == RepeatabilityState.Finished)
-                        && (((BaseActivity)Activity).Result == ExecutorResult.Passed)
+                        && (Activity.Result == ExecutorResult.Passed)
                         && (Activity.ErrorState == ErrorState.InstrumentBusy))
                     {
                         EventNotifier.Publish(new ConnectionRequiredEvent());
@@ -403,7 +403,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA
             {
                 // With unsaved data, the reset runs only after the operator confirms the
                 // cancellation; otherwise it runs at once.
-                if (((BaseActivity)Activity).HasUnsavedData)
+                if (Activity.HasUnsavedData)
                 {
                     CancelConfirmationRequest.Raise(
                         new Confirmation(Confirmation.ConfirmationMode.Cancel)

@@ -79,7 +79,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA
         {
             AReading = weightSample;
             // Clearing a reading also clears the timestamp; setting one stamps local time.
-            Timestamp = (weightSample == null) ? (DateTime?)null : DateTime.Now;
+            Timestamp = (weightSample == null) ? null : DateTime.Now;
             RaisePropertyChanged("AReading");
             RaisePropertyChanged("Timestamp");
         }
@@ -87,7 +87,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA
         protected void SetBReading(IWeightSample weightSample)
         {
             BReading = weightSample;
-            Timestamp = (weightSample == null) ? (DateTime?)null : DateTime.Now;
+            Timestamp = (weightSample == null) ? null : DateTime.Now;
             RaisePropertyChanged("BReading");
             RaisePropertyChanged("Timestamp");
         }

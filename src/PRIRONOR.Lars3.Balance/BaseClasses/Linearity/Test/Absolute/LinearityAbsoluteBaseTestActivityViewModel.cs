@@ -59,10 +59,10 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Test.Absolute
             {
                 case "State":
                 case "ErrorState":
-                    ((DelegateCommandBase)ProceedCommand).RaiseCanExecuteChanged();
-                    ((DelegateCommandBase)UndoCommand).RaiseCanExecuteChanged();
-                    ((DelegateCommandBase)ResetCommand).RaiseCanExecuteChanged();
-                    ((DelegateCommandBase)RepeatCommand).RaiseCanExecuteChanged();
+                    ProceedCommand.RaiseCanExecuteChanged();
+                    UndoCommand.RaiseCanExecuteChanged();
+                    ResetCommand.RaiseCanExecuteChanged();
+                    RepeatCommand.RaiseCanExecuteChanged();
                     // The pan image is recomputed only in these states, so in other states it
                     // keeps its last value.
                     if (Activity.State == LinearityTestState.AwaitingTestWeightLoad || Activity.State == LinearityTestState.AwaitingTestWeightTakeoverRequest ||

@@ -124,10 +124,10 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Test.Differential
             {
                 case "State":
                 case "ErrorState":
-                    ((DelegateCommandBase)ProceedCommand).RaiseCanExecuteChanged();
-                    ((DelegateCommandBase)UndoCommand).RaiseCanExecuteChanged();
-                    ((DelegateCommandBase)ResetCommand).RaiseCanExecuteChanged();
-                    ((DelegateCommandBase)RepeatCommand).RaiseCanExecuteChanged();
+                    ProceedCommand.RaiseCanExecuteChanged();
+                    UndoCommand.RaiseCanExecuteChanged();
+                    ResetCommand.RaiseCanExecuteChanged();
+                    RepeatCommand.RaiseCanExecuteChanged();
                     // The pan image is only recomputed in states where the operator is told to
                     // change the load; in other states the last image stays.
                     if (Activity.State == LinearityTestState.AwaitingTestWeightLoad ||

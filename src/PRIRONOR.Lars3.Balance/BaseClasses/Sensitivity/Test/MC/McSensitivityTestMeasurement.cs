@@ -65,7 +65,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Test.MC
         public void SetTestWeightWeighing(IWeightSample weightSample, decimal? temperature)
         {
             SetTestWeightWeighing(weightSample);
-            TimestampWithTestWgt = weightSample == null ? (DateTime?)null : DateTime.Now;
+            TimestampWithTestWgt = weightSample == null ? null : DateTime.Now;
             TemperatureWithTestWgt = temperature;
             RaisePropertyChanged(nameof(TimestampWithTestWgt));
             RaisePropertyChanged(nameof(TemperatureWithTestWgt));
@@ -74,7 +74,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Test.MC
         public void SetWithoutTestWeightWeighing(IWeightSample weightSample, decimal? temperature)
         {
             WithoutTestWeightWeighing = weightSample;
-            TimestampWoTestWgt = weightSample == null ? (DateTime?)null : DateTime.Now;
+            TimestampWoTestWgt = weightSample == null ? null : DateTime.Now;
             TemperatureWoTestWgt = temperature;
             RaisePropertyChanged(nameof(TimestampWoTestWgt));
             RaisePropertyChanged(nameof(TemperatureWoTestWgt));
