@@ -28,8 +28,7 @@ namespace PRIRONOR.Lars3.Balance.Report.SettingsReport
         /// </summary>
         internal OneColumnTable Copy()
         {
-            OneColumnTable copy = (OneColumnTable)MemberwiseClone();
-            return copy;
+            return (OneColumnTable)MemberwiseClone();
         }
         #endregion Deep Copy
 

@@ -37,8 +37,7 @@ namespace PRIRONOR.Lars3.Balance.Report.SettingsReport
             {
                 serializer.Serialize(stream, this);
                 stream.Position = 0;
-                ParameterSettingsTable copy = (ParameterSettingsTable)serializer.Deserialize(stream);
-                return copy;
+                return (ParameterSettingsTable)serializer.Deserialize(stream);
             }
         }
         #endregion Deep Copy

@@ -389,8 +389,7 @@ namespace PRIRONOR.Lars3.Balance.Report.SettingsReport
                         // In the final as-left step a parameter may be deleted only while it has
                         // no as-found value; Single throws when the id is missing or repeated, and
                         // the catch turns that into false.
-                        bool result = EditableItems.Single(i => i.Id == id).ValueAsFound == null;
-                        return result;
+                        return EditableItems.Single(i => i.Id == id).ValueAsFound == null;
                     }
                     catch(Exception)
                     {

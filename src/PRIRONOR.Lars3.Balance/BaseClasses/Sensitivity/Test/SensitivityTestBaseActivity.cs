@@ -292,8 +292,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Test
 
         protected virtual async Task<IWeightSample> GetCurrentWeight(CancellationToken cancellationToken)
         {
-            var res = await WeightProvider.GetCurrentWeight(cancellationToken);
-            return res;
+            return await WeightProvider.GetCurrentWeight(cancellationToken);
         }
 
         protected virtual async Task RunStateMachine(CancellationToken cancellationToken)
