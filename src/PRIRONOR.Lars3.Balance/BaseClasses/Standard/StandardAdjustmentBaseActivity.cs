@@ -148,8 +148,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Standard
         protected virtual async Task OnInitializeSpecificationAsync(CancellationToken cancellationToken)
         {
             var settings = StandardSettings;
-            var specification = await _testSpecificationProvider.GetSensitivitySpecification(cancellationToken);
-            settings.Specification = specification;
+            settings.Specification = await _testSpecificationProvider.GetSensitivitySpecification(cancellationToken);
         }
 
         protected override async Task RunAsync(CancellationToken cancellationToken)

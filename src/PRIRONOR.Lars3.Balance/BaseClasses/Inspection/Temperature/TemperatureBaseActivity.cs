@@ -72,8 +72,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Inspection.Temperature
         {
             try
             {
-                var temperatureOne = await _balance.GetLoadCellTemperature(CancellationTokenSource.Token);
-                TemperatureOne = temperatureOne;
+                TemperatureOne = await _balance.GetLoadCellTemperature(CancellationTokenSource.Token);
 
                 if (TemperatureOne != null)
                 {

@@ -112,8 +112,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA.External
                 {
                     try
                     {
-                        var latestCellTemperature = await Balance.GetLoadCellTemperature(cancellationToken);
-                        currentWeightTemperature = latestCellTemperature;
+                        currentWeightTemperature = await Balance.GetLoadCellTemperature(cancellationToken);
                     }
                     catch (NullReferenceException)
                     {

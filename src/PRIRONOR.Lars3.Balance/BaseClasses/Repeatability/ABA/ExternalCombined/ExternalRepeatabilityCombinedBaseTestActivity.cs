@@ -245,8 +245,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA.ExternalCombined
                 {
                     try
                     {
-                        decimal celltemp = await this.Balance.GetLoadCellTemperature(cancellationToken);
-                        currentWeightTemperature = celltemp;
+                        currentWeightTemperature = await this.Balance.GetLoadCellTemperature(cancellationToken);
                     }
                     catch (NullReferenceException)
                     {
