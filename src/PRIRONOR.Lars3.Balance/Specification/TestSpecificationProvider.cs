@@ -127,14 +127,14 @@ namespace PRIRONOR.Lars3.Balance.Specification
                 var toleranceWeightAba = new Weight(weighingConfiguration.Repeatability.Rep5ABATolWtValuePlus ?? weighingConfiguration.Repeatability.Tolerance);
                 // The stabilisation time defaults to 20 when unset; any fraction is dropped by the
                 // int cast, e.g. 20.7 becomes 20.
-                decimal mcStabillisationTime = weighingConfiguration.Repeatability.McStabilisationTimeValue.GetValueOrDefault(20);
+                decimal mcStabilisationTime = weighingConfiguration.Repeatability.McStabilisationTimeValue.GetValueOrDefault(20);
 
                 if (device?.ModelName == null)
                 {
                     device = CreateNewDevice(weighingConfiguration);
                 }
 
-                return new RepeatabilityAbaSpecification(device, points, referenceWeight, toleranceWeight, toleranceWeightAba, (int) mcStabillisationTime);
+                return new RepeatabilityAbaSpecification(device, points, referenceWeight, toleranceWeight, toleranceWeightAba, (int) mcStabilisationTime);
             }
             catch (EndpointNotFoundException e)
             {
@@ -227,7 +227,7 @@ namespace PRIRONOR.Lars3.Balance.Specification
                 var device = await _armService.GetDeviceByIdAsync(_core.Context.DsmDevice.Id);
                 var weighingConfiguration = await GetWeighingConfiguration(device);
 
-                decimal mcStabillisationTime = weighingConfiguration.Repeatability.McStabilisationTimeValue.GetValueOrDefault(20);
+                decimal mcStabilisationTime = weighingConfiguration.Repeatability.McStabilisationTimeValue.GetValueOrDefault(20);
 
                 if (device?.ModelName == null)
                 {
@@ -235,7 +235,7 @@ namespace PRIRONOR.Lars3.Balance.Specification
                 }
 
                 return new McEccentricitySpecification(device, new Weight(weighingConfiguration.Eccentricity.ReferenceWeight),
-                                                       new Weight(weighingConfiguration.Eccentricity.Tolerance), (int) mcStabillisationTime);
+                                                       new Weight(weighingConfiguration.Eccentricity.Tolerance), (int) mcStabilisationTime);
             }
             catch (EndpointNotFoundException e)
             {
@@ -271,14 +271,14 @@ namespace PRIRONOR.Lars3.Balance.Specification
                 var device = await _armService.GetDeviceByIdAsync(_core.Context.DsmDevice.Id);
                 var weighingConfiguration = await GetWeighingConfiguration(device);
 
-                decimal mcStabillisationTime = weighingConfiguration.Repeatability.McStabilisationTimeValue.GetValueOrDefault(20);
+                decimal mcStabilisationTime = weighingConfiguration.Repeatability.McStabilisationTimeValue.GetValueOrDefault(20);
 
                 if (device?.ModelName == null)
                 {
                     device = CreateNewDevice(weighingConfiguration);
                 }
 
-                return new McSensitivityTestSpecification(device, new Weight(weighingConfiguration.Sensitivity.ReferenceWeight), new Weight(weighingConfiguration.Sensitivity.Tolerance), weighingConfiguration.Sensitivity.WeightClass, (int) mcStabillisationTime);
+                return new McSensitivityTestSpecification(device, new Weight(weighingConfiguration.Sensitivity.ReferenceWeight), new Weight(weighingConfiguration.Sensitivity.Tolerance), weighingConfiguration.Sensitivity.WeightClass, (int) mcStabilisationTime);
             }
             catch (EndpointNotFoundException e)
             {
@@ -313,14 +313,14 @@ namespace PRIRONOR.Lars3.Balance.Specification
                 var device = await _armService.GetDeviceByIdAsync(_core.Context.DsmDevice.Id);
                 var weighingConfiguration = await GetWeighingConfiguration(device);
 
-                decimal mcStabillisationTime = weighingConfiguration.Repeatability.McStabilisationTimeValue.GetValueOrDefault(20);
+                decimal mcStabilisationTime = weighingConfiguration.Repeatability.McStabilisationTimeValue.GetValueOrDefault(20);
 
                 if (device?.ModelName == null)
                 {
                     device = CreateNewDevice(weighingConfiguration);
                 }
 
-                return new McLinearityDifferentialSpecification(device, new Weight(weighingConfiguration.Linearity.ReferenceWeight), new Weight(weighingConfiguration.Linearity.Tolerance), new Weight(weighingConfiguration.Linearity.MaxCap), weighingConfiguration.Linearity.Absolute, (int) mcStabillisationTime);
+                return new McLinearityDifferentialSpecification(device, new Weight(weighingConfiguration.Linearity.ReferenceWeight), new Weight(weighingConfiguration.Linearity.Tolerance), new Weight(weighingConfiguration.Linearity.MaxCap), weighingConfiguration.Linearity.Absolute, (int) mcStabilisationTime);
             }
             catch (EndpointNotFoundException e)
             {

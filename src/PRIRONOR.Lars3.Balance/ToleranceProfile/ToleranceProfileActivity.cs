@@ -369,11 +369,11 @@ namespace PRIRONOR.Lars3.Balance.ToleranceProfile
                     actFilter = await _minWeighSettingsManager.GetAllowedFiltersAsync(cancellationToken);
                     actEnviroments = await _minWeighSettingsManager.GetAllowedEnviromentsAsync(cancellationToken);
                     actValueReleases = await _minWeighSettingsManager.GetAllowedValueReleasesAsync(cancellationToken);
-                    IList<Readability> readablilities = await _balance.GetReadabilities(cancellationToken);
+                    IList<Readability> readabilities = await _balance.GetReadabilities(cancellationToken);
                     
                     ReadabilitiesList?.Clear();
                     {
-                        foreach (Readability readability in readablilities) 
+                        foreach (Readability readability in readabilities) 
                         {
                             ReadabilitiesList?.Add(readability);
                         }
@@ -1545,8 +1545,8 @@ namespace PRIRONOR.Lars3.Balance.ToleranceProfile
 
         private void TestToleranceProfileName(string value)
         {
-            int maxLenght = 22;
-            int minLenght = 1;
+            int maxLength = 22;
+            int minLength = 1;
 
             if (value == null)
             {
@@ -1556,15 +1556,15 @@ namespace PRIRONOR.Lars3.Balance.ToleranceProfile
             {
                 throw new ArgumentException(Text.ArgumentExceptionEmptyFieldNotAllowed);
             }
-            if (value.Length > maxLenght)
+            if (value.Length > maxLength)
             {
                 // The message passes max+1, so the bound it shows is 23 for a limit of 22
                 // characters.
-                throw new ArgumentException(string.Format(Text.InputLengthMustBeSmaller, maxLenght + 1));
+                throw new ArgumentException(string.Format(Text.InputLengthMustBeSmaller, maxLength + 1));
             }
-            if (value.Length < minLenght)
+            if (value.Length < minLength)
             {
-                throw new ArgumentException(string.Format(Text.InputLengthMustBeGreater, minLenght - 1));
+                throw new ArgumentException(string.Format(Text.InputLengthMustBeGreater, minLength - 1));
             }
             if (value.StartsWith(" ") || value.EndsWith(" "))
             {

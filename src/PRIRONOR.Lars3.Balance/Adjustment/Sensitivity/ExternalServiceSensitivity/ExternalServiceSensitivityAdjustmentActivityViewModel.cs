@@ -16,9 +16,9 @@ namespace PRIRONOR.Lars3.Balance.Adjustment.Sensitivity.ExternalServiceSensitivi
             {
                 // A non-empty instruction from the base class takes precedence. Only otherwise is
                 // a mode-switch hint shown.
-                Instruction instructionsrad = base.Instruction;
-                if (instructionsrad.Text != String.Empty)
-                    return instructionsrad;
+                Instruction instruction = base.Instruction;
+                if (instruction.Text != String.Empty)
+                    return instruction;
                 switch (Activity.State)
                 {
                     case SensitivityAdjustmentState.SwitchingMode:

@@ -43,9 +43,9 @@ namespace PRIRONOR.Lars3.Balance.Adjustment.Sensitivity.ExternalUserSensitivity
         {
             get
             {
-                Instruction instructionsad = base.Instruction;
-                if (instructionsad.Text != String.Empty)
-                    return instructionsad;
+                Instruction instruction = base.Instruction;
+                if (instruction.Text != String.Empty)
+                    return instruction;
                 switch (Activity.State)
                 {
                     case SensitivityAdjustmentState.SwitchingMode:

@@ -184,10 +184,10 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Adjustment
 
                     if (!string.IsNullOrWhiteSpace(_adjustment.ResultString))
                     {
-                        var decimalSeperator = CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
+                        var decimalSeparator = CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
                         // The instrument's value uses '.' as decimal separator; for example
                         // "0.012" shows as "0,012 %" in a culture that uses a comma.
-                        ResultString = _adjustment.ResultString.Replace(".", decimalSeperator) + " %";
+                        ResultString = _adjustment.ResultString.Replace(".", decimalSeparator) + " %";
                     }
 
                     Result = _adjustment.Result;
