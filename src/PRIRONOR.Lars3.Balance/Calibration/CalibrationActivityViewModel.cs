@@ -79,7 +79,7 @@ namespace PRIRONOR.Lars3.Balance.Calibration
                 // This flag is set when any entry is empty or out of range. It is never reset
                 // between groups, so one bad group also skips the safety-factor pass for every
                 // later group. It ends up in HasMinWeighError.
-                var sumErrorFree = false;
+                var hasError = false;
                 foreach (IMinWeighGroup group in DispLinkedMinWeighGroups)
                 {
                     
@@ -89,43 +89,43 @@ namespace PRIRONOR.Lars3.Balance.Calibration
                         // parsed is flagged in the range pass below.
                         if (minWeighSetting.MinWeighMinimumWeight.Length < 1)
                         {
-                            sumErrorFree = true;
+                            hasError = true;
 
                         }
                     }
-                    if (sumErrorFree == false)
+                    if (hasError == false)
                     {
                         foreach (IMinWeighSettings minWeighSetting in group.MinWeighSettingsList)
                         {
-                            double temp2;
-                            if (Double.TryParse(minWeighSetting.MinWeighMinimumWeight, out temp2))
+                            double minimumWeight;
+                            if (Double.TryParse(minWeighSetting.MinWeighMinimumWeight, out minimumWeight))
                             {
                                 // The bounds are inclusive. For example, with a range of 0.5 to
                                 // 10, the values 0.5 and 10 pass and 10.01 fails.
-                                if (temp2 < minWeighSetting.MinAllowedMinWeight ||
-                                    temp2 > minWeighSetting.MaxAllowedMinWeight)
+                                if (minimumWeight < minWeighSetting.MinAllowedMinWeight ||
+                                    minimumWeight > minWeighSetting.MaxAllowedMinWeight)
                                 {
-                                    sumErrorFree = true;
+                                    hasError = true;
                                 }
                             }
                             else
                             {
-                                sumErrorFree = true;
+                                hasError = true;
                             }
                         }
                     }
 
-                    if (sumErrorFree == false)
+                    if (hasError == false)
                     {
                         foreach (IMinWeighSettings minWeighSetting in group.MinWeighSettingsList)
                         {
-                            double temp2;
-                            if (Double.TryParse(minWeighSetting.MinWeighMinimumWeight, out temp2))
+                            double minimumWeight;
+                            if (Double.TryParse(minWeighSetting.MinWeighMinimumWeight, out minimumWeight))
                             {
                                 // The warning fires when the value goes over the maximum divided
                                 // by the safety factor. For example, with a maximum of 10 and a
                                 // factor of 2, any value above 5 warns but is still accepted.
-                                if (temp2 > (minWeighSetting.MaxAllowedMinWeight / minWeighSetting.MinWeighSavetyFactor))
+                                if (minimumWeight > (minWeighSetting.MaxAllowedMinWeight / minWeighSetting.MinWeighSavetyFactor))
                                 {
                                     HasMinWeighWarning = true;
                                 }
@@ -136,7 +136,7 @@ namespace PRIRONOR.Lars3.Balance.Calibration
                 // Instruction depends on HasMinWeighWarning, which raises no change event of its
                 // own, so the view is told to refresh it here.
                 RaisePropertyChanged("Instruction");
-                HasMinWeighError = sumErrorFree;
+                HasMinWeighError = hasError;
                 _minWeighTextChanged = value;
             }
         }

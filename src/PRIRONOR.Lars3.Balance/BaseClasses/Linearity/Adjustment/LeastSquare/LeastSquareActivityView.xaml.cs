@@ -77,8 +77,8 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Adjustment.LeastSquare
         {
             if (value != null)
             {
-                var valueString = ((LeastSquareLinState)value);
-                return valueString != LeastSquareLinState.LsLinRunning ? "true" : "false";
+                var state = ((LeastSquareLinState)value);
+                return state != LeastSquareLinState.LsLinRunning ? "true" : "false";
 
             }
             else

@@ -27,29 +27,29 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Test.Absolute
 
         protected override void AdjustDeviation()
         {
-            var temp = (LinearityAbsoluteTestMeasurement)Measurements[CurrentIndex];
+            var measurement = (LinearityAbsoluteTestMeasurement)Measurements[CurrentIndex];
             if (CurrentIndex == 0)
             {
-                temp.Difference = null;
-                if (temp.StepState == EnumStepState.None)
+                measurement.Difference = null;
+                if (measurement.StepState == EnumStepState.None)
                 {
-                    temp.ClearDeviation();
+                    measurement.ClearDeviation();
                     MeanOfDifference = null;
                     LinearityDeviation = null;
                     return;
                 }
-                temp.SetDeviation(0, DeviationDecimal);
+                measurement.SetDeviation(0, DeviationDecimal);
             }
             else
             {
-                if (temp.TestWeight != null)
+                if (measurement.TestWeight != null)
                 {
-                    temp.Difference = temp.TestWeight - Measurements[CurrentIndex - 1].TestWeight;
+                    measurement.Difference = measurement.TestWeight - Measurements[CurrentIndex - 1].TestWeight;
                 }
                 else
                 {
-                    temp.Difference = null;
-                    temp.ClearDeviation();
+                    measurement.Difference = null;
+                    measurement.ClearDeviation();
                 }
             }
             // The mean step difference is taken over all steps that have one and is 0 when none
@@ -94,19 +94,19 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Test.Absolute
 
         public override void Undo()
         {
-            var temp = (LinearityAbsoluteTestMeasurement)CurrentMeasurement;
-            if (temp == null)
+            var measurement = (LinearityAbsoluteTestMeasurement)CurrentMeasurement;
+            if (measurement == null)
                 return;
             // When the current step is still empty, the undo goes back to the last finished step
             // and clears it.
-            if (temp.StepState == EnumStepState.None && CurrentIndex > 0)
+            if (measurement.StepState == EnumStepState.None && CurrentIndex > 0)
             {
                 CurrentIndex--;
-                temp = (LinearityAbsoluteTestMeasurement)Measurements[CurrentIndex];
+                measurement = (LinearityAbsoluteTestMeasurement)Measurements[CurrentIndex];
             }
-            temp.Undo();
+            measurement.Undo();
             AdjustDeviation();
-            WeightRange = temp.TestLoadStepWeight;
+            WeightRange = measurement.TestLoadStepWeight;
         }
 
         protected override void SetNumberOfWeightSteps(Weight capacityWeight, Weight testWeight, Unit measurementUnit)
