@@ -54,7 +54,7 @@ namespace PRIRONOR.Lars3.Balance.Calibration
 
         private IList<ValueRelease> _valueReleaseList = Enum.GetValues(typeof(ValueRelease)).Cast<ValueRelease>().ToList();
 
-        private IList<EnvironmentMode> _enviromentModeList = Enum.GetValues(typeof(EnvironmentMode)).Cast<EnvironmentMode>().ToList();
+        private IList<EnvironmentMode> _environmentModeList = Enum.GetValues(typeof(EnvironmentMode)).Cast<EnvironmentMode>().ToList();
 
         private IList<Readability> _readabilitiesList = Enum.GetValues(typeof(Readability)).Cast<Readability>().ToList();
 
@@ -97,14 +97,14 @@ namespace PRIRONOR.Lars3.Balance.Calibration
                 RaisePropertyChanged();
             }
         }
-        public IList<EnvironmentMode> EnviromentModeList
+        public IList<EnvironmentMode> EnvironmentModeList
         {
-            get => _enviromentModeList;
+            get => _environmentModeList;
             protected set
             {
-                if (Equals(value, _enviromentModeList)) return;
+                if (Equals(value, _environmentModeList)) return;
 
-                _enviromentModeList = value;
+                _environmentModeList = value;
                 RaisePropertyChanged();
             }
         }
@@ -387,8 +387,8 @@ namespace PRIRONOR.Lars3.Balance.Calibration
                 ValueReleaseList = GetValueReleaseList(valueReleases);
                 RaisePropertyChanged(nameof(ValueReleaseList));
 
-                EnviromentModeList = GetEnviromentModeList(environments);
-                RaisePropertyChanged(nameof(EnviromentModeList));
+                EnvironmentModeList = GetEnvironmentModeList(environments);
+                RaisePropertyChanged(nameof(EnvironmentModeList));
 
                 RaisePropertyChanged(nameof(ReadabilitiesList));
 
@@ -845,13 +845,13 @@ namespace PRIRONOR.Lars3.Balance.Calibration
             return ValueReleaseList;
         }
 
-        public IList<EnvironmentMode> GetEnviromentModeList(int actEnviroments)
+        public IList<EnvironmentMode> GetEnvironmentModeList(int actEnvironments)
         {
             // Environment modes use six bits, where bit 5 is Automatic, and the other two bits are
             // ignored. For example, a mask of 0x24 (binary 100100) gives Standard and Automatic.
             // The list is refilled in place, the same way as the other mask lists.
-            EnviromentModeList.Clear();
-            var bitArray = new BitArray(new byte[]{(byte) actEnviroments});
+            EnvironmentModeList.Clear();
+            var bitArray = new BitArray(new byte[]{(byte) actEnvironments});
             var bits = bitArray.Cast<bool>().Select(bit => bit ? 1 : 0).ToArray();
 
             for (int i = 0; i < bits.Length; i++)
@@ -861,28 +861,28 @@ namespace PRIRONOR.Lars3.Balance.Calibration
                     switch (i)
                     {
                         case 0:
-                            EnviromentModeList.Add(EnvironmentMode.VeryStable);
+                            EnvironmentModeList.Add(EnvironmentMode.VeryStable);
                             break;
                         case 1:
-                            EnviromentModeList.Add(EnvironmentMode.Stable);
+                            EnvironmentModeList.Add(EnvironmentMode.Stable);
                             break;
                         case 2:
-                            EnviromentModeList.Add(EnvironmentMode.Standard);
+                            EnvironmentModeList.Add(EnvironmentMode.Standard);
                             break;
                         case 3:
-                            EnviromentModeList.Add(EnvironmentMode.Unstable);
+                            EnvironmentModeList.Add(EnvironmentMode.Unstable);
                             break;
                         case 4:
-                            EnviromentModeList.Add(EnvironmentMode.VeryUnstable);
+                            EnvironmentModeList.Add(EnvironmentMode.VeryUnstable);
                             break;
                         case 5:
-                            EnviromentModeList.Add(EnvironmentMode.Automatic);
+                            EnvironmentModeList.Add(EnvironmentMode.Automatic);
                             break;
                     }
                 }
             }
 
-            return EnviromentModeList;
+            return EnvironmentModeList;
         }
 
         public void GetLinkedMinWeigh(ulong? actCalibrationId)

@@ -309,7 +309,7 @@ namespace PRIRONOR.Lars3.Balance.Calibration
 
         public IList<EnvironmentMode> EnvironmentList
         {
-            get { return _activity.EnviromentModeList; }
+            get { return _activity.EnvironmentModeList; }
         }
 
         public IList<WeighingMode> WeighingModesList

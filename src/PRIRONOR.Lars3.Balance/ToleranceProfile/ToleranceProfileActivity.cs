@@ -41,7 +41,7 @@ namespace PRIRONOR.Lars3.Balance.ToleranceProfile
         /// </summary>
         private IList<WeighingMode> _weighingModeList = Enum.GetValues(typeof(WeighingMode)).Cast<WeighingMode>().ToList();
         private IList<ValueRelease> _valueReleaseList = Enum.GetValues(typeof(ValueRelease)).Cast<ValueRelease>().ToList();
-        private IList<EnvironmentMode> _enviromentModeList = Enum.GetValues(typeof(EnvironmentMode)).Cast<EnvironmentMode>().ToList();
+        private IList<EnvironmentMode> _environmentModeList = Enum.GetValues(typeof(EnvironmentMode)).Cast<EnvironmentMode>().ToList();
         private ObservableCollection<Readability> _readabilitiesList = new ObservableCollection<Readability>();
         private IToleranceProfileExtended _savedToleranceProfilesExtended;
 
@@ -179,15 +179,15 @@ namespace PRIRONOR.Lars3.Balance.ToleranceProfile
         /// <summary>
         ///     Gets and sets the environment mode list.
         /// </summary>
-        public IList<EnvironmentMode> EnviromentModeList
+        public IList<EnvironmentMode> EnvironmentModeList
         {
-            get => _enviromentModeList; protected set
+            get => _environmentModeList; protected set
             {
-                if (!Equals(value, _enviromentModeList) && value != null)
+                if (!Equals(value, _environmentModeList) && value != null)
                 {
-                    _enviromentModeList = value;
+                    _environmentModeList = value;
                     AreDataModified = true;
-                    RaisePropertyChanged("EnviromentModeList");
+                    RaisePropertyChanged("EnvironmentModeList");
                 }
             }
         }
@@ -359,7 +359,7 @@ namespace PRIRONOR.Lars3.Balance.ToleranceProfile
                 RaisePropertyChanged("MinWeighGroups");
 
                 int actFilter;
-                int actEnviroments;
+                int actEnvironments;
                 int actValueReleases;
 
                 try
@@ -367,7 +367,7 @@ namespace PRIRONOR.Lars3.Balance.ToleranceProfile
                     // Loads the table with the acceptable enviroment and filter settings, depending on setup
 
                     actFilter = await _minWeighSettingsManager.GetAllowedFiltersAsync(cancellationToken);
-                    actEnviroments = await _minWeighSettingsManager.GetAllowedEnviromentsAsync(cancellationToken);
+                    actEnvironments = await _minWeighSettingsManager.GetAllowedEnviromentsAsync(cancellationToken);
                     actValueReleases = await _minWeighSettingsManager.GetAllowedValueReleasesAsync(cancellationToken);
                     IList<Readability> readabilities = await _balance.GetReadabilities(cancellationToken);
                     
@@ -394,7 +394,7 @@ namespace PRIRONOR.Lars3.Balance.ToleranceProfile
                         DataForLftBalances dataForLftBalances = new DataForLftBalances(_typeDataStore, _balanceInfo, _decomposer, _balance);
                         TypeDataElement typeDataElement = await dataForLftBalances.GetDataForLftBalances(TypeDataElementType.KD, cancellationToken);
                         actFilter = dataForLftBalances.GetIntDataFromXpEntry(typeDataElement, "XP0348", 2);
-                        actEnviroments = dataForLftBalances.GetIntDataFromXpEntry(typeDataElement, "XP0371", 2);
+                        actEnvironments = dataForLftBalances.GetIntDataFromXpEntry(typeDataElement, "XP0371", 2);
                         actValueReleases = dataForLftBalances.GetIntDataFromXpEntry(typeDataElement, "XP0372", 2);
 
                         AllowedUnits = dataForLftBalances.UnitsFromFile((uint)dataForLftBalances.GetIntDataFromXpEntry(typeDataElement, "XP0320", 2));
@@ -426,11 +426,11 @@ namespace PRIRONOR.Lars3.Balance.ToleranceProfile
                     }
                 }
 
-                // This step is reached only after actFilter, actEnviroments and actValueReleases
+                // This step is reached only after actFilter, actEnvironments and actValueReleases
                 // were set, either by the device queries or by the type-data fallback.
                 WeighingModesList = GetWeighingModeList(actFilter);
                 ValueReleaseList = GetValueReleaseList(actValueReleases);
-                EnviromentModeList = GetEnviromentModeList(actEnviroments);
+                EnvironmentModeList = GetEnvironmentModeList(actEnvironments);
 
                 _toleranceProfileManager.GenerateToleranceProfilesExtended(ToleranceProfiles, ToleranceProfilesExtended);
                 AddInformationToToleranceProfileExtended();
@@ -1035,45 +1035,45 @@ namespace PRIRONOR.Lars3.Balance.ToleranceProfile
             return ValueReleaseList;
         }
 
-        public IList<EnvironmentMode> GetEnviromentModeList(int actEnviroments)
+        public IList<EnvironmentMode> GetEnvironmentModeList(int actEnvironments)
         {
-            // This clears and refills the list in place. The EnviromentModeList setter therefore
+            // This clears and refills the list in place. The EnvironmentModeList setter therefore
             // sees no new reference and raises nothing.
-            EnviromentModeList.Clear();
+            EnvironmentModeList.Clear();
 
             // Bit i of the mask enables the environment mode at case i, bits 0 to 5. A mask of 36
             // (bits 2 and 5) lists Standard and Automatic, in ascending bit order.
-            int[] enviromentModeValues = new BitArray(new[] { actEnviroments }).Cast<bool>().Select(bit => bit ? 1 : 0).ToArray();
+            int[] environmentModeValues = new BitArray(new[] { actEnvironments }).Cast<bool>().Select(bit => bit ? 1 : 0).ToArray();
 
-            for (int i = 0; i < enviromentModeValues.Length; i++)
+            for (int i = 0; i < environmentModeValues.Length; i++)
             {
-                if (enviromentModeValues[i] == 1)
+                if (environmentModeValues[i] == 1)
                 {
                     switch (i)
                     {
                         case 0:
-                            EnviromentModeList.Add(EnvironmentMode.VeryStable);
+                            EnvironmentModeList.Add(EnvironmentMode.VeryStable);
                             break;
                         case 1:
-                            EnviromentModeList.Add(EnvironmentMode.Stable);
+                            EnvironmentModeList.Add(EnvironmentMode.Stable);
                             break;
                         case 2:
-                            EnviromentModeList.Add(EnvironmentMode.Standard);
+                            EnvironmentModeList.Add(EnvironmentMode.Standard);
                             break;
                         case 3:
-                            EnviromentModeList.Add(EnvironmentMode.Unstable);
+                            EnvironmentModeList.Add(EnvironmentMode.Unstable);
                             break;
                         case 4:
-                            EnviromentModeList.Add(EnvironmentMode.VeryUnstable);
+                            EnvironmentModeList.Add(EnvironmentMode.VeryUnstable);
                             break;
                         case 5:
-                            EnviromentModeList.Add(EnvironmentMode.Automatic);
+                            EnvironmentModeList.Add(EnvironmentMode.Automatic);
                             break;
                     }
                 }
             }
 
-            return EnviromentModeList;
+            return EnvironmentModeList;
         }
 
         public IList<WeighingMode> GetWeighingModeList(int filters)
@@ -1083,11 +1083,11 @@ namespace PRIRONOR.Lars3.Balance.ToleranceProfile
             WeighingModesList.Clear();
             // Bit i of the filter mask enables the weighing mode at case i, bits 0 to 4. A mask of
             // 3 lists NormalWeighing and Dosing.
-            int[] enviromentModeValues = new BitArray(new[] { filters }).Cast<bool>().Select(bit => bit ? 1 : 0).ToArray();
+            int[] weighingModeValues = new BitArray(new[] { filters }).Cast<bool>().Select(bit => bit ? 1 : 0).ToArray();
 
-            for (int i = 0; i < enviromentModeValues.Length; i++)
+            for (int i = 0; i < weighingModeValues.Length; i++)
             {
-                if (enviromentModeValues[i] == 1)
+                if (weighingModeValues[i] == 1)
                 {
                     switch (i)
                     {
