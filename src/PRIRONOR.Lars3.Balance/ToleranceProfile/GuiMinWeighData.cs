@@ -23,7 +23,7 @@ namespace PRIRONOR.Lars3.Balance.ToleranceProfile
     /// <summary>
     /// Gets or sets MinWeigh Certificate id.
     /// </summary>
-    public string CertivicateId { get; set; } = "";
+    public string CertificateId { get; set; } = "";
 
     /// <summary>
     /// Gets or sets MinWeigh accurcy in %.
@@ -53,11 +53,11 @@ namespace PRIRONOR.Lars3.Balance.ToleranceProfile
     /// <summary>
     /// Gets or sets MinWeigh weigh value.
     /// </summary>
-    public string SmalestNetWeightValue { get; set; } = "";
+    public string SmallestNetWeightValue { get; set; } = "";
 
     /// <summary>
     /// Gets or sets MinWeigh Min weigh unit.
     /// </summary>
-    public Weighing.Unit SmalestNetWeightUnit { get; set; } = Weighing.Unit.None;
+    public Weighing.Unit SmallestNetWeightUnit { get; set; } = Weighing.Unit.None;
   }
 }

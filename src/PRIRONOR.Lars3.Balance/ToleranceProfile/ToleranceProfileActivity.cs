@@ -808,7 +808,7 @@ namespace PRIRONOR.Lars3.Balance.ToleranceProfile
             // shared fields come from the first entry.
             if (withMinWeigh && withCalibration && _savedMwSettings.Count > 0)
             {
-                result.AppendParameter(new Parameter { Key = "Balance:CertificateId", Value = _savedMwSettings[0].CertivicateId });
+                result.AppendParameter(new Parameter { Key = "Balance:CertificateId", Value = _savedMwSettings[0].CertificateId });
                 result.AppendParameter(new Parameter { Key = "Balance:NumberOfRanges", Value = _savedMwCount.ToString(CultureInfo.CurrentCulture) });
                 string weighingTolerance = _savedMwSettings[0].Tolerance.ToString(CultureInfo.CurrentCulture) + " %";
                 result.AppendParameter(new Parameter { Key = "Balance:WeighingTolerance", Value = weighingTolerance });
@@ -831,7 +831,7 @@ namespace PRIRONOR.Lars3.Balance.ToleranceProfile
                 if (i < _savedMwCount && withMinWeigh && withCalibration && _savedMwSettings.Count > 0)
                 {
                     result.AppendParameter(new Parameter { Key = "Balance:ToCapacity", Value = _savedMwSettings[i].TareValue + " " + UnitMethods.LocaleInvariantAbbreviation(_savedMwSettings[i].TareUnit) });
-                    result.AppendParameter(new Parameter { Key = "Balance:SmallestNetWeight", Value = _savedMwSettings[i].SmalestNetWeightValue + " " + UnitMethods.LocaleInvariantAbbreviation(_savedMwSettings[i].SmalestNetWeightUnit) });
+                    result.AppendParameter(new Parameter { Key = "Balance:SmallestNetWeight", Value = _savedMwSettings[i].SmallestNetWeightValue + " " + UnitMethods.LocaleInvariantAbbreviation(_savedMwSettings[i].SmallestNetWeightUnit) });
                 }
                 else
                 {
@@ -1176,7 +1176,7 @@ namespace PRIRONOR.Lars3.Balance.ToleranceProfile
             minWeighSettings.ToleranceProfileId = ulong.Parse(guiMinWeighData.ToleranceProfileId, CultureInfo.InvariantCulture);
             minWeighSettings.IndexOfMinWeighSetting = int.Parse(guiMinWeighData.Index, CultureInfo.InvariantCulture);
             minWeighSettings.MinWeighType = MinWeighType.StaticWithSynerexAlnolorCertivicate;
-            minWeighSettings.MinWeighCertivicateId = guiMinWeighData.CertivicateId;
+            minWeighSettings.MinWeighCertivicateId = guiMinWeighData.CertificateId;
             // Separators are normalized first, so "2,5" from the UI is parsed as 2.5 under the
             // invariant culture.
             minWeighSettings.MinWeighAccurcy = double.Parse(ReplaceDecimalSign(guiMinWeighData.Tolerance), CultureInfo.InvariantCulture);
@@ -1184,10 +1184,10 @@ namespace PRIRONOR.Lars3.Balance.ToleranceProfile
             minWeighSettings.MinWeighExpansionFactor = double.Parse(ReplaceDecimalSign(guiMinWeighData.ExpansionFactor), CultureInfo.InvariantCulture);
             minWeighSettings.MinWeighTareValue = double.Parse(ReplaceDecimalSign(guiMinWeighData.TareValue), CultureInfo.InvariantCulture);
             minWeighSettings.MinWeighTareUnit = guiMinWeighData.TareUnit;
-            minWeighSettings.MinWeighValue = double.Parse(ReplaceDecimalSign(guiMinWeighData.SmalestNetWeightValue), CultureInfo.InvariantCulture);
+            minWeighSettings.MinWeighValue = double.Parse(ReplaceDecimalSign(guiMinWeighData.SmallestNetWeightValue), CultureInfo.InvariantCulture);
             // This assigns MinWeighTareUnit a second time, so the smallest-net-weight unit
             // replaces the tare unit.
-            minWeighSettings.MinWeighTareUnit = guiMinWeighData.SmalestNetWeightUnit;
+            minWeighSettings.MinWeighTareUnit = guiMinWeighData.SmallestNetWeightUnit;
             return minWeighSettings;
         }
         
@@ -1504,15 +1504,15 @@ namespace PRIRONOR.Lars3.Balance.ToleranceProfile
         }
 
 
-        private string _certivicateId = "";
+        private string _certificateId = "";
 
-        public string CertivicateId
+        public string CertificateId
         {
-            get => _certivicateId;
+            get => _certificateId;
             set
             {
                 TestStringValue(value, 1, 32);
-                _certivicateId = value;
+                _certificateId = value;
                 if (State == ToleranceProfileState.AwaitingGenerateMinWeighDataConfirmation)
                     AreDataModified = true;
             }
