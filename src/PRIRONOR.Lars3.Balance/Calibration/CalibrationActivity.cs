@@ -334,7 +334,7 @@ namespace PRIRONOR.Lars3.Balance.Calibration
                 {
                     filter = await _minWeighSettingsManager.GetAllowedFiltersAsync(cancellationToken);
 
-                    environments = await _minWeighSettingsManager.GetAllowedEnviromentsAsync(cancellationToken);
+                    environments = await _minWeighSettingsManager.GetAllowedEnvironmentsAsync(cancellationToken);
 
                     valueReleases = await _minWeighSettingsManager.GetAllowedValueReleasesAsync(cancellationToken);
 

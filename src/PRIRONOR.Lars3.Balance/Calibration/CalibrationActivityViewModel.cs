@@ -125,7 +125,7 @@ namespace PRIRONOR.Lars3.Balance.Calibration
                                 // The warning fires when the value goes over the maximum divided
                                 // by the safety factor. For example, with a maximum of 10 and a
                                 // factor of 2, any value above 5 warns but is still accepted.
-                                if (minimumWeight > (minWeighSetting.MaxAllowedMinWeight / minWeighSetting.MinWeighSavetyFactor))
+                                if (minimumWeight > (minWeighSetting.MaxAllowedMinWeight / minWeighSetting.MinWeighSafetyFactor))
                                 {
                                     HasMinWeighWarning = true;
                                 }

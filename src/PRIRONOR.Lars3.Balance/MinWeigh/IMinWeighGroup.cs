@@ -11,7 +11,7 @@ namespace PRIRONOR.Lars3.Balance.MinWeigh
 
         double SafetyFactor { get; set; }
 
-        string MinWeighCertivicateIdName { get; set; }
+        string MinWeighCertificateIdName { get; set; }
 
         ObservableCollection<IMinWeighSettings> MinWeighSettingsList { get; }
     }

@@ -14,11 +14,11 @@ namespace PRIRONOR.Lars3.Balance.MinWeigh
 
         MinWeighType MinWeighType { get; set; }
 
-        string MinWeighCertivicateId { get; set; }
+        string MinWeighCertificateId { get; set; }
 
-        double MinWeighAccurcy { get; set; }
+        double MinWeighAccuracy { get; set; }
 
-        double MinWeighSavetyFactor { get; set; }
+        double MinWeighSafetyFactor { get; set; }
 
         string MinWeighMinimumWeight { get; set; }
 

@@ -24,7 +24,7 @@ namespace PRIRONOR.Lars3.Balance.MinWeigh
 
         Task<bool> GetIsAutoZeroChangeable(CancellationToken cancellationToken);
 
-        Task<int> GetAllowedEnviromentsAsync(CancellationToken cancellationToken);
+        Task<int> GetAllowedEnvironmentsAsync(CancellationToken cancellationToken);
 
         Task<int> GetAllowedValueReleasesAsync(CancellationToken cancellationToken);
 

@@ -8,7 +8,7 @@ namespace PRIRONOR.Lars3.Balance.ToleranceProfile
     {
         bool HasMinWeigh { get; set; }
 
-        string CalibrationCertivicateId { get; set; }
+        string CalibrationCertificateId { get; set; }
 
         string NewToleranceProfileName { get; set; }
     }

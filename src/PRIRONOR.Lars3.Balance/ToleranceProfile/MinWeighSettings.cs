@@ -28,17 +28,17 @@ namespace PRIRONOR.Lars3.Balance.ToleranceProfile
     /// <summary>
     /// Gets or sets min weigh certificate id
     /// </summary>
-    public string MinWeighCertivicateId { get; set; }
+    public string MinWeighCertificateId { get; set; }
 
     /// <summary>
     /// Gets or sets MinWeigh Accuracy.
     /// </summary>
-    public double MinWeighAccurcy { get; set; }
+    public double MinWeighAccuracy { get; set; }
 
     /// <summary>
     /// Gets or sets MinWeigh Safties Factor.
     /// </summary>
-    public double MinWeighSavetyFactor { get; set; }
+    public double MinWeighSafetyFactor { get; set; }
 
     /// <summary>
     /// Gets or sets the WarnLimit.(see <see cref="IMinWeigh.SmallestNetWeight"/>)

@@ -367,7 +367,7 @@ namespace PRIRONOR.Lars3.Balance.ToleranceProfile
                     // Loads the table with the acceptable enviroment and filter settings, depending on setup
 
                     actFilter = await _minWeighSettingsManager.GetAllowedFiltersAsync(cancellationToken);
-                    actEnvironments = await _minWeighSettingsManager.GetAllowedEnviromentsAsync(cancellationToken);
+                    actEnvironments = await _minWeighSettingsManager.GetAllowedEnvironmentsAsync(cancellationToken);
                     actValueReleases = await _minWeighSettingsManager.GetAllowedValueReleasesAsync(cancellationToken);
                     IList<Readability> readabilities = await _balance.GetReadabilities(cancellationToken);
                     
@@ -550,7 +550,7 @@ namespace PRIRONOR.Lars3.Balance.ToleranceProfile
                 {
                     if (toleranceProfileExtended.CalibrationId == calibration.Id)
                     {
-                        toleranceProfileExtended.CalibrationCertivicateId = calibration.CertificateId;
+                        toleranceProfileExtended.CalibrationCertificateId = calibration.CertificateId;
                     }
                 }
             }
@@ -1176,11 +1176,11 @@ namespace PRIRONOR.Lars3.Balance.ToleranceProfile
             minWeighSettings.ToleranceProfileId = ulong.Parse(guiMinWeighData.ToleranceProfileId, CultureInfo.InvariantCulture);
             minWeighSettings.IndexOfMinWeighSetting = int.Parse(guiMinWeighData.Index, CultureInfo.InvariantCulture);
             minWeighSettings.MinWeighType = MinWeighType.StaticWithSynerexAlnolorCertivicate;
-            minWeighSettings.MinWeighCertivicateId = guiMinWeighData.CertificateId;
+            minWeighSettings.MinWeighCertificateId = guiMinWeighData.CertificateId;
             // Separators are normalized first, so "2,5" from the UI is parsed as 2.5 under the
             // invariant culture.
-            minWeighSettings.MinWeighAccurcy = double.Parse(ReplaceDecimalSign(guiMinWeighData.Tolerance), CultureInfo.InvariantCulture);
-            minWeighSettings.MinWeighSavetyFactor = double.Parse(ReplaceDecimalSign(guiMinWeighData.SafetyFactor), CultureInfo.InvariantCulture);
+            minWeighSettings.MinWeighAccuracy = double.Parse(ReplaceDecimalSign(guiMinWeighData.Tolerance), CultureInfo.InvariantCulture);
+            minWeighSettings.MinWeighSafetyFactor = double.Parse(ReplaceDecimalSign(guiMinWeighData.SafetyFactor), CultureInfo.InvariantCulture);
             minWeighSettings.MinWeighExpansionFactor = double.Parse(ReplaceDecimalSign(guiMinWeighData.ExpansionFactor), CultureInfo.InvariantCulture);
             minWeighSettings.MinWeighTareValue = double.Parse(ReplaceDecimalSign(guiMinWeighData.TareValue), CultureInfo.InvariantCulture);
             minWeighSettings.MinWeighTareUnit = guiMinWeighData.TareUnit;

@@ -115,7 +115,7 @@ namespace PRIRONOR.Lars3.Sics.Balance
         /// </summary>
         /// <param name="cancellationToken">The cancellation token.</param>
         /// <returns></returns>
-        public async Task<int> GetAllowedEnviromentsAsync(CancellationToken cancellationToken)
+        public async Task<int> GetAllowedEnvironmentsAsync(CancellationToken cancellationToken)
         {
             int environments = 0;
             CancellationTokenSource linkedTokenSource = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken);
@@ -241,9 +241,9 @@ namespace PRIRONOR.Lars3.Sics.Balance
             // branch and fills the initial group.
             if (_minWeighSettingsCollection.Count > 0)
             {
-                actMinWeighName = _minWeighSettingsCollection[0].MinWeighCertivicateId;
-                actWeighingTolerance = _minWeighSettingsCollection[0].MinWeighAccurcy;
-                actSafetyFactor = _minWeighSettingsCollection[0].MinWeighSavetyFactor;
+                actMinWeighName = _minWeighSettingsCollection[0].MinWeighCertificateId;
+                actWeighingTolerance = _minWeighSettingsCollection[0].MinWeighAccuracy;
+                actSafetyFactor = _minWeighSettingsCollection[0].MinWeighSafetyFactor;
                 actToleranceProfileId = _minWeighSettingsCollection[0].ToleranceProfileId;
             }
             foreach (var item in _minWeighSettingsCollection)
@@ -255,11 +255,11 @@ namespace PRIRONOR.Lars3.Sics.Balance
                 {
                     _minWeighGroups.Add(minWeighGroup);
                     minWeighGroup = new MinWeighGroup();
-                    actMinWeighName = item.MinWeighCertivicateId;
-                    actWeighingTolerance = item.MinWeighAccurcy;
-                    actSafetyFactor = item.MinWeighSavetyFactor;
+                    actMinWeighName = item.MinWeighCertificateId;
+                    actWeighingTolerance = item.MinWeighAccuracy;
+                    actSafetyFactor = item.MinWeighSafetyFactor;
 
-                    minWeighGroup.MinWeighCertivicateIdName = actMinWeighName;
+                    minWeighGroup.MinWeighCertificateIdName = actMinWeighName;
                     minWeighGroup.WeighingTolerance = actWeighingTolerance;
                     minWeighGroup.SafetyFactor = actSafetyFactor;
                     minWeighGroup.MinWeighSettingsList.Add(item);
@@ -269,12 +269,12 @@ namespace PRIRONOR.Lars3.Sics.Balance
                 {
                     minWeighGroup.WeighingTolerance = actWeighingTolerance;
                     minWeighGroup.SafetyFactor = actSafetyFactor;
-                    minWeighGroup.MinWeighCertivicateIdName = actMinWeighName;
+                    minWeighGroup.MinWeighCertificateIdName = actMinWeighName;
                     minWeighGroup.MinWeighSettingsList.Add(item);
                 }
-                actMinWeighName = item.MinWeighCertivicateId;
-                actWeighingTolerance = item.MinWeighAccurcy;
-                actSafetyFactor = item.MinWeighSavetyFactor;
+                actMinWeighName = item.MinWeighCertificateId;
+                actWeighingTolerance = item.MinWeighAccuracy;
+                actSafetyFactor = item.MinWeighSafetyFactor;
             }
             // Adds the last open group. With no entries, this leaves a single empty group.
             _minWeighGroups.Add(minWeighGroup);
@@ -302,9 +302,9 @@ namespace PRIRONOR.Lars3.Sics.Balance
             msi.ToleranceProfileId = UInt64.Parse(data[1]);
             msi.IndexOfMinWeighSetting = Int32.Parse(data[2]);
             msi.MinWeighType = Converter.MinWeighTypeFromId(int.Parse(data[3]));
-            msi.MinWeighCertivicateId = data[4];
-            msi.MinWeighAccurcy = double.Parse(data[5], CultureInfo.InvariantCulture);
-            msi.MinWeighSavetyFactor = double.Parse(data[6], CultureInfo.InvariantCulture);
+            msi.MinWeighCertificateId = data[4];
+            msi.MinWeighAccuracy = double.Parse(data[5], CultureInfo.InvariantCulture);
+            msi.MinWeighSafetyFactor = double.Parse(data[6], CultureInfo.InvariantCulture);
             msi.MinWeighExpansionFactor = double.Parse(data[7], CultureInfo.InvariantCulture);
             msi.MinWeighTareValue = double.Parse(data[8], CultureInfo.InvariantCulture);
             msi.MinWeighTareUnit = Converter.UnitFromId(int.Parse(data[9]));
@@ -331,8 +331,8 @@ namespace PRIRONOR.Lars3.Sics.Balance
                 // Arguments go in the same order as the XM1075 reply fields 1 to 11. Doubles are
                 // written with the invariant culture to match the invariant parsing used on read.
                 await new StatusCommand(_sicsClient, "XM1075").AddArgument(minweighSettings.ToleranceProfileId).AddArgument(minweighSettings.IndexOfMinWeighSetting).
-                AddArgument(Converter.IdFromMinWeighType(minweighSettings.MinWeighType)).AddArgument(minweighSettings.MinWeighCertivicateId).
-                AddArgument(minweighSettings.MinWeighAccurcy.ToString(CultureInfo.InvariantCulture)).AddArgument(minweighSettings.MinWeighSavetyFactor.ToString(CultureInfo.InvariantCulture)).
+                AddArgument(Converter.IdFromMinWeighType(minweighSettings.MinWeighType)).AddArgument(minweighSettings.MinWeighCertificateId).
+                AddArgument(minweighSettings.MinWeighAccuracy.ToString(CultureInfo.InvariantCulture)).AddArgument(minweighSettings.MinWeighSafetyFactor.ToString(CultureInfo.InvariantCulture)).
                 AddArgument(minweighSettings.MinWeighExpansionFactor.ToString(CultureInfo.InvariantCulture)).AddArgument(minweighSettings.MinWeighTareValue.ToString(CultureInfo.InvariantCulture)).
                 AddArgument(Converter.IdFromUnit(minweighSettings.MinWeighTareUnit)).AddArgument(minweighSettings.MinWeighValue.ToString(CultureInfo.InvariantCulture)).
                 AddArgument(Converter.IdFromUnit(minweighSettings.MinWeighUnit)).ExecuteAsync(cancellationToken);
@@ -361,7 +361,7 @@ namespace PRIRONOR.Lars3.Sics.Balance
     /// </summary>
     public class MinWeighGroup : ObservableObject, IMinWeighGroup
     {
-        string _minWeighCertivicateIdName = "";
+        string _minWeighCertificateIdName = "";
         double _weighingTolerance;
         double _safetyFactor;
         ObservableCollection<IMinWeighSettings> _minWeighSettings = new ObservableCollection<IMinWeighSettings>();
@@ -404,15 +404,15 @@ namespace PRIRONOR.Lars3.Sics.Balance
         /// Get the ID name based on the weighting tolerance 
         /// e.g. the ID EXP_WA means a min weigh based on the weighting tolerance Exp_Wa
         /// </summary>
-        public string MinWeighCertivicateIdName
+        public string MinWeighCertificateIdName
         {
-            get { return _minWeighCertivicateIdName; }
+            get { return _minWeighCertificateIdName; }
             set
             {
-                if (value != _minWeighCertivicateIdName)
+                if (value != _minWeighCertificateIdName)
                 {
-                    _minWeighCertivicateIdName = value;
-                    RaisePropertyChanged(nameof(MinWeighCertivicateIdName));
+                    _minWeighCertificateIdName = value;
+                    RaisePropertyChanged(nameof(MinWeighCertificateIdName));
                 }
             }
         }

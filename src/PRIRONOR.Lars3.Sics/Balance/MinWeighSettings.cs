@@ -16,9 +16,9 @@ namespace PRIRONOR.Lars3.Sics.Balance
 		/// <summary>
 		/// Starts as an empty string, while MinWeighMinimumWeight starts as null.
 		/// </summary>
-		private string _minWeighCertivicateId = "";
-		private double _minWeighAccurcy;
-		private double _minWeighSavetyFactor;
+		private string _minWeighCertificateId = "";
+		private double _minWeighAccuracy;
+		private double _minWeighSafetyFactor;
 		private double _minWeighExpansionFactor;
 		private double _minWeighTareValue;
 		private Unit _minWeighTareUnit;
@@ -71,44 +71,44 @@ namespace PRIRONOR.Lars3.Sics.Balance
 			}
 		}
 
-		public string MinWeighCertivicateId
+		public string MinWeighCertificateId
 		{
-			get { return _minWeighCertivicateId; }
+			get { return _minWeighCertificateId; }
 			set
 			{
-				if (value != _minWeighCertivicateId)
+				if (value != _minWeighCertificateId)
 				{
-					_minWeighCertivicateId = value;
-					RaisePropertyChanged("MinWeighCertivicateId");
+					_minWeighCertificateId = value;
+					RaisePropertyChanged("MinWeighCertificateId");
 				}
 			}
 		}
 
-		public double MinWeighAccurcy
+		public double MinWeighAccuracy
 		{
-			get { return _minWeighAccurcy; }
+			get { return _minWeighAccuracy; }
 			set
 			{
 				// Math.Abs(a - b) > 0 is an exact inequality test, so any nonzero difference
 				// counts as a change. With NaN the test is false, so once the field holds NaN
 				// later sets are ignored, and assigning NaN to a nonzero field is ignored too.
-				if (Math.Abs(value - _minWeighAccurcy) > 0)
+				if (Math.Abs(value - _minWeighAccuracy) > 0)
 				{
-					_minWeighAccurcy = value;
-					RaisePropertyChanged("MinWeighAccurcy");
+					_minWeighAccuracy = value;
+					RaisePropertyChanged("MinWeighAccuracy");
 				}
 			}
 		}
 
-		public double MinWeighSavetyFactor
+		public double MinWeighSafetyFactor
 		{
-			get { return _minWeighSavetyFactor; }
+			get { return _minWeighSafetyFactor; }
 			set
 			{
-				if (Math.Abs(value - _minWeighSavetyFactor) > 0)
+				if (Math.Abs(value - _minWeighSafetyFactor) > 0)
 				{
-					_minWeighSavetyFactor = value;
-					RaisePropertyChanged("MinWeighSavetyFactor");
+					_minWeighSafetyFactor = value;
+					RaisePropertyChanged("MinWeighSafetyFactor");
 				}
 			}
 		}

@@ -8,7 +8,7 @@ namespace PRIRONOR.Lars3.Sics.Balance
 	public class ToleranceProfileExtended : ToleranceProfile, IToleranceProfileExtended
 	{
 		private bool _hasMinWeigh;
-		private string _calibrationCertivicateId = "";
+		private string _calibrationCertificateId = "";
 		private string _newToleranceProfileName = "";
 
 		public ToleranceProfileExtended(ulong id) : base(id)
@@ -29,16 +29,16 @@ namespace PRIRONOR.Lars3.Sics.Balance
 			}
 		}
 
-		public string CalibrationCertivicateId
+		public string CalibrationCertificateId
 		{
-			get { return _calibrationCertivicateId; }
+			get { return _calibrationCertificateId; }
 			set
 			{
 				// Unlike HasMinWeigh, this setter and the one for NewToleranceProfileName raise no
 				// property change, only IsModified.
-				if (value != _calibrationCertivicateId)
+				if (value != _calibrationCertificateId)
 				{
-					_calibrationCertivicateId = value;
+					_calibrationCertificateId = value;
 					IsModified = true;
 				}
 			}
