@@ -22,7 +22,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA
         protected readonly StabilizationTimer StabilizationTimer = new StabilizationTimer();
 
         /// <summary>
-        /// Not used in this class.
+        /// Fraction of the test weight that sets the width of the zero, load and unload windows.
         /// </summary>
         protected const decimal DeflectionFactor = 0.1m;
 
@@ -319,8 +319,8 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA
                     {
                         // Both windows are ±10% of the test weight. With a 200 g test weight, zero
                         // range is -20 g to 20 g and load range is 180 g to 220 g.
-                        isInZeroRange = currentWeightSample.Reading.IsInRange(Weight.Zero, new Weight((RepeatTestSettings.TestWeight.Gram * 0.1m)));
-                        isInLoadRange = currentWeightSample.Reading.IsInRange(RepeatTestSettings.TestWeight, new Weight((RepeatTestSettings.TestWeight.Gram * 0.1m)));
+                        isInZeroRange = currentWeightSample.Reading.IsInRange(Weight.Zero, new Weight((RepeatTestSettings.TestWeight.Gram * DeflectionFactor)));
+                        isInLoadRange = currentWeightSample.Reading.IsInRange(RepeatTestSettings.TestWeight, new Weight((RepeatTestSettings.TestWeight.Gram * DeflectionFactor)));
                     }
                 }
             }
@@ -473,7 +473,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA
                     // The unload threshold is 90% of the test weight. With 200 g, any reading of
                     // 180 g or less counts as unloaded and starts the next cycle. Because of the
                     // ErrorState and null checks, an invalid reading never advances.
-                    if (ErrorState == ErrorState.NoError && currentWeightSample != null && currentWeightSample.Reading <= RepeatTestSettings.TestWeight - new Weight(RepeatTestSettings.TestWeight.Gram * 0.1m))
+                    if (ErrorState == ErrorState.NoError && currentWeightSample != null && currentWeightSample.Reading <= RepeatTestSettings.TestWeight - new Weight(RepeatTestSettings.TestWeight.Gram * DeflectionFactor))
                     {
                         State = RepeatabilityState.AwaitingTestWeightLoad;
                         RepAbaTestResult.SetNextMeasurement();

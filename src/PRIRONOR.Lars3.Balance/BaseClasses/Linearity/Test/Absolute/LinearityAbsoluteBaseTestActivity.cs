@@ -73,8 +73,8 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Test.Absolute
                             // The window is ±40 % of the test weight around the expected value.
                             // With a 50 g test weight, editShots holds for readings within 20 g of
                             // zero, and load holds within 20 g of the current target load.
-                            editShots = weightSample.Reading.IsInRange(Weight.Zero, new Weight(Settings.TestWeight.Gram * 0.4M));
-                            load = weightSample.Reading.IsInRange(LTestResult.WeightRange, new Weight(Settings.TestWeight.Gram * 0.4M));
+                            editShots = weightSample.Reading.IsInRange(Weight.Zero, new Weight(Settings.TestWeight.Gram * DeflectionFactor));
+                            load = weightSample.Reading.IsInRange(LTestResult.WeightRange, new Weight(Settings.TestWeight.Gram * DeflectionFactor));
                         }
                     }
                 }

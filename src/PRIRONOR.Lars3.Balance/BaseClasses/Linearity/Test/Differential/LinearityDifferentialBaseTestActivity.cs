@@ -123,7 +123,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Test.Differential
                         Weight distanceCenterToCurrentWeight = GetTargetWeight();
                         // The window is ±40 % of the test weight around the target, e.g. a 100 g
                         // test weight accepts readings within 40 g of the target.
-                        isInTargetLoadRange = currentWeightSample.Reading.IsInRange(distanceCenterToCurrentWeight, new Weight(Settings.TestWeight.Gram * 0.4M));
+                        isInTargetLoadRange = currentWeightSample.Reading.IsInRange(distanceCenterToCurrentWeight, new Weight(Settings.TestWeight.Gram * DeflectionFactor));
                     }
                 }
             }

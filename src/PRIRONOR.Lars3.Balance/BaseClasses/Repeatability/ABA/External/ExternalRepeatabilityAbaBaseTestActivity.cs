@@ -137,7 +137,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA.External
                     {
                         // The zero window is plus or minus 10 percent of the test weight, e.g. 200
                         // g gives readings between -20 g and 20 g.
-                        isInZeroRange = currentWeightSample.Reading.IsInRange(Weight.Zero, new Weight(RepeatTestSettings.TestWeight.Gram * 0.1M));
+                        isInZeroRange = currentWeightSample.Reading.IsInRange(Weight.Zero, new Weight(RepeatTestSettings.TestWeight.Gram * DeflectionFactor));
                         isInLoadRange = IsWeightInLoadRange(currentWeightSample);
                     }
                 }
@@ -346,14 +346,14 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA.External
         {
             // Also false when a weight error is pending, so an invalid reading never counts as
             // unloaded.
-            return ErrorState == ErrorState.NoError && currentWeightSample != null && currentWeightSample.Reading <= (RepeatTestSettings.TestWeight - new Weight(RepeatTestSettings.TestWeight.Gram * 0.1M));
+            return ErrorState == ErrorState.NoError && currentWeightSample != null && currentWeightSample.Reading <= (RepeatTestSettings.TestWeight - new Weight(RepeatTestSettings.TestWeight.Gram * DeflectionFactor));
         }
 
         protected virtual bool IsWeightInLoadRange(IWeightSample currentWeightSample)
         {
             // Load window is the test weight plus or minus 10 percent, e.g. 180 g to 220 g for 200
             // g.
-            return currentWeightSample.Reading.IsInRange(RepeatTestSettings.TestWeight, new Weight(RepeatTestSettings.TestWeight.Gram * 0.1M));
+            return currentWeightSample.Reading.IsInRange(RepeatTestSettings.TestWeight, new Weight(RepeatTestSettings.TestWeight.Gram * DeflectionFactor));
         }
 
         /// <summary>

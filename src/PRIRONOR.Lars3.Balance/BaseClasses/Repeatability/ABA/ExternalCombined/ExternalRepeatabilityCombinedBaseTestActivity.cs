@@ -273,14 +273,14 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA.ExternalCombined
                         // an empty pan.
                         isInZeroRange = currentWeightSample.Reading.IsInRange(
                             Weight.Zero,
-                            new Weight(this.RepeatTestSettings.TestWeight.Gram * 0.1m));
+                            new Weight(this.RepeatTestSettings.TestWeight.Gram * DeflectionFactor));
 
                         // The load window uses the same 10 % half-width around the test weight.
                         // With 100 g, readings between about 90 g and 110 g count as loaded. Both
                         // flags stay false whenever the unit or reading is invalid.
                         isInLoadRange = currentWeightSample.Reading.IsInRange(
                             this.RepeatTestSettings.TestWeight,
-                            new Weight(this.RepeatTestSettings.TestWeight.Gram * 0.1m));
+                            new Weight(this.RepeatTestSettings.TestWeight.Gram * DeflectionFactor));
                     }
                 }
             }

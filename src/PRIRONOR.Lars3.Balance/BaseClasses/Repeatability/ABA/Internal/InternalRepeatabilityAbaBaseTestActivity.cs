@@ -364,7 +364,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA.Internal
                         // written in IsInRange. Example: for a 100 g test weight, readings from 0
                         // g up to about 10 g count as zero.
                         isInZeroRange = currentWeightSample.Reading.IsInRange(Weight.Zero,
-                            new Weight(RepeatTestSettings.TestWeight.Gram * 0.1M));
+                            new Weight(RepeatTestSettings.TestWeight.Gram * DeflectionFactor));
                         // The unload check compares against a fixed UnloadRange setting, not the
                         // zero band above, so the two flags can differ for the same reading.
                         isInUnloadRange = currentWeightSample.Reading < IntAbaTestSettings.UnloadRange;

@@ -124,7 +124,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA.External.Window
                         // The zero band is plus or minus 10% of the test weight. For a 200 g
                         // weight, any stable reading within 20 g of zero counts as empty.
                         isInZeroRange = currentWeightSample.Reading.IsInRange(Weight.Zero,
-                            new Weight(RepeatTestSettings.TestWeight.Gram * 0.1m));
+                            new Weight(RepeatTestSettings.TestWeight.Gram * DeflectionFactor));
                         isInLoadRange = IsWeightInLoadRange(currentWeightSample);
                     }
                 }
