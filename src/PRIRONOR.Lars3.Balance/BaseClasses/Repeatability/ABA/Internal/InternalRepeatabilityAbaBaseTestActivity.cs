@@ -246,7 +246,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.ABA.Internal
                        (AsyncReq != AsyncRequest.Reset && AsyncReq != AsyncRequest.Repeat))
                 {
                     await RunStateMachine(cancellationToken);
-                    await Task.Delay(200, cancellationToken);
+                    await Task.Delay(CycleTime, cancellationToken);
                 }
 
                 if (State == RepeatabilityState.Finished)
