@@ -19,10 +19,10 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Test.Absolute
             {
                 // A pending error instruction always takes precedence over the one for the current
                 // state.
-                Instruction temp = InstructionErrorState;
-                if (temp != null)
+                Instruction errorInstruction = InstructionErrorState;
+                if (errorInstruction != null)
                 {
-                    return temp;
+                    return errorInstruction;
                 }
                 switch (Activity.State)
                 {
