@@ -268,7 +268,7 @@ namespace PRIRONOR.Lars3.Balance.Report.SettingsReport
                     CertificateReferenceData = ReportV2?.CopyCertificateReferenceSection() ?? CreateCertificateReferenceGroup();
                     // The as-left readings are merged into the resumed report before AsLeftReport
                     // copies values between modes, so the copy sees the new data.
-                    Report.Merge(await CreateReportCR0103(ReportMode.AsLeft));
+                    Report.Merge(await CreateReportWithInstrumentConfiguration(ReportMode.AsLeft));
                     AsLeftReport();
                     State = BalanceSettingsReportState.EditFinalAsLeft;
                     Mode = ReportMode.AsFoundAndAsLeft;
@@ -276,7 +276,7 @@ namespace PRIRONOR.Lars3.Balance.Report.SettingsReport
                 else
                 {
                     // Create a new report
-                    Report = await CreateReportCR0103(ReportMode.AsFound);
+                    Report = await CreateReportWithInstrumentConfiguration(ReportMode.AsFound);
                     CertificateReferenceData = CreateCertificateReferenceGroup();
                     State = BalanceSettingsReportState.EditModeNew;
                     Mode = ReportMode.ModeNew;
@@ -300,7 +300,7 @@ namespace PRIRONOR.Lars3.Balance.Report.SettingsReport
         /// AsFound builds a new report. AsLeft needs Report already loaded, because it adds or
         /// merges the instrument configuration group into it. Any other mode returns null.
         /// </summary>
-        public async Task<SettingsReport> CreateReportCR0103(ReportMode mode)
+        public async Task<SettingsReport> CreateReportWithInstrumentConfiguration(ReportMode mode)
         {
             ReportMode reportMode = mode; // need this to create different settings filters for every mode
             switch (reportMode)

@@ -673,7 +673,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Test
             RecordService.AppendPart(result);
             RecordService.FinishRecord(null);
 
-            // CR42 create report 
+            // create report
             if (_needsCustomerReportEntry)
             {
                 // A failing customer report entry is ignored so the finished record and the test
