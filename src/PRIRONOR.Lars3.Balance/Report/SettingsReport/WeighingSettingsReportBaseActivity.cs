@@ -302,8 +302,7 @@ namespace PRIRONOR.Lars3.Balance.Report.SettingsReport
         /// </summary>
         public async Task<SettingsReport> CreateReportWithInstrumentConfiguration(ReportMode mode)
         {
-            ReportMode reportMode = mode; // need this to create different settings filters for every mode
-            switch (reportMode)
+            switch (mode)
             {
                 case ReportMode.AsFound:
                     var report = await CreateReport(ReportMode.AsFound);
