@@ -321,13 +321,13 @@ namespace PRIRONOR.Lars3.Balance.Report.SettingsReport
                     {
                         SettingsReport.MergeGroup(g, InstrumentConfigurationGroup);
                     }
-                    var report2 = await CreateReport(mode);
+                    var asLeftReport = await CreateReport(mode);
                     // A fresh group built from the current software versions is added to the
                     // as-left report, so the as-left column shows the version read now.
                     SettingsGroup asLeftGroup = CreateInstrumentConfigurationGroup(softwareVersionList);
                     SettingsReport.FixGroupValuesForMode(asLeftGroup, ReportMode.AsLeft, false);
-                    report2.Groups.Add(asLeftGroup);
-                    return report2;
+                    asLeftReport.Groups.Add(asLeftGroup);
+                    return asLeftReport;
                 default:
                     return null;
             }

@@ -574,7 +574,7 @@ namespace PRIRONOR.Lars3.Balance.Report.SettingsReport
             get
             {
                 if (CertRefGroupItems != null)
-                    if (CertRefGroupItems.Any(item2 => item2.HasErrors)) return true;
+                    if (CertRefGroupItems.Any(item => item.HasErrors)) return true;
                 return false;
             }
         }
