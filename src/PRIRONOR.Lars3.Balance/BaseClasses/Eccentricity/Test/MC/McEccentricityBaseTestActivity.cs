@@ -718,34 +718,34 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity.Test.MC
         {
             Section result = CreateReportSection();
 
-            ICustomerReportItem subHeader = TableBuilder.createTable(ReportItemId.TestSettings.ToString(),
+            ICustomerReportItem settingsTable = TableBuilder.createTable(ReportItemId.TestSettings.ToString(),
                 Text.TestSettingsTitle,
                 Text.Values);
 
-            TableBuilder.addDataRowToTable((Table)subHeader, "", Text.Testload, FormatWeight(_settings.TestWeight));
-            TableBuilder.addDataRowToTable((Table)subHeader, "", Text.StabilizationTime, _settings.StabilizationTime + " " + Text.SecondUnit);
+            TableBuilder.addDataRowToTable((Table)settingsTable, "", Text.Testload, FormatWeight(_settings.TestWeight));
+            TableBuilder.addDataRowToTable((Table)settingsTable, "", Text.StabilizationTime, _settings.StabilizationTime + " " + Text.SecondUnit);
             object objPanType = new EnumToDisplayAttributeConverter().Convert(_settings.PanTypeSelection, typeof(PanType), "Name", System.Globalization.CultureInfo.InvariantCulture);
-            TableBuilder.addDataRowToTable((Table)subHeader, "", Text.WeighingPanType, (string)objPanType);
-            result.addChild(ref subHeader);
+            TableBuilder.addDataRowToTable((Table)settingsTable, "", Text.WeighingPanType, (string)objPanType);
+            result.addChild(ref settingsTable);
 
-            ICustomerReportItem subHeader2 = TableBuilder.createTable(ReportItemId.Measurements.ToString(),
+            ICustomerReportItem measurementsTable = TableBuilder.createTable(ReportItemId.Measurements.ToString(),
                 Text.Measurements,
                 Text.Values,
                 Text.Values);
             foreach (McEccentricityTestMeasurement measurement in BaseResult.TestMeasurements)
-                TableBuilder.addDataRowToTable((Table)subHeader2, "", GetPanLocation(measurement.Position),
+                TableBuilder.addDataRowToTable((Table)measurementsTable, "", GetPanLocation(measurement.Position),
                     measurement.CenterWeight != null ? FormatWeight(measurement.CenterWeight) : string.Empty,
                     measurement.OffCenterWeight != null ? FormatWeight(measurement.OffCenterWeight) : string.Empty);
 
-            result.addChild(ref subHeader2);
+            result.addChild(ref measurementsTable);
 
-            ICustomerReportItem subHeader3 = TableBuilder.createTable(ReportItemId.OverAllResults.ToString(),
+            ICustomerReportItem overallResultsTable = TableBuilder.createTable(ReportItemId.OverAllResults.ToString(),
                 Text.OverallResultsTitle,
                 Text.Values);
-            TableBuilder.addDataRowToTable((Table)subHeader3, "", Text.EccentricityDeviation, FormatWeight(McEccTestResult.EccentricityDeviationAbs));
-            TableBuilder.addDataRowToTable((Table)subHeader3, "", Text.ManufacturerSpecification, FormatWeight(_settings.Tolerance));
-            TableBuilder.addDataRowToTable((Table)subHeader3, "", Text.SpecificationMet, BaseResult.TestResult == TestResult.Passed ? Text.Yes : Text.No);
-            result.addChild(ref subHeader3);
+            TableBuilder.addDataRowToTable((Table)overallResultsTable, "", Text.EccentricityDeviation, FormatWeight(McEccTestResult.EccentricityDeviationAbs));
+            TableBuilder.addDataRowToTable((Table)overallResultsTable, "", Text.ManufacturerSpecification, FormatWeight(_settings.Tolerance));
+            TableBuilder.addDataRowToTable((Table)overallResultsTable, "", Text.SpecificationMet, BaseResult.TestResult == TestResult.Passed ? Text.Yes : Text.No);
+            result.addChild(ref overallResultsTable);
          
             _customerReportFileHandler.AddDataToFile(result);
         }
