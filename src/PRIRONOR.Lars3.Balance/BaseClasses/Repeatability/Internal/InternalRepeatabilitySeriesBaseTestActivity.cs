@@ -580,11 +580,11 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.Internal
 				{
 					// Series titles are translated here and have the number appended, unlike the
 					// fixed keys that are passed untranslated.
-					var title0 = LocalizationManager.Translate("Balance:MeasurementResultsSeries") + " " + result.SeriesNumber;
+					var measurementsTitle = LocalizationManager.Translate("Balance:MeasurementResultsSeries") + " " + result.SeriesNumber;
 
 					settingsTestResult.AppendTitle(new Title
 					{
-						Key = title0
+						Key = measurementsTitle
 					});
 
 					settingsTestResult.AppendTableHeader(new TableHeader
@@ -614,11 +614,11 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.Internal
 						});
 					}
 
-					var title1 = LocalizationManager.Translate("Balance:ResultsSeries") + " " + result.SeriesNumber;
+					var resultsTitle = LocalizationManager.Translate("Balance:ResultsSeries") + " " + result.SeriesNumber;
 
 					settingsTestResult.AppendTitle(new Title
 					{
-						Key = title1
+						Key = resultsTitle
 					});
 					settingsTestResult.AppendParameter(new Parameter
 					{
