@@ -25,7 +25,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Adjustment.LeastSquare
     /// Shows an element only when the bound LeastSquareLinState equals the state given as the
     /// converter parameter. Nulls or values that cannot be cast give Collapsed.
     /// </summary>
-    public class MyConverter : IMultiValueConverter
+    public class LeastSquareStateVisibilityConverter : IMultiValueConverter
     {
 	    public object Convert(object[] values, Type targetType, object parameter, System.Globalization.CultureInfo culture)
 	    {
