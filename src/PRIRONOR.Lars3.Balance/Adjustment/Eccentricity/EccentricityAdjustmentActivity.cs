@@ -12,7 +12,7 @@ using PRIRONOR.Lars3.Connector;
 using PRIRONOR.Lars3.Localization;
 using PRIRONOR.Lars3.Record;
 using PRIRONOR.Lars3.Logging;
-using Ude = PRIRONOR.Lars3.Balance.Properties.Text;
+using Text = PRIRONOR.Lars3.Balance.Properties.Text;
 
 namespace PRIRONOR.Lars3.Balance.Adjustment.Eccentricity
 {
@@ -22,7 +22,7 @@ namespace PRIRONOR.Lars3.Balance.Adjustment.Eccentricity
         private readonly IBalance _balance;
         private readonly IMediaManager _mediaManager;
 
-        public override string Name => Ude.EccentricityAdjustmentTitle;
+        public override string Name => Text.EccentricityAdjustmentTitle;
 
         private readonly EccentricityAdjustmentBaseSettings _settings = new EccentricityAdjustmentBaseSettings();
 
@@ -79,7 +79,7 @@ namespace PRIRONOR.Lars3.Balance.Adjustment.Eccentricity
             {
                 // A specification with an unsupported unit cannot be used, so initialisation stops
                 // here.
-                throw new InvalidOperationException(Ude.UnitDefinedInDsmNotSupported, e);
+                throw new InvalidOperationException(Text.UnitDefinedInDsmNotSupported, e);
             }
 
             try
