@@ -336,27 +336,27 @@ namespace PRIRONOR.Lars3.Balance.Specification
         {
             try
             {
-                ConfigurationWeighing[] cws;
+                ConfigurationWeighing[] weighingConfigurations;
                 // Null and empty model names both take the context path.
                 if (device?.ModelName?.Length > 0)
                 {
-                    cws = await _armService.GetModelWeighingConfigurationsAsync(device.ModelName, device.Manufacturer);
+                    weighingConfigurations = await _armService.GetModelWeighingConfigurationsAsync(device.ModelName, device.Manufacturer);
                 }
                 else
                 {
-                    cws = await _armService.GetModelWeighingConfigurationsAsync(_core.Context.DsmDevice.ModelName,
+                    weighingConfigurations = await _armService.GetModelWeighingConfigurationsAsync(_core.Context.DsmDevice.ModelName,
                                                                                 _manufacturer);
                 }
 
                 // An empty result is turned into a general error with a localised message rather
                 // than returning null.
-                if (cws.Length < 1)
+                if (weighingConfigurations.Length < 1)
                 {
                     throw new Exception(Text.NoTestSpecificationFound);
                 }
 
                 // In case the service contains more than one valid configuration
-                return cws.Last();
+                return weighingConfigurations.Last();
             }
             catch (EndpointNotFoundException e)
             {

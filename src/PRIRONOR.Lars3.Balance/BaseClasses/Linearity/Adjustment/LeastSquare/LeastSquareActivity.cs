@@ -479,13 +479,13 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Adjustment.LeastSquare
             var emxArray = Marshal.PtrToStructure<emxArray_real_T>(emxCreate_real_T(_blockSevenWeightValues.Count, 1));
 	        _logger.Debug("Gesammelte Werte");
 
-	        foreach (var dab in _blockSevenWeightValues)
+	        foreach (var value in _blockSevenWeightValues)
 	        {
-		        _logger.Debug(dab.ToString(CultureInfo.InvariantCulture));
+		        _logger.Debug(value.ToString(CultureInfo.InvariantCulture));
 	        }
 
-	        var dap = _blockSevenWeightValues.ToArray();
-            Marshal.Copy(dap, 0, emxArray.data, dap.Length);
+	        var values = _blockSevenWeightValues.ToArray();
+            Marshal.Copy(values, 0, emxArray.data, values.Length);
            
             var pArray = Marshal.AllocHGlobal(Marshal.SizeOf(emxArray));
             Marshal.StructureToPtr(emxArray, pArray, false);
