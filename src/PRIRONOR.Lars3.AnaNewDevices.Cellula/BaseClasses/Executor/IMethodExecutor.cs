@@ -72,7 +72,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.BaseClasses.Executor
         Task ExecuteMethod(CellulaTest testType, List<string> configFileFullPathList,
             CancellationToken cancellationToken);
 
-        Task InitiatBackup(CancellationToken cancellationToken, string fileName);
+        Task StartSoftwareUpdate(CancellationToken cancellationToken, string fileName);
 
         void Cancel();
 

@@ -135,7 +135,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.BaseClasses.Executor
             }
         }
 
-        public async Task InitiatBackup(CancellationToken cancellationToken, string fileName)
+        public async Task StartSoftwareUpdate(CancellationToken cancellationToken, string fileName)
         {
             Result = ExecutorResult.NotAvailable;
 

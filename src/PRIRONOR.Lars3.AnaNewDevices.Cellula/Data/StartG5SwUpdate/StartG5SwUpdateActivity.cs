@@ -135,7 +135,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.Data.StartG5SwUpdate
                 case LoadSoftwareState.AwaitingLoadFileConfirmation:
                     // The state moves on only after the load call returns; if it throws, the state
                     // stays at confirmation.
-                    await _methodExecutor.InitiatBackup(CancellationTokenSource.Token, FileName);
+                    await _methodExecutor.StartSoftwareUpdate(CancellationTokenSource.Token, FileName);
                     State = LoadSoftwareState.AwaitingFinishLoadFile;
                     break;
                 case LoadSoftwareState.AwaitingFinishLoadFile:

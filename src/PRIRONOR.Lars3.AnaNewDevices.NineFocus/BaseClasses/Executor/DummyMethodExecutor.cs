@@ -243,7 +243,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses.Executor
         /// </summary>
         /// <param name="cancellationToken">torken to stop execution</param>
         /// <param name="fileName">file name</param>
-        public async Task InitiatBackup(CancellationToken cancellationToken, string fileName)
+        public async Task StartSoftwareUpdate(CancellationToken cancellationToken, string fileName)
         {
             // The simulated variant performs no backup; it only resets Result, so Result stays
             // NOT_INITIALIZED.

@@ -23,7 +23,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses.Executor
         /// already been pushed as import.xml.
         /// </summary>
         Task ExecuteMethod(NineFocusTest testType, List<string>? configFileFullPathList, CancellationToken cancellationToken, bool newResult = false);
-        Task InitiatBackup(CancellationToken cancellationToken, string fileName);
+        Task StartSoftwareUpdate(CancellationToken cancellationToken, string fileName);
         void Cancel();
         void Cleanup();
     }

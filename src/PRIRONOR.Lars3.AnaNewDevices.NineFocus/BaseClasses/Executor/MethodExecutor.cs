@@ -319,7 +319,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses.Executor
         /// </summary>
         /// <param name="cancellationToken">torken to stop execution</param>
         /// <param name="fileName">file name</param>
-        public async Task InitiatBackup(CancellationToken cancellationToken, string fileName)
+        public async Task StartSoftwareUpdate(CancellationToken cancellationToken, string fileName)
         {
             // The device writes no result file for a backup, so Result stays NOT_INITIALIZED
             // unless an exception sets it to FAILED.

@@ -128,7 +128,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Data.StartNineFocusSwUpdate
         #region public methods
 
         /// <summary>
-        /// async void: exceptions from InitiatBackup are not observable by the caller. States not
+        /// async void: exceptions from StartSoftwareUpdate are not observable by the caller. States not
         /// listed are ignored.
         /// </summary>
         public async virtual void Proceed()
@@ -147,7 +147,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Data.StartNineFocusSwUpdate
                     // has completed.
                     try
                     {
-                        await _methodExecutor.InitiatBackup(CancellationTokenSource.Token, FileName);
+                        await _methodExecutor.StartSoftwareUpdate(CancellationTokenSource.Token, FileName);
                         State = LoadSoftwareState.AwaitingFinishLoadFile;
                     }
                     catch (Exception)

@@ -125,7 +125,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.SwUpdate
                     State = LoadSoftwareState.AwaitingFileName;
                     break;
                 case LoadSoftwareState.AwaitingLoadFileConfirmation:
-                    // State is set before the backup starts, so the UI shows the wait instruction
+                    // State is set before the update starts, so the UI shows the wait instruction
                     // while the transfer runs.
                     State = LoadSoftwareState.AwaitingFinishLoadFile;
                     await _methodExecutor.StartSoftwareUpdate(CancellationTokenSource.Token, FileName);
