@@ -383,7 +383,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxWindowMC.Test.Eccentricity.MC
                 }
 
                 // Settings are kept here; only issues, the result and the error state are cleared.
-                this.ResetInternal2();
+                this.ResetInternalKeepingSettings();
                 this.State = EccentricityState.Initialized;
             }
             catch (Exception exception)
@@ -929,13 +929,13 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxWindowMC.Test.Eccentricity.MC
         /// </summary>
         protected override void ResetInternal()
         {
-            // A full reset also reloads the default settings; ResetInternal2 keeps the current
+            // A full reset also reloads the default settings; ResetInternalKeepingSettings keeps the current
             // settings.
             this.ResetSettingsToDefault();
-            this.ResetInternal2();
+            this.ResetInternalKeepingSettings();
         }
 
-        private void ResetInternal2()
+        private void ResetInternalKeepingSettings()
         {
             this.PendingIssueProvider.ClearIssues();
             // The result is sized from the current settings, so settings must be reset first when
