@@ -335,7 +335,7 @@ namespace PRIRONOR.Lars3.Balance.MarcoPolo
                 formattedResult.AppendParameter(new TranslatableParameter
                 {
                     Key = "Balance:FamilyCluster",
-                    Value = ProductionInfo != null ? ProductionInfo.FamiliyCluster : "Balance:NotReadable"
+                    Value = ProductionInfo != null ? ProductionInfo.FamilyCluster : "Balance:NotReadable"
                 });
                 formattedResult.AppendParameter(new Parameter
                 {

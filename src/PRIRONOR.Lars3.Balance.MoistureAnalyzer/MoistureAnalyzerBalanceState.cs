@@ -596,7 +596,7 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer
 				recordResult.AppendParameter(new TranslatableParameter
 				{
 					Key = "Balance:FamilyCluster",
-					Value = ProductionInfo != null ? ProductionInfo.FamiliyCluster : "Balance:NotReadable"
+					Value = ProductionInfo != null ? ProductionInfo.FamilyCluster : "Balance:NotReadable"
 				});
 				recordResult.AppendParameter(new TranslatableParameter
 				{

@@ -207,7 +207,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances
         formattedResult.AppendParameter(new Record.TranslatableParameter() { Key = "Balance:ProductionDate", Value = ProductionInfo != null ? ProductionInfo.ProductionDate.ToShortDateString() : "Balance:NotReadable" });
         formattedResult.AppendParameter(new Record.Parameter() { Key = "Balance:BridgeSoftwareVersion", Value = BridgeSoftwareVersion });
         formattedResult.AppendParameter(new Record.Parameter() { Key = "Balance:TerminalSoftwareVersion", Value = TerminalSoftwareVersion });
-        formattedResult.AppendParameter(new Record.TranslatableParameter() { Key = "Balance:FamilyCluster", Value = ProductionInfo != null ? ProductionInfo.FamiliyCluster : "Balance:NotReadable" });
+        formattedResult.AppendParameter(new Record.TranslatableParameter() { Key = "Balance:FamilyCluster", Value = ProductionInfo != null ? ProductionInfo.FamilyCluster : "Balance:NotReadable" });
         formattedResult.AppendParameter(new Record.Parameter() { Key = "Balance:MainPcbId", Value = MainPcbId });
         formattedResult.AppendParameter(new Record.TranslatableParameter() { Key = "Balance:ServiceMenu", Value = ServiceMenuLock != null ? Localization.EnumToTranslatableKey.GetKey(ServiceMenuLock) : "Balance:NotReadable" });
 

@@ -219,7 +219,7 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.WxsWxt
                 {
                     recordResult.AppendParameter(new Parameter { Key = "Balance:TerminalSoftwareVersion", Value = TerminalSoftwareVersion });
                 }
-                recordResult.AppendParameter(new TranslatableParameter { Key = "Balance:FamilyCluster", Value = (ProductionInfo != null ? ProductionInfo.FamiliyCluster : "Balance:NotReadable") });
+                recordResult.AppendParameter(new TranslatableParameter { Key = "Balance:FamilyCluster", Value = (ProductionInfo != null ? ProductionInfo.FamilyCluster : "Balance:NotReadable") });
                 recordResult.AppendParameter(new Parameter { Key = "Balance:MainPcbId", Value = MainPcbId });
                 recordResult.AppendParameter(new TranslatableParameter { Key = "Balance:ServiceMenu", Value = ServiceMenuLock != null ? EnumToTranslatableKey.GetKey(ServiceMenuLock) : "Balance:NotReadable" });
 

@@ -1533,7 +1533,7 @@ namespace PRIRONOR.Lars3.Sics.Balance
                     },
                     "XP0306").ExecuteAsync(cancellationToken);
 
-            productionInfo.FamiliyCluster = await new SingleStringReadCommand(SicsClient, "XP0314").ExecuteAsync(cancellationToken);
+            productionInfo.FamilyCluster = await new SingleStringReadCommand(SicsClient, "XP0314").ExecuteAsync(cancellationToken);
 
             return productionInfo;
         }

@@ -6,6 +6,6 @@ namespace PRIRONOR.Lars3.Sics.Balance
     {
         public DateTime ProductionDate { get; set; }
 
-        public string FamiliyCluster { get; set; }
+        public string FamilyCluster { get; set; }
     }
 }

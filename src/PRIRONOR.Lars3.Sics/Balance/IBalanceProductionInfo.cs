@@ -9,6 +9,6 @@ namespace PRIRONOR.Lars3.Sics.Balance
     {
         DateTime ProductionDate { get; }
 
-        string FamiliyCluster { get; }
+        string FamilyCluster { get; }
     }
 }
