@@ -48,6 +48,6 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro
         /// <summary>
         /// Gets the instance of current Workflow's configuration  
         /// </summary>
-        object GetWorkflowConfigurationObject(ChapterBasePro ChapterWhichReqestObject, int requestID);
+        object GetWorkflowConfigurationObject(ChapterBasePro ChapterWhichRequestObject, int requestID);
     }
 }

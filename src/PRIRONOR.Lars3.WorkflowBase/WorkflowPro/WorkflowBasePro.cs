@@ -509,9 +509,9 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro
     /// Only chapters belonging to this workflow get the object; foreign chapters and unknown ids
     /// get null.
     /// </summary>
-    public virtual object GetWorkflowConfigurationObject(ChapterBasePro ChapterWhichReqestObject, int requestID)
+    public virtual object GetWorkflowConfigurationObject(ChapterBasePro ChapterWhichRequestObject, int requestID)
     {
-      if(this.Chapters.Contains(ChapterWhichReqestObject) &&  _WorkflowConfigurationObjects.ContainsKey(requestID) )
+      if(this.Chapters.Contains(ChapterWhichRequestObject) &&  _WorkflowConfigurationObjects.ContainsKey(requestID) )
         return _WorkflowConfigurationObjects[requestID];
       return null;
     }

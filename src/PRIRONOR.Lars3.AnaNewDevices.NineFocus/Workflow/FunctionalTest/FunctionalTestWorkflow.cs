@@ -165,10 +165,10 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.FunctionalTest
         /// Hands out only the merged functional test result, and only to chapters of this workflow;
         /// every other request id returns null even when a value is stored.
         /// </summary>
-        public override object GetWorkflowConfigurationObject(ChapterBasePro ChapterWhichReqestObject, int requestID)
+        public override object GetWorkflowConfigurationObject(ChapterBasePro ChapterWhichRequestObject, int requestID)
         {
 
-            if (Chapters.Contains(ChapterWhichReqestObject) && _WorkflowConfigurationObjects.ContainsKey(requestID))
+            if (Chapters.Contains(ChapterWhichRequestObject) && _WorkflowConfigurationObjects.ContainsKey(requestID))
             {
                 switch (requestID)
                 {

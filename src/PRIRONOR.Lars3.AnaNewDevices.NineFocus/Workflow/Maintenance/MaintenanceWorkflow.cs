@@ -105,9 +105,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.Maintenance
     /// Only chapters of this workflow get an answer, and only request id 3 returns a value; every
     /// other id gives null.
     /// </summary>
-    public override object GetWorkflowConfigurationObject(ChapterBasePro ChapterWhichReqestObject, int requestID)
+    public override object GetWorkflowConfigurationObject(ChapterBasePro ChapterWhichRequestObject, int requestID)
     {
-      if (!this.Chapters.Contains(ChapterWhichReqestObject) || !this._WorkflowConfigurationObjects.ContainsKey(requestID))
+      if (!this.Chapters.Contains(ChapterWhichRequestObject) || !this._WorkflowConfigurationObjects.ContainsKey(requestID))
         return null;
       if (NineFocusWorkflowHelper.NINEFOCUS_WF_REQ_ID_TOOLS == requestID)
         return this._WorkflowConfigurationObjects[requestID];
