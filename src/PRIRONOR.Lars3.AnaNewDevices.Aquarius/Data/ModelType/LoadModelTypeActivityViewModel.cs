@@ -24,8 +24,6 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Data.ModelType
         {
             get
             {
-                // The cast selects the ModifyDataActivity State member, which may differ from a
-                // State member declared in the derived class.
                 if (_activity.State == ModifyDataState.Error)
                 {
                     if (_activity.ErrorDetails == LoadModelTypeErrorDetails.DeviceNotInDsm)

@@ -86,7 +86,6 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.Workflows
                     InactiveChapters.RemoveAt(i);
                     InactiveChapters.Insert(i, newMaintenanceChapter);
 
-                    // Every item must implement ICompletable, or the cast throws.
                     foreach (var item in newMaintenanceChapter.Items)
                     {
                         item.Completed += TestCompleted;
