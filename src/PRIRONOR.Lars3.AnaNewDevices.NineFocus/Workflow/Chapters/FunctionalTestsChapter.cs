@@ -132,7 +132,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Workflow.Chapters
             NineFocusActivityConfiguration changeWorkflow = workflowConfiguration as NineFocusActivityConfiguration;
 
             // Only change requests with this ID are passed on; every other ID is ignored.
-            if (requestID == (int)WF_CHAPTER_ID_CODE.FUNCTIONAL_TEST_FINISHED)
+            if (requestID == 3)
             {
                 // A change of any other configuration type is dropped without error.
                 if (changeWorkflow != null)
