@@ -47,7 +47,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.BarcodeRfId
         }
     }
 
-    public class MyConverter : IMultiValueConverter
+    public class AlwaysCollapsedConverter : IMultiValueConverter
     {
         public object Convert(object[] values, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {

@@ -16,7 +16,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.PumpStirrerManTest.Stirrers
         }
     }
 
-    public class MyConverter : IMultiValueConverter
+    public class AlwaysCollapsedConverter : IMultiValueConverter
     {
         public object Convert(object[] values, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {

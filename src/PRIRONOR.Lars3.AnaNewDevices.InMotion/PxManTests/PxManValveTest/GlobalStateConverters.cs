@@ -9,7 +9,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.PxManTests.PxManValveTest
     /// <summary>
     /// Returns Collapsed in every case; values must hold at least two elements or indexing throws.
     /// </summary>
-    public class MyConverter : IMultiValueConverter
+    public class AlwaysCollapsedConverter : IMultiValueConverter
     {
         public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
         {

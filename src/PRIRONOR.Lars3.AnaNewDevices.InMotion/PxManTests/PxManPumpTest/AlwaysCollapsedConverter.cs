@@ -8,7 +8,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.PxManTests.PxManPumpTest
    /// <summary>
    /// Returns Collapsed for every input, whether or not the first two values are null.
    /// </summary>
-   public class MyConverter : IMultiValueConverter
+   public class AlwaysCollapsedConverter : IMultiValueConverter
    {
       public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
       {

@@ -5,7 +5,7 @@ using System.Windows.Data;
 
 namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.AutoTests.Mechanics
 {
-    public class MyConverter : IMultiValueConverter
+    public class AlwaysCollapsedConverter : IMultiValueConverter
     {
         /// <summary>
         /// Both branches return Collapsed, so the bound element is always collapsed whatever the
