@@ -15,7 +15,7 @@ namespace PRIRONOR.Lars3.Balance.DaVinci.MCP.Test.LiftingLever {
     /// Visible only when the state in values[0] equals the state given as the parameter; values[1]
     /// must be non-null but is otherwise unused, and an invalid cast collapses the element.
     /// </summary>
-    public class MyConverter : IMultiValueConverter {
+    public class LiftingLeverStateVisibilityConverter : IMultiValueConverter {
         public object Convert(object[] values, Type targetType, object parameter, System.Globalization.CultureInfo culture) {
             if (values[0] != null && values[1] != null && parameter != null) {
                 try {
