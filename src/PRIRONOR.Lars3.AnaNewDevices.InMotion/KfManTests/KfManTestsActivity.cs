@@ -557,7 +557,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.KfManTests
         private ExecutorResult GetResult(string testIdentifier)
         {
             // Returns the first checked option of the matching item. If no item or option matches,
-            // the result is NotApplicable.
+            // the result is NotAvailable.
             foreach (var item in Checklist)
             {
                 if (item.Identifier == testIdentifier)
