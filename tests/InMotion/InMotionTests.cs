@@ -345,6 +345,22 @@ namespace PRIRONOR.Lars3.Tests.InMotion
             Assert.Equal(120, _sim.TrueGasFlow, 0);
         }
 
+        /// <summary>A target the view rejects is not kept: after a reset the test runs with the last valid one.</summary>
+        [Fact]
+        public async Task KfManualTestsRunWithTheLastValidTargetsAfterARejectedEntry()
+        {
+            await ConnectAsync(InMotionModel.KFPro, "InMotion KF Pro");
+            var test = await RunAsync<KfManTestsActivity>("KfManTests.KfManTestsActivity");
+            var viewModel = ViewModelOf<KfManTestsActivityViewModel>(test);
+            _program.Answer(viewModel.CancelConfirmationRequest);
+            viewModel.TargetOvenTemperature = "290";
+            Assert.True(viewModel.HasErrors);
+            Press(viewModel.ResetCommand);
+            Press(viewModel.RunOvenTemperatureTestAsyncCommand);
+            await Until(() => _sim.getOvenState() == 3);
+            Assert.Equal(50, _sim.OvenTemperature, 0);
+        }
+
         [Fact]
         public async Task TowerAdjustmentMeasuresTheBeakersAndSavesTheZAdjustment()
         {

@@ -262,11 +262,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.KfManTests
             get => targetOvenTemperature;
             set
             {
-                targetOvenTemperature = value;
-                RaisePropertyChanged(nameof(TargetOvenTemperature));
-                // The backing field and the change notification are set before validation, so a
-                // rejected value still stays in the property and the exception only reports it to
-                // the binding.
+                // The value is checked before it is stored, so a rejected value is reported to the
+                // binding and the last valid one stays in the property.
                 if (!value.HasValue)
                     throw new ArgumentException(Text.ArgumentExceptionEmptyFieldNotAllowed);
                 // Reads the scale byte of the decimal's flags word, i.e. the number of digits
@@ -278,6 +275,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.KfManTests
 
                 // The accepted range is 40 to 280 inclusive; 40 and 280 themselves pass.
                 if (value < 40 || value > 280) throw new ArgumentException(string.Format(InMotionText.OvenTemperatureMustBeBetween, 40, 280));
+                targetOvenTemperature = value;
+                RaisePropertyChanged(nameof(TargetOvenTemperature));
             }
         }
 
