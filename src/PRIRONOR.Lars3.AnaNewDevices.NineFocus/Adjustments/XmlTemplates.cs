@@ -53,16 +53,16 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Adjustments
                                             )
                                         )
                                     )
-                                )
-                            ),
+                                ),
 
-                            new XElement("param",
-                                new XAttribute("name", "cond_sequence_adjust_parameters"),
-                                new XAttribute("type", "sequence")
-                            ),
-                            new XElement("param",
-                                new XAttribute("name", "temp_sequence_adjust_parameters"),
-                                new XAttribute("type", "sequence")
+                                new XElement("param",
+                                    new XAttribute("name", "cond_sequence_adjust_parameters"),
+                                    new XAttribute("type", "sequence")
+                                ),
+                                new XElement("param",
+                                    new XAttribute("name", "temp_sequence_adjust_parameters"),
+                                    new XAttribute("type", "sequence")
+                                )
                             )
                         )
                     )
