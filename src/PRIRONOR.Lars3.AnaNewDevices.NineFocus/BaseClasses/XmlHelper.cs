@@ -244,11 +244,10 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses
 
 		public string GetHighImpedanceMeasuredValue(XDocument xDoc)
 		{
-			// First throws if a LarsCalibrationmVParameters record checked before the match has no
-			// is_high_impedence_point param. Using & instead of && gives the same result here
-			// because TryParse leaves b false on failure.
+			// A missing or unparsable is_high_impedence_point counts as false. Using & instead of
+			// && gives the same result here because TryParse leaves b false on failure.
 			var element = xDoc.Descendants("record")
-				.Where(r => (string?)r.Attribute("type") == "LarsCalibrationmVParameters").FirstOrDefault(r => bool.TryParse( r.Element("param-list")?.Elements("param").First(p => (string?)p.Attribute("name") == "is_high_impedence_point").Value, out var b) & b);
+				.Where(r => (string?)r.Attribute("type") == "LarsCalibrationmVParameters").FirstOrDefault(r => bool.TryParse( r.Element("param-list")?.Elements("param").FirstOrDefault(p => (string?)p.Attribute("name") == "is_high_impedence_point")?.Value, out var b) & b);
 
 			if (element == null)
 			{
