@@ -34,9 +34,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Adjustments
                     return _xmlTemplates.GetAmmCondPt1000Xml();
                 case NineFocusTest.SbDesPhRedoxMvAdjustment:
                     return _xmlTemplates.GetSbDesPhRedoxMvXml();
-                // This test value is mapped to the same template as Pt1000Adjustment.
+                // This test value is mapped to the same template as SbDesPhRedoxMvAdjustment.
                 case NineFocusTest.SbPhRedoxMvTest:
-                    return _xmlTemplates.GetAmmCondPt1000Xml();
+                    return _xmlTemplates.GetSbDesPhRedoxMvXml();
                 case NineFocusTest.SbDesPhRedoxNtc30kAdjustment:
                     return _xmlTemplates.GetSbDesPhRedoxNtcXml();
                 case NineFocusTest.SbDesCondNtc30kAdjustment:
