@@ -354,8 +354,15 @@ namespace PRIRONOR.Lars3.Tests.InMotion
             var viewModel = ViewModelOf<KfManTestsActivityViewModel>(test);
             _program.Answer(viewModel.CancelConfirmationRequest);
             viewModel.TargetOvenTemperature = "290";
+            viewModel.TargetFlowRate = "250";
             Assert.True(viewModel.HasErrors);
             Press(viewModel.ResetCommand);
+            Press(viewModel.StartGasFlowTestAsyncCommand);
+            await Until(() => _sim.TrueGasFlow > 0);
+            Assert.Equal(80, _sim.TrueGasFlow, 0);
+            Press(viewModel.StopGasFlowTestAsyncCommand);
+            await Until(() => test.ActKfManTestsState == KfManTestsState.GasFlowTestDoneState);
+            test.Checklist.Single(i => i.Identifier == "GasFlowTestTest").Options.First(o => o.RelatedResult == ExecutorResult.Passed).IsChecked = true;
             Press(viewModel.RunOvenTemperatureTestAsyncCommand);
             await Until(() => _sim.getOvenState() == 3);
             Assert.Equal(50, _sim.OvenTemperature, 0);

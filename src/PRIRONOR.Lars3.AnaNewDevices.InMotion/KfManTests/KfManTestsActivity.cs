@@ -286,8 +286,6 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.KfManTests
             get => targetFlowRate;
             set
             {
-                targetFlowRate = value;
-                RaisePropertyChanged(nameof(TargetFlowRate));
                 if (!value.HasValue)
                     throw new ArgumentException(Text.ArgumentExceptionEmptyFieldNotAllowed);
                 // Same scale check as for the oven temperature: at most one decimal place, so 80.5
@@ -298,6 +296,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.InMotion.KfManTests
 
                 // The accepted range is 20 to 200 inclusive.
                 if (value < 20 || value > 200) throw new ArgumentException(string.Format(InMotionText.GasFlowMustBeBetween, 20, 200));
+                targetFlowRate = value;
+                RaisePropertyChanged(nameof(TargetFlowRate));
             }
         }
 
