@@ -228,6 +228,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.Data.StartG5SwUpdate
 						return new Instruction(Text.ClickNextToLoadTheFile);
                     case LoadSoftwareState.ReadyToFinish:
 				    case LoadSoftwareState.FileLoadedToDevice:
+				    case LoadSoftwareState.LoadedWithWarnings:
 						return new Instruction(CellulaText.UpdateFinished + "\n" + CellulaText.PleaseCheckTheSoftwareVersionOnTheDevice,
                             Text.ClickFinishToCloseTheActivity);
                     case LoadSoftwareState.AwaitingFinishLoadFile:
