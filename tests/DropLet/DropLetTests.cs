@@ -60,5 +60,21 @@ namespace PRIRONOR.Lars3.Tests.DropLet
 
             Assert.Equal(ExecutorResult.Failed, checklist.Result);
         }
+
+        [Theory]
+        [InlineData("Balance:ChecklistResultPass", ExecutorResult.Passed)]
+        [InlineData("Balance:NA", ExecutorResult.NotAvailable)]
+        public async Task MaintenanceInspectionIsRecordedWithTheAnswersOwnResult(string answer, ExecutorResult result)
+        {
+            // The maintenance's inspection runs on the DropLet inspection list (items A to E).
+            var checklist = (ChecklistActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.Checklist.Inspection.InspectionActivity");
+            Assert.Equal(5, checklist.Checklist.Count());
+            foreach (var item in checklist.Checklist)
+                item.Options.Single(o => o.NameKey == answer).IsChecked = true;
+
+            await checklist.Finish();
+
+            Assert.Equal(result, checklist.Result);
+        }
     }
 }

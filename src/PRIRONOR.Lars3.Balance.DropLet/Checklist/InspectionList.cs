@@ -42,7 +42,8 @@ namespace PRIRONOR.Lars3.Balance.DropLet.Checklist
                                },
                           new ChecklistItemOption()
                               {
-                                  Name = "Balance:NA"
+                                  Name = "Balance:NA",
+                                  RelatedResult = ExecutorResult.NotAvailable
                               }
                        };
         }
