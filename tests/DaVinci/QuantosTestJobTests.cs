@@ -154,6 +154,10 @@ namespace PRIRONOR.Lars3.Tests.DaVinci
             Assert.Equal(5, activity.PowderTestRepeats);
             Assert.Equal("XM0052 0", _balance.ReceivedCommands.Last(c => c.StartsWith("XM0052")));
             Assert.Throws<ArgumentException>(() => activity.PowderTestRepeats = 6);
+            Assert.Throws<ArgumentException>(() => activity.PowderTestTolerance = 50m);
+            // A refused entry leaves the value the test runs with unchanged.
+            Assert.Equal(5, activity.PowderTestRepeats);
+            Assert.Equal(1.0m, activity.PowderTestTolerance);
             await activity.Proceed();
             Assert.Equal(PowderTestState.EnterPowderTestData, activity.State);
         }

@@ -178,11 +178,11 @@ public class PowderTestActivity : Activity.BaseActivity
 		get => _powderTestTolerance;
 		set
 		{
+			// The value is checked before it is stored. An out-of-range value is not set and the
+			// ArgumentException propagates.
+			TestDecimalValue(value, 0.1m, 40.0m, 1);
 			_powderTestTolerance = value;
 			RaisePropertyChanged();
-			// The value is stored and announced before it is checked. An out-of-range value
-			// therefore stays set while the ArgumentException propagates.
-			TestDecimalValue(value, 0.1m, 40.0m, 1);
 			SetAsChanged();
 		}
 	}
@@ -192,13 +192,13 @@ public class PowderTestActivity : Activity.BaseActivity
 		get => _powderTestRepeats;
 		set
 		{
-			_powderTestRepeats = value;
-			RaisePropertyChanged();
 			// The upper bound is RemainingDosages, so RemainingDosages must already hold its value
 			// before this setter runs. A value of 0 there makes every repeat count throw.
 			TestIntValue(value, 1, RemainingDosages,
 			             DaVinciText.InputValueMustBeGreaterOrEqual,
 			             DaVinciText.SelectionCannotExceedRemainingDoses);
+			_powderTestRepeats = value;
+			RaisePropertyChanged();
 			SetAsChanged();
 		}
 	}
