@@ -740,10 +740,10 @@ namespace PRIRONOR.Lars3.Core
 
             try
             {
-                DeactivateCurrentActivity();
-
                 if (!IsActiveExecutableSticky() || mode.HasFlag(CancelationMode.CancelSticky))
                 {
+                    DeactivateCurrentActivity();
+
                     // Pop sticky executables from stack.
                     if (mode.HasFlag(CancelationMode.CancelSticky))
                     {

@@ -72,6 +72,19 @@ namespace PRIRONOR.Lars3.Tests.Framework
         }
 
         [Fact]
+        public async Task CancelLeavesAStickyExecutableWithItsActivityActive()
+        {
+            using var harness = await OfflineCellula.LoadedAsync();
+            // Started sticky above the root, as the core starts the home activity.
+            var sticky = await harness.Executor.ActivateActivityAsync(ClosingRemark, ActivationFlags.StartSticky);
+
+            await harness.Executor.CancelAsync();
+
+            Assert.Same(sticky, harness.Executor.CurrentActivity);
+            Assert.NotEqual(ExecutorResult.Canceled, sticky.Result);
+        }
+
+        [Fact]
         public async Task ActivityNeedingAConnectionIsDroppedWhenTheRequestIsCanceled()
         {
             using var harness = await OfflineCellula.LoadedAsync();
