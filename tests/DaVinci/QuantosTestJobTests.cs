@@ -107,7 +107,7 @@ namespace PRIRONOR.Lars3.Tests.DaVinci
         }
 
         [Fact]
-        public async Task PowderTestDosesTenTimesAndPassesEveryCheck()
+        public async Task PowderTestPrimesTheNewHeadThenDosesTenTimesAndPassesEveryCheck()
         {
             _balance.Handle("XM0057 0 1 S QA075-P");
             var activity = (PowderTestActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.DaVinci.Quantos.PowderTestActivity");
@@ -123,13 +123,13 @@ namespace PRIRONOR.Lars3.Tests.DaVinci
             screen.ProceedCommand.Execute();
             await WaitForAsync(() => screen.State == PowderTestState.ReadyToFinish && screen.ProceedCommand.CanExecute(), "dosed", 60);
 
-            // The head has doses left (none taken of 250), so no dose primes it; 50 mg read 0.2 % high.
+            // A new head (none taken of 250) is primed by its first dose ("P 1"), which is not counted; 50 mg read 0.2 % high.
             Assert.Equal(PowderTestState.ReadyToFinish, activity.State);
-            Assert.Equal(10, _balance.ReceivedCommands.Count(c => c.StartsWith("XM0059")));
-            Assert.Equal(Enumerable.Range(1, 10).Select(i => i.ToString()), activity.PowderTestDosages.Select(d => d.DosageIndexString));
+            Assert.Equal(11, _balance.ReceivedCommands.Count(c => c.StartsWith("XM0059")));
+            Assert.Equal(new[] { "P 1" }.Concat(Enumerable.Range(1, 10).Select(i => i.ToString())), activity.PowderTestDosages.Select(d => d.DosageIndexString));
             Assert.All(activity.PowderTestDosages, d => Assert.Equal(0.0001m, d.Deviation.Gram));
             Assert.Equal(0.0501m, activity.Average.Gram);
-            Assert.Equal(new[] { "0", "3", "I", "10" }, _balance.GetTable("XM0057").Single(r => r[1] == "3"));
+            Assert.Equal(new[] { "0", "3", "I", "11" }, _balance.GetTable("XM0057").Single(r => r[1] == "3"));
             Assert.Equal(6, activity.PowderTestResults.Count);
             Assert.DoesNotContain(activity.PowderTestResults, r => r.HasError);
             Assert.Equal(ExecutorResult.Passed, activity.Result);

@@ -730,7 +730,7 @@ public class PowderTestActivity : Activity.BaseActivity
 		                                                             RfIdParameters.NumberOfDosages);
 		// A head counts as unused when no doses have been taken from its limit. For example, a
 		// limit of 250 with 0 taken gives 250 remaining and marks the head unused.
-		_isUnusedHead  = dosingLimit == numberOfDosages;
+		_isUnusedHead  = numberOfDosages == 0;
 		RemainingDosages = dosingLimit - numberOfDosages;
 	}
 
