@@ -186,6 +186,8 @@ namespace PRIRONOR.Lars3.Tests.MoistureAnalyzer
             var adjustment = (ReferenceResistorAdjustmentActivity)await H.RunActivityAsync(Ns + "DryerUnit.ReferenceResistorAdjustment.ReferenceResistorAdjustmentActivity");
             // The executor runs the activated step (the mode check) after it is idle.
             await ProgramHarness.ActivatedAsync(adjustment);
+            var completions = 0;
+            adjustment.Completed += (sender, e) => completions++;
             var run = adjustment.StartAsync();
             await WaitForAsync(() => adjustment.State == ResistorAdjustmentState.ReferenceResistorCalibrationDone, "calibration done");
             Assert.Equal(130.5m, adjustment.Reading);
@@ -193,6 +195,8 @@ namespace PRIRONOR.Lars3.Tests.MoistureAnalyzer
             await run;
             Assert.Equal(ResistorAdjustmentState.Finished, adjustment.State);
             Assert.Contains("130", H.LastRecord);
+            // A finished run raises Completed once.
+            Assert.Equal(1, completions);
         }
 
         [Theory]

@@ -371,12 +371,6 @@ namespace PRIRONOR.Lars3.Balance.MoistureAnalyzer.DryerUnit.ReferenceResistorAdj
                     ErrorState = ErrorState.NoError;
                     Result = ExecutorResult.Failed;
                 }
-                else if (State == ResistorAdjustmentState.Finished)
-                {
-                    // Completed is raised here and again at the end of the method on a normal
-                    // finish.
-                    RaiseCompleted();
-                }
             }
             catch (OperationCanceledException)
             {
