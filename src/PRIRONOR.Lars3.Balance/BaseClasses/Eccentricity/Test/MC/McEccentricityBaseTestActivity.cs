@@ -549,10 +549,14 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity.Test.MC
                 case EccentricityState.AwaitingLoadStabilityRightRear:
                 case EccentricityState.AwaitingLoadStabilityRightFront:
                 case EccentricityState.AwaitingLoadStabilityCenter:
-                    // The sample taken in this step is stored as the pending measurement. The
-                    // finished-count is then compared to the requested number to choose between
-                    // the next unload prompt and ReadyToFinish.
+                    // The first valid and stable sample in this step is stored as the pending
+                    // measurement. The finished-count is then compared to the requested number to
+                    // choose between the next unload prompt and ReadyToFinish.
                     _stabilizationTimer.End();
+                    if (ErrorState != ErrorState.NoError || !currentWeightSample.IsStable)
+                    {
+                        break;
+                    }
                     McEccTestResult.SetPendingMeasurement(currentWeightSample, currentCellTemperature);
                     // The tone depends on the count of finished measurements, so the operator can
                     // hear which step was just recorded.

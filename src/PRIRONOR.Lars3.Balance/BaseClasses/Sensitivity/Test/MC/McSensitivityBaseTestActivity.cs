@@ -435,10 +435,14 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Test.MC
                     }
                     break;
                 case SensitivityState.AwaitingEmptyStability:
-                    // In the stability states the weighing is taken from the sample read at the
-                    // start of this pass, and the timer is ended first so it does not fire
-                    // TakeWeight again.
+                    // In the stability states the weighing is taken from the first valid and
+                    // stable sample read at the start of a pass, and the timer is ended first so it
+                    // does not fire TakeWeight again.
                     _stabilizationTimer.End();
+                    if (ErrorState != ErrorState.NoError || !currentWeightSample.IsStable)
+                    {
+                        break;
+                    }
                     ((McSensitivityTestMeasurement)_testResult.PendingMeasurement).SetEmptyPanWeighing(currentWeightSample, currentCellTemperature);
                     if (OperatingSystem.IsWindows())
                     {
@@ -507,6 +511,10 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Test.MC
                     break;
                 case SensitivityState.AwaitingLoadStability:
                     _stabilizationTimer.End();
+                    if (ErrorState != ErrorState.NoError || !currentWeightSample.IsStable)
+                    {
+                        break;
+                    }
                     ((McSensitivityTestMeasurement)_testResult.PendingMeasurement).SetTestWeightWeighing(currentWeightSample, currentCellTemperature);
                     if (OperatingSystem.IsWindows())
                     {
@@ -560,6 +568,10 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Test.MC
                     break;
                 case SensitivityState.AwaitingWithoutWeightStability:
                     _stabilizationTimer.End();
+                    if (ErrorState != ErrorState.NoError || !currentWeightSample.IsStable)
+                    {
+                        break;
+                    }
                     ((McSensitivityTestMeasurement)_testResult.PendingMeasurement).SetWithoutTestWeightWeighing(currentWeightSample, currentCellTemperature);
                     if (OperatingSystem.IsWindows())
                     {
