@@ -187,6 +187,23 @@ namespace PRIRONOR.Lars3.Tests.Balance
             Assert.Contains("ExternalServiceSensitivityAdjustmentActivity", _h.LastRecord);
         }
 
+        /// <summary>While the balance waits for the reference weight, the screen asks to load it.</summary>
+        [Fact]
+        public async Task ExternalServiceSensitivityAdjustmentAsksForTheWeightTheBalanceWaitsFor()
+        {
+            var activity = (ExternalServiceSensitivityAdjustmentActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.Adjustment.Sensitivity.ExternalServiceSensitivity.ExternalServiceSensitivityAdjustmentActivity");
+            await ProgramHarness.ActivatedAsync(activity);
+            var screen = ViewModel<ExternalServiceSensitivityAdjustmentActivityViewModel>(activity);
+            string instruction = null;
+            activity.PropertyChanged += (s, e) => { if (activity.State == SensitivityAdjustmentState.LoadExternalWeight) instruction = screen.Instruction.Text; };
+            screen.ProceedCommand.Execute();
+            await WaitForAsync(() => activity.State == SensitivityAdjustmentState.ReadyToFinish && screen.Result != ExecutorResult.NotAvailable, "adjusted", 30);
+
+            Assert.Equal(PRIRONOR.Lars3.Balance.Properties.Text.LoadExternalWeightInstruction, instruction);
+            screen.ProceedCommand.Execute();
+            await CompletedAsync(activity);
+        }
+
         [Fact]
         public async Task InternalServiceSensitivityAdjustmentAdjustsWithTheBuiltInWeights()
         {

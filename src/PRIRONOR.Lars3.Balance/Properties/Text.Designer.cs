@@ -1053,6 +1053,10 @@ namespace PRIRONOR.Lars3.Balance.Properties {
             get { return ResourceManager.GetString("LoadDataTitle", resourceCulture); }
         }
 
+        public static string LoadExternalWeightInstruction {
+            get { return ResourceManager.GetString("LoadExternalWeightInstruction", resourceCulture); }
+        }
+
         public static string LoadMinWeighData {
             get { return ResourceManager.GetString("LoadMinWeighData", resourceCulture); }
         }

@@ -135,6 +135,8 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Adjustment
                                 return new Instruction(Balance.Properties.Text.LoadingInternalWeightInstruction);
                             case SensitivityAdjustmentState.PushInternalWeight:
                                 return new Instruction(Balance.Properties.Text.PushInternalWeight);
+                            case SensitivityAdjustmentState.LoadExternalWeight:
+                                return new Instruction(Balance.Properties.Text.LoadExternalWeightInstruction);
                             case SensitivityAdjustmentState.UnloadExternalWeight:
                                 return new Instruction(Balance.Properties.Text.EmptyWeighingPanInstruction);
                             case SensitivityAdjustmentState.Finished:
