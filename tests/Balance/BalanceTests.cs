@@ -7,7 +7,6 @@ using PRIRONOR.Lars3.Balance.Adjustment.Standard;
 using PRIRONOR.Lars3.Balance.Adjustment.Standard.StandardAdjustment;
 using PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity;
 using PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity.Test;
-using PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity.Test.MC;
 using PRIRONOR.Lars3.Balance.BaseClasses.Repeatability;
 using PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.Internal;
 using PRIRONOR.Lars3.Balance.Home;
@@ -125,38 +124,6 @@ namespace PRIRONOR.Lars3.Tests.Balance
             Proceed();
             await CompletedAsync(activity);
             Assert.Contains("PRIRONOR.Lars3.Balance.Adjustment.Eccentricity.EccentricityAdjustmentActivity", _h.LastRecord);
-        }
-
-        /// <summary>
-        /// The mass comparator eccentricity test (an AX205 instead of the XPR205) takes a weight
-        /// that the operator takes over at once only when its reading has settled.
-        /// </summary>
-        [Fact]
-        public async Task McEccentricityTestTakesTheWeightOverOnceTheReadingIsStable()
-        {
-            await DisposeAsync();
-            Serve(new SimulatedBalanceSettings { Model = "AX205", Modular = true, SettlingReadings = 10 });
-            _h = new ProgramHarness();
-            var specifications = Specifications();
-            specifications.Repeatability.McStabilisationTimeValue = 1m;
-            AddBalance(specifications);
-            await _h.StartAsync();
-            await ConnectAsync();
-            var test = (McEccentricityBaseTestActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.Test.Eccentricity.MC.McEccentricityTestActivity");
-            await ProgramHarness.ActivatedAsync(test);
-            var run = test.StartAsync();
-            test.ConfirmSettings();
-            await WaitForAsync(() => test.State == EccentricityState.AwaitingPanEmptyConfirmation, "empty pan");
-            test.ConfirmEmptyPan();
-            await WaitForAsync(() => test.State == EccentricityState.AwaitingLoadCenter, "load");
-            _balance.Load = 100m;
-            await WaitForAsync(() => test.State == EccentricityState.AwaitingWeightTakeoverRequestCenterTimed, "takeover");
-            test.TakeWeight();
-            await WaitForAsync(() => test.State == EccentricityState.AwaitingUnloadCenterLf, "taken");
-
-            Assert.True(test.McEccTestResult.TestMeasurements.First().TestWeightWeighing.IsStable);
-            test.Reset();
-            await run;
         }
 
         [Fact]

@@ -361,6 +361,31 @@ namespace PRIRONOR.Lars3.Tests.Tigris
             Assert.DoesNotContain("Z", _balance.ReceivedCommands);
         }
 
+        /// <summary>
+        /// Both mass comparator eccentricity tests take a weight over only once its reading has settled, though the
+        /// countdown of one second ends while the balance still settles.
+        /// </summary>
+        [Theory]
+        [InlineData("AxMxUmx", "AX205", "PRIRONOR.Lars3.Balance.Test.Eccentricity.MC.McEccentricityTestActivity")]
+        [InlineData("AxWindowMC", "AX106", T + "AxWindowMC.Test.Eccentricity.MC.McEccentricityTestActivity")]
+        public async Task McEccentricityTestTakesTheWeightOverOnceTheReadingIsStable(string family, string model, string job)
+        {
+            await ConnectAsync(family, model, s => s.SettlingReadings = 20, specify: w => w.Repeatability.McStabilisationTimeValue = 1m);
+            var activity = (EccentricityBaseActivity)await _h.RunActivityAsync(job);
+            await ProgramHarness.ActivatedAsync(activity);
+            var run = activity.StartAsync();
+            activity.ConfirmSettings();
+            await WaitForAsync(() => activity.State is EccentricityState.AwaitingPanEmptyConfirmation or EccentricityState.AwaitingZeroing, "started");
+            activity.ConfirmEmptyPan();
+            await WaitForAsync(() => activity.State == EccentricityState.AwaitingLoadCenter, "load");
+            _balance.Load = 100m;
+            await WaitForAsync(() => activity.EccentricityResult.NumberOfTestMeasurementsFinished == 1, "taken", 30);
+
+            Assert.True(activity.EccentricityResult.TestMeasurements.First().TestWeightWeighing.IsStable);
+            activity.Reset();
+            await run;
+        }
+
         [Fact]
         public async Task McEccentricityTestWeighsCentreAndCornersFromItsScreenAndFinishesWithItsRecord()
         {

@@ -829,8 +829,12 @@ namespace PRIRONOR.Lars3.Balance.TigrisBalances.AxWindowMC.Test.Eccentricity.MC
                     // The timer is ended here so it cannot raise another IsFinished once the
                     // reading is stored.
                     this._stabilizationTimer.End();
-                    // The reading of this same poll is stored, together with the temperature taken
-                    // at the same moment.
+                    // The first valid and stable reading in this step is stored, together with the
+                    // temperature taken at the same moment.
+                    if (this.ErrorState != ErrorState.Ok || !currentWeightSample.IsStable)
+                    {
+                        break;
+                    }
                     this.McEccTestResult.SetPendingMeasurement(currentWeightSample, currentCellTemperature);
                     // The tone depends on how many measurements are already finished, so the
                     // operator can hear which step was just done.
