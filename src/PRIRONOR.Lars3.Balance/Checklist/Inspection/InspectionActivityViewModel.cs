@@ -75,8 +75,8 @@ namespace PRIRONOR.Lars3.Balance.Checklist.Inspection
         {
             get
             {
-                // Only Checklist and the two finish states are handled; an inspection reaching
-                // Started or ModeSwitching makes this getter throw.
+                // Only Started and ReadyToFinish are handled; an inspection reaching Finishing or
+                // Finished makes this getter throw.
                 switch (this._activity.State)
                 {
                     case ChecklistActivityState.Started:
