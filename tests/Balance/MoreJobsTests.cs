@@ -242,6 +242,35 @@ namespace PRIRONOR.Lars3.Tests.Balance.MoreJobs
         }
 
         /// <summary>
+        /// A Proceed that finds the pan overloaded fails the verification, which passes again once
+        /// the load is off; a Proceed that finds the readability just turned to P2 warns of it. A
+        /// later Proceed still starts the service.
+        /// </summary>
+        [Fact]
+        public async Task DirectConnectStartsTheServiceAfterAFailedVerificationAndAReadabilityWarning()
+        {
+            var activity = (DirectConnectMiraCalActivity)await _h.RunActivityAsync(Ns + "DirectConnect.DirectConnectMiraCalActivity");
+            var viewModel = ViewModel<DirectConnectMiraCalActivityViewModel>(activity);
+            await WaitForAsync(() => activity.State == DirectConnectMiraCalState.AwaitingServiceStart, "verified");
+            _balance.Load = 300m;
+            viewModel.ProceedCommand.Execute();
+            await WaitForAsync(() => activity.State == DirectConnectMiraCalState.VerificationFailed, "overload found");
+            _balance.Load = 0m;
+            viewModel.ProceedCommand.Execute();
+            await WaitForAsync(() => activity.State == DirectConnectMiraCalState.AwaitingServiceStart, "verified again");
+            _balance.Handle("M23 1");
+
+            await WaitForAsync(() =>
+            {
+                if (activity.State == DirectConnectMiraCalState.AwaitingServiceStart) viewModel.ProceedCommand.Execute();
+                return activity.State == DirectConnectMiraCalState.ServiceStarted;
+            }, "service started");
+            Assert.Equal(VerifyStatus.Fail, viewModel.ReadabilityStatus);
+            viewModel.ProceedCommand.Execute();
+            await CompletedAsync(activity);
+        }
+
+        /// <summary>
         /// The least-squares linearization reads block 7 of every job of its list (the four test
         /// weights between zero readings, the weight combinations left out, then the last zero),
         /// computes the eight values and writes them with XP0207.

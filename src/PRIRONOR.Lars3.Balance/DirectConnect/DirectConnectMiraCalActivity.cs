@@ -295,19 +295,21 @@ namespace PRIRONOR.Lars3.Balance.DirectConnect
                         catch (ConnectorException)
                         {
                             _eventNotifier.Publish(new ConnectionRequiredEvent());
+                            AsyncReq = AsyncRequest.None;
                             break;
                         }
                      
                         // The prior-status checks make the operator confirm twice. A readability
-                        // that has just turned to Fail re-raises State so the view can warn, and a
-                        // changed level status resets AsyncReq so the next Proceed re-runs this
-                        // block. Only when nothing changed since the last call is the service
-                        // start requested.
+                        // that has just turned to Fail re-raises State so the view can warn, and
+                        // it, a changed level status or a failed verification resets AsyncReq so
+                        // the next Proceed re-runs this block. Only when nothing changed since the
+                        // last call is the service start requested.
                         if (State == DirectConnectMiraCalState.AwaitingServiceStart)
                         {
                             if (priorReadabilityStatus != VerifyStatus.Fail && ReadabilityStatus == VerifyStatus.Fail)
                             {
                                 priorReadabilityStatus = ReadabilityStatus;
+                                AsyncReq = AsyncRequest.None;
                                 RaisePropertyChanged(nameof(State));
                             }
                             else
@@ -329,6 +331,10 @@ namespace PRIRONOR.Lars3.Balance.DirectConnect
                                     await StartAsync();
                                 }
                             }
+                        }
+                        else
+                        {
+                            AsyncReq = AsyncRequest.None;
                         }
                     }
                     break;
