@@ -1185,9 +1185,7 @@ namespace PRIRONOR.Lars3.Balance.ToleranceProfile
             minWeighSettings.MinWeighTareValue = double.Parse(ReplaceDecimalSign(guiMinWeighData.TareValue), CultureInfo.InvariantCulture);
             minWeighSettings.MinWeighTareUnit = guiMinWeighData.TareUnit;
             minWeighSettings.MinWeighValue = double.Parse(ReplaceDecimalSign(guiMinWeighData.SmallestNetWeightValue), CultureInfo.InvariantCulture);
-            // This assigns MinWeighTareUnit a second time, so the smallest-net-weight unit
-            // replaces the tare unit.
-            minWeighSettings.MinWeighTareUnit = guiMinWeighData.SmallestNetWeightUnit;
+            minWeighSettings.MinWeighUnit = guiMinWeighData.SmallestNetWeightUnit;
             return minWeighSettings;
         }
         
