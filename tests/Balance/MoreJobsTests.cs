@@ -179,6 +179,7 @@ namespace PRIRONOR.Lars3.Tests.Balance.MoreJobs
             screen.NewToleranceProfileCommand.Execute();
             screen.SelectedToleranceProfile.NewToleranceProfileName = "Quality";
             screen.SelectedUnits.Add(Unit.Gram);
+            screen.WeighingSetting.EnvironmentMode = EnvironmentMode.Stable;
             activity.ActIsDefault = true;
             while (screen.State != ToleranceProfileState.WaitForFinish)
             {
@@ -193,6 +194,9 @@ namespace PRIRONOR.Lars3.Tests.Balance.MoreJobs
             screen.ProceedCommand.Execute();
             await CompletedAsync(activity);
             Assert.Contains("Quality", _h.LastRecord);
+            // The record tells the default flag and the weighing settings written.
+            Assert.Contains("\"Balance:IsDefault\" Value=\"True\"", _h.LastRecord);
+            Assert.Contains("\"Balance:Environment\" Value=\"Stable\"", _h.LastRecord);
         }
 
         /// <summary>

@@ -895,6 +895,8 @@ namespace PRIRONOR.Lars3.Balance.ToleranceProfile
             _savedMwCount = mWCount;
             _savedCalibration = calibration;
             _savedToleranceProfilesExtended.HasMinWeigh = withWithoutMw;
+            _savedToleranceProfilesExtended.IsDefault = actIsDefault;
+            _savedToleranceProfilesExtended.WeighingSetting = calibration != null ? calibration.WeighingSetting : weighingSetting;
             // Existing minimum-weigh entries are removed when the profile loses its calibration or
             // its minimum-weigh link, or when new entries are about to be written. This step comes
             // before any save, so the new entries replace the old ones and are not added to them.
