@@ -9,6 +9,7 @@ using PRIRONOR.Lars3.Balance.Inspection;
 using PRIRONOR.Lars3.Core.Record;
 using PRIRONOR.Lars3.Record;
 using PRIRONOR.Lars3.Tests.Harness;
+using SicsBalance;
 using Xunit;
 
 namespace PRIRONOR.Lars3.Tests.Balance.InspectionData
@@ -67,6 +68,45 @@ namespace PRIRONOR.Lars3.Tests.Balance.InspectionData
             Assert.Equal("B987654321", _balance.Settings.SerialNumber);
             Assert.Equal("T987654321", _balance.Settings.TerminalSerialNumber);
             Assert.Contains("XP0400", _balance.ReceivedCommands);
+        }
+
+        /// <summary>
+        /// The marked key-press counter is reset, then the connection drops while the counters are
+        /// read again: the record still tells the reset.
+        /// </summary>
+        [Fact]
+        public async Task ClearCounterActivityRecordsTheResetWhenTheConnectionDropsDuringTheRefresh()
+        {
+            await _h.Core.UnloadDeviceAsync(CancellationToken.None);
+            _server.Dispose();
+            var server = new DroppingServer(_balance);
+            _server = server;
+            _server.Start();
+            await ConnectAsync();
+            var activity = (ClearCounterActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.Inspection.ClearCounterActivity");
+            var viewModel = ViewModel<ClearCounterActivityViewModel>(activity);
+            activity.Counters.Single(c => c.Value == "1234").Clear = true;
+            server.DropAfter = "XM1043";
+
+            viewModel.ProceedCommand.Execute();
+            await WaitForAsync(() => activity.State == ClearCounterState.Error, "refresh failed");
+
+            Assert.Contains("\"Balance:TotalKeyPresses\" Value=\"Base:Yes\"", _h.LastRecord);
+        }
+
+        /// <summary>The balance's LAN interface, closing the connection once it has answered DropAfter.</summary>
+        private sealed class DroppingServer : SicsBalanceServer
+        {
+            public DroppingServer(SimulatedBalance balance) : base(balance) { }
+
+            public string DropAfter { get; set; }
+
+            protected override string Answer(string line, out bool closeConnection)
+            {
+                var answer = base.Answer(line, out closeConnection);
+                closeConnection |= line == DropAfter;
+                return answer;
+            }
         }
 
         [Fact]

@@ -398,12 +398,13 @@ namespace PRIRONOR.Lars3.Balance.Inspection
                     }
                 }
 
+                this._recordService.AppendPart(formattedResult);
+
                 // update
                 this.CurrentTask = this.Update(this.CancellationTokenSource.Token);
                 await this.CurrentTask;
 
                 // save record
-                this._recordService.AppendPart(formattedResult);
                 this._recordService.FinishRecord();
 
                 this.State = ClearCounterState.ReadyToFinish;
