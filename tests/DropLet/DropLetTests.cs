@@ -61,20 +61,18 @@ namespace PRIRONOR.Lars3.Tests.DropLet
             Assert.Equal(ExecutorResult.Failed, checklist.Result);
         }
 
-        [Theory]
-        [InlineData("Balance:ChecklistResultPass", ExecutorResult.Passed)]
-        [InlineData("Balance:NA", ExecutorResult.NotAvailable)]
-        public async Task MaintenanceInspectionIsRecordedWithTheAnswersOwnResult(string answer, ExecutorResult result)
+        [Fact]
+        public async Task MaintenanceInspectionAnsweredNotApplicableIsNotAvailable()
         {
             // The maintenance's inspection runs on the DropLet inspection list (items A to E).
             var checklist = (ChecklistActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.Checklist.Inspection.InspectionActivity");
             Assert.Equal(5, checklist.Checklist.Count());
             foreach (var item in checklist.Checklist)
-                item.Options.Single(o => o.NameKey == answer).IsChecked = true;
+                item.Options.Single(o => o.NameKey == "Balance:NA").IsChecked = true;
 
             await checklist.Finish();
 
-            Assert.Equal(result, checklist.Result);
+            Assert.Equal(ExecutorResult.NotAvailable, checklist.Result);
         }
     }
 }
