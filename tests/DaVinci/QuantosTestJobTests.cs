@@ -107,6 +107,24 @@ namespace PRIRONOR.Lars3.Tests.DaVinci
         }
 
         [Fact]
+        public async Task MinWeighTestStopsWhenTheDosingLiftCannotReachTheTestPosition()
+        {
+            // The lift stands at 30 of its 50: the move by 20.5 towards the pan would pass its end.
+            _balance.Handle("XM0041 5 30.0");
+            var activity = (MinWeighTestActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.DaVinci.Quantos.MinWeighTestActivity");
+            var screen = ViewModel<MinWeighTestActivityViewModel>(activity);
+            await WaitForAsync(() => screen.State == MinWeighTestState.EnterMinWeighData, "data entry");
+            screen.Activity.SmallestNetWeight = new Weight(0.01m, Unit.Gram);
+            screen.ProceedCommand.Execute();
+            await WaitForAsync(() => screen.State == MinWeighTestState.PutSupportOnPanState && screen.ProceedCommand.CanExecute(), "support");
+            screen.ProceedCommand.Execute();
+            await WaitForAsync(() => screen.ProceedCommand.CanExecute() && (screen.State == MinWeighTestState.ErrorState || screen.State == MinWeighTestState.AdjustMwCarrierState), "moved", 60);
+
+            Assert.Equal(MinWeighTestState.ErrorState, activity.State);
+            Assert.DoesNotContain(_balance.ReceivedCommands, c => c.StartsWith("RM49 1"));
+        }
+
+        [Fact]
         public async Task PowderTestPrimesTheNewHeadThenDosesTenTimesAndPassesEveryCheck()
         {
             _balance.Handle("XM0057 0 1 S QA075-P");

@@ -1102,6 +1102,7 @@ namespace PRIRONOR.Lars3.Balance.DaVinci.Quantos
                                 if (_motorDevicesCtrl.MotorDevicesCtrlState == MotorDevicesCtrlState.Error)
                                 {
                                     State = MinWeighTestState.ErrorState;
+                                    break;
                                 }
 
                                 // Start test.
