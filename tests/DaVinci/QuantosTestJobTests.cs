@@ -159,6 +159,30 @@ namespace PRIRONOR.Lars3.Tests.DaVinci
         }
 
         [Fact]
+        public async Task PowderTestFailsWithoutARecordWhenTheDevicesCannotBeHomedAfterDosing()
+        {
+            _balance.Handle("XM0057 0 1 S QA075-P");
+            // The sample changer refuses every move (XM0055 answers "I"), so homing after the doses fails.
+            _balance.Settings.TerminalFaults.Add("XM0055");
+            var activity = (PowderTestActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.DaVinci.Quantos.PowderTestActivity");
+            var screen = ViewModel<PowderTestActivityViewModel>(activity);
+            var records = (PRIRONOR.Lars3.Core.Record.RecordService)_h.Resolve<PRIRONOR.Lars3.Record.IRecordService>();
+            await WaitForAsync(() => screen.State == PowderTestState.InPreparationState, "preparation");
+            screen.ProceedCommand.Execute();
+            await WaitForAsync(() => screen.State == PowderTestState.EnterPowderTestData && screen.ProceedCommand.CanExecute(), "data entry");
+            var before = records.LastRecordFile;
+
+            screen.ProceedCommand.Execute();
+            await WaitForAsync(() => screen.ProceedCommand.CanExecute() && (screen.State == PowderTestState.ErrorState || screen.State == PowderTestState.ReadyToFinish), "dosed", 60);
+
+            Assert.Equal(PowderTestState.ErrorState, activity.State);
+            Assert.Equal(ExecutorResult.Failed, activity.Result);
+            screen.ProceedCommand.Execute();
+            await CompletedAsync(activity);
+            Assert.Equal(before, records.LastRecordFile);
+        }
+
+        [Fact]
         public async Task PowderTestWithFewerThanTenDosesLeftLimitsTheRepeatsToThem()
         {
             _balance.Handle("XM0057 0 1 S QA075-P");

@@ -1006,12 +1006,18 @@ public class PowderTestActivity : Activity.BaseActivity
 				Result        = ExecutorResult.Failed;
 			}
 
+			// A homing failure, thrown or reported by the motor controller, ends the test in
+			// ErrorState without results or record.
+			if (State == PowderTestState.ErrorState)
+			{
+				Result = ExecutorResult.Failed;
+				return;
+			}
+
 			// The limit is the tolerance percentage of 0.05 g without the target added. For
 			// example, a tolerance of 1.0 gives 0.0005 g. A standard deviation above this only
 			// downgrades Result to a warning.
 			var maxErrorLimit = new Weighing.Weight(0.05m * PowderTestTolerance * 0.01m, Unit.Gram);
-			// Result is decided again after the homing failure above, so a Failed result set
-			// there is replaced.
 			Result = StandardDeviation > maxErrorLimit
 						 ? ExecutorResult.Attention
 				         : ExecutorResult.Passed;
