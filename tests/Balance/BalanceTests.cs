@@ -239,4 +239,33 @@ namespace PRIRONOR.Lars3.Tests.Balance
             Assert.Contains("ClearCounterActivity", _h.LastRecord);
         }
     }
+
+    /// <summary>
+    /// The eccentricity adjustment of the balance base classes as the Tigris balances run it
+    /// (an XP205/A): it switches the balance to its weighing mode before the run.
+    /// </summary>
+    [Collection(SicsBalanceCollection.Name)]
+    public class BalanceEccentricityAdjustmentTests : SicsBalanceTestBase
+    {
+        public override Task InitializeAsync() =>
+            StartConnectedAsync(new SimulatedBalanceSettings { Model = "XP205/A", Modular = true }, Specifications());
+
+        [Fact]
+        public async Task EccentricityAdjustmentCancelledWhileTheModeSwitchesCompletesOnce()
+        {
+            var activity = (EccentricityBaseActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.TigrisBalances.Adjustment.Eccentricity.EccentricityAdjustmentActivity");
+            await ProgramHarness.ActivatedAsync(activity);
+            var completed = 0;
+            activity.Completed += (s, e) => completed++;
+            Task cancel = null;
+            // The operator cancels the job while the balance switches its mode.
+            activity.PropertyChanged += (s, e) => { if (cancel == null && activity.State == EccentricityState.SwitchModeWait) cancel = _h.Executor.CancelAsync(); };
+            ViewModel<EccentricityBaseActivityViewModel>(activity).ProceedCommand.Execute();
+            await WaitForAsync(() => cancel != null, "switching");
+            await cancel;
+            await _h.WaitIdleAsync();
+
+            Assert.Equal(1, completed);
+        }
+    }
 }

@@ -444,7 +444,6 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Eccentricity.Adjustment
                         {
                             Result = ExecutorResult.Canceled;
                             State = EccentricityState.Finished;
-                            RaiseCompleted();
                             break;
                         }
 
