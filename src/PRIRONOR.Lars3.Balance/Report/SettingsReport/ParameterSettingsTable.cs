@@ -65,9 +65,21 @@ namespace PRIRONOR.Lars3.Balance.Report.SettingsReport
                 return false;
             }
 
-            // Compares the collections by reference, not row by row, so two tables with separate
-            // but equal rows are not equal.
-            return Items.Equals(other.Items);
+            // ObservableCollection does not override Equals, so the rows are compared one by one.
+            if (Items.Count != other.Items.Count)
+            {
+                return false;
+            }
+
+            for (int i = 0; i < Items.Count; i++)
+            {
+                if (!Items[i].Equals(other.Items[i]))
+                {
+                    return false;
+                }
+            }
+
+            return true;
         }
         #endregion Compare
 
