@@ -133,6 +133,11 @@ namespace PRIRONOR.Lars3.Balance.DropLet.FirmwareUpdate
       try
       {
         //Reconnect in boot monitor mode
+        // The link of an earlier attempt is closed first, so that its port can be opened again.
+        if ( InternalSicsProcessor != null )
+        {
+          await InternalSicsProcessor.Disconnect();
+        }
         InterfaceName = SerialPort.GetPortNames().LastOrDefault();
         ComPortInterface = new ComPortInterface( InterfaceName, Handshake.XOnXOff)
         {
