@@ -127,6 +127,25 @@ namespace PRIRONOR.Lars3.Tests.Balance
         }
 
         [Fact]
+        public async Task EccentricityAdjustmentCancelledWhileTheModeSwitchesCompletesOnce()
+        {
+            await ConnectAsync();
+            var activity = (EccentricityAdjustmentActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.Adjustment.Eccentricity.EccentricityAdjustmentActivity");
+            await ProgramHarness.ActivatedAsync(activity);
+            var completed = 0;
+            activity.Completed += (s, e) => completed++;
+            Task cancel = null;
+            // The operator cancels the job while the balance switches its mode.
+            activity.PropertyChanged += (s, e) => { if (cancel == null && activity.State == EccentricityState.AwaitingApprovedModeSwitch) cancel = _h.Executor.CancelAsync(); };
+            ViewModel<EccentricityBaseActivityViewModel>(activity).ProceedCommand.Execute();
+            await WaitForAsync(() => cancel != null, "switching");
+            await cancel;
+            await _h.WaitIdleAsync();
+
+            Assert.Equal(1, completed);
+        }
+
+        [Fact]
         public async Task InternalRepeatabilityTestLoadsTheBuiltInWeightThreeTimes()
         {
             await ConnectAsync();

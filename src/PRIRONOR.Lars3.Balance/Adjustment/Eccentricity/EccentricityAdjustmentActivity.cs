@@ -426,7 +426,6 @@ namespace PRIRONOR.Lars3.Balance.Adjustment.Eccentricity
                         {
                             Result = ExecutorResult.Canceled;
                             State = EccentricityState.Finished;
-                            RaiseCompleted();
                             break;
                         }
 
