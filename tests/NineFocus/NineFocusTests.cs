@@ -209,6 +209,27 @@ namespace PRIRONOR.Lars3.Tests.NineFocus
             Assert.Equal(true, _instrument.GetProperty("Service.SaveResult"));
         }
 
+        /// <summary>
+        /// The link drops before the new mode is written: the step shows the error, and Finish, as it says, ends the
+        /// step with a record of the mode the instrument kept.
+        /// </summary>
+        [Fact]
+        public async Task StoreResultsOnOffFinishesAfterAFailedWrite()
+        {
+            var step = (StoreResultsOnOffActivity)await _program.RunActivityAsync(Ns + "Data.StoreResultsOnOff.StoreResultsOnOffActivity");
+            await ProgramHarness.ActivatedAsync(step);
+            var viewModel = (StoreResultsOnOffActivityViewModel)ViewModelOf(step);
+            _instrument.Stop();
+            await Until(() => _program.Core.CoreState == CoreState.Disconnected);
+            viewModel.NewMode = StoreResultsOnOffActivity.ActivateDeactivateModes.Activate;
+
+            viewModel.ProceedCommand.Execute();
+            await Until(() => step.State == StoreResultsOnOffState.ErrorState);
+            await Press(viewModel.ProceedCommand, step);
+
+            Assert.Contains("Key=\"NineFocus:StoreResultsOnOffTitle\" Value=\"" + NineFocusText.Off + "\"", _program.LastRecord);
+        }
+
         [Fact]
         public async Task HomeActivityReadsTheInstrumentAndItsModules()
         {

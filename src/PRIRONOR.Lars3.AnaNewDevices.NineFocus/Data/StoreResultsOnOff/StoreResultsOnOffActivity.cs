@@ -112,8 +112,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Data.StoreResultsOnOff
         bool valueToSet;
 
         /// <summary>
-        /// First call writes the mode (Ready to ReadyToFinish or Error); second call finishes. Any
-        /// other state, including Error and Working, throws.
+        /// First call writes the mode (Ready to ReadyToFinish or Error); second call finishes, also
+        /// after Error. Any other state, including Working, throws.
         /// </summary>
         public async Task Proceed()
         {
@@ -141,10 +141,13 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Data.StoreResultsOnOff
                     }
                     catch (Exception)
                     {
+                        // Nothing was written: the record reports the device's value read on activation.
+                        valueToSet = ActualMode == ActivateDeactivateModes.Activate;
                         State = StoreResultsOnOffState.ErrorState;
                     }
                     break;
                 case StoreResultsOnOffState.ReadyToFinishState:
+                case StoreResultsOnOffState.ErrorState:
                     await Finish();
                     break;
                 default:
