@@ -135,6 +135,16 @@ namespace PRIRONOR.Lars3.Tests.NineFocus
             Assert.Equal(ExecutorResult.Passed, ResultOf(step, item));
         }
 
+        /// <summary>The external NTC adjustment's record names the module type it adjusted, as the instrument returns it.</summary>
+        [Fact]
+        public async Task ExternalNtcAdjustmentNamesItsModuleType()
+        {
+            var step = (AmmCondAdjustmentActivity)await RunStep("Adjustments.AmmCond.AmmCondAdjustmentActivity", "StartAdjustmentJob", NineFocusTest.ExternalNtc30kAdjustment);
+
+            Assert.Equal(ExecutorResult.Passed, ResultOf(step, "ExternalNtc30k"));
+            Assert.Equal("AMM Cond", step.MethodExecutor.ResultXml.Descendants("param").Single(p => (string)p.Attribute("name") == "module_typ").Value);
+        }
+
         /// <summary>
         /// Without the calibration kit's tool file the external NTC adjustment fails before it reaches the instrument:
         /// its row shows Fail and the screen is usable again.

@@ -121,7 +121,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Adjustments
                                             ),
                                             new XElement("param",
                                                 new XAttribute("name", "module_typ"),
-                                                new XAttribute("type", "string")
+                                                new XAttribute("type", "string"),
+                                                "AMM Cond"
                                             )
                                         )
                                     )
