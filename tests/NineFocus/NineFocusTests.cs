@@ -13,6 +13,7 @@ using PRIRONOR.Lars3.Activity.Checklist;
 using PRIRONOR.Lars3.Activity.MultipleChecklist;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.Data.ServiceDate;
+using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses.DeviceCommunication;
 using PRIRONOR.Lars3.AnaNewDevices.Connectors.G5EthernetConnector;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus;
 using PRIRONOR.Lars3.AnaNewDevices.NineFocus.Adjustments.AmmCond;
@@ -143,6 +144,23 @@ namespace PRIRONOR.Lars3.Tests.NineFocus
 
             Assert.Equal(ExecutorResult.Passed, ResultOf(step, "ExternalNtc30k"));
             Assert.Equal("AMM Cond", step.MethodExecutor.ResultXml.Descendants("param").Single(p => (string)p.Attribute("name") == "module_typ").Value);
+        }
+
+        /// <summary>
+        /// The instrument is busy with another method, so a calibration cannot start on it: the step stays not
+        /// performed (and the calibration incomplete) instead of showing Performed.
+        /// </summary>
+        [Theory]
+        [InlineData("Calibrations.AmmCond.AmmCondCalibrationActivity", "StartJob", NineFocusTest.AmmCondConductivityCalibration, "Conductivity")]
+        [InlineData("Calibrations.AmmPhRedoxIon.AmmPhRedoxIonCalibrationActivity", "StartAdjustmentJob", NineFocusTest.AmmPhRedoxIonNtc30kCalibration, "Ntc30k")]
+        [InlineData("Calibrations.SbDesPhRedox.SbDesPhRedoxCalibrationActivity", "StartAdjustmentJob", NineFocusTest.SbDesPhRedoxNtc30kCalibration, "Ntc30k")]
+        public async Task ACalibrationTheInstrumentRefusesIsNotPerformed(string activity, string start, NineFocusTest test, string item)
+        {
+            _instrument.MethodDuration = TimeSpan.FromMinutes(1);
+
+            var step = await RunStep(activity, start, test, () => _program.Resolve<IDeviceCommunication>().ExecuteMethodAsync(CancellationToken.None, "SpHBusy", ""));
+
+            Assert.Equal(ExecutorResult.NotAvailable, ResultOf(step, item));
         }
 
         /// <summary>
@@ -486,12 +504,15 @@ namespace PRIRONOR.Lars3.Tests.NineFocus
             await _program.WaitIdleAsync();
         }
 
-        private async Task<ChecklistActivity> RunStep(string activity, string start, NineFocusTest test)
+        /// <summary>Runs a test of a step; beforeStart brings about what the instrument is like when the test starts.</summary>
+        private async Task<ChecklistActivity> RunStep(string activity, string start, NineFocusTest test, Func<Task> beforeStart = null)
         {
             var step = (ChecklistActivity)await _program.RunActivityAsync(Ns + activity);
             await ProgramHarness.ActivatedAsync(step);
             // The shell finds the step's screen.
             ViewModelOf(step);
+            if (beforeStart != null)
+                await beforeStart();
             await (Task)step.GetType().GetMethod(start).Invoke(step, new object[] { test });
             var running = step.GetType().GetProperty("TestIsRunning");
             await Until(() => !(bool)running.GetValue(step));

@@ -280,9 +280,12 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Calibrations.AmmCond
                 if (MethodExecutor.MethodExecutorState == MethodExecutorState.MethodFinishedState ||
                     MethodExecutor.MethodExecutorState == MethodExecutorState.ExecuteMethodErrorState)
                 {
-                    // An execution error is recorded as Performed, the same as a normal finish,
-                    // and its ResultXml is still stored for the report.
-                    _nineFocusActivityHelper.SetResult(ExecutorResult.Passed, actTestString, Checklist);
+                    // Only a normal finish is recorded as Performed; after an execution error the
+                    // step stays not performed, and the executor's ResultXml is still stored.
+                    if (MethodExecutor.MethodExecutorState == MethodExecutorState.MethodFinishedState)
+                    {
+                        _nineFocusActivityHelper.SetResult(ExecutorResult.Passed, actTestString, Checklist);
+                    }
                     TestIsRunning = false;
                     // Stores the result under the job that was current when the executor changed
                     // state; _actJob is set in StartJob before any work starts, so a second

@@ -304,7 +304,11 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Calibrations.AmmPhRedoxIon
                     MethodExecutor.MethodExecutorState ==
                         MethodExecutorState.ExecuteMethodErrorState)
                 {
-                    _nineFocusActivityHelper.SetResult(ExecutorResult.Passed, actTestString, Checklist);
+                    // An execution error leaves the step not performed.
+                    if (MethodExecutor.MethodExecutorState == MethodExecutorState.MethodFinishedState)
+                    {
+                        _nineFocusActivityHelper.SetResult(ExecutorResult.Passed, actTestString, Checklist);
+                    }
                     ResultXDocuments[_actJob] = MethodExecutor.ResultXml;
                     TestIsRunning = false;
                 }

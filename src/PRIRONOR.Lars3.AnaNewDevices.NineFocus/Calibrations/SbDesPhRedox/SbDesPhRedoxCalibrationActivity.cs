@@ -292,12 +292,15 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Calibrations.SbDesPhRedox
                     TestIsRunning = false;
                 }
 
-                // A run that ends in the error state is recorded the same way as a normal finish,
-                // and its ResultXml is kept.
+                // Only a normal finish is recorded as Performed; a run that ends in the error state
+                // leaves the step not performed, and its ResultXml is kept.
                 if (MethodExecutor.MethodExecutorState == MethodExecutorState.MethodFinishedState ||
                     MethodExecutor.MethodExecutorState == MethodExecutorState.ExecuteMethodErrorState)
                 {
-                    _nineFocusActivityHelper.SetResult(ExecutorResult.Passed, actTestString, Checklist);
+                    if (MethodExecutor.MethodExecutorState == MethodExecutorState.MethodFinishedState)
+                    {
+                        _nineFocusActivityHelper.SetResult(ExecutorResult.Passed, actTestString, Checklist);
+                    }
                     // The result is filed under _actJob, which StartAdjustmentJob sets before the
                     // executor starts. This handler therefore relies on only one job running at a
                     // time.
