@@ -164,6 +164,31 @@ namespace PRIRONOR.Lars3.Tests.NineFocus
         }
 
         /// <summary>
+        /// The link to the instrument drops before a test button is pressed: the test cannot push its import, and
+        /// its row shows Fail.
+        /// </summary>
+        [Theory]
+        [InlineData("FunctionalTests.SbCond.SbCondTestsActivity", "StartJob", NineFocusTest.SbDesConductivityFunctionTest, "Conductivity")]
+        [InlineData("FunctionalTests.SbPhRedox.SbPhRedoxTestsActivity", "StartAdjustmentJob", NineFocusTest.SbDesPhRedoxNtc30kFunctionTest, "Ntc30k")]
+        [InlineData("Maintenance.AmmCond.AmmCondMaintenanceActivity", "StartJob", NineFocusTest.ConductivityMaintenance, "Conductivity")]
+        [InlineData("Maintenance.AmmPhRedoxIon.AmmPhRedoxIonMaintenanceActivity", "StartMaintenanceJob", NineFocusTest.AmmPhRedoxIonPhNtc30kMaintenance, "Ntc30k")]
+        [InlineData("Maintenance.SbDesCond.SbDesCondMaintenanceActivity", "StartJob", NineFocusTest.SbDesNtc30kMaintenance, "Ntc30k")]
+        [InlineData("Maintenance.SbDesPhRedox.SbDesPhRedoxMaintenanceActivity", "StartAdjustmentJob", NineFocusTest.SbDesPhRedoxNtc30kMaintenance, "Ntc30k")]
+        [InlineData("Adjustments.SbDesCond.SbDesCondAdjustmentActivity", "StartAdjustmentJob", NineFocusTest.SbDesCondNtc30kAdjustment, "Ntc30k")]
+        [InlineData("Adjustments.SbDesPhRedox.SbDesPhRedoxAdjustmentActivity", "StartAdjustmentJob", NineFocusTest.SbDesPhRedoxNtc30kAdjustment, "Ntc30k")]
+        public async Task ATestThatCannotStartIsRecordedFailed(string activity, string start, NineFocusTest test, string item)
+        {
+            var step = await RunStep(activity, start, test, async () =>
+            {
+                _instrument.Stop();
+                await Until(() => _program.Core.CoreState == CoreState.Disconnected);
+            });
+
+            Assert.Empty(_runner.MethodsRun);
+            Assert.Equal(ExecutorResult.Failed, ResultOf(step, item));
+        }
+
+        /// <summary>
         /// Without the calibration kit's tool file the external NTC adjustment fails before it reaches the instrument:
         /// its row shows Fail and the screen is usable again.
         /// </summary>
@@ -315,7 +340,7 @@ namespace PRIRONOR.Lars3.Tests.NineFocus
 
         /// <summary>
         /// Without the ISFET kit's tool file the screen says so; a conductivity test started anyway fails before it
-        /// reaches the instrument, and the screen is usable again: the tests can be started and the step finished.
+        /// reaches the instrument, its row shows Fail, and the screen is usable again: the tests can be started and the step finished.
         /// </summary>
         [Fact]
         public async Task AFailedTestRunLeavesTheScreenUsable()
@@ -330,6 +355,7 @@ namespace PRIRONOR.Lars3.Tests.NineFocus
             await Until(() => viewModel.RunConductivityTestAsyncCommand.CanExecute());
 
             Assert.Empty(_runner.MethodsRun);
+            Assert.Equal(ExecutorResult.Failed, ResultOf(step, "Conductivity"));
             Assert.True(viewModel.ProceedCommand.CanExecute());
         }
 

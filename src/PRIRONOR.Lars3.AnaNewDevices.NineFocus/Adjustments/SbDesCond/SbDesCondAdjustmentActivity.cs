@@ -256,9 +256,10 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Adjustments.SbDesCond
             }
             catch (Exception e)
             {
-                // Exceptions are written to the console, end the running state and are never
-                // passed on to the caller.
+                // Exceptions are written to the console, fail the adjustment's item, end the
+                // running state and are never passed on to the caller.
                 Console.WriteLine(e);
+                _nineFocusActivityHelper.SetResult(ExecutorResult.Failed, NineFocusText.Ntc30k, Checklist);
                 TestIsRunning = false;
             }
         }

@@ -414,8 +414,10 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Adjustments.SbDesPhRedox
             catch (Exception exception)
             {
                 // Every failure, including a missing tool file, a push error or an index error, is
-                // written to the console and clears the running flag.
+                // written to the console, fails the adjustment's item and clears the running flag.
                 Console.WriteLine(exception);
+                _nineFocusActivityHelper.SetResult(ExecutorResult.Failed,
+                    index == NineFocusTest.SbDesPhRedoxMvAdjustment ? NineFocusText.PhMv : NineFocusText.Ntc30k, Checklist);
                 TestIsRunning = false;
             }
         }

@@ -388,8 +388,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.AmmCond
                         var zDoc = _functionTestsXmlHelper.CreateFunctionTestXml(NineFocusTest.ConductivityFunctionTest);
 
                         // Throws if no ISFET tool file exists or the index is out of range. The
-                        // exception is swallowed by the catch below, leaving the checklist item
-                        // unchanged.
+                        // catch below records the test as failed.
                         var actToolDoc = _xmlHelper.GetToolXml(IsfetToolFileList.ElementAt(SelectedIsfetToolSnrIndex));
 
                         _xmlHelper.ChangeXmlValue(ref zDoc, "param", "snr", _serialNumbers.ElementAt(SelectedModuleIndex));
@@ -511,6 +510,10 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.AmmCond
             catch (Exception e)
             {
                 Console.WriteLine(e);
+                var failedTest = index == NineFocusTest.StirrerTest ? NineFocusText.StirrerTest
+                    : index == NineFocusTest.ConductivityFunctionTest ? NineFocusText.Conductivity
+                    : index == NineFocusTest.InternalNtc30kFunctionTest ? NineFocusText.InclNtc30k : NineFocusText.ExternalNtc30k;
+                _nineFocusActivityHelper.SetResult(ExecutorResult.Failed, failedTest, Checklist);
                 TestIsRunning = false;
             }
         }

@@ -414,6 +414,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.SbCond
             catch (Exception e)
             {
                 Console.WriteLine(e);
+                _nineFocusActivityHelper.SetResult(ExecutorResult.Failed,
+                    index == NineFocusTest.SbDesConductivityFunctionTest ? NineFocusText.Conductivity : NineFocusText.Ntc30k, Checklist);
                 TestIsRunning = false;
             }
         }

@@ -335,7 +335,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.SbPhRedox
                         NeedsDeviceGuiAttention = true;
                         // The selected index points into the file list, which is in the same order
                         // as VoltMeterToolFilesSnrList shown to the user. With no files, ElementAt
-                        // throws and the catch below swallows the error.
+                        // throws and the catch below records the test as failed.
                         var translatedToolFile = _xmlHelper.GetToolXml(VoltMeterToolFileList.ElementAt(SelectedVoltMeterToolSnrIndex));
                         var functionTestXml = _functionTestsXmlHelper.CreateFunctionTestXml(NineFocusTest.SbDesPhRedoxMvFunctionTest);
                         // Puts the tool's article id into the model attribute and the voltmeter
@@ -398,6 +398,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.FunctionalTests.SbPhRedox
             catch (Exception e)
             {
                 Console.WriteLine(e);
+                _nineFocusActivityHelper.SetResult(ExecutorResult.Failed,
+                    index == NineFocusTest.SbDesPhRedoxMvFunctionTest ? NineFocusText.PhMv : NineFocusText.Ntc30k, Checklist);
                 TestIsRunning = false;
             }
         }

@@ -448,9 +448,13 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmCond
             }
             catch (Exception e)
             {
-                // Any failure while building, pushing or running a job is written to the console
-                // and ends the running state. The caller gets no exception.
+                // Any failure while building, pushing or running a job is written to the console,
+                // fails the job's item and ends the running state. The caller gets no exception.
                 Console.WriteLine(e);
+                var failedTest = index == NineFocusTest.StirrerTest ? NineFocusText.StirrerTest
+                    : index == NineFocusTest.ConductivityMaintenance ? NineFocusText.Conductivity
+                    : index == NineFocusTest.InternalNtc30kMaintenance ? NineFocusText.InclNtc30k : NineFocusText.ExternalNtc30k;
+                _nineFocusActivityHelper.SetResult(ExecutorResult.Failed, failedTest, Checklist);
                 TestIsRunning = false;
             }
         }

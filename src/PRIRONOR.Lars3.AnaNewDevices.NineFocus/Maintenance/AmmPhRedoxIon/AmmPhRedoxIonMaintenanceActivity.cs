@@ -455,9 +455,12 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.AmmPhRedoxIon
             }
             catch (Exception e)
             {
-                // Any failure while preparing or pushing the file ends here. No checklist result
-                // is set for it.
+                // Any failure while preparing or pushing the file ends here and fails the job's item.
                 Console.WriteLine(e);
+                var failedTest = index == NineFocusTest.StirrerTest ? NineFocusText.StirrerTest
+                    : index == NineFocusTest.AmmPhRedoxIonMvMaintenance ? NineFocusText.PhMv
+                    : index == NineFocusTest.AmmPhRedoxIonPhNtc30kMaintenance ? NineFocusText.Ntc30k : NineFocusText.Pt1000;
+                _nineFocusActivityHelper.SetResult(ExecutorResult.Failed, failedTest, Checklist);
                 TestIsRunning = false;
             }
         }

@@ -409,8 +409,10 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.SbDesCond
 			catch (Exception ex)
 			{
 				// Any failure while preparing, pushing or starting the job is written to the
-				// console and ends the running state; the checklist item keeps its previous result.
+				// console, fails the job's item and ends the running state.
 				Console.WriteLine(ex);
+				_nineFocusActivityHelper.SetResult(ExecutorResult.Failed,
+					index == NineFocusTest.SbDesConductivityMaintenance ? NineFocusText.Conductivity : NineFocusText.Ntc30k, Checklist);
 				TestIsRunning = false;
 			}
 		}

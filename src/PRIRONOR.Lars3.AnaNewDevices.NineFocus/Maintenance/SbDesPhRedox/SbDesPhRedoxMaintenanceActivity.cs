@@ -395,6 +395,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Maintenance.SbDesPhRedox
             catch (Exception e)
             {
                 Console.WriteLine(e);
+                _nineFocusActivityHelper.SetResult(ExecutorResult.Failed,
+                    index == NineFocusTest.SbDesPhRedoxMvMaintenance ? NineFocusText.PhMv : NineFocusText.Ntc30k, Checklist);
                 TestIsRunning = false;
             }
         }
