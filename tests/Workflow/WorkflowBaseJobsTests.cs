@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
+using System.Xml.Linq;
 using PRIRONOR.Lars3.Activity.Checklist;
 using PRIRONOR.Lars3.CustomerReportFunctions.CustomerReportItems;
 using PRIRONOR.Lars3.AnaNewDevices.Cellula.HomeActivity;
@@ -119,6 +120,20 @@ namespace PRIRONOR.Lars3.Tests.Workflow
             Assert.Equal("Result", table.getMetaDataValue("Column2Label"));
             Assert.Equal(new[] { "Door: Door passed", "Lamp: Lamp passed" }, Enumerable.Range(0, table.getNoOfChildren())
                 .Select(i => table.getChild(i)).Select(row => row.getMetaDataValue("Column1") + ": " + row.getMetaDataValue("Column2")));
+        }
+
+        [Fact]
+        public async Task XmlDocumentsAddedWithTheToolAreCountedAsSubSections()
+        {
+            using var harness = await OfflineCellula.LoadedAsync();
+            var activity = await harness.RunActivityAsync(typeof(PreparationActivity).FullName);
+            var section = new BinSection(activity);
+            section.AddKeyValue(BinReportReader.NoOfAdditionalActivityDataKey, 0);
+            foreach (var name in new[] { "Meter", "Probe" })
+                BinSectionCreatorTool.BinSection_AddXDocument(activity, ref section, new XDocument(new XElement(name)), name);
+
+            Assert.Equal(2, section.GetValueAsInt(BinReportReader.NoOfSubBinSectionDataKey));
+            Assert.Equal(0, section.GetValueAsInt(BinReportReader.NoOfAdditionalActivityDataKey));
         }
     }
 }

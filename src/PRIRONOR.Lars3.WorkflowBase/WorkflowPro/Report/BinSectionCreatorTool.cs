@@ -14,7 +14,7 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro.Report
         public static void BinSection_AddSubBinSection(ref BinSection binSection, ref BinSection subBinSection)
         {
             int noOfSubBinSection = binSection.GetValueAsInt(BinReportReader.NoOfSubBinSectionDataKey, "");
-            if (0 < noOfSubBinSection)
+            if (0 > noOfSubBinSection)
             {
                 noOfSubBinSection = 0;
                 binSection.AddKeyValue(BinReportReader.NoOfSubBinSectionDataKey, noOfSubBinSection);
@@ -22,9 +22,7 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro.Report
 
             binSection.addChild(ref subBinSection);
             noOfSubBinSection++;
-            // The count is written under NoOfAdditionalActivityDataKey, while the read above uses
-            // NoOfSubBinSectionDataKey.
-            binSection.ReplaceValue(BinReportReader.NoOfAdditionalActivityDataKey, noOfSubBinSection.ToString(),
+            binSection.ReplaceValue(BinReportReader.NoOfSubBinSectionDataKey, noOfSubBinSection.ToString(),
                 EValueType.Int);
         }
 
