@@ -44,6 +44,9 @@ namespace G5Instrument
         /// <summary>Method codes whose checks fail (a module that does not respond, a blocked piston, ...).</summary>
         public HashSet<string> FailingMethods { get; } = new HashSet<string>();
 
+        /// <summary>Method codes that also return the log of their run, a second XML file listed before the result.</summary>
+        public HashSet<string> LoggingMethods { get; } = new HashSet<string>();
+
         /// <summary>The methods started so far, in order (the method codes).</summary>
         public List<string> MethodsRun { get; } = new List<string>();
 
@@ -222,7 +225,7 @@ namespace G5Instrument
             { "methodtypes", new[] { "operation", "template" } },
             { "pdk_datatypes", new[] { "boolean", "@short", "wstring", "decfloat", "@long", "datetime", "sequence", "@record" } },        };
 
-        /// <summary>The result file of a method: "Result_&lt;method&gt;.xml".</summary>
+        /// <summary>The result file of a method: "Result_&lt;method&gt;.xml", after "Log_&lt;method&gt;.xml" for a logging method.</summary>
         public IDictionary<string, byte[]> Run(string method, string comment)
         {
             var code = method.Trim();
@@ -241,7 +244,11 @@ namespace G5Instrument
             var run = new MethodRun(this, code, import, limits);
             var record = run.Build(recordType, import != null && (string)import.Attribute("type") == recordType ? import : null, null);
             var document = new XDocument(new XDeclaration("1.0", "utf-8", null), new XElement("pdk-db", new XElement("resources", record)));
-            return new Dictionary<string, byte[]> { { "Result_" + code + ".xml", Encoding.UTF8.GetBytes(document.Declaration + Environment.NewLine + document.Root) } };
+            var results = new Dictionary<string, byte[]>();
+            if (LoggingMethods.Contains(code))
+                results.Add("Log_" + code + ".xml", Encoding.UTF8.GetBytes(new XElement("log", new XElement("method", code), new XElement("comment", comment)).ToString()));
+            results.Add("Result_" + code + ".xml", Encoding.UTF8.GetBytes(document.Declaration + Environment.NewLine + document.Root));
+            return results;
         }
 
         /// <summary>

@@ -335,6 +335,20 @@ namespace PRIRONOR.Lars3.Tests.Aquarius
             Assert.True(step.ChecklistTests.First().Checklist.All(item => item.Result == ExecutorResult.Passed), string.Join("; ", States));
         }
 
+        /// <summary>A method that returns its log with its result keeps both files, and the test is judged by its result.</summary>
+        [Fact]
+        public async Task MethodWithSeveralResultFilesKeepsEachOfThem()
+        {
+            Runner.LoggingMethods.Add("SANTidPKFTpd");
+
+            var step = await RunTests("Test.DPumpV2.DPumpV2TestActivity");
+
+            var item = step.ChecklistTests.First().Checklist.First();
+            Assert.Equal(ExecutorResult.Passed, item.Result);
+            Assert.Equal(new[] { "Log_SANTidPKFTpd.xml", "Result_SANTidPKFTpd.xml" }, Directory.GetFiles(Path.Combine(CommonBaseConstants.CertificateTempPath, item.TestType.ToString()))
+                .Select(Path.GetFileName).OrderBy(name => name));
+        }
+
         [Fact]
         public async Task PistonForceOutOfLimitsFails()
         {

@@ -384,13 +384,14 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Executor
 										string targetFolder = folder;
 										// Example: a result file "r123.xml" from test X is saved
 										// as "X.xml"; when more than one file comes back they go
-										// into a subfolder named after the test, so several
-										// results keep their own files.
+										// into a subfolder named after the test under their own
+										// names, so several results keep their own files.
 										string fileNameToLocalDrive = TestType.ToString() + Path.GetExtension(fileNameToDevice);
 
 										if (methodResults.Length > 1)
 										{
 											targetFolder = Path.Combine(folder, TestType.ToString());
+											fileNameToLocalDrive = Path.Combine(TestType.ToString(), Path.GetFileName(fileNameToDevice));
 										}
 
 										if (fileNameToDevice.Contains(".xml"))
@@ -409,7 +410,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Executor
 											Directory.CreateDirectory(targetFolder);
 										}
 
-										string filePathToLocalDrive = Path.Combine(targetFolder, fileNameToLocalDrive);
+										string filePathToLocalDrive = Path.Combine(folder, fileNameToLocalDrive);
 
 										await _deviceCommunication.PullFile(cancellationToken, ServiceInterface.DeviceFileSystem.Temp, results[i].FileName, filePathToLocalDrive);
 
