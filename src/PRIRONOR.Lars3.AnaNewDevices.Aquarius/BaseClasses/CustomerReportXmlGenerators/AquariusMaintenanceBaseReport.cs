@@ -1048,9 +1048,9 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReportXmlGen
                 }
                 if (id.Contains("Terminal"))
                 {
-                    maintenanceResult.List.Add("Terminal " + suffix, GetExecutorResult(section.getValue()));
+                    AddResult(maintenanceResult, "Terminal " + suffix + appendText, GetExecutorResult(section.getValue()));
                     
-                    AddSummaryResult(maintenanceResult, "Terminal " + suffix + " " + GetSectionIdSerialNumber(id), GetExecutorResult(section.getValue()));
+                    AddSummaryResult(maintenanceResult, "Terminal " + suffix + appendText + " " + GetSectionIdSerialNumber(id), GetExecutorResult(section.getValue()));
                    
                     uniqueList.Add(id);
                     return;
