@@ -405,6 +405,13 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Executor
                   {
                     var results = _method.GetResults().ToArray();
                     methodResults = results;
+                    Directory.CreateDirectory(CommonBaseConstants.CertificateTempPath);
+                    foreach (var result in results)
+                    {
+                      var fullPath = Path.Combine(CommonBaseConstants.CertificateTempPath, Path.GetFileName(result.FileName));
+                      await _deviceCommunication.PullFile(cancellationToken, DeviceFileSystem.Temp, result.FileName, fullPath);
+                      AddResultsToRecord(_formattedResult, fullPath);
+                    }
                   }
 
                   AquariusExecutorState = AquariusExecutorState.MethodFinishedState;
