@@ -17,6 +17,7 @@ using PRIRONOR.Lars3.AnaNewDevices.Cellula.Tools.PasswordReset;
 using PRIRONOR.Lars3.AnaNewDevices.CommonBaseClasses;
 using PRIRONOR.Lars3.AnaNewDevices.Connectors.G5EthernetConnector;
 using PRIRONOR.Lars3.Shell;
+using PRIRONOR.Lars3.Style.Controls;
 using PRIRONOR.Lars3.Tests.Harness;
 using static PRIRONOR.Lars3.Tests.Harness.ProgramHarness;
 using PRIRONOR.Lars3.WorkflowBase.StdWfActivities.CreateReport;
@@ -100,6 +101,10 @@ namespace PRIRONOR.Lars3.Tests.Cellula
             Assert.Equal("CellCount 3.1", home.PluginList[0].PluginApplVersion);
             Assert.Equal(DateTime.UtcNow.Date, ((DateTime)_instrument.GetProperty("Service.LastDate")).Date);
             Assert.Contains("Base:Connect", _h.LastRecord);
+            // The home reads no battery or fan result: only its model check is known.
+            var screen = (HomeActivityViewModel)new ViewModelLocator(_h.Core).ResolveViewModel(home);
+            Assert.Equal(ItemStatus.Ok, screen.CellulaModelStatus);
+            Assert.Equal(new[] { ItemStatus.Unknown, ItemStatus.Unknown, ItemStatus.Unknown }, new[] { screen.ResultBatteryHealthStatus, screen.ResultBatteryCapacityStatus, screen.ResultFanCheckStatus });
         }
 
         [Theory]

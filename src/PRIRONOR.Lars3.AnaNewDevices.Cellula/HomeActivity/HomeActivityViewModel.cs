@@ -40,12 +40,12 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.HomeActivity
         public IInstrumentInfo InstrumentInfo => _activity.InstrumentInfo;
         public ItemStatus CellulaModelStatus => StatusFromBool(_activity.ModelDesignationIsOk);
         /// <summary>
-        /// The battery health, battery capacity and fan check statuses all take
-        /// ModelDesignationIsOk, so they always show the same value as CellulaModelStatus.
+        /// The home activity reads no battery health, battery capacity or fan check result, so
+        /// these statuses are not known here.
         /// </summary>
-        public ItemStatus ResultBatteryHealthStatus => StatusFromBool(_activity.ModelDesignationIsOk);
-        public ItemStatus ResultBatteryCapacityStatus => StatusFromBool(_activity.ModelDesignationIsOk);
-        public ItemStatus ResultFanCheckStatus => StatusFromBool(_activity.ModelDesignationIsOk);
+        public ItemStatus ResultBatteryHealthStatus => ItemStatus.Unknown;
+        public ItemStatus ResultBatteryCapacityStatus => ItemStatus.Unknown;
+        public ItemStatus ResultFanCheckStatus => ItemStatus.Unknown;
 
         public StatusAndStatistics SettingsStatusAndStats => _activity.SettingsStatusAndStats;
 
