@@ -174,7 +174,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.HomeActivity
 		/// <value>
 		/// The result battery health status.
 		/// </value>
-		public ItemStatus ResultBatteryHealthStatus => StatusFromBool(_activity.ModelDesignationIsOk);
+		public ItemStatus ResultBatteryHealthStatus => ItemStatus.Unknown;
 
 		/// <summary>
 		/// Gets the result battery capacity status.
@@ -182,7 +182,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.HomeActivity
 		/// <value>
 		/// The result battery capacity status.
 		/// </value>
-		public ItemStatus ResultBatteryCapacityStatus => StatusFromBool(_activity.ModelDesignationIsOk);
+		public ItemStatus ResultBatteryCapacityStatus => ItemStatus.Unknown;
 
 		/// <summary>
 		/// Gets the result fan check status.
@@ -190,7 +190,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.HomeActivity
 		/// <value>
 		/// The result fan check status.
 		/// </value>
-		public ItemStatus ResultFanCheckStatus => StatusFromBool(_activity.ModelDesignationIsOk);
+		public ItemStatus ResultFanCheckStatus => ItemStatus.Unknown;
 
 		/// <summary>
 		/// Gets the settings status and stats.
