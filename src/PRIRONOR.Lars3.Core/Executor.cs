@@ -334,12 +334,12 @@ namespace PRIRONOR.Lars3.Core
                 _stickyExecutables.Add(executable);
             }
 
-            // Initialization failures are only logged in PushExecutable, so the executable is
-            // pushed even if InitializeAsync threw.
-            await PushExecutable(executable);
-
             try
             {
+                // An executable whose InitializeAsync throws is not pushed; the failure path below
+                // activates the predecessor again.
+                await PushExecutable(executable);
+
                 // Kept in a field so CancelActiveExecutable can wait for an activation in flight
                 // before popping the executable.
                 _switchingTask = ActivateTopActivity();
@@ -356,7 +356,10 @@ namespace PRIRONOR.Lars3.Core
 
                 // On failure the new executable is removed and the predecessor's activity is
                 // activated again before the error is rethrown.
-                PopExecutable();
+                if (CurrentExecutable == executable)
+                {
+                    PopExecutable();
+                }
 
                 _switchingTask = ActivateTopActivity();
                 await _switchingTask;
@@ -423,6 +426,12 @@ namespace PRIRONOR.Lars3.Core
             catch (Exception x)
             {
                 Logger.Error("Executable " + executable.GetType().FullName + "threw an exception during initialization", x);
+
+                var evt = new ErrorEvent { RelatedException = x };
+                _eventNotifier.Publish(evt);
+
+                _stickyExecutables.Remove(executable);
+                throw;
             }
 
             // Handlers are attached only after initialization so events raised during

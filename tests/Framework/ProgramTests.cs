@@ -5,6 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Activity;
 using PRIRONOR.Lars3.Activity.Checklist;
+using PRIRONOR.Lars3.Connector;
 using PRIRONOR.Lars3.Core;
 using PRIRONOR.Lars3.DSM;
 using PRIRONOR.Lars3.Shell;
@@ -94,6 +95,21 @@ namespace PRIRONOR.Lars3.Tests.Framework
             Assert.Equal(1, harness.ConnectionRequests);
             Assert.Equal(ExecutorState.Idle, harness.Executor.State);
             Assert.Same(home, harness.Executor.CurrentActivity);
+        }
+
+        [Fact]
+        public async Task ExecutableWhoseSetupFailsIsNotRunAndTheFailureIsShown()
+        {
+            using var harness = new ProgramHarness();
+            await harness.StartAsync();
+            // An approved AX balance without its hardware: its maintenance asks the balance whether it is approved.
+            await harness.LoadOfflineAsync("AX205/A");
+            var home = harness.Executor.CurrentActivity;
+
+            await Assert.ThrowsAsync<ConnectorException>(() => harness.RunExecutableAsync("PRIRONOR.Lars3.Balance.TigrisBalances.AxMxUmx.Workflow.MaintenanceExecutable"));
+            Assert.Equal(ExecutorState.Idle, harness.Executor.State);
+            Assert.Same(home, harness.Executor.CurrentActivity);
+            Assert.IsType<ConnectorException>(Assert.Single(harness.Errors));
         }
 
         [Fact]
