@@ -40,8 +40,10 @@ namespace PRIRONOR.Lars3.Ana
                     _allI14Data.Add(value);
                     index++;
                 }
-                catch (Exception)
+                catch (CommandFailedException e) when (e.Response.Data[0] == "L")
                 {
+                    // The instrument answers the index after its last one with "L" (wrong
+                    // parameter); any other failure goes to the caller.
                     isIndexOk = false;
                 }
             }

@@ -19,7 +19,7 @@ namespace PRIRONOR.Lars3.Tests.Ana
     /// </summary>
     public class pHMeterTests : IAsyncLifetime
     {
-        private const string Serial = "PH00000042";
+        internal const string Serial = "PH00000042";
         private readonly ProgramHarness _program = new ProgramHarness();
         private SicsBalanceServer _instrument;
 
@@ -31,14 +31,19 @@ namespace PRIRONOR.Lars3.Tests.Ana
             settings.FactorySettings["XM1001"] = new[] { "3", "2", "2025" };
             _instrument = new SicsBalanceServer(new SimulatedBalance(settings));
             _instrument.Start();
-            _program.AddDevice("pHMeter", Serial, "pH");
-            await _program.StartAsync();
-            var lan = _program.Core.Connectors.OfType<LanSicsConnector>().Single();
+            await ConnectAsync(_program, _instrument);
+        }
+
+        internal static async Task ConnectAsync(ProgramHarness program, SicsBalanceServer instrument)
+        {
+            program.AddDevice("pHMeter", Serial, "pH");
+            await program.StartAsync();
+            var lan = program.Core.Connectors.OfType<LanSicsConnector>().Single();
             var configuration = (LanSicsConfiguration)lan.Configuration;
-            configuration.Host = _instrument.Host;
-            configuration.Port = _instrument.Port;
-            await _program.Core.ConnectAsync(CancellationToken.None, lan);
-            await _program.WaitIdleAsync();
+            configuration.Host = instrument.Host;
+            configuration.Port = instrument.Port;
+            await program.Core.ConnectAsync(CancellationToken.None, lan);
+            await program.WaitIdleAsync();
         }
 
         public async Task DisposeAsync()
@@ -96,6 +101,28 @@ namespace PRIRONOR.Lars3.Tests.Ana
             Assert.Equal(new[] { today.Day.ToString(), today.Month.ToString(), today.Year.ToString() }, Meter.GetSetting("XM1001"));
             Assert.Equal(DateTime.Today.AddMonths(6).Year.ToString(), Meter.GetSetting("XM1002")[2]);
             Assert.Contains("Balance:NextServiceDate", _program.LastRecord);
+        }
+    }
+
+    /// <summary>
+    /// The home activity on an instrument of its own (a second program beside the one of pHMeterTests
+    /// would keep the tests that run alone waiting).
+    /// </summary>
+    public class pHMeterInstrumentListTests
+    {
+        [Fact]
+        public async Task HomeIsNotUpdatedWhenTheInstrumentListBreaksOffMidway()
+        {
+            // The instrument's I14 line of the software versions (3) comes without its value.
+            var settings = new SimulatedBalanceSettings { Model = "pHMeter", SerialNumber = pHMeterTests.Serial, SettlingReadings = 0 };
+            settings.FactoryTables.Add(new IndexedSetting("I14", 1, new[] { "0", "1", "Balance" }, new[] { "1", "1", "pHMeter" }, new[] { "2", "1", "pHMeter" }, new[] { "3", "1" }));
+            using var instrument = new SicsBalanceServer(new SimulatedBalance(settings));
+            instrument.Start();
+            using var program = new ProgramHarness();
+            await pHMeterTests.ConnectAsync(program, instrument);
+
+            Assert.False(Assert.IsType<HomeActivity>(program.Executor.CurrentActivity).IsUpdated);
+            await program.Core.Shutdown();
         }
     }
 }
