@@ -199,9 +199,9 @@ namespace PRIRONOR.Lars3.Sics.Balance
             bool isIndexOk = true;
             int index = 0;
             _allI14Data.Clear();
-            // Requests I14 0, 1, 2 and so on until one request throws. Any exception ends the loop
-            // silently, including cancellation and parsing errors. Example: if arguments 0 to 6
-            // answer and 7 fails, seven lists are stored.
+            // Requests I14 0, 1, 2 and so on until the balance answers "L" (wrong parameter) for the
+            // index after its last one; any other failure goes to the caller. Example: if arguments
+            // 0 to 6 answer and 7 is refused, seven lists are stored.
             while (isIndexOk)
             {
                 try
@@ -209,7 +209,7 @@ namespace PRIRONOR.Lars3.Sics.Balance
                     _allI14Data.Add(await GetParameterListAsync(index, sicsClient, cancellationToken));
                     index++;
                 }
-                catch (Exception)
+                catch (CommandFailedException e) when (e.Response.Data[0] == "L")
                 {
                     isIndexOk = false;
                 }
