@@ -471,12 +471,13 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Adjustment.LeastSquare
 
         /// <summary>
         /// Creates a native n x 1 array sized to the number of readings and copies the readings
-        /// into its data buffer. It returns an unmanaged copy of the array header, allocated with
-        /// AllocHGlobal.
+        /// into its data buffer. It returns the native array itself, which emxDestroyArray_real_T
+        /// frees.
         /// </summary>
         private static nint argInit_Unboundedx1_real_T()
         {
-            var emxArray = Marshal.PtrToStructure<emxArray_real_T>(emxCreate_real_T(_blockSevenWeightValues.Count, 1));
+            var pArray = emxCreate_real_T(_blockSevenWeightValues.Count, 1);
+            var emxArray = Marshal.PtrToStructure<emxArray_real_T>(pArray);
 	        _logger.Debug("Gesammelte Werte");
 
 	        foreach (var value in _blockSevenWeightValues)
@@ -487,8 +488,6 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Adjustment.LeastSquare
 	        var values = _blockSevenWeightValues.ToArray();
             Marshal.Copy(values, 0, emxArray.data, values.Length);
            
-            var pArray = Marshal.AllocHGlobal(Marshal.SizeOf(emxArray));
-            Marshal.StructureToPtr(emxArray, pArray, false);
             return pArray;
         }
         
