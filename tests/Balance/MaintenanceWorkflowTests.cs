@@ -3,6 +3,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Activity.Checklist;
 using PRIRONOR.Lars3.Balance;
+using PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Adjustment.LeastSquare;
 using PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Test;
 using PRIRONOR.Lars3.Balance.Inspection;
 using PRIRONOR.Lars3.Balance.BaseClasses.Workflow.Maintenance;
@@ -112,6 +113,32 @@ namespace PRIRONOR.Lars3.Tests.Balance
             await _h.WaitIdleAsync();
             Assert.Equal(ExecutorResult.Passed, dashboard.Result);
             Assert.NotSame(dashboard, _h.Executor.CurrentActivity);
+        }
+
+        /// <summary>
+        /// A least-squares linearization whose test weights were never placed: the solver finds no
+        /// load and fails, so the run ends in its error and writes nothing to the balance.
+        /// </summary>
+        [Fact]
+        public async Task LeastSquareLinearizationWritesNothingWhenTheSolverFails()
+        {
+            var activity = (LeastSquareActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Adjustment.LeastSquare.LeastSquareActivity");
+            var viewModel = ViewModel<LeastSquareActivityViewModel>(activity);
+            await WaitForAsync(() => activity.ActLeastSquareLinState == LeastSquareLinState.Ready, "service mode");
+
+            while (activity.ActLeastSquareLinState == LeastSquareLinState.Ready
+                || activity.ActLeastSquareLinState == LeastSquareLinState.LsLinStarted && activity.ActJobPos < activity.JobCollection.Count)
+            {
+                var position = activity.ActJobPos;
+                viewModel.ProceedCommand.Execute();
+                await WaitForAsync(() => activity.ActJobPos > position && activity.ActLeastSquareLinState != LeastSquareLinState.LsLinRunning, "job " + (position + 1), 30);
+            }
+
+            Assert.Equal(LeastSquareLinState.Error, activity.ActLeastSquareLinState);
+            viewModel.ProceedCommand.Execute();
+            await CompletedAsync(activity);
+            // XP0207 keeps the one value the balance had.
+            Assert.Equal(new[] { "0", "0" }, Assert.Single(_balance.GetTable("XP0207")));
         }
     }
 }

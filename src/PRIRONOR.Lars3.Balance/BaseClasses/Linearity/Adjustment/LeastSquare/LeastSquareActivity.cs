@@ -251,13 +251,13 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Adjustment.LeastSquare
             _logger.Debug("Block sieben gelesen");
 
             // The solver runs only after the final job's reading. With 22 jobs that happens when
-            // ActJobPos reaches 22.
+            // ActJobPos reaches 22. A failed solver run leaves nothing to write: the state is Error.
             if (ActJobPos == JobCollection.Count)
             {
                 _logger.Debug("Starte Berechnungen");
-                main_LSLinLars();
+                var solved = main_LSLinLars();
                 _logger.Debug("Berechnungen abgeschlossen");
-                ActLeastSquareLinState = LeastSquareLinState.ReadyToWriteLsLinToDevice;
+                ActLeastSquareLinState = solved ? LeastSquareLinState.ReadyToWriteLsLinToDevice : LeastSquareLinState.Error;
             }
         }
 
@@ -493,9 +493,10 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Adjustment.LeastSquare
         
         /// <summary>
         /// Calls the native solver with model flag 4 and wstd 0.0001. It receives 8 result values,
-        /// which are appended to the values that are later written to the device.
+        /// which are appended to the values that are later written to the device. Returns false
+        /// when the solver reports a failure (a negative status).
         /// </summary>
-        private static void main_LSLinLars()
+        private static bool main_LSLinLars()
         {
             nint emxArg1;
 
@@ -533,7 +534,7 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Adjustment.LeastSquare
             }
 
             emxDestroyArray_real_T(emxArg1);
-            return;
+            return status >= 0;
         }
 
         protected override void OnReset()
