@@ -11,6 +11,8 @@ using PRIRONOR.Lars3.Balance.Adjustment.Sensitivity.ExternalServiceSensitivity;
 using PRIRONOR.Lars3.Balance.Adjustment.Sensitivity.ExternalUserSensitivity;
 using PRIRONOR.Lars3.Balance.Adjustment.Sensitivity.InternalServiceSensitivity;
 using PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Adjustment;
+using PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Test;
+using PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Test.Differential;
 using PRIRONOR.Lars3.Balance.BaseClasses.Sensitivity.Adjustment;
 using PRIRONOR.Lars3.Balance.Calibration;
 using PRIRONOR.Lars3.Balance.Checklist.DoorTest;
@@ -281,6 +283,40 @@ namespace PRIRONOR.Lars3.Tests.Balance
             Assert.NotNull(downloader.GetDownloadedFile(FileType.DeviceConfigurationFile, serialNumber));
             viewModel.ProceedCommand.Execute();
             await CompletedAsync(activity);
+        }
+
+        /// <summary>
+        /// The differential linearity test on a balance whose host unit is the kilogram: after the
+        /// tared 100 g preload, the 100 g test weight on top is the target and is read.
+        /// </summary>
+        [Fact]
+        public async Task LinearityDifferentialTestOnAKilogramHostReadsTheTestWeightOnTheTaredPreload()
+        {
+            _balance.Handle("M21 0 1");
+            var activity = (LinearityDifferentialBaseTestActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.Test.Linearity.Differential.LinearityDifferentialTestActivity");
+            await ProgramHarness.ActivatedAsync(activity);
+            var screen = ViewModel<LinearityDifferentialBaseTestActivityViewModel>(activity);
+            // Waits for the state, then loads the pan or (no load) presses Next.
+            async Task Next(LinearityTestState state, decimal? load = null)
+            {
+                await WaitForAsync(() => activity.State == state, state.ToString());
+                if (load != null) _balance.Load = load.Value;
+                else screen.ProceedCommand.Execute();
+            }
+            await Next(LinearityTestState.AwaitingSettingsConfirmation);
+            await Next(LinearityTestState.AwaitingPanEmptyConfirmation);
+            await Next(LinearityTestState.AwaitingTestWeightLoad, 100m);
+            await Next(LinearityTestState.AwaitingTestWeightTakeoverRequest);
+            await Next(LinearityTestState.AwaitingPreloadMove, 0m);
+            await Next(LinearityTestState.AwaitingPreload, 100m);
+            await Next(LinearityTestState.AwaitingPreloadWeightTakeoverRequest);
+            await Next(LinearityTestState.AwaitingTestWeightLoad, 200m);
+            await Next(LinearityTestState.AwaitingTestWeightTakeoverRequest);
+            await WaitForAsync(() => activity.State == LinearityTestState.ReadyToFinish, "tested", 30);
+
+            // The load cell's linearity error gives 100.0028 and 100.0023 g: 0.25 mg off their mean.
+            Assert.Equal(0.00025m, activity.LinTestResult.LinearityDeviation.Gram);
+            Assert.Equal(ExecutorResult.Failed, screen.Result);
         }
     }
 

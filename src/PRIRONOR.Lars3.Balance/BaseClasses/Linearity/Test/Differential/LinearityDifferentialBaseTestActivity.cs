@@ -549,14 +549,13 @@ namespace PRIRONOR.Lars3.Balance.BaseClasses.Linearity.Test.Differential
             {
                 if (LTestResult.CountMeasurementFinished() > 0 && LTestResult.CurrentMeasurement?.StepState == EnumStepState.None)
                 {
-                    // Only the gram figure is taken over, in the host unit; the weight that
-                    // results is rebuilt in grams.
-                    Weight currentLoadWeight = new Weight(CurrentTareValue.Gram, HostUnit);
+                    // The current tare is the load that the tare took off the reading.
+                    Weight currentLoadWeight = CurrentTareValue;
                     distanceCenterToCurrentWeight = new Weight(PreloadStepWeight.Gram - currentLoadWeight.Gram);
                 }
                 else if (LTestResult.CurrentMeasurement?.StepState == EnumStepState.InProgress)
                 {
-                    Weight currentLoadWeight = new Weight(CurrentTareValue.Gram, HostUnit);
+                    Weight currentLoadWeight = CurrentTareValue;
                     distanceCenterToCurrentWeight = new Weight(PreloadStepWeight.Gram - currentLoadWeight.Gram + LTestResult.WeightRange.Gram);
                 }
             }
