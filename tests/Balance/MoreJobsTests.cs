@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.ServiceModel;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 using PRIRONOR.Lars3.Activity.Checklist;
@@ -272,6 +273,46 @@ namespace PRIRONOR.Lars3.Tests.Balance.MoreJobs
             Assert.Equal(VerifyStatus.Fail, viewModel.ReadabilityStatus);
             viewModel.ProceedCommand.Execute();
             await CompletedAsync(activity);
+        }
+
+        /// <summary>
+        /// A Proceed whose weight cannot be read (the connection drops after the level is read)
+        /// fails the verification instead of starting the service with the unit unchecked.
+        /// </summary>
+        [Fact]
+        public async Task DirectConnectFailsTheVerificationWhenTheWeightCannotBeRead()
+        {
+            await _h.Core.UnloadDeviceAsync(CancellationToken.None);
+            _server.Dispose();
+            var server = new DroppingServer(_balance);
+            _server = server;
+            _server.Start();
+            await ConnectAsync();
+            var activity = (DirectConnectMiraCalActivity)await _h.RunActivityAsync(Ns + "DirectConnect.DirectConnectMiraCalActivity");
+            var viewModel = ViewModel<DirectConnectMiraCalActivityViewModel>(activity);
+            await WaitForAsync(() => activity.State == DirectConnectMiraCalState.AwaitingServiceStart, "verified");
+            server.DropAfter = "I28";
+
+            viewModel.ProceedCommand.Execute();
+            await WaitForAsync(() => activity.State != DirectConnectMiraCalState.AwaitingServiceStart, "verified again");
+
+            Assert.Equal(DirectConnectMiraCalState.VerificationFailed, activity.State);
+            Assert.Equal(VerifyStatus.NotAvailable, viewModel.MeasurementUnitStatus);
+        }
+
+        /// <summary>The balance's LAN interface, closing the connection once it has answered DropAfter.</summary>
+        private sealed class DroppingServer : SicsBalanceServer
+        {
+            public DroppingServer(SimulatedBalance balance) : base(balance) { }
+
+            public string DropAfter { get; set; }
+
+            protected override string Answer(string line, out bool closeConnection)
+            {
+                var answer = base.Answer(line, out closeConnection);
+                closeConnection |= line == DropAfter;
+                return answer;
+            }
         }
 
         /// <summary>

@@ -549,13 +549,13 @@ namespace PRIRONOR.Lars3.Balance.DirectConnect
             ReadabilityStatus = readabilityStatus;
 
 
-            // The final state ignores the level and readability results: only serial, model, unit
-            // and a load range of exactly InRange decide between VerificationFailed and
-            // AwaitingServiceStart. This overwrites any VerificationFailed set earlier in this
-            // method, so those earlier assignments only show briefly through property change.
+            // The final state ignores the level and readability results: only serial, model, a
+            // unit that was checked and passed, and a load range of exactly Normal decide between
+            // VerificationFailed and AwaitingServiceStart. Every VerificationFailed set earlier in
+            // this method meets one of these conditions, so it stands.
             State = (SerialNumberStatus == VerifyStatus.Fail ||
                 InstrumentTypeStatus == VerifyStatus.Fail ||
-                MeasurementUnitStatus == VerifyStatus.Fail ||
+                MeasurementUnitStatus != VerifyStatus.Pass ||
                 WeightStatus != LoadRange.Normal)
 
                 ?
