@@ -300,6 +300,26 @@ namespace PRIRONOR.Lars3.Tests.Balance.MoreJobs
             Assert.Equal(VerifyStatus.NotAvailable, viewModel.MeasurementUnitStatus);
         }
 
+        /// <summary>
+        /// A Proceed after a failed verification, with the balance's connection lost, asks for the
+        /// connection.
+        /// </summary>
+        [Fact]
+        public async Task DirectConnectAsksForTheConnectionWhenItIsLostAfterAFailedVerification()
+        {
+            var activity = (DirectConnectMiraCalActivity)await _h.RunActivityAsync(Ns + "DirectConnect.DirectConnectMiraCalActivity");
+            var viewModel = ViewModel<DirectConnectMiraCalActivityViewModel>(activity);
+            await WaitForAsync(() => activity.State == DirectConnectMiraCalState.AwaitingServiceStart, "verified");
+            _balance.Load = 300m;
+            viewModel.ProceedCommand.Execute();
+            await WaitForAsync(() => activity.State == DirectConnectMiraCalState.VerificationFailed, "overload found");
+            var requests = _h.ConnectionRequests;
+            _server.Stop();
+
+            viewModel.ProceedCommand.Execute();
+            await WaitForAsync(() => _h.ConnectionRequests > requests, "connection asked for");
+        }
+
         /// <summary>The balance's LAN interface, closing the connection once it has answered DropAfter.</summary>
         private sealed class DroppingServer : SicsBalanceServer
         {

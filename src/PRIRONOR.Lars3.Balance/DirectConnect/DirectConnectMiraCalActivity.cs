@@ -339,7 +339,15 @@ namespace PRIRONOR.Lars3.Balance.DirectConnect
                     }
                     break;
                 case DirectConnectMiraCalState.VerificationFailed:
-                    await Validation(CancellationTokenSource.Token);
+                    try
+                    {
+                        await Validation(CancellationTokenSource.Token);
+                    }
+                    catch (ConnectorException)
+                    {
+                        _eventNotifier.Publish(new ConnectionRequiredEvent());
+                        break;
+                    }
                     if (State == DirectConnectMiraCalState.AwaitingServiceStart)
                     {
                         if (priorReadabilityStatus != VerifyStatus.Fail && ReadabilityStatus == VerifyStatus.Fail)
