@@ -147,6 +147,23 @@ namespace PRIRONOR.Lars3.Tests.MarcoPolo
             Assert.Equal(LoadMinWeighState.Finished, activity.State);
         }
 
+        /// <summary>
+        /// A method on the balance whose name is longer than 20 characters or whose tolerance has
+        /// more than two decimals cannot be loaded: the screen says so instead of offering defaults.
+        /// </summary>
+        [Theory]
+        [InlineData("\"Method name of 21 chr\" \"1s, 0.5%\"")]
+        [InlineData("\"Method A\" \"1s, 0.125%\"")]
+        public async Task LoadMinWeighTellsOfAMethodItCannotLoad(string method)
+        {
+            _balance.Handle("XM1004 1 " + method);
+            var activity = (LoadMinWeighActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.MarcoPolo.LoadMinWeigh.LoadMinWeighActivity");
+            var screen = ViewModel<LoadMinWeighActivityViewModel>(activity);
+
+            Assert.False(screen.IsEditViewVisible);
+            Assert.Equal(PRIRONOR.Lars3.Balance.Properties.Text.LoadMinWeighDataNotSuported, screen.Instruction.Text);
+        }
+
         [Fact]
         public async Task FirmwareUpdateCopiesTheSelectedPackageOnce()
         {

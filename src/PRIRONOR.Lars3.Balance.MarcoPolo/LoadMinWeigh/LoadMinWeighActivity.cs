@@ -275,6 +275,9 @@ namespace PRIRONOR.Lars3.Balance.MarcoPolo.LoadMinWeigh
                         catch (Exception e)
                         {
                             Console.WriteLine(e);
+                            // A loaded value the fields do not take cannot be loaded here, as
+                            // with a wrong software version.
+                            State = LoadMinWeighState.HandleWrongSoftwareVersion;
                         }
                     }
                     else
