@@ -194,7 +194,9 @@ namespace PRIRONOR.Lars3.Tests.DaVinci
 
             Assert.Equal(PowderTestState.InDosagesLess10State, activity.State);
             Assert.Equal(5, activity.PowderTestRepeats);
-            Assert.Equal("XM0052 0", _balance.ReceivedCommands.Last(c => c.StartsWith("XM0052")));
+            // The head is still usable: it is locked and the lift goes to its safe position for the doses.
+            Assert.Equal("XM0052 1", _balance.ReceivedCommands.Last(c => c.StartsWith("XM0052")));
+            Assert.Contains("XM0058 2", _balance.ReceivedCommands);
             Assert.Throws<ArgumentException>(() => activity.PowderTestRepeats = 6);
             Assert.Throws<ArgumentException>(() => activity.PowderTestTolerance = 50m);
             // A refused entry leaves the value the test runs with unchanged.

@@ -446,13 +446,14 @@ public class PowderTestActivity : Activity.BaseActivity
 				return false;
 			}
 
-			// With fewer than 10 doses left, the repeats are capped to what remains. Proceed from
-			// InDosagesLess10State then goes straight to data entry.
+			// With fewer than 10 doses left, the repeats are capped to what remains. The head is
+			// still usable, so the caller locks it; Proceed from InDosagesLess10State then goes
+			// straight to data entry.
 			if (RemainingDosages < 10)
 			{
 				PowderTestRepeats = RemainingDosages;
 				State             = PowderTestState.InDosagesLess10State;
-				return false;
+				return true;
 			}
 		}
 		catch (Exception)
