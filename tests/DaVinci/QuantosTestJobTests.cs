@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Balance.DaVinci.Quantos;
@@ -84,6 +85,40 @@ namespace PRIRONOR.Lars3.Tests.DaVinci
             screen.ProceedCommand.Execute();
             await CompletedAsync(activity);
             Assert.Contains("PRIRONOR.Lars3.Balance.DaVinci.Quantos.MinWeighTestActivity", _h.LastRecord);
+        }
+
+        /// <summary>
+        /// Under a culture with a decimal comma the positions the balance sends with a point keep
+        /// their value: the pin goes to its extent 5.8 and the lift (at 2.0) by its extent less the offset.
+        /// </summary>
+        [Theory]
+        [InlineData("120", "XM0041 5 91.0")]
+        public async Task MinWeighTestUnderACommaCultureMovesThePinAndTheLiftToThePositionsTheBalanceSends(string liftExtent, string liftMove)
+        {
+            _balance.Handle("XM1092 5 0 " + liftExtent + " 0 0");
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var activity = (MinWeighTestActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.DaVinci.Quantos.MinWeighTestActivity");
+                var screen = ViewModel<MinWeighTestActivityViewModel>(activity);
+                await WaitForAsync(() => screen.State == MinWeighTestState.EnterMinWeighData, "data entry");
+                screen.Activity.SmallestNetWeight = new Weight(0.01m, Unit.Gram);
+                foreach (var step in new[] { MinWeighTestState.PutSupportOnPanState, MinWeighTestState.AdjustMwCarrierState, MinWeighTestState.ReadyToFinish })
+                {
+                    screen.ProceedCommand.Execute();
+                    await WaitForAsync(() => screen.ProceedCommand.CanExecute() && (screen.State == step || screen.State == MinWeighTestState.ErrorState), step.ToString(), 60);
+                }
+
+                Assert.Equal(MinWeighTestState.ReadyToFinish, activity.State);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+
+            Assert.Contains(liftMove, _balance.ReceivedCommands);
+            Assert.Contains("XM0041 6 \"5.8\"", _balance.ReceivedCommands);
         }
 
         [Fact]

@@ -711,10 +711,9 @@ namespace PRIRONOR.Lars3.Balance.DaVinci.Quantos
             // This device holds test weights and moves them from weigh chamber to the home position.
             var maxPinPos = await _motorDevicesCtrl.GetLowestPinPosition();
             await LockHead(); // Move weight transport gripper to balance platform and lock head.
-            // The parse uses the current culture while the output uses the invariant one. A device
-            // string with a decimal point may therefore read differently under cultures that use a
-            // comma.
-            maxPinPos = float.Parse(maxPinPos).ToString(CultureInfo.InvariantCulture);
+            // The device string has a decimal point, so it is parsed and written back in the
+            // invariant culture.
+            maxPinPos = float.Parse(maxPinPos, CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture);
             await CloseMwWindow(); // Not needed so close it.
             // The pin position after locking is the rest position. The test weight is returned
             // there after each loaded reading.
