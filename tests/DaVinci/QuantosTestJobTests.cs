@@ -93,6 +93,7 @@ namespace PRIRONOR.Lars3.Tests.DaVinci
         /// </summary>
         [Theory]
         [InlineData("120", "XM0041 5 91.0")]
+        [InlineData("50.5", "XM0041 5 23.0")]
         public async Task MinWeighTestUnderACommaCultureMovesThePinAndTheLiftToThePositionsTheBalanceSends(string liftExtent, string liftMove)
         {
             _balance.Handle("XM1092 5 0 " + liftExtent + " 0 0");
@@ -108,9 +109,8 @@ namespace PRIRONOR.Lars3.Tests.DaVinci
                 {
                     screen.ProceedCommand.Execute();
                     await WaitForAsync(() => screen.ProceedCommand.CanExecute() && (screen.State == step || screen.State == MinWeighTestState.ErrorState), step.ToString(), 60);
+                    Assert.Equal(step, activity.State);
                 }
-
-                Assert.Equal(MinWeighTestState.ReadyToFinish, activity.State);
             }
             finally
             {

@@ -1041,9 +1041,9 @@ namespace PRIRONOR.Lars3.Balance.DaVinci.Quantos
                             float LowestPos;
                             try
                             {
-                                // The position string is parsed with the current culture, while
-                                // the position sent back uses the invariant culture.
-                                LowestPos = float.Parse(await _motorDevicesCtrl.GetLowestDosingLiftPosition());
+                                // The position string is parsed, and the position sent back
+                                // written, in the invariant culture.
+                                LowestPos = float.Parse(await _motorDevicesCtrl.GetLowestDosingLiftPosition(), CultureInfo.InvariantCulture);
                                 if (_motorDevicesCtrl.MotorDevicesCtrlState == MotorDevicesCtrlState.Error)
                                 {
                                     State = MinWeighTestState.ErrorState;
