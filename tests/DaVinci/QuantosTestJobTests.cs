@@ -94,6 +94,7 @@ namespace PRIRONOR.Lars3.Tests.DaVinci
         [Theory]
         [InlineData("120", "XM0041 5 91.0")]
         [InlineData("50.5", "XM0041 5 23.0")]
+        [InlineData("50.0", "XM0041 5 22.5")]
         public async Task MinWeighTestUnderACommaCultureMovesThePinAndTheLiftToThePositionsTheBalanceSends(string liftExtent, string liftMove)
         {
             _balance.Handle("XM1092 5 0 " + liftExtent + " 0 0");

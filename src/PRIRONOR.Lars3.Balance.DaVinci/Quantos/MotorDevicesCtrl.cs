@@ -491,7 +491,7 @@ namespace PRIRONOR.Lars3.Balance.DaVinci.Quantos
             decimal relPos;
 
             // Text that fails to parse sets Error without a DeviceMessage.
-            if (Decimal.TryParse(position, out relPos))
+            if (Decimal.TryParse(position, NumberStyles.Number, CultureInfo.InvariantCulture, out relPos))
             {
                 MotorDevicesCtrlState = MotorDevicesCtrlState.Running;
 
