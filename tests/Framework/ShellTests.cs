@@ -96,6 +96,11 @@ namespace PRIRONOR.Lars3.Tests.Framework
             var display = Assert.IsType<PressureDisplay>(Assert.Single(shell.RunningTools));
             await WaitForAsync(() => display.State == PressureDisplayState.DisplayingPressure
                 && decimal.TryParse(display.CurrentPressure, NumberStyles.Any, CultureInfo.CurrentCulture, out var bar) && bar == 0.3m, "pressure");
+            // The pump goes away: the display shows it offline, without a pressure.
+            server.Stop();
+            await WaitForAsync(() => display.State == PressureDisplayState.Offline && display.CurrentPressure == null, "offline");
+            await Task.Delay(1500);
+            Assert.Equal(PressureDisplayState.Offline, display.State);
             shell.StopTool(display.GetType().FullName);
             Assert.Empty(shell.RunningTools);
         }

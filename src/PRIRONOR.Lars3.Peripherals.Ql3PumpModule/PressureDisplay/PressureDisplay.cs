@@ -169,9 +169,9 @@ namespace PRIRONOR.Lars3.Peripherals.Ql3PumpModule.PressureDisplay {
                 return pressure.ToString(CultureInfo.CurrentCulture);
             }
             catch (Exception) {
-                // Any read failure, including the parse error, shows as an empty string rather
-                // than propagating.
-                return "";
+                // Any read failure, including the parse error, reaches the poll loop, which shows
+                // the pump offline and backs off.
+                throw;
             }
         }
 
