@@ -92,12 +92,24 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Osmanthus.Data.HistoryExport
 			);
 		}
 
-		public Task GetFile()
+		public async Task GetFile()
 		{
 			// Set before Proceed, so CanGetFile is already false even if Proceed throws.
 			_historyExportPerformed = true;
 
-			return Proceed();
+			// A fetch that throws ends in the error state, so Finish reports it as failed.
+			try
+			{
+				await Proceed();
+			}
+			catch (Exception exception)
+			{
+				Logger.Error(exception.Message);
+
+				Result = ExecutorResult.Failed;
+
+				OsmanthusExecutorState = OsmanthusExecutorState.ErrorState;
+			}
 		}
 
 		public async Task Finish()
