@@ -113,6 +113,8 @@ namespace PRIRONOR.Lars3.Tests.Workflow
                 BinSectionCreatorTool.NamedTableCreator_AddTableRowToBinSection(ref section, check, check);
                 BinSectionCreatorTool.NamedTableCreator_AddCellToLastTableRowOfBinSection(ref section, "Check", check);
                 BinSectionCreatorTool.NamedTableCreator_AddCellToLastTableRowOfBinSection(ref section, 2, check + " passed");
+                // A column without mapping keeps its cell per row as well.
+                BinSectionCreatorTool.NamedTableCreator_AddCellToLastTableRowOfBinSection(ref section, 3, check + " note");
             }
 
             var table = BinSectionConverter.ConverterBinSectionToNamedTableWithRow(section, NamedTableType.TwoColumnTable);
@@ -120,6 +122,7 @@ namespace PRIRONOR.Lars3.Tests.Workflow
             Assert.Equal("Result", table.getMetaDataValue("Column2Label"));
             Assert.Equal(new[] { "Door: Door passed", "Lamp: Lamp passed" }, Enumerable.Range(0, table.getNoOfChildren())
                 .Select(i => table.getChild(i)).Select(row => row.getMetaDataValue("Column1") + ": " + row.getMetaDataValue("Column2")));
+            Assert.Equal("Lamp note", section.GetValueAsString("ANONYM_COLUMN_3_2"));
         }
 
         [Fact]

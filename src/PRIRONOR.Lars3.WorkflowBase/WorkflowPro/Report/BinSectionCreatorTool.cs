@@ -150,8 +150,8 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro.Report
 
         /// <summary>
         /// columnIndex is 1-based. The cell key is the column mapping prefix plus "_" plus the row
-        /// number, as ConverterBinSectionToNamedRow reads it, or ANONYM_COLUMN_ plus the index when
-        /// there is no mapping.
+        /// number, as ConverterBinSectionToNamedRow reads it, or ANONYM_COLUMN_ plus the index plus
+        /// "_" plus the row number when there is no mapping.
         /// </summary>
         public static void NamedTableCreator_AddCellToLastTableRowOfBinSection(ref BinSection binSelection, int columnIndex, string cellData, bool replaceIfExist = false)
         {
@@ -169,7 +169,7 @@ namespace PRIRONOR.Lars3.WorkflowBase.WorkflowPro.Report
 
             string cellKey = binSelection.GetValueAsString(BinReportReader.TableColumnMappingKey + @"_" + columnIndex.ToString(), "");
             if (string.IsNullOrEmpty(cellKey))
-                cellKey = @"ANONYM_COLUMN_" + columnIndex.ToString();
+                cellKey = @"ANONYM_COLUMN_" + columnIndex.ToString() + "_" + noOfRows.ToString();
             else
                 cellKey = cellKey + "_" + noOfRows.ToString();
 
