@@ -142,6 +142,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Cellula.Data.StartG5SwUpdate
                     Result = ExecutorResult.Passed;
                     break;
                 case LoadSoftwareState.ReadyToFinish:
+                case LoadSoftwareState.LoadedWithWarnings:
                     Result = ExecutorResult.Passed;
                     RaiseCompleted();
                     break;
