@@ -228,6 +228,21 @@ namespace PRIRONOR.Lars3.Tests.NineFocus
             Assert.Equal(ExecutorResult.Failed, ResultOf(step, "PressureSensorTest"));
         }
 
+        /// <summary>The ISFET kit's file does not name the kit's maker: the test still runs on the instrument and shows its result.</summary>
+        [Fact]
+        public async Task ATestRunsWithAKitFileLackingTheMaker()
+        {
+            var kit = Path.Combine(CommonBaseConstants.ConfigDataPath, "K2_calibkit_cond_ISFET.xml");
+            var file = XDocument.Load(kit);
+            file.Descendants("param").Single(p => (string)p.Attribute("name") == "manufacturer").Remove();
+            file.Save(kit);
+
+            var step = await RunStep("FunctionalTests.AmmCond.AmmCondTestsActivity", "StartJob", NineFocusTest.ConductivityFunctionTest);
+
+            Assert.Contains(NineFocusConstants.MethodName[NineFocusTest.ConductivityFunctionTest], _runner.MethodsRun);
+            Assert.Equal(ExecutorResult.Passed, ResultOf(step, "Conductivity"));
+        }
+
         [Fact]
         public async Task ConductivityOutOfToleranceFails()
         {

@@ -80,7 +80,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses
 
 		/// <summary>
 		/// Changes only the first matching element in the whole document. No element is added when
-		/// none matches.
+		/// none matches. A null value is written as an empty one.
 		/// </summary>
 		public void ChangeXmlValue(ref XDocument xDocument, string xName, string xmlTag, string newValue)
 		{
@@ -89,7 +89,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses
 
 			if (element != null)
 			{
-				element.Value = newValue;
+				element.Value = newValue ?? string.Empty;
 			}
 		}
 
@@ -177,7 +177,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.BaseClasses
 			// Copies the reference-tool data into the output. The tool file uses article_id,
 			// serial_id and certificate_id, and the output file uses manufacture_type,
 			// serial_number and certificate_number. A parameter missing from toolXml reads as
-			// null, and setting a null Value throws ArgumentNullException.
+			// null and is written as an empty value.
 			ChangeXmlValue(ref outXml, "param", "pk", ReadXmlParam(toolXml, "pk"));
 			ChangeXmlValue(ref outXml, "param", "manufacturer", ReadXmlParam(toolXml, "manufacturer"));
 			ChangeXmlValue(ref outXml, "param", "manufacture_type", ReadXmlParam(toolXml, "article_id"));
