@@ -160,6 +160,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.NineFocus.Data.StartNineFocusSwUpdate
                     Result = ExecutorResult.Passed;
                     break;
                 case LoadSoftwareState.ReadyToFinish:
+                case LoadSoftwareState.LoadedWithWarnings:
                     Result = ExecutorResult.Passed;
                     RaiseCompleted();
                     break;

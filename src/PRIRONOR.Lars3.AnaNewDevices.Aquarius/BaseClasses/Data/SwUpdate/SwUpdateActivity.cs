@@ -137,6 +137,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.Data.SwUpdate
                     State = LoadSoftwareState.ReadyToFinish;
                     break;
                 case LoadSoftwareState.ReadyToFinish:
+                case LoadSoftwareState.LoadedWithWarnings:
                     Result = ExecutorResult.Passed;
                     RaiseCompleted();
                     break;
