@@ -1269,45 +1269,45 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReportXmlGen
 
         /// <summary>
         /// Records adjustment results by module, keyed as "&lt;name&gt;
-        /// &lt;suffix&gt;&lt;appendText&gt;". Dictionary.Add throws on a duplicate key, so each key
-        /// can be added only once.
+        /// &lt;suffix&gt;&lt;appendText&gt;". A section id is taken once per phase; several modules
+        /// adjusted in one phase merge into the key as AddResult does.
         /// </summary>
         private void GetAdjustmentResult(ref PRIRONOR.Lars3.AnaNewDevices.Aquarius.Workflow.Maintenance.MaintenanceReport.MaintenanceResult maintenanceResult, ICustomerReportItem section, ref List<string> uniqueList, string suffix, string appendText = "")
         {
             var id = section.getItemId();
 
-            if (uniqueList.Contains(id))
+            if (uniqueList.Contains(id + appendText))
             {
                 return;
             }
 
             if (id.Contains("PolarizedSensor"))
             {
-                maintenanceResult.List.Add("DSens " + suffix + appendText, GetExecutorResult(section.getValue()));
+                AddResult(maintenanceResult, "DSens " + suffix + appendText, GetExecutorResult(section.getValue()));
                 uniqueList.Add(id + appendText);
                 return;
             }
             if (id.Contains("PistonHomePosition"))
             {
-                maintenanceResult.List.Add("DDrive " + suffix + appendText, GetExecutorResult(section.getValue()));
+                AddResult(maintenanceResult, "DDrive " + suffix + appendText, GetExecutorResult(section.getValue()));
                 uniqueList.Add(id + appendText);
                 return;
             }
             if (id.Contains(AquariusText.SpindleCompensation))
             {
-                maintenanceResult.List.Add("SpindleComp " + suffix + appendText, GetExecutorResult(section.getValue()));
+                AddResult(maintenanceResult, "SpindleComp " + suffix + appendText, GetExecutorResult(section.getValue()));
                 uniqueList.Add(id + appendText);
                 return;
             }
             if (id.Contains(AquariusText.PistonForce))
             {
-                maintenanceResult.List.Add("PistonForce " + suffix + appendText, GetExecutorResult(section.getValue()));
+                AddResult(maintenanceResult, "PistonForce " + suffix + appendText, GetExecutorResult(section.getValue()));
                 uniqueList.Add(id + appendText);
                 return;
             }
             if (id.Contains(string.Format("{0}", AquariusTest.GeneratorInterfaceAdjustment)))
             {
-                maintenanceResult.List.Add("GeneratorElectrode " + suffix + appendText, GetExecutorResult(section.getValue()));
+                AddResult(maintenanceResult, "GeneratorElectrode " + suffix + appendText, GetExecutorResult(section.getValue()));
                 uniqueList.Add(id + appendText);
             }
         }
