@@ -562,7 +562,8 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReportXmlGen
         }
 
         /// <summary>
-        /// Compares positions in insertion order, and the last key containing each substring wins.
+        /// Compares positions in insertion order: the last key containing current wins, and the target
+        /// counts only as the key right after it, so with several modules it is the same module's table.
         /// currentIndex starts at -3 rather than -1, so that a missing current (-3) and a missing
         /// target (-1, giving -2) never compare equal.
         /// </summary>
@@ -579,7 +580,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReportXmlGen
                     currentIndex = counter;
                 }
 
-                if (row.Key.Contains(target))
+                if (row.Key.Contains(target) && counter == currentIndex + 1)
                 {
                     targetIndex = counter;
                 }
