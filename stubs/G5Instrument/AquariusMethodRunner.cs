@@ -5,7 +5,7 @@
 // module and tool identification taken from the import, each measured value computed from the import (the test
 // points, polarization voltages, generator currents, strokes and volumes it names, the limits it gives) with the
 // instrument's reading error Deviation, each status and the overall status from the limits. A method named in
-// FailingMethods fails its checks.
+// FailingMethods fails its checks (named with a module's serial number, "code serial", on that module only).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -41,7 +41,7 @@ namespace G5Instrument
         /// </summary>
         public double Deviation { get; set; }
 
-        /// <summary>Method codes whose checks fail (a module that does not respond, a blocked piston, ...).</summary>
+        /// <summary>Method codes whose checks fail (a module that does not respond, a blocked piston, ...); "code serial" fails on that module only.</summary>
         public HashSet<string> FailingMethods { get; } = new HashSet<string>();
 
         /// <summary>Method codes that also return the log of their run, a second XML file listed before the result.</summary>
@@ -285,7 +285,7 @@ namespace G5Instrument
                 _code = code;
                 _import = import;
                 _limits = limits;
-                _failing = runner.FailingMethods.Contains(code);
+                _failing = runner.FailingMethods.Contains(code) || runner.FailingMethods.Contains(code + " " + Snr("snr"));
             }
 
             private double Reading(double nominal) => nominal * (1 + _runner.Deviation);

@@ -539,10 +539,7 @@ namespace PRIRONOR.Lars3.Tests.Aquarius
             Program.User.SignatureFile = "Signature.png";
             Instrument.SetProperty("Device.DDrive1.PistonForceAdjustment", 0.0);
             Instrument.SetProperty("Device.DDrive1.SpindleCompensationAdjustment", 0.0);
-            Instrument.SetProperty("Device.Pump.Number", 2);
-            Instrument.SetProperty("Device.Pump2.SerialNumber", "DP000002");
-            foreach (var counter in Counters.Where(counter => counter.StartsWith("Pump1.")))
-                Instrument.SetProperty("Device." + counter.Replace("Pump1.", "Pump2."), 7);
+            AddSecondModule("Pump", "DP000002");
             var workflow = (WorkflowExecutable)await Program.RunExecutableAsync(Ns + "Workflow.Maintenance.MaintenanceReport.MaintenanceReportExecutable");
 
             await RunMaintenance(workflow, ModuleType.Eva, ModuleType.DDrive, ModuleType.DPump);
@@ -557,6 +554,37 @@ namespace PRIRONOR.Lars3.Tests.Aquarius
             Assert.Contains("DD000001", report);
             Assert.Contains("DP000001", report);
             Assert.Contains("DP000002", report);
+        }
+
+        /// <summary>A second module of the type on the titrator ("Device.X2."), its counters at 7.</summary>
+        private void AddSecondModule(string stem, string serial)
+        {
+            Instrument.SetProperty("Device." + stem + ".Number", 2);
+            Instrument.SetProperty("Device." + stem + "2.SerialNumber", serial);
+            foreach (var counter in Counters.Where(counter => counter.StartsWith(stem + "1.")))
+                Instrument.SetProperty("Device." + counter.Replace(stem + "1.", stem + "2."), 7);
+        }
+
+        /// <summary>
+        /// With two dPumps, each one's section of the maintenance report shows its own results: the second one fails its
+        /// fill and drain test, the first one passes it.
+        /// </summary>
+        [Fact]
+        public async Task MaintenanceReportShowsEachPumpWithItsOwnResults()
+        {
+            Program.User.Grant(ServiceTools.LarsGerMaintenanceII, "ApplicationSettings/Application/View1/ServiceDocument113");
+            Program.User.SignatureFile = "Signature.png";
+            Instrument.SetProperty("Device.DDrive1.PistonForceAdjustment", 0.0);
+            Instrument.SetProperty("Device.DDrive1.SpindleCompensationAdjustment", 0.0);
+            AddSecondModule("Pump", "DP000002");
+            Runner.FailingMethods.Add("SANTidPKFTpd DP000002");
+            var workflow = (WorkflowExecutable)await Program.RunExecutableAsync(Ns + "Workflow.Maintenance.MaintenanceReport.MaintenanceReportExecutable");
+
+            await RunMaintenance(workflow, ModuleType.Eva, ModuleType.DDrive, ModuleType.DPump);
+
+            var sections = System.Xml.Linq.XDocument.Parse(FiledReport("Maintenance")).Descendants("Section").ToList();
+            foreach (var (serial, result) in new[] { ("DP000001", "Passed"), ("DP000002", "Failed") })
+                Assert.Equal(result, (string)sections.Single(s => ((string)s.Attribute("Label")).EndsWith(serial)).Descendants().Single(row => (string)row.Attribute("Key") == "2").Attribute("Column1"));
         }
 
         /// <summary>

@@ -642,14 +642,14 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReportXmlGen
                         string asFoundResult = BalanceText.NA;
                         string asLeftResult = BalanceText.NA;
 
-                        // Results are matched by row title, and the last matching row wins. A test
-                        // with n/a in both columns is dropped.
-                        foreach (var asFoundRow in GetAsFoundFunctionalTestsTableRows().Where(item => item.getChild(0).getValue() == rowTitle))
+                        // Results are matched by row title within this table's id, and the last
+                        // matching row wins. A test with n/a in both columns is dropped.
+                        foreach (var asFoundRow in GetAsFoundFunctionalTestsTableRows(table.getItemId()).Where(item => item.getChild(0).getValue() == rowTitle))
                         {
                             asFoundResult = asFoundRow.getChild(1).getValue();
                         }
 
-                        foreach (var asLeftRow in GetAsLeftFunctionalTestsTableRows().Where(item => item.getChild(0).getValue() == rowTitle))
+                        foreach (var asLeftRow in GetAsLeftFunctionalTestsTableRows(table.getItemId()).Where(item => item.getChild(0).getValue() == rowTitle))
                         {
                             asLeftResult = asLeftRow.getChild(1).getValue();
                         }
@@ -674,7 +674,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReportXmlGen
 
                         var row1 = new Row(buffRow.getItemId(), buffRow.getTitle() + " " + BalanceText.AsFoundWithoutQuotes);
 
-                        foreach (var asFoundRow in GetAsFoundFunctionalTestsTableRows().Where(item => item.getTitle() == buffRow.getTitle()))
+                        foreach (var asFoundRow in GetAsFoundFunctionalTestsTableRows(table.getItemId()).Where(item => item.getTitle() == buffRow.getTitle()))
                         {
                             for (int i = 0; i < asFoundRow.getNoOfChildren(); i++)
                             {
@@ -685,7 +685,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReportXmlGen
 
                         var row3 = new Row(buffRow.getItemId(), buffRow.getTitle() + " " + BalanceText.AsLeftWithoutQuotes);
 
-                        foreach (var asLeftRow in GetAsLeftFunctionalTestsTableRows().Where(item => item.getTitle() == buffRow.getTitle()))
+                        foreach (var asLeftRow in GetAsLeftFunctionalTestsTableRows(table.getItemId()).Where(item => item.getTitle() == buffRow.getTitle()))
                         {
                             for (int i = 0; i < asLeftRow.getNoOfChildren(); i++)
                             {
@@ -717,14 +717,14 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReportXmlGen
             return rows;
         }
 
-        private List<ICustomerReportItem> GetAsFoundFunctionalTestsTableRows()
+        private List<ICustomerReportItem> GetAsFoundFunctionalTestsTableRows(string tableId)
         {
-            return GetFunctionalTestsTableRows(true);
+            return GetFunctionalTestsTableRows(tableId, true);
         }
 
-        private List<ICustomerReportItem> GetAsLeftFunctionalTestsTableRows()
+        private List<ICustomerReportItem> GetAsLeftFunctionalTestsTableRows(string tableId)
         {
-            return GetFunctionalTestsTableRows(false);
+            return GetFunctionalTestsTableRows(tableId, false);
         }
 
         /// <summary>
@@ -732,9 +732,10 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReportXmlGen
         /// marker. For as found, it scans from the marker down to index 0. For as left, it scans
         /// from the last child down to the marker. Both scans run backwards, and uniqueList keeps
         /// only the latest section per id. The key is a substring of the section id, and each value
-        /// lists substrings of the table ids to take rows from.
+        /// lists substrings of the table ids to take rows from; rows come only from tables with the
+        /// given id ("&lt;table&gt; &lt;serial&gt;"), so each module gets its own results.
         /// </summary>
-        private List<ICustomerReportItem> GetFunctionalTestsTableRows(bool isAsFound = true)
+        private List<ICustomerReportItem> GetFunctionalTestsTableRows(string tableId, bool isAsFound = true)
         {
             var rows = new List<ICustomerReportItem>();
 
@@ -781,7 +782,7 @@ namespace PRIRONOR.Lars3.AnaNewDevices.Aquarius.BaseClasses.CustomerReportXmlGen
                                     var customerTable = currentSection.getChild(contentItemTables) as Table;
                                     if (customerTable != null)
                                     {
-                                        foreach (string search in asFoundTestTables[key].Where(value => customerTable.getItemId().Contains(value)))
+                                        foreach (string search in asFoundTestTables[key].Where(value => customerTable.getItemId().Contains(value) && customerTable.getItemId() == tableId))
                                         {
                                             for (int contentItemTableRow = 0; contentItemTableRow < customerTable.getNoOfChildren(); contentItemTableRow++)
                                             {
