@@ -95,7 +95,7 @@ namespace PRIRONOR.Lars3.Tests.Balance.InspectionData
         }
 
         /// <summary>The balance's LAN interface, closing the connection once it has answered DropAfter.</summary>
-        private sealed class DroppingServer : SicsBalanceServer
+        internal sealed class DroppingServer : SicsBalanceServer
         {
             public DroppingServer(SimulatedBalance balance) : base(balance) { }
 

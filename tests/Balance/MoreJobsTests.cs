@@ -284,7 +284,7 @@ namespace PRIRONOR.Lars3.Tests.Balance.MoreJobs
         {
             await _h.Core.UnloadDeviceAsync(CancellationToken.None);
             _server.Dispose();
-            var server = new DroppingServer(_balance);
+            var server = new InspectionData.InspectionDataTests.DroppingServer(_balance);
             _server = server;
             _server.Start();
             await ConnectAsync();
@@ -318,21 +318,6 @@ namespace PRIRONOR.Lars3.Tests.Balance.MoreJobs
 
             viewModel.ProceedCommand.Execute();
             await WaitForAsync(() => _h.ConnectionRequests > requests, "connection asked for");
-        }
-
-        /// <summary>The balance's LAN interface, closing the connection once it has answered DropAfter.</summary>
-        private sealed class DroppingServer : SicsBalanceServer
-        {
-            public DroppingServer(SimulatedBalance balance) : base(balance) { }
-
-            public string DropAfter { get; set; }
-
-            protected override string Answer(string line, out bool closeConnection)
-            {
-                var answer = base.Answer(line, out closeConnection);
-                closeConnection |= line == DropAfter;
-                return answer;
-            }
         }
 
         /// <summary>
