@@ -17,7 +17,7 @@ namespace PRIRONOR.Lars3.Tests.Ana
     /// the home activity starts on connect, the inspection activities are started by name and their prompts
     /// answered.
     /// </summary>
-    public class pHMeterTests : IAsyncLifetime
+    public class pHMeterTests : IAsyncLifetime, IDisposable
     {
         internal const string Serial = "PH00000042";
         private readonly ProgramHarness _program = new ProgramHarness();
@@ -52,6 +52,9 @@ namespace PRIRONOR.Lars3.Tests.Ana
             _program.Dispose();
             _instrument.Dispose();
         }
+
+        /// <summary>Run also when InitializeAsync threw (then xUnit skips DisposeAsync): the program leaves the others' way.</summary>
+        public void Dispose() => _program.Dispose();
 
         [Fact]
         public void HomeSwitchesToUserModeAndRecordsTheInstrument()

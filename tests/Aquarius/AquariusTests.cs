@@ -48,7 +48,7 @@ namespace PRIRONOR.Lars3.Tests.Aquarius
     /// connector; each job is started by name through the executor, and a test step runs its method on the titrator,
     /// which computes the result from the import the program pushed (AquariusMethodRunner).
     /// </summary>
-    public abstract class AquariusTestBase : IAsyncLifetime
+    public abstract class AquariusTestBase : IAsyncLifetime, IDisposable
     {
         protected const string Ns = "PRIRONOR.Lars3.AnaNewDevices.Aquarius.";
         protected const string Serial = "B000000001";
@@ -120,6 +120,9 @@ namespace PRIRONOR.Lars3.Tests.Aquarius
             if (Directory.Exists(_root))
                 Directory.Delete(_root, true);
         }
+
+        /// <summary>Run also when InitializeAsync threw (then xUnit skips DisposeAsync): the program leaves the others' way.</summary>
+        public void Dispose() => Program.Dispose();
 
         [Fact]
         public void HomeActivityReadsTheTitrator()

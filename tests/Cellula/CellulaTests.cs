@@ -37,7 +37,7 @@ namespace PRIRONOR.Lars3.Tests.Cellula
     /// the result the instrument computed from the slide in its slot or its components.
     /// </summary>
     [Collection("G5 instrument")]
-    public class CellulaTests : IAsyncLifetime
+    public class CellulaTests : IAsyncLifetime, IDisposable
     {
         private const string Ns = "PRIRONOR.Lars3.AnaNewDevices.Cellula.";
         private const string Serial = "CE00000001";
@@ -92,6 +92,9 @@ namespace PRIRONOR.Lars3.Tests.Cellula
             if (Directory.Exists(_root))
                 Directory.Delete(_root, true);
         }
+
+        /// <summary>Run also when InitializeAsync threw (then xUnit skips DisposeAsync): the program leaves the others' way.</summary>
+        public void Dispose() => _h?.Dispose();
 
         [Fact]
         public async Task HomeActivityReadsTheInstrumentAndDatesTheLastService()

@@ -18,7 +18,7 @@ namespace PRIRONOR.Lars3.Tests.Checkweigher
     /// device is loaded) connects the core to a simulated checkweigher over its command interface and
     /// its file area (the local demo installation), then each activity runs through the executor.
     /// </summary>
-    public class CheckweigherTests : IAsyncLifetime
+    public class CheckweigherTests : IAsyncLifetime, IDisposable
     {
         private const string Ns = "PRIRONOR.Lars3.Checkweigher.";
         private static readonly string MiraCal = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), @"Synerex Alnolor\Lars III", "MiraCal");
@@ -46,6 +46,9 @@ namespace PRIRONOR.Lars3.Tests.Checkweigher
             _h.Dispose();
             Directory.Delete(_checkweigher.Settings.FileRoot, true);
         }
+
+        /// <summary>Run also when InitializeAsync threw (then xUnit skips DisposeAsync): the program leaves the others' way.</summary>
+        public void Dispose() => _h.Dispose();
 
         private async Task ConnectAsync()
         {

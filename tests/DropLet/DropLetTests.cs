@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Activity.Checklist;
@@ -10,7 +11,7 @@ namespace PRIRONOR.Lars3.Tests.DropLet
     /// The DropLet jobs (part 007) through the program: the core loads a DropLet balance from the
     /// DropLet device info (offline), then each checklist runs through the executor.
     /// </summary>
-    public class DropLetTests : IAsyncLifetime
+    public class DropLetTests : IAsyncLifetime, IDisposable
     {
         private const string Model = "DropLet";
         private const string Ns = "PRIRONOR.Lars3.Balance.DropLet.Checklist.";
@@ -29,6 +30,9 @@ namespace PRIRONOR.Lars3.Tests.DropLet
             await _h.Core.Shutdown();
             _h.Dispose();
         }
+
+        /// <summary>Run also when InitializeAsync threw (then xUnit skips DisposeAsync): the program leaves the others' way.</summary>
+        public void Dispose() => _h?.Dispose();
 
         [Theory]
         [InlineData("CleaningActivity")]

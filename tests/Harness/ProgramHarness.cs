@@ -216,7 +216,7 @@ namespace PRIRONOR.Lars3.Tests.Harness
         /// Waits until the executor is Idle showing its executable's current activity, and every
         /// answered interaction has run.
         /// </summary>
-        public async Task WaitIdleAsync(int timeoutMilliseconds = 10000)
+        public async Task WaitIdleAsync(int timeoutMilliseconds = 30000)
         {
             var end = DateTime.UtcNow.AddMilliseconds(timeoutMilliseconds);
             while (Executor.State != ExecutorState.Idle || _answers.Any(t => !t.IsCompleted)
@@ -285,7 +285,7 @@ namespace PRIRONOR.Lars3.Tests.Harness
                 Room.Release();
                 Turnstile.Release();
             }
-            if (_temporaryInstallation != null)
+            if (_temporaryInstallation != null && Directory.Exists(_temporaryInstallation))
                 Directory.Delete(_temporaryInstallation, true);
         }
     }

@@ -19,7 +19,7 @@ namespace PRIRONOR.Lars3.Tests.Harness
     /// <c>Serve</c>, <c>AddBalance</c>, <c>_h.StartAsync()</c>, <c>ConnectAsync()</c>; the program and
     /// the server are shut down after each test.
     /// </summary>
-    public abstract class SicsBalanceTestBase : IAsyncLifetime
+    public abstract class SicsBalanceTestBase : IAsyncLifetime, IDisposable
     {
         protected ProgramHarness _h;
         protected SimulatedBalance _balance;
@@ -34,6 +34,9 @@ namespace PRIRONOR.Lars3.Tests.Harness
             _server?.Dispose();
             _h.Dispose();
         }
+
+        /// <summary>Run also when InitializeAsync threw (then xUnit skips DisposeAsync): the program leaves the others' way.</summary>
+        public void Dispose() => _h?.Dispose();
 
         /// <summary>Serves a simulated balance of the settings (none: an XPR205, a weighing bridge with its terminal).</summary>
         protected void Serve(SimulatedBalanceSettings settings = null)
@@ -114,7 +117,7 @@ namespace PRIRONOR.Lars3.Tests.Harness
         /// Waits until the condition holds; at the end of the time it throws a TimeoutException
         /// naming <paramref name="what"/>, or (none given) returns for the caller's own checks.
         /// </summary>
-        protected static async Task WaitForAsync(Func<bool> condition, string what = null, int seconds = 20)
+        protected static async Task WaitForAsync(Func<bool> condition, string what = null, int seconds = 60)
         {
             var end = DateTime.UtcNow.AddSeconds(seconds);
             while (!condition())

@@ -62,7 +62,7 @@ namespace PRIRONOR.Lars3.Tests.InMotion
     /// started by name through the executor and driven as its view would.
     /// </summary>
     [Collection("InMotion instrument")]
-    public class InMotionTests : IAsyncLifetime
+    public class InMotionTests : IAsyncLifetime, IDisposable
     {
         private const string Port = "SIM-IM";
         private const string Ns = "PRIRONOR.Lars3.AnaNewDevices.InMotion.";
@@ -92,6 +92,9 @@ namespace PRIRONOR.Lars3.Tests.InMotion
             global::Usb.Usb.Detach(_usb);
             InMotionInstrument.Unplug(Port);
         }
+
+        /// <summary>Run also when InitializeAsync threw (then xUnit skips DisposeAsync): the program leaves the others' way.</summary>
+        public void Dispose() => _program.Dispose();
 
         private async Task<T> RunAsync<T>(string name)
         {

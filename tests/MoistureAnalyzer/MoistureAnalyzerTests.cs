@@ -30,7 +30,7 @@ namespace PRIRONOR.Lars3.Tests.MoistureAnalyzer
     /// Connects the program to a simulated moisture analyzer of one model of the shipped
     /// MoistureAnalyzer device info over the LAN SICS connector.
     /// </summary>
-    public abstract class MoistureAnalyzerFixture : IAsyncLifetime
+    public abstract class MoistureAnalyzerFixture : IAsyncLifetime, IDisposable
     {
         protected const string Ns = "PRIRONOR.Lars3.Balance.MoistureAnalyzer.";
         private readonly string _model;
@@ -82,6 +82,9 @@ namespace PRIRONOR.Lars3.Tests.MoistureAnalyzer
             _server.Dispose();
             H.Dispose();
         }
+
+        /// <summary>Run also when InitializeAsync threw (then xUnit skips DisposeAsync): the program leaves the others' way.</summary>
+        public void Dispose() => H?.Dispose();
 
         protected static async Task WaitForAsync(Func<bool> condition, string what, int seconds = 20)
         {

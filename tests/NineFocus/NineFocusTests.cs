@@ -45,7 +45,7 @@ namespace PRIRONOR.Lars3.Tests.NineFocus
     /// The collection keeps the tests that set the static G5 port and data folders from running side by side.
     /// </summary>
     [Collection("G5 instrument")]
-    public class NineFocusTests : IAsyncLifetime
+    public class NineFocusTests : IAsyncLifetime, IDisposable
     {
         private const string Ns = "PRIRONOR.Lars3.AnaNewDevices.NineFocus.";
         private const string Serial = "NF00000001";
@@ -105,6 +105,9 @@ namespace PRIRONOR.Lars3.Tests.NineFocus
             if (Directory.Exists(_root))
                 Directory.Delete(_root, true);
         }
+
+        /// <summary>Run also when InitializeAsync threw (then xUnit skips DisposeAsync): the program leaves the others' way.</summary>
+        public void Dispose() => _program.Dispose();
 
         [Theory]
         [InlineData("Adjustments.AmmCond.AmmCondAdjustmentActivity", "StartAdjustmentJob", NineFocusTest.InclNtc30kAdjustment, "InclNtc30k")]

@@ -26,7 +26,7 @@ namespace PRIRONOR.Lars3.Tests.Osmanthus
     /// The collection keeps the tests that set the static G5 port and data folders from running side by side.
     /// </summary>
     [Collection("G5 instrument")]
-    public class OsmanthusTests : IAsyncLifetime
+    public class OsmanthusTests : IAsyncLifetime, IDisposable
     {
         private const string Ns = "PRIRONOR.Lars3.AnaNewDevices.Osmanthus.";
         private const string Serial = "B123456789";
@@ -86,6 +86,9 @@ namespace PRIRONOR.Lars3.Tests.Osmanthus
             if (Directory.Exists(_root))
                 Directory.Delete(_root, true);
         }
+
+        /// <summary>Run also when InitializeAsync threw (then xUnit skips DisposeAsync): the program leaves the others' way.</summary>
+        public void Dispose() => _program.Dispose();
 
         [Fact]
         public async Task HomeActivityShowsTheInstrumentsStatusOnConnectAndRecordsIt()

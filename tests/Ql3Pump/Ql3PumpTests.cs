@@ -18,7 +18,7 @@ namespace PRIRONOR.Lars3.Tests.Ql3Pump
     /// a simulated pump, each activity runs through the executor. The pump test waits in real time
     /// (its block waits are fixed in the code, 87 s in all), so its first step is run.
     /// </summary>
-    public class Ql3PumpTests : IAsyncLifetime
+    public class Ql3PumpTests : IAsyncLifetime, IDisposable
     {
         private const string Ns = "PRIRONOR.Lars3.Peripherals.Ql3PumpModule.";
         private readonly ProgramHarness _h = new ProgramHarness();
@@ -46,6 +46,9 @@ namespace PRIRONOR.Lars3.Tests.Ql3Pump
             _server.Dispose();
             _h.Dispose();
         }
+
+        /// <summary>Run also when InitializeAsync threw (then xUnit skips DisposeAsync): the program leaves the others' way.</summary>
+        public void Dispose() => _h.Dispose();
 
         private static async Task WaitFor(Func<bool> condition, int seconds)
         {
