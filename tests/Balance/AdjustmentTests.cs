@@ -18,7 +18,6 @@ using PRIRONOR.Lars3.Balance.Calibration;
 using PRIRONOR.Lars3.Balance.Checklist.DoorTest;
 using PRIRONOR.Lars3.Balance.FileDownload;
 using PRIRONOR.Lars3.Balance.LoadData;
-using PRIRONOR.Lars3.Balance.Weighing;
 using PRIRONOR.Lars3.DSM.Arm.V1;
 using PRIRONOR.Lars3.Tests.Harness;
 using SicsBalance;
@@ -52,12 +51,10 @@ namespace PRIRONOR.Lars3.Tests.Balance
         /// <summary>The stable net reading of the load after zeroing the empty pan.</summary>
         private async Task<decimal> WeighAsync(decimal load)
         {
-            var weights = _h.Resolve<IWeightProvider>();
             _balance.Load = 0m;
             await _h.Resolve<IBalance>().ZeroAsync(default);
             _balance.Load = load;
-            await WaitForAsync(() => weights.GetCurrentWeight(default).Result.IsStable, "stable");
-            return (await weights.GetCurrentWeight(default)).Reading.Gram;
+            return (await StableWeightAsync()).Reading.Gram;
         }
 
         [Fact]

@@ -11,7 +11,6 @@ using PRIRONOR.Lars3.Balance.BaseClasses.Repeatability;
 using PRIRONOR.Lars3.Balance.BaseClasses.Repeatability.Internal;
 using PRIRONOR.Lars3.Balance.Home;
 using PRIRONOR.Lars3.Balance.Inspection;
-using PRIRONOR.Lars3.Balance.Weighing;
 using PRIRONOR.Lars3.Tests.Harness;
 using SicsBalance;
 using Xunit;
@@ -203,10 +202,8 @@ namespace PRIRONOR.Lars3.Tests.Balance
         public async Task StandardAdjustmentInServiceModeCorrectsTheSensitivityToTheReferenceWeight()
         {
             await ConnectAsync();
-            var weights = _h.Resolve<IWeightProvider>();
             _balance.Load = 100m;
-            await WaitForAsync(() => weights.GetCurrentWeight(default).Result.IsStable, "stable");
-            Assert.Equal(100.0025m, (await weights.GetCurrentWeight(default)).Reading.Gram);
+            Assert.Equal(100.0025m, (await StableWeightAsync()).Reading.Gram);
             _balance.Load = 0m;
 
             var adjustment = (StandardAdjustmentActivity)await _h.RunActivityAsync("PRIRONOR.Lars3.Balance.Adjustment.Standard.StandardAdjustment.StandardAdjustmentActivity");
@@ -221,8 +218,7 @@ namespace PRIRONOR.Lars3.Tests.Balance
             Assert.Equal(1, _balance.Mode);
             Assert.Contains("XP0603 100", _balance.ReceivedCommands);
             _balance.Load = 100m;
-            await WaitForAsync(() => weights.GetCurrentWeight(default).Result.IsStable, "stable");
-            Assert.Equal(100m, (await weights.GetCurrentWeight(default)).Reading.Gram);
+            Assert.Equal(100m, (await StableWeightAsync()).Reading.Gram);
             Assert.True(screen.ProceedCommand.CanExecute());
             screen.ProceedCommand.Execute();
             await CompletedAsync(adjustment);

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using PRIRONOR.Lars3.Balance.Weighing;
 using PRIRONOR.Lars3.DSM.Arm.V1;
 using PRIRONOR.Lars3.Sics;
 using PRIRONOR.Lars3.Shell;
@@ -111,6 +112,24 @@ namespace PRIRONOR.Lars3.Tests.Harness
                 Repeatability = new ConfigurationRepeatability { ReferenceWeight = 100m, Tolerance = 0.0002m, Points = 3 },
                 Sensitivity = new ConfigurationSensitivity { ReferenceWeight = 100m, Tolerance = 0.0005m, WeightClass = "E2" }
             };
+        }
+
+        /// <summary>
+        /// The weight once it reads stable. Awaited, not blocked on: the program's reply runs on the test's
+        /// threads, which a blocking read holds up past the short SI timeout of some balances.
+        /// </summary>
+        protected async Task<IWeightSample> StableWeightAsync()
+        {
+            var weights = _h.Resolve<IWeightProvider>();
+            var end = DateTime.UtcNow.AddSeconds(60);
+            IWeightSample sample;
+            while (!(sample = await weights.GetCurrentWeight(default)).IsStable)
+            {
+                if (DateTime.UtcNow > end)
+                    throw new TimeoutException("stable");
+                await Task.Delay(20);
+            }
+            return sample;
         }
 
         /// <summary>

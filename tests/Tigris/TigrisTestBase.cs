@@ -3,7 +3,6 @@ using System.IO;
 using System.Threading.Tasks;
 using PRIRONOR.Lars3.Balance;
 using PRIRONOR.Lars3.Balance.BaseClasses.LoadCellData;
-using PRIRONOR.Lars3.Balance.Weighing;
 using PRIRONOR.Lars3.Balance.Workflow.Configuration;
 using PRIRONOR.Lars3.DSM.Arm.V1;
 using PRIRONOR.Lars3.Tests.Harness;
@@ -46,12 +45,10 @@ namespace PRIRONOR.Lars3.Tests.Tigris
         /// <summary>The stable net reading of the load after zeroing the empty pan.</summary>
         protected async Task<decimal> WeighAsync(decimal load)
         {
-            var weights = _h.Resolve<IWeightProvider>();
             _balance.Load = 0m;
             await _h.Resolve<IBalance>().ZeroAsync(default);
             _balance.Load = load;
-            await WaitForAsync(() => weights.GetCurrentWeight(default).Result.IsStable, "stable");
-            return (await weights.GetCurrentWeight(default)).Reading.Gram;
+            return (await StableWeightAsync()).Reading.Gram;
         }
 
         /// <summary>The weighing bridge and terminal of an XP205/A as the balance names them.</summary>
