@@ -48,15 +48,6 @@ namespace PRIRONOR.Lars3.Tests.Balance
             });
         }
 
-        /// <summary>The stable net reading of the load after zeroing the empty pan.</summary>
-        private async Task<decimal> WeighAsync(decimal load)
-        {
-            _balance.Load = 0m;
-            await _h.Resolve<IBalance>().ZeroAsync(default);
-            _balance.Load = load;
-            return (await StableWeightAsync()).Reading.Gram;
-        }
-
         [Fact]
         public async Task FactoryZeroAdjustmentTakesTheEmptyPanAsFactoryZeroInServiceMode()
         {

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using PRIRONOR.Lars3.Balance;
 using PRIRONOR.Lars3.Balance.Weighing;
 using PRIRONOR.Lars3.DSM.Arm.V1;
 using PRIRONOR.Lars3.Sics;
@@ -112,6 +113,15 @@ namespace PRIRONOR.Lars3.Tests.Harness
                 Repeatability = new ConfigurationRepeatability { ReferenceWeight = 100m, Tolerance = 0.0002m, Points = 3 },
                 Sensitivity = new ConfigurationSensitivity { ReferenceWeight = 100m, Tolerance = 0.0005m, WeightClass = "E2" }
             };
+        }
+
+        /// <summary>The stable net reading of the load after zeroing the empty pan.</summary>
+        protected async Task<decimal> WeighAsync(decimal load)
+        {
+            _balance.Load = 0m;
+            await _h.Resolve<IBalance>().ZeroAsync(default);
+            _balance.Load = load;
+            return (await StableWeightAsync()).Reading.Gram;
         }
 
         /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Threading.Tasks;
-using PRIRONOR.Lars3.Balance;
 using PRIRONOR.Lars3.Balance.BaseClasses.LoadCellData;
 using PRIRONOR.Lars3.Balance.Workflow.Configuration;
 using PRIRONOR.Lars3.DSM.Arm.V1;
@@ -40,15 +39,6 @@ namespace PRIRONOR.Lars3.Tests.Tigris
             await _h.StartAsync();
             await ConnectAsync();
             Assert.Equal(family, _h.Core.Context.DeviceInfo.Name);
-        }
-
-        /// <summary>The stable net reading of the load after zeroing the empty pan.</summary>
-        protected async Task<decimal> WeighAsync(decimal load)
-        {
-            _balance.Load = 0m;
-            await _h.Resolve<IBalance>().ZeroAsync(default);
-            _balance.Load = load;
-            return (await StableWeightAsync()).Reading.Gram;
         }
 
         /// <summary>The weighing bridge and terminal of an XP205/A as the balance names them.</summary>
